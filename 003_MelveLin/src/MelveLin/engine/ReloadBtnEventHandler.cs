@@ -1,0 +1,7 @@
+namespace MelveLin.engine
+{
+    /// <summary>
+    /// Обработчик нажатия на кнопку "Обновить"
+    /// </summary>
+    public delegate void ReloadBtnEventHandler();
+}

@@ -1,0 +1,32 @@
+using System.Xml;
+using MelveLin.util.db;
+using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
+using Courier.NET.DB;
+using Courier.NET.gui.result;
+using Courier.NET.engine;
+using MelveLin.util;
+
+
+namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Dohod.Treb
+{
+    /// <summary>
+    /// Check settings for answers to a demand of the KP kind; the format version is fixed at 1.0.
+    /// </summary>
+    internal class FSSEDOCheckTrebKpAnswerDocPlugin : CheckFSSDocPlugin
+    {
+        #region Override methods
+        protected override void init()
+        {
+            docType = "ФССЭДО";
+            code = "ОтветНаТребПоКП";
+            LifeSpanCode = "ОтветНаТребПоКП";
+        }
+
+        protected override string getFSSFormatVersion(XmlDocument xmlDoc)
+        {
+            return "1.0";
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,16 @@
+namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Subscription.insurerMO
+{
+    [Courier.NET.engine.CourierDocPlugin]
+    public class FSSEDOSubDocPlugin : FSSEDODocPlugin
+    {
+        /// <summary>
+        /// Метод, вызываемый при инициализации плагина
+        /// </summary>
+        protected override void init()
+        {
+            base.init();
+
+            code = "ПодпСтрМО";
+        }
+    }
+}

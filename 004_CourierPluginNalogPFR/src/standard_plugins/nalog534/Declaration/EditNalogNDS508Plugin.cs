@@ -1,0 +1,21 @@
+using System.Xml.Schema;
+using CourierPluginNalogPFR.standard_plugins.nalog534.Documents.nds;
+using MelveLin.util;
+
+
+namespace CourierPluginNalogPFR.standard_plugins.nalog534.Declaration
+{
+    /// <summary>
+    /// Editor for VAT declaration format 5.08. It reuses all of the base behaviour unchanged.
+    /// </summary>
+    public class EditNalogNDS508Plugin : EditNalogNDS_504_Plugin
+    {
+        protected override void init()
+        {
+            base.init();
+            // Set after base.init(), so the base value is overridden.
+            version = "5.08";
+        }
+
+    }
+}

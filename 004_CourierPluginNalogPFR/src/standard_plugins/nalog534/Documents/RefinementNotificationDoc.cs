@@ -1,0 +1,15 @@
+using System.Xml;
+
+namespace CourierPluginNalogPFR.standard_plugins.nalog534.Documents
+{
+    /// <summary>
+    /// Nothing is read from the document body.
+    /// </summary>
+    public class RefinementNotificationDoc : Document534Base
+    {        
+        protected override void parseDocNode(XmlNode docNode)
+        {
+           
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using MelveLin.util;
+using CourierPluginNalogPFR.b2b.td;
+
+namespace CourierPluginNalogPFR.standard_plugins.nalog534.Documents
+{
+    /// <summary>
+    /// Fixes the form code and format version used for this receipt.
+    /// </summary>
+    public class TCReceiveNotificationDoc: ReceiveNotificationDoc
+    {
+        public TCReceiveNotificationDoc()
+        {
+            knd = "1167004";
+            formatVersion = "5.02";
+        }
+    }
+}

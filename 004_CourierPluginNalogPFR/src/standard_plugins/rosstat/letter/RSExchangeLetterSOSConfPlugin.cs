@@ -1,0 +1,34 @@
+using Courier.NET.DB;
+using Courier.NET.engine;
+using Courier.NET.transport;
+using MelveLin.util;
+using System.Windows.Forms;
+using MelveLin.GUI;
+using MelveLin.transport;
+using com.rennefen.mns;
+using MelveLin.gost;
+using MelveLin.mns;
+
+namespace CourierPluginNalogPFR.standard_plugins.rosstat.letter
+{
+    /// <summary>
+    /// Sending-date confirmation for respondent letters, exchange code 1_1, handled as a service
+    /// message.
+    /// </summary>
+    [CourierDocPluginAttribute]
+    public class RSExchangeLetterSOSConfPlugin : RSExchangeSOSConfPlugin
+    {
+        protected override void init()
+        {
+            base.init();
+
+            docType = RS_TYPE_PREFIX;
+            code = "1_1";
+            isServiceMsg = true;
+            requiredSignFlags = 0x100;
+
+            transactionType = "подтверждениеДатыОтправки";
+            transactionTypeCode = "1";
+		}
+    }
+}

@@ -1,0 +1,30 @@
+using Courier.NET.DB;
+using Courier.NET.engine;
+using Courier.NET.transport;
+using MelveLin.util;
+using System.Windows.Forms;
+using MelveLin.GUI;
+using MelveLin.transport;
+using com.rennefen.mns;
+using MelveLin.gost;
+using com.rennefen.mns.fc;
+
+namespace CourierPluginNalogPFR.standard_plugins.rosstat.statreport
+{
+    /// <summary>
+    /// Confirmation of sending date for a statistical report, exchange code 4_1.
+    /// </summary>
+    [CourierDocPluginAttribute]
+    public class RSExchangeOtchetSOSConfPlugin : RSExchangeSOSConfPlugin
+    {
+        protected override void init()
+        {
+            base.init();
+
+            docType = RS_TYPE_PREFIX;
+			code = "4_1";
+            // 0x100 is also used by the other Rosstat confirmation plugins.
+            requiredSignFlags = 0x100; // по ОГС только на желание, на приеме не важно
+		}
+    }
+}
