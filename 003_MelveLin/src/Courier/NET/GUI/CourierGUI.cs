@@ -1,0 +1,180 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using Courier.NET.DB;
+using Courier.NET.engine;
+using MelveLin.engine;
+using MelveLin.GUI;
+using MelveLin.util;
+
+namespace Courier.NET.GUI
+{
+    /// <summary>
+    /// Интерфейс Courier.NET: к общему интерфейсу АРМа добавляет список организаций,
+    /// общие предупреждения, значок в трее и справочники.
+    /// </summary>
+    public class CourierGUI : GenericArmGUI
+    {
+        public LocalOrgTreeView LocalOrgTreeView;
+
+        /// <summary>
+        /// Общие предупреждения (ключ - текст вида "{текст|#cc_action_X}"), показываются вместе с предупреждениями папок.
+        /// </summary>
+        protected SortedDictionary<string, string> genericWarnings = new SortedDictionary<string, string>();
+        protected string folderWarnings = "";
+
+        protected Timer trayFlashTimer;
+        protected int trayFlashTicks;
+
+        public CourierGUI(GenericArmEngine engine) : base(engine)
+        {
+        }
+
+        public static CourierGUI Instance
+        {
+            get { return instance as CourierGUI; }
+        }
+
+        public static new CourierGUI getInstance()
+        {
+            return Instance;
+        }
+
+        public override void setMainForm(IGenericArmMainForm form)
+        {
+            base.setMainForm(form);
+            LocalOrgTreeView = new LocalOrgTreeView();
+        }
+
+        #region Предупреждения
+
+        public void addGenericWarning(string key, string text)
+        {
+            genericWarnings[key] = text;
+            showWarnings();
+        }
+
+        public void clearGenericWarning(string key)
+        {
+            if (genericWarnings.Remove(key))
+                showWarnings();
+        }
+
+        public override void setFolderWarnings(string warnings)
+        {
+            folderWarnings = warnings ?? "";
+            showWarnings();
+        }
+
+        protected void showWarnings()
+        {
+            List<string> all = new List<string>();
+            if (!string.IsNullOrEmpty(folderWarnings))
+                all.Add(folderWarnings);
+            all.AddRange(genericWarnings.Values);
+            Invoke(new MethodInvoker(() => base.setFolderWarnings(string.Join("\r\n", all.ToArray()))));
+        }
+
+        #endregion
+
+        #region Трей
+
+        public NotifyIcon getTrayIcon()
+        {
+            CourierNETMainForm f = mainForm as CourierNETMainForm;
+            return f == null ? null : f.trayIcon;
+        }
+
+        /// <summary>
+        /// Мигание значка в трее seconds секунд (или до активации окна).
+        /// </summary>
+        public void startTryIconFlashing(int seconds)
+        {
+            NotifyIcon tray = getTrayIcon();
+            if (tray == null || mainForm == null)
+                return;
+            Icon normal = mainForm.Icon;
+            if (trayFlashTimer == null)
+            {
+                trayFlashTimer = new Timer();
+                trayFlashTimer.Interval = 500;
+                trayFlashTimer.Tick += (s, e) =>
+                {
+                    trayFlashTicks--;
+                    if (trayFlashTicks <= 0 || Form.ActiveForm == mainForm)
+                    {
+                        trayFlashTimer.Stop();
+                        tray.Icon = normal;
+                        return;
+                    }
+                    tray.Icon = trayFlashTicks % 2 == 0 ? normal : SystemIcons.Information;
+                };
+            }
+            trayFlashTicks = seconds * 2;
+            tray.Visible = true;
+            trayFlashTimer.Start();
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Заголовок главного окна: программа, версия, текущая организация и пользователь.
+        /// </summary>
+        public void updateMainFormCaption()
+        {
+            if (mainForm == null)
+                return;
+            CourierEngine ce = CourierEngine.Instance;
+            string caption = GenericArmEngine.ProductName + " " + GenericArmEngine.ProductVersion;
+            if (ce != null && ce.LocalOrganization != null)
+                caption += " - " + ce.LocalOrganization.Name;
+            if (ce != null && ce.User != null)
+                caption += " [" + ce.User.Name + "]";
+            mainForm.Text = caption;
+        }
+
+        /// <summary>
+        /// Выбор записи справочника категории category; null при отмене.
+        /// </summary>
+        public CourierRefEntry getReferenceEntry(string category)
+        {
+            using (ReferenceForm form = new ReferenceForm())
+            {
+                form.CategoryName = category;
+                return form.showSelectSingleDialog();
+            }
+        }
+
+        /// <summary>
+        /// Название документов типа docType во мн. числе ("документы ..."), как его задают
+        /// настройки раздела DocAliases; если названия нет - сам тип.
+        /// </summary>
+        public string GetDocAliases(string docType, bool singular, string defaultAlias)
+        {
+            string alias = CourierEngine.Instance == null ? null
+                : CourierEngine.Instance.getSetting("DocAliases", docType + (singular ? "" : "_PLURAL"), null);
+            if (string.IsNullOrEmpty(alias))
+                alias = string.IsNullOrEmpty(defaultAlias) ? docType : defaultAlias;
+            return alias;
+        }
+
+        public void showAboutBox()
+        {
+            showMessage(GenericArmEngine.ProductFullName + "\r\nВерсия " + GenericArmEngine.ProductVersion);
+        }
+
+        public void showOrgHistoryForm()
+        {
+            selectFolder("DAILY_JOURNAL");
+        }
+
+        /// <summary>
+        /// Обновляет список вложений документа в окне предпросмотра.
+        /// </summary>
+        public void fillAttachmentsList(CourierDocument document)
+        {
+            previewDocument(document);
+        }
+    }
+}
