@@ -1,0 +1,23 @@
+using System;
+using System.Collections.Generic;
+using com.rennefen.mns.formatchecker.intf;
+
+namespace Courier.NET.engine
+{
+    /// <summary>
+    /// Плагин проверки (форматно-логического контроля) документа
+    /// </summary>
+    public interface ICheckDocPlugin : IGenericDocPlugin
+    {
+        /// <summary>
+        /// Проверить документ
+        /// </summary>
+        /// <returns>true, если ошибок нет</returns>
+        bool check();
+
+        /// <summary>
+        /// Ошибки последней проверки
+        /// </summary>
+        List<IMNSFormatError> getErrorList();
+    }
+}
