@@ -6,7 +6,6 @@ using MelveLin.GUI;
 using MelveLin.util;
 using System.IO;
 using MelveLin.engine;
-using MelveLin.GUI.CustomDialogBox;
 using System.Diagnostics;
 using System.Drawing;
 using MelveLin.w7;

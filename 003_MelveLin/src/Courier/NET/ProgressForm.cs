@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using MelveLin.w7;
 using Courier.NET.GUI;
 using MelveLin.GUI;
-using MelveLin.GUI.CustomDialogBox;
 
 namespace Courier.NET 
 {

@@ -45,14 +45,14 @@ namespace MelveLin.w7
 
         public static bool isVista()
         {
-            return Environment.OSVersion.Version >= new Version(6, 0);
+            return Environment.OSVersion.Platform == PlatformID.Win32NT && Environment.OSVersion.Version >= new Version(6, 0);
         }
 
         public static bool isAeroGlassEnabled()
         {
             // Glass needs both the application setting and version 6 or later; composition is then
             // queried.
-            if (!isAeroModeSelected || Environment.OSVersion.Version.Major < 6)
+            if (!isAeroModeSelected || !isVista())
                 return false;
 
             bool en=false;
