@@ -48,7 +48,8 @@ namespace MelveLin.VisualControls
             base.OnHandleCreated(e);
             // Registration needs the handle, because it enumerates the windows of the creating
             // thread. The autocomplete popup must already exist by then to be hooked.
-            ACWindow.RegisterOwner(this);
+            // The popup hook uses user32 window calls that exist only on Windows.
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT) ACWindow.RegisterOwner(this);
         }
         #endregion Overrides
 

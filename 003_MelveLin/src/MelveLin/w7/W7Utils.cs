@@ -50,9 +50,9 @@ namespace MelveLin.w7
 
         public static bool isAeroGlassEnabled()
         {
-            // Glass needs both the application setting and version 6 or later; composition is then
-            // queried.
-            if (!isAeroModeSelected || Environment.OSVersion.Version.Major < 6)
+            // Glass needs the application setting and Windows version 6 or later (dwmapi exists only
+            // there); composition is then queried.
+            if (!isAeroModeSelected || Environment.OSVersion.Platform != PlatformID.Win32NT || Environment.OSVersion.Version.Major < 6)
                 return false;
 
             bool en=false;

@@ -1,0 +1,236 @@
+using System;
+using System.Drawing;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using System.Xml;
+using Courier.NET.DB;
+using Courier.NET.engine;
+using Courier.NET.VisualComponents;
+using MelveLin.util;
+
+namespace Courier.NET
+{
+	/// <summary>
+	/// Базовая карточка абонента (организации). Наименование, код, адрес и идентификатор
+	/// хранятся в полях абонента, поля формы с XmlTagName — в дополнительных сведениях абонента
+	/// (узел extInfo). По OK выполняются проверки validateForm(), затем абонент сохраняется.
+	/// </summary>
+	public partial class EditAbonentForm : Form, ICourierAbnBaseForm
+	{
+		private CourierEngine engine;
+		private CourierAbonent abonent;
+		private string abnType = "";
+
+		/// <summary>Проверять, что абонента с таким кодом и типом еще нет</summary>
+		protected bool isCheckForDuplicateCodeNeeded = true;
+
+		public EditAbonentForm()
+		{
+			InitializeComponent();
+		}
+
+		public CourierEngine Engine {
+			get { return engine ?? CourierEngine.Instance; }
+		}
+
+		public virtual string AbnType {
+			get { return abnType; }
+			set { abnType = value; }
+		}
+
+		/// <summary>
+		/// Абонент карточки; при установке его данные переносятся в поля формы
+		/// </summary>
+		public CourierAbonent Abonent {
+			get { return abonent; }
+			set {
+				abonent = value;
+				if (value != null) loadAbonent(value);
+			}
+		}
+
+		public virtual void init(CourierEngine engine)
+		{
+			this.engine = engine;
+			VisualComponentUtils.initChildControls(this, this);
+		}
+
+		public virtual bool edit(CourierAbonent abn)
+		{
+			Abonent = abn;
+			return ShowDialog() == DialogResult.OK;
+		}
+
+		protected void showErrorMessage(string message)
+		{
+			MessageBox.Show(this, message, "Ошибка", MessageBoxButtons.OK, MessageBoxIcon.Error);
+		}
+
+		/// <summary>
+		/// Дополнительные сведения абонента (корень extInfo)
+		/// </summary>
+		protected XmlElement getExtInfoRoot(CourierAbonent abn)
+		{
+			XmlDocument doc = null;
+			try {
+				doc = abn.getExtInfoXml();
+			} catch {
+			}
+			if (doc == null || doc.DocumentElement == null) {
+				doc = new XmlDocument();
+				doc.AppendChild(doc.CreateElement("extInfo"));
+			}
+			return doc.DocumentElement;
+		}
+
+		protected virtual void loadAbonent(CourierAbonent abn)
+		{
+			nameTextBox.Text = abn.Name ?? "";
+			codeTextBox.Text = abn.code ?? "";
+			emailTextBox.Text = abn.email ?? "";
+			identifierTextBox.Text = abn.subjectIdentifier ?? "";
+			AbnCardTextEdit.Text = abn.CardId ?? "";
+			blockedCheckBox.Checked = abn.isBlocked;
+			if (!String.IsNullOrEmpty(abn.type)) typeComboBox.Text = abn.type;
+			XmlElement root = getExtInfoRoot(abn);
+			VisualComponentUtils.restoreControlsState(this, root);
+			loadStateCustom(root);
+		}
+
+		public virtual void loadStateCustom(XmlNode docNode)
+		{
+		}
+
+		public virtual void saveStateCustom(XmlNode docNode)
+		{
+		}
+
+		/// <summary>
+		/// Перенести значения формы в абонента (поля абонента и дополнительные сведения docElem)
+		/// </summary>
+		protected virtual void setAbonentParams(XmlElement docElem, CourierAbonent abonent)
+		{
+			abonent.Name = nameTextBox.Text.Trim();
+			abonent.code = codeTextBox.Text.Trim();
+			abonent.email = emailTextBox.Text.Trim();
+			abonent.subjectIdentifier = identifierTextBox.Text.Trim();
+			abonent.CardId = AbnCardTextEdit.Text.Trim();
+			abonent.isBlocked = blockedCheckBox.Checked;
+			if (String.IsNullOrEmpty(abonent.type)) abonent.type = AbnType;
+			abonent.extendedInfo = docElem.OwnerDocument.OuterXml;
+		}
+
+		protected virtual bool checkAbnCode(string val)
+		{
+			return true;
+		}
+
+		/// <summary>
+		/// Проверка карточки: наименование, код, адрес, поля формы по их правилам
+		/// </summary>
+		protected virtual bool validateForm()
+		{
+			string errors = "";
+			nameErrorLabel.Visible = codeErrorLabel.Visible = emailErrorLabel.Visible = false;
+			if (nameTextBox.Text.Trim() == "") {
+				errors += "Не заполнено наименование\r\n";
+				nameErrorLabel.Visible = true;
+			}
+			string code = codeTextBox.Text.Trim();
+			if (code == "" || !checkAbnCode(code)) {
+				errors += (code == "" ? "Не заполнен код" : "Неверный код: " + code) + "\r\n";
+				codeErrorLabel.Visible = true;
+			}
+			string email = emailTextBox.Text.Trim();
+			if (emailTextBox.Visible && email != "" && !Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+$")) {
+				errors += "Неверный адрес электронной почты: " + email + "\r\n";
+				emailErrorLabel.Visible = true;
+			}
+			string fieldErrors;
+			if (!VisualComponentUtils.checkControls(this, out fieldErrors)) errors += fieldErrors;
+			if (errors == "" && isCheckForDuplicateCodeNeeded && code != "" && isDuplicateCode(code)) {
+				errors += "Абонент типа " + AbnType + " с кодом " + code + " уже существует\r\n";
+				codeErrorLabel.Visible = true;
+			}
+			if (errors != "") {
+				showErrorMessage("Устраните следующие ошибки:\r\n" + errors);
+				return false;
+			}
+			return true;
+		}
+
+		private bool isDuplicateCode(string code)
+		{
+			try {
+				int id = abonent == null ? 0 : abonent.Id;
+				int? other = DBHelper.executeScalar<int?>("SELECT MAX(ABN_ID) FROM ABONENTS WHERE ABN_CODE=@param1 AND ABN_TYPE=@param2 AND ABN_DELETED=0 AND ABN_ID<>@param3",
+					code, AbnType, id);
+				return other != null;
+			} catch {
+				return false;
+			}
+		}
+
+		protected virtual void updateAbonentSettings()
+		{
+		}
+
+		protected virtual string getRegPortalUrl()
+		{
+			return "";
+		}
+
+		protected virtual void afterAbonentUpdated()
+		{
+		}
+
+		/// <summary>
+		/// Передать регистрационные данные абонента на портал getRegPortalUrl()
+		/// </summary>
+		protected void updateRegDataOnPortal()
+		{
+			string url = getRegPortalUrl();
+			if (String.IsNullOrEmpty(url) || abonent == null) return;
+			Engine.performAction("UPDATE_REG_DATA_ON_PORTAL " + abonent.Id);
+		}
+
+		/// <summary>
+		/// Записать карточку в абонента и в базу
+		/// </summary>
+		public void saveAbonent()
+		{
+			if (abonent == null) {
+				abonent = new CourierAbonent();
+				abonent.type = AbnType;
+			}
+			XmlElement root = getExtInfoRoot(abonent);
+			VisualComponentUtils.saveControlsState(this, root);
+			saveStateCustom(root);
+			setAbonentParams(root, abonent);
+			if (abonent.Id <= 0) abonent.insert();
+			else abonent.update();
+			updateAbonentSettings();
+			afterAbonentUpdated();
+		}
+
+		private void okButton_Click(object sender, EventArgs e)
+		{
+			if (!validateForm()) return;
+			saveAbonent();
+			DialogResult = DialogResult.OK;
+		}
+
+		private void cancelButton_Click(object sender, EventArgs e)
+		{
+			DialogResult = DialogResult.Cancel;
+		}
+
+		protected override void OnLoad(EventArgs e)
+		{
+			base.OnLoad(e);
+			// вкладка ЕГРН показывается, только если ее заполнила карточка
+			if (tabPageEGRN.Controls.Count == 0) tabControl1.TabPages.Remove(tabPageEGRN);
+			if (AdditionalTabControl.TabPages.Count == 0) tabControl1.TabPages.Remove(tabPageExtra);
+		}
+	}
+}
