@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
 using Courier.NET.DB;
 using Courier.NET.engine;
@@ -45,6 +46,81 @@ namespace Courier.NET.GUI
         {
             base.setMainForm(form);
             LocalOrgTreeView = new LocalOrgTreeView();
+        }
+
+        /// <summary>
+        /// Строка поиска по имени файла (панель поиска главного окна, действие FIND).
+        /// </summary>
+        public string SearchText = "";
+
+        /// <summary>
+        /// Заполняет меню, панель инструментов и контекстное меню списка из файлов config/*.xml,
+        /// дерево папок - из config/folders.xml, и открывает стартовую страницу.
+        /// </summary>
+        public void initMainForm(string configDir)
+        {
+            IGenericArmMainForm f = getMainForm();
+            GenericGUIControls.fillContextMenu(f.getMainMenu().Items, Path.Combine(configDir, "mainmenu.xml"), ActionList);
+            GenericGUIControls.fillToolBar(f.getMainToolbar(), Path.Combine(configDir, "toolbar.xml"), ActionList);
+            GenericGUIControls.fillContextMenu(f.getDocList().ContextMenuStrip.Items, Path.Combine(configDir, "contextmenu.xml"), ActionList);
+            GUIControls.joinGUIControlsToActions(mainForm, f.actionDispatcher, f.getMainToolbar(), f.getMainMenu());
+            MainFoldersTree.loadFoldersTree(Path.Combine(configDir, "folders.xml"));
+            MainFoldersTree.setTreeFolderIcons();
+            try
+            {
+                MainFoldersTree.refreshHotCount("*");
+            }
+            catch (Exception ex)
+            {
+                RennefenLogger.warn("Ошибка обновления счетчиков папок: " + ex.Message);
+            }
+            GUIControls.updateActionState();
+            updateMainFormCaption();
+            if (MainFoldersTree.FoldersTree.Nodes.Count > 0)
+                MainFoldersTree.FoldersTree.SelectedNode = MainFoldersTree.FoldersTree.Nodes[0];
+        }
+
+        /// <summary>
+        /// Открытие папки дерева: ссылка ("URL адрес") открывается в окне предпросмотра; папка,
+        /// для которой есть одноименное недокументное действие (страница), выполняет его и
+        /// показывает tmp/page.htm; иначе - список документов папки.
+        /// </summary>
+        public void openFolderNode(TreeNode node)
+        {
+            string tag = node.Tag as string;
+            if (string.IsNullOrEmpty(tag))
+                return;
+            CourierNETMainForm f = mainForm as CourierNETMainForm;
+            if (tag.StartsWith("URL "))
+            {
+                openUrl(tag.Substring(4).Trim());
+                return;
+            }
+            currentFolder = GenericArmEngine.Folders == null ? null : GenericArmEngine.Folders.getFolder(tag);
+            if (f != null)
+                f.setCurrentDocListDescription("ПАПКА " + node.Text.Trim());
+            GenericArmAction pageAction = ActionList == null ? null : ActionList.getAction(tag);
+            if (pageAction != null && !pageAction.isDocOriented())
+            {
+                getMainForm().getDocList().Items.Clear();
+                if (f != null)
+                    f.runAction(tag);
+                openUrl(Path.Combine(Application.StartupPath, "tmp/page.htm"));
+                return;
+            }
+            refreshDocList();
+        }
+
+        /// <summary>
+        /// Смена выделения в списке: предпросмотр документа и доступность действий.
+        /// </summary>
+        public void onDocSelectionChanged()
+        {
+            IGenericArmDocument doc = getSelectedDocument();
+            if (doc != null)
+                previewDocument(doc);
+            if (GUIControls != null && GUIControls.MainToolBar != null)
+                GUIControls.updateActionState();
         }
 
         #region Предупреждения
