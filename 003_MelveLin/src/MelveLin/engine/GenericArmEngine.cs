@@ -70,9 +70,13 @@ namespace MelveLin.engine
         public static bool HotCountsWereUpdated { get; set; }
 
         /// <summary>
-        /// Список действий АРМа (загружается из XML действий)
+        /// Список действий АРМа (загружается из XML действий); тот же, что GenericArmGUI.ActionList
         /// </summary>
-        public static GenericArmActions ActionList { get; set; }
+        public static GenericArmActions ActionList
+        {
+            get { return GenericArmGUI.ActionList; }
+            set { GenericArmGUI.ActionList = value; }
+        }
 
         /// <summary>
         /// Папки АРМа

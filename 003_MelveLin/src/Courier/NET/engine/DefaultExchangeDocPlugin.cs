@@ -1,0 +1,309 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using System.Xml;
+using MelveLin.engine;
+using MelveLin.transport;
+using MelveLin.util;
+using Courier.NET.DB;
+
+namespace Courier.NET.engine
+{
+    /// <summary>
+    /// Плагин обмена: исходящий документ упаковывается в транспортный контейнер (UniFormatContainer)
+    /// с подписями и шифруется для получателя; входящий контейнер разбирается, основной документ и
+    /// вложения записываются в БД, обновляется состояние исходного документа.
+    /// </summary>
+    public class DefaultExchangeDocPlugin : CourierDocPlugin, IExchangeDocPlugin
+    {
+        protected CourierDocument originalDocument;
+        protected int? originalDocId;
+        protected UniFormDocument mainUniDocument;
+        protected byte[] mainDocContent;
+        protected string errorMsgForIncoming = "";
+        protected string errorCodeForIncoming = "";
+        protected Exception errorException;
+        protected CourierAbonent remoteAbn;
+        protected X509Certificate2Collection certsToDecrypt;
+        protected bool addPackDescSignature = false;
+        protected bool isMsgPositive = true;
+        protected bool IsContrSignatureInConfNeeded = false;
+        protected bool isHandlingUnknownCertificatesAllowed = false;
+        protected CourierCert userCryptCert;
+        protected string noticeAfterExchange = "";
+
+        #region outgoing
+        public virtual string generateMsgSubject()
+        {
+            return document.filename;
+        }
+
+        public virtual string generateAttachmentName(CourierDocument doc)
+        {
+            return Path.GetFileNameWithoutExtension(doc.filename) + ".zip";
+        }
+
+        public virtual List<string> generateHeaders()
+        {
+            return new List<string>();
+        }
+
+        public virtual string setXMessageId(string messageId)
+        {
+            return messageId;
+        }
+
+        public virtual bool prepareToSign()
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// Подготовка к отправке: контейнер, зашифрованный на сертификаты получателя, в хранилище
+        /// </summary>
+        public virtual bool prepareToSend(X509Certificate2Collection rcptCerts)
+        {
+            UniFormatContainer container = prepareContainer(rcptCerts);
+            if (container == null)
+                return false;
+            engine.getFileStore().writeFile(document.Id, generateAttachmentName(document), container.getContent());
+            document.addDocHistoryItem("INFO", "CRYPT", "Документ подготовлен к отправке");
+            return true;
+        }
+
+        public virtual UniFormatContainer prepareContainer(X509Certificate2Collection rcptCerts)
+        {
+            UniFormatContainer container = new UniFormatContainer();
+            byte[] content = engine.getFileStore().readFile(document.Id, document.filename);
+            container.addDocument(document.filename, content);
+            addExchangeIdAttribute(container);
+            if (rcptCerts != null && rcptCerts.Count > 0)
+                container.encryptAllDocs(rcptCerts);
+            return container;
+        }
+
+        public virtual void addExchangeIdAttribute(UniFormatContainer container)
+        {
+            container.ExchangeId = document.GUID;
+        }
+
+        protected virtual bool isCertSuitableForCrypting(CourierCert cert)
+        {
+            return cert != null;
+        }
+
+        public virtual string getNoticeAfterExchange()
+        {
+            return noticeAfterExchange;
+        }
+        #endregion
+
+        #region incoming
+        public string getErrorMessageForIncoming()
+        {
+            return errorMsgForIncoming;
+        }
+
+        /// <summary>
+        /// Обработка входящего контейнера (документ входящего уже записан в БД и установлен плагину)
+        /// </summary>
+        public virtual bool processIncoming(byte[] content)
+        {
+            errorMsgForIncoming = "";
+            try
+            {
+                UniFormatContainer container = new UniFormatContainer();
+                container.Load(content);
+                return processIncoming(container);
+            }
+            catch (Exception ex)
+            {
+                errorException = ex;
+                errorMsgForIncoming = ex.Message;
+                RennefenLogger.error("Ошибка обработки входящего " + (document == null ? "" : document.filename), ex);
+                return false;
+            }
+        }
+
+        public virtual bool processIncoming(UniFormatContainer container)
+        {
+            if (container.IsEncrypted)
+                container.decryptAll();
+            document.description = generateDescriptionForIncoming(container);
+            document.isServiceMessage = isServiceMessage(container);
+            foreach (UniFormDocument uniDoc in container.Docs)
+                processIncomingUniDoc(uniDoc, isMainIncomingDocument(uniDoc));
+            document.update();
+            updateOriginalDocState();
+            if (isConfirmNeeded(container))
+                createConfirmation(container);
+            return true;
+        }
+
+        protected virtual void processIncomingUniDoc(UniFormDocument uniDoc, bool isMainDoc)
+        {
+            checkSignFlags(uniDoc, isMainDoc);
+            if (isMainDoc)
+            {
+                mainUniDocument = uniDoc;
+                processMainDoc(uniDoc);
+            }
+            else
+                deployAttachment(uniDoc);
+        }
+
+        protected virtual void processMainDoc(UniFormDocument uniDoc)
+        {
+            deployMainDocument(uniDoc);
+        }
+
+        /// <summary>
+        /// Основной документ контейнера - в файл документа
+        /// </summary>
+        protected virtual void deployMainDocument(UniFormDocument uniDoc)
+        {
+            mainDocContent = uniDoc.DocContent;
+            document.filename = uniDoc.FileName;
+            engine.getFileStore().writeFile(document.Id, document.filename, mainDocContent);
+        }
+
+        protected virtual int? deployAttachment(UniFormDocument attDoc)
+        {
+            CourierAttachment att = document.attachFile(attDoc.FileName, attDoc.DocContent, attDoc.DocType, false);
+            return att == null ? (int?)null : att.Id;
+        }
+
+        protected virtual bool isMainIncomingDocument(UniFormDocument uniDoc)
+        {
+            return uniDoc.IsMainDocument;
+        }
+
+        protected virtual void checkSignFlags(UniFormDocument uniDoc, bool isMainDoc)
+        {
+        }
+
+        protected virtual string generateDescriptionForIncoming(UniFormatContainer container)
+        {
+            return container.FileName;
+        }
+
+        protected virtual bool isServiceMessage(UniFormatContainer container)
+        {
+            return false;
+        }
+
+        protected virtual bool isConfirmNeeded(UniFormatContainer container)
+        {
+            return false;
+        }
+
+        protected virtual bool isConfMarkedAsServiceMsg()
+        {
+            return true;
+        }
+
+        protected virtual void createConfirmation(UniFormatContainer container)
+        {
+        }
+
+        public virtual UniFormatContainer createConfirmationContainer(UniFormatContainer container, CourierDocument confirmation)
+        {
+            return null;
+        }
+
+        protected virtual string generateConfirmationDescription()
+        {
+            return "Подтверждение получения " + document.filename;
+        }
+
+        /// <summary>
+        /// Обновление состояния исходного (отправленного) документа по входящему
+        /// </summary>
+        protected virtual void updateOriginalDocState()
+        {
+        }
+
+        protected virtual CourierCert handleUnknownCertificate(X509Certificate2 cert, CourierAbonent sender)
+        {
+            return null;
+        }
+
+        protected virtual void updateDocumentXMLContent(byte[] mainDocContent, Action<XmlNode> extraFunc)
+        {
+            XmlDocument xml = document.generateXmlHeaders();
+            XmlNode docNode = document.getDocumentXmlNode(xml);
+            if (extraFunc != null)
+                extraFunc(docNode);
+            document.updateDocContentXML(xml);
+        }
+
+        protected virtual string findRelatedDocExtra(UniFormDocument uniDoc, int? attId)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// Id документа, связанного с входящим по GUID обмена
+        /// </summary>
+        protected int? getRelatedDocIdByGUID(int docId, string guid, bool outgoingOnly, bool updateRelation)
+        {
+            CourierDocument rel = CourierDocument.getByGUID(guid, outgoingOnly);
+            if (rel == null || rel.Id == docId)
+                return null;
+            if (updateRelation)
+            {
+                document.relatedOriginalDocId = rel.Id;
+                document.update();
+            }
+            return rel.Id;
+        }
+
+        protected void addCryptOperationToHistory(X509Certificate2Collection certs, string msg, string certTitle)
+        {
+            StringBuilder sb = new StringBuilder(msg);
+            if (certs != null)
+                foreach (X509Certificate2 c in certs)
+                    sb.Append("; ").Append(certTitle).Append(": ").Append(c.Subject);
+            document.addDocHistoryItem("INFO", "CRYPT", sb.ToString());
+        }
+
+        /// <summary>
+        /// Проверка размера сжатого содержимого (настройка MailServer/MaxCompressedSize, байт)
+        /// </summary>
+        protected void checkCompressedContentSize(string fileName, long size)
+        {
+            checkSize(fileName, size, "MaxCompressedSize");
+        }
+
+        protected void checkMainDocSize(string fileName, long size)
+        {
+            checkSize(fileName, size, "MaxMainDocSize");
+        }
+
+        protected void checkAttSize(string fileName, long size)
+        {
+            checkSize(fileName, size, "MaxAttSize");
+        }
+
+        private void checkSize(string fileName, long size, string key)
+        {
+            int max = engine.getIntSetting("MailServer", key, Int32.MaxValue);
+            if (size > max)
+                throw new Exception("Размер файла " + fileName + " (" + size + " байт) превышает допустимый (" + max + " байт)");
+        }
+
+        /// <summary>
+        /// Сокращение длинного имени вложения (не более 64 символов с расширением)
+        /// </summary>
+        public static string fixLongAttName(string name)
+        {
+            if (name == null || name.Length <= 64)
+                return name;
+            string ext = Path.GetExtension(name);
+            return Path.GetFileNameWithoutExtension(name).Substring(0, 64 - ext.Length) + ext;
+        }
+        #endregion
+    }
+}
