@@ -1,7 +1,5 @@
 using System;
 using System.Runtime.CompilerServices;
-using java.net;
-using java.nio.charset;
 using MelveLin.GUI;
 using System.Collections.Generic;
 using System.IO;
@@ -10,7 +8,6 @@ using System.Windows.Forms;
 using System.Xml.Schema;
 using MelveLin.engine;
 using com.rennefen.mns.formatchecker;
-using MelveLin.mns.checker;
 using com.rennefen.mns.formatchecker.intf;
 using MelveLin.util;
 using com.rennefen.mns.xmlchecker;
@@ -189,9 +186,9 @@ namespace MelveLin.mns
         {
             try
             {
-                if (!schemaName.Contains("\\"))
+                if (!schemaName.Contains("\\") && !Path.IsPathRooted(schemaName))
                 {
-                    schemaName = xDescFolder + "\\" + schemaName;
+                    schemaName = Path.Combine(xDescFolder, schemaName);
                 }
                 switch (MNSFileParser.VSAXDllVersion)
                 {                    

@@ -1,3 +1,4 @@
+using CourierPluginNalogPFR.standard_plugins.nalog534;
 namespace MelveLin.transport
 {
     /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using CourierPluginNalogPFR.standard_plugins.nalog534;
 using System.IO;
 
 namespace MelveLin.transport.pfredo
