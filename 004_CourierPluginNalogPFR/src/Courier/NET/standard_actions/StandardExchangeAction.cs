@@ -66,6 +66,62 @@ namespace Courier.NET.standard_actions
         protected bool isMultiAccountExchange = false;
         protected CourierAbonent currentAccount;
         public bool? isExchangeForAllConfirmed = null;
+        //настройки автопроверки почты (auto_mailcheck.xml), заполняемые в режиме generateConfigOnly
+        public XmlDocument checkMailConfigXml = null;
+        //размер и исходный текст текущего передаваемого/принимаемого сообщения
+        protected long currentMsgSize = 0;
+        protected string currentMsgSource = "";
+        //замечания плагинов документов после обмена
+        protected string ExtraNoticeMsg = "";
+
+        protected virtual long getCurrentMessageSize()
+        {
+            return currentMsgSize;
+        }
+
+        /// <summary>
+        /// Ход передачи текущего сообщения (для клиентов SMTP/POP3 и HTTP-портала)
+        /// </summary>
+        protected void UpdateTransferProgress(long bytesTransferred)
+        {
+            long size = getCurrentMessageSize();
+            int pc = size > 0 ? (int)Math.Min(100, 100 * bytesTransferred / size) : 0;
+            try
+            {
+                if (mailform != null)
+                    mailform.BeginInvoke(new MethodInvoker(delegate() { mailform.CurrentProggressBar.Value = pc; }));
+            }
+            catch { }
+        }
+
+        /// <summary>
+        /// Документ передан на сервер: состояние SENT, дата передачи, имя вложения в заголовках
+        /// </summary>
+        protected void updateSentDocumentState(CourierDocument doc, string attName)
+        {
+            doc.transferDate = DateTime.Now;
+            doc.setHeader("MailAttachmentName", attName);
+            doc.updateDocState("SENT");
+            doc.update();
+            doc.addDocHistoryItem("INFO", "MAIL", "Отправлен на сервер " + ExchangeServerName + " (вложение " + attName + ")");
+        }
+
+        /// <summary>
+        /// Уточнение данных отправителя входящего (переопределяется для порталов)
+        /// </summary>
+        protected virtual CourierAbonent updateSenderInfo(CourierAbonent sender)
+        {
+            return sender;
+        }
+
+        /// <summary>
+        /// Итоги автопроверки почты; без includeErrors ошибки сессии в итог не попадают
+        /// </summary>
+        protected bool fillAutocheckResInfo(long totalSize, int totalCount, bool includeErrors)
+        {
+            if (includeErrors || totalCount > 0) return fillAutocheckResInfo(totalSize, totalCount);
+            return true;
+        }
 
         public bool execute(GenericArmEngine engine, string parameter)
         {
@@ -514,7 +570,7 @@ namespace Courier.NET.standard_actions
         /// <summary>
         /// Процедура обмена с провайдером
         /// </summary>
-        protected bool exchange(CourierEngine engine, bool doSendMail, bool doReceiveMail)
+        protected virtual bool exchange(CourierEngine engine, bool doSendMail, bool doReceiveMail)
         {
 
             //======================================================================            

@@ -669,6 +669,7 @@ namespace Courier.NET.standard_actions
             // messages take the single-attachment path, which writes the attachment to the temp
             // folder.
             bool isHugeMessage = bb.Length > bigMsgThreshold;
+            currentMsgSource = isHugeMessage ? "" : Encoding.GetEncoding(1251).GetString(bb);
 
             try
             {
