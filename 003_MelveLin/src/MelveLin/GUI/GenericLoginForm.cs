@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using MelveLin.util;
 using Courier.NET.GUI;
-using Courier.NET.util;
 
 namespace MelveLin.GUI
 {
