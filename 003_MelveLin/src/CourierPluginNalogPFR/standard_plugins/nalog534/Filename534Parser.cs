@@ -33,6 +33,14 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
             parse(filename);
         }
         
+        /// <summary>
+        /// Префикс имени файла протокола обмена (FNS для 534-го приказа)
+        /// </summary>
+        protected virtual string getPrefix()
+        {
+            return "FNS";
+        }
+
         public virtual void parse(string filename)
         {
             // An underscore inside any part shifts the count, so such names are rejected rather
@@ -44,9 +52,9 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
             }
 
             // The comparison is case-sensitive, so "fns" is rejected.
-            if (parts[0] != "FNS")
+            if (parts[0] != getPrefix())
             {
-                throw new System.Exception("Префикс имени файла не равен FNS");
+                throw new System.Exception("Префикс имени файла не равен " + getPrefix());
             }
 
             // Properties are assigned only after both checks pass, so a rejected name leaves
