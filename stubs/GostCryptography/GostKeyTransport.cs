@@ -35,7 +35,9 @@ namespace GostCryptography.Cryptography
 		private static byte[] mac(byte[] key, byte[] ukm, byte[] data)
 		{
 			Gost28147Mac m = new Gost28147Mac();
-			m.Init(new ParametersWithIV(new ParametersWithSBox(new KeyParameter(key), Gost28147Engine.GetSBox(Gost28147SymmetricAlgorithm.SBOX)), ukm));
+			// the UKM goes in front of the key instead of an IV, as the MAC takes no S-box and IV together
+			m.Init(new ParametersWithSBox(new KeyParameter(key), Gost28147Engine.GetSBox(Gost28147SymmetricAlgorithm.SBOX)));
+			m.BlockUpdate(ukm, 0, ukm.Length);
 			m.BlockUpdate(data, 0, data.Length);
 			byte[] res = new byte[m.GetMacSize()];
 			m.DoFinal(res, 0);

@@ -76,7 +76,7 @@ namespace CourierTests
 			SecureRandom random = new SecureRandom();
 			var oid = RosstandartObjectIdentifiers.id_tc26_gost_3410_12_256_paramSetA;
 			var domain = new ECGost3410Parameters(new ECNamedDomainParameters(oid, ECGost3410NamedCurves.GetByOid(oid)), oid, RosstandartObjectIdentifiers.id_tc26_gost_3411_12_256, null);
-			ECKeyPairGenerator gen = new ECKeyPairGenerator("ECGOST3410-2012");
+			ECKeyPairGenerator gen = new ECKeyPairGenerator("ECGOST3410");
 			gen.Init(new ECKeyGenerationParameters(domain, random));
 			AsymmetricCipherKeyPair pair = gen.GenerateKeyPair();
 			X509V3CertificateGenerator cg = new X509V3CertificateGenerator();
