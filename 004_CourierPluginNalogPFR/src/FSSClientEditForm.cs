@@ -10,7 +10,6 @@ using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;
 using Courier.NET.VisualComponents;
-using Rennefen.Common;
 using MelveLin.engine;
 using MelveLin.GUI;
 using MelveLin.GUI.CustomDialogBox;

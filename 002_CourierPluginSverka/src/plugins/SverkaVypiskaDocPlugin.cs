@@ -9,7 +9,6 @@ using CourierPluginSverka.documents;
 using Courier.NET.GUI;
 
 using MelveLin.util;
-using Rennefen.NalogNET;
 
 namespace CourierPluginSverka.plugins
 {

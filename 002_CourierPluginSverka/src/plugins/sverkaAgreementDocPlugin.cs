@@ -7,7 +7,6 @@ using MelveLin.util;
 using MelveLin.appUtil;
 using Courier.NET.DB;
 using CourierPluginSverka.documents;
-using Rennefen.NalogNET;
 using CourierPluginNalogPFR.standard_plugins.nalog534;
 using CourierPluginNalogPFR.standard_plugins.nalog534.Declaration;
 using CourierPluginSverka.wizard;

@@ -11,11 +11,9 @@ using System.Windows.Forms;
 using MelveLin.engine;
 using Courier.NET;
 using Courier.NET.engine;
-using transportModel;
 using MelveLin.application;
 using MelveLin.config;
 using Courier.NET.DataForms.Checker;
-using TranspDataFormat;
 using Courier.NET.updates;
 
 namespace CourierPluginNalogPFR.Utils

@@ -32,7 +32,6 @@ using Courier.NET.standard_plugins.rosstat;
 using System.Security.Cryptography.Xml;
 using System.Runtime.Serialization.Json;
 using System.Linq;
-using NHunspell;
 using MelveLin.transport;
 using CourierPluginNalogPFR.standard_plugins.egrul;
 using CourierPluginStandard.egrul;

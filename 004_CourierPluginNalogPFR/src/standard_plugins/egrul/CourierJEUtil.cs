@@ -9,7 +9,6 @@ using MelveLin.util;
 using Courier.NET.DB;
 using Courier.NET.VisualComponents;
 using Courier.NET.engine;
-using estudio;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography.Pkcs;

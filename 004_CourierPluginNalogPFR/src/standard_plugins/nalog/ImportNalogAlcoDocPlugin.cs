@@ -9,7 +9,6 @@ using MelveLin.GUI;
 using Courier.NET.GUI;
 using Courier.NET.engine;
 using Courier.NET.standard_plugins.plaintext;
-using Resources.nalog2004;
 
 using ExtensionMethodsXDoc = MelveLin.util.ExtensionMethods.XDoc;
 using Courier.NET.standard_plugins.common;

@@ -9,8 +9,6 @@ using System.Windows.Forms;
 using MelveLin.GUI;
 using Courier.NET.cryption;
 using MelveLin.engine;
-using com.rennefen.nalog.xmlvalidator;
-using com.rennefen.cryptography;
 using Courier.NET.standard_plugins.nalog;
 
 

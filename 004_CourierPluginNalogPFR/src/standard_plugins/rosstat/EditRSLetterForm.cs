@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Net.Mail;
 using System.Net.Mime;
 
-using HexEditControl;
 using MNSXMLChecker;
 
 using Courier.NET.engine;

@@ -12,7 +12,6 @@ using MelveLin.Logic.Connection;
 using MelveLin.Logic.Storage;
 using MelveLin.GUI;
 using MelveLin.GUI.CourierWF;
-using CourierLib.Windows.Forms.WinSteps;
 using Courier.NET.plugins.documents;
 
 

@@ -16,8 +16,6 @@ using MelveLin.util;
 using MelveLin.GUI.CustomDialogBox;
 using Courier.NET.DB;
 
-using com.rennefen.besafe.shared;
-using com.rennefen.besafe.shared.node;
 using MelveLin.GUI.Components;
 using MelveLin.GUI.GenericArm2;
 

@@ -15,7 +15,6 @@ using Courier.NET.GUI;
 using MelveLin.engine;
 using MelveLin.mns.db.besafe;
 using MelveLin.GUI.GenericArm2;
-using com.rennefen.besafe.adapter;
 using MelveLin.GUI;
 
 using CourierPluginNalogPFR.standard_plugins.nalog534.access;

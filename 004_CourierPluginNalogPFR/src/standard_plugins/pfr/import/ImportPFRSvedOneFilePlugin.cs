@@ -1,6 +1,5 @@
 using Courier.NET.engine;
 using System.Windows.Forms;
-using Rennefen.courier.standard_plugins.tax;
 using Courier.NET.GUI;
 using Courier.NET.DB;
 using System.Resources;

@@ -1,5 +1,4 @@
 using System;
-using Rennefen.courier.standard_plugins.tax;
 using Courier.NET.engine;
 
 namespace CourierPluginNalogPFR.standard_plugins.pfr.import

@@ -1,5 +1,4 @@
 using System;
-using Rennefen.courier.standard_plugins.tax;
 using Courier.NET.engine;
 using CourierPluginNalogPFR.standard_plugins.pfr.parsing_filters;
 

@@ -1,6 +1,5 @@
 using Courier.NET.standard_plugins.pfr;
 using System;
-using Rennefen.courier.standard_plugins.tax;
 using Courier.NET.engine;
 using Courier.NET.DB;
 using Courier.NET.GUI;

@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using System.Xml;
 
-using Rennefen.courier.standard_plugins.tax;
 using MelveLin.data;
 using MelveLin.engine;
 using MelveLin.GUI;

@@ -1,4 +1,3 @@
-using Rennefen.courier.standard_plugins.tax;
 using Courier.NET.engine;
 using Courier.NET.standard_plugins.pfr;
 using MelveLin.util;

@@ -19,7 +19,6 @@ namespace CourierPluginNalogPFR.standard_plugins.pfr.utochplat
 	using MelveLin.engine;
 	using MelveLin.db;
 	using Courier.dbReferences;
-	using Curve.NET;
 	using System.Drawing;
 	using System.Collections.Generic;
 	using System.Linq;

@@ -6,7 +6,6 @@ using Courier.NET.VisualComponents;
 using Courier.NET.DB;
 using System.Xml;
 using MelveLin.util;
-using Organizations;
 using System.IO;
 
 using MelveLin;

@@ -2,8 +2,6 @@ using System;
 using System.Xml;
 using Courier.NET.DB;
 using Courier.NET.engine;
-using ru.tellerio.arm.commons;
-using ru.tellerio.arm.utils.plugins.fss.sedo.utils;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Benefits.BenefitCheck
 {

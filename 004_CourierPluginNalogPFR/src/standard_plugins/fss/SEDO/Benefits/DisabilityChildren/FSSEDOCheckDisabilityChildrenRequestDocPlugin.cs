@@ -1,6 +1,5 @@
 using System.Xml;
 using Courier.NET.engine;
-using ru.tellerio.arm.utils.plugins.fss.sedo.checkDoc;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Benefits.DisabilityChildren
 {

@@ -5,7 +5,6 @@ using Courier.NET.VisualComponents;
 using Courier.VisualComponents;
 using MelveLin.util;
 using System.Windows.Forms;
-using ru.tellerio.arm.utils.plugins.fss.sedo.docform;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Benefits.DisabilityChildren
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using Courier.NET.engine;
-using ru.tellerio.arm.utils.plugins.fss.sedo.utils;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Benefits.DisabilityChildren
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml;
 using MelveLin.util;
 using Courier.NET.engine;
-using ru.tellerio.arm.utils.plugins.fss.sedo.utils;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Benefits.DisabilityChildren
 {

@@ -1,6 +1,5 @@
 using Courier.NET.DB;
 using Courier.NET.engine;
-using ru.tellerio.arm.utils.plugins.fss.sedo.utils;
 using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
 using MelveLin.util;
 
