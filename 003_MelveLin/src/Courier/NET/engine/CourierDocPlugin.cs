@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
 using System.Windows.Forms;
 using System.Xml;
 using MelveLin.engine;
 using MelveLin.util;
 using Courier.NET.DB;
+using Courier.NET.GUI;
 using Courier.NET.VisualComponents;
 
 namespace Courier.NET.engine
@@ -16,6 +19,11 @@ namespace Courier.NET.engine
     /// </summary>
     public abstract class CourierDocPlugin : IGenericDocPlugin
     {
+        /// <summary>
+        /// Префикс всех типов документов Росстата
+        /// </summary>
+        public static string RS_TYPE_PREFIX = "РОССТАТ";
+
         protected CourierEngine engine;
         protected CourierDocument document;
 
@@ -178,6 +186,100 @@ namespace Courier.NET.engine
         protected virtual bool isDocGroupAutoSelectable()
         {
             return false;
+        }
+        #endregion
+
+        #region certificates
+        protected CourierCert chooseCertificate(string title)
+        {
+            bool hasError;
+            return chooseCertificate(title, null, false, out hasError);
+        }
+
+        protected CourierCert chooseCertificate(string title, Func<StringBuilder, CourierCert, X509Certificate2, bool> condition, out bool hasError)
+        {
+            return chooseCertificate(title, condition, false, out hasError);
+        }
+
+        /// <summary>
+        /// Выбор сертификата текущего пользователя: отбрасываются отозванные, просроченные и не прошедшие
+        /// condition (которое дописывает в StringBuilder причину отказа)
+        /// </summary>
+        /// <param name="askIfSingle">спрашивать, даже если подходит только один сертификат</param>
+        /// <param name="hasError">true, если подходящих сертификатов нет</param>
+        /// <returns>выбранный сертификат; null - нет подходящих или пользователь отказался</returns>
+        protected virtual CourierCert chooseCertificate(string title, Func<StringBuilder, CourierCert, X509Certificate2, bool> condition, bool askIfSingle, out bool hasError)
+        {
+            hasError = false;
+            StringBuilder reasons = new StringBuilder();
+            List<CourierCert> suitable = new List<CourierCert>();
+            List<CourierCert> certs = engine.User == null ? null : engine.User.getCertificates();
+            foreach (CourierCert cert in certs ?? new List<CourierCert>())
+            {
+                if (cert.IsRevoked || (cert.EndDate.HasValue && cert.EndDate.Value < DateTime.Now))
+                {
+                    reasons.AppendLine(cert.OwnerFIO + ": сертификат отозван или просрочен");
+                    continue;
+                }
+                X509Certificate2 x509 = null;
+                try
+                {
+                    x509 = cert.getX509Certificate();
+                }
+                catch (Exception ex)
+                {
+                    RennefenLogger.warn("Не удалось прочитать сертификат " + cert.Thumbprint + ": " + ex.Message);
+                }
+                if (condition != null && !condition(reasons, cert, x509))
+                    continue;
+                suitable.Add(cert);
+            }
+            if (suitable.Count == 0)
+            {
+                hasError = true;
+                engine.getGUI().showWarningMessage("Нет подходящего сертификата пользователя " +
+                    (engine.User == null ? "" : engine.User.name) + "\r\n" + reasons.ToString());
+                return null;
+            }
+            if (suitable.Count == 1 && !askIfSingle)
+                return suitable[0];
+            using (SelectListItemForm form = new SelectListItemForm())
+            {
+                form.Text = title;
+                form.fillColumns("Владелец", "Организация", "Действителен по", "Отпечаток");
+                foreach (CourierCert cert in suitable)
+                {
+                    ListViewItem item = new ListViewItem(cert.OwnerFIO);
+                    item.SubItems.Add(cert.OwnerCompany);
+                    item.SubItems.Add(cert.EndDate.HasValue ? cert.EndDate.Value.ToString("dd.MM.yyyy") : "");
+                    item.SubItems.Add(cert.Thumbprint);
+                    item.Tag = cert;
+                    form.list.Items.Add(item);
+                }
+                return form.selectItem() as CourierCert;
+            }
+        }
+
+        /// <summary>
+        /// Условие выбора сертификата: он еще не подписывал документ (нет среди signatures)
+        /// и имеет допустимые полномочия подписи (permittedSignFlags)
+        /// </summary>
+        protected bool chooseCertHandlerCondition(List<CourierSignature> signatures, StringBuilder reasons, CourierCert cert)
+        {
+            foreach (CourierSignature s in signatures)
+            {
+                if (String.Equals(s.CertThumbprint, cert.Thumbprint, StringComparison.OrdinalIgnoreCase))
+                {
+                    reasons.AppendLine(cert.OwnerFIO + ": документ уже подписан этим сертификатом");
+                    return false;
+                }
+            }
+            if (permittedSignFlags != 0 && (cert.SignRights & permittedSignFlags) == 0)
+            {
+                reasons.AppendLine(cert.OwnerFIO + ": нет полномочий подписи документов этого типа");
+                return false;
+            }
+            return true;
         }
         #endregion
 

@@ -8,6 +8,7 @@ using MelveLin.mns;
 using MelveLin.util;
 using Courier.NET.DB;
 using Courier.NET.GUI;
+using Courier.NET.engine.ref_categories;
 
 namespace Courier.NET.engine
 {
@@ -25,6 +26,9 @@ namespace Courier.NET.engine
         protected CourierUser user;
         protected ICourierFilestore filestore;
         protected MNSFileParser mnsFileParser;
+        protected CourierReference reference;
+        protected CourierReferenceCategories referenceCategories;
+        protected CourierSignRights signRights = new CourierSignRights();
 
         public CourierEngine()
         {
@@ -161,6 +165,39 @@ namespace Courier.NET.engine
             manager.Gui = gui;
             pluginsManager = manager;
             manager.loadPlugins();
+        }
+        #endregion
+
+        #region references
+        /// <summary>
+        /// Справочники базы
+        /// </summary>
+        public CourierReference Reference
+        {
+            get
+            {
+                if (reference == null)
+                    reference = new CourierReference();
+                return reference;
+            }
+        }
+
+        public CourierReferenceCategories ReferenceCategories
+        {
+            get
+            {
+                if (referenceCategories == null)
+                    referenceCategories = new CourierReferenceCategories(this);
+                return referenceCategories;
+            }
+        }
+
+        /// <summary>
+        /// Права подписи сертификатов
+        /// </summary>
+        public CourierSignRights SignRights
+        {
+            get { return signRights; }
         }
         #endregion
 
