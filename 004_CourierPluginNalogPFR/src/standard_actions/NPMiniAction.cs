@@ -12,7 +12,7 @@ using System.Windows.Forms;
 using MelveLin.util;
 using CourierPluginNalogPFR.standard_plugins.nalog534;
 using System.Xml;
-using Courier.NET.GUI.ExtChooseFileDlg;
+using static Courier.NET.GUI.ExtChooseFileDlg;
 using CourierPluginStandard.standard_plugins.nalog534;
 using CourierPluginNalogPFR.standard_plugins.nalog534.ut229;
 using System.Runtime.InteropServices;
