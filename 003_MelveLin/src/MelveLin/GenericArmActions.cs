@@ -46,7 +46,7 @@ namespace MelveLin
         /// </summary>
         protected virtual GenericArmAction createAction()
         {
-            return new Courier.NET.CourierAction(this);
+            return new Courier.NET.engine.CourierAction(this);
         }
 
         public void loadFromXML(string fileName)

@@ -107,7 +107,7 @@ namespace MelveLin.engine
         /// </summary>
         /// <param name="forceUnlock">Флаг </param>
         /// <returns>true - Если получилось разблокировать, false - в противном случае</returns>
-        bool unlockDocument(bool forceUnlock);
+        bool unlockDocument(bool forceUnlock = false);
 
         /// <summary>
         /// Проверяет был ли документ модифицирован другой стороной во время блокировки
