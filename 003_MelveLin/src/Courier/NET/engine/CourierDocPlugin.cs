@@ -37,11 +37,6 @@ namespace Courier.NET.engine
         protected string AvailableRecipientType = "";
 
         /// <summary>
-        /// Дополнительное SQL-условие отбора получателей (таблица ABONENTS)
-        /// </summary>
-        protected string targetAbonentFilterExtraCondition = "";
-
-        /// <summary>
         /// Допустимые флаги полномочий подписи
         /// </summary>
         protected int permittedSignFlags = 0;
@@ -144,17 +139,14 @@ namespace Courier.NET.engine
         }
 
         /// <summary>
-        /// Возможные получатели: незаблокированные абоненты типа AvailableRecipientType
-        /// с учетом targetAbonentFilterExtraCondition
+        /// Возможные получатели: неудаленные и незаблокированные чужие абоненты типа AvailableRecipientType
         /// </summary>
         public virtual List<CourierAbonent> getAvailableRecipients()
         {
-            string cond = "ABN_DELETED=0 AND ABN_BLOCKED=0";
-            if (!String.IsNullOrEmpty(AvailableRecipientType))
-                cond += " AND ABN_TYPE='" + AvailableRecipientType.Replace("'", "''") + "'";
-            if (!String.IsNullOrEmpty(targetAbonentFilterExtraCondition))
-                cond += " AND (" + targetAbonentFilterExtraCondition + ")";
-            return CourierAbonent.getAbonents(cond);
+            string cond = "ABN_DELETED=@param1 AND ABN_BLOCKED=@param1 AND ABN_LOCAL=@param1";
+            if (String.IsNullOrEmpty(AvailableRecipientType))
+                return AGenericDBRecord.getAll<CourierAbonent>(cond, "ABN_NAME", false);
+            return AGenericDBRecord.getAll<CourierAbonent>(cond + " AND ABN_TYPE=@param2", "ABN_NAME", false, AvailableRecipientType);
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
 using System.Xml;
 using MelveLin.engine;
@@ -300,7 +301,10 @@ namespace Courier.NET.engine
             if (plugin == null)
                 return false;
             plugin.multiDocContext = multiDocContext;
-            if (!plugin.prepareToSend(document.getRecipient().getCertificatesForCrypting()))
+            X509Certificate2Collection rcptCerts = new X509Certificate2Collection();
+            foreach (CourierCert c in document.getRecipient().getCertificatesForCrypting())
+                rcptCerts.Add(c.getX509Certificate());
+            if (!plugin.prepareToSend(rcptCerts))
                 return false;
             document.updateDocState("CRYPTED");
             return true;
@@ -389,9 +393,9 @@ namespace Courier.NET.engine
                 engine.getGUI().showWarningMessage("Файл " + file + " не может быть приложен к документу");
                 return null;
             }
-            CourierAttachment att = document.attachFile(Path.GetFileName(file), File.ReadAllBytes(file), getAttacmentDocType(file), false);
-            if (att != null)
-                afterAddAttachment(att);
+            CourierAttachment att = new CourierAttachment();
+            att.getById(document.attachFile(Path.GetFileName(file), File.ReadAllBytes(file), getAttacmentDocType(file), true));
+            afterAddAttachment(att);
             document.addDocHistoryItem("INFO", "ATTACH", "Приложен файл " + Path.GetFileName(file));
             return att;
         }

@@ -28,7 +28,7 @@ namespace Courier.NET.engine
         /// </summary>
         public virtual bool IsAddingSignaturesToViewNeeded
         {
-            get { return document != null && document.getSignatures().Count > 0; }
+            get { return document != null && document.getSignatures(false, false).Count > 0; }
         }
 
         protected virtual string getExtension()

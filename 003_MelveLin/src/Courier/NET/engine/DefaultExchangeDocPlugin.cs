@@ -31,7 +31,8 @@ namespace Courier.NET.engine
         protected bool isMsgPositive = true;
         protected bool IsContrSignatureInConfNeeded = false;
         protected bool isHandlingUnknownCertificatesAllowed = false;
-        protected CourierCert userCryptCert;
+        protected X509Certificate2 userCryptCert;
+        protected string defaultSignatureRole = "руководитель";
         protected string noticeAfterExchange = "";
 
         #region outgoing
@@ -68,7 +69,8 @@ namespace Courier.NET.engine
             UniFormatContainer container = prepareContainer(rcptCerts);
             if (container == null)
                 return false;
-            engine.getFileStore().writeFile(document.Id, generateAttachmentName(document), container.getContent());
+            engine.getFileStore().writeFile(document.Id, generateAttachmentName(document),
+                container.createContainer(addPackDescSignature ? userCryptCert : null));
             document.addDocHistoryItem("INFO", "CRYPT", "Документ подготовлен к отправке");
             return true;
         }
@@ -76,11 +78,17 @@ namespace Courier.NET.engine
         public virtual UniFormatContainer prepareContainer(X509Certificate2Collection rcptCerts)
         {
             UniFormatContainer container = new UniFormatContainer();
-            byte[] content = engine.getFileStore().readFile(document.Id, document.filename);
-            container.addDocument(document.filename, content);
+            UniFormDocument mainDoc = new UniFormDocument();
+            mainDoc.DocFileName = document.filename;
+            mainDoc.DocContent = engine.getFileStore().readFile(document.Id, document.filename);
+            mainDoc.setDocContentTypeByFilename(document.filename);
+            foreach (CourierSignature sig in document.getSignatures(false, false))
+                if (sig.AttId == null)
+                    mainDoc.appendSignature(sig.File, defaultSignatureRole);
+            container.addDocument(mainDoc);
             addExchangeIdAttribute(container);
             if (rcptCerts != null && rcptCerts.Count > 0)
-                container.encryptAllDocs(rcptCerts);
+                container.encryptAllDocs(rcptCerts, null);
             return container;
         }
 
@@ -114,9 +122,7 @@ namespace Courier.NET.engine
             errorMsgForIncoming = "";
             try
             {
-                UniFormatContainer container = new UniFormatContainer();
-                container.Load(content);
-                return processIncoming(container);
+                return processIncoming(new UniFormatContainer(document.filename, content));
             }
             catch (Exception ex)
             {
@@ -129,8 +135,8 @@ namespace Courier.NET.engine
 
         public virtual bool processIncoming(UniFormatContainer container)
         {
-            if (container.IsEncrypted)
-                container.decryptAll();
+            if (container.Docs.Exists(d => d.Crypted))
+                container.decryptAllDocs(certsToDecrypt);
             document.description = generateDescriptionForIncoming(container);
             document.isServiceMessage = isServiceMessage(container);
             foreach (UniFormDocument uniDoc in container.Docs)
@@ -165,19 +171,18 @@ namespace Courier.NET.engine
         protected virtual void deployMainDocument(UniFormDocument uniDoc)
         {
             mainDocContent = uniDoc.DocContent;
-            document.filename = uniDoc.FileName;
+            document.filename = uniDoc.guessOriginalFileName();
             engine.getFileStore().writeFile(document.Id, document.filename, mainDocContent);
         }
 
         protected virtual int? deployAttachment(UniFormDocument attDoc)
         {
-            CourierAttachment att = document.attachFile(attDoc.FileName, attDoc.DocContent, attDoc.DocType, false);
-            return att == null ? (int?)null : att.Id;
+            return document.attachFile(attDoc.guessOriginalFileName(), attDoc.DocContent, attDoc.DocType, true);
         }
 
         protected virtual bool isMainIncomingDocument(UniFormDocument uniDoc)
         {
-            return uniDoc.IsMainDocument;
+            return mainUniDocument == null;
         }
 
         protected virtual void checkSignFlags(UniFormDocument uniDoc, bool isMainDoc)
@@ -249,15 +254,25 @@ namespace Courier.NET.engine
         /// </summary>
         protected int? getRelatedDocIdByGUID(int docId, string guid, bool outgoingOnly, bool updateRelation)
         {
-            CourierDocument rel = CourierDocument.getByGUID(guid, outgoingOnly);
-            if (rel == null || rel.Id == docId)
+            int? relId = DBHelper.executeScalar<int?>("SELECT MIN(DOC_ID) FROM DOCS WHERE DOC_GUID=@param1 AND DOC_ID<>@param2" +
+                (outgoingOnly ? " AND DOC_INCOMING=0" : ""), guid, docId);
+            if (relId == null)
                 return null;
             if (updateRelation)
             {
-                document.relatedOriginalDocId = rel.Id;
+                document.relatedOriginalDocId = relId;
                 document.update();
             }
-            return rel.Id;
+            return relId;
+        }
+
+        /// <summary>
+        /// Id документа переписки исходного документа origDocId с файлом packageName
+        /// </summary>
+        protected int? getRelatedDocIdByGUIDAndPackageName(int origDocId, string packageName)
+        {
+            return DBHelper.executeScalar<int?>("SELECT MIN(DOC_ID) FROM DOCS WHERE DOC_ORIG_REL_DOC_ID=@param1 AND DOC_FILENAME=@param2",
+                origDocId, packageName);
         }
 
         protected void addCryptOperationToHistory(X509Certificate2Collection certs, string msg, string certTitle)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Security.Cryptography.Pkcs;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using MelveLin.engine;
@@ -32,7 +33,7 @@ namespace Courier.NET.engine
         public int getSignatureFlags()
         {
             int flags = 0;
-            foreach (CourierSignature s in document.getSignatures())
+            foreach (CourierSignature s in document.getSignatures(false, false))
                 flags |= s.Flags;
             return flags;
         }
@@ -100,7 +101,8 @@ namespace Courier.NET.engine
 
         protected virtual byte[] signFile(byte[] docContent, X509Certificate2 cert)
         {
-            return CryptUtils.sign(docContent, cert);
+            SignedCms cms;
+            return CryptUtils.sign(docContent, cert, out cms, true);
         }
 
         protected virtual byte[] signFile(string filename, X509Certificate2 cert)
@@ -154,7 +156,7 @@ namespace Courier.NET.engine
             StringBuilder sb = new StringBuilder();
             bool ok = true;
             byte[] content = engine.getFileStore().readFile(document.Id, document.filename);
-            foreach (CourierSignature s in document.getSignatures())
+            foreach (CourierSignature s in document.getSignatures(false, false))
             {
                 try
                 {
@@ -181,9 +183,8 @@ namespace Courier.NET.engine
         /// </summary>
         protected virtual void checkSignature(byte[] docContent, CourierSignature signature)
         {
-            string msg;
-            if (!CryptUtils.checkSignature(docContent, signature.File, out msg))
-                throw new Exception(msg);
+            SignedCms cms;
+            CryptUtils.checkDetachedSignature(docContent, signature.File, out cms);
         }
 
         public virtual X509Certificate2 checkSignatureAndVerboseCert(CourierSignature sign, bool checkCertValidity)
