@@ -37,6 +37,11 @@ namespace Courier.NET.engine
         protected string AvailableRecipientType = "";
 
         /// <summary>
+        /// Дополнительное SQL-условие отбора получателей (таблица ABONENTS)
+        /// </summary>
+        protected string targetAbonentFilterExtraCondition = "";
+
+        /// <summary>
         /// Допустимые флаги полномочий подписи
         /// </summary>
         protected int permittedSignFlags = 0;
@@ -140,10 +145,13 @@ namespace Courier.NET.engine
 
         /// <summary>
         /// Возможные получатели: неудаленные и незаблокированные чужие абоненты типа AvailableRecipientType
+        /// с учетом targetAbonentFilterExtraCondition
         /// </summary>
         public virtual List<CourierAbonent> getAvailableRecipients()
         {
             string cond = "ABN_DELETED=@param1 AND ABN_BLOCKED=@param1 AND ABN_LOCAL=@param1";
+            if (!String.IsNullOrEmpty(targetAbonentFilterExtraCondition))
+                cond += " AND (" + targetAbonentFilterExtraCondition + ")";
             if (String.IsNullOrEmpty(AvailableRecipientType))
                 return AGenericDBRecord.getAll<CourierAbonent>(cond, "ABN_NAME", false);
             return AGenericDBRecord.getAll<CourierAbonent>(cond + " AND ABN_TYPE=@param2", "ABN_NAME", false, AvailableRecipientType);
@@ -274,6 +282,16 @@ namespace Courier.NET.engine
             return true;
         }
         #endregion
+
+        /// <summary>
+        /// Действует ли формат 534 для документов вида kind ("LETTER", "ZIV"...): с даты
+        /// настройки Format534/kind (дд.мм.гггг), без настройки - действует
+        /// </summary>
+        public static bool isFormat534Now(string kind)
+        {
+            CourierEngine e = CourierEngine.Instance;
+            return e == null || DateTime.Now >= e.getDateSetting("Format534", kind, DateTime.MinValue);
+        }
 
         /// <summary>
         /// XML документа для передачи (по данным формы)

@@ -21,9 +21,9 @@ namespace Courier.NET.engine
         /// </summary>
         protected CourierExtDocForm form;
         /// <summary>
-        /// Документ-образец (при создании по образцу или ответе)
+        /// Исходный документ (при создании по образцу или ответе); задается и вызывающим до createDoc
         /// </summary>
-        protected CourierDocument originalDocument;
+        public CourierDocument originalDocument;
         /// <summary>
         /// Описание создаваемого документа
         /// </summary>
@@ -56,7 +56,8 @@ namespace Courier.NET.engine
         /// </summary>
         public virtual int? createDoc(string doctype, string code, string version, CourierDocument docToClone)
         {
-            originalDocument = docToClone;
+            if (docToClone != null)
+                originalDocument = docToClone;
             setExtraParams();
             form = loadDocEditForm(doctype, code, version);
             if (form == null)

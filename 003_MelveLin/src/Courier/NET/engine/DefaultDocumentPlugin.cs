@@ -157,10 +157,30 @@ namespace Courier.NET.engine
 
         #region actions
         /// <summary>
+        /// Мастер подписи и подготовки к отправке для только что созданного документа (в режиме мастера,
+        /// настройка GUI/WizardMode, и не во время автосценария)
+        /// </summary>
+        public void runWizard()
+        {
+            if (document == null || !engine.getBoolSetting("GUI", "WizardMode", true) || AutoScripterSettings.IsAutoScriptRunning)
+                return;
+            if (!engine.getGUI().showConfirmDlg("Подписать и подготовить к отправке вновь созданный документ \"" + document.description + "\"?"))
+                return;
+            CourierDocWizard wiz = new CourierDocWizard(document);
+            wiz.askForStart = false;
+            wiz.showSuccessMsg = false;
+            if (wiz.Run())
+            {
+                engine.getGUI().MainFoldersTree.refreshHotCount();
+                engine.getGUI().refreshDocList();
+            }
+        }
+
+        /// <summary>
         /// Выполнение действия над документом: VIEW, EDIT, CHECK, SIGN, UNSIGN, CRYPT, SEND_TO_SERVER, CHECK_SIGNATURES,
         /// DELETE, PURGE, ATTACH, DELETE_ATTACHMENT, CREATE_CLONE, REPLY, REPLY_RETRO_YES/NO, PROCESS_AGAIN
         /// </summary>
-        public virtual bool performAction(string actionName, string parameter, params object[] targets)
+        public virtual bool performAction(string actionName, string parameter = "", params object[] targets)
         {
             GoToFolder = null;
             switch (actionName)
@@ -283,13 +303,11 @@ namespace Courier.NET.engine
             if (plugin == null)
                 return false;
             plugin.multiDocContext = multiDocContext;
-            CourierCert cert = engine.User == null ? null : engine.User.getCryptCert();
-            if (cert == null)
-            {
-                engine.getGUI().showWarningMessage("У текущего пользователя не задан сертификат для подписи");
-                return false;
-            }
-            return plugin.sign(cert);
+            bool hasError;
+            List<CourierSignature> signatures = document.getSignatures(false, false);
+            CourierCert cert = chooseCertificate("Выберите сертификат для подписи",
+                (reasons, c, x509) => chooseCertHandlerCondition(signatures, reasons, c), out hasError);
+            return cert != null && plugin.sign(cert);
         }
 
         /// <summary>

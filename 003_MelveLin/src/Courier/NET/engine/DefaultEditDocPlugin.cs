@@ -33,7 +33,15 @@ namespace Courier.NET.engine
 
         protected virtual string getExtension()
         {
-            string ext = document == null ? "" : Path.GetExtension(document.filename);
+            return document == null ? ".txt" : getExtension(document.filename);
+        }
+
+        /// <summary>
+        /// Расширение, с которым файл открывается программой системы
+        /// </summary>
+        protected virtual string getExtension(string filename)
+        {
+            string ext = Path.GetExtension(filename);
             return String.IsNullOrEmpty(ext) ? ".txt" : ext;
         }
 
@@ -174,7 +182,7 @@ namespace Courier.NET.engine
         #endregion
 
         #region signatures in view
-        public virtual bool isAddingSignaturesInfoToXmlAvailable(string attName)
+        public virtual bool isAddingSignaturesInfoToXmlAvailable(string attName = null)
         {
             return true;
         }

@@ -275,6 +275,27 @@ namespace Courier.NET.engine
                 origDocId, packageName);
         }
 
+        /// <summary>
+        /// Проверяет подпись документа контейнера и возвращает её запись (не сохраненную): ФИО и отпечаток
+        /// сертификата подписанта, полномочия - по известному сертификату абонента
+        /// </summary>
+        public virtual CourierSignature checkSignature(UniFormDocument doc, DigitalSignInfo info)
+        {
+            doc.checkSignature(info);
+            X509Certificate2 cert = info.getSignCert();
+            CourierSignature sign = new CourierSignature(engine.getDBConnection());
+            sign.File = info.SignData;
+            sign.SignDate = DateTime.Now;
+            if (cert != null)
+            {
+                sign.CertThumbprint = cert.Thumbprint;
+                sign.FIO = cert.GetNameInfo(X509NameType.SimpleName, false);
+                CourierCert known = AGenericDBRecord.get<CourierCert>("CERT_THUMBPRINT=@param1", cert.Thumbprint);
+                sign.Flags = known == null ? doc.SignRightFlags : known.SignRights;
+            }
+            return sign;
+        }
+
         protected void addCryptOperationToHistory(X509Certificate2Collection certs, string msg, string certTitle)
         {
             StringBuilder sb = new StringBuilder(msg);

@@ -18,8 +18,8 @@ namespace Courier.NET.engine
         protected Dictionary<string, string> headers = new Dictionary<string, string>();
         protected string fullPath;
         protected Font defaultFont;
-        protected Font strikeoutFont;
-        protected Font italicFont;
+        protected static Font strikeoutFont;
+        protected static Font italicFont;
         /// <summary>
         /// Зачеркивать уже импортированные файлы
         /// </summary>

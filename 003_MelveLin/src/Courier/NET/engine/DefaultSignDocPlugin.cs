@@ -77,8 +77,7 @@ namespace Courier.NET.engine
             beforeDocSigning();
             string fname = String.IsNullOrEmpty(mainFileName) ? document.filename : mainFileName;
             byte[] content = engine.getFileStore().readFile(document.Id, fname);
-            byte[] signature = signFile(content, cert);
-            saveSignature(courierCert, signature, null);
+            signFile(courierCert, cert, content, null);
             signAdditionalFiles(courierCert, cert);
             docSignFlags = getSignatureFlags();
             document.addDocHistoryItem("INFO", "SIGN", "Документ подписан: " + courierCert.OwnerFIO);
@@ -87,12 +86,15 @@ namespace Courier.NET.engine
             return true;
         }
 
-        protected void saveSignature(CourierCert courierCert, byte[] signature, int? attId)
+        /// <summary>
+        /// Подписывает содержимое документа (attId == null) или вложения и записывает подпись в БД
+        /// </summary>
+        protected virtual void signFile(CourierCert courierCert, X509Certificate2 cert, byte[] docContent, int? attId)
         {
             CourierSignature sign = new CourierSignature(engine.getDBConnection());
             sign.DocId = document.Id;
             sign.AttId = attId;
-            sign.File = signature;
+            sign.File = signFile(docContent, cert);
             sign.CertThumbprint = courierCert.Thumbprint;
             sign.FIO = courierCert.OwnerFIO;
             sign.Flags = courierCert.SignRights;
@@ -135,7 +137,7 @@ namespace Courier.NET.engine
             {
                 if (!String.IsNullOrEmpty(attDocType) && att.attDocType != attDocType)
                     continue;
-                saveSignature(courierCert, signFile(att.getFile(), cert), att.Id);
+                signFile(courierCert, cert, att.getFile(), att.Id);
             }
         }
 
