@@ -77,7 +77,7 @@ namespace Courier.NET
         /// </summary>
         public static ICourierDBAdapter connect(string dbType, string connectionString, string login, string password)
         {
-            ICourierDBAdapter adapter = CourierDBConnFactory.getDBAdapter(dbType, connectionString, login, password);
+            ICourierDBAdapter adapter = MelveLin.DB.CourierDBConnFactory.getDBAdapter(dbType, connectionString, login, password);
             using (DbConnection conn = adapter.getDBConnection())
             {
                 conn.Open();

@@ -268,6 +268,11 @@ namespace Courier.NET.engine
         }
         #endregion
 
+        public override string getUserSupportIdentifier()
+        {
+            return base.getUserSupportIdentifier() + (user == null ? "" : " " + user.login);
+        }
+
         #region versions, licence, signatures
         /// <summary>
         /// Запоминает версию программы, которую требует сервер обмена, и предупреждает об обновлении
