@@ -144,17 +144,17 @@ namespace Courier.NET.engine
         }
 
         /// <summary>
-        /// Возможные получатели: незаблокированные абоненты типа AvailableRecipientType
+        /// Возможные получатели: неудаленные и незаблокированные чужие абоненты типа AvailableRecipientType
         /// с учетом targetAbonentFilterExtraCondition
         /// </summary>
         public virtual List<CourierAbonent> getAvailableRecipients()
         {
-            string cond = "ABN_DELETED=0 AND ABN_BLOCKED=0";
-            if (!String.IsNullOrEmpty(AvailableRecipientType))
-                cond += " AND ABN_TYPE='" + AvailableRecipientType.Replace("'", "''") + "'";
+            string cond = "ABN_DELETED=@param1 AND ABN_BLOCKED=@param1 AND ABN_LOCAL=@param1";
             if (!String.IsNullOrEmpty(targetAbonentFilterExtraCondition))
                 cond += " AND (" + targetAbonentFilterExtraCondition + ")";
-            return CourierAbonent.getAbonents(cond);
+            if (String.IsNullOrEmpty(AvailableRecipientType))
+                return AGenericDBRecord.getAll<CourierAbonent>(cond, "ABN_NAME", false);
+            return AGenericDBRecord.getAll<CourierAbonent>(cond + " AND ABN_TYPE=@param2", "ABN_NAME", false, AvailableRecipientType);
         }
 
         /// <summary>
@@ -282,6 +282,16 @@ namespace Courier.NET.engine
             return true;
         }
         #endregion
+
+        /// <summary>
+        /// Действует ли формат 534 для документов вида kind ("LETTER", "ZIV"...): с даты
+        /// настройки Format534/kind (дд.мм.гггг), без настройки - действует
+        /// </summary>
+        public static bool isFormat534Now(string kind)
+        {
+            CourierEngine e = CourierEngine.Instance;
+            return e == null || DateTime.Now >= e.getDateSetting("Format534", kind, DateTime.MinValue);
+        }
 
         /// <summary>
         /// XML документа для передачи (по данным формы)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
 using System.Xml;
 using MelveLin.engine;
@@ -156,10 +157,30 @@ namespace Courier.NET.engine
 
         #region actions
         /// <summary>
+        /// Мастер подписи и подготовки к отправке для только что созданного документа (в режиме мастера,
+        /// настройка GUI/WizardMode, и не во время автосценария)
+        /// </summary>
+        public void runWizard()
+        {
+            if (document == null || !engine.getBoolSetting("GUI", "WizardMode", true) || AutoScripterSettings.IsAutoScriptRunning)
+                return;
+            if (!engine.getGUI().showConfirmDlg("Подписать и подготовить к отправке вновь созданный документ \"" + document.description + "\"?"))
+                return;
+            CourierDocWizard wiz = new CourierDocWizard(document);
+            wiz.askForStart = false;
+            wiz.showSuccessMsg = false;
+            if (wiz.Run())
+            {
+                engine.getGUI().MainFoldersTree.refreshHotCount();
+                engine.getGUI().refreshDocList();
+            }
+        }
+
+        /// <summary>
         /// Выполнение действия над документом: VIEW, EDIT, CHECK, SIGN, UNSIGN, CRYPT, SEND_TO_SERVER, CHECK_SIGNATURES,
         /// DELETE, PURGE, ATTACH, DELETE_ATTACHMENT, CREATE_CLONE, REPLY, REPLY_RETRO_YES/NO, PROCESS_AGAIN
         /// </summary>
-        public virtual bool performAction(string actionName, string parameter, params object[] targets)
+        public virtual bool performAction(string actionName, string parameter = "", params object[] targets)
         {
             GoToFolder = null;
             switch (actionName)
@@ -282,13 +303,11 @@ namespace Courier.NET.engine
             if (plugin == null)
                 return false;
             plugin.multiDocContext = multiDocContext;
-            CourierCert cert = engine.User == null ? null : engine.User.getCryptCert();
-            if (cert == null)
-            {
-                engine.getGUI().showWarningMessage("У текущего пользователя не задан сертификат для подписи");
-                return false;
-            }
-            return plugin.sign(cert);
+            bool hasError;
+            List<CourierSignature> signatures = document.getSignatures(false, false);
+            CourierCert cert = chooseCertificate("Выберите сертификат для подписи",
+                (reasons, c, x509) => chooseCertHandlerCondition(signatures, reasons, c), out hasError);
+            return cert != null && plugin.sign(cert);
         }
 
         /// <summary>
@@ -300,7 +319,10 @@ namespace Courier.NET.engine
             if (plugin == null)
                 return false;
             plugin.multiDocContext = multiDocContext;
-            if (!plugin.prepareToSend(document.getRecipient().getCertificatesForCrypting()))
+            X509Certificate2Collection rcptCerts = new X509Certificate2Collection();
+            foreach (CourierCert c in document.getRecipient().getCertificatesForCrypting())
+                rcptCerts.Add(c.getX509Certificate());
+            if (!plugin.prepareToSend(rcptCerts))
                 return false;
             document.updateDocState("CRYPTED");
             return true;
@@ -389,9 +411,9 @@ namespace Courier.NET.engine
                 engine.getGUI().showWarningMessage("Файл " + file + " не может быть приложен к документу");
                 return null;
             }
-            CourierAttachment att = document.attachFile(Path.GetFileName(file), File.ReadAllBytes(file), getAttacmentDocType(file), false);
-            if (att != null)
-                afterAddAttachment(att);
+            CourierAttachment att = new CourierAttachment();
+            att.getById(document.attachFile(Path.GetFileName(file), File.ReadAllBytes(file), getAttacmentDocType(file), true));
+            afterAddAttachment(att);
             document.addDocHistoryItem("INFO", "ATTACH", "Приложен файл " + Path.GetFileName(file));
             return att;
         }

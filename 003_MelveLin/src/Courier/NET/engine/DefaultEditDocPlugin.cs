@@ -28,12 +28,20 @@ namespace Courier.NET.engine
         /// </summary>
         public virtual bool IsAddingSignaturesToViewNeeded
         {
-            get { return document != null && document.getSignatures().Count > 0; }
+            get { return document != null && document.getSignatures(false, false).Count > 0; }
         }
 
         protected virtual string getExtension()
         {
-            string ext = document == null ? "" : Path.GetExtension(document.filename);
+            return document == null ? ".txt" : getExtension(document.filename);
+        }
+
+        /// <summary>
+        /// Расширение, с которым файл открывается программой системы
+        /// </summary>
+        protected virtual string getExtension(string filename)
+        {
+            string ext = Path.GetExtension(filename);
             return String.IsNullOrEmpty(ext) ? ".txt" : ext;
         }
 
@@ -174,7 +182,7 @@ namespace Courier.NET.engine
         #endregion
 
         #region signatures in view
-        public virtual bool isAddingSignaturesInfoToXmlAvailable(string attName)
+        public virtual bool isAddingSignaturesInfoToXmlAvailable(string attName = null)
         {
             return true;
         }

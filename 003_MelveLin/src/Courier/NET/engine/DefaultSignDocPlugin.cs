@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Security.Cryptography.Pkcs;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using MelveLin.engine;
@@ -32,7 +33,7 @@ namespace Courier.NET.engine
         public int getSignatureFlags()
         {
             int flags = 0;
-            foreach (CourierSignature s in document.getSignatures())
+            foreach (CourierSignature s in document.getSignatures(false, false))
                 flags |= s.Flags;
             return flags;
         }
@@ -76,8 +77,7 @@ namespace Courier.NET.engine
             beforeDocSigning();
             string fname = String.IsNullOrEmpty(mainFileName) ? document.filename : mainFileName;
             byte[] content = engine.getFileStore().readFile(document.Id, fname);
-            byte[] signature = signFile(content, cert);
-            saveSignature(courierCert, signature, null);
+            signFile(courierCert, cert, content, null);
             signAdditionalFiles(courierCert, cert);
             docSignFlags = getSignatureFlags();
             document.addDocHistoryItem("INFO", "SIGN", "Документ подписан: " + courierCert.OwnerFIO);
@@ -86,12 +86,15 @@ namespace Courier.NET.engine
             return true;
         }
 
-        protected void saveSignature(CourierCert courierCert, byte[] signature, int? attId)
+        /// <summary>
+        /// Подписывает содержимое документа (attId == null) или вложения и записывает подпись в БД
+        /// </summary>
+        protected virtual void signFile(CourierCert courierCert, X509Certificate2 cert, byte[] docContent, int? attId)
         {
             CourierSignature sign = new CourierSignature(engine.getDBConnection());
             sign.DocId = document.Id;
             sign.AttId = attId;
-            sign.File = signature;
+            sign.File = signFile(docContent, cert);
             sign.CertThumbprint = courierCert.Thumbprint;
             sign.FIO = courierCert.OwnerFIO;
             sign.Flags = courierCert.SignRights;
@@ -100,7 +103,8 @@ namespace Courier.NET.engine
 
         protected virtual byte[] signFile(byte[] docContent, X509Certificate2 cert)
         {
-            return CryptUtils.sign(docContent, cert);
+            SignedCms cms;
+            return CryptUtils.sign(docContent, cert, out cms, true);
         }
 
         protected virtual byte[] signFile(string filename, X509Certificate2 cert)
@@ -133,7 +137,7 @@ namespace Courier.NET.engine
             {
                 if (!String.IsNullOrEmpty(attDocType) && att.attDocType != attDocType)
                     continue;
-                saveSignature(courierCert, signFile(att.getFile(), cert), att.Id);
+                signFile(courierCert, cert, att.getFile(), att.Id);
             }
         }
 
@@ -154,7 +158,7 @@ namespace Courier.NET.engine
             StringBuilder sb = new StringBuilder();
             bool ok = true;
             byte[] content = engine.getFileStore().readFile(document.Id, document.filename);
-            foreach (CourierSignature s in document.getSignatures())
+            foreach (CourierSignature s in document.getSignatures(false, false))
             {
                 try
                 {
@@ -181,9 +185,8 @@ namespace Courier.NET.engine
         /// </summary>
         protected virtual void checkSignature(byte[] docContent, CourierSignature signature)
         {
-            string msg;
-            if (!CryptUtils.checkSignature(docContent, signature.File, out msg))
-                throw new Exception(msg);
+            SignedCms cms;
+            CryptUtils.checkDetachedSignature(docContent, signature.File, out cms);
         }
 
         public virtual X509Certificate2 checkSignatureAndVerboseCert(CourierSignature sign, bool checkCertValidity)
