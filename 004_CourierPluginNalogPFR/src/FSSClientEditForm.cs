@@ -12,7 +12,7 @@ using Courier.NET.GUI;
 using Courier.NET.VisualComponents;
 using MelveLin.engine;
 using MelveLin.GUI;
-using MelveLin.GUI.CustomDialogBox;
+using static MelveLin.GUI.CustomDialogBox;
 using MelveLin.util;
 using CourierPluginNalogPFR.standard_plugins.pfr;
 

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using Courier.NET;
 using Courier.NET.engine;
 using Courier.NET.GUI;
-using Courier.NET.util;
 using Courier.NET.VisualComponents;
 using MelveLin.util;
 using MelveLin.GUI;

@@ -382,8 +382,8 @@ namespace CourierPluginNalogPFR
                 // document has no CertifierAbnId node, and then the first certifier with that code
                 // is taken.
                 CourierAbonentUdostoveritel aud = certifierAbnIdNode == null ?
-                    certifiers.find(c => c.code == certifierInnNode.InnerText) :
-                    certifiers.find(c => c.Id + "" == certifierAbnIdNode.InnerText);
+                    certifiers.Find(c => c.code == certifierInnNode.InnerText) :
+                    certifiers.Find(c => c.Id + "" == certifierAbnIdNode.InnerText);
 
                 // If no certifier matches any more (for example it was deleted or blocked and so
                 // left out of the list), the placeholder stays selected.
@@ -399,8 +399,8 @@ namespace CourierPluginNalogPFR
             if (doveritelInnNode != null)
             {
                 CourierAbonentDoveritel aud = doveritelAbnIdNode == null ?
-                    doveritels.find(c => c.code == doveritelInnNode.InnerText) :
-                    doveritels.find(c => c.Id + "" == doveritelAbnIdNode.InnerText);
+                    doveritels.Find(c => c.code == doveritelInnNode.InnerText) :
+                    doveritels.Find(c => c.Id + "" == doveritelAbnIdNode.InnerText);
 
                 if (aud != null)
                     doveritelComboBox.SelectedItem = aud;

@@ -12,9 +12,8 @@ using Courier.NET.DB;
 using Courier.NET.VisualComponents;
 using MelveLin.GUI;
 using MelveLin.util;
-using MelveLin.GUI.CustomDialogBox;
+using static MelveLin.GUI.CustomDialogBox;
 using MelveLin.engine;
-using MelveLin.errors;
 using System.Security.Cryptography.Pkcs;
 
 using Courier.NET.engine;

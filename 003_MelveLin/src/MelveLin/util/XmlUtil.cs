@@ -74,12 +74,12 @@ namespace MelveLin.util
         /// Appends a child element. An unprefixed name takes the parent's default namespace, a
         /// prefixed one (p:name) the namespace declared for the prefix above the parent.
         /// </summary>
-        public static XmlElement AppendNode(XmlNode parent, string name)
+        public static XmlElement AppendNode(this XmlNode parent, string name)
         {
             return AppendNode(parent, name, null);
         }
 
-        public static XmlElement AppendNode(XmlNode parent, string name, string text)
+        public static XmlElement AppendNode(this XmlNode parent, string name, string text)
         {
             string prefix = "";
             int i = name.IndexOf(':');
@@ -91,12 +91,12 @@ namespace MelveLin.util
             return el;
         }
 
-        public static XmlElement AppendNodeWithNamespace(XmlNode parent, string name, string ns)
+        public static XmlElement AppendNodeWithNamespace(this XmlNode parent, string name, string ns)
         {
             return AppendNodeWithNamespace(parent, name, ns, null);
         }
 
-        public static XmlElement AppendNodeWithNamespace(XmlNode parent, string name, string ns, string text)
+        public static XmlElement AppendNodeWithNamespace(this XmlNode parent, string name, string ns, string text)
         {
             XmlElement el = ownerOf(parent).CreateElement(name, ns ?? "");
             if (text != null) el.InnerText = text;
@@ -177,7 +177,7 @@ namespace MelveLin.util
         /// <summary>
         /// First child element with this local name in any namespace, or null.
         /// </summary>
-        public static XmlNode getFirstSubnodeByTagLocalName(XmlNode node, string localName)
+        public static XmlNode getFirstSubnodeByTagLocalName(this XmlNode node, string localName)
         {
             if (node == null) return null;
             foreach (XmlNode n in node.ChildNodes)

@@ -3,10 +3,7 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using MelveLin.engine;
 using MelveLin.GUI;
-using Courier.NET.crypto;
 using Courier.NET.engine;
-using Courier.NET.gui;
-using Courier.NET.utils;
 
 namespace Courier.NET
 {

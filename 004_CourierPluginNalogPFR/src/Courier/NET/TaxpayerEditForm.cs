@@ -6,18 +6,12 @@ using System.Text.RegularExpressions;
 using Courier.NET;
 using Courier.NET.DB;
 using Courier.NET.GUI;
-using Courier.NET.Crypto;
 using Courier.NET.engine;
-using Courier.NET.externalBorders;
-using Courier.NET.Formats;
 using Courier.NET.VisualComponents;
 using MelveLin;
-using Courier.NET.Logging;
-using MelveLin.exceptions;
 using MelveLin.GUI;
 using MelveLin.engine;
 using MelveLin.util;
-using Courier.NET.IPC.MessageBus;
 using CourierPluginNalogPFR;
 
 namespace Courier.NET

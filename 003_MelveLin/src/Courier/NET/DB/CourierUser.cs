@@ -118,6 +118,14 @@ namespace Courier.NET.DB
 			return Adapter.getDBUserRole(login);
 		}
 
+		/// <summary>
+		/// Администратор БД (роль db_owner)
+		/// </summary>
+		public bool isAdmin()
+		{
+			return getUserDBRole() == "db_owner";
+		}
+
 		public List<CourierUserGroup> getUserGroups()
 		{
 			return getAll<CourierUserGroup>("GRP_ID IN (SELECT UG_GRP_ID FROM USER_GROUPS WHERE UG_USER_ID=@param1)", "GRP_ID", Id);
