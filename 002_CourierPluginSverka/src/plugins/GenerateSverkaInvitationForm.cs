@@ -15,6 +15,7 @@ using MelveLin.network;
 using Courier.NET.GUI;
 using MelveLin.engine;
 using System.Globalization;
+using CourierPluginNalogPFR.standard_plugins;
 
 namespace CourierPluginSverka.plugins {
 	public partial class GenerateSverkaInvitationForm : SelectListItemForm {

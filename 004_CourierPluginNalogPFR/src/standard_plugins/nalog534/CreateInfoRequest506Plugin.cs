@@ -15,7 +15,7 @@ using Courier.NET.standard_plugins.nalog;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534
 {
-    public class CreateInfoRequest506Plugin : Courier.NET.standard_plugins.nalog.CreateInfoRequest505Plugin
+    public class CreateInfoRequest506Plugin : CreateInfoRequest505Plugin
     {
         /// <summary>
         /// Static and cleared at the start of each createDoc, so it only holds the attorney chosen

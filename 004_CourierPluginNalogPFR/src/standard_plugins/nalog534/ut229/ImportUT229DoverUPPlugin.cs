@@ -16,7 +16,7 @@ using MelveLin.mns;
 using MelveLin.GUI.CustomDialogBox;
 using CourierPluginNalogPFR.standard_plugins.nalog534.DBUtils;
 using CourierPluginNalogPFR.standard_plugins.nalog534.Documents.AbstractDOCs;
-using CourierPluginNalogPFR.standard_plugins.nalog534.Documents.FZ229.FZ229InfSoobDoc;
+using static CourierPluginNalogPFR.standard_plugins.nalog534.Documents.FZ229.FZ229InfSoobDoc;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229
 {

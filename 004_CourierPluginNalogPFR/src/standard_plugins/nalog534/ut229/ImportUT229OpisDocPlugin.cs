@@ -8,7 +8,7 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using Courier.NET.DB;
 using CourierPluginNalogPFR.standard_plugins.nalog534.DBUtils;
-using CourierPluginNalogPFR.standard_plugins.nalog534.Documents.FZ229.FZ229InfSoobDoc;
+using static CourierPluginNalogPFR.standard_plugins.nalog534.Documents.FZ229.FZ229InfSoobDoc;
 using Courier.NET.engine;
 using Courier.NET.Utils;
 using MelveLin.util;

@@ -5,7 +5,7 @@ using Courier.NET.DB;
 using MelveLin.mns;
 using Courier.NET.VisualComponents;
 using MelveLin.util;
-using CourierPluginNalogPFR.standard_plugins.nalog534.Documents.FZ229.FZ229InfSoobDoc;
+using static CourierPluginNalogPFR.standard_plugins.nalog534.Documents.FZ229.FZ229InfSoobDoc;
 using Courier.NET.GUI;
 using System.IO;
 using MelveLin.GUI;

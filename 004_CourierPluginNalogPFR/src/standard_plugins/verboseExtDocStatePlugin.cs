@@ -5,7 +5,7 @@ using Courier.NET.DB;
 using MelveLin.util;
 using System.IO;
 
-namespace CourierPluginSverka.plugins
+namespace CourierPluginNalogPFR.standard_plugins
 {
     /// <summary>
     /// локализует состояния документов
