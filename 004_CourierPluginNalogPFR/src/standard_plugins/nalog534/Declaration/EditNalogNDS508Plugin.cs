@@ -1,5 +1,4 @@
 using System.Xml.Schema;
-using CourierPluginNalogPFR.standard_plugins.nalog534.Documents.nds;
 using MelveLin.util;
 
 
