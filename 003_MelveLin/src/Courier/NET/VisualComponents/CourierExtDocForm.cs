@@ -101,6 +101,8 @@ namespace Courier.NET.VisualComponents
 			if (!String.IsNullOrEmpty(no)) taxAgency.setValue(no);
 		}
 
+		public virtual Courier.NET.settings.FNSFormatXMLGenerator createGenerator() { return new Courier.NET.settings.FNSFormatXMLGenerator(this, Document); }
+
 		/// <summary>
 		/// Описание документа для списка документов
 		/// </summary>
