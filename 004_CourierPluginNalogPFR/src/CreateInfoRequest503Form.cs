@@ -5,25 +5,18 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Xml;
 using Courier.NET;
-using Courier.NET.arm.gui.currentwork;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.VisualComponents;
 using Courier.NET.standard_plugins;
-using Courier.NET.standard_plugins.nalog534.ION;
-using Courier.NET.guiImgs;
 using Courier.NET.GUI;
-using Courier.NET.docs;
-using Courier.NET.util;
 
 using MelveLin.util;
 using MelveLin.GUI;
 using MelveLin.engine;
-using MelveLin.GUI.CustomDialogBox;
 using TcKs.MSOffice.Excel;
 using TcKs.MSOffice.Common.API;
 
-using CourierPluginStandard;
 
 namespace CourierPluginNalogPFR
 {

@@ -8,7 +8,6 @@ using MelveLin;
 using MelveLin.util;
 using MelveLin.engine;
 using MelveLin.GUI;
-using MelveLin.GUI.CustomDialogBox;
 
 using Courier.NET;
 using Courier.NET.engine;
@@ -16,7 +15,6 @@ using Courier.NET.DB;
 using Courier.NET.GUI;
 using Courier.NET.VisualComponents;
 
-using Courier.NET.standard_docs.rennefen_headers_0009;
 using System.Xml;
 using System.Xml.Schema;
 

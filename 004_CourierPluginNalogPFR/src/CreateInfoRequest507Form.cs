@@ -11,14 +11,11 @@ using Courier.NET;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;
-using Courier.NET.Security;
-using Courier.NET.Security.XmlSignature;
 using Courier.NET.VisualComponents;
 using CourierPluginNalogPFR.standard_plugins.nalog534.Documents.ION;
 using CourierPluginNalogPFR.standard_plugins.nalog534.Documents;
 
 using MelveLin.util;
-using Courier.NET.util;
 
 namespace CourierPluginNalogPFR
 {

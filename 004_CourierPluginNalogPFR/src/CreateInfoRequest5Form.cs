@@ -12,7 +12,6 @@ using Courier.NET.GUI;
 using System.IO;
 using System.IO.Compression;
 using CourierPluginNalogPFR.standard_plugins.nalog534.ION;
-using Courier.NET.util;
 
 namespace CourierPluginNalogPFR  {
 	[CourierDocForm]

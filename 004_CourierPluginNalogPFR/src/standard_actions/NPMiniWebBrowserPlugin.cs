@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Courier.NET.PluginAttributes;
 using System.Windows.Forms;
 using System.IO;
 using Courier.NET.DB;
 using Courier.NET.engine;
-using Courier.NET.ComponentModel;
 using Courier.NET.GUI;
 using TcKs.MSOffice.Excel;
 using SHDocVw;

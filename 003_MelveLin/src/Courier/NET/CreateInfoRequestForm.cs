@@ -160,9 +160,9 @@ namespace Courier.NET
 			if (DesignMode || requestType == null || requestType.Items.Count > 0) return;
 			responseType.Items.AddRange(new object[] { "RTF", "XML", "XLS" });
 			responseType.SelectedIndex = 0;
-			requestType.Items.Add(new ListItem() { text = "1. Предоставление перечня бухгалтерской и налоговой отчетности", value = "1" });
+			requestType.Items.Add(new ListItem() { text = "1. Предоставление справки о состоянии расчетов с бюджетом", value = "1" });
 			requestType.Items.Add(new ListItem() { text = "2. Предоставление выписки операций из карточки \"Расчеты с бюджетом\"", value = "2" });
-			requestType.Items.Add(new ListItem() { text = "3. Предоставление справки о состоянии расчетов с бюджетом", value = "3" });
+			requestType.Items.Add(new ListItem() { text = "3. Предоставление перечня бухгалтерской и налоговой отчетности", value = "3" });
 			requestType.Items.Add(new ListItem() { text = "4. Предоставление акта сверки расчетов НП по налогам, сборам и взносам", value = "4" });
 			requestParam3.Items.Add(new ListItem() { text = "Все виды деклараций", value = "1" });
 			requestParam3.Items.Add(new ListItem() { text = "Первичные", value = "2" });
@@ -176,8 +176,8 @@ namespace Courier.NET
 		protected virtual void onRequestTypeChanged()
 		{
 			string t = requestTypeValue();
-			requestParam3.Visible = t == "1";
-			endDate.Enabled = t == "1";
+			requestParam3.Visible = t == "3";
+			endDate.Enabled = t == "3";
 			grid.Enabled = t == "2" || t == "4";
 			year.Enabled = t == "2" || t == "4";
 		}
@@ -280,7 +280,7 @@ namespace Courier.NET
 			string t = requestTypeValue();
 			string formOtv = responseType.SelectedItem == null ? "RTF" : responseType.SelectedItem.ToString();
 			XmlElement item;
-			if (t == "1")
+			if (t == "3")
 			{
 				item = XmlUtil.AppendNode(zapr, "ПеречНалДекл", null);
 				XmlUtil.setAttrValue(item, "ДатаНач", startDate.Value.ToString("dd.MM.yyyy"));

@@ -3,7 +3,6 @@ using MelveLin.util;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;
-using Courier.NET.GUI.SharedHistory;
 using CourierPluginNalogPFR.standard_plugins.nalog534.NpLetter;
 using Courier.NET.Utils;
 using CourierPluginNalogPFR.standard_actions;

@@ -3,7 +3,6 @@ using MelveLin.util;
 using Courier.NET.engine;
 using Courier.NET.DB;
 using System.Xml;
-using Courier.NET.favorites;
 using System.Resources;
 using Courier.NET;
 using Courier.NET.GUI;

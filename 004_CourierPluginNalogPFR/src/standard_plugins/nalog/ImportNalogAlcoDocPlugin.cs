@@ -11,7 +11,6 @@ using Courier.NET.engine;
 using Courier.NET.standard_plugins.plaintext;
 
 using ExtensionMethodsXDoc = MelveLin.util.ExtensionMethods.XDoc;
-using Courier.NET.standard_plugins.common;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog
 {

@@ -3,7 +3,6 @@ using System.Linq;
 using Courier.NET.engine;
 using Courier.NET.DB;
 using Courier.NET.GUI;
-using Courier.NET.standard_actions.print.doc_printers;
 using Courier.NET.standard_actions;
 using Courier.NET.standard_plugins.nalog;
 using MelveLin.engine;

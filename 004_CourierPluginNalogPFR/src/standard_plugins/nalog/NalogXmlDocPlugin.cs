@@ -8,11 +8,7 @@ using Courier.NET.VisualComponents;
 using Courier.NET.DB;
 using MelveLin.engine;
 using MelveLin.GUI;
-using Courier.NET.CourierDocStates;
-using MelveLin.misc;
-using MelveLin.GUI.CustomDialogBox;
 using MelveLin.util;
-using Courier.NET.StandardActions;
 using Courier.NET.Utils;
 using Courier.NET.standard_actions;
 

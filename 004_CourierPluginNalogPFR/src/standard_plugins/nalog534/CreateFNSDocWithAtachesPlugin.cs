@@ -2,7 +2,6 @@ using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;
 using System.Windows.Forms;
-using MelveLin.util.xml;
 using Courier.NET.VisualComponents;
 using MelveLin.GUI;
 using System.IO;

@@ -3,7 +3,6 @@ using System.IO;
 using Courier.NET.engine;
 using Courier.NET.VisualComponents;
 using Courier.NET.standard_actions;
-using Courier.NET.StandardActions;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534
 {

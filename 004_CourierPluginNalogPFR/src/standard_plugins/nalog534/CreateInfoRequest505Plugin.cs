@@ -9,7 +9,6 @@ using MelveLin.util;
 using com.rennefen.mns.formatchecker.intf;
 using Courier.NET.standard_plugins.nalog;
 using MelveLin.GUI;
-using MelveLin.GUI.CustomDialogBox;
 using CourierPluginNalogPFR;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534

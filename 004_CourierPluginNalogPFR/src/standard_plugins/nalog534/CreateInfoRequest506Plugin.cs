@@ -7,8 +7,6 @@ using Courier.NET.DB;
 using System.Windows.Forms;
 using Courier.NET.VisualComponents;
 using MelveLin.GUI;
-using MelveLin.gostcryption;
-using Courier.NET.cryption;
 using MelveLin.engine;
 using System.IO;
 using Courier.NET.standard_plugins.nalog;

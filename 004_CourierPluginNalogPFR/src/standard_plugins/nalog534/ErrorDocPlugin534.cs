@@ -3,8 +3,6 @@ using Courier.NET.VisualComponents;
 using Courier.NET.DB;
 using Courier.NET;
 using MelveLin.util;
-using CourierPluginNalogPFR.standard_plugins.nalog538;
-using CourierPluginNalogPFR.standard_plugins.nalog34;
 using MelveLin.GUI;
 
 

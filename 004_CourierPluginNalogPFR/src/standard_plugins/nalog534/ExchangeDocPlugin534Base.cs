@@ -12,7 +12,6 @@ using CourierPluginNalogPFR.standard_plugins.nalog534.Documents;
 using System.Xml.Serialization;
 using System.Windows.Forms;
 using System.Threading;
-using Courier.NET.security;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534
 {

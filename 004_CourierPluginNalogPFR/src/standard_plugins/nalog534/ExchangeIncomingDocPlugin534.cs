@@ -8,6 +8,7 @@ using MelveLin.util;
 using MelveLin.engine;
 using MelveLin.transport;
 using MelveLin.GUI;
+using MelveLin.DBUtil;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;

@@ -1,9 +1,6 @@
 using Courier.NET.engine;
 using Courier.NET.DB;
 using MelveLin.transport;
-using Courier.NET.client;
-using MelveLin.utils;
-using MelveLin.dataroutines;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Courier.NET.DB;
-using Courier.NET.components.dialogs;
 using System.Windows.Forms;
 using MelveLin.util;
 using MelveLin.engine;

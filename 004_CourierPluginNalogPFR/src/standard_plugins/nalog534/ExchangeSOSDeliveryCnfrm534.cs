@@ -1,14 +1,11 @@
 using System;
 using Courier.NET.DB;
 using Courier.NET.engine;
-using MelveLin.cert;
 using MelveLin.util;
 using System.Windows.Forms;
-using MelveLin.exceptions;
 using MelveLin.transport;
 using Courier.NET.GUI;
 using CourierPluginNalogPFR.standard_plugins.nalog534.Documents;
-using MelveLin.xml;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534
 {

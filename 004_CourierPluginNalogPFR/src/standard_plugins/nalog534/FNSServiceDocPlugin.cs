@@ -1,13 +1,11 @@
 using System;
 using Courier.NET.engine;
-using Courier.NET.DB.filestore;
 using MelveLin.util;
 using System.Security.Cryptography.X509Certificates;
 using Courier.NET.VisualComponents;
 using Courier.NET.DB;
 using System.Windows.Forms;
 using MelveLin.GUI;
-using Courier.NET.cryption;
 using MelveLin.engine;
 using Courier.NET.standard_plugins.nalog;
 

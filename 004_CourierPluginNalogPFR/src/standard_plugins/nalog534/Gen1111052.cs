@@ -7,11 +7,7 @@ using Courier.NET.VisualComponents;
 using Courier.NET.engine;
 using MelveLin.GUI;
 using System.Data.SqlClient;
-using MelveLin.GUI.texthtml;
-using MNSXMLChecker.XmlUtils;
 using com.rennefen.mns.formatchecker.intf;
-using com.rennefen.mns.formatchecker.engine;
-using com.rennefen.mns.comitautils;
 using Courier.NET.standard_plugins.nalog;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534

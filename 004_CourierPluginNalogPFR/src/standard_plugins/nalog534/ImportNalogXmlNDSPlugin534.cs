@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using MelveLin.mns;
-using MelveLin.fns;
 using Courier.NET;
 using Courier.NET.DB;
 using Courier.NET.engine;

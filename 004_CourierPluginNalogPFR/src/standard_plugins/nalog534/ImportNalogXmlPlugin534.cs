@@ -11,10 +11,7 @@ using System.IO;
 using MelveLin.util;
 using System.Xml;
 using MelveLin.GUI;
-using MelveLin.mns.formatchecker;
-using MelveLin.mns.checker;
 using Courier.NET.GUI;
-using MNSXMLChecker;
 using System.Text.RegularExpressions;
 using CourierPluginNalogPFR.standard_plugins.nalog534.ut229;
 

@@ -5,12 +5,9 @@ using Courier.NET.DB;
 using MelveLin.util;
 using System.Windows.Forms;
 using MelveLin.GUI.visual;
-using MelveLin.xml;
 using MelveLin.engine;
 using MelveLin.GUI;
 using System.Security.Cryptography.X509Certificates;
-using MimeTools;
-using MelveLin.GUI.CustomDialogBox;
 using Courier.NET.standard_plugins.nalog;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534

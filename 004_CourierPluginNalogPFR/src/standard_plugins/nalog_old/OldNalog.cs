@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using MelveLin.GenericDataReader;
 
 using Courier.NET.DB;
 using System.IO;
@@ -11,7 +10,6 @@ using MelveLin.util;
 using Courier.NET.standard_plugins.nalog_old;
 using CourierPluginNalogPFR.standard_plugins.nalog;
 using System.Security.Cryptography.X509Certificates;
-using MelveLin.aeroComponents;
 using Courier.NET.VisualComponents;
 
 

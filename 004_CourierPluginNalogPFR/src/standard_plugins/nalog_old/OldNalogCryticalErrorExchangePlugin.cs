@@ -4,7 +4,6 @@ using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.standard_plugins.nalog_old;
 using System;
-using CourierPluginStandard;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog_old
 {

@@ -6,7 +6,6 @@ using Courier.NET.standard_plugins.nalog_old;
 using System;
 using System.IO;
 using System.Xml;
-using CourierPluginStandard;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog_old
 {

@@ -5,7 +5,6 @@ using MelveLin.util;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.standard_plugins.nalog_old;
-using CourierPluginStandard;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog_old
 {

@@ -7,9 +7,6 @@ using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.standard_plugins.nalog_old;
 using System.Collections.Generic;
-using Courier.NET.standard_plugins.nalog.ndfl.copies;
-using Courier.NET.standard_plugins.nalog.ndfl;
-using CourierPluginStandard;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog_old
 {

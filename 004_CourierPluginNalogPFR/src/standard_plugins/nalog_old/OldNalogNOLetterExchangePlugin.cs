@@ -12,7 +12,6 @@ using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;
 using Courier.NET.standard_plugins.nalog_old;
-using CourierPluginStandard;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog_old
 {

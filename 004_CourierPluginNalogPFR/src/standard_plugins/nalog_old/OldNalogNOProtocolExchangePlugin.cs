@@ -6,9 +6,6 @@ using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;
 using Courier.NET.standard_plugins.nalog_old;
-using Courier.NET.standard_plugins.nalog.ndfl.copies;
-using Courier.NET.standard_plugins.nalog.ndfl;
-using CourierPluginStandard;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog_old
 {

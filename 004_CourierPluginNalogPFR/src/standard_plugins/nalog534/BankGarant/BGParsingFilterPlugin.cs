@@ -5,8 +5,6 @@ using System.Windows.Forms;
 
 using MelveLin.util;
 
-using Courier.NET.utils;
-using Courier.NET.Plugins;
 using Courier.NET.engine;
 using Courier.NET.GUI;
 using Courier.NET.DB;

@@ -3,20 +3,15 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using Courier.NET.GUI;
-using Courier.NET.zip;
-using Courier.NET.utils;
 using Courier.NET.DB;
 using Courier.NET.engine;
-using Courier.NET.Plugins;
 
 using MelveLin;
 using MelveLin.mns;
 using MelveLin.engine;
 using MelveLin.util;
-using MelveLin.xsd;
 using MelveLin.GUI;
 
-using MelveLin.GUI.excel;
 using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel.Security;
 

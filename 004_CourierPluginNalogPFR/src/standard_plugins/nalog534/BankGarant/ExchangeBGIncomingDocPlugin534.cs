@@ -1,16 +1,13 @@
 using System.Windows.Forms;
 
 using Courier.NET.GUI;
-using Courier.NET.utils;
 using Courier.NET.DB;
 using Courier.NET.engine;
-using Courier.NET.Plugins;
 
 using MelveLin;
 using MelveLin.mns;
 using MelveLin.engine;
 using MelveLin.util;
-using MelveLin.xsd;
 using MelveLin.GUI;
 using MelveLin.transport;
 

@@ -2,10 +2,8 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using Courier.NET.GUI;
-using Courier.NET.utils;
 using Courier.NET.DB;
 using Courier.NET.engine;
-using Courier.NET.Plugins;
 
 using MelveLin;
 using MelveLin.util;

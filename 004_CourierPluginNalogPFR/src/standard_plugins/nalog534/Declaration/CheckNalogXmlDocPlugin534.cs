@@ -6,9 +6,7 @@ using System.Windows.Forms;
 
 using Courier.NET.DB;
 using Courier.NET.engine;
-using Courier.NET.GUI.line_doc_list;
 using Courier.NET.standard_plugins.nalog;
-using MelveLin.format;
 using MelveLin.GUI;
 using MelveLin.mns;
 using MelveLin.transport;

@@ -3,9 +3,7 @@ using System.Xml;
 using MelveLin.util;
 using System.Collections.Generic;
 using Courier;
-using Courier.Crypto;
 using System.Security.Cryptography;
-using Courier.Utility;
 using System.IO;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534.Documents {

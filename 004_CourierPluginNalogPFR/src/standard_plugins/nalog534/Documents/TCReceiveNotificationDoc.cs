@@ -1,5 +1,4 @@
 using MelveLin.util;
-using CourierPluginNalogPFR.b2b.td;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534.Documents
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using Courier.NET.transport;
 using Courier.NET.engine;
 using Courier.NET.DB;
 using System.IO;
@@ -10,10 +9,6 @@ using MelveLin.util;
 using System.Windows.Forms;
 using MelveLin.transport;
 using MelveLin.GUI;
-using Courier.NET.GUI.CreateDocPlugins;
-using CourierPluginNalogPFR.CreateDocForms534.InfoQuery534;
-using CourierPluginNalogPFR.CreateDocForms534;
-using Courier.NET.BL;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534.ION
 {

@@ -6,7 +6,6 @@ using MelveLin.util;
 
 using Courier.NET.engine;
 using Courier.NET.DB;
-using Courier.NET.objects;
 using Courier.NET.standard_plugins.nalog;
 using CourierPluginNalogPFR;
 

@@ -1,8 +1,6 @@
 using System.Windows.Forms;
 using MelveLin.util;
 using Courier.NET.engine;
-using Courier.NET.forms;
-using Courier.NET.objects;
 using Courier.NET.DB;
 
 using CourierPluginNalogPFR.standard_plugins.nalog534.ION;

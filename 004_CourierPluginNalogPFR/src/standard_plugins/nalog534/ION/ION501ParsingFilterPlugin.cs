@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Windows.Forms;
 using MelveLin.util;
-using Courier.NET.ParsingFilters;
 using MelveLin.mns;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534.ION

@@ -2,7 +2,6 @@ using System.Windows.Forms;
 using MelveLin.util;
 using Courier.NET.DB;
 using Courier.NET.engine;
-using Courier.NET.forms;
 
 using CourierPluginNalogPFR.standard_plugins.nalog534.ION;
 using CourierPluginNalogPFR;

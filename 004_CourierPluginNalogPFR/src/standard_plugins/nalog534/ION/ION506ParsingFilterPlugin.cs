@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using MelveLin.util;
-using Courier.NET.ParsingFilters;
 using Courier.NET.engine;
 
 using CourierPluginNalogPFR.standard_plugins.nalog534.ION;

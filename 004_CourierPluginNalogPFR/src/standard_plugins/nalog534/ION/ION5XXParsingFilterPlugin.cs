@@ -1,5 +1,4 @@
 using System;
-using Courier.NET.plugin;
 using MelveLin.util;
 using Courier.NET;
 using Courier.NET.GUI;

@@ -1,8 +1,6 @@
 using MelveLin.util;
 using Courier.NET.DB;
-using MelveLin.dao;
 using Courier.NET.engine;
-using Courier.NET.plugins;
 using CourierPluginNalogPFR.standard_plugins.nalog534.Documents;
 using CourierPluginNalogPFR.standard_plugins.nalog534.NoLetter;
 using MelveLin.transport;

@@ -1,7 +1,6 @@
 using MelveLin.util;
 using Courier.NET.DB;
 using Courier.NET.engine;
-using Courier.NET.plugins;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534.MulticastLetter {
 	/// <summary>

@@ -1,5 +1,4 @@
 using Courier.NET.engine;
-using Courier.NET.transport;
 using Courier.NET.DB;
 using MelveLin.util;
 using System.Xml.Serialization;

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using Courier.NET.engine;
-using Courier.NET.transport;
 using Courier.NET.DB;
 using Courier.NET.GUI;
 using MelveLin.util;

@@ -1,16 +1,12 @@
 using System;
 using Courier.NET.engine;
-using Courier.NET.transport;
 using Courier.NET.DB;
 using MelveLin.util;
 using System.Xml;
 using System.Xml.Serialization;
 using MelveLin.transport;
 using MelveLin.GUI;
-using MelveLin.GUI.CustomDialogBox;
-using Courier.NET.GUI.CreateDocPlugins;
 using System.Linq;
-using CourierPluginNalogPFR.standard_plugins.nalog534.PNP;
 using System.Windows.Forms;
 using MelveLin.mns;
 using CourierPluginNalogPFR.standard_plugins.nalog534.TC;

@@ -1,17 +1,11 @@
 using System;
 using Courier.NET.engine;
-using Courier.NET.transport;
 using Courier.NET.DB;
 using MelveLin.util;
 using System.Xml.Serialization;
 using MelveLin.transport;
-using Courier.NET.GUI.CourierArmGui.WorkArea;
-using Courier.NET.BL;
 using MelveLin.GUI;
 using Courier.NET.GUI;
-using Courier.NET.GUI.CourierArmGui.Dialogs;
-using Courier.NET.GUI.CreateDocPlugins;
-using CourierPluginNalogPFR.standard_plugins.nalog534.PNP;
 using System.Security.Cryptography.X509Certificates;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534.NDFL

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Courier.NET.transport;
 using Courier.NET.engine;
 using System.Windows.Forms;
 using Courier.NET.DB;

@@ -1,11 +1,7 @@
 using MelveLin.transport;
 using Courier.NET.DB;
-using Courier.NET.log;
 using Courier.NET;
 using Courier.NET.engine;
-using Courier.NET.DB.DataSet;
-using Courier.NET.export;
-using CourierPluginStandard.utils;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534.NpLetter
 {

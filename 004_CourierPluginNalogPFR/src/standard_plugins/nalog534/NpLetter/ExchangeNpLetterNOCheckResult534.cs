@@ -1,16 +1,10 @@
 using System;
 using MelveLin.transport;
-using CourierPluginStandard.utils;
-using Courier.NET.log;
 using Courier.NET.DB;
-using Courier.NET.DB.DataSet;
-using CourierPluginNalogPFR.standard_plugins.nalog534.utils;
 using Courier.NET;
 using Courier.NET.engine;
-using Courier.NET.export;
 using MelveLin.GUI;
 using Courier.NET.GUI;
-using MelveLin.utils;
 using System.Windows.Forms;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534.NpLetter

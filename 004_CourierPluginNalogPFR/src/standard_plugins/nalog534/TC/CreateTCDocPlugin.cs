@@ -1,7 +1,5 @@
 using Courier.NET.DB;
 using Courier.NET.engine;
-using Courier.NET.InterComponents.Plugins.UserControls;
-using Courier.NET.iniCfg;
 using Courier.NET.VisualComponents;
 using MelveLin.engine;
 using MelveLin.util;

@@ -7,17 +7,12 @@ using System.Windows.Forms;
 
 
 using Courier.NET.engine;
-using Courier.NET.iniCfg;
 using Courier.NET.VisualComponents;
-using Courier.NET.InterComponents.Plugins.UserControls;
 
 using MelveLin.GUI;
 using MelveLin.util;
-using MelveLin.GUI.CustomDialogBox;
 using Courier.NET.DB;
 
-using MelveLin.GUI.Components;
-using MelveLin.GUI.GenericArm2;
 
 using MelveLin.mns;
 

@@ -3,22 +3,11 @@ using System.Text;
 using System.Xml;
 using System.Windows.Forms;
 using Courier.NET;
-using Courier.NET.connector;
 using Courier.NET.DB;
-using Courier.NET.DB.tables;
 using Courier.NET.engine;
-using Courier.NET.utils;
-using MelveLin.security.cert;
 using MelveLin.util;
 using MelveLin.mns;
-using Courier.NET.utils.export;
-using Courier.NET.win.searchabonents;
-using MelveLin.fsa.commands;
-using MelveLin.fsa;
-using MelveLin.fsa.commands.container;
-using MelveLin.fsa.xsender;
 using MelveLin.transport;
-using Courier.NET.win.mns;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534.ZIV
 {

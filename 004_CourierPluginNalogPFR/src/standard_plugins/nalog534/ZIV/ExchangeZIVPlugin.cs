@@ -1,13 +1,9 @@
 using System.Collections.Generic;
 using MelveLin.transport;
 using Courier.NET.engine;
-using MelveLin.fsa.xsender;
 using System.Xml;
 using Courier.NET.DB;
-using Courier.NET.utils;
 using MelveLin.util;
-using MelveLin.security.cert;
-using MelveLin.fsa.commands;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534.ZIV
 {

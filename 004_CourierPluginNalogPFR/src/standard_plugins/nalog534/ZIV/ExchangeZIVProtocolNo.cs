@@ -1,6 +1,5 @@
 using Courier.NET.engine;
 using Courier.NET.DB;
-using MelveLin.fsa.commands;
 using MelveLin.transport;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534.ZIV

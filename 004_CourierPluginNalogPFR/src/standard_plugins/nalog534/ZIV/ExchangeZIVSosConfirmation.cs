@@ -1,6 +1,5 @@
 using Courier.NET.engine;
 using Courier.NET.DB;
-using MelveLin.fsa.commands;
 using MelveLin.transport;
 using MelveLin.util;
 

@@ -1,7 +1,6 @@
 using Courier.NET.engine;
 using Courier.NET.DB;
 using MelveLin.transport;
-using MelveLin.fsa.commands;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534.ZIV
 {

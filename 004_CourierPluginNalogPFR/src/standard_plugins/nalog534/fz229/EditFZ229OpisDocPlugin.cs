@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using Courier.NET.DB;
 using MelveLin.util;
-using Courier.NET.gui;
-using MelveLin.gui;
 using System.Xml;
 using Courier.NET;
 

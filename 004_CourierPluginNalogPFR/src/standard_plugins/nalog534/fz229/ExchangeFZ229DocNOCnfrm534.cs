@@ -9,7 +9,6 @@ using Courier.NET.engine;
 using Courier.NET.GUI;
 using MelveLin.engine;
 using System.Windows.Forms;
-using Courier.NET.gui.AbonentsDir;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534.fz229
 {

@@ -10,7 +10,6 @@ using MelveLin.GUI;
 using Courier.NET.GUI;
 using MelveLin.mns;
 using MelveLin.mns.Format534;
-using MelveLin.abonents;
 using MelveLin.engine;
 using CourierPluginNalogPFR.standard_plugins.nalog534.Documents;
 

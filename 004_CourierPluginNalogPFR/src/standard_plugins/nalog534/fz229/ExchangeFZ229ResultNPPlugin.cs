@@ -4,7 +4,6 @@ using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;
 using Courier.NET.standard_actions;
-using CourierPluginNalogPFR.b2b.td;
 using CourierPluginNalogPFR.standard_plugins.nalog;
 using CourierPluginNalogPFR.standard_plugins.nalog534;
 using CourierPluginNalogPFR.standard_plugins.nalog534.Documents;

@@ -1,16 +1,12 @@
 using MelveLin.engine;
 using MelveLin.GUI;
-using MelveLin.GUI.CustomDialogBox;
-using MelveLin.GUI.ExtendedProgressBox;
 using MelveLin.mns;
 using MelveLin.util;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;
 using Courier.NET.standard_actions;
-using CourierPluginNalogPFR.b2b;
 using CourierPluginNalogPFR.standard_plugins.nalog;
-using CourierPluginNalogPFR.standard_plugins.nalog534.AT;
 using CourierPluginNalogPFR.standard_plugins.nalog534.Documents;
 using System;
 using System.Collections.Generic;

@@ -9,12 +9,9 @@ using MelveLin.mns;
 
 using Courier.NET.engine;
 using Courier.NET.VisualComponents;
-using Courier.NET.iniCfg;
 using Courier.NET.DB;
 using Courier.NET.GUI;
 using MelveLin.engine;
-using MelveLin.mns.db.besafe;
-using MelveLin.GUI.GenericArm2;
 using MelveLin.GUI;
 
 using CourierPluginNalogPFR.standard_plugins.nalog534.access;

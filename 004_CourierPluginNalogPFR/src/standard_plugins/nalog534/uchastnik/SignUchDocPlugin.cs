@@ -5,7 +5,6 @@ using MelveLin.util;
 using MelveLin.mns;
 using MelveLin.engine;
 using MelveLin.GUI;
-using MelveLin.GUI.CustomDialogBox;
 using MelveLin.transport;
 
 using Courier.NET.engine;

@@ -2,7 +2,6 @@ using System.Windows.Forms;
 
 using Courier.NET.DB;
 using Courier.NET.engine;
-using Courier.NET.iniCfg;
 using Courier.NET.VisualComponents;
 
 using MelveLin.util;

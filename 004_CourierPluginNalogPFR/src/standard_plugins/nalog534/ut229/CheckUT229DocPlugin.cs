@@ -5,7 +5,6 @@ using Courier.NET.engine;
 using CourierPluginNalogPFR.standard_plugins.nalog534;
 using MelveLin.mns;
 using MelveLin.GUI;
-using CourierPluginNalogPFR.builder;
 namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229 {	
 	[CourierDocPlugin]
 	public class CheckUT229DocPlugin : CourierPluginNalogPFR.standard_plugins.nalog534.TC.CheckTCDocPlugin {

@@ -4,7 +4,6 @@ using CourierPluginNalogPFR.standard_plugins.nalog534;
 using MelveLin.GUI;
 using MelveLin.engine;
 using Courier.NET.GUI;
-using CourierPluginNalogPFR.builder;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229
 {

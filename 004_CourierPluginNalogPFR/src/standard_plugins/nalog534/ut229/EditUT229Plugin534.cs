@@ -8,13 +8,8 @@ using System.Net.Mime;
 using MelveLin.util;
 using System.Xml;
 using MelveLin.GUI;
-using MelveLin.status;
-using MelveLin.exchange;
 using System.Windows.Forms;
 using MelveLin.mns;
-using MelveLin.entities;
-using Courier.NET.GUI.Controls.Document;
-using CourierPluginNalogPFR.standard_plugins.nalog534.ut160.gui;
 using MelveLin.transport;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229

@@ -12,7 +12,6 @@ using System.IO;
 using MelveLin.util;
 using MelveLin.mns;
 using System.Xml;
-using MelveLin.schema;
 using MelveLin;
 using Courier.NET;
 using Courier.NET.standard_plugins;

@@ -7,7 +7,6 @@ using MelveLin.util;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using CourierPluginNalogPFR.standard_plugins.nalog534.Documents;
-using CourierPluginNalogPFR.standard_plugins.nalog534.exchange.incoming;
 
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229

@@ -1,8 +1,6 @@
 using MelveLin.util;
 using Courier.NET.DB;
-using Courier.NET.GUI.Controls.Preview;
 using CourierPluginNalogPFR.standard_plugins.nalog534.Documents;
-using CourierPluginNalogPFR.standard_plugins.nalog534.exchange.incoming;
 using Courier.NET.engine;
 using MelveLin.transport;
 

@@ -1,6 +1,5 @@
 using MelveLin.transport;
 using MelveLin.util;
-using MelveLin.xsd;
 using Courier.NET.engine;
 
 

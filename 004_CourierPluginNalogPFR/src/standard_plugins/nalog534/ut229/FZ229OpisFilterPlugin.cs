@@ -11,8 +11,6 @@ using MelveLin.VisualControls;
 using MelveLin.engine;
 using Courier.NET.GUI;
 using MelveLin;
-using Courier.NET.report;
-using MelveLin.CourierGlobal;
 using Courier.NET.Utils;
 namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229 {
 	[FilterPlugin]

@@ -1,6 +1,6 @@
 using MelveLin.engine;
 using MelveLin.GUI;
-using MelveLin.VisualControls.FragmentTextBox;
+using MelveLin.VisualControls;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;

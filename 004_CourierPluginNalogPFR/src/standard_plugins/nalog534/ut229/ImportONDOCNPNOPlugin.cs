@@ -3,8 +3,6 @@ using Courier.NET.engine;
 using MelveLin.GUI;
 using MelveLin.util;
 using MelveLin.engine;
-using Courier.NET.Format.import;
-using MelveLin.xml.parsers;
 using MelveLin.mns;
 using Courier.NET.Utils;
 

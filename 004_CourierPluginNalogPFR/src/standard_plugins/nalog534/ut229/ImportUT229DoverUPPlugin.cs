@@ -5,7 +5,6 @@ using System.Security.Cryptography.Pkcs;
 using System.Security.Cryptography.X509Certificates;
 using System.Collections.Generic;
 using System.Xml;
-using Courier.NET.std_plugins.nalog150;
 using Courier.NET.DB;
 using Courier.NET.Utils;
 using Courier.NET.engine;
@@ -13,9 +12,6 @@ using Courier.NET.GUI;
 using MelveLin.GUI;
 using MelveLin.util;
 using MelveLin.mns;
-using MelveLin.GUI.CustomDialogBox;
-using CourierPluginNalogPFR.standard_plugins.nalog534.DBUtils;
-using CourierPluginNalogPFR.standard_plugins.nalog534.Documents.AbstractDOCs;
 using static CourierPluginNalogPFR.standard_plugins.nalog534.Documents.FZ229.FZ229InfSoobDoc;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229

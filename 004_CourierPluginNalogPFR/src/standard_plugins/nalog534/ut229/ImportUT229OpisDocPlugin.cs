@@ -7,14 +7,12 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using Courier.NET.DB;
-using CourierPluginNalogPFR.standard_plugins.nalog534.DBUtils;
 using static CourierPluginNalogPFR.standard_plugins.nalog534.Documents.FZ229.FZ229InfSoobDoc;
 using Courier.NET.engine;
 using Courier.NET.Utils;
 using MelveLin.util;
 using MelveLin.mns;
 using MelveLin.GUI;
-using MelveLin.GUI.CustomDialogBox;
 using System.IO.Compression;
 using System.Security.Cryptography.Pkcs;
 

@@ -4,9 +4,7 @@ using MelveLin.util;
 using MelveLin.mns;
 using Courier.NET.DB;
 using System.Xml;
-using MelveLin.validator;
 using Courier.NET.engine;
-using MelveLin.exchange;
 
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229

@@ -4,13 +4,10 @@ using System.IO;
 using System.Windows.Forms;
 using System.Xml;
 using Courier.NET.DB;
-using CourierPluginNalogPFR.standard_plugins.nalog534.Documents.ON_DOVEL;
 using MelveLin.util;
 using Courier.NET.engine;
 using Courier.NET.Utils;
-using CourierPluginNalogPFR.standard_plugins.nalog534.Documents.version534;
 using MelveLin.GUI;
-using CourierPluginNalogPFR.standard_plugins.nalog534.DBUtils;
 using CourierPluginNalogPFR.standard_plugins.nalog534;
 namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229
 {

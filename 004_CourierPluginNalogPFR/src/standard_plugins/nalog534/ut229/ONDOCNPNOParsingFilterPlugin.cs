@@ -6,7 +6,6 @@ using System;
 using Courier.NET.Utils;
 using System.IO;
 using MelveLin.util;
-using CourierPluginNalogPFR.standard_plugins.nalog534.DBUtils;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229
 {

@@ -7,7 +7,6 @@ using System.Xml;
 using System.Xml.XPath;
 using System.IO;
 using Courier.NET.VisualComponents;
-using MelveLin.db;
 using MelveLin.mns;
 using Courier.NET.DB;
 using MelveLin.GUI;

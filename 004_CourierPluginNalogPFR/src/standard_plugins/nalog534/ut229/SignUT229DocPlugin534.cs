@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Courier.NET.engine;
-using MelveLin.status;
 using CourierPluginNalogPFR.standard_plugins.nalog534.NpLetter;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229

@@ -10,7 +10,6 @@ using Courier.NET.GUI;
 using System.IO;
 using MelveLin.GUI;
 using System.Windows.Forms;
-using CourierPluginNalogPFR.standard_plugins.nalog534.Documents.RRAK;
 using CourierPluginNalogPFR.standard_plugins.nalog534.Documents.FZ229;
 using System.Xml;
 using Courier.NET.engine;

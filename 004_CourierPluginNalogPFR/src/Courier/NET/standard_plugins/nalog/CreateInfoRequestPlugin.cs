@@ -4,7 +4,6 @@ using System.Text;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using System.Windows.Forms;
-using Courier.NET.admin;
 using System.Xml;
 using MelveLin.util;
 using MelveLin.GUI;

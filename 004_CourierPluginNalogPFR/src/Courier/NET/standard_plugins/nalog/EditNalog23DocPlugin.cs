@@ -5,10 +5,8 @@ using Courier.NET.DB;
 using Courier.NET.engine;
 using MelveLin.GUI;
 using MelveLin.mns;
-using MelveLin.bin;
 using MelveLin.util;
 using System.Text;
-using com.rennefen.mns.formatchecker.impl;
 using CourierPluginNalogPFR.standard_plugins.nalog;
 
 namespace Courier.NET.standard_plugins.nalog 

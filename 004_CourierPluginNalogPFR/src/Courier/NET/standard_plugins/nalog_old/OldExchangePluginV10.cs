@@ -5,7 +5,6 @@ using System.IO;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml;
-using Courier.NET.admin;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using MelveLin.GUI;

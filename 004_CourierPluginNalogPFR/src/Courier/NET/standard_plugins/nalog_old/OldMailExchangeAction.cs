@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using MelveLin.engine.actions;
 using MelveLin.engine;
 using MelveLin.network;
 using MelveLin.network.mime;

@@ -4,7 +4,6 @@ using System.Xml;
 using Courier.NET.DB;
 using MelveLin.util;
 using MelveLin;
-using Courier.NET.utils;
 using MelveLin.GUI;
 using Courier.NET.standard_plugins.nalog;
 

@@ -3,8 +3,6 @@ using System.Xml;
 
 using Courier.NET.engine;
 using Courier.NET.DB;
-using Courier.NET.objects.registry;
-using MelveLin.format;
 using MelveLin.transport;
 using MelveLin.util;
 

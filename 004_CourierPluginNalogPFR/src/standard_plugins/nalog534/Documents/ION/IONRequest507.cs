@@ -1,5 +1,3 @@
-using MelveLin.gov.egrulinja021.common;
-using MelveLin.gov.egrulinja021.TYPE;
 using MelveLin.util;
 using System;
 using System.Collections.Generic;

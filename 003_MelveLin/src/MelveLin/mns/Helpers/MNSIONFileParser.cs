@@ -1,0 +1,31 @@
+using System.Xml;
+using com.rennefen.mns.xmlchecker;
+using MelveLin.util;
+
+namespace MelveLin.mns.Helpers
+{
+    /// <summary>
+    /// Заголовок запроса ИОН прежних версий (1.xx, 4.xx): код услуги - по виду сведений запроса
+    /// (СвЗапр: СпрРасБюд=1, ВыпОперРас=2, ПеречНалДекл=3, АктСвер=4).
+    /// </summary>
+    public class MNSIONFileParser : MNSXmlFileHeaderInfo
+    {
+        public string ServiceCode { get; set; }
+
+        public MNSIONFileParser(string xDescFolder) : base(xDescFolder)
+        {
+        }
+
+        public override MNSXMLHeaderReader parse(string filename, byte[] content)
+        {
+            MNSXMLHeaderReader r = base.parse(filename, content);
+            XmlNode zapr = XmlUtil.loadFromBytes(content).SelectSingleNode("/Файл/Документ/СвЗапр");
+            XmlNode inner = zapr == null ? null : XmlUtil.getFirstSubnode(zapr);
+            ServiceCode = "";
+            if (inner != null)
+                ServiceCode = System.Array.IndexOf(new string[] { "СпрРасБюд", "ВыпОперРас", "ПеречНалДекл", "АктСвер" }, inner.LocalName) + 1 + "";
+            if (ServiceCode == "0") ServiceCode = "";
+            return r;
+        }
+    }
+}
