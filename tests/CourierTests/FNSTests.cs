@@ -1,0 +1,165 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Xml;
+using Courier.NET.engine;
+using Courier.NET.ui.classforms;
+using Courier.NET.Utils;
+using MelveLin.mns;
+using CourierPluginNalogPFR.standard_plugins.nalog534.Documents;
+using CourierPluginNalogPFR.standard_plugins.nalog534.Documents.FZ229;
+using Xunit;
+
+namespace CourierTests
+{
+	public class FNSTests
+	{
+		// --- 534 abonent details (sender/recipient blocks of receipts and notices) ---
+
+		[Fact]
+		public void AbonentWithFourDigitCodeIsWrittenAsTaxOfficeCode()
+		{
+			var xml = new XmlDocument();
+			var node = new AbonentInfo() { inn = "7701", name = "ИФНС 1" }.generateXml(xml, "ЮЛ", "ФЛ");
+			Assert.Equal("КодНО", node.Name);
+			Assert.Equal("7701", node.InnerText);
+		}
+
+		[Fact]
+		public void AbonentWithThreeDigitCodeIsWrittenAsSpecialOperator()
+		{
+			var xml = new XmlDocument();
+			var node = new AbonentInfo() { inn = "2AE", name = "Оператор" }.generateXml(xml, "ЮЛ", "ФЛ");
+			Assert.Equal("СпецОперат", node.Name);
+			Assert.Equal("2AE", node.GetAttribute("ИденСОС"));
+		}
+
+		[Fact]
+		public void EntrepreneurNameIsSplitIntoFioWithoutPrefix()
+		{
+			var xml = new XmlDocument();
+			var node = new AbonentInfo() { inn = "770100000001", name = "ИП Иванов Иван Иванович" }.generateXml(xml, "ЮЛ", "ФЛ");
+			Assert.Equal("ФЛ", node.Name);
+			Assert.Equal("770100000001", node.GetAttribute("ИННФЛ"));
+			var fio = (XmlElement)node.SelectSingleNode("ФИО");
+			Assert.Equal("Иванов", fio.GetAttribute("Фамилия"));
+			Assert.Equal("Иван", fio.GetAttribute("Имя"));
+			Assert.Equal("Иванович", fio.GetAttribute("Отчество"));
+		}
+
+		[Fact]
+		public void UnknownPersonInnIsLeftOut()
+		{
+			var xml = new XmlDocument();
+			var node = new AbonentInfo() { inn = "000000000000", name = "Петров" }.generateXml(xml, "ЮЛ", "ФЛ");
+			Assert.False(node.HasAttribute("ИННФЛ"));
+			Assert.Equal(" ", ((XmlElement)node.SelectSingleNode("ФИО")).GetAttribute("Имя"));
+		}
+
+		// --- FZ229: documents of the tax office (ON_DOCNPNO) ---
+
+		private const string DOCNPNO = "<?xml version=\"1.0\" encoding=\"windows-1251\"?>" +
+			"<Файл ИдФайл=\"ON_DOCNPNO_7701_7701000000770101001_7701_20240105_ABC\" ВерсФорм=\"5.01\">" +
+			"<Документ КНД=\"1184002\" ДатаДок=\"05.01.2024\">" +
+			"<СвНП><НПЮЛ НаимОрг=\"Ромашка\" ИННЮЛ=\"7701000000\" КПП=\"770101001\"/></СвНП>" +
+			"<СвОтпр><ОтпрНО КодНО=\"7701\" НаимНО=\"ИФНС 1\"/></СвОтпр>" +
+			"<ДокПредстНО><ДокТабл КНД=\"1165050\" НомДок=\"12\" ДатаДок=\"04.01.2024\"><ИмяФайл>TR_A</ИмяФайл><ИмяФайл>TR_B</ИмяФайл></ДокТабл>" +
+			"<ДокТабл КНД=\"1165014\" НомДок=\"13\" ДатаДок=\"03.01.2024\"><ИмяФайл>TR_C</ИмяФайл></ДокТабл></ДокПредстНО>" +
+			"</Документ></Файл>";
+
+		[Fact]
+		public void DemandListsEachTaxOfficeDocumentWithItsFiles()
+		{
+			var doc = new FZ229DOCNPNO_501Document();
+			doc.parse(Encoding.GetEncoding(1251).GetBytes(DOCNPNO));
+			Assert.Equal("7701000000", doc.payerInfo.inn);
+			Assert.Equal("7701000000", doc.rcptInfo.inn);
+			Assert.Equal("7701", doc.senderInfo.inn);
+			Assert.Equal(2, doc.InfoSoobDataList.Count);
+			var first = doc.InfoSoobDataList[0];
+			Assert.Equal("12", first.DocNumber);
+			Assert.Equal(new DateTime(2024, 1, 4), first.DocDate);
+			Assert.Equal(new[] { "TR_A", "TR_B" }, first.Filenames.ToArray());
+		}
+
+		[Fact]
+		public void NotAFormatFileIsRefused()
+		{
+			Assert.ThrowsAny<Exception>(() => new FZ229InfSoobDoc().parse(Encoding.UTF8.GetBytes("<root/>")));
+		}
+
+		// --- bank guarantee details ---
+
+		[Fact]
+		public void BankGuaranteeDetailsAreRead()
+		{
+			string x = "<Файл ИдФайл=\"ON_SVBANKGAR_1\"><Документ КНД=\"1114319\"><СвНП><НПЮЛ ИННЮЛ=\"7701000000\" КПП=\"770101001\"/></СвНП>" +
+				"<СвГар НомГар=\"Г-1\" СумГар=\"1500.50\" ДатаВыдГар=\"01.02.2024\" ВалГар=\"643\"/></Документ></Файл>";
+			var bg = new BankGarantDocument();
+			bg.parse(Encoding.UTF8.GetBytes(x));
+			Assert.Equal("7701000000", bg.senderInfo.inn);
+			Assert.Equal("770101001", bg.senderInfo.kpp);
+			Assert.Equal("Г-1", bg.BankGarantNum);
+			Assert.Equal(1500.50m, bg.BankGarantSum);
+			Assert.Equal(new DateTime(2024, 2, 1), bg.BankGarantIssueDate);
+			Assert.Equal("643", bg.BankGarantCurrency);
+		}
+
+		// --- register filter (UT229 registers) ---
+
+		private class KeepEven : IXMLFilterPlugin
+		{
+			public bool isTagFilterable(XmlNode node) { return node.Name == "Стр"; }
+			public bool showFilterForm() { return true; }
+			public bool isTagNeeded(XmlNode node) { return int.Parse(node.Attributes["N"].Value) % 2 == 0; }
+		}
+
+		[Fact]
+		public void RegisterFilterKeepsNeededRowsUpToTheLimit()
+		{
+			string x = "<Реестр><Стр N=\"1\"/><Стр N=\"2\"/><Стр N=\"4\"/><Стр N=\"6\"/><Итог/></Реестр>";
+			var util = new XmlTagFilterUtil();
+			util.setMaxFilterTags(2);
+			XmlDocument res = util.filterXmlStream(new MemoryStream(Encoding.UTF8.GetBytes(x)), new KeepEven(), null);
+			Assert.Equal(2, util.TagsCount);
+			Assert.Equal("<Реестр><Стр N=\"2\" /><Стр N=\"4\" /><Итог /></Реестр>", res.OuterXml);
+		}
+	
+		// --- ION request (5.0x) header: service, period, reply format ---
+
+		[Fact]
+		public void IonRequestHeaderGivesServiceAndPeriod()
+		{
+			string x = "<?xml version=\"1.0\" encoding=\"windows-1251\"?><Файл ИдФайл=\"IU_ZAPR_7701_7701_7701000000770101001_20240105_1\" ВерсФорм=\"5.01\">" +
+				"<Документ КНД=\"1166101\" ДатаДок=\"05.01.2024\"><СвНП><НПЮЛ НаимОрг=\"Ромашка\" ИННЮЛ=\"7701000000\" КПП=\"770101001\"/></СвНП>" +
+				"<ЗапрИнфУсл ИФНС=\"7701\" КодЗапр=\"3\" ФормОтв=\"XML\"><ПеречНалДекл ДатаНач=\"01.01.2023\" ДатаКон=\"31.12.2023\" УслВыбОтч=\"1\"/></ЗапрИнфУсл>" +
+				"<Подписант ПрПодп=\"1\"><ФИО Фамилия=\"Иванов\" Имя=\"Иван\"/></Подписант></Документ></Файл>";
+			var p = new MNSION5FileParser("XDesc");
+			p.parse("IU_ZAPR_7701_7701_7701000000770101001_20240105_1.xml", Encoding.GetEncoding(1251).GetBytes(x));
+			Assert.Equal("3", p.ServiceCode);
+			Assert.Equal("XML", p.ReplyType);
+			Assert.Equal(new DateTime(2023, 1, 1), p.DateFrom);
+			Assert.Equal(new DateTime(2023, 12, 31), p.DateTo);
+			Assert.Equal("Иванов Иван", p.SignerFIO);
+			Assert.Equal("Перечень бухгалтерской и налоговой отчетности", p.GetServiceName(p.ServiceCode));
+		}
+
+		// --- inventory of documents sent on a demand: files by kind ---
+
+		[Fact]
+		public void InventorySortsFilesIntoFormalizedScansAndSignatures()
+		{
+			string x = "<?xml version=\"1.0\" encoding=\"windows-1251\"?><Файл ИдФайл=\"ON_DOCNPNO_1\" ВерсФорм=\"5.02\"><Документ КНД=\"1184002\">" +
+				"<ДокФорм ИмяФайл=\"ON_NSCHFDOPPR_1\" ИмяФайлЭП=\"ON_NSCHFDOPPR_1_SGN\"/>" +
+				"<ДокСкан ИмяФайл=\"scan1\" ИмяФайлЭП=\"scan1_notary\"/><ДокPDF ИмяФайл=\"act\"/></Документ></Файл>";
+			var p = new ONDOCNPNO502Parser("XDesc");
+			p.parse("ON_DOCNPNO_1.xml", Encoding.GetEncoding(1251).GetBytes(x));
+			Assert.Equal(new[] { "ON_NSCHFDOPPR_1" }, p.attXMLNames.ToArray());
+			Assert.Equal(new[] { "ON_NSCHFDOPPR_1_SGN" }, p.attSignNames.ToArray());
+			Assert.Equal(new[] { "scan1" }, p.attScanNames.ToArray());
+			Assert.Equal(new[] { "scan1_notary" }, p.attScanSignNames.ToArray());
+			Assert.Equal(new[] { "act" }, p.attPDFNames.ToArray());
+		}
+	}
+}
