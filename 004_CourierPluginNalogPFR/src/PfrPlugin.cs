@@ -16,7 +16,6 @@ using Courier.NET.engine;
 using Courier.NET.GUI;
 using Courier.NET.DB;
 using Courier.NET.standard_plugins.pfr;
-using MelveLin.Reports;
 using Excel = TcKs.MSOffice.Excel;
 
 using MelveLin.util;

@@ -4,11 +4,8 @@ using MelveLin.engine;
 using Courier.NET.engine;
 using MelveLin.GUI;
 using MelveLin.util;
-using MelveLin.databinding;
 using Courier.NET.DB;
 using MelveLin.transport;
-using Courier.NET.standard_plugins.rosstat.GUI;
-using Courier.NET.standard_plugins.rosstat;
 using System.Windows.Forms;
 using Courier.NET.standard_plugins.pfr;
 

@@ -6,25 +6,18 @@ using Courier.NET.engine;
 using MelveLin.GUI;
 using MelveLin.util;
 
-using MelveLin.databinding;
 using Courier.NET.DB;
 using MelveLin.transport;
-using Courier.NET.standard_plugins.rosstat.GUI;
-using MelveLin.mime;
 using System.Net.Mail;
 using MelveLin.network;
 using Action = MelveLin.engine.Action;
-using MelveLin.transport.rs;
-using Courier.NET.standard_plugins.rosstat;
 
 using CourierNETLib;
-using MelveLin.credentials;
 using System.Xml;
 using CourierPluginNalogPFR.standard_plugins.rosstat;
 using Courier.NET;
 using Courier.NET.GUI;
 using Courier.NET.updates;
-using MelveLin.extdata;
 using Courier.NET.standard_plugins.fns;
 using CourierPluginNalogPFR.standard_plugins.nalog534;
 using Courier.NET.standard_actions;

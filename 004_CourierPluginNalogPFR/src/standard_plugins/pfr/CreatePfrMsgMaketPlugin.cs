@@ -4,7 +4,6 @@ using Courier.NET.DB;
 
 using MelveLin;
 using Courier.NET.engine;
-using MelveLin.GenericDataReader;
 using MelveLin.engine;
 using MelveLin.GUI;
 using MelveLin.util;

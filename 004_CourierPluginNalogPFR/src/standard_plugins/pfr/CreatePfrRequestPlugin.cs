@@ -6,7 +6,6 @@ using Courier.NET.engine;
 using System.Xml;
 using Courier.NET.DB;
 using MelveLin.util;
-using MelveLin.SchemaUtils;
 using Courier.NET.VisualComponents;
 using Courier.NET.standard_plugins;
 using System.Windows.Forms;

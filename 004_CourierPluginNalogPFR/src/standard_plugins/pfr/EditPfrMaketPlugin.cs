@@ -6,7 +6,6 @@ using Courier.NET.DB;
 
 using MelveLin;
 using Courier.NET.engine;
-using MelveLin.GenericDataReader;
 using MelveLin.engine;
 using System.Xml;
 using MelveLin.GUI;

@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Courier.NET.standard_plugins.pfr;
 using System.Windows.Forms;
-using MelveLin.GUI.CustomDialogBox;
 using MelveLin.GUI;
 using Courier.NET.GUI;
 using Courier.NET.engine;
 using Courier.NET.VisualComponents;
-using MelveLin.addons;
 
 namespace CourierPluginNalogPFR.standard_plugins.pfr
 {

@@ -1,4 +1,3 @@
-using MelveLin.GUI.CustomDialogBox;
 using MelveLin.util;
 using CourierPluginNalogPFR.standard_plugins.pfr.import;
 using Newtonsoft.Json;
@@ -8,7 +7,6 @@ using System.IO;
 using System.Windows.Forms;
 using MelveLin.GUI;
 using System.Xml;
-using MelveLin.GUI.CustomDialogBox.Buttons;
 
 namespace CourierPluginNalogPFR.standard_plugins.pfr
 {

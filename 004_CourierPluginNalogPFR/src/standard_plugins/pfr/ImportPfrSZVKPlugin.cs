@@ -1,4 +1,3 @@
-using MelveLin.GUI.CustomDialogBox;
 using MelveLin.util;
 using CourierPluginNalogPFR.standard_plugins.pfr.import;
 using Newtonsoft.Json;

@@ -1,10 +1,7 @@
 using System;
 
 using Courier.NET.engine;
-using Courier.NET.engine.document;
-using Courier.NET.standard_plugins.fnd;
 using Courier.NET.standard_plugins.pfr;
-using Courier.NET.bl.document.plugin;
 
 namespace CourierPluginNalogPFR.standard_plugins.pfr
 {

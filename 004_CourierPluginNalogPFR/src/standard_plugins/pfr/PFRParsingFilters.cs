@@ -1,7 +1,4 @@
-using MelveLin.GUI.CustomDialogBox;
 using MelveLin.util;
-using Courier.NET.plugins.checkups;
-using CourierPluginNalogPFR.standard_plugins.pfr.checks;
 using Newtonsoft.Json;
 using System;
 using System.Windows.Forms;

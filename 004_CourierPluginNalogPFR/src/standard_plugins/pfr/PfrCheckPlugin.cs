@@ -9,7 +9,6 @@ using System.Xml;
 using com.rennefen.mns.formatchecker.intf;
 using MelveLin.engine;
 using MelveLin.GUI;
-using MelveLin.GUI.CustomDialogBox;
 using MelveLin.util;
 using Courier.NET;
 using Courier.NET.DB;

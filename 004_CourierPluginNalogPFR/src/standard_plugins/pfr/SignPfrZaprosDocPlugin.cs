@@ -1,9 +1,7 @@
 using System.Net.Mail;
 using Courier.NET.engine;
 using MelveLin.util;
-using MelveLin.Skzi;
 using Courier.NET.DB;
-using Courier.NET.NSCrypt;
 using Courier.NET.standard_plugins.pfr;
 using Courier.NET.standard_plugins;
 

@@ -5,31 +5,11 @@ using System.Windows.Forms;
 using System.Net.Mail;
 using System.Net.Mime;
 
-using MNSXMLChecker;
 
 using Courier.NET.engine;
 using Courier.NET.standard_plugins.pfr;
 
-using MelveLin.crossThread;
-using MelveLin.fileSys;
-using MelveLin.dialogs;
-using MelveLin.errHandling;
-using MelveLin.xmlIO.xmlValidation;
-using MelveLin.security;
-using MelveLin.registry;
 using MelveLin.util;
-using MelveLin.dates;
-using MelveLin.translation;
-using MelveLin.stdFileDlgs;
-using MelveLin.dialogs.msgEditDlg;
-using MelveLin.signInfoContainer;
-using MelveLin.security.csp;
-using MelveLin.xmlIO.digSignature;
-using MelveLin.hexDump;
-using MelveLin.misc;
-using MelveLin.interop.excel2007;
-using MelveLin.excel;
-using MelveLin.mime;
 
 namespace CourierPluginNalogPFR.standard_plugins.rosstat
 {

@@ -8,13 +8,11 @@ using System.Security.Cryptography.X509Certificates;
 using MelveLin.transport;
 using MelveLin.util;
 using MelveLin.engine;
-using Courier.NET.gui;
 using Courier.NET.GUI;
 using Courier.NET.DB;
 using CourierPluginNalogPFR;
 using CourierPluginNalogPFR.standard_plugins.rosstat.Documents;
 using Courier.NET;
-using Courier.NET.config;
 using Courier.NET.engine;
 
 namespace CourierPluginNalogPFR.standard_plugins.rosstat {

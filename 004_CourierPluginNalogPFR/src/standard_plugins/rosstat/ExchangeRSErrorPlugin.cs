@@ -4,10 +4,8 @@ using System.IO;
 
 using Courier.NET.DB;
 using MelveLin.transport;
-using Courier.NET.gui;
 using MelveLin.util;
 using Courier.NET;
-using Courier.NET.config;
 using Courier.NET.engine;
 
 namespace CourierPluginNalogPFR.standard_plugins.rosstat {

@@ -4,11 +4,8 @@ using System.Windows.Forms;
 using System.IO;
 using System.Drawing;
 
-using MelveLin.mime;
-using Courier.NET.gui.controls;
 using MelveLin.util;
 using Courier.NET.DB;
-using Courier.NET.config;
 using CourierPluginNalogPFR.standard_plugins.nalog;
 using Courier.NET.engine;
 

@@ -3,7 +3,6 @@ using System.Security.Cryptography.X509Certificates;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using MelveLin.util;
-using MelveLin.xml;
 
 namespace CourierPluginNalogPFR.standard_plugins.rosstat {
 	[CourierDocPlugin]

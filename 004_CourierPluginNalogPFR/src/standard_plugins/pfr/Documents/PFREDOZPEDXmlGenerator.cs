@@ -1,16 +1,11 @@
 using Courier.NET.DB;
 using MelveLin.GUI;
 using MelveLin.util;
-using Courier.NET.DB.filters;
 using System;
 using System.Xml;
-using Courier.NET.langserver;
-using Courier.NET.standard_plugins.pfr.enums;
-using Courier.NET.standard_plugins.pfr.sved.create;
 using Courier.NET.Utils;
 using Courier.NET.standard_plugins.pfr.sved;
 using CourierPluginNalogPFR.standard_plugins.pfr.edo;
-using MelveLin.util.enums;
 using Courier.NET.VisualComponents;
 
 namespace CourierPluginNalogPFR.standard_plugins.pfr.Documents

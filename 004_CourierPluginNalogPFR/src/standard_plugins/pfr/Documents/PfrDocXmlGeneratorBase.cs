@@ -4,12 +4,7 @@ using Courier.NET.standard_plugins.pfr.edo;
 using Courier.NET.VisualComponents;
 using MelveLin.GUI;
 using MelveLin.util;
-using Courier.NET.DB.filters;
-using Courier.NET.standard_plugins.nalog.edo;
 using System.Xml;
-using Courier.NET.langserver;
-using Courier.NET.standard_plugins.pfr.enums;
-using Courier.NET.standard_plugins.pfr.sved.create;
 using Courier.NET.Utils;
 using Courier.NET.standard_plugins.pfr.sved;
 

@@ -5,9 +5,7 @@ using Courier.NET.engine;
 using Courier.NET.standard_plugins.pfr;
 using MelveLin.util;
 using Courier.NET.DB;
-using Courier.NET.standard_plugins.pfr.reports;
 using MelveLin.engine;
-using Courier.NET.DB.entity;
 
 namespace CourierPluginNalogPFR.standard_plugins.pfr.edo
 {

@@ -8,7 +8,6 @@ using System.IO;
 using System.Windows.Forms;
 using MelveLin.GUI;
 using System.Xml;
-using MelveLin.data;
 
 namespace CourierPluginNalogPFR.standard_plugins.pfr.msg
 {

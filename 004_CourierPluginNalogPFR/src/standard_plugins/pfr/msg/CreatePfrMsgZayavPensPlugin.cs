@@ -1,7 +1,5 @@
 using System.Windows.Forms;
 using Courier.NET.engine;
-using MelveLin.util.fileresolver;
-using MelveLin.data;
 using Courier.NET.standard_plugins.pfr;
 using MelveLin.GUI;
 using Courier.NET.DB;

@@ -1,8 +1,6 @@
 using System.Windows.Forms;
 using Courier.NET;
 using Courier.NET.engine;
-using MelveLin.util.fileresolver;
-using MelveLin.data;
 using Courier.NET.standard_plugins.pfr;
 using System.Xml;
 using MelveLin.GUI;

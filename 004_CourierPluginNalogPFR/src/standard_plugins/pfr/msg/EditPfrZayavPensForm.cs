@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using Courier.NET.standard_plugins.pfr;
 using Courier.NET.engine;
-using MelveLin.data;
 using MelveLin.GUI;
 using MelveLin.util;
 using MelveLin.engine;

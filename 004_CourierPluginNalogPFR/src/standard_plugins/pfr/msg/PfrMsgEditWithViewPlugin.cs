@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using System.Xml;
 
-using MelveLin.data;
 using MelveLin.engine;
 using MelveLin.GUI;
 using MelveLin.util;

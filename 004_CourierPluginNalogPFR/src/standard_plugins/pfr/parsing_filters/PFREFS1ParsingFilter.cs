@@ -1,6 +1,5 @@
 using System;
 using MelveLin.GUI;
-using Courier.NET.standard_plugins.pfr.parseFilters;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;

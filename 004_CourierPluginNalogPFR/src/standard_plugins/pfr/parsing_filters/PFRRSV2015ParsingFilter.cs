@@ -2,14 +2,11 @@ using MelveLin.GUI;
 using MelveLin.pfr;
 using MelveLin.util;
 using MelveLin.engine;
-using MelveLin.engine.DAO;
 
 using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;
 
-using Courier.NET.standard_plugins.pfr.parseFilters;
-using Courier.NET.engine.DAO;
 using System.Windows.Forms;
 
 namespace CourierPluginNalogPFR.standard_plugins.pfr.parsing_filters

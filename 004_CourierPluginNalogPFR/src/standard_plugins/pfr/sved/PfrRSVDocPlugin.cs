@@ -7,7 +7,6 @@ using Courier.NET.engine;
 using MelveLin.transport;
 using MelveLin.util;
 using MelveLin.engine;
-using Courier.NET.engine.DAO;
 using Courier.NET.standard_plugins.pfr.sved;
 
 namespace CourierPluginNalogPFR.standard_plugins.pfr.sved

@@ -7,7 +7,6 @@ namespace CourierPluginNalogPFR.standard_plugins.pfr.utochplat
 	using Courier.NET.GUI;
 	using Courier.NET.VisualComponents;
 	using Courier.NET.engine;
-	using Courier.NET.exchange;
 	using Courier.NET.standard_plugins;
 	using Courier.NET.DB;
 	using System.Text;
@@ -15,10 +14,7 @@ namespace CourierPluginNalogPFR.standard_plugins.pfr.utochplat
 	using MelveLin;
 	using MelveLin.util;
 	using MelveLin.GUI;
-	using MelveLin.GUI.CustomDialogBox;
 	using MelveLin.engine;
-	using MelveLin.db;
-	using Courier.dbReferences;
 	using System.Drawing;
 	using System.Collections.Generic;
 	using System.Linq;
@@ -26,7 +22,6 @@ namespace CourierPluginNalogPFR.standard_plugins.pfr.utochplat
 	using System.ComponentModel;
 	using CourierPluginNalogPFR.standard_plugins.pfr;
 	using Courier.NET.standard_plugins.pfr.sed;
-	using MelveLin.GUI.VisualComponents;
 	using Courier.NET.standard_plugins.pfr.sved;
 
 public class EditPfrZaprosFioSnilsForm : EditPfrZaprosRaschetForm {

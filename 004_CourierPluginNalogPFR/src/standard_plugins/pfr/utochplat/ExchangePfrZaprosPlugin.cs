@@ -14,7 +14,6 @@ using MelveLin.engine;
 using MelveLin.GUI;
 
 using Courier.NET.standard_plugins.pfr;
-using Courier.NET.standard_plugins.pfr.parseFilters;
 
 namespace CourierPluginNalogPFR.standard_plugins.pfr.utochplat
 {

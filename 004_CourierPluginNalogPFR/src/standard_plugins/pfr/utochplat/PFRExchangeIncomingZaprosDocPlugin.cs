@@ -5,7 +5,6 @@ using System.Xml;
 using MelveLin.engine;
 using MelveLin.GUI;
 using MelveLin.transport;
-using MelveLin.secure;
 
 namespace CourierPluginNalogPFR.standard_plugins.pfr.utochplat
 {

@@ -3,15 +3,12 @@ using System.Windows.Forms;
 using System.Net.Mail;
 using System.Net.Mime;
 
-using MimeTools;
 
 using MelveLin.util;
-using MelveLin.config;
 using MelveLin.transport;
 using MelveLin.GUI;
 
 using Courier.NET.DB;
-using Courier.NET.transport;
 using Courier.NET.GUI;
 using Courier.NET.engine;
 

@@ -1,12 +1,10 @@
 using Courier.NET.DB;
 using Courier.NET.engine;
-using Courier.NET.transport;
 using MelveLin.util;
 using System.Windows.Forms;
 using MelveLin.GUI;
 using MelveLin.transport;
 using com.rennefen.mns;
-using MelveLin.gost;
 using MelveLin.mns;
 
 namespace CourierPluginNalogPFR.standard_plugins.rosstat.letter

@@ -1,14 +1,11 @@
 using System.Windows.Forms;
 using Courier.NET.GUI;
-using MelveLin.gost;
 using System.Security.Cryptography.X509Certificates;
 using MelveLin.GUI;
-using MelveLin.GUI.CustomDialogBox;
 
 using Courier.NET.DB;
 using MelveLin.util;
 using Courier.NET.engine;
-using Courier.NET.transport;
 
 namespace CourierPluginNalogPFR.standard_plugins.rosstat.letter
 {

@@ -1,6 +1,4 @@
 using Courier.NET.engine;
-using Courier.NET.transport;
-using Courier.NET.xml;
 using MelveLin.util;
 using Courier.NET.DB;
 using System.Windows.Forms;

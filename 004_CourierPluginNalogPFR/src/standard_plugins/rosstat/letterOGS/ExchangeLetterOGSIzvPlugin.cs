@@ -1,6 +1,5 @@
 using Courier.NET.DB;
 using Courier.NET.engine;
-using Courier.NET.transport;
 using MelveLin.util;
 using System.Windows.Forms;
 using MelveLin.GUI;

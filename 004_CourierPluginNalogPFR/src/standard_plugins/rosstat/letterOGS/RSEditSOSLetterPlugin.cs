@@ -1,7 +1,6 @@
 using MelveLin.util;
 
 using Courier.NET.DB;
-using Courier.NET.transport;
 using Courier.NET.engine;
 
 namespace CourierPluginNalogPFR.standard_plugins.rosstat.letterOGS

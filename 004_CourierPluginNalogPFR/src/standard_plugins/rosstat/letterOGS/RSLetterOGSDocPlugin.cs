@@ -3,8 +3,6 @@ using MelveLin.util;
 using Courier.NET.DB;
 using Courier.NET.GUI;
 using Courier.NET.engine;
-using Courier.NET.transport;
-using com.rennefen.mns.fc;
 
 namespace CourierPluginNalogPFR.standard_plugins.rosstat.letterOGS
 {

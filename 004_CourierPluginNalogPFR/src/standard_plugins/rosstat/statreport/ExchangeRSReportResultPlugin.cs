@@ -6,20 +6,15 @@ using System.Security.Cryptography;
 
 using com.rennefen.mns.formatchecker.intf;
 
-using CourierPluginStandard.Utils;
 
 using Courier.NET.engine;
 using Courier.NET.DB;
 using Courier.NET.GUI;
-using Courier.NET.transport;
 using MelveLin.util;
-using MelveLin.gost;
 using MelveLin.engine;
 using MelveLin.transport;
 using MelveLin.GUI;
 using MelveLin.mns;
-using MelveLin.GUI.StandardWizard;
-using MelveLin.GUI.StandardWizard.Pages;
 
 namespace CourierPluginNalogPFR.standard_plugins.rosstat.statreport
 {

@@ -5,21 +5,14 @@ using System.Xml;
 using System.Threading;
 using System.Windows.Forms;
 using System.Collections.Generic;
-using CourierPluginStandard.Utils;
 using Courier.NET.GUI;
-using Courier.NET.model;
 using MelveLin.util;
-using MelveLin.gost;
 using com.rennefen.mns.formatchecker.intf;
 using Courier.NET.engine;
 using Courier.NET.DB;
 using MelveLin.engine;
 using MelveLin.mns;
-using MelveLin.gui;
 using MelveLin.GUI;
-using MelveLin.GUI.StandardWizard;
-using Courier.NET.transport;
-using MelveLin.GUI.StandardWizard.Pages;
 
 namespace CourierPluginNalogPFR.standard_plugins.rosstat.statreport
 {

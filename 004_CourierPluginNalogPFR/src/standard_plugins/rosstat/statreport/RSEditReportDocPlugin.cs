@@ -4,16 +4,13 @@ using System.Windows.Forms;
 using System.Text;
 using System.Security.Cryptography.X509Certificates;
 
-using MelveLin.gost;
 using MelveLin.transport;
 using MelveLin.mns;
 using MelveLin.GUI;
 using MelveLin.util;
-using MelveLin.GUI.CustomDialogBox;
 
 using Courier.NET.DB;
 using Courier.NET.engine;
-using Courier.NET.transport;
 using Courier.NET.GUI;
 using Courier.NET.standard_plugins.nalog;
 using System.IO.Compression;

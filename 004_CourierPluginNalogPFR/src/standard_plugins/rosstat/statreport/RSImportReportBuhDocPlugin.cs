@@ -4,10 +4,8 @@ using System.IO;
 using System.Xml;
 using System.Windows.Forms;
 using Courier.NET.DB;
-using Courier.NET.transport;
 using MelveLin.util;
 using Courier.NET.engine;
-using MelveLin.gost;
 using Courier.NET;
 using CourierPluginNalogPFR.standard_plugins.nalog534;
 using MelveLin.transport;
@@ -17,8 +15,6 @@ using System.Security.Cryptography.X509Certificates;
 using MelveLin.engine;
 using MelveLin.GUI;
 using Courier.NET.GUI;
-using MelveLin.GUI.StandardWizard;
-using MelveLin.GUI.StandardWizard.Pages;
 namespace CourierPluginNalogPFR.standard_plugins.rosstat.statreport
 {
     /// <summary>

@@ -5,16 +5,12 @@ using System.Security.Cryptography;
 using System.Windows.Forms;
 using System.Xml;
 using MelveLin.GUI;
-using MelveLin.hash;
 using MelveLin.pfr;
 using MelveLin.transport;
 using MelveLin.util;
-using MelveLin.validation;
-using MelveLin.xml.schema;
 using Courier.NET;
 using Courier.NET.DB;
 using Courier.NET.engine;
-using Courier.NET.standard_plugins.ccTable;
 using Courier.NET.Utils;
 using CourierPluginNalogPFR.standard_plugins.pfr;
 

@@ -11,7 +11,6 @@ using System.Xml;
 using Courier.NET.GUI;
 using MelveLin.GUI;
 using System.Security.Cryptography.Pkcs;
-using Courier.NET.utils.xml;
 using Courier.NET.engine;
 using CourierPluginNalogPFR.standard_plugins.pfr;
 

@@ -14,8 +14,6 @@ using System;
 using System.Text;
 using System.Windows;
 using System.Xml;
-using Courier.NET.standard_plugins.pfr.sved.create;
-using Courier.NET.VisualComponents.edit;
 
 namespace CourierPluginNalogPFR.standard_plugins.pfr.edo.create
 {

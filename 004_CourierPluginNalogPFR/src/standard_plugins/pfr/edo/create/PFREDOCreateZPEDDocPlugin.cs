@@ -1,4 +1,3 @@
-using MelveLin.GUI.CustomDialogBox;
 using Courier.NET.engine;
 using Courier.NET.Utils;
 using Courier.NET.VisualComponents;

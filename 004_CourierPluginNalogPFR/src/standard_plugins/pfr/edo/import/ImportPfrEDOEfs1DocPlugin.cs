@@ -1,10 +1,8 @@
 using System;
 
-using Courier.NET.standard_plugins.pfr.reports;
 using Courier.NET.engine;
 using CourierPluginNalogPFR.standard_plugins.pfr;
 using CourierPluginNalogPFR.standard_plugins.pfr.import;
-using Courier.NET.DB.entity;
 using CourierPluginNalogPFR.standard_plugins.pfr.parsing_filters;
 using CourierPluginNalogPFR.standard_plugins.pfr.edo.filters;
 

@@ -1,4 +1,3 @@
-using Courier.NET.standard_plugins.pfr.reports;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using MelveLin.util;

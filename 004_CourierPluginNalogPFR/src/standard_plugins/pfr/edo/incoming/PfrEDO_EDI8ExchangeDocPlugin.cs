@@ -1,8 +1,6 @@
 using CourierPluginNalogPFR.standard_plugins.pfr.edo;
 using Courier.NET.DB;
-using Courier.NET.DB.entity;
 using Courier.NET.engine;
-using MelveLin.security.pkcs10;
 using MelveLin.transport.pfredo;
 using MelveLin.util;
 

@@ -5,7 +5,6 @@ using System.Globalization;
 
 using CourierPluginNalogPFR.standard_plugins.pfr.edo;
 using Courier.NET.DB;
-using Courier.NET.DB.entity;
 using Courier.NET.engine;
 using MelveLin.transport.pfredo;
 
