@@ -10,6 +10,7 @@ using Courier.NET.engine;
 using Courier.NET.VisualComponents;
 using Courier.NET.standard_plugins;
 using Courier.NET.GUI;
+using Courier.NET.Interface;
 
 using MelveLin.util;
 using MelveLin.GUI;

@@ -9,6 +9,7 @@ using Courier.NET.VisualComponents;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;
+using Courier.NET.Interface;
 using System.IO;
 using System.IO.Compression;
 using CourierPluginNalogPFR.standard_plugins.nalog534.ION;
