@@ -10,10 +10,7 @@ using MelveLin.GUI;
 using MelveLin.engine;
 using System.Drawing;
 using Courier.NET.GUI;
-using MelveLin.tasks;
 using MelveLin;
-using MelveLin.GenericConfParser;
-using MelveLin.exchange;
 
 namespace CourierPluginSverka
 {

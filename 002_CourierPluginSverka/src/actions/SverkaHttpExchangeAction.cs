@@ -1,9 +1,9 @@
 using MelveLin.transport;
+using CourierPluginNalogPFR.standard_plugins.nalog534;
 using MelveLin.util;
 using CourierPluginNalogPFR.standard_actions;
 using Courier.NET;
 using Courier.NET.DB;
-using Courier.NET.IO;
 using Courier.NET.standard_actions;
 using CourierPluginSverka.util;
 using System;

@@ -5,7 +5,6 @@ using MelveLin.util;
 using CourierPluginSverka.util;
 using System.Xml;
 using Courier.NET.DB;
-using Courier.NET.utils;
 
 namespace CourierPluginSverka.documents {
     /// <summary>

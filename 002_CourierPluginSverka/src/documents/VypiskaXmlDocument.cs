@@ -5,7 +5,6 @@ using System.Xml;
 using CourierPluginNalogPFR.standard_plugins.nalog534.Documents;
 using Courier.NET.DB;
 using CourierPluginSverka.util;
-using Courier.NET.utils;
 
 namespace CourierPluginSverka.documents {
     /// <summary>

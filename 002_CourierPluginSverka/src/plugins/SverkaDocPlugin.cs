@@ -6,7 +6,6 @@ using MelveLin.util;
 using MelveLin.mns;
 using Courier.NET.DB;
 using Courier.NET.engine;
-using Courier.NET.util;
 using Courier.NET.GUI;
 using CourierPluginNalogPFR.standard_plugins.nalog534.Documents;
 using CourierPluginSverka.documents;

@@ -12,6 +12,7 @@ using MelveLin.util;
 using System.Xml;
 using CourierPluginSverka.documents;
 using CourierPluginSverka.util;
+using MelveLin.transport;
 using CourierPluginNalogPFR.standard_plugins.nalog534.Documents;
 
 namespace CourierPluginSverka.plugins

@@ -18,7 +18,6 @@ using MelveLin.util;
 using CourierPluginSverka.documents;
 using MelveLin.network;
 using MelveLin.engine;
-using MelveLin.GUI.CustomDialogBox;
 using MelveLin.mns;
 using CourierPluginNalogPFR.Utils;
 using Nalog534 = CourierPluginNalogPFR.standard_plugins.nalog534;

@@ -1,15 +1,12 @@
 using CourierPluginSverka.util;
 using Courier.NET.engine;
-using MelveLin.plugins;
 using Courier.NET.GUI;
 using MelveLin.GUI;
 using MelveLin.util;
-using MelveLin.appUtil;
 using Courier.NET.DB;
 using CourierPluginSverka.documents;
 using CourierPluginNalogPFR.standard_plugins.nalog534;
 using CourierPluginNalogPFR.standard_plugins.nalog534.Declaration;
-using CourierPluginSverka.wizard;
 
 namespace CourierPluginSverka.plugins
 {

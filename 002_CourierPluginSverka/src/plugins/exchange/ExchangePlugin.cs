@@ -1,6 +1,5 @@
 using CourierPluginNalogPFR.standard_plugins.nalog534.Documents;
 using CourierPluginSverka.documents;
-using CourierPluginSverka.receipts;
 using CourierPluginSverka.util;
 using System;
 using System.Xml;
@@ -8,7 +7,6 @@ using MelveLin.util;
 using System.IO;
 using MelveLin.transport;
 using Courier.NET.engine;
-using Courier.NET.transport;
 using Courier.NET.DB;
 
 namespace CourierPluginSverka.plugins.exchange

@@ -7,20 +7,13 @@ using System.Xml.Serialization;
 using System.IO;
 using System.Xml.Schema;
 using MelveLin.util;
-using AbonentConfig = com.rennefen.courier.generated.json.Data;
-using NetDocsIncomingJSON = com.rennefen.courier.generated.json.data;
 using MelveLin.engine;
 using System.Security.Cryptography.X509Certificates;
 using Courier.NET;
 using System.Windows.Forms;
 using System.Threading;
-using Courier.NET.DB.models;
 using MelveLin.GUI;
-using Courier.NET.DB.models.vds;
-using Courier.NET.plugins.naming;
 using System.Diagnostics;
-using Courier.NET.DB.template;
-using CourierPluginStandard.util;
 using CourierPluginSverka.util;
 
 namespace CourierPluginSverka.plugins.exchange {

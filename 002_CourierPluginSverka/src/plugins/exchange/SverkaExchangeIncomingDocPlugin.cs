@@ -4,21 +4,15 @@ using System.Text;
 using System.IO;
 using System.Xml;
 using MelveLin.util;
-using Courier.NET.util;
-using Courier.NET.DBUtil;
 using Courier.NET.DB;
 using MelveLin.engine;
 using Courier.NET.GUI;
-using MelveLin.DBUtil;
 using Courier.NET.engine;
-using Courier.NET.plugin;
 using MelveLin.transport;
 using MelveLin.GUI;
-using Courier.NET.transport;
 using MelveLin.mns.Format534;
 using CourierPluginSverka.util;
 using CourierPluginSverka.documents;
-using Courier.NET.service.mns;
 
 namespace CourierPluginSverka.plugins.exchange
 {

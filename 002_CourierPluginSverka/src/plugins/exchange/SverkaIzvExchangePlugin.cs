@@ -1,6 +1,5 @@
 using Courier.NET.engine;
 using MelveLin.transport;
-using MelveLin.DBUtil;
 using Courier.NET.DB;
 using MelveLin.util;
 using System.Xml;

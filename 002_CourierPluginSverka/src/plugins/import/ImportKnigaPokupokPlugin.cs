@@ -6,7 +6,6 @@ using MelveLin.GUI;
 using Courier.NET.engine;
 using Courier.NET.DB;
 using System.Xml;
-using MelveLin.GUI.CustomDialogBox;
 using CourierPluginSverka.util;
 
 namespace CourierPluginSverka.plugins.import

@@ -15,9 +15,7 @@ using Courier.NET.DB;
 using MelveLin.GUI;
 using CourierPluginNalogPFR.standard_plugins.nalog534.Documents;
 using CourierPluginSverka.util;
-using static MelveLin.util.SaxParser;
 using System.IO;
-using CourierPluginSverka.plugins.report;
 using CourierPluginSverka.documents;
 
 namespace CourierPluginSverka.plugins.import

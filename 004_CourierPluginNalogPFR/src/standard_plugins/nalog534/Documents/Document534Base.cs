@@ -1,3 +1,6 @@
+using System;
+using System.Globalization;
+using System.Text;
 using System.Xml;
 using MelveLin.util;
 using MelveLin.engine;
@@ -41,6 +44,11 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.Documents {
 		/// семейства документов 5.34.
 		/// </summary>
 		protected XmlDocument xml;
+
+		/// <summary>
+		/// Дата документа (атрибут ДатаДок узла Документ), по умолчанию - дата создания объекта.
+		/// </summary>
+		public DateTime DocDate = DateTime.Now;
 		
 		//---------------------------------------------------------------
 		// block: XmlDocument
@@ -56,6 +64,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.Documents {
 			// Each call builds a new document and replaces the stored one, so an earlier returned
 			// XmlDocument is no longer the one this object holds.
 			xml = new XmlDocument();
+			fillRootNode();
 
 			XmlElement rootFileNode = xml.CreateElement("Файл");
 			XmlUtil.setAttrValue(rootFileNode, "ИдФайл", idFile);
@@ -84,6 +93,40 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.Documents {
 		{}
 
 		/// <summary>
+		/// Подготовка атрибутов корневого узла (например, ИдФайл) перед генерацией.
+		/// </summary>
+		protected virtual void fillRootNode()
+		{}
+
+		/// <summary>
+		/// Последний сгенерированный или разобранный xml-документ.
+		/// </summary>
+		public XmlDocument getXmlDocument()
+		{
+			return xml;
+		}
+
+		/// <summary>
+		/// Содержимое xml-документа в кодировке формата.
+		/// </summary>
+		public byte[] getXmlContent()
+		{
+			return XmlUtil.getXmlByteArray(xml, Encoding.GetEncoding(encoding), false, " ");
+		}
+
+		public void parse(byte[] content)
+		{
+			parse(XmlUtil.loadFromBytes(content));
+		}
+
+		public void parse(string fileName)
+		{
+			XmlDocument doc = new XmlDocument();
+			doc.Load(fileName);
+			parse(doc);
+		}
+
+		/// <summary>
 		/// Парсинг xml-документа.
 		/// </summary>
 		/// <param name="xmlDoc"></param>
@@ -94,6 +137,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.Documents {
 			// a direct Документ child.
 			XmlNode rootFileNode = xmlDoc.SelectSingleNode( "/Файл" );
 			XmlNode docNode = xmlDoc.SelectSingleNode( "/Файл/Документ" );
+			xml = xmlDoc;
 
 			idFile = XmlUtil.getAttrValue(rootFileNode, "ИдФайл");
 			// Parsing overwrites formatVersion, so a later generateXml on the same object writes
@@ -101,6 +145,9 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.Documents {
 			formatVersion = XmlUtil.getAttrValue(rootFileNode, "ВерсФорм");
 			softwareVersion = XmlUtil.getAttrValue(rootFileNode, "ВерсПрог");
 			knd = XmlUtil.getAttrValue(docNode, "КНД");
+			DateTime docDate;
+			if (DateTime.TryParseExact(XmlUtil.getAttrValue(docNode, "ДатаДок"), "dd.MM.yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out docDate))
+				DocDate = docDate;
 
 			// Subclasses read their own fields only after the common attributes are set.
 			parseDocNode(docNode);
