@@ -21,6 +21,7 @@ using MelveLin.engine;
 using MelveLin.mns;
 using CourierPluginNalogPFR.Utils;
 using Nalog534 = CourierPluginNalogPFR.standard_plugins.nalog534;
+using CourierPluginNalogPFR.standard_plugins.nalog534.Documents;
 
 namespace CourierPluginSverka.plugins
 {

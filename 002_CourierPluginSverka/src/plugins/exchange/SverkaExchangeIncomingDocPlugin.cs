@@ -13,6 +13,7 @@ using MelveLin.GUI;
 using MelveLin.mns.Format534;
 using CourierPluginSverka.util;
 using CourierPluginSverka.documents;
+using CourierPluginNalogPFR.standard_plugins.nalog534.Documents;
 
 namespace CourierPluginSverka.plugins.exchange
 {

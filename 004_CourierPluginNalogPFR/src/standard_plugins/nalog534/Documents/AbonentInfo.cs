@@ -47,6 +47,37 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.Documents{
 		/// Информация о владельце счета, если он - физическое лицо
 		/// </summary>
 		public FIO fio;
+
+		public AbonentInfo(){
+		}
+
+		public AbonentInfo(string name, string inn, string kpp){
+			this.name = name;
+			this.inn = inn;
+			this.kpp = kpp;
+		}
+
+		/// <summary>
+		/// Добавляет ноду абонента (generateXml) в parent. allowCodes - 4-значный код налогового
+		/// органа и 3-значный код спецоператора пишутся как КодНО/СпецОперат, иначе как организация;
+		/// withEmail - добавляется атрибут АдрЭлПочт, если адрес известен.
+		/// </summary>
+		public XmlElement appendAbonentInfoXML(XmlNode parent, string ulTagName, string flTagName, bool allowCodes, bool withEmail){
+			XmlDocument xml = parent as XmlDocument ?? parent.OwnerDocument;
+			XmlElement itemNode;
+			if (allowCodes || inn == null || (inn.Length != 3 && inn.Length != 4))
+				itemNode = generateXml(xml, ulTagName, flTagName);
+			else {
+				itemNode = xml.CreateElement(ulTagName);
+				XmlUtil.setAttrValue(itemNode, "НаимОрг", name);
+				XmlUtil.setAttrValue(itemNode, "ИННЮЛ", inn);
+				XmlUtil.setAttrValue(itemNode, "КПП", kpp);
+			}
+			if (withEmail && !string.IsNullOrEmpty(email))
+				XmlUtil.setAttrValue(itemNode, "АдрЭлПочт", email);
+			parent.AppendChild(itemNode);
+			return itemNode;
+		}
 		////////////////////////////////////////////////////////////////////////
 		/// <summary>
 		/// Генерация отдельной ноды, которая описывает абонента
