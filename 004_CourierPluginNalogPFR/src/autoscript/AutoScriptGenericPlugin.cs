@@ -5,7 +5,6 @@ using System.Xml;
 using System.Collections.Generic;
 using System;
 using MelveLin.engine;
-using CourierNETLib.engine;
 using System.Windows.Forms;
 using MelveLin.util;
 using Courier.NET.GUI;

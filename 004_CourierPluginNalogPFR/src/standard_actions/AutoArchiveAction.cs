@@ -3,13 +3,10 @@ using System.Windows.Forms;
 
 using MelveLin.GUI;
 using MelveLin.util;
-using MelveLin.dbms;
 using Courier.NET.engine;
 
 using CourierPluginNalogPFR;
 using MelveLin.engine;
-using MelveLin.util.mail;
-using MelveLin.logging;
 using Courier.NET.standard_actions;
 
 namespace CourierPluginNalogPFR.standard_actions

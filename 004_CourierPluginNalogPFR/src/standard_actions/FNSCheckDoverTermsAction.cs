@@ -6,7 +6,6 @@ using System.Text;
 using System.Xml;
 using MelveLin.engine;
 using MelveLin.GUI;
-using MelveLin.GUI.CustomDialogBox;
 using MelveLin.util;
 using Courier.NET.DB;
 using Courier.NET.engine;

@@ -6,8 +6,6 @@ using Courier.NET.engine;
 
 using CourierPluginNalogPFR;
 using MelveLin.engine;
-using MelveLin.util.mail;
-using MelveLin.logging;
 using Courier.NET.GUI;
 
 namespace CourierPluginNalogPFR.standard_actions

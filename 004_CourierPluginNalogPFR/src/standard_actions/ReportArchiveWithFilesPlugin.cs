@@ -3,14 +3,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
-using CourierPluginNalogPFR.GUI;
 using Courier.NET;
 using Courier.NET.engine;
 using Courier.NET.GUI;
 using Courier.NET.DB;
 using MelveLin.engine;
 using MelveLin.GUI;
-using MelveLin.GUI.CustomDialogBox;
 using MelveLin.util;
 using Courier.NET.GUI.FormDocument;
 

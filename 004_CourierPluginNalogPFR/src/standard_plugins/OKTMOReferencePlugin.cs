@@ -5,7 +5,6 @@ using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;
 using CourierNETLib;
-using CourierNETLib.engine;
 using CourierPluginNalogPFR.FSSELN;
 using System;
 using System.Windows.Forms;

@@ -4,20 +4,7 @@ using System.Drawing;
 using Courier.NET;
 using Courier.NET.DB;
 
-using MelveLin.stdFileDlgs;
-using MelveLin.fileSys;
-using MelveLin.errHandling;
-using MelveLin.xmlIO.xmlValidation;
-using MelveLin.dialogs;
-using MelveLin.registry;
-using MelveLin.crossThread;
 using MelveLin.util;
-using MelveLin.translation;
-using MelveLin.mime;
-using MelveLin.dates;
-using MelveLin.excel;
-using MelveLin.interop.excel2007;
-using MelveLin.misc;
 
 using Courier.NET.standard_plugins.pfr;
 using MelveLin;

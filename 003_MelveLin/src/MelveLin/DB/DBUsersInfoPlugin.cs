@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 
 using MelveLin.util;
-using CourierAdminSoftware.amd.plugins;
 using MelveLin.engine;
 using System.Data.SqlClient;
 using MelveLin.GUI;

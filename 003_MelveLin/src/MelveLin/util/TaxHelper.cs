@@ -1,7 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
-using MelveLin.Properties;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography.Pkcs;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Text;
 using System.Xml;
-using MelveLin.Exceptions;
 using MelveLin.engine;
 using MelveLin.util;
 using Courier.NET.DB;
@@ -13,7 +12,6 @@ using System.IO;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography.Pkcs;
 using Courier.NET.GUI;
-using MelveLin.util.format;
 
 namespace CourierPluginNalogPFR.standard_plugins.egrul
 {

@@ -1,8 +1,4 @@
 using Courier.NET.engine;
-using Courier.NET.GUI.TableForm;
-using Courier.NET.objects;
-using Courier.NET.GUI.HistoryForms;
-using Courier.NET.history;
 using MelveLin.engine;
 
 namespace Courier.NET.standard_actions

@@ -4,7 +4,6 @@ using Courier.NET.engine;
 
 using CourierPluginNalogPFR;
 using MelveLin.engine;
-using MelveLin.ais.entities;
 
 namespace Courier.NET.standard_actions
 {
