@@ -23,13 +23,5 @@ namespace MelveLin.util
         /// </summary>
         private const int CR_OUT_BASE64HEADER = 0;
         #endregion
-
-        private void CreateAndIssueCertificate(string strRequestString)
-        {
-            // 証明書要求クラスの作成
-            CERTCLIENTLib.CCertGetConfig A=new CERTCLIENTLib.CCertGetConfig();
-            CERTCLIENTLib.CCertRequest req=new CERTCLIENTLib.CCertRequest();
-
-        }
 	}
 }
