@@ -39,6 +39,7 @@ namespace MelveLin.GUI
         public FoldersTreeView MainFoldersTree;
         public GenericGUIControls GUIControls;
         public GenericArmFolder currentFolder;
+        public GenericArmFolder currentListView { get { return currentFolder != null && !String.IsNullOrEmpty(currentFolder.sqlQuery) ? currentFolder : null; } }
         public int? lastSelectedDocId;
         public bool abortCurrentListFilling;
 
