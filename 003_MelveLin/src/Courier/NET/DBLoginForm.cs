@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
 using Courier.NET.DB;
+using MelveLin.DB;
 using MelveLin.engine;
 using MelveLin.GUI;
 using MelveLin.util;

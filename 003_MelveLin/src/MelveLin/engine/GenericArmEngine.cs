@@ -354,6 +354,16 @@ namespace MelveLin.engine
         }
 
         /// <summary>
+        /// Идентификатор пользователя для писем в службу поддержки: код текущей организации
+        /// </summary>
+        public virtual string getUserSupportIdentifier() { return localOrganization != null ? localOrganization.code : ""; }
+
+        /// <summary>
+        /// Отправка диагностики в службу поддержки плагином; false - плагина нет, письмо готовит пользователь
+        /// </summary>
+        public virtual bool sendLetterToSupport(string diagFile, string picFile) { return false; }
+
+        /// <summary>
         /// Выполнить действие по строке "ТЕГ параметры" (как из меню, панели или ссылки #cc_action_)
         /// </summary>
         /// <returns>true, если действие найдено и выполнено</returns>

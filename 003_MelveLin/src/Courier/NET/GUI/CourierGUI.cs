@@ -206,7 +206,7 @@ namespace Courier.NET.GUI
             if (ce != null && ce.LocalOrganization != null)
                 caption += " - " + ce.LocalOrganization.Name;
             if (ce != null && ce.User != null)
-                caption += " [" + ce.User.Name + "]";
+                caption += " [" + ce.User.name + "]";
             mainForm.Text = caption;
         }
 
