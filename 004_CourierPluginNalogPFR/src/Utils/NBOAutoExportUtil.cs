@@ -3,6 +3,7 @@ using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;
 using MelveLin.transport;
+using CourierPluginNalogPFR.standard_plugins.nalog534;
 using MelveLin.GUI;
 using MelveLin.util;
 using System;

@@ -4,6 +4,7 @@ using Courier.NET;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;
+using Courier.NET.Interface;
 using CourierNETLib;
 using CourierPluginNalogPFR.FSSELN;
 using System;

@@ -25,11 +25,17 @@ namespace MelveLin.GUI
         private Action TimerTask;
 
         /// <summary>
+        /// Последнее открытое окно монитора лога (метка автоскрипта обновляется в нем)
+        /// </summary>
+        public static LogMonitorForm Instance { get; private set; }
+
+        /// <summary>
         /// Конструктор окна монитора лога.
         /// </summary>
         public LogMonitorForm()
             : base()
         {
+            Instance = this;
             // Designer controls must exist before the icons below are assigned to them.
             InitializeComponent();
             // The Forms designer also runs this constructor, and the application's icon cache is
@@ -197,7 +203,7 @@ namespace MelveLin.GUI
         }
 
         private bool isTimerScriptIsActiveNow = false;
-        private void refreshAutoScriptLabel()
+        public void refreshAutoScriptLabel()
         {
             AutoScriptLabel.Visible = AutoScripterSettings.IsAutoScriptRunning;
             // The same button closes the window or, while the automation script should break,

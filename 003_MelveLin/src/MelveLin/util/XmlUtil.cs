@@ -20,7 +20,7 @@ namespace MelveLin.util
         /// <summary>
         /// Returns the attribute value, or null when the node or the attribute is missing.
         /// </summary>
-        public static string getAttrValue(XmlNode node, string attrName)
+        public static string getAttrValue(this XmlNode node, string attrName)
         {
             return getAttrValue(node, attrName, null);
         }
@@ -28,7 +28,7 @@ namespace MelveLin.util
         /// <summary>
         /// Returns the attribute value, or defValue when the node or the attribute is missing.
         /// </summary>
-        public static string getAttrValue(XmlNode node, string attrName, string defValue)
+        public static string getAttrValue(this XmlNode node, string attrName, string defValue)
         {
             if (node == null || node.Attributes == null) return defValue;
             XmlAttribute attr = node.Attributes[attrName];
@@ -45,7 +45,7 @@ namespace MelveLin.util
         /// <summary>
         /// Sets the attribute, creating it when needed; a null value is written as an empty one.
         /// </summary>
-        public static void setAttrValue(XmlNode node, string attrName, string value)
+        public static void setAttrValue(this XmlNode node, string attrName, string value)
         {
             XmlElement el = node as XmlElement;
             if (el == null && node is XmlDocument) el = ((XmlDocument)node).DocumentElement;
@@ -74,12 +74,12 @@ namespace MelveLin.util
         /// Appends a child element. An unprefixed name takes the parent's default namespace, a
         /// prefixed one (p:name) the namespace declared for the prefix above the parent.
         /// </summary>
-        public static XmlElement AppendNode(XmlNode parent, string name)
+        public static XmlElement AppendNode(this XmlNode parent, string name)
         {
             return AppendNode(parent, name, null);
         }
 
-        public static XmlElement AppendNode(XmlNode parent, string name, string text)
+        public static XmlElement AppendNode(this XmlNode parent, string name, string text)
         {
             string prefix = "";
             int i = name.IndexOf(':');
@@ -166,7 +166,7 @@ namespace MelveLin.util
         /// <summary>
         /// First child element whose (qualified) name is tagName, or null.
         /// </summary>
-        public static XmlNode getFirstSubnodeByTag(XmlNode node, string tagName)
+        public static XmlNode getFirstSubnodeByTag(this XmlNode node, string tagName)
         {
             if (node == null) return null;
             foreach (XmlNode n in node.ChildNodes)
@@ -185,7 +185,7 @@ namespace MelveLin.util
             return null;
         }
 
-        public static List<XmlNode> getSubnodesByTag(XmlNode node, string tagName)
+        public static List<XmlNode> getSubnodesByTag(this XmlNode node, string tagName)
         {
             List<XmlNode> res = new List<XmlNode>();
             if (node == null) return res;
@@ -306,17 +306,17 @@ namespace MelveLin.util
         /// Bytes of the document in the given encoding (null: the one the document declares, else
         /// UTF-8), with a declaration naming it and no byte order mark.
         /// </summary>
-        public static byte[] getXmlByteArray(XmlNode doc, Encoding enc)
+        public static byte[] getXmlByteArray(this XmlNode doc, Encoding enc)
         {
             return getXmlByteArray(doc, enc, false, "  ");
         }
 
-        public static byte[] getXmlByteArray(XmlNode doc, Encoding enc, bool indent)
+        public static byte[] getXmlByteArray(this XmlNode doc, Encoding enc, bool indent)
         {
             return getXmlByteArray(doc, enc, indent, "  ");
         }
 
-        public static byte[] getXmlByteArray(XmlNode doc, Encoding enc, bool indent, string indentChars)
+        public static byte[] getXmlByteArray(this XmlNode doc, Encoding enc, bool indent, string indentChars)
         {
             enc = noBom(enc ?? declaredEncoding(doc));
             MemoryStream ms = new MemoryStream();
@@ -366,7 +366,7 @@ namespace MelveLin.util
         /// <summary>
         /// Bytes of the document in windows-1251.
         /// </summary>
-        public static byte[] saveIn1251(XmlDocument doc)
+        public static byte[] saveIn1251(this XmlDocument doc)
         {
             return getXmlByteArray(doc, Encoding.GetEncoding(1251), false, "  ");
         }
@@ -381,12 +381,12 @@ namespace MelveLin.util
         /// <summary>
         /// Text of the document with a declaration naming the given encoding.
         /// </summary>
-        public static string getXmlString(XmlNode doc, Encoding enc)
+        public static string getXmlString(this XmlNode doc, Encoding enc)
         {
             return getXmlString(doc, enc, false);
         }
 
-        public static string getXmlString(XmlNode doc, Encoding enc, bool indent)
+        public static string getXmlString(this XmlNode doc, Encoding enc, bool indent)
         {
             EncodedStringWriter sw = new EncodedStringWriter(enc ?? declaredEncoding(doc));
             XmlWriterSettings ws = new XmlWriterSettings();

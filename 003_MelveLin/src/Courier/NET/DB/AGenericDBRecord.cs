@@ -242,6 +242,15 @@ namespace Courier.NET.DB
 		}
 
 		/// <summary>
+		/// Запись таблицы T по первичному ключу или null
+		/// </summary>
+		public static T getById<T>(int recordId) where T : AGenericDBRecord, new()
+		{
+			T r = new T();
+			return r.getById(recordId) ? r : null;
+		}
+
+		/// <summary>
 		/// Перечитать запись по первичному ключу
 		/// </summary>
 		public virtual bool getById(int recordId)

@@ -19,11 +19,11 @@ namespace Courier.NET.DB
 		}
 
 		#region плагин
-		public IGenericDocPlugin getDocPlugin()
+		public IDocumentPlugin getDocPlugin()
 		{
 			if (docPlugin == null)
 				docPlugin = CourierEngine.Instance.PluginsManager.getDocPlugin(this) as IGenericDocPlugin;
-			return docPlugin;
+			return docPlugin as IDocumentPlugin;
 		}
 
 		partial void resetEnginePlugin()
