@@ -1,10 +1,8 @@
 using System;
 using System.Xml.Serialization;
 
-/// <summary>
-/// A subject of the PFR registration package: its type, identifier, name and certificate lists.
-/// </summary>
 [Serializable]
+[XmlType(AnonymousType = true)]
 public class регистрационнаяИнформацияСубъект
 {
 	[XmlElement("типСубъекта")]

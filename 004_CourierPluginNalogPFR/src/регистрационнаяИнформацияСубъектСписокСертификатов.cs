@@ -1,15 +1,13 @@
 using System;
 using System.Xml.Serialization;
 
-/// <summary>
-/// The certificates of one signer type of a subject.
-/// </summary>
 [Serializable]
+[XmlType(AnonymousType = true)]
 public class регистрационнаяИнформацияСубъектСписокСертификатов
 {
-	[XmlAttribute("типПодписанта")]
-	public string типПодписанта;
-
 	[XmlElement("сертификат")]
 	public регистрационнаяИнформацияСубъектСписокСертификатовСертификат[] сертификат;
+
+	[XmlAttribute("типПодписанта")]
+	public ТипПодписанта типПодписанта;
 }

@@ -1,15 +1,14 @@
 using System;
 using System.Xml.Serialization;
 
-/// <summary>
-/// A certificate (base64 DER) and whether it is the one to encrypt for.
-/// </summary>
 [Serializable]
+[XmlType(AnonymousType = true)]
 public class регистрационнаяИнформацияСубъектСписокСертификатовСертификат
 {
-	[XmlAttribute("активный")]
-	public bool активный;
-
+	/// <summary>Сертификат в Base64</summary>
 	[XmlText]
 	public string Value;
+
+	[XmlAttribute("активный")]
+	public bool активный;
 }

@@ -91,12 +91,12 @@ namespace MelveLin.util
             return el;
         }
 
-        public static XmlElement AppendNodeWithNamespace(XmlNode parent, string name, string ns)
+        public static XmlElement AppendNodeWithNamespace(this XmlNode parent, string name, string ns)
         {
             return AppendNodeWithNamespace(parent, name, ns, null);
         }
 
-        public static XmlElement AppendNodeWithNamespace(XmlNode parent, string name, string ns, string text)
+        public static XmlElement AppendNodeWithNamespace(this XmlNode parent, string name, string ns, string text)
         {
             XmlElement el = ownerOf(parent).CreateElement(name, ns ?? "");
             if (text != null) el.InnerText = text;
@@ -177,7 +177,7 @@ namespace MelveLin.util
         /// <summary>
         /// First child element with this local name in any namespace, or null.
         /// </summary>
-        public static XmlNode getFirstSubnodeByTagLocalName(XmlNode node, string localName)
+        public static XmlNode getFirstSubnodeByTagLocalName(this XmlNode node, string localName)
         {
             if (node == null) return null;
             foreach (XmlNode n in node.ChildNodes)
