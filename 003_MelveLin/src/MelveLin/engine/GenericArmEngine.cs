@@ -370,16 +370,6 @@ namespace MelveLin.engine
         }
 
         /// <summary>
-        /// Идентификатор пользователя для писем в службу поддержки: код текущей организации
-        /// </summary>
-        public virtual string getUserSupportIdentifier() { return localOrganization != null ? localOrganization.code : ""; }
-
-        /// <summary>
-        /// Отправка диагностики в службу поддержки плагином; false - плагина нет, письмо готовит пользователь
-        /// </summary>
-        public virtual bool sendLetterToSupport(string diagFile, string picFile) { return false; }
-
-        /// <summary>
         /// Выполнить действие по строке "ТЕГ параметры" (как из меню, панели или ссылки #cc_action_)
         /// </summary>
         /// <returns>true, если действие найдено и выполнено</returns>
@@ -436,25 +426,6 @@ namespace MelveLin.engine
             }
             action.ActionEnabled = enabled;
             action.ActionAdvertised = advertised;
-        }
-        #endregion
-
-        #region support
-        /// <summary>
-        /// Идентификатор пользователя для обращения в службу поддержки (тип и код организации)
-        /// </summary>
-        public virtual string getUserSupportIdentifier()
-        {
-            return localOrganization == null ? "" : localOrganization.type + " " + localOrganization.code;
-        }
-
-        /// <summary>
-        /// Передать диагностику в службу поддержки плагином пересылки; false - такого плагина нет,
-        /// и вызывающий предлагает письмо через почтовый клиент
-        /// </summary>
-        public virtual bool sendLetterToSupport(string diagFile, string picFile)
-        {
-            return false;
         }
         #endregion
 
