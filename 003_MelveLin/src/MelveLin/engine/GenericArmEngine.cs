@@ -38,9 +38,14 @@ namespace MelveLin.engine
         /// <summary>
         /// Папка с программой (для настроек, html и т.п.)
         /// </summary>
-        public static string ProgramDirectory
+        public string ProgramDirectory
         {
-            get { return Path.GetDirectoryName(typeof(GenericArmEngine).Assembly.Location); }
+            get { return programDirectory(); }
+        }
+
+        private static string programDirectory()
+        {
+            return Path.GetDirectoryName(typeof(GenericArmEngine).Assembly.Location);
         }
 
         public GenericArmEngine()
@@ -106,7 +111,7 @@ namespace MelveLin.engine
             {
                 if (tempPath == null)
                 {
-                    tempPath = Path.Combine(ProgramDirectory, "tmp");
+                    tempPath = Path.Combine(programDirectory(), "tmp");
                 }
                 if (!Directory.Exists(tempPath))
                     Directory.CreateDirectory(tempPath);

@@ -63,7 +63,7 @@ namespace MelveLin.engine
         /// частичный успех = true;
         /// неудача = false;
         /// </returns>
-        bool performAction(string actionName, string parameter, params object[] targets);
+        bool performAction(string actionName, string parameter = "", params object[] targets);
 
         /// <summary>
         /// Получить дополнительный оверлей для иконки статуса, если есть таковой, иначе -1

@@ -11,7 +11,7 @@ namespace Courier.NET.DB
 	public partial class CourierDocument : IGenericArmDocument
 	{
 		protected GenericArmEngine engine;
-		private IGenericDocPlugin docPlugin;
+		private IGenericArmDocumentPlugin docPlugin;
 
 		public CourierDocument(DbConnection conn, GenericArmEngine engine)
 		{
@@ -19,10 +19,10 @@ namespace Courier.NET.DB
 		}
 
 		#region плагин
-		public IGenericDocPlugin getDocPlugin()
+		public IGenericArmDocumentPlugin getDocPlugin()
 		{
 			if (docPlugin == null)
-				docPlugin = CourierEngine.Instance.PluginsManager.getDocPlugin(this) as IGenericDocPlugin;
+				docPlugin = CourierEngine.Instance.PluginsManager.getDocPlugin(this);
 			return docPlugin;
 		}
 

@@ -294,6 +294,28 @@ namespace Courier.NET.engine
         }
 
         /// <summary>
+        /// Заполняет содержимое узла документа из документа-образца
+        /// </summary>
+        protected void copyDocNodeFromClone(CourierDocument clone, XmlNode docNode)
+        {
+            XmlDocument cloneXml = new XmlDocument();
+            cloneXml.LoadXml(clone.getDocContentXML());
+            XmlNode cloneNode = clone.getDocumentXmlNode(cloneXml);
+            if (cloneNode == null)
+                return;
+            foreach (XmlNode child in cloneNode.ChildNodes)
+                docNode.AppendChild(docNode.OwnerDocument.ImportNode(child, true));
+        }
+
+        /// <summary>
+        /// Режим "одного окна" (CourierEngine.isOneWindowMode)
+        /// </summary>
+        public virtual bool isOneWindowMode()
+        {
+            return CourierEngine.isOneWindowMode();
+        }
+
+        /// <summary>
         /// XML документа для передачи (по данным формы)
         /// </summary>
         public virtual XmlDocument generateXMLForTransport(CourierDocumentBaseForm form)

@@ -114,20 +114,6 @@ namespace Courier.NET.engine
         }
 
         /// <summary>
-        /// Заполняет содержимое узла документа из документа-образца
-        /// </summary>
-        protected void copyDocNodeFromClone(CourierDocument clone, XmlNode docNode)
-        {
-            XmlDocument cloneXml = new XmlDocument();
-            cloneXml.LoadXml(clone.getDocContentXML());
-            XmlNode cloneNode = clone.getDocumentXmlNode(cloneXml);
-            if (cloneNode == null)
-                return;
-            foreach (XmlNode child in cloneNode.ChildNodes)
-                docNode.AppendChild(docNode.OwnerDocument.ImportNode(child, true));
-        }
-
-        /// <summary>
         /// Дополнительные параметры плагина перед созданием (переопределяется)
         /// </summary>
         protected virtual void setExtraParams()

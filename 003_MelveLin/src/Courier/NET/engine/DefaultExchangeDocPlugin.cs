@@ -34,6 +34,14 @@ namespace Courier.NET.engine
         protected X509Certificate2 userCryptCert;
         protected string defaultSignatureRole = "руководитель";
         protected string noticeAfterExchange = "";
+        /// <summary>
+        /// Раздел настроек с параметрами обмена этого вида документов (например, PFRParams)
+        /// </summary>
+        protected string docExchangeExtraSettingsTag = "";
+        /// <summary>
+        /// Полномочия, с которыми сохраняется неизвестный сертификат контрагента (isHandlingUnknownCertificatesAllowed)
+        /// </summary>
+        protected int defaultRightsForAutoAddedContragentCert = 0;
 
         #region outgoing
         public virtual string generateMsgSubject()
@@ -95,6 +103,14 @@ namespace Courier.NET.engine
         public virtual void addExchangeIdAttribute(UniFormatContainer container)
         {
             container.ExchangeId = document.GUID;
+        }
+
+        /// <summary>
+        /// Нужен ли для обработки входящего исходный (отправленный) документ
+        /// </summary>
+        protected virtual bool isOrigDocNeeded(UniFormatContainer container)
+        {
+            return true;
         }
 
         protected virtual bool isCertSuitableForCrypting(CourierCert cert)
@@ -230,9 +246,74 @@ namespace Courier.NET.engine
         {
         }
 
+        /// <summary>
+        /// Неизвестный сертификат отправителя: если это разрешено, сохраняется за пользователем
+        /// абонента по умолчанию с полномочиями defaultRightsForAutoAddedContragentCert
+        /// </summary>
         protected virtual CourierCert handleUnknownCertificate(X509Certificate2 cert, CourierAbonent sender)
         {
-            return null;
+            if (!isHandlingUnknownCertificatesAllowed || cert == null || sender == null)
+                return null;
+            CourierUser owner = sender.getDefaultUser();
+            if (owner == null)
+                return null;
+            CourierCert cc = new CourierCert();
+            cc.UserId = owner.Id;
+            cc.Thumbprint = cert.Thumbprint;
+            cc.OwnerFIO = cert.GetNameInfo(X509NameType.SimpleName, false);
+            cc.SignRights = defaultRightsForAutoAddedContragentCert;
+            cc.StartDate = cert.NotBefore;
+            cc.EndDate = cert.NotAfter;
+            cc.CertFile = cert.RawData;
+            cc.insert();
+            document.addDocHistoryItem("INFO", "CERT", "Добавлен сертификат отправителя " + cc.OwnerFIO + " (" + cc.Thumbprint + ")");
+            return cc;
+        }
+
+        /// <summary>
+        /// Копии документов входящего контейнера (с их подписями) - в контейнер подтверждения,
+        /// чтобы они были подписаны вместе с ним
+        /// </summary>
+        protected void addOrigDocsToConfirmation(UniFormatContainer container, UniFormatContainer confirmation)
+        {
+            foreach (UniFormDocument orig in container.Docs)
+            {
+                UniFormDocument copy = new UniFormDocument();
+                copy.DocType = orig.DocType;
+                copy.DocTypeCode = orig.DocTypeCode;
+                copy.DocFileName = orig.DocFileName;
+                copy.OriginalDocFileName = orig.OriginalDocFileName;
+                copy.DocContent = orig.DocContent;
+                copy.DocContentType = orig.DocContentType;
+                copy.DocGUID = orig.DocGUID;
+                foreach (DigitalSignInfo s in orig.SignList)
+                    copy.appendSignature(s.SignData, s.Role);
+                confirmation.addDocument(copy);
+            }
+        }
+
+        /// <summary>
+        /// Подписи пользователя в контейнере подтверждения - в БД как подписи документа подтверждения
+        /// </summary>
+        protected void addConfirmationSignaturesToDB(CourierDocument confirmation, UniFormatContainer container, CourierCert userCert)
+        {
+            foreach (UniFormDocument d in container.Docs)
+            {
+                foreach (DigitalSignInfo s in d.SignList)
+                {
+                    X509Certificate2 signer = s.getSignCert();
+                    if (signer != null && !String.Equals(signer.Thumbprint, userCert.Thumbprint, StringComparison.OrdinalIgnoreCase))
+                        continue;
+                    CourierSignature sign = new CourierSignature(engine.getDBConnection());
+                    sign.DocId = confirmation.Id;
+                    sign.File = s.SignData;
+                    sign.CertThumbprint = userCert.Thumbprint;
+                    sign.FIO = userCert.OwnerFIO;
+                    sign.Flags = userCert.SignRights;
+                    sign.SignDate = DateTime.Now;
+                    sign.insert();
+                }
+            }
         }
 
         protected virtual void updateDocumentXMLContent(byte[] mainDocContent, Action<XmlNode> extraFunc)

@@ -14,6 +14,13 @@ namespace Courier.NET.standard_actions
     [Plugin]
     public class StandardCreateDocAction : IActionPlugin
     {
+        /// <summary>
+        /// Лицензия на действия, которые её требуют: без действующей лицензии - false
+        /// </summary>
+        public static bool checkLicenseIfNeeded()
+        {
+            return CourierEngine.Instance != null && CourierEngine.Instance.checkCurrentLicense();
+        }
 
         /// <summary>
         /// Entry point for the generic engine; casts to CourierEngine, so any other engine type

@@ -38,7 +38,7 @@ namespace CourierPluginNalogPFR.standard_plugins.pfr.sved
                 if (fileName.EndsWith(".txt"))
                     buffer = Encoding.GetEncoding(1251).GetBytes(Encoding.GetEncoding(866).GetString(buffer));
                 File.WriteAllBytes(tmpFileName, buffer);
-                GenericArmEngine.viewInShell(tmpFileName);
+                MelveLin.engine.GenericArmEngine.viewInShell(tmpFileName);
             }
             catch (Exception e)
             {

@@ -64,7 +64,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Dover
             byte[] transportXml = generateTransportXml();
             engine.getFileStore().writeFile(document.Id, document.filename, transportXml);
             // A copy is also written to the temp folder under the same name.
-            File.WriteAllBytes(GenericArmEngine.TempPath + "/" + document.filename, transportXml);
+            File.WriteAllBytes(MelveLin.engine.GenericArmEngine.TempPath + "/" + document.filename, transportXml);
 
             document.addDocHistoryItem("INFO", "CREATEDOC", "Документ создан");
 
