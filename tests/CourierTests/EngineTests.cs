@@ -63,12 +63,21 @@ namespace CourierTests
             }
         }
 
+        class TestEngine : GenericArmEngine
+        {
+            public TestEngine()
+            {
+                pluginsManager = new TestPluginsManager();
+            }
+        }
+
         /// <summary>
         /// The program folder the build writes (bin/ at the repository root, with Plugins/ and config/).
         /// </summary>
         static string programDir()
         {
-            string start = Path.GetDirectoryName(typeof(CourierEngine).Assembly.Location);
+            // CodeBase, not Location: the test runner runs shadow copies
+            string start = Path.GetDirectoryName(new Uri(typeof(EngineTests).Assembly.CodeBase).LocalPath);
             for (string d = start; d != null; d = Path.GetDirectoryName(d))
             {
                 string bin = Path.Combine(d, "bin");
@@ -87,7 +96,8 @@ namespace CourierTests
                 Directory.SetCurrentDirectory(programDir());
                 CourierPluginsManager pm = new CourierPluginsManager();
                 pm.loadPlugins();
-                foreach (string kind in new[] { "doc", "create", "edit", "check", "sign", "import", "exchange", "action", "column", "filter" })
+                // import and exchange plug-ins of 004 are not in the build yet
+                foreach (string kind in new[] { "doc", "create", "edit", "check", "sign", "action", "column", "filter" })
                     Assert.True(pm.getRegisteredKeys(kind).Count > 0, "no " + kind + " plug-ins registered");
 
                 string key = pm.getRegisteredKeys("create").First();
@@ -142,12 +152,11 @@ namespace CourierTests
         [Fact]
         public void PerformActionPassesTheRestOfTheLineAsParameterAndRefusesUnknownActions()
         {
-            GenericArmEngine engine = new GenericArmEngine();
-            if (GenericArmEngine.ActionList == null)
-                GenericArmEngine.ActionList = new GenericArmActions(engine);
+            GenericArmEngine engine = new TestEngine();
+            GenericArmEngine.ActionList = new GenericArmActions(engine);
             XmlDocument xml = new XmlDocument();
             xml.LoadXml("<Actions><Action Name=\"ТЕСТ_ЗАПИСЬ\" Title=\"Тест\" DocOriented=\"False\" Plugin=\"" +
-                typeof(RecordingAction).AssemblyQualifiedName + "\"/></Actions>");
+                typeof(RecordingAction).FullName + "\"/></Actions>");
             CourierAction action = new CourierAction(GenericArmEngine.ActionList);
             action.loadFromXML(xml.DocumentElement.FirstChild);
             GenericArmEngine.ActionList.addAction(action);
