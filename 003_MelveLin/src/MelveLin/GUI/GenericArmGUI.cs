@@ -39,6 +39,14 @@ namespace MelveLin.GUI
         public FoldersTreeView MainFoldersTree;
         public GenericGUIControls GUIControls;
         public GenericArmFolder currentFolder;
+
+        /// <summary>
+        /// Текущая папка, если в ней показан список документов (папка с запросом); иначе null
+        /// </summary>
+        public GenericArmFolder currentListView
+        {
+            get { return currentFolder != null && !String.IsNullOrEmpty(currentFolder.sqlQuery) ? currentFolder : null; }
+        }
         public int? lastSelectedDocId;
         public bool abortCurrentListFilling;
 

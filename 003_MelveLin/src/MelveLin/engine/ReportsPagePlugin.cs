@@ -4,10 +4,8 @@ using System.Data;
 using System.Text;
 using System.Windows.Forms;
 
-using Courier.NET.plugins;
 using MelveLin.engine;
 using MelveLin.GUI;
-using MelveLin.db;
 using MelveLin.util;
 using System.Diagnostics;
 using System.IO;
