@@ -61,15 +61,17 @@ namespace Courier.NET
         }
 
         /// <summary>
-        /// Показывает выбор организации и логина; возвращает логин (null при отмене),
-        /// выбранная организация - в choosenAbnId.
+        /// Показывает выбор организации и логина (по умолчанию - логин текущего пользователя или login);
+        /// возвращает логин (null при отмене), выбранная организация - в choosenAbnId.
         /// </summary>
-        public string chooseLogin()
+        public string chooseLogin(string login = null)
         {
             CourierEngine engine = CourierEngine.Instance;
             fillOrganizations(engine.getLocalAbonents(), engine.LocalOrganization == null ? 0 : engine.LocalOrganization.Id);
             if (engine.User != null)
                 LoginBox.Text = engine.User.login;
+            else if (!String.IsNullOrEmpty(login))
+                LoginBox.Text = login;
             choosenAbnId = 0;
             if (ShowDialog() != DialogResult.OK || OrgList.SelectedIndex < 0)
                 return null;

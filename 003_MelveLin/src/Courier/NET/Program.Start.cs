@@ -4,7 +4,10 @@ using System.Windows.Forms;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;
+using Courier.NET.VisualComponents;
 using MelveLin;
+using MelveLin.DB;
+using MelveLin.util;
 using MelveLin.engine;
 using MelveLin.GUI;
 
@@ -45,6 +48,39 @@ namespace Courier.NET
 		}
 
 		/// <summary>
+		/// Соединение с БД входа: на новой базе создается схема; хранилище файлов - в папке filestore программы.
+		/// </summary>
+		public static void openDatabase(CourierEngine engine, ICourierDBAdapter adapter)
+		{
+			CourierDBConnFactory.ensureSchema(adapter);
+			engine.dbAdapter = adapter;
+			engine.Filestore = new CourierFilestore(Path.Combine(ProgramDir, "filestore"));
+			DBHelper.DBEngine = engine;
+			DBHelper.ConnectionString = adapter.ConnectionString;
+			if (adapter is CourierSQLCEDBAdapter)
+				DBHelper.dbFactory = System.Data.SqlServerCe.SqlCeProviderFactory.Instance;
+			else
+				DBHelper.dbFactory = System.Data.SqlClient.SqlClientFactory.Instance;
+		}
+
+		/// <summary>
+		/// Новая база без своих организаций: карточка первой организации (налогоплательщик) и ее пользователь login.
+		/// </summary>
+		public static bool createFirstOrganization(CourierEngine engine, string login)
+		{
+			CourierAbonent org = new CourierAbonent { type = "НП", local = true };
+			ICourierAbnBaseForm card = engine.PluginsManager.getAbonentEditFormPlugin(org) ?? new EditAbonentForm { AbnType = org.type };
+			card.init(engine);
+			if (!card.edit(org) || org.Id <= 0)
+				return false;
+			CourierUser user = new CourierUser { login = String.IsNullOrEmpty(login) ? Environment.UserName : login, abnId = org.Id };
+			user.name = user.login;
+			user.insert();
+			engine.setUserWithoutRelogin(user);
+			return true;
+		}
+
+		/// <summary>
 		/// Splash, login, organisation and user, plug-ins, main window.
 		/// </summary>
 		static partial void start(string[] args)
@@ -55,24 +91,30 @@ namespace Courier.NET
 			GenericArmGUI.splash.Show();
 			GenericArmGUI.splash.updateSplashState("Вход в базу данных...", 0.2);
 
+			string dbLogin;
 			using (GenericLoginForm login = new GenericLoginForm(GenericArmEngine.ProductName))
 			{
 				login.loadFromSettings(engine);
 				if (login.ShowDialog() != DialogResult.OK)
 					return;
-				engine.dbAdapter = login.DBAdapter;
+				openDatabase(engine, login.DBAdapter);
+				dbLogin = login.Login;
 			}
+			startEngine(engine);
+			if (engine.getLocalAbonents().Count == 0 && !createFirstOrganization(engine, dbLogin))
+				return;
 			using (ChooseOrgLoginForm choose = new ChooseOrgLoginForm())
 			{
-				string logindata = choose.chooseLogin();
-				if (logindata == null || !engine.switchUserAccount(ref logindata, choose.choosenAbnId))
+				string logindata = choose.chooseLogin(dbLogin);
+				if (logindata == null)
+					return;
+				if (!engine.switchUserAccount(ref logindata, choose.choosenAbnId))
 				{
 					MessageBox.Show("Пользователь не найден в выбранной организации.", GenericArmEngine.ProductName);
 					return;
 				}
 			}
 
-			startEngine(engine);
 			CourierNETMainForm form = new CourierNETMainForm(engine, gui);
 			gui.setMainForm(form);
 			gui.initMainForm(ConfigDir);
