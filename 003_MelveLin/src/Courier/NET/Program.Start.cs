@@ -55,7 +55,6 @@ namespace Courier.NET
 			CourierDBConnFactory.ensureSchema(adapter);
 			engine.dbAdapter = adapter;
 			engine.Filestore = new CourierFilestore(Path.Combine(ProgramDir, "filestore"));
-			DBHelper.DBEngine = engine;
 			DBHelper.ConnectionString = adapter.ConnectionString;
 			if (adapter is CourierSQLCEDBAdapter)
 				DBHelper.dbFactory = System.Data.SqlServerCe.SqlCeProviderFactory.Instance;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
+using System.Xml;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using MelveLin.engine;
@@ -64,6 +65,12 @@ namespace Courier.NET.GUI
             GenericGUIControls.fillToolBar(f.getMainToolbar(), Path.Combine(configDir, "toolbar.xml"), ActionList);
             GenericGUIControls.fillContextMenu(f.getDocList().ContextMenuStrip.Items, Path.Combine(configDir, "contextmenu.xml"), ActionList);
             GUIControls.joinGUIControlsToActions(mainForm, f.actionDispatcher, f.getMainToolbar(), f.getMainMenu());
+            XmlDocument foldersXml = new XmlDocument();
+            foldersXml.Load(Path.Combine(configDir, "folders.xml"));
+            GenericArmEngine.Folders = new GenericArmFolders();
+            GenericArmEngine.Folders.load(foldersXml);
+            MainFoldersTree.hotCounterCurrAbnFilter = currentOrgCondition();
+            initDocList();
             MainFoldersTree.loadFoldersTree(Path.Combine(configDir, "folders.xml"));
             MainFoldersTree.setTreeFolderIcons();
             try
@@ -79,6 +86,114 @@ namespace Courier.NET.GUI
             if (MainFoldersTree.FoldersTree.Nodes.Count > 0)
                 MainFoldersTree.FoldersTree.SelectedNode = MainFoldersTree.FoldersTree.Nodes[0];
         }
+
+        #region Список документов
+
+        protected List<CourierDocListColumn> docColumns = new List<CourierDocListColumn>();
+        protected IFilterPlugin docFilter;
+
+        /// <summary>
+        /// Условие на документы текущей организации (отправитель или получатель).
+        /// </summary>
+        protected string currentOrgCondition()
+        {
+            CourierEngine ce = CourierEngine.Instance;
+            if (ce == null || ce.LocalOrganization == null)
+                return "";
+            return "(DOC_SENDER_ABN_ID=" + ce.LocalOrganization.Id + " OR DOC_RECIPIENT_ABN_ID=" + ce.LocalOrganization.Id + ")";
+        }
+
+        /// <summary>
+        /// Колонки списка документов и панель фильтра (DefaultFilterPlugin) в рамке фильтра.
+        /// </summary>
+        protected void initDocList()
+        {
+            ListView list = getMainForm().getDocList();
+            IColumnPlugin date = engine.GenericPluginsManager.getColumnFormatterPlugin(typeof(DateColumnPlugin).FullName);
+            docColumns.Clear();
+            docColumns.Add(new CourierDocListColumn("DOC_FILENAME", "Файл", 220, null));
+            docColumns.Add(new CourierDocListColumn("DOC_DESCRIPTION", "Описание", 320, null));
+            docColumns.Add(new CourierDocListColumn("DOC_STATE", "Состояние", 110, null));
+            docColumns.Add(new CourierDocListColumn("DOC_CREATE_DATE", "Создан", 90, date));
+            list.Columns.Clear();
+            foreach (CourierDocListColumn c in docColumns)
+                list.Columns.Add(c.Title, c.Width);
+            docFilter = engine.GenericPluginsManager.getFolderFilterPlugin("Courier.NET.standard_plugins.DefaultFilterPlugin");
+            Control filterControl = docFilter as Control;
+            if (filterControl != null)
+            {
+                docFilter.init();
+                docFilter.ReloadBtn += refreshDocList;
+                filterControl.Dock = DockStyle.Fill;
+                getMainForm().getDocFilterBox().Controls.Add(filterControl);
+            }
+        }
+
+        /// <summary>
+        /// Документы текущей папки (ее запрос, текущая организация и условия фильтра) в списке.
+        /// </summary>
+        public override void refreshDocList()
+        {
+            ListView list = getMainForm().getDocList();
+            list.BeginUpdate();
+            list.Items.Clear();
+            listedDocs.Clear();
+            try
+            {
+                if (currentFolder == null || String.IsNullOrEmpty(currentFolder.sqlQuery))
+                    return;
+                string query = currentFolder.getResolvedQuery();
+                string org = currentOrgCondition();
+                if (org.Length > 0)
+                    query += " AND " + org;
+                Dictionary<string, object> prms = null;
+                if (docFilter != null)
+                {
+                    query += docFilter.getSQLFilterExpression();
+                    prms = docFilter.getSQLFilterParams();
+                }
+                List<string> ids = new List<string>();
+                ICourierDBAdapter a = engine.dbAdapter;
+                using (System.Data.Common.DbConnection conn = a.getDBConnection())
+                {
+                    conn.Open();
+                    System.Data.Common.DbCommand cmd = a.createCommand(conn, a.adoptQuery(query));
+                    if (prms != null)
+                        foreach (KeyValuePair<string, object> p in prms)
+                            a.addParameter(cmd, p.Key, p.Value);
+                    using (System.Data.Common.DbDataReader r = cmd.ExecuteReader())
+                        while (r.Read())
+                            ids.Add(Convert.ToString(r[0]));
+                }
+                if (ids.Count == 0)
+                    return;
+                foreach (CourierDocument doc in AGenericDBRecord.getAll<CourierDocument>("DOC_ID IN (" + String.Join(",", ids.ToArray()) + ")", "DOC_ID DESC"))
+                {
+                    ListViewItem item = null;
+                    foreach (CourierDocListColumn c in docColumns)
+                    {
+                        CourierDocListColumn.CourierDocListCell cell = c.getColumnValue(doc);
+                        if (item == null)
+                            item = new ListViewItem(cell.val);
+                        else
+                            item.SubItems.Add(cell.val);
+                    }
+                    item.Tag = doc.Id;
+                    listedDocs[doc.Id] = doc;
+                    list.Items.Add(item);
+                }
+            }
+            catch (Exception ex)
+            {
+                RennefenLogger.error("Ошибка заполнения списка документов", ex);
+            }
+            finally
+            {
+                list.EndUpdate();
+            }
+        }
+
+        #endregion
 
         /// <summary>
         /// Открытие папки дерева: ссылка ("URL адрес") открывается в окне предпросмотра; папка,
