@@ -101,7 +101,25 @@ namespace MelveLin
                 RennefenLogger.warn("Для действия [" + name + "] не найдено описание!");
                 return false;
             }
-            return action.execute(param);
+            running.Add(name);
+            try
+            {
+                return action.execute(param);
+            }
+            finally
+            {
+                running.Remove(name);
+            }
+        }
+
+        private readonly List<string> running = new List<string>();
+
+        /// <summary>
+        /// Выполняется ли сейчас действие name (например, страница, выбирающая свою папку).
+        /// </summary>
+        public bool isRunning(string name)
+        {
+            return running.Contains(name);
         }
     }
 }

@@ -83,8 +83,12 @@ namespace Courier.NET.GUI
             }
             GUIControls.updateActionState();
             updateMainFormCaption();
-            if (MainFoldersTree.FoldersTree.Nodes.Count > 0)
-                MainFoldersTree.FoldersTree.SelectedNode = MainFoldersTree.FoldersTree.Nodes[0];
+            // стартовая страница - когда окно уже открыто
+            mainForm.Shown += (s, e) =>
+            {
+                if (MainFoldersTree.FoldersTree.Nodes.Count > 0)
+                    MainFoldersTree.FoldersTree.SelectedNode = MainFoldersTree.FoldersTree.Nodes[0];
+            };
         }
 
         #region Список документов
@@ -218,9 +222,11 @@ namespace Courier.NET.GUI
             if (pageAction != null && !pageAction.isDocOriented())
             {
                 getMainForm().getDocList().Items.Clear();
-                if (f != null)
+                if (f != null && !ActionList.isRunning(tag))
                     f.runAction(tag);
-                openUrl(Path.Combine(Application.StartupPath, "tmp/page.htm"));
+                // страница папки (url - файл от папки программы) или та, что пишет действие
+                string page = currentFolder != null && !string.IsNullOrEmpty(currentFolder.url) && !currentFolder.url.Contains("://") ? currentFolder.url : "tmp/page.htm";
+                openUrl(Path.Combine(Application.StartupPath, page));
                 return;
             }
             refreshDocList();
