@@ -128,8 +128,11 @@ namespace Courier.NET.GUI
             {
                 docFilter.init();
                 docFilter.ReloadBtn += refreshDocList;
+                GroupBox box = getMainForm().getDocFilterBox();
+                box.Height = filterControl.Height + 20;
                 filterControl.Dock = DockStyle.Fill;
-                getMainForm().getDocFilterBox().Controls.Add(filterControl);
+                box.Controls.Add(filterControl);
+                box.Visible = true;
             }
         }
 
