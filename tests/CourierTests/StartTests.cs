@@ -1,76 +1,61 @@
 using System;
-using System.Collections;
+using System.Data.Common;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Xml;
+using Courier.NET;
+using Courier.NET.DB;
+using Courier.NET.engine;
+using MelveLin;
+using MelveLin.DB;
+using MelveLin.GUI;
 using Xunit;
 
 namespace CourierTests
 {
     /// <summary>
-    /// The program's start as Main does it, without the login and the windows. The program's
-    /// types are reached by name, so this file compiles while parts of the start are still out
-    /// of the build (those tests then fail with the missing type's name).
+    /// The program's start as Main does it (engine, settings, plug-ins, actions), without the login
+    /// windows, and the data files the main window reads.
     /// </summary>
     public class StartTests
     {
-        static Assembly program = Assembly.Load("Courier.NET");
-
-        static Type type(string name)
-        {
-            Type t = program.GetType(name);
-            Assert.True(t != null, name + " is not in the build");
-            return t;
-        }
-
-        static object call(Type t, object target, string method, params object[] args)
-        {
-            MethodInfo m = t.GetMethods().First(x => x.Name == method && x.GetParameters().Length == args.Length);
-            return m.Invoke(target, args);
-        }
-
-        static object prop(object target, string name)
-        {
-            return target.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy).GetValue(target);
-        }
-
         /// <summary>
         /// The program folder the build writes (bin/ at the repository root, with Plugins/ and config/).
         /// </summary>
         static string programDir()
         {
-            for (string d = Path.GetDirectoryName(program.Location); d != null; d = Path.GetDirectoryName(d))
-            {
-                string bin = Path.Combine(d, "bin");
-                if (File.Exists(Path.Combine(bin, "Courier.NET.exe")) && Directory.Exists(Path.Combine(bin, "config")))
-                    return bin;
-            }
-            return Path.GetDirectoryName(program.Location);
-        }
-
-        static int count(object manager, string field)
-        {
-            FieldInfo f = type("MelveLin.engine.GenericPluginsManager").GetField(field, BindingFlags.NonPublic | BindingFlags.Instance);
-            return ((ICollection)f.GetValue(manager)).Count;
+            string[] starts = { AppDomain.CurrentDomain.BaseDirectory, new Uri(typeof(StartTests).Assembly.CodeBase).LocalPath, Directory.GetCurrentDirectory() };
+            foreach (string start in starts)
+                for (string d = Path.GetFullPath(start); d != null; d = Path.GetDirectoryName(d))
+                {
+                    string bin = Path.Combine(d, "bin");
+                    if (File.Exists(Path.Combine(bin, "Courier.NET.exe")) && Directory.Exists(Path.Combine(bin, "config")))
+                        return bin;
+                }
+            throw new DirectoryNotFoundException("bin/ with Courier.NET.exe and config/");
         }
 
         [Fact]
         public void EngineStartsAndRegistersPluginsOfEachKind()
         {
-            Type p = type("Courier.NET.Program");
-            object engine = call(p, null, "createEngine", programDir());
-            call(p, null, "startEngine", engine);
+            CourierEngine engine = Program.createEngine(programDir());
+            Program.startEngine(engine);
 
-            object pm = prop(engine, "GenericPluginsManager");
+            CourierPluginsManager pm = engine.PluginsManager;
             Assert.NotNull(pm);
-            Assert.True(count(pm, "actionPlugins") > 0, "action plug-ins");
-            Assert.True(count(pm, "columnFormatterPlugins") > 0, "column plug-ins");
-            Assert.True(count(pm, "folderFilterPlugins") > 0, "filter plug-ins");
-            Assert.True(count(pm, "docPlugins") > 0, "document plug-ins");
-            Assert.NotNull(call(pm.GetType(), pm, "getActionPlugin", "CourierPluginNalogPFR.standard_actions.ExchangeActionPlugin"));
-            object actions = type("MelveLin.engine.GenericArmEngine").GetProperty("ActionList").GetValue(null);
-            Assert.NotNull(call(actions.GetType(), actions, "getAction", "MAIL"));
+            // the kinds that the plug-ins in the build have (sign, import, exchange and organisation-card
+            // plug-ins of 004 are not in the build yet)
+            string[] kinds = { "action", "column", "filter", "doc", "create", "edit", "check", "form" };
+            string counts = String.Join(", ", kinds.Select(k => k + "=" + pm.getRegisteredKeys(k).Count));
+            foreach (string kind in kinds)
+                Assert.True(pm.getRegisteredKeys(kind).Count > 0, kind + " plug-ins (" + counts + ")");
+            // plug-ins of both plug-in assemblies and of the program itself
+            Assert.Contains(pm.getRegisteredKeys("action"), k => k.StartsWith("CourierPluginNalogPFR."));
+            Assert.Contains(pm.getRegisteredKeys("column"), k => k.StartsWith("CourierPluginSverka."));
+            Assert.Contains(pm.getRegisteredKeys("filter"), k => k.StartsWith("Courier.NET."));
+            Assert.NotNull(engine.GenericPluginsManager.getActionPlugin("CourierPluginMaintaince.SystemInfoPlugin"));
+            Assert.NotNull(GenericArmGUI.ActionList.getAction("SYSINFO"));
+            Assert.Equal("127.0.0.1:8090", new Uri(engine.getSetting("PFRParams", "SOEDHTTPPortalURL", "")).Authority);
         }
 
         [Fact]
@@ -79,27 +64,64 @@ namespace CourierTests
             string file = Path.Combine(programDir(), "config", "actions.xml");
             XmlDocument doc = new XmlDocument();
             doc.Load(file);
-            Type t = type("MelveLin.GenericArmActions");
-            object actions = Activator.CreateInstance(t, new object[] { null });
-            call(t, actions, "loadFromXML", file);
+            GenericArmActions actions = new GenericArmActions(null);
+            actions.loadFromXML(file);
             var names = doc.DocumentElement.ChildNodes.OfType<XmlElement>().Select(e => e.GetAttribute("Name")).ToList();
-            Assert.Equal(names.Count, ((ICollection)prop(actions, "Actions")).Count);
+            Assert.Equal(names.Count, actions.Actions.Count);
             foreach (string name in names)
-                Assert.NotNull(call(t, actions, "getAction", name));
-            object sign = call(t, actions, "getAction", "SIGN");
-            Assert.True((bool)call(sign.GetType(), sign, "isDocOriented"));
-            Assert.Equal("Действия над документом", prop(sign, "Category"));
-            object mail = call(t, actions, "getAction", "MAIL");
-            Assert.False((bool)call(mail.GetType(), mail, "isDocOriented"));
+                Assert.NotNull(actions.getAction(name));
+            Assert.True(actions.getAction("SIGN").isDocOriented());
+            Assert.Equal("Действия над документом", actions.getAction("SIGN").Category);
+            Assert.False(actions.getAction("MAIL").isDocOriented());
         }
 
         [Fact]
         public void ActionLinksOfPreviewPagesAreRecognised()
         {
-            Type f = type("Courier.NET.CourierNETMainForm");
-            Assert.Equal("HELP ONLINE help_no5.htm", call(f, null, "getActionFromUrl", "file:///x/page.htm#cc_action_HELP%20ONLINE%20help_no5.htm"));
-            Assert.Equal("RELOGIN", call(f, null, "getActionFromUrl", "about:blank#cc_action_RELOGIN"));
-            Assert.Null(call(f, null, "getActionFromUrl", "file:///x/page.htm#top"));
+            Assert.Equal("HELP ONLINE help_no5.htm", CourierNETMainForm.getActionFromUrl("file:///x/page.htm#cc_action_HELP%20ONLINE%20help_no5.htm"));
+            Assert.Equal("RELOGIN", CourierNETMainForm.getActionFromUrl("about:blank#cc_action_RELOGIN"));
+            Assert.Null(CourierNETMainForm.getActionFromUrl("file:///x/page.htm#top"));
+        }
+
+        /// <summary>
+        /// Every folder query and hot-count query of config/folders.xml runs on a new database made
+        /// as the login makes it, also with the current-organisation condition the tree adds.
+        /// </summary>
+        [Fact]
+        public void FolderQueriesRunOnANewDatabase()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "courier_start_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                CourierDBAdapter adapter = CourierDBConnFactory.getDBAdapter("SQLCE", "Data Source=" + Path.Combine(dir, "courier6.sdf"), "", "");
+                Assert.True(CourierDBConnFactory.ensureSchema(adapter));
+                XmlDocument xml = new XmlDocument();
+                xml.Load(Path.Combine(programDir(), "config", "folders.xml"));
+                GenericArmFolders folders = new GenericArmFolders();
+                folders.load(xml);
+                Assert.NotNull(folders.getFolder("SIGNING"));
+                int queries = 0;
+                using (DbConnection conn = adapter.getDBConnection())
+                {
+                    conn.Open();
+                    foreach (GenericArmFolder f in folders.Items)
+                    {
+                        foreach (string q in new[] { f.getResolvedQuery(), f.sqlQueryHotCount })
+                        {
+                            if (String.IsNullOrEmpty(q)) continue;
+                            using (DbCommand cmd = adapter.createCommand(conn, q + " AND (DOC_SENDER_ABN_ID=1 OR DOC_RECIPIENT_ABN_ID=1)"))
+                                cmd.ExecuteScalar();
+                            queries++;
+                        }
+                    }
+                }
+                Assert.True(queries > 10);
+            }
+            finally
+            {
+                try { Directory.Delete(dir, true); } catch (IOException) { }
+            }
         }
     }
 }
