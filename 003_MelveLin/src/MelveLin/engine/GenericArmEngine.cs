@@ -38,9 +38,14 @@ namespace MelveLin.engine
         /// <summary>
         /// Папка с программой (для настроек, html и т.п.)
         /// </summary>
-        public static string ProgramDirectory
+        public string ProgramDirectory
         {
-            get { return Path.GetDirectoryName(typeof(GenericArmEngine).Assembly.Location); }
+            get { return programDirectory(); }
+        }
+
+        private static string programDirectory()
+        {
+            return Path.GetDirectoryName(typeof(GenericArmEngine).Assembly.Location);
         }
 
         public GenericArmEngine()
@@ -106,7 +111,7 @@ namespace MelveLin.engine
             {
                 if (tempPath == null)
                 {
-                    tempPath = Path.Combine(ProgramDirectory, "tmp");
+                    tempPath = Path.Combine(programDirectory(), "tmp");
                 }
                 if (!Directory.Exists(tempPath))
                     Directory.CreateDirectory(tempPath);
@@ -426,6 +431,25 @@ namespace MelveLin.engine
             }
             action.ActionEnabled = enabled;
             action.ActionAdvertised = advertised;
+        }
+        #endregion
+
+        #region support
+        /// <summary>
+        /// Идентификатор пользователя для обращения в службу поддержки (тип и код организации)
+        /// </summary>
+        public virtual string getUserSupportIdentifier()
+        {
+            return localOrganization == null ? "" : localOrganization.type + " " + localOrganization.code;
+        }
+
+        /// <summary>
+        /// Передать диагностику в службу поддержки плагином пересылки; false - такого плагина нет,
+        /// и вызывающий предлагает письмо через почтовый клиент
+        /// </summary>
+        public virtual bool sendLetterToSupport(string diagFile, string picFile)
+        {
+            return false;
         }
         #endregion
 

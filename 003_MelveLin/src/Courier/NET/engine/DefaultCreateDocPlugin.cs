@@ -21,9 +21,9 @@ namespace Courier.NET.engine
         /// </summary>
         protected CourierExtDocForm form;
         /// <summary>
-        /// Документ-образец (при создании по образцу или ответе)
+        /// Исходный документ (при создании по образцу или ответе); задается и вызывающим до createDoc
         /// </summary>
-        protected CourierDocument originalDocument;
+        public CourierDocument originalDocument;
         /// <summary>
         /// Описание создаваемого документа
         /// </summary>
@@ -56,7 +56,8 @@ namespace Courier.NET.engine
         /// </summary>
         public virtual int? createDoc(string doctype, string code, string version, CourierDocument docToClone)
         {
-            originalDocument = docToClone;
+            if (docToClone != null)
+                originalDocument = docToClone;
             setExtraParams();
             form = loadDocEditForm(doctype, code, version);
             if (form == null)
@@ -110,20 +111,6 @@ namespace Courier.NET.engine
             if (rcpts == null || rcpts.Count == 0)
                 throw new Exception("Не найдено абонентов-получателей для документов этого типа!");
             return rcpts[0].Id;
-        }
-
-        /// <summary>
-        /// Заполняет содержимое узла документа из документа-образца
-        /// </summary>
-        protected void copyDocNodeFromClone(CourierDocument clone, XmlNode docNode)
-        {
-            XmlDocument cloneXml = new XmlDocument();
-            cloneXml.LoadXml(clone.getDocContentXML());
-            XmlNode cloneNode = clone.getDocumentXmlNode(cloneXml);
-            if (cloneNode == null)
-                return;
-            foreach (XmlNode child in cloneNode.ChildNodes)
-                docNode.AppendChild(docNode.OwnerDocument.ImportNode(child, true));
         }
 
         /// <summary>
