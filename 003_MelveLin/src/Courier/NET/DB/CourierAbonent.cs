@@ -10,7 +10,7 @@ namespace Courier.NET.DB
 	/// </summary>
 	public class CourierAbonent : AGenericDBRecord, IGenericArmAbonent
 	{
-		public const string EXT_INFO_ROOT = "ABONENT";
+		public const string EXT_INFO_ROOT = "extInfo";
 
 		/// <summary>
 		/// Коды контрагентов, регистрационные сведения которых уже обновлены в этом сеансе
@@ -97,7 +97,7 @@ namespace Courier.NET.DB
 
 		#region расширенные сведения
 		/// <summary>
-		/// Копия XML расширенных сведений (корень ABONENT)
+		/// Копия XML расширенных сведений (корень extInfo, как его читают карточки и формы запросов)
 		/// </summary>
 		public XmlDocument getExtInfoXml()
 		{
