@@ -7,15 +7,13 @@ using Courier.NET.DB;
 using System.Windows.Forms;
 using Courier.NET.VisualComponents;
 using MelveLin.GUI;
-using MelveLin.gostcryption;
-using Courier.NET.cryption;
 using MelveLin.engine;
 using System.IO;
 using Courier.NET.standard_plugins.nalog;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534
 {
-    public class CreateInfoRequest506Plugin : Courier.NET.standard_plugins.nalog.CreateInfoRequest505Plugin
+    public class CreateInfoRequest506Plugin : CreateInfoRequest505Plugin
     {
         /// <summary>
         /// Static and cleared at the start of each createDoc, so it only holds the attorney chosen
