@@ -9,10 +9,10 @@ using Courier.NET.VisualComponents;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;
+using Courier.NET.Interface;
 using System.IO;
 using System.IO.Compression;
 using CourierPluginNalogPFR.standard_plugins.nalog534.ION;
-using Courier.NET.util;
 
 namespace CourierPluginNalogPFR  {
 	[CourierDocForm]
