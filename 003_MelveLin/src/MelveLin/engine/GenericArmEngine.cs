@@ -72,11 +72,7 @@ namespace MelveLin.engine
         /// <summary>
         /// Список действий АРМа (загружается из XML действий); тот же, что GenericArmGUI.ActionList
         /// </summary>
-        public static GenericArmActions ActionList
-        {
-            get { return GenericArmGUI.ActionList; }
-            set { GenericArmGUI.ActionList = value; }
-        }
+        public static GenericArmActions ActionList { get; set; }
 
         /// <summary>
         /// Папки АРМа
