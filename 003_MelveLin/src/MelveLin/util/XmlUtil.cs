@@ -18,11 +18,11 @@ namespace MelveLin.util
         #region Атрибуты
 
         /// <summary>
-        /// Returns the attribute value, or null when the node or the attribute is missing.
+        /// Returns the attribute value, or an empty string when the node or the attribute is missing.
         /// </summary>
         public static string getAttrValue(XmlNode node, string attrName)
         {
-            return getAttrValue(node, attrName, null);
+            return getAttrValue(node, attrName, "");
         }
 
         /// <summary>
