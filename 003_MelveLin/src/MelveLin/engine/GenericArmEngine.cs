@@ -38,9 +38,14 @@ namespace MelveLin.engine
         /// <summary>
         /// Папка с программой (для настроек, html и т.п.)
         /// </summary>
-        public static string ProgramDirectory
+        public string ProgramDirectory
         {
-            get { return Path.GetDirectoryName(typeof(GenericArmEngine).Assembly.Location); }
+            get { return programDirectory(); }
+        }
+
+        private static string programDirectory()
+        {
+            return Path.GetDirectoryName(typeof(GenericArmEngine).Assembly.Location);
         }
 
         public GenericArmEngine()
@@ -72,11 +77,7 @@ namespace MelveLin.engine
         /// <summary>
         /// Список действий АРМа (загружается из XML действий); тот же, что GenericArmGUI.ActionList
         /// </summary>
-        public static GenericArmActions ActionList
-        {
-            get { return GenericArmGUI.ActionList; }
-            set { GenericArmGUI.ActionList = value; }
-        }
+        public static GenericArmActions ActionList { get; set; }
 
         /// <summary>
         /// Папки АРМа
@@ -106,7 +107,7 @@ namespace MelveLin.engine
             {
                 if (tempPath == null)
                 {
-                    tempPath = Path.Combine(ProgramDirectory, "tmp");
+                    tempPath = Path.Combine(programDirectory(), "tmp");
                 }
                 if (!Directory.Exists(tempPath))
                     Directory.CreateDirectory(tempPath);
@@ -152,22 +153,6 @@ namespace MelveLin.engine
         public static string SupportForum
         {
             get { return settingOfInstance("OnlineService", "ForumURL", ""); }
-        }
-
-        /// <summary>
-        /// Кто обращается в техподдержку: код текущей организации
-        /// </summary>
-        public virtual string getUserSupportIdentifier()
-        {
-            return localOrganization == null ? "" : localOrganization.code;
-        }
-
-        /// <summary>
-        /// Передать файлы диагностики в техподдержку плагином; false - плагина пересылки нет, письмо составит вызывающий
-        /// </summary>
-        public virtual bool sendLetterToSupport(string diagfile, string picfile)
-        {
-            return false;
         }
 
         private static string settingOfInstance(string section, string key, string def)
