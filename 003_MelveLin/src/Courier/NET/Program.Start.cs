@@ -67,15 +67,17 @@ namespace Courier.NET
 		/// </summary>
 		public static bool createFirstOrganization(CourierEngine engine, string login)
 		{
+			// карточка работает от имени текущего пользователя: он записывается в базу вместе с организацией
+			CourierUser user = new CourierUser { login = String.IsNullOrEmpty(login) ? Environment.UserName : login };
+			user.name = user.login;
+			engine.setUserWithoutRelogin(user);
 			CourierAbonent org = new CourierAbonent { type = "НП", local = true };
 			ICourierAbnBaseForm card = engine.PluginsManager.getAbonentEditFormPlugin(org) ?? new EditAbonentForm { AbnType = org.type };
 			card.init(engine);
 			if (!card.edit(org) || org.Id <= 0)
 				return false;
-			CourierUser user = new CourierUser { login = String.IsNullOrEmpty(login) ? Environment.UserName : login, abnId = org.Id };
-			user.name = user.login;
+			user.abnId = org.Id;
 			user.insert();
-			engine.setUserWithoutRelogin(user);
 			return true;
 		}
 

@@ -4,12 +4,8 @@ using System.IO;
 using System.Windows.Forms;
 using MelveLin.GUI;
 using MelveLin.util;
-using MelveLin.dbms;
 using Courier.NET.engine;
-using MelveLin.ais.entities;
 using MelveLin.engine;
-using MelveLin.util.mail;
-using MelveLin.logging;
 
 namespace Courier.NET.standard_actions
 {

@@ -1,13 +1,10 @@
 using System;
 using Courier.NET.engine;
-using Courier.NET.GUI.TableForm;
-using Courier.NET.objects;
 using System.IO;
 using Courier.NET.engine.ref_categories;
 using System.Text;
 using Courier.NET.GUI;
 using System.Windows.Forms;
-using Courier.NET.GUI.Navigation;
 using MelveLin.GUI;
 using MelveLin.engine;
 
