@@ -1,0 +1,131 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using System.Xml;
+using Courier.NET;
+using Courier.NET.DB;
+using Courier.NET.engine;
+using Courier.NET.VisualComponents;
+using MelveLin.DB;
+using Xunit;
+
+namespace CourierTests
+{
+	/// <summary>
+	/// Field checks and binding of the visual components; the taxpayer's card (first-commit TaxpayerEditForm) on a new database
+	/// </summary>
+	public class VisualTests : IDisposable
+	{
+		public void Dispose()
+		{
+			AGenericDBRecord.Adapter = null;
+			if (tempDir != null) try { Directory.Delete(tempDir, true); } catch (IOException) { }
+		}
+
+		private static Panel formWith(params Control[] controls)
+		{
+			Panel p = new Panel();
+			p.Controls.AddRange(controls);
+			return p;
+		}
+
+		[Fact]
+		public void EmptyRequiredFieldIsRefusedWithItsName()
+		{
+			CourierTextBox inn = new CourierTextBox() { XmlTagName = "INN", Description = "ИНН", Required = true };
+			string errors;
+			Assert.False(VisualComponentUtils.checkControls(formWith(inn), out errors));
+			Assert.Contains("ИНН", errors);
+			inn.Text = "7701000000";
+			Assert.True(VisualComponentUtils.checkControls(formWith(inn), out errors));
+		}
+
+		[Fact]
+		public void ValueNotMatchingPatternIsRefused()
+		{
+			CourierTextBox kpp = new CourierTextBox() { XmlTagName = "KPP", Description = "КПП", CheckPattern = "^\\d{9}$", Text = "12A" };
+			string msg;
+			Assert.False(kpp.check(out msg));
+			Assert.Contains("КПП", msg);
+		}
+
+		[Fact]
+		public void DisabledFieldIsNotChecked()
+		{
+			CourierTextBox f = new CourierTextBox() { XmlTagName = "F", Required = true, Enabled = false };
+			string errors;
+			Assert.True(VisualComponentUtils.checkControls(formWith(f), out errors));
+		}
+
+		[Fact]
+		public void ControlWritesValueToNamedFieldAndReadsItBack()
+		{
+			XmlDocument doc = new XmlDocument();
+			XmlElement root = doc.CreateElement("Документ");
+			doc.AppendChild(root);
+			CourierTextBox name = new CourierTextBox() { XmlTagName = "OrgName", Text = "ООО Ромашка" };
+			VisualComponentUtils.saveControlsState(formWith(name), root);
+			Assert.Equal("ООО Ромашка", VisualComponentUtils.readField(root, "OrgName"));
+			CourierTextBox other = new CourierTextBox() { XmlTagName = "OrgName" };
+			VisualComponentUtils.restoreControlsState(formWith(other), root);
+			Assert.Equal("ООО Ромашка", other.Text);
+		}
+		private string tempDir;
+
+		/// <summary>
+		/// The program folder the build writes (bin/ with Plugins/ and config/)
+		/// </summary>
+		private static string programDir()
+		{
+			for (string d = AppDomain.CurrentDomain.BaseDirectory; d != null; d = Path.GetDirectoryName(d.TrimEnd(Path.DirectorySeparatorChar))) {
+				string bin = Path.Combine(d, "bin");
+				if (Directory.Exists(Path.Combine(bin, "config")) && Directory.Exists(Path.Combine(bin, "Plugins")))
+					return bin;
+			}
+			return Path.GetDirectoryName(typeof(Program).Assembly.Location);
+		}
+
+		/// <summary>
+		/// Engine with a user on a new single-user database, as the cards find it at run time
+		/// </summary>
+		private CourierEngine engineOnNewDB()
+		{
+			tempDir = Path.Combine(Path.GetTempPath(), "courier_visual_" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(tempDir);
+			CourierDBAdapter adapter = CourierDBConnFactory.getDBAdapter("SQLCE", "Data Source=" + Path.Combine(tempDir, "courier6.sdf"), "", "");
+			Assert.True(CourierDBConnFactory.ensureSchema(adapter));
+			AGenericDBRecord.Adapter = adapter;
+			MelveLin.util.DBHelper.dbFactory = System.Data.SqlServerCe.SqlCeProviderFactory.Instance;
+			MelveLin.util.DBHelper.ConnectionString = adapter.ConnectionString;
+			CourierEngine engine = Program.createEngine(programDir());
+			Program.startEngine(engine);
+			engine.setUserWithoutRelogin(new CourierUser() { login = "admin", name = "Администратор" });
+			return engine;
+		}
+
+		[Fact]
+		public void TaxpayerCardRefusesEmptyKppOfOrganisationAndSavesTheTaxpayer()
+		{
+			CourierEngine engine = engineOnNewDB();
+			using (TaxpayerEditForm card = new TaxpayerEditForm()) {
+				card.init(engine);
+				card.nameTextBox.Text = "ООО Ромашка";
+				card.codeTextBox.Text = "7701000001";
+				card.TaxCodeBox.Text = "7701";
+				string errors;
+				// 10-digit INN: an organisation, whose KPP the card makes required
+				Assert.False(VisualComponentUtils.checkControls(card, out errors));
+				Assert.Contains("КПП", errors);
+
+				card.KPPEditBox.Text = "770101001";
+				card.saveAbonent();
+			}
+			CourierAbonent saved = AGenericDBRecord.get<CourierAbonent>("ABN_CODE=@param1", "7701000001");
+			Assert.NotNull(saved);
+			Assert.Equal("НП", saved.type);
+			Assert.Equal("ООО Ромашка", saved.Name);
+			Assert.Equal("770101001", saved.getExtProperty("КПП"));
+			Assert.Equal("7701", saved.getExtProperty("КодНО"));
+		}
+	}
+}
