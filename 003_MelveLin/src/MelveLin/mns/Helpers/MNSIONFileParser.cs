@@ -11,6 +11,9 @@ namespace MelveLin.mns.Helpers
     public class MNSIONFileParser : MNSXmlFileHeaderInfo
     {
         public string ServiceCode { get; set; }
+        public string ReplyType { get; set; }
+        public string DateFrom { get; set; }
+        public string DateTo { get; set; }
 
         public MNSIONFileParser(string xDescFolder) : base(xDescFolder)
         {
@@ -25,6 +28,12 @@ namespace MelveLin.mns.Helpers
             if (inner != null)
                 ServiceCode = System.Array.IndexOf(new string[] { "СпрРасБюд", "ВыпОперРас", "ПеречНалДекл", "АктСвер" }, inner.LocalName) + 1 + "";
             if (ServiceCode == "0") ServiceCode = "";
+            ReplyType = XmlUtil.getAttrValue(inner, "ФормОтв", "");
+            DateFrom = XmlUtil.getAttrValue(inner, "ДатаНач", "");
+            if (DateFrom == "") DateFrom = XmlUtil.getAttrValue(inner, "НаДату", "");
+            DateTo = XmlUtil.getAttrValue(inner, "ДатаКон", "");
+            string year = XmlUtil.getAttrValue(inner, "Год", "");
+            if (year != "") PeriodYear = year;
             return r;
         }
     }
