@@ -11,7 +11,7 @@ using MelveLin.engine;
 using MelveLin.mns.Format534;
 using MelveLin.util;
 
-namespace CourierPluginNalogPFR.standard_plugins.nalog534
+namespace CourierPluginNalogPFR.standard_plugins.nalog534.NpLetter
 {
     /// <summary>
     /// Создание письма (обращения) налогоплательщика в налоговый орган по 534-му формату: тема,
