@@ -2,7 +2,6 @@ using System;
 using System.Xml;
 using Courier.NET.DB;
 using Courier.NET.engine;
-using Courier.NET.Utils;
 using Courier.NET.VisualComponents;
 using MelveLin.engine;
 using MelveLin.util;
@@ -13,7 +12,7 @@ namespace Courier.NET.settings
     /// Файл документа ФНС (5.xx) по форме создания: Файл (ИдФайл, версии), Документ (КНД, дата),
     /// сведения о налогоплательщике и подписанте; содержание документа добавляют наследники.
     /// </summary>
-    public class FNSFormatXMLGenerator : BasicFormatXMLGenerator
+    public class FNSFormatXMLGenerator
     {
         protected CourierExtDocForm bz;
         protected CourierDocument document;
@@ -28,7 +27,7 @@ namespace Courier.NET.settings
             this.document = document ?? form.Document;
         }
 
-        public override XmlDocument generateXMLForTransport()
+        public virtual XmlDocument generateXMLForTransport()
         {
             XmlDocument xml = new XmlDocument();
             xml.AppendChild(xml.CreateXmlDeclaration("1.0", "windows-1251", null));
