@@ -57,6 +57,31 @@ namespace CourierTests
 			Assert.Equal(" ", ((XmlElement)node.SelectSingleNode("ФИО")).GetAttribute("Имя"));
 		}
 
+		// --- job 7: receipt of a 534 report (КвитПрием) ---
+
+		[Fact]
+		public void ReportReceiptGivesRegistrationNumberAndDates()
+		{
+			var xml = new XmlDocument();
+			xml.LoadXml("<СвКвит ДатаПрин=\"12.02.2024\" НомКорр=\"0\" ИмяОбрабФайла=\"NO_NDS_7701_7701_7701000000770101001_20240210_A\" " +
+				"КНД=\"1151001\" Период=\"21\" ОтчетГод=\"2023\" ДатаПост=\"11.02.2024\" РегНом=\"12345678\" ДатаПредст=\"10.02.2024\"/>");
+			var info = new GenericNotificationInfo();
+			info.parse(xml.DocumentElement);
+			Assert.Equal("12345678", info.regNumber);
+			Assert.Equal(2023, info.reportYear);
+			Assert.Equal(new DateTime(2024, 2, 10), info.sendDate);
+			Assert.Equal(new DateTime(2024, 2, 11), info.recvDate);
+			Assert.Equal(new DateTime(2024, 2, 12), info.acceptDate);
+		}
+
+		[Fact]
+		public void ReportReceiptWithoutAcceptDateIsRefused()
+		{
+			var xml = new XmlDocument();
+			xml.LoadXml("<СвКвит ОтчетГод=\"2023\" ДатаПост=\"11.02.2024\" ДатаПредст=\"10.02.2024\"/>");
+			Assert.ThrowsAny<Exception>(() => new GenericNotificationInfo().parse(xml.DocumentElement));
+		}
+
 		// --- FZ229: documents of the tax office (ON_DOCNPNO) ---
 
 		private const string DOCNPNO = "<?xml version=\"1.0\" encoding=\"windows-1251\"?>" +
