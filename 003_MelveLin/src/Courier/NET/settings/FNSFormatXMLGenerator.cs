@@ -2,6 +2,7 @@ using System;
 using System.Xml;
 using Courier.NET.DB;
 using Courier.NET.engine;
+using Courier.NET.Utils;
 using Courier.NET.VisualComponents;
 using MelveLin.engine;
 using MelveLin.util;
@@ -12,7 +13,7 @@ namespace Courier.NET.settings
     /// Файл документа ФНС (5.xx) по форме создания: Файл (ИдФайл, версии), Документ (КНД, дата),
     /// сведения о налогоплательщике и подписанте; содержание документа добавляют наследники.
     /// </summary>
-    public class FNSFormatXMLGenerator
+    public class FNSFormatXMLGenerator : BasicFormatXMLGenerator
     {
         protected CourierExtDocForm bz;
         protected CourierDocument document;
@@ -27,7 +28,7 @@ namespace Courier.NET.settings
             this.document = document ?? form.Document;
         }
 
-        public virtual XmlDocument generateXMLForTransport()
+        public override XmlDocument generateXMLForTransport()
         {
             XmlDocument xml = new XmlDocument();
             xml.AppendChild(xml.CreateXmlDeclaration("1.0", "windows-1251", null));
