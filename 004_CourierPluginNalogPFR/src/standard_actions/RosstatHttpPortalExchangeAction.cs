@@ -10,7 +10,6 @@ using Courier.NET.DB;
 using MelveLin.transport;
 using System.Net.Mail;
 using MelveLin.network;
-using Action = MelveLin.engine.Action;
 
 using CourierNETLib;
 using System.Xml;

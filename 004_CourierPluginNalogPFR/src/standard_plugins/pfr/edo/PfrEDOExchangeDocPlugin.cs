@@ -22,6 +22,15 @@ namespace CourierPluginNalogPFR.standard_plugins.pfr.edo
 	{		
 		/// <summary>Разделитель в имени файла</summary>
         public const string FILENAME_SEPARATOR = "_";
+		/// <summary>Коды входящих документов ЭДО (элемент Код описания документа)</summary>
+		public const string DOCCODE_UPPO = "УППО";
+		public const string DOCCODE_UORR = "УОРР";
+		public const string DOCCODE_UOPP = "УОПП";
+		public const string DOCCODE_UOND = "УОНД";
+		public const string DOCCODE_UOD = "УОД";
+		public const string DOCCODE_OPER_PDO = "ОПЕР-ПДО";
+		public const string DOCCODE_ADIREG = "АДИ-РЕГ";
+		public const string DOCCODE_ADI8 = "АДИ-8";
 		/// <summary>
 		/// Shared by every instance and filled once, on the first init call; getStatePriority
 		/// depends on it having been filled.

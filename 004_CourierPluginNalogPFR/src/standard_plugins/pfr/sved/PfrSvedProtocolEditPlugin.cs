@@ -5,6 +5,7 @@ using Courier.NET.standard_plugins.pfr.sved;
 using Courier.NET.engine;
 using Courier.NET.DB;
 using MelveLin.GUI;
+using MelveLin.engine;
 
 namespace CourierPluginNalogPFR.standard_plugins.pfr.sved
 {

@@ -1,6 +1,7 @@
 using MelveLin.util;
 
 using Courier.NET.DB;
+using Courier.NET.engine;
 
 namespace CourierPluginNalogPFR.standard_plugins.rosstat.letterOGS
 {

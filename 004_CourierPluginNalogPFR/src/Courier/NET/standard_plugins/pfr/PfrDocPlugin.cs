@@ -49,6 +49,14 @@ namespace Courier.NET.standard_plugins.pfr
 
         public const string DOCVERSION_MSGSIORUN = "СИоРУН";
 
+        public const string VERSION_ZPED = "ЗПЭД";
+
+        public const string VERSION_UPUP = "УПУП";
+
+        public const string VERSION_UPRUP = "УПРУП";
+
+        public const string RECIPIENT_TYPE_PFR = "ПФР";
+
         protected override string getAttacmentDocType(string file)
         {
             return "сведенияПриложение";

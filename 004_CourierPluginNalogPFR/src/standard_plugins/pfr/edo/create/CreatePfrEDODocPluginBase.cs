@@ -9,7 +9,6 @@ using Courier.NET.Utils;
 using Courier.NET.VisualComponents;
 using CourierPluginNalogPFR.standard_plugins.pfr.Documents;
 using GostCryptography.Cryptography;
-using GostCryptography.Pkcs;
 using System;
 using System.Text;
 using System.Windows;
