@@ -23,7 +23,7 @@ namespace MelveLin
         public string IDF = "";
 
         /// <summary>
-        /// withIDP - имя должно содержать ИДП (шестую часть)
+        /// withIDP - в имени ожидается ИДП (шестая часть); имя без него все равно разбирается
         /// </summary>
         public RSReportFilenameParser(string filename, bool withIDP)
         {
@@ -35,7 +35,7 @@ namespace MelveLin
             if (dot >= 0)
                 name = name.Substring(0, dot);
             string[] bits = name.Split('_');
-            if (bits.Length < 5 || (withIDP && bits.Length < 6))
+            if (bits.Length < 5)
                 throw new Exception("Некорректный формат имени файла статистического отчета: " + Path.GetFileName(filename));
 
             OKUD = bits[0];
