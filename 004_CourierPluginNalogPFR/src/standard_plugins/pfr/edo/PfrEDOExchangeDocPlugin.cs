@@ -121,7 +121,7 @@ namespace CourierPluginNalogPFR.standard_plugins.pfr.edo
 		/// <param name="cont">контейнер, в который необходимо добавить вложения</param>
         protected virtual void addAttachments(PFREDOContainer cont)
 		{
-			CourierAttachment[] atts = document.getAttachments();
+			List<CourierAttachment> atts = document.getAttachments();
 			foreach (CourierAttachment att in atts)
 			{
 				PFREDODocument attDoc = new PFREDODocument(att.FileName, document.version, att.getFile());
