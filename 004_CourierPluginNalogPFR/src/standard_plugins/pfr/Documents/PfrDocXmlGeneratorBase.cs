@@ -1,6 +1,5 @@
 using Courier.NET.DB;
 using Courier.NET.engine;
-using Courier.NET.standard_plugins.pfr.edo;
 using Courier.NET.VisualComponents;
 using MelveLin.GUI;
 using MelveLin.util;
