@@ -6,7 +6,8 @@
 //   getPrivateLNData(regNum, lnCode, snils) (ELN)          -> the ROW kept for lnCode (and snils); STATUS 0 and MESS when none or no SNILS
 //   OKVED confirm / getResultById / getState               -> okved/<transportId>.xml; baseResponse, requestHistoryResponse
 //   POST .../uploadfile (Form-4 page)                      -> uploads/; an HTML page with "id=..." or <span id="error">
-//   any other operation (SEDO)                             -> kept as soap/<id>.xml and answered with <id>; an operation that
+//   SEDO putMessage / getCntMessage / getMessage          -> see Sedo.cs
+//   any other operation                             -> kept as soap/<id>.xml and answered with <id>; an operation that
 //                                                             names a kept id gets that request back
 using System;
 using System.Collections.Generic;
@@ -31,11 +32,14 @@ namespace StubServers.Gateway
 
 		public string Root { get; private set; }
 
+		private readonly Sedo sedo;
+
 		public Gateway(string root)
 		{
 			Root = root;
 			foreach (string d in new[] { "uploads", "eln", "okved", "soap" })
 				Directory.CreateDirectory(Path.Combine(root, d));
+			sedo = new Sedo(root);
 		}
 
 		private static string newId()
@@ -125,6 +129,8 @@ namespace StubServers.Gateway
 				if (lower.StartsWith("getresult") || lower.StartsWith("getstate"))
 					return okvedResult(soap, lower.StartsWith("getresult"));
 			}
+			if (Sedo.IsSedo(op))
+				return sedo.Answer(soap);
 			return generic(soap);
 		}
 
@@ -303,6 +309,7 @@ namespace StubServers.Gateway
 			baseResponse(soap, r, id, "PROCESSED", null);
 			if (withHistory)
 			{
+				soap.Element(r, OkvedNs, "requestId", id);
 				XmlElement processing = soap.Element(r, OkvedNs, "processingResult");
 				XmlElement state = soap.Element(processing, OkvedNs, "claimStatusInfo");
 				soap.Element(state, OkvedNs, "status", "CONFIRMED");
