@@ -132,6 +132,19 @@ namespace CourierPluginNalogPFR.standard_plugins.fss
         {
         }
 
+        /// <summary>
+        /// Документ записан в БД (с файлом и содержимым): подклассы добавляют вложения и т.п.
+        /// </summary>
+        protected virtual void afterDocumentInserted()
+        {
+        }
+
+        protected override void addMoreAttachments()
+        {
+            base.addMoreAttachments();
+            afterDocumentInserted();
+        }
+
         protected override void initDocument(string fname, bool docChecked)
         {
             base.initDocument(fname, docChecked && this.docChecked);

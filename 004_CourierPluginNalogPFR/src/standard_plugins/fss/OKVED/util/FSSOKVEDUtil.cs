@@ -1,0 +1,140 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using System.Xml;
+using MelveLin.util;
+using Courier.NET.DB;
+using Courier.NET.engine;
+using CourierPluginNalogPFR.standard_plugins.fss.GOST;
+using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
+
+namespace CourierPluginNalogPFR.standard_plugins.fss.OKVED.util
+{
+    /// <summary>
+    /// Клиент сервиса подтверждения ОВЭД СФР: заявление (okvedConfirmRequest) и запрос результата
+    /// (getResultByIdRequest) подписываются ЭП страхователя (WS-Security, ГОСТ) и отправляются POST-ом
+    /// на адрес [FSS] FSSOKVEDGateway.
+    /// </summary>
+    public class FSSOKVEDUtil
+    {
+        public const string GTW_NS = "http://gtw.ws.fss.ru/openservice/okvedconfirmgtw";
+
+        public string ServiceUrl { get; private set; }
+        public CourierAbonent Account { get; private set; }
+
+        /// <summary>
+        /// GUID МЧД представителя: ссылка на нее подписывается вместе с телом запроса
+        /// </summary>
+        public string DoverGUID { get; set; }
+
+        public X509Certificate2 ClientCert;
+
+        public FSSOKVEDUtil(string url, CourierAbonent account)
+        {
+            ServiceUrl = url;
+            Account = account;
+        }
+
+        public static FSSOKVEDUtil createFSSOKVEDClient(CourierAbonent account)
+        {
+            return new FSSOKVEDUtil(CourierEngine.Instance.getSetting("FSS", "FSSOKVEDGateway", ""), account);
+        }
+
+        private X509Certificate2 getClientCert()
+        {
+            if (ClientCert != null)
+                return ClientCert;
+            List<CourierCert> certs = Account.getMyCertificatesForSigning(SignFSSDocPlugin.FSS_OKVED_FLAGS, false);
+            if (certs.Count == 0)
+                certs = Account.getMyCertificatesForSigning(1, false);
+            foreach (CourierCert cert in certs)
+            {
+                try
+                {
+                    ClientCert = CryptUtils.getCertFromStore(cert.Thumbprint, StoreName.My, StoreLocation.CurrentUser);
+                    if (ClientCert != null)
+                        return ClientCert;
+                }
+                catch (Exception ex)
+                {
+                    RennefenLogger.warn("Сертификат " + cert.Thumbprint + " недоступен: " + ex.Message);
+                }
+            }
+            throw new Exception("Не найдено ни одного личного сертификата учетной записи " + Account.code + " для подписи запросов к сервису ОВЭД!");
+        }
+
+        private XmlDocument sign(XmlDocument soap)
+        {
+            X509Certificate2 cert = getClientCert();
+            string regNum = Account.code;
+            FSSSOAPBase.getBodyNode(soap).SetAttribute("Id", FSSSOAPBase.WSU_NAMESPACE, "OGRN_" + regNum);
+            soap = FSSGOSTUtil.removeWhitespaces(soap);
+            SignedXmlCryptUtil.setGostProviderType(cert);
+            FSSCryptUtilGOST.GenerateSignedXml(soap, "http://eln.fss.ru/actor/insurer/" + regNum, cert, "OGRN", regNum,
+                FSSEDODoverUtil.generateDoverObjectXml(DoverGUID));
+            return soap;
+        }
+
+        private string post(XmlDocument soap, string action)
+        {
+            if (string.IsNullOrEmpty(ServiceUrl))
+                throw new Exception("В настройках не введен URL портала СФР ОКВЭД!");
+            byte[] data = new UTF8Encoding(false).GetBytes(soap.OuterXml);
+            HttpWebRequest req = (HttpWebRequest)WebRequest.Create(ServiceUrl);
+            req.Method = "POST";
+            req.ContentType = "text/xml; charset=utf-8";
+            req.Headers.Add("SOAPAction", "\"" + GTW_NS + "/OkvedConfirmOpenService/" + action + "\"");
+            req.ContentLength = data.Length;
+            req.Timeout = 300000;
+            using (Stream s = req.GetRequestStream())
+                s.Write(data, 0, data.Length);
+            HttpWebResponse resp;
+            try
+            {
+                resp = (HttpWebResponse)req.GetResponse();
+            }
+            catch (WebException ex)
+            {
+                resp = ex.Response as HttpWebResponse;
+                if (resp == null)
+                    throw;
+            }
+            using (resp)
+            using (StreamReader r = new StreamReader(resp.GetResponseStream(), Encoding.UTF8))
+            {
+                string res = r.ReadToEnd();
+                RennefenLogger.infoDevMode("Ответ сервиса ОВЭД:\r\n" + res);
+                return res;
+            }
+        }
+
+        /// <summary>
+        /// Отправка заявления: soap - SOAP-сообщение документа (okvedConfirmRequest)
+        /// </summary>
+        public FSSOKVEDResponse sendRequest(CourierDocument document, XmlDocument soap)
+        {
+            RennefenLogger.info("Отправка заявления о подтверждении ОВЭД " + document.filename);
+            return new FSSOKVEDResponse(post(sign(soap), "okvedConfirmRequest"));
+        }
+
+        /// <summary>
+        /// Результат обработки заявления по его транспортному идентификатору (реквизит transportId)
+        /// </summary>
+        public OKVEDProcessResultResponse getResultById(CourierDocument document)
+        {
+            FSSOKVEDRequest req = new FSSOKVEDRequest();
+            XmlDocument soap = req.generateSOAPTemplate("getResultByIdRequest");
+            XmlNode op = FSSSOAPBase.getBodyNode(soap).FirstChild;
+            FSSOkved.systemInfo info = FSSOKVEDBase.generateSystemInfo();
+            XmlElement sys = (XmlElement)op.AppendChild(soap.CreateElement("systemInfo"));
+            sys.AppendChild(soap.CreateElement("specVersion")).InnerText = info.specVersion;
+            sys.AppendChild(soap.CreateElement("software")).InnerText = info.software;
+            sys.AppendChild(soap.CreateElement("softwareVersion")).InnerText = info.softwareVersion;
+            op.AppendChild(soap.CreateElement("transportId")).InnerText = document.getHeader("transportId");
+            return new OKVEDProcessResultResponse(post(sign(soap), "getResultByIdRequest"));
+        }
+    }
+}
