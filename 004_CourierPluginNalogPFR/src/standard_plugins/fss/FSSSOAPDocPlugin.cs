@@ -14,7 +14,6 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography.Xml;
 using System.Xml;
-using CourierPluginStandard.standard_plugins.fss.SEDO.transform;
 using System.Windows.Forms;
 using MelveLin.GUI.CustomDialogBox;
 
@@ -73,7 +72,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss
       zipname = document.filename;
       RennefenLogger.info("Ищем контейнер " + zipname);
 
-      var data = engine.Filestore.readFile((document as CourierDoc).Id, zipname, false);
+      var data = engine.Filestore.readFile(document.Id, zipname, false);
       if (data == null)
       {
         // When the file is missing, the user may queue the message for re-receipt; if they

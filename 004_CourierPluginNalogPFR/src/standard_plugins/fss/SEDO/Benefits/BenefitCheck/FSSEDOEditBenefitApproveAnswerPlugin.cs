@@ -8,7 +8,6 @@ using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
 using CourierPluginNalogPFR.standard_plugins.fss.SEDO.Benefits.BenefitCheck.forms;
 using System.Windows.Forms;
 using MelveLin.dialogs;
-using CourierPluginNalogPFR.standard_plugins.fss.SEDO.Benefits.BenefitCheck.Reference;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Benefits.BenefitCheck {
     [CourierDocPlugin]

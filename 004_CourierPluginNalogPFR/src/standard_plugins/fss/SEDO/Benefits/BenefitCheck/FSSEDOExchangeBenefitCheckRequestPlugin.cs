@@ -2,7 +2,6 @@ using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
 using Courier.NET.DB;
 using System.Xml;
 using Courier.NET.engine;
-using CourierPluginNalogPFR.standard_plugins.fss.SEDO.Benefits.BenefitCheck.Reference;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Benefits.BenefitCheck
 {

@@ -6,7 +6,6 @@ using Courier.NET.tree;
 using System.Xml;
 using Courier.NET.util;
 using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
-using CourierPluginNalogPFR.standard_plugins.fss.SEDO.Benefits.BenefitCheck.Reference;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Benefits.BenefitCheck
 {
