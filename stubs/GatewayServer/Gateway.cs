@@ -5,6 +5,7 @@
 //   prParseReestrFile (ELN)                                -> each ROW kept as eln/<LN_CODE>.xml; WSResult {REQUEST_ID, STATUS, MESS}
 //   getPrivateLNData(regNum, lnCode, snils) (ELN)          -> the ROW kept for lnCode (and snils); STATUS 0 and MESS when none or no SNILS
 //   OKVED confirm / getResultById / getState               -> okved/<transportId>.xml; baseResponse, requestHistoryResponse
+//   ELN, OKVED and SEDO replies are signed by the fund   -> see Signer.cs
 //   POST .../uploadfile (Form-4 page)                      -> uploads/; an HTML page with "id=..." or <span id="error">
 //   SEDO putMessage / getCntMessage / getMessage          -> see Sedo.cs
 //   any other operation                             -> kept as soap/<id>.xml and answered with <id>; an operation that
@@ -33,6 +34,7 @@ namespace StubServers.Gateway
 		public string Root { get; private set; }
 
 		private readonly Sedo sedo;
+		private readonly Signer signer;
 
 		public Gateway(string root)
 		{
@@ -40,6 +42,7 @@ namespace StubServers.Gateway
 			foreach (string d in new[] { "uploads", "eln", "okved", "soap" })
 				Directory.CreateDirectory(Path.Combine(root, d));
 			sedo = new Sedo(root);
+			signer = new Signer(root);
 		}
 
 		private static string newId()
@@ -89,6 +92,10 @@ namespace StubServers.Gateway
 					return;
 				}
 				Console.WriteLine("  " + soap.Operation.LocalName + " (" + soap.Action + ")");
+				string op = soap.Operation.LocalName;
+				if (op == "prParseReestrFile" || op == "getPrivateLNData" || Sedo.IsSedo(soap.Operation)
+					|| soap.Operation.NamespaceURI.Contains("okved") || op.ToLowerInvariant().Contains("okved") || op == "getResultByIdRequest")
+					soap.Signer = signer;
 				try
 				{
 					soap.Send(context.Response, answer(soap));

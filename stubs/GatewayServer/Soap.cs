@@ -31,6 +31,9 @@ namespace StubServers.Gateway
 		public readonly XmlElement Operation;
 		private readonly string messageId;
 
+		/// <summary>When set, a successful reply is signed by the fund (see Signer.cs).</summary>
+		public Signer Signer;
+
 		public Soap(HttpListenerRequest request, byte[] body)
 		{
 			Request.PreserveWhitespace = true;
@@ -126,13 +129,18 @@ namespace StubServers.Gateway
 		{
 			XmlElement envelope = Reply.CreateElement("s", "Envelope", EnvelopeNs);
 			Reply.AppendChild(envelope);
+			XmlElement header = null;
+			if (messageId != null || Signer != null)
+				header = Element(envelope, EnvelopeNs, "s:Header");
 			if (messageId != null)
 			{
-				XmlElement header = Element(envelope, EnvelopeNs, "s:Header");
 				Element(header, Wsa, "a:Action", replyAction);
 				Element(header, Wsa, "a:RelatesTo", messageId);
 			}
-			Element(envelope, EnvelopeNs, "s:Body").AppendChild(payload);
+			XmlElement body = Element(envelope, EnvelopeNs, "s:Body");
+			body.AppendChild(payload);
+			if (Signer != null && status == 200)
+				Signer.Sign(Reply, header, body);
 
 			byte[] bytes = new UTF8Encoding(false).GetBytes(Reply.OuterXml);
 			response.StatusCode = status;
