@@ -12,7 +12,6 @@ using Courier.NET.GUI;
 using Courier.NET.VisualComponents;
 using MelveLin.engine;
 using MelveLin.GUI;
-using MelveLin.GUI.CustomDialogBox;
 using MelveLin.util;
 using CourierPluginNalogPFR.standard_plugins.pfr;
 

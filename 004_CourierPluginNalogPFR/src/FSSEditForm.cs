@@ -1,15 +1,6 @@
 using System;
 using Courier;
-using Courier.Data_Access;
-using Courier.Model;
-using Courier.Model.Info;
-using Courier.Model.Person;
-using MelveLin.Consts;
 using MelveLin.engine;
-using MelveLin.Signatures;
-using Courier.Util;
-using Courier.VisualComponents;
-using MelveLin.gui;
 
 namespace CourierPluginNalogPFR {
     /// <summary>

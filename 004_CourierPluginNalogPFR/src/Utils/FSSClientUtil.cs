@@ -11,9 +11,6 @@ using System.Windows.Forms;
 using MelveLin.engine;
 using Courier.NET;
 using Courier.NET.engine;
-using MelveLin.application;
-using MelveLin.config;
-using Courier.NET.DataForms.Checker;
 using Courier.NET.updates;
 
 namespace CourierPluginNalogPFR.Utils

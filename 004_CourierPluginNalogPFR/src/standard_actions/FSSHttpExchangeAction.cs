@@ -9,7 +9,6 @@ using MelveLin.util;
 using Courier.NET.GUI;
 using System.IO;
 using Courier.NET.updates;
-using Courier.NET.transport;
 using MelveLin.GUI;
 using MelveLin.network;
 using MelveLin;

@@ -11,11 +11,7 @@ using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;
 using Courier.NET.GUI.BigForms;
-using Courier.NET.GUI.SmallForms;
-using Courier.NET.GenericStorage;
 using System.Windows.Forms;
-using Courier.NET.GUI.Controls;
-using Courier.NET.Properties;
 using Courier.NET.Utils;
 using System.Security.Cryptography.Xml;
 

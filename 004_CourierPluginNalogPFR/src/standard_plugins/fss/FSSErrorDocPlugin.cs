@@ -1,17 +1,10 @@
 using Courier.NET.engine;
-using CourierPluginNalogPFR.standard_plugins.fss.docs.Sign;
-using CourierPluginNalogPFR.standard_plugins.fss.docs.Sign.isdead;
-using CourierPluginNalogPFR.standard_plugins.fss.docs.error;
 using MelveLin.engine;
 using MelveLin.util;
-using GostCryptography.Asn1.CryptoPro;
-using CourierPluginStandard.extensions;
 using System.Net.Mime;
 using System.Security.Cryptography.Xml;
 using Courier.NET.DB;
-using Courier.NET.DB.extensions;
 using Courier.NET.GUI;
-using CourierPluginNalogPFR.standard_plugins.fss.SEDO.transform;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss
 {

@@ -6,13 +6,9 @@ using System.Text;
 using Courier.NET;
 using Courier.NET.DB;
 using Courier.NET.GUI;
-using Courier.NET.GUI.Descriptions;
 using Courier.NET.engine;
-using CourierPluginNalogPFR.standard_plugins.fss.descriptions;
-using Courier.NET.descriptions;
 using MelveLin.engine;
 using MelveLin.util;
-using MelveLin.GUI.CustomDialogBox;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss
 {

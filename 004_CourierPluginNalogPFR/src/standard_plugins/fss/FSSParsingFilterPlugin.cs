@@ -5,9 +5,7 @@ using System.IO;
 using System.Text;
 using System.Windows.Forms;
 using Courier.NET.engine;
-using Courier.NET.table;
 using MelveLin.util;
-using CourierPluginNalogPFR.standard_plugins.fss.docs;
 using Courier.NET.DB;
 
 

@@ -1,10 +1,8 @@
 using System;
 using Courier.NET;
-using Courier.NET.arm;
 using MelveLin.engine;
 using MelveLin.GUI;
 using Courier.NET.DB;
-using Courier.NET.DB.extensions;
 using Courier.NET.engine;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss

@@ -1,10 +1,7 @@
 using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;
-using CourierPluginNalogPFR.extensions;
-using CourierPluginStandard.extensions;
 using MelveLin.util;
-using GostCryptography.Asn1.CryptoPro;
 using CourierPluginNalogPFR.standard_actions;
 using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
 using System;
@@ -15,7 +12,6 @@ using System.Linq;
 using System.Security.Cryptography.Xml;
 using System.Xml;
 using System.Windows.Forms;
-using MelveLin.GUI.CustomDialogBox;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss
 {

@@ -1,5 +1,4 @@
 using Courier.NET.DB;
-using Courier.NET.DB.extensions;
 using Courier.NET.engine;
 using Courier.NET.GUI;
 using MelveLin.GUI;

@@ -5,7 +5,6 @@ using MelveLin.engine;
 using Courier.NET.engine;
 using Courier.NET.GUI;
 using MelveLin.GUI;
-using MelveLin.util.xml;
 using System.Windows.Forms;
 using Courier.NET.DB;
 using System.Drawing;

@@ -5,8 +5,6 @@ using MelveLin.util;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;
-using Courier.NET.report;
-using Courier.NET.util;
 using GostCryptography.Cryptography;
 using System;
 using System.Security.Cryptography.X509Certificates;

@@ -4,7 +4,6 @@ using Courier.NET.engine;
 using Courier.NET.VisualComponents;
 using MelveLin.engine;
 using System.Xml;
-using CourierPluginNalogPFR.standard_plugins.fss.Notification.Util;
 using MelveLin.util;
 using CourierNETLib.VisualComponents;
 using System.Windows.Forms;

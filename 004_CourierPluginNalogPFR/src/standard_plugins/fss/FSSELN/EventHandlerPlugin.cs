@@ -5,9 +5,7 @@ using System.Xml;
 using CourierNETLib.VisualComponents;
 using MelveLin.util;
 using System.Windows.Forms;
-using CourierPluginNalogPFR.standard_plugins.fss.EventHandler.Util;
 using CourierPluginNalogPFR.standard_plugins.fss.FSSELN.util;
-using CourierPluginNalogPFR.standard_plugins.fss.SEDO.data;
 using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.FSSELN

@@ -3,24 +3,18 @@ using System.Windows.Forms;
 using System.Xml;
 using MelveLin;
 using MelveLin.GUI;
-using MelveLin.GUI.CustomDialogBox;
 using MelveLin.util;
-using Courier.AdditionalProgs.DeleteOrphanedDocFiles.DB;
 using Courier.NET;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using CourierNETLib;
-using Courier.NET.types;
 using Courier.NET.VisualComponents;
 using Microsoft.Win32;
 using CourierNETLib.DB;
-using CourierNETLib.engine;
-using CourierPluginNalogPFR.standard_plugins.util;
 using CourierNETLib.VisualComponents;
 using CourierPluginNalogPFR.standard_plugins.fss.FSSELN.util;
 using System.Text;
 using Courier.NET.GUI;
-using CourierPluginNalogPFR.GOST89;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.FSSELN
 {

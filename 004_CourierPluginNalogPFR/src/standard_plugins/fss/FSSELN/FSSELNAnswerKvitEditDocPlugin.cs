@@ -3,12 +3,9 @@ using System.Windows.Forms;
 using Courier.NET.engine;
 using Courier.NET.VisualComponents;
 using MelveLin.engine;
-using CourierPluginNalogPFR.standard_plugins.fss.SEDO.data;
 using CourierPluginNalogPFR.standard_plugins.fss.FSSELN.util;
 using CourierNETLib.VisualComponents;
 using MelveLin.util;
-using MelveLin.data;
-using CourierPluginNalogPFR.standard_plugins.fss.EventHandler.Util;
 using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
 
 

@@ -3,29 +3,19 @@ using System.Security.Cryptography.Pkcs;
 using System.Windows.Forms;
 using MelveLin;
 using MelveLin.GUI;
-using MelveLin.GUI.CustomDialogBox;
 using MelveLin.util;
-using Courier.AdditionalProgs.DeleteOrphanedDocFiles.DB;
 using Courier.NET;
 using Courier.NET.DB;
 using Courier.NET.engine;
-using Courier.NET.types;
 using Courier.NET.VisualComponents;
 using CourierNETLib;
-using CourierNETLib.CustomDialogBox;
 using CourierNETLib.DB;
-using CourierNETLib.engine;
 using CourierNETLib.VisualComponents;
 using CourierPluginNalogPFR.standard_plugins.fss.FSSELN.util;
-using CourierPluginNalogPFR.standard_plugins.util;
-using CourierPluginNalogPFR.standard_plugins.util.CourierSOAPReader;
 using DotRas;
-using GostCryptography.Base;
 using Microsoft.Win32;
 using TcKs.MSOffice.Excel;
 using Courier.NET.GUI;
-using CourierPluginNalogPFR.GOST89;
-using GostCryptography.Pkcs;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.FSSELN
 {

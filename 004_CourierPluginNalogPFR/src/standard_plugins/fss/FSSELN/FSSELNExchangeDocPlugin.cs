@@ -2,7 +2,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
 using MelveLin;
 using CourierNETLib.DB;
-using CourierNETLib.engine;
 using Courier.NET;
 using MelveLin.GUI;
 using Courier.NET.DB;
@@ -10,7 +9,6 @@ using TcKs.MSOffice.Excel;
 using CourierPluginNalogPFR.standard_plugins.fss.FSSELN.util;
 using CourierNETLib;
 using CourierNETLib.VisualComponents;
-using CourierPluginNalogPFR.standard_plugins.util;
 using Courier.NET.GUI;
 using Courier.NET.engine;
 

@@ -9,7 +9,6 @@ using Courier.NET.GUI;
 using System.Xml;
 using System.Windows.Forms;
 using CourierPluginNalogPFR.standard_plugins.fss.FSSELN.util;
-using MelveLin.GUI.Controls;
 using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.FSSELN

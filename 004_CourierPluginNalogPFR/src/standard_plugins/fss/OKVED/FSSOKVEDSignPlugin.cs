@@ -1,18 +1,6 @@
 using System.Windows.Forms;
-using Courier.NET.engine.model;
 using Courier.NET.GUI;
-using Courier.NET.GUI.IncomeDoc;
-using Courier.NET.GUI.Interfaces;
-using Courier.NET.Internal;
-using Courier.NET.Logic;
-using Courier.NET.Properties;
-using Courier.NET.KeyStorage;
-using MelveLin.Logic;
-using MelveLin.Logic.Connection;
-using MelveLin.Logic.Storage;
 using MelveLin.GUI;
-using MelveLin.GUI.CourierWF;
-using Courier.NET.plugins.documents;
 
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.OKVED

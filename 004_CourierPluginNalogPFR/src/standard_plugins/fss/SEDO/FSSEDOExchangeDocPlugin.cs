@@ -1,6 +1,5 @@
 using MelveLin.util;
 using MelveLin.engine;
-using MelveLin.stream;
 
 using Courier.NET.DB;
 using Courier.NET.engine;

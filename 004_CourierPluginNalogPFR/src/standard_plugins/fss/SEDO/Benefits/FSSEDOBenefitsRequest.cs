@@ -3,12 +3,8 @@ using System.Text;
 using System.Xml;
 using Courier.NET.DB;
 using Courier.NET.engine;
-using Courier.NET.LIBRARY;
-using MelveLin.events_handlers.net;
-using MelveLin.events_handlers.net.sc;
 using MelveLin.util;
 using CourierPluginNalogPFR.standard_plugins.fss.GOST;
-using CourierPluginNalogPFR.standard_plugins.fss.security;
 using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Benefits

@@ -11,9 +11,6 @@ using System.IO;
 using MelveLin;
 using CourierPluginNalogPFR;
 using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
-using MelveLin.operations;
-using CourierPluginNalogPFR.standard_plugins.fss.SEDO.filters;
-using CourierPluginNalogPFR.standard_plugins.fss.SEDO.transport;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Dover
 {

@@ -2,11 +2,9 @@ using System.Xml;
 using System.Text;
 using MelveLin.util;
 
-using Courier.NET.exceptions;
 
 using Courier.NET.engine;
 using Courier.NET.DB;
-using Courier.NET.operations;
 using Courier.NET.VisualComponents;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Dover

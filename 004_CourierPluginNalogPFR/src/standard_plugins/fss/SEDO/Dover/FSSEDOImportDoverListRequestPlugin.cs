@@ -3,8 +3,6 @@ using Courier.NET.DB;
 using MelveLin.util;
 using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
 using System.Windows.Forms;
-using Courier.NET.gui.document;
-using MelveLin.sec.sign;
 using System.Security.Cryptography.X509Certificates;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Dover

@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using MelveLin.util;
-using MelveLin.VisualComponents;
-using Courier.NET.BackgroundTasks;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.VisualComponents;
-using Courier.NET.exceptions;
 
 using System.Windows.Forms;
 using MelveLin;

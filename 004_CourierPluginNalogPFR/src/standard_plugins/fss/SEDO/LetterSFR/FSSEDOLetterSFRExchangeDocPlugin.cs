@@ -4,11 +4,9 @@ using MelveLin.util;
 using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
 
 using System.Collections.Generic;
-using Courier.NET.exceptions;
 
 using Courier.NET.engine;
 using Courier.NET.DB;
-using Courier.NET.operations;
 using Courier.NET.VisualComponents;
 
 

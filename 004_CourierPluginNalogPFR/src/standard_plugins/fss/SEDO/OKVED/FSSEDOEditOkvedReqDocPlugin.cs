@@ -2,7 +2,6 @@ using System.Windows.Forms;
 
 using MelveLin.util;
 using MelveLin.GUI;
-using MelveLin.GUI.IconNET;
 using MelveLin.engine;
 
 using Courier.NET.DB;

@@ -6,7 +6,6 @@ using MelveLin.util;
 using Courier.NET;
 using Courier.NET.DB;
 using Courier.NET.VisualComponents;
-using Courier.NET.logging;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.PVSO
 {

@@ -1,6 +1,5 @@
 using System.Xml;
 using Courier.NET.engine;
-using MelveLin.sec;
 using Courier.NET.DB;
 using System.Net.NetworkInformation;
 using System.Net.Mail;

@@ -1,7 +1,6 @@
 using Courier.NET.DB;
 using Courier.NET.engine;
 using MelveLin.GUI;
-using MelveLin.GUI.CustomDialogBox;
 using MelveLin.util;
 using Courier.NET.GUI;
 using System;

@@ -3,7 +3,6 @@ using System.Linq;
 using Courier.NET.DB;
 using System.Xml;
 using System.Data;
-using Courier.NET.searchResources;
 using FUNC = System.Collections.Hashtable;
 using MelveLin.util;
 using Courier.NET.engine;

@@ -1,18 +1,12 @@
 using Courier.NET.engine;
 using Courier.NET.DB;
-using CourierNETLib.engine;
-using CourierPluginStandard;
 using System.IO;
 using System.Windows.Forms;
-using MNSXMLChecker;
 using System.Xml.Schema;
 using MelveLin.util;
-using Courier.Apteka.engine;
-using MelveLin.aero.dialog;
 using WindowsFormsAero.Dialog;
 using CourierNETLib;
 using Courier;
-using Courier.UI;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Benefits.BenefitCheck
 {

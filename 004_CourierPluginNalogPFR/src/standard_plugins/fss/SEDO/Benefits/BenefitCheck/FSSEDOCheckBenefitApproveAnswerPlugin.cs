@@ -1,7 +1,5 @@
-using CourierPluginStandard;
 using Courier.NET.engine;
 using System.Xml;
-using CourierPluginStandard.standard_plugins.pfr_his.AdvansovzednYK;
 using System.Windows.Forms;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Benefits.BenefitCheck

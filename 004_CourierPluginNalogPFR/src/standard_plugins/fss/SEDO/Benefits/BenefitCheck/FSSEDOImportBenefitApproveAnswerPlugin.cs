@@ -1,10 +1,7 @@
 using MelveLin.util;
-using Courier.NET.controls;
 using Courier.NET.DB;
 using Courier.NET.engine;
-using Courier.NET.tree;
 using System.Xml;
-using Courier.NET.util;
 using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Benefits.BenefitCheck

@@ -1,8 +1,6 @@
-using Courier.NET.BL;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.VisualComponents;
-using Courier.VisualComponents;
 using MelveLin.util;
 using System.Windows.Forms;
 

@@ -2,8 +2,6 @@ using System.Xml;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using CourierPluginNalogPFR.standard_plugins.fss.GOST;
-using CourierPluginNalogPFR.standard_plugins.fss.security;
-using Courier.NET.LIBRARY;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Benefits.LifeEvent
 {

@@ -4,7 +4,6 @@ using System.Xml;
 using MelveLin.util;
 using Courier.NET.DB;
 using Courier.NET.engine;
-using Courier.NET.util;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Benefits.NoticeRequest
 {

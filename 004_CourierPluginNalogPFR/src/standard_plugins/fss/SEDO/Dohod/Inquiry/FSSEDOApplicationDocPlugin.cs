@@ -1,16 +1,10 @@
 using Courier.NET.engine;
-using Courier.NET.gui;
 using Courier.NET.DB;
 
 using MelveLin.util;
-using MelveLin.util.db;
  
-using PCUtil = CourierPluginNalogPFR.util.BaseVarUtil;
 using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
 using Control = System.Windows.Forms.Control;
-using Courier.NET.gui.util;
-using Courier.NET.gui.common;
-using Courier.NET.gui.client;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Dohod.Inquiry
 {

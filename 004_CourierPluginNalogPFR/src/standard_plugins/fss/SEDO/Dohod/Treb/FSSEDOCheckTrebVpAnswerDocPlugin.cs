@@ -1,8 +1,6 @@
 using System.Xml;
-using MelveLin.util.db;
 using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
 using Courier.NET.DB;
-using Courier.NET.gui.result;
 using Courier.NET.engine;
 using MelveLin.util;
 

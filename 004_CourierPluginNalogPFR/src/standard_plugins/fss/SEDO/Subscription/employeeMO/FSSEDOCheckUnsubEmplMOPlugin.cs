@@ -1,4 +1,3 @@
-using Courier.NET.exchange;
 using MelveLin.util;
 using Courier.NET.DB;
 using Courier.NET.engine;

@@ -1,9 +1,6 @@
-using Courier.NET.exchange;
 using MelveLin.util;
 using Courier.NET.DB;
 using Courier.NET.engine;
-using MelveLin.excel;
-using CourierPluginNalogPFR.standard_plugins.fss.SEDO.vedomost2016;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Subscription.employeeMO
 {

@@ -4,7 +4,6 @@ using System.Xml;
 
 using MelveLin.util;
 using MelveLin.GUI;
-using MelveLin.GUI.IconNET;
 using MelveLin.engine;
 
 using Courier.NET.DB;
@@ -13,12 +12,10 @@ using Courier.NET.engine;
 using Courier.NET.GUI;
 
 using Microsoft.CSharp;
-using Courier.NET.logging;
 
 using CourierNETLib.VisualComponents;
 using ICSharpCode.SharpZipLib.Zip;
 using CourierPluginNalogPFR.standard_plugins.fss.SEDO;
-using MelveLin.GUI.CustomDialogBox;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Subscription.employeeMO
 {

@@ -3,7 +3,6 @@ using Courier.NET.VisualComponents;
 using CourierNETLib.VisualComponents;
 using Courier.NET.DB;
 using System.Xml;
-using MelveLin.crypto;
 using System.Windows.Forms;
 using MelveLin.GUI;
 using MelveLin.util;

@@ -1,18 +1,12 @@
 using System.Text;
-using Courier.NET.exchange;
 using Courier.NET.engine;
 using MelveLin.util;
 using System.Xml;
 using Courier.NET.DB;
 using ICSharpCode.SharpZipLib.Zip;
-using Courier.NET.auth;
-using MelveLin.crypto;
-using Courier.NET.VisualComponents.list;
 using MelveLin.GUI;
-using Courier.NET.GUI.preview;
 using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
 using CourierPluginNalogPFR.standard_plugins.fss.SEDO.Subscription.insurerMO;
-using CourierPluginNalogPFR.standard_plugins.fss.SEDO.exchange.answer;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Subscription.employeeMO
 {

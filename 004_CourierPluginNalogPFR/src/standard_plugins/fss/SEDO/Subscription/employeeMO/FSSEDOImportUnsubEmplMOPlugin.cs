@@ -1,9 +1,7 @@
-using Courier.NET.exchange;
 using Courier.NET.engine;
 using MelveLin.GUI;
 using MelveLin.util;
 using Courier.NET.DB;
-using CourierPluginNalogPFR.standard_plugins.fss.SEDO.exchange;
 using CourierPluginNalogPFR.standard_plugins.fss.SEDO.Subscription.insurerMO;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Subscription.employeeMO

@@ -1,17 +1,13 @@
 using Courier.NET.DB;
 using CourierPluginNalogPFR.standard_plugins.fss.GOST;
-using CourierPluginNalogPFR.standard_plugins.fss.SEDO.Declaration;
 using System.Data;
 using System.IO;
 using System.Xml;
-using Courier.NET.searchResources;
 using MelveLin.util;
 using Courier.NET.engine;
 using Courier.NET.VisualComponents;
 using Courier.NET.GUI;
 using System.Windows.Forms;
-using MelveLin.GUI.CustomDialogBox;
-using CourierPluginNalogPFR.standard_plugins.fss.AWS.Declaration;
 using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
 using CourierPluginNalogPFR.standard_plugins.pfr;
 using MelveLin.GUI;

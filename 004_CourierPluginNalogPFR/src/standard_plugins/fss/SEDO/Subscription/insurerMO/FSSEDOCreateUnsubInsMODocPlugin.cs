@@ -1,7 +1,6 @@
 using Courier.NET.DB;
 using Courier.NET.GUI;
 using CourierPluginNalogPFR.standard_plugins.fss.GOST;
-using CourierPluginNalogPFR.standard_plugins.fss.SEDO.Declaration;
 using System.IO;
 using System.Xml;
 using MelveLin.util;
@@ -9,9 +8,7 @@ using Courier.NET.engine;
 using Courier.NET.VisualComponents;
 using System.Windows.Forms;
 using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
-using MelveLin.GUI.CustomDialogBox;
 using CourierPluginNalogPFR.standard_plugins.pfr;
-using CourierPluginNalogPFR.standard_plugins.fss.AWS.Declaration;
 using MelveLin.GUI;
 using System.Text;
 

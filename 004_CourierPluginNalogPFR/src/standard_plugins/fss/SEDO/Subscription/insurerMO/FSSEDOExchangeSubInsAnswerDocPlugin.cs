@@ -1,17 +1,11 @@
 using System;
-using Courier.NET.exchange;
 using Courier.NET.engine;
 using MelveLin.util;
 using System.Xml;
 using Courier.NET.DB;
 using ICSharpCode.SharpZipLib.Zip;
-using Courier.NET.auth;
-using MelveLin.crypto;
-using Courier.NET.VisualComponents.list;
 using MelveLin.GUI;
-using Courier.NET.GUI.preview;
 using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
-using CourierPluginNalogPFR.standard_plugins.fss.SEDO.exchange.answer;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Subscription.insurerMO
 {

@@ -1,13 +1,9 @@
-using Courier.NET.exchange;
 using Courier.NET.engine;
 using MelveLin.GUI;
 using MelveLin.util;
 using Courier.NET.VisualComponents;
 using Courier.NET.DB;
-using MelveLin.crypto;
-using Courier.NET.auth;
 using CourierNETLib.VisualComponents;
-using CourierPluginNalogPFR.standard_plugins.fss.SEDO.exchange;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Subscription.insurerMO
 {

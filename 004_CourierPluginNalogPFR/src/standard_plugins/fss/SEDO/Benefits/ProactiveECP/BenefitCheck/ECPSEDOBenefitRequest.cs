@@ -2,7 +2,6 @@ using MelveLin.util;
 
 using Courier.NET.DB;
 using Courier.NET.engine;
-using Courier.NET.sys;
 
 using System;
 using System.Xml;

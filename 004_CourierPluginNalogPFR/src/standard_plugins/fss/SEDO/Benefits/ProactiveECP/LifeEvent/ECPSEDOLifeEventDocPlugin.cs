@@ -4,10 +4,7 @@ using System.Xml.XPath;
 using MelveLin.util;
 
 using Courier.NET.DB;
-using Courier.NET.DB.SearchFilter;
 using Courier.NET.engine;
-using Courier.NET.sys;
-using Courier.NET.SQLBridge.util;
 
 using System.Windows.Forms;
 
