@@ -15,27 +15,11 @@ namespace CourierPluginNalogPFR.FSS
         }
         
         public GatewayServiceClient(string endpointConfigurationName, string remoteAddress) : 
-                base(CreateBinding(endpointConfigurationName, remoteAddress), new System.ServiceModel.EndpointAddress(remoteAddress)) {
+                base(CourierPluginNalogPFR.FSS4.ExtServiceClient.CreateBinding(endpointConfigurationName, remoteAddress), new System.ServiceModel.EndpointAddress(remoteAddress)) {
         }
         
         public GatewayServiceClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 
                 base(binding, remoteAddress) {
-        }
-        
-        /// <summary>
-        /// Привязка конечной точки "CustomBinding_IGatewayService" (SOAP 1.2 + WS-Addressing поверх HTTP/HTTPS)
-        /// </summary>
-        public static System.ServiceModel.Channels.Binding CreateBinding(string endpointConfigurationName, string remoteAddress) {
-            TextMessageEncodingBindingElement encoding = new TextMessageEncodingBindingElement(MessageVersion.Soap12WSAddressing10, System.Text.Encoding.UTF8);
-            encoding.ReaderQuotas.MaxArrayLength = int.MaxValue;
-            encoding.ReaderQuotas.MaxStringContentLength = int.MaxValue;
-            HttpTransportBindingElement transport = remoteAddress != null && remoteAddress.StartsWith("https:", StringComparison.OrdinalIgnoreCase) ? new HttpsTransportBindingElement() : new HttpTransportBindingElement();
-            transport.MaxReceivedMessageSize = 100000000;
-            transport.MaxBufferSize = 100000000;
-            CustomBinding binding = new CustomBinding(encoding, transport);
-            binding.Name = endpointConfigurationName;
-            binding.SendTimeout = TimeSpan.FromMinutes(5);
-            return binding;
         }
         
         public CourierPluginNalogPFR.FSS.UploadResult SendFile(byte[] data, string fileName) {

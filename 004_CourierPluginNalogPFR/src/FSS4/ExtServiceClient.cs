@@ -2,6 +2,7 @@ namespace CourierPluginNalogPFR.FSS4
 {
     using System;
     using System.ServiceModel;
+    using System.ServiceModel.Channels;
 
 
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
@@ -14,11 +15,27 @@ namespace CourierPluginNalogPFR.FSS4
         
         // Без app.config: привязка "CustomBinding_IExtService" строится в коде
         public ExtServiceClient(string endpointConfigurationName, string remoteAddress) : 
-                base(CourierPluginNalogPFR.FSS.GatewayServiceClient.CreateBinding(endpointConfigurationName, remoteAddress), new System.ServiceModel.EndpointAddress(remoteAddress)) {
+                base(CreateBinding(endpointConfigurationName, remoteAddress), new System.ServiceModel.EndpointAddress(remoteAddress)) {
         }
         
         public ExtServiceClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 
                 base(binding, remoteAddress) {
+        }
+        
+        /// <summary>
+        /// Привязка конечной точки "CustomBinding_IGatewayService" или "CustomBinding_IExtService" (SOAP 1.2 + WS-Addressing поверх HTTP/HTTPS)
+        /// </summary>
+        public static System.ServiceModel.Channels.Binding CreateBinding(string endpointConfigurationName, string remoteAddress) {
+            TextMessageEncodingBindingElement encoding = new TextMessageEncodingBindingElement(MessageVersion.Soap12WSAddressing10, System.Text.Encoding.UTF8);
+            encoding.ReaderQuotas.MaxArrayLength = int.MaxValue;
+            encoding.ReaderQuotas.MaxStringContentLength = int.MaxValue;
+            HttpTransportBindingElement transport = remoteAddress != null && remoteAddress.StartsWith("https:", StringComparison.OrdinalIgnoreCase) ? new HttpsTransportBindingElement() : new HttpTransportBindingElement();
+            transport.MaxReceivedMessageSize = 100000000;
+            transport.MaxBufferSize = 100000000;
+            CustomBinding binding = new CustomBinding(encoding, transport);
+            binding.Name = endpointConfigurationName;
+            binding.SendTimeout = TimeSpan.FromMinutes(5);
+            return binding;
         }
         
         public CourierPluginNalogPFR.FSS4.UploadResult SendFile(byte[] data, string fileName) {

@@ -1,0 +1,286 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.ServiceModel;
+using System.Text;
+using System.Threading;
+using System.Xml;
+using CourierPluginNalogPFR.FSSOkved;
+using CourierPluginNalogPFR.standard_plugins.fss;
+using CourierPluginNalogPFR.standard_plugins.fss.OKVED;
+using CourierPluginNalogPFR.standard_plugins.fss.SEDO.OKVED;
+using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
+using Xunit;
+
+namespace CourierTests
+{
+	public class FSSTests
+	{
+		// A loopback HTTP endpoint answering each POST with the reply the test gives for the request body.
+		class SoapEndpoint : IDisposable
+		{
+			readonly HttpListener listener = new HttpListener();
+			readonly Func<string, string> answer;
+			public string LastRequest;
+			public string LastAction;
+			public readonly string Url;
+
+			public SoapEndpoint(Func<string, string> answer, int status = 200)
+			{
+				this.answer = answer;
+				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+				probe.Start();
+				int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+				probe.Stop();
+				Url = "http://127.0.0.1:" + port + "/svc/";
+				listener.Prefixes.Add(Url);
+				listener.Start();
+				new Thread(() =>
+				{
+					try
+					{
+						while (true)
+						{
+							HttpListenerContext c = listener.GetContext();
+							using (StreamReader r = new StreamReader(c.Request.InputStream, Encoding.UTF8))
+								LastRequest = r.ReadToEnd();
+							LastAction = c.Request.Headers["SOAPAction"] ?? c.Request.ContentType;
+							string reply = answer(LastRequest);
+							byte[] data = Encoding.UTF8.GetBytes(reply);
+							c.Response.StatusCode = reply.Contains("Fault>") ? 500 : status;
+							c.Response.ContentType = (reply.Contains("2003/05/soap-envelope") ? "application/soap+xml" : "text/xml") + "; charset=utf-8";
+							c.Response.ContentLength64 = data.Length;
+							c.Response.OutputStream.Write(data, 0, data.Length);
+							c.Response.Close();
+						}
+					}
+					catch (HttpListenerException) { }
+					catch (ObjectDisposedException) { }
+					catch (InvalidOperationException) { }
+				}) { IsBackground = true }.Start();
+			}
+
+			public void Dispose()
+			{
+				listener.Close();
+			}
+		}
+
+		const string Soap12 = "http://www.w3.org/2003/05/soap-envelope";
+		const string Fss4Model = "http://schemas.datacontract.org/2004/07/ExtServices.Model";
+
+		static string soap12(string body, string action)
+		{
+			return "<s:Envelope xmlns:s=\"" + Soap12 + "\" xmlns:a=\"http://www.w3.org/2005/08/addressing\"><s:Header><a:Action s:mustUnderstand=\"1\">" + action
+				+ "</a:Action></s:Header><s:Body>" + body + "</s:Body></s:Envelope>";
+		}
+
+		[Fact]
+		public void Job19_Form4FileGoesThroughExtServiceContractAndGetsItsId()
+		{
+			using (SoapEndpoint ep = new SoapEndpoint(req => soap12(
+				"<SendFileResponse xmlns=\"http://tempuri.org/\"><SendFileResult xmlns:b=\"" + Fss4Model + "\"><b:ExtID>20240115-123456-987654321-123</b:ExtID><b:RegNum>7701000001</b:RegNum></SendFileResult></SendFileResponse>",
+				"http://tempuri.org/IExtService/SendFileResponse")))
+			{
+				var client = new CourierPluginNalogPFR.FSS4.ExtServiceClient("CustomBinding_IExtService", ep.Url);
+				CourierPluginNalogPFR.FSS4.UploadResult res = client.SendFile(Encoding.UTF8.GetBytes("<F4REPORT/>"), "7701000001_2023_04.ef4");
+				Assert.Equal("20240115-123456-987654321-123", res.ExtID);
+				Assert.Contains("7701000001_2023_04.ef4", ep.LastRequest);
+				Assert.Contains(Convert.ToBase64String(Encoding.UTF8.GetBytes("<F4REPORT/>")), ep.LastRequest);
+				Assert.Contains("http://tempuri.org/IExtService/SendFile", ep.LastRequest);
+			}
+		}
+
+		[Fact]
+		public void FundRefusalOfAForm4FileReachesTheCallerAsItsTypedDetail()
+		{
+			string fault = "<s:Fault><s:Code><s:Value>s:Sender</s:Value></s:Code><s:Reason><s:Text xml:lang=\"ru-RU\">Пустой файл</s:Text></s:Reason>"
+				+ "<s:Detail><ExtServiceException xmlns=\"" + Fss4Model + "\"><InnerException>Файл не прошел проверку</InnerException></ExtServiceException></s:Detail></s:Fault>";
+			using (SoapEndpoint ep = new SoapEndpoint(req => soap12(fault, "http://www.w3.org/2005/08/addressing/soap/fault")))
+			{
+				var client = new CourierPluginNalogPFR.FSS4.ExtServiceClient("CustomBinding_IExtService", ep.Url);
+				var ex = Assert.Throws<FaultException<CourierPluginNalogPFR.FSS4.ExtServiceException>>(() => client.UploadGetByExtID("1"));
+				Assert.Equal("Файл не прошел проверку", ex.Detail.InnerException);
+				Assert.Equal("Пустой файл", ex.Message);
+			}
+		}
+
+		static string text(string soap, string localName)
+		{
+			XmlDocument d = new XmlDocument();
+			d.LoadXml(soap);
+			foreach (XmlNode n in d.GetElementsByTagName("*"))
+				if (n.LocalName == localName)
+					return n.InnerText;
+			return null;
+		}
+
+		[Fact]
+		public void Job20_ElnRequestWithEmptySnilsComesBackRefusedWithTheFundsMessage()
+		{
+			using (SoapEndpoint ep = new SoapEndpoint(req => soap12(
+				"<getPrivateLNDataResponse xmlns=\"http://ru/ibs/fss/ln/ws/FileOperationsLn.wsdl\"><FileOperationsLnUserGetPrivateLNDataOut><REQUEST_ID>42</REQUEST_ID><STATUS>"
+				+ (text(req, "snils") == "" ? "0</STATUS><MESS>Не указан СНИЛС застрахованного лица</MESS>" : "1</STATUS><MESS></MESS>")
+				+ "</FileOperationsLnUserGetPrivateLNDataOut></getPrivateLNDataResponse>", "r")))
+			{
+				CourierPluginNalogPFR.FSSELN.FileOperationsLn client = new CourierPluginNalogPFR.FSSELN.FileOperationsLnClient("FileOperationsLnPort", ep.Url);
+				var refused = client.getPrivateLNData("7701000001", "900000000001", "");
+				Assert.Equal(0, refused.STATUS);
+				Assert.Equal("Не указан СНИЛС застрахованного лица", refused.MESS);
+				Assert.Equal("42", refused.REQUEST_ID);
+				Assert.Contains("getPrivateLNData", ep.LastAction);
+				Assert.Equal(1, client.getPrivateLNData("7701000001", "900000000001", "12345678901").STATUS);
+			}
+		}
+
+		[Fact]
+		public void Job21_OkvedConfirmationGetsTransportIdAndThenItsResult()
+		{
+			const string ns = "http://ws.fss.ru/services/okvedconfirm";
+			using (SoapEndpoint ep = new SoapEndpoint(req => req.Contains("getResultByIdRequest")
+				? soap12("<getResultByIdResponse xmlns=\"" + ns + "\"><transportId>T-1</transportId><requestStatus>PROCESSED</requestStatus><crDate>2024-02-01</crDate>"
+					+ "<processingResult><claimStatusInfo><status>REGISTERED</status></claimStatusInfo><claimStatusInfo><status>CONFIRMED</status><reason>ok</reason></claimStatusInfo>"
+					+ "<results><message>Подтвержден</message></results></processingResult></getResultByIdResponse>", "r")
+				: soap12("<okvedConfirmResponse xmlns=\"" + ns + "\"><transportId>T-1</transportId><requestStatus>REGISTERED</requestStatus><crDate>2024-02-01</crDate></okvedConfirmResponse>", "r")))
+			{
+				var client = new OkvedConfirmOpenServiceClient("OkvedConfirmOpenServicePort", ep.Url);
+				var request = new OKVEDConfirmationRequestType() { insurerInfo = new insurerInfoType() { regNumFund = "7701000001", INN = "7701234567" } };
+				baseResponse sent = client.confirmOkved(request);
+				Assert.Equal("T-1", sent.transportId);
+				Assert.Equal(enumRequestStatus.REGISTERED, sent.requestStatus);
+				Assert.Contains("<regNumFund>7701000001</regNumFund>", ep.LastRequest);
+
+				requestHistoryResponse result = client.getResultById(new getResultByIdRequest() { transportId = "T-1" });
+				Assert.Equal(enumRequestStatus.PROCESSED, result.requestStatus);
+				Assert.Equal(enumOKVEDStatus.CONFIRMED, result.processingResult.claimStatusInfo[1].status);
+				Assert.Equal("Подтвержден", result.processingResult.results[0].message);
+			}
+		}
+
+		static XmlNode xml(string s)
+		{
+			XmlDocument d = new XmlDocument();
+			d.LoadXml(s);
+			return d.DocumentElement;
+		}
+
+		[Fact]
+		public void Job22_SedoMessageListOfTheFundIsRead()
+		{
+			FSSMailListInfo list = new FSSMailListInfo(xml("<result><messageCount>2</messageCount>"
+				+ "<messageList><uuid>u-1</uuid><messageType>12</messageType><recipientId>7701000001</recipientId><regNumSfr>7701000001</regNumSfr>"
+				+ "<needConfirm>true</needConfirm><messageDate>2024-03-10T12:30:00.000+03:00</messageDate><expiryDate>2024-04-10+03:00</expiryDate></messageList>"
+				+ "<messageList><uuid>u-2</uuid><messageType>1001</messageType><org><ogrn>1</ogrn><inn>7701234567</inn></org></messageList></result>"));
+			Assert.Equal(2, list.msgList.Count);
+			Assert.Equal("u-1", list.msgList[0].uuid);
+			Assert.Equal("12", list.msgList[0].messageType);
+			Assert.True(list.msgList[0].isConfirmNeeded);
+			Assert.Equal("2", list.msgList[0].interactionType);
+			Assert.Equal(new DateTimeOffset(2024, 3, 10, 12, 30, 0, TimeSpan.FromHours(3)).LocalDateTime, list.msgList[0].messageDate);
+			// a message about an organisation (org block) is of interaction type 3
+			Assert.Equal("3", list.msgList[1].interactionType);
+			Assert.Equal("7701234567", list.msgList[1].Organization.Inn);
+		}
+
+		[Fact]
+		public void Job23_PendingSedoMessagesSurviveTheirFileAndUndatedOnesNeverExpire()
+		{
+			FSSMailListInfo list = new FSSMailListInfo(xml("<result><messageCount>1</messageCount><messageList><uuid>u-9</uuid><messageType>303</messageType>"
+				+ "<interactionType>2</interactionType><recipientId>7701000001</recipientId></messageList></result>"));
+			Assert.True(list.msgList[0].ExpireDate > DateTime.Now.AddYears(99));
+
+			XmlDocument pending = new XmlDocument();
+			XmlNode root = pending.AppendChild(pending.CreateElement("messages"));
+			foreach (var m in list.msgList)
+				m.writeToXml(root);
+			string file = Path.GetTempFileName();
+			pending.Save(file);
+			FSSMailListInfo again = new FSSMailListInfo(file);
+			File.Delete(file);
+			Assert.Single(again.msgList);
+			Assert.Equal("u-9", again.msgList[0].uuid);
+			Assert.Equal("303", again.msgList[0].messageType);
+			Assert.Equal("2", again.msgList[0].interactionType);
+		}
+
+		[Fact]
+		public void Job24_SedoAnswerDatesAndNamesAreTakenAsTheFundWritesThem()
+		{
+			Assert.Equal("10.03.2024", FSSEDOVnimUtilProxy.date("2024-03-10+03:00"));
+			XmlDocument d = new XmlDocument();
+			d.LoadXml("<appeal><person><lastName>Иванов</lastName><firstName>Иван</firstName></person></appeal>");
+			Assert.Equal("Иванов Иван", FSSEDOUtil.getFIO(d.GetElementsByTagName("person")[0]));
+		}
+
+		static class FSSEDOVnimUtilProxy
+		{
+			public static string date(string s)
+			{
+				return CourierPluginNalogPFR.standard_plugins.fss.SEDO.Benefits.FSSEDOVnimUtil.ConvertDateFromYMD(s);
+			}
+		}
+
+		[Fact]
+		public void OkvedRequestFileWithoutItsMainTagIsRefused()
+		{
+			string file = Path.GetTempFileName();
+			File.WriteAllText(file, "<OtherRequest><regNumFund>7701000001</regNumFund></OtherRequest>");
+			try
+			{
+				var ex = Assert.Throws<Exception>(() => new FSSOKVEDRequestParser().parse(file));
+				Assert.Contains("OKVEDConfirmationRequest", ex.Message);
+
+				File.WriteAllText(file, "<OKVEDConfirmationRequest><regNumFund>7701000001</regNumFund><year>2023</year><codeOKVED2>62.01</codeOKVED2></OKVEDConfirmationRequest>");
+				var parser = new FSSOKVEDRequestParser();
+				parser.parse(file);
+				Assert.Equal("7701000001", parser.RegNum);
+				Assert.Equal("62.01", parser.OKVED);
+				Assert.True(new FSSOKVEDParsingPluginProbe().accepts(file));
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
+
+		class FSSOKVEDParsingPluginProbe : FSSOKVEDParsingPlugin
+		{
+			public bool accepts(string file)
+			{
+				return parse(file) && isContentSuitable();
+			}
+		}
+
+		[Fact]
+		public void SedoOkvedStatementNoteFileBecomesAnAttachmentNamedWithItsExtension()
+		{
+			string file = Path.GetTempFileName();
+			File.WriteAllText(file, "<statementPovedRequest xmlns=\"x\"><regNumFund>7701000001</regNumFund><note><noteFile><name>Пояснение</name><ext>pdf</ext>"
+				+ "<content>" + Convert.ToBase64String(new byte[] { 1, 2, 3 }) + "</content></noteFile></note></statementPovedRequest>");
+			try
+			{
+				var parser = new FSSEDOOKVEDRequestParser();
+				parser.parse(file);
+				Assert.Equal("Пояснение.pdf", parser.Attachment.FileName);
+				Assert.Equal(new byte[] { 1, 2, 3 }, parser.Attachment.Content);
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
+
+		[Fact]
+		public void RegisterOfSickLeaveFileNameNeedsAllItsParts()
+		{
+			var p = new FSSRLNFilenameParser("L_7701000001_2024_03_15_001.xml");
+			Assert.Equal("7701000001", p.regNumber);
+			Assert.Equal("15", p.day);
+			Assert.Equal("001", p.numberInADay);
+			Assert.Throws<IndexOutOfRangeException>(() => new FSSRLNFilenameParser("L_7701000001_2024.xml"));
+			Assert.Equal("1.1", FSSRLNFilenameParser.getVersion(Encoding.UTF8.GetBytes("<ROWSET version=\"1.1\"/>")));
+			Assert.Equal("", FSSRLNFilenameParser.getVersion(Encoding.UTF8.GetBytes("not xml")));
+		}
+	}
+}
