@@ -103,7 +103,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.FSSELN.util
             FSSSOAPBase.getBodyNode(soap).SetAttribute("Id", FSSSOAPBase.WSU_NAMESPACE, "OGRN_" + regNum);
             soap = FSSGOSTUtil.removeWhitespaces(soap);
             SignedXmlCryptUtil.setGostProviderType(cert);
-            FSSCryptUtilGOST.GenerateSignedXml(soap, "http://eln.fss.ru/actor/insurer/" + regNum, cert, "OGRN", regNum,
+            GOST.FSSCryptUtilGOST.GenerateSignedXml(soap, "http://eln.fss.ru/actor/insurer/" + regNum, cert, "OGRN", regNum,
                 FSSEDODoverUtil.generateDoverObjectXml(DoverGUID));
             return soap;
         }

@@ -40,7 +40,12 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.OKVED.util
 
         public static FSSOKVEDUtil createFSSOKVEDClient(CourierAbonent account)
         {
-            return new FSSOKVEDUtil(CourierEngine.Instance.getSetting("FSS", "FSSOKVEDGateway", ""), account);
+            return new FSSOKVEDUtil(getOkvedGateway(), account);
+        }
+
+        public static string getOkvedGateway()
+        {
+            return CourierEngine.Instance.getSetting("FSS", "FSSOKVEDGateway", "");
         }
 
         private X509Certificate2 getClientCert()
