@@ -12,6 +12,7 @@ using Courier.NET.GUI;
 using Courier.NET.VisualComponents;
 using MelveLin.engine;
 using MelveLin.GUI;
+using static MelveLin.GUI.CustomDialogBox;
 using MelveLin.util;
 using CourierPluginNalogPFR.standard_plugins.pfr;
 
