@@ -1,5 +1,6 @@
 using MelveLin.engine;
 using MelveLin.util;
+using MelveLin.GUI;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;

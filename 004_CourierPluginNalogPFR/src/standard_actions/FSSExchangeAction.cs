@@ -408,9 +408,9 @@ namespace CourierPluginNalogPFR.standard_actions
                             currentServiceName = "ОВЭД";
                             plugin.performAction("QUERY_PROCESS_RESULT");
 
-                            if (!string.IsNullOrEmpty(plugin.ExtraData))
+                            if (!string.IsNullOrEmpty(plugin.ExtraData as string))
                             {
-                                receivedMsgSubjects.Add(plugin.ExtraData);
+                                receivedMsgSubjects.Add(plugin.ExtraData as string);
                             }
                         }
 

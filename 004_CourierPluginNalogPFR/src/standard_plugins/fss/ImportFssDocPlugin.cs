@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 using MelveLin.util;
+using MelveLin.mns;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;
@@ -49,6 +50,14 @@ namespace CourierPluginNalogPFR.standard_plugins.fss
         protected virtual DefaultCheckDocPlugin getCheckPlugin()
         {
             return new CheckFSSDocPlugin();
+        }
+
+        /// <summary>
+        /// Заголовок окна импорта
+        /// </summary>
+        protected virtual string getFormTitle()
+        {
+            return "Импорт файла " + generateDescription();
         }
 
         protected virtual byte[] readFileContent(string filename)

@@ -6,6 +6,7 @@ using Courier.NET.VisualComponents;
 using Courier.NET.DB;
 using System.Xml;
 using MelveLin.util;
+using MelveLin.engine;
 using System.IO;
 
 using MelveLin;
