@@ -36,8 +36,6 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.FSSELN.util
         public CourierTextBox TotalPayEdit;
         public Label ELNInfolabel;
 
-        private Button okBtn;
-        private Button cancelBtn;
         private int row = 0;
 
         /// <summary>
@@ -53,9 +51,9 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.FSSELN.util
             Text = "Данные работодателя для ЭЛН";
             StartPosition = FormStartPosition.CenterParent;
             AutoScroll = true;
-            ClientSize = new Size(560, 560);
+            ClientSize = new Size(560, 620);
 
-            ELNInfolabel = new Label() { Location = new Point(12, 8), Size = new Size(530, 18) };
+            ELNInfolabel = new Label() { Location = new Point(12, 36), Size = new Size(530, 18) };
             Controls.Add(ELNInfolabel);
             row = 1;
             ELNCodeLabel = field("Номер ЭЛН", "LN_CODE", 12, true);
@@ -76,17 +74,11 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.FSSELN.util
             EmplRegNumEdit.Required = true;
             EmployerNameEdit.Required = true;
 
-            okBtn = new Button() { Text = "OK", Location = new Point(364, 30 + row * 30), Width = 80 };
-            cancelBtn = new Button() { Text = "Отмена", DialogResult = DialogResult.Cancel, Location = new Point(460, 30 + row * 30), Width = 80 };
-            okBtn.Click += (s, e) => { if (checkForm(true)) DialogResult = DialogResult.OK; };
-            Controls.Add(okBtn);
-            Controls.Add(cancelBtn);
-            CancelButton = cancelBtn;
         }
 
         private CourierTextBox field(string title, string tag, int maxLength, bool readOnly)
         {
-            int y = 12 + row * 30;
+            int y = 36 + row * 30;
             Controls.Add(new Label() { Text = title + ":", Location = new Point(12, y + 3), Size = new Size(200, 18) });
             CourierTextBox box = new CourierTextBox() { Location = new Point(220, y), Width = 320, MaxLength = maxLength, XmlTagName = tag, Description = title, ReadOnly = readOnly };
             box.DontCheckEmpty = true;

@@ -35,14 +35,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.OKVED.util
         public CourierTextBox OKVEDEdit;
         public CourierTextBox IncomeShareEdit;
 
-        private Button okBtn;
-        private Button cancelBtn;
         private int row = 0;
-
-        /// <summary>
-        /// Поля формы заполнены с ошибками (сохранено без проверки)
-        /// </summary>
-        public bool HasErrors { get; protected set; }
 
         public OKVEDConfirmForm()
         {
@@ -52,7 +45,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.OKVED.util
             Text = "Заявление о подтверждении основного вида экономической деятельности";
             StartPosition = FormStartPosition.CenterParent;
             AutoScroll = true;
-            ClientSize = new Size(560, 470);
+            ClientSize = new Size(560, 500);
 
             RegNumLabel = field("Рег. номер страхователя", "regNumFund", 10, true);
             INNLabel = field("ИНН", "INN", 12, true);
@@ -71,17 +64,11 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.OKVED.util
             IncomeShareEdit = field("Доля доходов от этого вида, %", "incomeShare", 6, false);
             YearEdit.Required = OKVEDEdit.Required = true;
 
-            okBtn = new Button() { Text = "OK", Location = new Point(364, 24 + row * 30), Width = 80 };
-            cancelBtn = new Button() { Text = "Отмена", DialogResult = DialogResult.Cancel, Location = new Point(460, 24 + row * 30), Width = 80 };
-            okBtn.Click += (s, e) => onOK();
-            Controls.Add(okBtn);
-            Controls.Add(cancelBtn);
-            CancelButton = cancelBtn;
         }
 
         private CourierTextBox field(string title, string tag, int maxLength, bool readOnly)
         {
-            int y = 12 + row * 30;
+            int y = 36 + row * 30;
             Controls.Add(new Label() { Text = title + ":", Location = new Point(12, y + 3), Size = new Size(230, 18) });
             CourierTextBox box = new CourierTextBox() { Location = new Point(250, y), Width = 290, MaxLength = maxLength, XmlTagName = tag, Description = title, ReadOnly = readOnly };
             box.DontCheckEmpty = true;
@@ -90,17 +77,6 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.OKVED.util
             return box;
         }
 
-        private void onOK()
-        {
-            string errors;
-            HasErrors = !checkFields(out errors);
-            if (HasErrors && !AllowSavingIncorrectForm)
-            {
-                MessageBox.Show(this, errors, Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                return;
-            }
-            DialogResult = DialogResult.OK;
-        }
 
         /// <summary>
         /// Заявление в формате сервиса ОВЭД
