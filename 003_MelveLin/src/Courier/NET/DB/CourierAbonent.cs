@@ -227,6 +227,11 @@ namespace Courier.NET.DB
 			return res;
 		}
 
+		public List<CourierCert> getMyCertificatesForSigning(int signRights, bool includeExpired) { return getCertificatesForSigning(signRights, includeExpired); }
+		public List<CourierCert> getMyCertificatesForCrypting() { return getCertificatesForCrypting(); }
+		public List<CourierCert> getActiveCertificates() { return getCertificates().FindAll(c => !c.IsRevoked && (!c.EndDate.HasValue || c.EndDate.Value >= DateTime.Now)); }
+		public System.Security.Cryptography.X509Certificates.X509Certificate2Collection getX509CertificatesForCrypting() { return new System.Security.Cryptography.X509Certificates.X509Certificate2Collection(getCertificatesForCrypting().ConvertAll(c => c.getX509Certificate()).ToArray()); }
+
 		/// <summary>
 		/// Сертификаты шифрования абонента; если их нет - все его сертификаты
 		/// </summary>

@@ -293,7 +293,7 @@ namespace Courier.NET.DB
 		/// Сменить расширенное состояние, только если приоритет нового не ниже текущего.
 		/// </summary>
 		/// <returns>true, если состояние сменилось</returns>
-		public bool updateExtStateByPriority(string newExtState, Func<string, int> getPriority, bool saveToDB)
+		public bool updateExtStateByPriority(string newExtState, Func<string, int> getPriority, bool saveToDB = true)
 		{
 			string current = extState ?? "";
 			if (current != "" && getPriority(newExtState) < getPriority(current))
