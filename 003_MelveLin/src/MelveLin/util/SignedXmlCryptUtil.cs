@@ -71,7 +71,7 @@ namespace MelveLin.util
         {
             if(withWsuId)
             {
-                return generateXmlSignature(doc, cert, idPrefix: "Id-", Id: TextUtils.getGUIDNoDashes(), transforms: transforms, objects: objects);
+                return generateXmlSignature(doc, cert, Prefix: "Id-", Id: TextUtils.getGUIDNoDashes(), transforms: transforms, objects: objects);
 
             }
             else
