@@ -4,6 +4,7 @@ using System.Windows.Forms;
 
 using MelveLin.engine;
 using MelveLin.util;
+using MelveLin.UI;
 
 namespace CourierPluginNalogPFR.standard_plugins.pfr
 {

@@ -5,6 +5,7 @@ using System.Text.RegularExpressions;
 
 using MelveLin.transport;
 using MelveLin.util;
+using MelveLin.UI;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.standard_plugins.pfr;
