@@ -90,6 +90,8 @@ namespace Courier.NET.DB
 		/// <summary>
 		/// Своя (локальная) организация ли это
 		/// </summary>
+		public bool isPFRAbonent() { return type == "Страхователь"; }
+
 		public bool isLocal()
 		{
 			return local;
@@ -157,6 +159,8 @@ namespace Courier.NET.DB
 			}
 			return parent;
 		}
+
+		public void setExtInfoProperty(string name, string value) { setExtInfoProperty(name, value, true); }
 
 		public void setExtInfoProperty(string name, string value, bool saveToDB)
 		{

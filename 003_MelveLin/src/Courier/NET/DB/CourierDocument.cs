@@ -293,6 +293,8 @@ namespace Courier.NET.DB
 		/// Сменить расширенное состояние, только если приоритет нового не ниже текущего.
 		/// </summary>
 		/// <returns>true, если состояние сменилось</returns>
+		public bool updateExtStateByPriority(string newExtState, Func<string, int> getPriority) { return updateExtStateByPriority(newExtState, getPriority, false); }
+
 		public bool updateExtStateByPriority(string newExtState, Func<string, int> getPriority, bool saveToDB)
 		{
 			string current = extState ?? "";
@@ -550,6 +552,8 @@ namespace Courier.NET.DB
 		{
 			return getAll<CourierAttachment>("ATT_DOC_ID=@param1 AND ATT_DOC_TYPE=@param2", "ATT_ID", Id, attDocType);
 		}
+
+		public int attachFile(string filePath, string attDocType, string guid) { return attachFile(Path.GetFileName(filePath), File.ReadAllBytes(filePath), attDocType, guid, true); }
 
 		public int attachFile(string fileName, byte[] content, string attDocType, bool shownAsAttachment)
 		{
