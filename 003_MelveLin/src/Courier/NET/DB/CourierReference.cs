@@ -26,6 +26,8 @@ namespace Courier.NET.DB
 			return e == null ? null : e.Value;
 		}
 
+		public string getColValueByCode(string category, string key, string column) { CourierRefEntry e = get(key, category); return e == null ? "" : e.getColumnValue(column); }
+
 		public List<CourierRefEntry> getAllEntries(string category)
 		{
 			return getAllEntries(category, "", "REF_KEY");

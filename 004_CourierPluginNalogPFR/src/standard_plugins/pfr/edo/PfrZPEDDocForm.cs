@@ -158,7 +158,7 @@ namespace CourierPluginNalogPFR.standard_plugins.pfr.edo
             {
                 errors.AppendLine("Ошибка в КПП страхователя, при ИНН 12 знаков заполняться не должен (изменяется в настройках учетной записи)!");
             }
-            else if (abnInn.Length == 10 && !String.IsNullOrEmpty(TaxHelper.checkKPP(abnKpp)))
+            else if (abnInn.Length == 10 && !String.IsNullOrEmpty(TaxHelper.checkKPP(abnKpp, false)))
             {
                 errors.AppendLine("Ошибка в КПП страхователя (изменяется в настройках учетной записи)!");
             }
