@@ -202,7 +202,7 @@ namespace Courier.NET.DB
 		/// <summary>
 		/// Записать поля документа в БД
 		/// </summary>
-		public void update()
+		public bool update()
 		{
 			if (typeId == null) typeId = getDocType(docType, Code, version);
 			lastEditedDate = DateTime.Now;
@@ -214,6 +214,7 @@ namespace Courier.NET.DB
 				dbValue(transferDate), dbValue(confirmDate), dbValue(signDate), lastEditedDate, dbValue(relatedDocId), dbValue(relatedOriginalDocId), dbValue(groupId),
 				isServiceMessage, isArchived, isPurged, hasAttachments, PriorityGroup, Id);
 			saveHeaders();
+			return true;
 		}
 
 		private void saveHeaders()
@@ -459,8 +460,8 @@ namespace Courier.NET.DB
 			return o.ToString();
 		}
 
-		public void insertDocContentXML(XmlDocument xml) { updateDocContentXML(xml.OuterXml); }
-		public void insertDocContentXML(string xml) { updateDocContentXML(xml); }
+		public bool insertDocContentXML(XmlDocument xml) { updateDocContentXML(xml.OuterXml); return true; }
+		public bool insertDocContentXML(string xml) { updateDocContentXML(xml); return true; }
 		public void updateDocContentXML(XmlDocument xml) { updateDocContentXML(xml.OuterXml); }
 
 		/// <summary>
