@@ -83,6 +83,17 @@ namespace Courier.NET.DB
 			if (File.Exists(path)) File.Delete(path);
 		}
 
+		/// <summary>
+		/// Переименовать файл документа в хранилище (файл с новым именем заменяется)
+		/// </summary>
+		public void updateFileName(int docId, string oldName, string newName)
+		{
+			string from = getFilePath(docId, oldName), to = getFilePath(docId, newName);
+			if (from == to) return;
+			if (File.Exists(to)) File.Delete(to);
+			File.Move(from, to);
+		}
+
 		public void deleteFiles(int docId)
 		{
 			string dir = Path.Combine(RootPath, docId.ToString());

@@ -18,6 +18,7 @@ namespace Courier.NET.DB
 		/// </summary>
 		void writeFileFromFS(int docId, string fileName, string sourcePath);
 		void deleteFile(int docId, string fileName);
+		void updateFileName(int docId, string oldName, string newName);
 		void deleteFiles(int docId);
 	}
 }

@@ -135,6 +135,8 @@ namespace Courier.NET.engine
         /// <summary>
         /// Атрибут идентификатора обмена в XML документа
         /// </summary>
+        protected void addExchangeIdAttribute(CourierDocument doc, XmlDocument xml) { addExchangeIdAttribute(doc.getDocumentXmlNode(xml), doc.GUID); }
+
         protected void addExchangeIdAttribute(XmlNode node, string exchangeId)
         {
             XmlUtil.setAttrValue(node, "ИдОбмена", exchangeId);
