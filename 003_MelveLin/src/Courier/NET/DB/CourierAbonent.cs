@@ -234,6 +234,20 @@ namespace Courier.NET.DB
 		/// <summary>
 		/// Сертификаты шифрования абонента; если их нет - все его сертификаты
 		/// </summary>
+		/// <summary>
+		/// Сертификаты шифрования абонента (getCertificatesForCrypting) как X509
+		/// </summary>
+		public System.Security.Cryptography.X509Certificates.X509Certificate2Collection getX509CertificatesForCrypting()
+		{
+			var res = new System.Security.Cryptography.X509Certificates.X509Certificate2Collection();
+			foreach (CourierCert c in getCertificatesForCrypting())
+			{
+				var x = c.getX509Certificate();
+				if (x != null) res.Add(x);
+			}
+			return res;
+		}
+
 		public List<CourierCert> getCertificatesForCrypting()
 		{
 			List<CourierCert> all = getCertificates();

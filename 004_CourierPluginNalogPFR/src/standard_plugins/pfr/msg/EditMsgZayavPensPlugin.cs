@@ -43,7 +43,7 @@ namespace CourierPluginNalogPFR.standard_plugins.pfr.msg
 				{
 					view.Text = "Заявление о назначении пенсии";
 					XmlDocument preview = getPreviewDocXMLContent();
-					if (!XsltDocTransformer.transformDocument(preview.InnerXml, document))
+					if (!XsltDocTransformer.transformDocument(preview.InnerXml, document, false))
 					{
 						MessageBox.Show("Не удалось отобразить печатную форму  (см. лог)!");
 					}

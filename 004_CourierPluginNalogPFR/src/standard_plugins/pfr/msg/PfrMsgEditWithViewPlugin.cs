@@ -32,7 +32,7 @@ namespace CourierPluginNalogPFR.standard_plugins.pfr.msg
                 XmlDocument preview = getPreviewDocXMLContent();
                 // On failure only a message appears, details are left to the log, and the dialog
                 // is not opened.
-                if (!XsltDocTransformer.transformDocument(preview.InnerXml, document))
+                if (!XsltDocTransformer.transformDocument(preview.InnerXml, document, false))
                 {
                     MessageBox.Show("Не удалось отобразить печатную форму  (см. лог)!");
                 }

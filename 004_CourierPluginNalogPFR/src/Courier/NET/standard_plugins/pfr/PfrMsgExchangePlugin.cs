@@ -13,6 +13,7 @@ using MelveLin.GUI;
 using System.Security.Cryptography.Pkcs;
 using Courier.NET.engine;
 using CourierPluginNalogPFR.standard_plugins.pfr;
+using Courier.NET.utils.xml;
 
 namespace Courier.NET.standard_plugins.pfr
 {
