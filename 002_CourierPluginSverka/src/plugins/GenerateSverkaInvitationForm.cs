@@ -425,7 +425,7 @@ namespace CourierPluginSverka.plugins {
 				}
 				fillList(parser.contragentData);
 			} catch (Exception ex) {
-				CourierGUI.Instance.showErrorMessage("Ошибка разбора книги и заполнения списка", ex.Message);
+				CourierGUI.Instance.showErrorMessage("Ошибка разбора книги и заполнения списка", ex);
 			} finally {
 				RefreshButton.Enabled = true;
 			}

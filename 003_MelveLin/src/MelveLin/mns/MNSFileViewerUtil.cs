@@ -1,6 +1,5 @@
 using MelveLin.GUI;
 using MelveLin.engine;
-using MelveLin.GUI.CustomDialogBox;
 using System;
 using System.IO;
 using System.Text;
