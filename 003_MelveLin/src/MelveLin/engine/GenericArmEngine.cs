@@ -154,22 +154,6 @@ namespace MelveLin.engine
             get { return settingOfInstance("OnlineService", "ForumURL", ""); }
         }
 
-        /// <summary>
-        /// Кто обращается в техподдержку: код текущей организации
-        /// </summary>
-        public virtual string getUserSupportIdentifier()
-        {
-            return localOrganization == null ? "" : localOrganization.code;
-        }
-
-        /// <summary>
-        /// Передать файлы диагностики в техподдержку плагином; false - плагина пересылки нет, письмо составит вызывающий
-        /// </summary>
-        public virtual bool sendLetterToSupport(string diagfile, string picfile)
-        {
-            return false;
-        }
-
         private static string settingOfInstance(string section, string key, string def)
         {
             return genericInstance == null ? def : genericInstance.getSetting(section, key, def);
@@ -368,16 +352,6 @@ namespace MelveLin.engine
         {
             get { return localOrganization; }
         }
-
-        /// <summary>
-        /// Идентификатор пользователя для писем в службу поддержки: код текущей организации
-        /// </summary>
-        public virtual string getUserSupportIdentifier() { return localOrganization != null ? localOrganization.code : ""; }
-
-        /// <summary>
-        /// Отправка диагностики в службу поддержки плагином; false - плагина нет, письмо готовит пользователь
-        /// </summary>
-        public virtual bool sendLetterToSupport(string diagFile, string picFile) { return false; }
 
         /// <summary>
         /// Выполнить действие по строке "ТЕГ параметры" (как из меню, панели или ссылки #cc_action_)

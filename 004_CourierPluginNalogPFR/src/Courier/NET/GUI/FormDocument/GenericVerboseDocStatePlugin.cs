@@ -1,4 +1,4 @@
-using Courier.NET.standard_plugins;
+using CourierPluginNalogPFR.standard_plugins;
 
 namespace Courier.NET.GUI.FormDocument
 {

@@ -1,0 +1,282 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.IO;
+using System.Text;
+using System.Windows.Forms;
+using System.Xml;
+using Courier.NET.DB;
+using Courier.NET.engine;
+using Courier.NET.GUI;
+using CourierPluginMaintaince;
+using CourierPluginNalogPFR;
+using CourierPluginNalogPFR.autoscript;
+using CourierPluginNalogPFR.standard_actions;
+using MelveLin.DB;
+using MelveLin.engine;
+using MelveLin.GUI;
+using MelveLin.util;
+using Xunit;
+
+// Tests share the engine, the GUI and the database adapter, which are static: they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace CourierTests
+{
+	/// <summary>
+	/// The program's tools (jobs 28-37): AutoScript, reports, reference books, powers of attorney,
+	/// system information, utilities, settings, on a new single-user database with an engine and
+	/// a GUI without its main window.
+	/// </summary>
+	public class ToolsTests : IDisposable
+	{
+		private readonly string dir;
+		private readonly CourierEngine engine;
+		private readonly TestGUI gui;
+		private readonly CourierAbonent org;
+
+		/// <summary>
+		/// CourierGUI without a main window; the warnings it keeps are readable
+		/// </summary>
+		private class TestGUI : CourierGUI
+		{
+			public TestGUI(GenericArmEngine e) : base(e) { }
+			public SortedDictionary<string, string> Warnings { get { return genericWarnings; } }
+		}
+
+		public ToolsTests()
+		{
+			dir = Path.Combine(Path.GetTempPath(), "courier_tools_" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			CourierDBAdapter adapter = CourierDBConnFactory.getDBAdapter("SQLCE", "Data Source=" + Path.Combine(dir, "courier.sdf"), "", "");
+			CourierDBConnFactory.ensureSchema(adapter);
+			AGenericDBRecord.Adapter = adapter;
+			CourierFilestore.Current = new CourierFilestore(Path.Combine(dir, "files"));
+			DBHelper.dbFactory = System.Data.SqlServerCe.SqlCeProviderFactory.Instance;
+			DBHelper.ConnectionString = adapter.ConnectionString;
+
+			engine = new CourierEngine();
+			engine.dbAdapter = adapter;
+			gui = new TestGUI(engine);
+			org = new CourierAbonent { Name = "ООО Ромашка", code = "7701000001", type = "НП" };
+			org.insert();
+			engine.setLocalOrganization(org);
+			CourierEngine.CorporateMode = false;
+		}
+
+		public void Dispose()
+		{
+			CourierEngine.CorporateMode = false;
+			AGenericDBRecord.Adapter = null;
+			CourierFilestore.Current = null;
+			try { Directory.Delete(dir, true); } catch (IOException) { }
+		}
+
+		private static string programFile(string relative)
+		{
+			return Path.Combine(Application.StartupPath, relative);
+		}
+
+		private CourierDocument document(string filename, DateTime created)
+		{
+			CourierAbonent ifns = new CourierAbonent { Name = "ИФНС 77", code = "7701", type = "НО" };
+			ifns.insert();
+			CourierDocument doc = new CourierDocument();
+			doc.init("NALOGXML534", "1151001", "5.04", filename, "Декларация", org.Id, ifns.Id, DocState.CHECKED);
+			doc.createDate = created;
+			doc.insert();
+			return doc;
+		}
+
+		private static void runScript(DbConnection conn, string file)
+		{
+			foreach (string stmt in File.ReadAllText(file, Encoding.UTF8).Split(new[] { ";\n", ";\r\n" }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				string sql = string.Join("\n", Array.FindAll(stmt.Split('\n'), l => !l.TrimStart().StartsWith("--"))).Trim();
+				if (sql.Length == 0) continue;
+				using (DbCommand cmd = conn.CreateCommand())
+				{
+					cmd.CommandText = sql.TrimEnd(';');
+					cmd.ExecuteNonQuery();
+				}
+			}
+		}
+
+		// Job 28: AutoScript stays behind the licence check: in corporate mode with no key it refuses.
+		[Fact]
+		public void AutoScriptRefusesWithoutLicenceInCorporateMode()
+		{
+			AutoScriptPFRPlugin plugin = new AutoScriptPFRPlugin();
+			Assert.True(plugin.isAvailableInCurrentMode());
+			CourierEngine.CorporateMode = true;
+			Assert.False(engine.checkCurrentLicense());
+			Assert.False(plugin.isAvailableInCurrentMode());
+		}
+
+		// Job 36: settings changed in a plug-in are kept for the next start (a new plug-in instance).
+		[Fact]
+		public void AutoScriptSettingsAreKeptForTheNextStart()
+		{
+			AutoScriptRSPlugin plugin = new AutoScriptRSPlugin();
+			plugin.IsImportActive = true;
+			plugin.ImportFolder = Path.Combine(dir, "import");
+			plugin.IsSignActive = false;
+			plugin.IsEncryptActive = true;
+			plugin.IsExchangeActive = false;
+			plugin.saveSettings();
+
+			AutoScriptRSPlugin next = new AutoScriptRSPlugin();
+			next.loadSettings();
+			Assert.True(next.IsImportActive);
+			Assert.Equal(Path.Combine(dir, "import"), next.ImportFolder);
+			Assert.False(next.IsSignActive);
+			Assert.True(next.IsEncryptActive);
+			Assert.False(next.IsExchangeActive);
+			Assert.Contains("Импорт из " + Path.Combine(dir, "import"), next.verboseSettings());
+		}
+
+		// Job 29: a report over the documents of a period, built from reports/docs_period.xml and .xslt.
+		[Fact]
+		public void ReportOverPeriodListsItsDocumentsAndSaysSoWhenEmpty()
+		{
+			document("NO_NDS_1.xml", new DateTime(2026, 3, 10));
+			document("NO_NDS_2.xml", new DateTime(2026, 5, 10));
+			XmlDocument desc = new XmlDocument();
+			desc.Load(programFile("reports/docs_period.xml"));
+			byte[] xslt = File.ReadAllBytes(programFile("reports/docs_period.xslt"));
+
+			Func<DateTime, DateTime, string> report = (from, to) =>
+			{
+				ReportParamsForm form = new ReportParamsForm();
+				form.Shown += (s, e) =>
+				{
+					((DateTimePicker)form.getField("dateFrom")).Value = from;
+					((DateTimePicker)form.getField("dateTo")).Value = to;
+					form.DialogResult = DialogResult.OK;
+				};
+				XmlDocument data = new XmlDocument();
+				data.AppendChild(data.CreateElement("ReportData"));
+				Assert.True(form.getParameters(desc, data.DocumentElement));
+				GenericReportPlugin.generateXmlDataReport(engine, desc.GetElementsByTagName("SQL")[0].InnerText, form.Parameters, data);
+				byte[] html = XsltUtils.transform(XmlUtil.getXmlByteArray(data, Encoding.GetEncoding(1251), false, " "), xslt);
+				return Encoding.GetEncoding(1251).GetString(html);
+			};
+
+			string march = report(new DateTime(2026, 3, 1), new DateTime(2026, 3, 31));
+			Assert.Contains("NO_NDS_1.xml", march);
+			Assert.DoesNotContain("NO_NDS_2.xml", march);
+			Assert.Contains("01.03.2026", march);
+
+			string april = report(new DateTime(2026, 4, 1), new DateTime(2026, 4, 30));
+			Assert.Contains("За указанный период документов нет", april);
+		}
+
+		// The last day of a period counts whole: a document made in its evening is in the report.
+		[Fact]
+		public void ReportPeriodEndTakesTheWholeLastDay()
+		{
+			XmlDocument desc = new XmlDocument();
+			desc.Load(programFile("reports/docs_period.xml"));
+			ReportParamsForm form = new ReportParamsForm();
+			form.Shown += (s, e) =>
+			{
+				((DateTimePicker)form.getField("dateTo")).Value = new DateTime(2026, 3, 31, 9, 0, 0);
+				form.DialogResult = DialogResult.OK;
+			};
+			Assert.True(form.getParameters(desc, null));
+			Assert.Equal(new DateTime(2026, 3, 31, 23, 59, 59), form.Parameters["@dateTo"]);
+		}
+
+		// Cancelling the parameters form builds no report.
+		[Fact]
+		public void ReportParametersCancelledBuildNothing()
+		{
+			XmlDocument desc = new XmlDocument();
+			desc.Load(programFile("reports/docs_period.xml"));
+			ReportParamsForm form = new ReportParamsForm();
+			form.Shown += (s, e) => form.DialogResult = DialogResult.Cancel;
+			XmlDocument data = new XmlDocument();
+			data.AppendChild(data.CreateElement("ReportData"));
+			Assert.False(form.getParameters(desc, data.DocumentElement));
+			Assert.Empty(data.DocumentElement.ChildNodes);
+		}
+
+		// Job 30: the reference books shipped in sql/references.sql, searched by category and text;
+		// КБК rows are coloured by the kind of payment.
+		[Fact]
+		public void ReferenceBookIsSearchedAndKbkColoured()
+		{
+			using (DbConnection conn = engine.getDBConnection())
+			{
+				conn.Open();
+				runScript(conn, programFile("sql/references.sql"));
+			}
+			List<CourierRefEntry> kbk = engine.Reference.getAllEntries("KBK");
+			Assert.True(kbk.Count >= 10);
+			CourierRefEntry ndfl = kbk.Find(e => e.Value.Contains("НДФЛ") && e.Key.Substring(13, 4) == "1000");
+			Assert.NotNull(ndfl);
+			Assert.Equal(System.Drawing.Color.FromArgb(220, 255, 220), ReferenceKBKPlugin.getKBKItemColor(ndfl.Key));
+			Assert.Equal(System.Drawing.Color.FromArgb(255, 255, 220), ReferenceKBKPlugin.getKBKItemColor("18210301000012000110"));
+			Assert.Equal(System.Drawing.Color.White, ReferenceKBKPlugin.getKBKItemColor("1821"));
+			Assert.Contains("KBK", engine.Reference.getCategories());
+			Assert.Contains("OKTMO", engine.Reference.getCategories());
+		}
+
+		// Job 31: a representative's power of attorney ending within the warning days raises the
+		// banner warning; one ending later does not, and the warning goes once none is left.
+		[Fact]
+		public void ExpiringPowerOfAttorneyIsWarnedAbout()
+		{
+			CourierAbonent predst = new CourierAbonent { Name = "Иванов Иван Иванович", code = "770100000101", type = "ПредстЛицо" };
+			predst.insert();
+			predst.setExtInfoProperty("WarrantNum", "15", false);
+			predst.setExtInfoProperty("WarrantFromDate", DateTime.Today.AddYears(-1).ToString("dd.MM.yyyy"), false);
+			predst.setExtInfoProperty("WarrantToDate", DateTime.Today.AddDays(100).ToString("dd.MM.yyyy"), true);
+
+			FNSCheckDoverTermsAction action = new FNSCheckDoverTermsAction();
+			action.execute(engine, "QUICKWARN");
+			Assert.False(gui.Warnings.ContainsKey("WARN_DOVER"));
+
+			predst.setExtInfoProperty("WarrantToDate", DateTime.Today.AddDays(5).ToString("dd.MM.yyyy"), true);
+			action.execute(engine, "QUICKWARN");
+			Assert.Contains("#cc_action_CHECK_DOVER_TERMS", gui.Warnings["WARN_DOVER"]);
+
+			predst.setExtInfoProperty("WarrantToDate", DateTime.Today.AddYears(1).ToString("dd.MM.yyyy"), true);
+			action.execute(engine, "QUICKWARN");
+			Assert.False(gui.Warnings.ContainsKey("WARN_DOVER"));
+		}
+
+		// Job 32: the system information page has every section filled in.
+		[Fact]
+		public void SystemInformationPageIsBuilt()
+		{
+			string html = new SystemInfoPlugin().generateDiagInfo();
+			Assert.DoesNotContain("###", html);
+			Assert.Contains(Application.UserAppDataPath, html);
+			Assert.Contains(Application.UserAppDataPath, SystemInfoPlugin.sbPlainText.ToString());
+		}
+
+		// Job 35: a utility from its configuration node is started with its parameters; a missing
+		// program is not started.
+		[Fact]
+		public void UtilityIsStartedFromItsConfigurationNode()
+		{
+			string outFile = Path.Combine(dir, "util.txt");
+			string script = Path.Combine(dir, "util.sh");
+			File.WriteAllText(script, "#!/bin/sh\necho \"$1\" > \"" + outFile + "\"\n");
+			XmlDocument cfg = new XmlDocument();
+			cfg.LoadXml("<Utils><Util Name='echo' FileName='/bin/sh' Params='\"" + script + "\" запущена' Title='Проверка' />" +
+				"<Util Name='none' FileName='%WorkDir%/nonexistent.exe' Title='Нет такой' /></Utils>");
+
+			UtilityRunner runner = new UtilityRunner(cfg.DocumentElement.ChildNodes[0]);
+			Assert.True(runner.isFileAvailable());
+			using (System.Diagnostics.Process p = runner.runUtil(true))
+				Assert.True(p.WaitForExit(10000));
+			Assert.Equal("запущена", File.ReadAllText(outFile).Trim());
+
+			UtilityRunner missing = new UtilityRunner(cfg.DocumentElement.ChildNodes[1]);
+			Assert.Equal(Application.StartupPath + "/nonexistent.exe", missing.fname);
+			Assert.Null(missing.runUtil(true));
+		}
+	}
+}
