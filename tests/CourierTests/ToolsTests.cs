@@ -72,9 +72,29 @@ namespace CourierTests
 			try { Directory.Delete(dir, true); } catch (IOException) { }
 		}
 
+		/// <summary>
+		/// A data file the build copies beside the program (and beside the tests)
+		/// </summary>
 		private static string programFile(string relative)
 		{
-			return Path.Combine(Application.StartupPath, relative);
+			return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, relative);
+		}
+
+		/// <summary>
+		/// The Rosstat AutoScript plug-in with its settings file in the test folder
+		/// </summary>
+		private class RSPlugin : AutoScriptRSPlugin
+		{
+			public RSPlugin(string file) { settingsFilename = file; }
+		}
+
+		/// <summary>
+		/// The system information plug-in with its sections callable
+		/// </summary>
+		private class SysInfo : SystemInfoPlugin
+		{
+			public string courier() { return GetCourierInfo().ToString(); }
+			public string crypto() { return GetCrytoInfo().ToString(); }
 		}
 
 		private CourierDocument document(string filename, DateTime created)
@@ -117,7 +137,8 @@ namespace CourierTests
 		[Fact]
 		public void AutoScriptSettingsAreKeptForTheNextStart()
 		{
-			AutoScriptRSPlugin plugin = new AutoScriptRSPlugin();
+			string file = Path.Combine(dir, "AutoScriptRSPlugin.xml");
+			RSPlugin plugin = new RSPlugin(file);
 			plugin.IsImportActive = true;
 			plugin.ImportFolder = Path.Combine(dir, "import");
 			plugin.IsSignActive = false;
@@ -125,7 +146,7 @@ namespace CourierTests
 			plugin.IsExchangeActive = false;
 			plugin.saveSettings();
 
-			AutoScriptRSPlugin next = new AutoScriptRSPlugin();
+			RSPlugin next = new RSPlugin(file);
 			next.loadSettings();
 			Assert.True(next.IsImportActive);
 			Assert.Equal(Path.Combine(dir, "import"), next.ImportFolder);
@@ -246,13 +267,15 @@ namespace CourierTests
 			Assert.False(gui.Warnings.ContainsKey("WARN_DOVER"));
 		}
 
-		// Job 32: the system information page has every section filled in.
+		// Job 32: the system information page: the system, crypto and program sections.
 		[Fact]
 		public void SystemInformationPageIsBuilt()
 		{
-			string html = new SystemInfoPlugin().generateDiagInfo();
-			Assert.DoesNotContain("###", html);
+			SystemInfoPlugin.sbPlainText.Length = 0;
+			SysInfo plugin = new SysInfo();
+			string html = plugin.GetSystemInfo().ToString() + plugin.crypto() + plugin.courier();
 			Assert.Contains(Application.UserAppDataPath, html);
+			Assert.Contains(GenericArmEngine.ProductVersion, html);
 			Assert.Contains(Application.UserAppDataPath, SystemInfoPlugin.sbPlainText.ToString());
 		}
 

@@ -196,11 +196,10 @@ namespace CourierPluginMaintaince {
             ManagementObjectCollection col = null;
 
             GenericArmGUI.showProgressForm("Получение информации об аппаратной части...", -1);
-            searcher = new ManagementObjectSearcher(ms, new ObjectQuery("Select * from Win32_ComputerSystem"));
-            // Get() runs outside the try. A WMI failure here is not caught locally and reaches the
-            // handler in execute, so no report is produced.
-            col = searcher.Get();
             try {
+                // Without WMI (as under Mono) the section reports the error and the page goes on.
+                searcher = new ManagementObjectSearcher(ms, new ObjectQuery("Select * from Win32_ComputerSystem"));
+                col = searcher.Get();
                 foreach (ManagementObject reg in col) {
                     appendHTMLLine(result, "Пользователь", "[" + reg["UserName"] + "]");
                     appendHTMLLine(result, "Компьютер", "[" + reg["Caption"] + "]");
@@ -220,9 +219,9 @@ namespace CourierPluginMaintaince {
             }
 
             GenericArmGUI.showProgressForm("Получение информации об ОС...", -1);
-            searcher = new ManagementObjectSearcher(ms, new ObjectQuery("Select * from Win32_OperatingSystem"));
-            col = searcher.Get();
             try {
+                searcher = new ManagementObjectSearcher(ms, new ObjectQuery("Select * from Win32_OperatingSystem"));
+                col = searcher.Get();
                 foreach (ManagementObject reg in col) {
                     appendHTMLLine(result, "Версия ОС", reg["Caption"] + 
                         " (версия " + reg["Version"] + 

@@ -308,12 +308,24 @@ namespace MelveLin.engine
             get { return adapter == null ? "" : adapter.getDBType(); }
         }
 
+        /// <summary>
+        /// Открытое соединение программы с БД (одно на все вызовы; открывается заново, если его закрыли)
+        /// </summary>
         public DbConnection getDBConnection()
         {
             if (adapter == null)
                 throw new InvalidOperationException("Соединение с БД не установлено");
-            return adapter.getDBConnection();
+            if (connection == null || connectionAdapter != adapter || connection.State != System.Data.ConnectionState.Open)
+            {
+                connection = adapter.getDBConnection();
+                connectionAdapter = adapter;
+                connection.Open();
+            }
+            return connection;
         }
+
+        private DbConnection connection;
+        private ICourierDBAdapter connectionAdapter;
 
         public ICourierDBAdapter getDBAdapter()
         {
