@@ -243,16 +243,28 @@ namespace CourierTests
 			Assert.Contains("OKTMO", engine.Reference.getCategories());
 		}
 
-		// Job 31: a representative's power of attorney ending within the warning days raises the
-		// banner warning; one ending later does not, and the warning goes once none is left.
+		// Job 31: a machine-readable power of attorney (format 003) is read into the representative's
+		// card; one ending within the warning days raises the banner warning, one ending later does
+		// not, and the warning goes once none is left.
 		[Fact]
 		public void ExpiringPowerOfAttorneyIsWarnedAbout()
 		{
-			CourierAbonent predst = new CourierAbonent { Name = "Иванов Иван Иванович", code = "770100000101", type = "ПредстЛицо" };
+			string mchd = "<?xml version=\"1.0\" encoding=\"utf-8\"?><Доверенность><Документ>" +
+				"<СвДов НомДовер=\"15\" ДатаВыдДовер=\"" + DateTime.Today.AddYears(-1).ToString("yyyy-MM-dd") + "\" СрокДейст=\"" + DateTime.Today.AddDays(100).ToString("yyyy-MM-dd") + "\"/>" +
+				"<СвДоверит><Доверит><РосОргДовер><СвРосОрг НаимОрг=\"ООО Ромашка\" ИННЮЛ=\"7701000001\" КПП=\"770101001\" ОГРН=\"1027700000001\"/></РосОргДовер></Доверит></СвДоверит>" +
+				"<СвУпПред><Пред><СведФизЛ ИННФЛ=\"770100000101\" СНИЛС=\"11223344595\"><СведФЛ><ФИО Фамилия=\"Иванов\" Имя=\"Иван\" Отчество=\"Иванович\"/></СведФЛ></СведФизЛ></Пред></СвУпПред>" +
+				"<СвПолн><ТекстПолн>Представление налоговой отчетности</ТекстПолн></СвПолн></Документ></Доверенность>";
+			CourierNETLib.MCHD.MCHD003Document dover = new CourierNETLib.MCHD.MCHD003Document(Encoding.UTF8.GetBytes(mchd));
+			Assert.Equal("15", dover.MCHDNumber);
+			Assert.Equal("7701000001", dover.Doveritels[0].INN);
+			Assert.Equal("Иванов Иван Иванович", dover.Predstavitels[0].Name);
+			Assert.Equal("Представление налоговой отчетности", dover.Rights[0]);
+
+			CourierAbonent predst = new CourierAbonent { Name = dover.Predstavitels[0].Name, code = dover.Predstavitels[0].INN, type = "ПредстЛицо" };
 			predst.insert();
-			predst.setExtInfoProperty("WarrantNum", "15", false);
-			predst.setExtInfoProperty("WarrantFromDate", DateTime.Today.AddYears(-1).ToString("dd.MM.yyyy"), false);
-			predst.setExtInfoProperty("WarrantToDate", DateTime.Today.AddDays(100).ToString("dd.MM.yyyy"), true);
+			predst.setExtInfoProperty("WarrantNum", dover.MCHDNumber, false);
+			predst.setExtInfoProperty("WarrantFromDate", dover.StartDate.Value.ToString("dd.MM.yyyy"), false);
+			predst.setExtInfoProperty("WarrantToDate", dover.EndDate.Value.ToString("dd.MM.yyyy"), true);
 
 			FNSCheckDoverTermsAction action = new FNSCheckDoverTermsAction();
 			action.execute(engine, "QUICKWARN");
