@@ -197,7 +197,7 @@ namespace CourierPluginMaintaince {
 
             GenericArmGUI.showProgressForm("Получение информации об аппаратной части...", -1);
             try {
-                // Without WMI (as under Mono) the section reports the error and the page goes on.
+                // WMI (нет под Mono) может не работать: ошибка попадает в отчет
                 searcher = new ManagementObjectSearcher(ms, new ObjectQuery("Select * from Win32_ComputerSystem"));
                 col = searcher.Get();
                 foreach (ManagementObject reg in col) {
