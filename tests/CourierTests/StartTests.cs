@@ -11,6 +11,10 @@ using MelveLin.DB;
 using MelveLin.GUI;
 using Xunit;
 
+// The engine, its plug-ins manager and the database adapter are process-wide (CourierEngine.Instance,
+// AGenericDBRecord.Adapter): test classes that start the engine must not run side by side.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace CourierTests
 {
     /// <summary>
@@ -51,7 +55,8 @@ namespace CourierTests
                 Assert.True(pm.getRegisteredKeys(kind).Count > 0, kind + " plug-ins (" + counts + ")");
             // plug-ins of both plug-in assemblies and of the program itself
             Assert.Contains(pm.getRegisteredKeys("action"), k => k.StartsWith("CourierPluginNalogPFR."));
-            Assert.Contains(pm.getRegisteredKeys("column"), k => k.StartsWith("CourierPluginSverka."));
+            Assert.Contains(pm.getRegisteredKeys("action"), k => k.StartsWith("CourierPluginSverka."));
+            Assert.Contains(pm.getRegisteredKeys("column"), k => k.StartsWith("MelveLin."));
             Assert.Contains(pm.getRegisteredKeys("filter"), k => k.StartsWith("Courier.NET."));
             Assert.NotNull(engine.GenericPluginsManager.getActionPlugin("CourierPluginMaintaince.SystemInfoPlugin"));
             Assert.NotNull(GenericArmGUI.ActionList.getAction("SYSINFO"));
