@@ -228,6 +228,8 @@ namespace Courier.NET
 		protected override void OnLoad(EventArgs e)
 		{
 			base.OnLoad(e);
+			// нижняя панель черная под стекло Aero; где его нет (Mono), она получает цвет формы
+			if (!MelveLin.w7.W7Utils.isAeroGlassEnabled() && panel1.BackColor == Color.Black) panel1.BackColor = SystemColors.Control;
 			// вкладка ЕГРН показывается, только если ее заполнила карточка
 			if (tabPageEGRN.Controls.Count == 0) tabControl1.TabPages.Remove(tabPageEGRN);
 			if (AdditionalTabControl.TabPages.Count == 0) tabControl1.TabPages.Remove(tabPageExtra);

@@ -264,6 +264,13 @@ namespace Courier.NET.VisualComponents
 			}
 		}
 
+		protected override void OnLoad(EventArgs e)
+		{
+			base.OnLoad(e);
+			// нижняя панель черная под стекло Aero; где его нет (Mono), она получает цвет формы
+			if (!MelveLin.w7.W7Utils.isAeroGlassEnabled() && panel1.BackColor == Color.Black) panel1.BackColor = SystemColors.Control;
+		}
+
 		protected override void OnKeyDown(KeyEventArgs e)
 		{
 			base.OnKeyDown(e);
