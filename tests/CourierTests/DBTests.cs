@@ -10,6 +10,7 @@ namespace CourierTests
 	/// <summary>
 	/// Document and abonent model on a new single-user database (CourierSQLCEDBAdapter over the SQLite stand-in)
 	/// </summary>
+	[Collection("database")]
 	public class DBTests : IDisposable
 	{
 		private readonly string dir;

@@ -48,7 +48,7 @@ namespace CourierTests
 			Assert.Equal("5.05", XmlUtil.getAttrValue(doc.DocumentElement, "ВерсФорм"));
 			Assert.Equal("1151001", XmlUtil.getAttrValue(docNode, "КНД"));
 			// An empty requisite in a header block leaves no attribute behind.
-			Assert.Null(XmlUtil.getAttrValue(docNode.SelectSingleNode("Блок_ПризФОтч"), "Пустой"));
+			Assert.Null(docNode.SelectSingleNode("Блок_ПризФОтч").Attributes["Пустой"]);
 			Assert.Equal("20", doc.SelectSingleNode("//Блок_П000040003001/Группа_П000040003001/П000040003005").InnerText);
 			Assert.Equal("30", doc.SelectSingleNode("//Блок_П000040003001/X").InnerText);
 		}

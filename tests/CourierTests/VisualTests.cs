@@ -14,6 +14,7 @@ namespace CourierTests
 	/// <summary>
 	/// Field checks and binding of the visual components; the taxpayer's card (first-commit TaxpayerEditForm) on a new database
 	/// </summary>
+	[Collection("database")]
 	public class VisualTests : IDisposable
 	{
 		public void Dispose()
