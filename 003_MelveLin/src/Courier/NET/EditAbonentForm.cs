@@ -39,15 +39,17 @@ namespace Courier.NET
 		}
 
 		/// <summary>
-		/// Абонент карточки; при установке его данные переносятся в поля формы
+		/// Абонент карточки; его данные переносятся в поля формы при ее загрузке (OnLoad), когда
+		/// карточки уже заполнили свои списки, или сразу, если форма уже загружена
 		/// </summary>
 		public CourierAbonent Abonent {
 			get { return abonent; }
 			set {
 				abonent = value;
-				if (value != null) loadAbonent(value);
+				if (value != null && formLoaded) loadAbonent(value);
 			}
 		}
+		private bool formLoaded;
 
 		public virtual void init(CourierEngine engine)
 		{
@@ -228,6 +230,8 @@ namespace Courier.NET
 		protected override void OnLoad(EventArgs e)
 		{
 			base.OnLoad(e);
+			formLoaded = true;
+			if (abonent != null) loadAbonent(abonent);
 			// нижняя панель черная под стекло Aero; где его нет (Mono), она получает цвет формы
 			if (!MelveLin.w7.W7Utils.isAeroGlassEnabled() && panel1.BackColor == Color.Black) panel1.BackColor = SystemColors.Control;
 			// вкладка ЕГРН показывается, только если ее заполнила карточка
