@@ -51,7 +51,7 @@ namespace CourierTests
                 Assert.True(pm.getRegisteredKeys(kind).Count > 0, kind + " plug-ins (" + counts + ")");
             // plug-ins of both plug-in assemblies and of the program itself
             Assert.Contains(pm.getRegisteredKeys("action"), k => k.StartsWith("CourierPluginNalogPFR."));
-            Assert.Contains(pm.getRegisteredKeys("column"), k => k.StartsWith("CourierPluginSverka."));
+            Assert.Contains(pm.getRegisteredKeys("action"), k => k.StartsWith("CourierPluginSverka."));
             Assert.Contains(pm.getRegisteredKeys("filter"), k => k.StartsWith("Courier.NET."));
             Assert.NotNull(engine.GenericPluginsManager.getActionPlugin("CourierPluginMaintaince.SystemInfoPlugin"));
             Assert.NotNull(GenericArmGUI.ActionList.getAction("SYSINFO"));
