@@ -27,11 +27,7 @@ namespace MelveLin.GUI
         public static SplashForm splash;
         protected static ProgressForm progressForm;
         public static IconsCache iconsCache = new IconsCache();
-        public static GenericArmActions ActionList
-        {
-            get { return GenericArmEngine.ActionList; }
-            set { GenericArmEngine.ActionList = value; }
-        }
+        public static GenericArmActions ActionList { get; set; }
 
         public static bool HideInactiveButtons = true;
         public static Font BoldToolbarFont = new Font(SystemFonts.DefaultFont, FontStyle.Bold);
@@ -39,6 +35,14 @@ namespace MelveLin.GUI
         public FoldersTreeView MainFoldersTree;
         public GenericGUIControls GUIControls;
         public GenericArmFolder currentFolder;
+
+        /// <summary>
+        /// Текущая папка, если в ней показан список документов (папка с запросом); иначе null
+        /// </summary>
+        public GenericArmFolder currentListView
+        {
+            get { return currentFolder != null && !String.IsNullOrEmpty(currentFolder.sqlQuery) ? currentFolder : null; }
+        }
         public int? lastSelectedDocId;
         public bool abortCurrentListFilling;
 

@@ -18,7 +18,7 @@ namespace MelveLin.util
         #region Атрибуты
 
         /// <summary>
-        /// Returns the attribute value, or an empty string when the node or the attribute is missing.
+        /// Returns the attribute value, or "" when the node or the attribute is missing (callers call string methods on it).
         /// </summary>
         public static string getAttrValue(XmlNode node, string attrName)
         {
