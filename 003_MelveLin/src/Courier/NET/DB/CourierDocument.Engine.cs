@@ -11,7 +11,7 @@ namespace Courier.NET.DB
 	public partial class CourierDocument : IGenericArmDocument
 	{
 		protected GenericArmEngine engine;
-		private IGenericArmDocumentPlugin docPlugin;
+		private IGenericDocPlugin docPlugin;
 
 		public CourierDocument(DbConnection conn, GenericArmEngine engine)
 		{
@@ -19,11 +19,11 @@ namespace Courier.NET.DB
 		}
 
 		#region плагин
-		public IGenericArmDocumentPlugin getDocPlugin()
+		public IDocumentPlugin getDocPlugin()
 		{
 			if (docPlugin == null)
-				docPlugin = CourierEngine.Instance.PluginsManager.getDocPlugin(this);
-			return docPlugin;
+				docPlugin = CourierEngine.Instance.PluginsManager.getDocPlugin(this) as IGenericDocPlugin;
+			return docPlugin as IDocumentPlugin;
 		}
 
 		partial void resetEnginePlugin()
