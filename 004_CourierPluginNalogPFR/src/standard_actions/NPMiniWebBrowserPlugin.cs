@@ -40,6 +40,27 @@ namespace CourierPluginNalogPFR.standard_actions
             this.Browser = Browser;
         }
 
+        /// <summary>
+        /// На странице модуля назначает (один раз) перехват BeforeNavigate2 ActiveX-браузера, через
+        /// который модуль сообщает о выгруженных файлах (ссылки vfp://).
+        /// </summary>
+        public void onDocumentCompleted(WebBrowser Browser, WebBrowserDocumentCompletedEventArgs e)
+        {
+            if (isNavigate2EventSet || e.Url == null || !isLinkToNPMini(e.Url.AbsoluteUri))
+                return;
+            this.Browser = Browser;
+            try
+            {
+                dynamic ie = Browser.ActiveXInstance;
+                ie.BeforeNavigate2 += new DWebBrowserEvents2_BeforeNavigate2EventHandler(ie_BeforeNavigate2);
+                isNavigate2EventSet = true;
+            }
+            catch (Exception ex)
+            {
+                MelveLin.util.RennefenLogger.warn("Не удалось назначить обработчик навигации модуля НПЮЛ-Мини: " + ex.Message);
+            }
+        }
+
         public void ie_BeforeNavigate2(
                     object pDisp,
                     ref object URL,

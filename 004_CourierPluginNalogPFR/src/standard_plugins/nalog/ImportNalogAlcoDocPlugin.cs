@@ -10,7 +10,6 @@ using Courier.NET.GUI;
 using Courier.NET.engine;
 using Courier.NET.standard_plugins.plaintext;
 
-using ExtensionMethodsXDoc = MelveLin.util.ExtensionMethods.XDoc;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog
 {

@@ -9,6 +9,7 @@ using MelveLin.engine;
 using MelveLin.transport;
 using MelveLin.GUI;
 using MelveLin.DBUtil;
+using MelveLin.mns.Format534;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;
@@ -31,6 +32,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
 
         // Схемы входящих документов (ищутся в папке схем engine.XsdFolderPath)
         public const string PD_OTCH_XSD = "PD_OTCH.xsd";
+        public const string PD_OTCH_XSD_NEW = "PD_OTCH_NEW.xsd";
         public const string IU_PODPOL_XSD = "IU_PODPOL.xsd";
         public const string KV_OTCH_XSD = "KV_OTCH.xsd";
         public const string UO_OTCH_XSD = "UO_OTCH.xsd";
@@ -422,7 +424,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
         protected static AbonentInfo getAbonentInfo(CourierAbonent abn)
         {
             AbonentInfo info = new AbonentInfo();
-            info.name = abn.name;
+            info.name = abn.Name;
             info.inn = abn.code;
             info.kpp = abn.getExtProperty("КПП");
             info.email = abn.email;

@@ -118,6 +118,10 @@ namespace Courier.NET.engine
             return cert != null;
         }
 
+        public virtual void afterDocumentSent() { }
+
+        public virtual X509Certificate2Collection getRecipientCerts(byte[] content) { return null; }
+
         public virtual string getNoticeAfterExchange()
         {
             return noticeAfterExchange;

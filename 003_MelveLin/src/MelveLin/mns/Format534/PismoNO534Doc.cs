@@ -13,7 +13,6 @@ namespace MelveLin.mns.Format534
     /// </summary>
     public class PismoNO534Doc : Document534Base
     {
-        public string TaxCode;
         public string LocalTaxCode;
         public string LocalTaxAgencyName;
 

@@ -11,7 +11,6 @@ namespace MelveLin.mns.Format534
     /// </summary>
     public class PismoNP534Doc : Document534Base
     {
-        public string TaxCode;
         public string Subject;
         public string LetterText;
         public List<string> AttachmentNames = new List<string>();

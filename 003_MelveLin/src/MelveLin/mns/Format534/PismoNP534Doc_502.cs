@@ -1,7 +1,6 @@
 using CourierPluginNalogPFR;
 using CourierPluginNalogPFR.standard_plugins.nalog534;
 using CourierPluginNalogPFR.standard_plugins.nalog534.Documents;
-using CourierPluginNalogPFR.DB;
 using MelveLin.util;
 using System.Xml;
 

@@ -6,7 +6,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.Documents{
 	/// <summary>
 	/// Информация о владельце счета (одна из XMLных схем)
 	/// </summary>
-	public class AbonentInfo{
+	public partial class AbonentInfo{
 	
 		/// <summary>
 		/// Фамилия, имя и отчество плательщика, если ИНН налогоплательщика отсутствует

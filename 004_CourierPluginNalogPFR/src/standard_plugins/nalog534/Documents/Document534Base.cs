@@ -7,7 +7,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.Documents {
 	/// Базовый класс для реализации чтения и разбора документов
 	/// XMLной схемы 5.34.
 	/// </summary>
-	public class Document534Base {
+	public partial class Document534Base {
 
 		/// <summary>
 		/// Уникальный идентификатор файла.

@@ -1,6 +1,7 @@
 using MelveLin.transport;
 using MelveLin.util;
 using Courier.NET.engine;
+using Courier.NET.DB;
 using System;
 
 
