@@ -27,7 +27,11 @@ namespace MelveLin.GUI
         public static SplashForm splash;
         protected static ProgressForm progressForm;
         public static IconsCache iconsCache = new IconsCache();
-        public static GenericArmActions ActionList { get; set; }
+        public static GenericArmActions ActionList
+        {
+            get { return GenericArmEngine.ActionList; }
+            set { GenericArmEngine.ActionList = value; }
+        }
 
         public static bool HideInactiveButtons = true;
         public static Font BoldToolbarFont = new Font(SystemFonts.DefaultFont, FontStyle.Bold);
