@@ -9,11 +9,15 @@ using Courier.NET.VisualComponents;
 using MelveLin.DB;
 using Xunit;
 
+// the tests share static state of the program (database adapter, engine instance): one at a time
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace CourierTests
 {
 	/// <summary>
 	/// Field checks and binding of the visual components; the taxpayer's card (first-commit TaxpayerEditForm) on a new database
 	/// </summary>
+	[Collection("database")]
 	public class VisualTests : IDisposable
 	{
 		public void Dispose()
