@@ -155,6 +155,22 @@ namespace MelveLin.engine
             get { return settingOfInstance("OnlineService", "ForumURL", ""); }
         }
 
+        /// <summary>
+        /// Кто обращается в техподдержку: код текущей организации
+        /// </summary>
+        public virtual string getUserSupportIdentifier()
+        {
+            return localOrganization == null ? "" : localOrganization.code;
+        }
+
+        /// <summary>
+        /// Передать файлы диагностики в техподдержку плагином; false - плагина пересылки нет, письмо составит вызывающий
+        /// </summary>
+        public virtual bool sendLetterToSupport(string diagfile, string picfile)
+        {
+            return false;
+        }
+
         private static string settingOfInstance(string section, string key, string def)
         {
             return genericInstance == null ? def : genericInstance.getSetting(section, key, def);
