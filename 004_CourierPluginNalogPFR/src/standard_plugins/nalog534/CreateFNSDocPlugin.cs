@@ -72,7 +72,8 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
             if (CourierEngine.isOneWindowMode())
                 TaxCode1 = CourierEngine.Instance.LocalOrganization.getExtProperty("КодНО");
 
-            XmlDocument xml = document.generateXmlHeaders(document.getDocumentXmlNode());
+            XmlDocument xml = new XmlDocument();
+            xml.LoadXml(document.getDocContentXML());
             xml.SelectSingleNode("/Сообщение/Инфо").Attributes["ИмяФайла"].Value = document.filename;
             XmlNode docNode = document.getDocumentXmlNode(xml);
             EditFNSDocPlugin.setDocHeaders(docNode, cdf);

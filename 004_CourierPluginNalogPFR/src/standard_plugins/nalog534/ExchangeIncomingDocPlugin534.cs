@@ -449,10 +449,10 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
             };
 
             System.Security.Cryptography.Pkcs.SignedCms signedCms = null;
-            X509Certificate2 cert = null;
-            CourierCert currCert = engine.LocalOrganization.chooseCryptCertForSignFromMY(out cert);
-            if (currCert == null)
-                throw new Exception("Не найдено действующих сертификатов (с установленным признаком шифрования и привязанных к ключевому носителю) у текущего абонента.");
+            CourierCert currCert = engine.User.getCryptCert();
+            X509Certificate2 cert = currCert == null ? null : CryptUtils.getCertFromStore(currCert.Thumbprint, StoreName.My, StoreLocation.CurrentUser);
+            if (cert == null)
+                throw new Exception("Не найдено действующих сертификатов (с установленным признаком шифрования и привязанных к ключевому носителю) у текущего пользователя.");
             byte[] sign = CryptUtils.sign(content, cert, out signedCms, true);
 
             CourierSignature signature = new CourierSignature();
