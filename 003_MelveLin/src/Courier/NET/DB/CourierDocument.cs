@@ -395,6 +395,11 @@ namespace Courier.NET.DB
 		}
 
 		/// <summary>
+		/// Заголовки документа вокруг уже заполненного узла документа (его атрибуты и содержимое)
+		/// </summary>
+		public XmlDocument generateXmlHeaders(XmlNode docNode) { XmlDocument xml = generateXmlHeaders(); XmlElement doc = (XmlElement)getDocumentXmlNode(xml); foreach (XmlAttribute a in docNode.Attributes) if (!doc.HasAttribute(a.Name)) doc.SetAttribute(a.Name, a.Value); foreach (XmlNode n in docNode.ChildNodes) doc.AppendChild(xml.ImportNode(n, true)); return xml; }
+
+		/// <summary>
 		/// Узел документа в XML содержимого
 		/// </summary>
 		public XmlNode getDocumentXmlNode(XmlDocument xml)

@@ -128,13 +128,12 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.GOST
             {
                 if (!sig.IsCorrect || sig.cert == null)
                     continue;
-                Dictionary<string, string> info = ASN1Parser.parse(sig.cert.Subject);
                 new CourierSignature()
                 {
                     CertThumbprint = sig.cert.Thumbprint,
                     File = Encoding.UTF8.GetBytes(sig.XmlSignatureContent),
                     DocId = doc.Id,
-                    FIO = ASN1Parser.getName(info),
+                    FIO = sig.cert.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, false),
                     Flags = 0
                 }.insertNoReturns();
             }
