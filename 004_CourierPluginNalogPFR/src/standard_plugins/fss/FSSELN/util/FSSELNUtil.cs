@@ -74,7 +74,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.FSSELN.util
         {
             if (ClientCert != null)
                 return ClientCert;
-            List<CourierCert> certs = Account.getMyCertificatesForSigning(SignFSSDocPlugin.FSS_ELN_FLAGS, false);
+            List<CourierCert> certs = Account.getMyCertificatesForSigning(4096 /* SignFSSDocPlugin.FSS_ELN_FLAGS */, false);
             if (certs.Count == 0)
                 certs = Account.getMyCertificatesForSigning(1, false);
             foreach (CourierCert cert in certs)

@@ -52,7 +52,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.OKVED.util
         {
             if (ClientCert != null)
                 return ClientCert;
-            List<CourierCert> certs = Account.getMyCertificatesForSigning(SignFSSDocPlugin.FSS_OKVED_FLAGS, false);
+            List<CourierCert> certs = Account.getMyCertificatesForSigning(8192 /* SignFSSDocPlugin.FSS_OKVED_FLAGS */, false);
             if (certs.Count == 0)
                 certs = Account.getMyCertificatesForSigning(1, false);
             foreach (CourierCert cert in certs)

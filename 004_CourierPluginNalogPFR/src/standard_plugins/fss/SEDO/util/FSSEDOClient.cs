@@ -56,7 +56,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.util
 		{
 			if (clientCert != null)
 				return clientCert;
-			List<CourierCert> certs = Account.getMyCertificatesForSigning(SignFSSDocPlugin.FSS_SEDO_FLAGS, false);
+			List<CourierCert> certs = Account.getMyCertificatesForSigning(16384 /* SignFSSDocPlugin.FSS_SEDO_FLAGS */, false);
 			if (certs.Count == 0)
 				certs = Account.getMyCertificatesForSigning(1, false);
 			foreach (CourierCert cert in certs)
