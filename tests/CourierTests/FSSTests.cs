@@ -11,6 +11,7 @@ using CourierPluginNalogPFR.standard_plugins.fss;
 using CourierPluginNalogPFR.standard_plugins.fss.OKVED;
 using CourierPluginNalogPFR.standard_plugins.fss.SEDO.OKVED;
 using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
+using CourierPluginNalogPFR.standard_plugins.fss.FSSELN.util;
 using Xunit;
 
 namespace CourierTests
@@ -281,6 +282,50 @@ namespace CourierTests
 			Assert.Throws<IndexOutOfRangeException>(() => new FSSRLNFilenameParser("L_7701000001_2024.xml"));
 			Assert.Equal("1.1", FSSRLNFilenameParser.getVersion(Encoding.UTF8.GetBytes("<ROWSET version=\"1.1\"/>")));
 			Assert.Equal("", FSSRLNFilenameParser.getVersion(Encoding.UTF8.GetBytes("not xml")));
+		}
+
+		const string Soap11 = "http://schemas.xmlsoap.org/soap/envelope/";
+
+		static string soap11(string body)
+		{
+			return "<s:Envelope xmlns:s=\"" + Soap11 + "\"><s:Header/><s:Body>" + body + "</s:Body></s:Envelope>";
+		}
+
+		[Fact]
+		public void Job22_SedoGatewayListOfWaitingMessagesIsReadFromItsReply()
+		{
+			var resp = new FSSGetCntMessageResponse(soap11("<ns:getCntMessageResponse xmlns:ns=\"http://www.fss.ru/integration/types/sedo/v01\"><result><messageCount>1</messageCount>"
+				+ "<messageList><uuid>u-5</uuid><messageType>1001</messageType><recipientId>7701000001</recipientId></messageList></result></ns:getCntMessageResponse>"));
+			Assert.Single(resp.msgList.msgList);
+			Assert.Equal("1001", resp.msgList.msgList[0].messageType);
+			Assert.Empty(resp.signatures);
+
+			var put = new FSSEDOPutMessageResponse(soap11("<ns:putMessageResponse xmlns:ns=\"http://www.fss.ru/integration/types/sedo/v01\"><uuid>p-1</uuid></ns:putMessageResponse>"));
+			Assert.Equal("p-1", put.uuid);
+		}
+
+		[Fact]
+		public void SedoReplyWithoutResultIsRefusedWithTheGatewaysErrors()
+		{
+			var ex = Assert.Throws<Exception>(() => new FSSGetCntMessageResponse(soap11("<ns:getCntMessageResponse xmlns:ns=\"http://www.fss.ru/integration/types/sedo/v01\">"
+				+ "<errorList><code>E_SEDO_3010</code><message>Сообщение не найдено</message></errorList></ns:getCntMessageResponse>")));
+			Assert.Contains("[E_SEDO_3010]Сообщение не найдено", ex.Message);
+			var noUuid = Assert.Throws<Exception>(() => new FSSEDOPutMessageResponse(soap11("<ns:putMessageResponse xmlns:ns=\"x\"/>")));
+			Assert.Contains("uuid", noUuid.Message);
+		}
+
+		[Fact]
+		public void Job20_ElnAnswerRefusedByTheFundKeepsEachErrorWithItsCode()
+		{
+			const string ns = "http://ru/ibs/fss/ln/ws/FileOperationsLn.wsdl";
+			var resp = new FSSELNReestrResponse(soap11("<fil:prParseReestrFileResponse xmlns:fil=\"" + ns + "\"><fil:WSResult><fil:REQUEST_ID>77</fil:REQUEST_ID>"
+				+ "<fil:STATUS>0</fil:STATUS><fil:MESS>Ошибки в реестре</fil:MESS><fil:INFO><fil:ROWSET><fil:ROW><fil:LN_CODE>900000000001</fil:LN_CODE>"
+				+ "<fil:ERRORS><fil:ERROR><fil:ERR_CODE>E01</fil:ERR_CODE><fil:ERR_MESS>Не заполнен средний заработок</fil:ERR_MESS></fil:ERROR></fil:ERRORS></fil:ROW></fil:ROWSET></fil:INFO>"
+				+ "</fil:WSResult></fil:prParseReestrFileResponse>"), FSSELNUtil.ElnVersions.V11);
+			Assert.Equal("0", resp.Status);
+			Assert.Equal("77", resp.Request_ID);
+			Assert.Equal("900000000001", resp.LNNumber);
+			Assert.Equal(new[] { "[E01] Не заполнен средний заработок" }, resp.errors.ToArray());
 		}
 	}
 }
