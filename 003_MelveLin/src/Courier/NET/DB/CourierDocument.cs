@@ -202,7 +202,7 @@ namespace Courier.NET.DB
 		/// <summary>
 		/// Записать поля документа в БД
 		/// </summary>
-		public void update()
+		public bool update()
 		{
 			if (typeId == null) typeId = getDocType(docType, Code, version);
 			lastEditedDate = DateTime.Now;
@@ -214,6 +214,7 @@ namespace Courier.NET.DB
 				dbValue(transferDate), dbValue(confirmDate), dbValue(signDate), lastEditedDate, dbValue(relatedDocId), dbValue(relatedOriginalDocId), dbValue(groupId),
 				isServiceMessage, isArchived, isPurged, hasAttachments, PriorityGroup, Id);
 			saveHeaders();
+			return true;
 		}
 
 		private void saveHeaders()
@@ -293,6 +294,8 @@ namespace Courier.NET.DB
 		/// Сменить расширенное состояние, только если приоритет нового не ниже текущего.
 		/// </summary>
 		/// <returns>true, если состояние сменилось</returns>
+		public bool updateExtStateByPriority(string newExtState, Func<string, int> getPriority) { return updateExtStateByPriority(newExtState, getPriority, false); }
+
 		public bool updateExtStateByPriority(string newExtState, Func<string, int> getPriority, bool saveToDB)
 		{
 			string current = extState ?? "";
@@ -457,8 +460,8 @@ namespace Courier.NET.DB
 			return o.ToString();
 		}
 
-		public void insertDocContentXML(XmlDocument xml) { updateDocContentXML(xml.OuterXml); }
-		public void insertDocContentXML(string xml) { updateDocContentXML(xml); }
+		public bool insertDocContentXML(XmlDocument xml) { updateDocContentXML(xml.OuterXml); return true; }
+		public bool insertDocContentXML(string xml) { updateDocContentXML(xml); return true; }
 		public void updateDocContentXML(XmlDocument xml) { updateDocContentXML(xml.OuterXml); }
 
 		/// <summary>
@@ -550,6 +553,8 @@ namespace Courier.NET.DB
 		{
 			return getAll<CourierAttachment>("ATT_DOC_ID=@param1 AND ATT_DOC_TYPE=@param2", "ATT_ID", Id, attDocType);
 		}
+
+		public int attachFile(string filePath, string attDocType, string guid) { return attachFile(Path.GetFileName(filePath), File.ReadAllBytes(filePath), attDocType, guid, true); }
 
 		public int attachFile(string fileName, byte[] content, string attDocType, bool shownAsAttachment)
 		{
