@@ -10,6 +10,10 @@ using MelveLin;
 using MelveLin.engine;
 using Xunit;
 
+// The program keeps its engine, action list and database adapter in static members, so test
+// classes must not run side by side.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace CourierTests
 {
     /// <summary>
