@@ -13,7 +13,6 @@ using Xunit;
 
 // The engine, its plug-ins manager and the database adapter are process-wide (CourierEngine.Instance,
 // AGenericDBRecord.Adapter): test classes that start the engine must not run side by side.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace CourierTests
 {

@@ -19,7 +19,6 @@ using MelveLin.util;
 using Xunit;
 
 // Tests share the engine, the GUI and the database adapter, which are static: they run one at a time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace CourierTests
 {

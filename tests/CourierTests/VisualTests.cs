@@ -10,7 +10,6 @@ using MelveLin.DB;
 using Xunit;
 
 // the tests share static state of the program (database adapter, engine instance): one at a time
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace CourierTests
 {
