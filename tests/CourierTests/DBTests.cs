@@ -114,6 +114,23 @@ namespace CourierTests
 		}
 
 		[Fact]
+		public void SqlUtilityQueriesRunOnTheProgramDatabase()
+		{
+			abonent("ИФНС 1", "0001", "НО");
+			// the structure tree of SQLUtilForm: tables, then the columns of each from its first row
+			var tables = MelveLin.util.DBHelper.executeQuery("SELECT * FROM INFORMATION_SCHEMA.TABLES ORDER BY TABLE_NAME");
+			Assert.Contains(tables, t => t["TABLE_NAME"].ToString() == "ABONENTS" && t["TABLE_TYPE"].ToString().Contains("TABLE"));
+			Assert.True(MelveLin.util.DBHelper.executeQuery("SELECT TOP(1) * FROM ABONENTS")[0].ContainsKey("ABN_NAME"));
+			// the grid: the adapter's command and data adapter fill a table
+			var adapter = AGenericDBRecord.Adapter;
+			var select = adapter.getDbDataAdapter();
+			select.SelectCommand = adapter.createCommand(adapter.getDBConnection(), "SELECT ABN_NAME FROM ABONENTS WHERE ABN_TYPE='НО'");
+			var table = new System.Data.DataTable();
+			select.Fill(table);
+			Assert.Equal("ИФНС 1", table.Rows[0]["ABN_NAME"]);
+		}
+
+		[Fact]
 		public void FilestoreKeepsFilesInsideTheDocumentFolder()
 		{
 			CourierFilestore fs = new CourierFilestore(Path.Combine(dir, "fs"));

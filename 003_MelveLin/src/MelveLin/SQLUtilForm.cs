@@ -12,7 +12,6 @@ using System.Windows.Forms;
 using System.Text;
 using MelveLin.engine;
 using System.Globalization;
-using MelveLin.GUI.Executers;
 
 namespace MelveLin
 {

@@ -8,7 +8,7 @@ namespace Courier.NET.DB
 	/// <summary>
 	/// Абонент (организация, орган, сервер обмена...): запись ABONENTS с расширенными сведениями в XML (ABN_EXT_INFO)
 	/// </summary>
-	public class CourierAbonent : AGenericDBRecord, IGenericArmAbonent
+	public partial class CourierAbonent : AGenericDBRecord, IGenericArmAbonent
 	{
 		public const string EXT_INFO_ROOT = "extInfo";
 
