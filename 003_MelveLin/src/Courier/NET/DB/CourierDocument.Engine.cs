@@ -22,7 +22,7 @@ namespace Courier.NET.DB
 		public IDocumentPlugin getDocPlugin()
 		{
 			if (docPlugin == null)
-				docPlugin = CourierEngine.Instance.PluginsManager.getDocPlugin(this);
+				docPlugin = CourierEngine.Instance.PluginsManager.getDocPlugin(this) as IGenericDocPlugin;
 			return docPlugin as IDocumentPlugin;
 		}
 
