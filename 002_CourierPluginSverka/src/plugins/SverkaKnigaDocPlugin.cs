@@ -18,10 +18,10 @@ using MelveLin.util;
 using CourierPluginSverka.documents;
 using MelveLin.network;
 using MelveLin.engine;
-using MelveLin.GUI.CustomDialogBox;
 using MelveLin.mns;
 using CourierPluginNalogPFR.Utils;
 using Nalog534 = CourierPluginNalogPFR.standard_plugins.nalog534;
+using CourierPluginNalogPFR.standard_plugins.nalog534.Documents;
 
 namespace CourierPluginSverka.plugins
 {
