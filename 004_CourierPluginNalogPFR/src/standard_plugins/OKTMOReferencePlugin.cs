@@ -6,7 +6,6 @@ using Courier.NET.engine;
 using Courier.NET.GUI;
 using Courier.NET.Interface;
 using CourierNETLib;
-using CourierNETLib.engine;
 using CourierPluginNalogPFR.FSSELN;
 using System;
 using System.Windows.Forms;
