@@ -1,10 +1,7 @@
 using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;
-using CourierPluginNalogPFR.extensions;
-using CourierPluginStandard.extensions;
 using MelveLin.util;
-using GostCryptography.Asn1.CryptoPro;
 using CourierPluginNalogPFR.standard_actions;
 using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
 using System;
@@ -14,9 +11,7 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography.Xml;
 using System.Xml;
-using CourierPluginStandard.standard_plugins.fss.SEDO.transform;
 using System.Windows.Forms;
-using MelveLin.GUI.CustomDialogBox;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss
 {
@@ -73,7 +68,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss
       zipname = document.filename;
       RennefenLogger.info("Ищем контейнер " + zipname);
 
-      var data = engine.Filestore.readFile((document as CourierDoc).Id, zipname, false);
+      var data = engine.Filestore.readFile(document.Id, zipname, false);
       if (data == null)
       {
         // When the file is missing, the user may queue the message for re-receipt; if they

@@ -6,14 +6,12 @@ using Courier.NET.VisualComponents;
 using Courier.NET.DB;
 using System.Xml;
 using MelveLin.util;
+using MelveLin.engine;
 using System.IO;
 
 using MelveLin;
 using CourierPluginNalogPFR;
 using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
-using MelveLin.operations;
-using CourierPluginNalogPFR.standard_plugins.fss.SEDO.filters;
-using CourierPluginNalogPFR.standard_plugins.fss.SEDO.transport;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Dover
 {

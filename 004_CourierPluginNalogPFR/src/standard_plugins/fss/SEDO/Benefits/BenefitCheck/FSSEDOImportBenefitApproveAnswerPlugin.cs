@@ -1,12 +1,8 @@
 using MelveLin.util;
-using Courier.NET.controls;
 using Courier.NET.DB;
 using Courier.NET.engine;
-using Courier.NET.tree;
 using System.Xml;
-using Courier.NET.util;
 using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
-using CourierPluginNalogPFR.standard_plugins.fss.SEDO.Benefits.BenefitCheck.Reference;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Benefits.BenefitCheck
 {
