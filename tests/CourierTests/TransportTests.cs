@@ -124,5 +124,18 @@ namespace CourierTests
 			Assert.Equal(rcpt.Thumbprint, CryptUtils.LastChosenCertForDecrypt);
 			Assert.Throws<CryptographicException>(() => GostCms.Decrypt(enc, new[] { other }, out rcpt));
 		}
+
+		[Fact]
+		public void CertInnAbsentIsNullAndMalformedIsEmpty()
+		{
+			// EGRUL signing tells a missing INN (null) from a malformed one ("") and refuses both.
+			Assert.Null(ASN1Parser.getINN(ASN1Parser.parse("CN=Иванов, O=\"ООО \"\"Ромашка\"\"\"")));
+			Assert.Equal("", ASN1Parser.getINN(ASN1Parser.parse("CN=Иванов, OID.1.2.643.3.131.1.1=12AB")));
+			var dn = ASN1Parser.parse("SN=Иванов, G=Иван Иванович, O=\"ООО \"\"Ромашка, М\"\"\", OID.1.2.643.3.131.1.1=007701234567");
+			Assert.Equal("007701234567", ASN1Parser.getINN(dn));
+			Assert.Equal("", ASN1Parser.getOwnerINNFL(dn));
+			Assert.Equal("Иванов Иван Иванович", ASN1Parser.getName(dn));
+			Assert.Equal("ООО \"Ромашка, М\"", ASN1Parser.getCompany(dn));
+		}
 	}
 }
