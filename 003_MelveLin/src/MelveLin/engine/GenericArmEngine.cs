@@ -442,25 +442,6 @@ namespace MelveLin.engine
         }
         #endregion
 
-        #region support
-        /// <summary>
-        /// Идентификатор пользователя для обращения в службу поддержки (тип и код организации)
-        /// </summary>
-        public virtual string getUserSupportIdentifier()
-        {
-            return localOrganization == null ? "" : localOrganization.type + " " + localOrganization.code;
-        }
-
-        /// <summary>
-        /// Передать диагностику в службу поддержки плагином пересылки; false - такого плагина нет,
-        /// и вызывающий предлагает письмо через почтовый клиент
-        /// </summary>
-        public virtual bool sendLetterToSupport(string diagFile, string picFile)
-        {
-            return false;
-        }
-        #endregion
-
         #region certificates
         /// <summary>
         /// Проверка срока действия сертификата

@@ -234,11 +234,7 @@ namespace Courier.NET.DB
 		public List<CourierCert> getMyCertificatesForSigning(int signRights, bool includeExpired) { return getCertificatesForSigning(signRights, includeExpired); }
 		public List<CourierCert> getMyCertificatesForCrypting() { return getCertificatesForCrypting(); }
 		public List<CourierCert> getActiveCertificates() { return getCertificates().FindAll(c => !c.IsRevoked && (!c.EndDate.HasValue || c.EndDate.Value >= DateTime.Now)); }
-		public System.Security.Cryptography.X509Certificates.X509Certificate2Collection getX509CertificatesForCrypting() { return new System.Security.Cryptography.X509Certificates.X509Certificate2Collection(getCertificatesForCrypting().ConvertAll(c => c.getX509Certificate()).ToArray()); }
 
-		/// <summary>
-		/// Сертификаты шифрования абонента; если их нет - все его сертификаты
-		/// </summary>
 		/// <summary>
 		/// Сертификаты шифрования абонента (getCertificatesForCrypting) как X509
 		/// </summary>
@@ -253,6 +249,9 @@ namespace Courier.NET.DB
 			return res;
 		}
 
+		/// <summary>
+		/// Сертификаты шифрования абонента; если их нет - все его сертификаты
+		/// </summary>
 		public List<CourierCert> getCertificatesForCrypting()
 		{
 			List<CourierCert> all = getCertificates();
