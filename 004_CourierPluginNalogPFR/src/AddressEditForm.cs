@@ -7,7 +7,6 @@ using System.Xml;
 
 using Courier.NET.engine;
 using Courier.NET.VisualComponents;
-using Courier.NET.util;
 using MelveLin.util;
 using ICSharpCode.SharpZipLib.Zip;
 using CourierPluginNalogPFR.Utils;

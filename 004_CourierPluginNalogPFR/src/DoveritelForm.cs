@@ -2,18 +2,14 @@ using System;
 using System.Collections.Generic;
 using Courier.NET;
 using Courier.NET.GUI;
-using MelveLin.entities.RA;
 using MelveLin.util;
 using Courier.NET.VisualComponents;
-using MelveLin.GUI.CustomDialogBox;
-using MelveLin.engine.reference;
+using static MelveLin.GUI.CustomDialogBox;
 using System.Windows.Forms;
 using System.Drawing;
 using MelveLin.GUI;
 using MelveLin.engine;
-using MelveLin.messages.mappers;
 using System.Text.RegularExpressions;
-using Courier.NET.VisualComponents.ReferencePicking;
 
 namespace CourierPluginNalogPFR
 {

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using MelveLin;
 using MelveLin.GUI;
 using Courier.NET.engine;
-using MelveLin.loging;
 using Courier.NET.DB;
 using MelveLin.util;
 using Courier.NET.JK;

@@ -8,7 +8,6 @@ using Courier.NET.VisualComponents;
 using Courier.NET.DB;
 using System.Text;
 using Courier.NET.GUI;
-using CourierPluginNalogPFR.Forms;
 using Courier.NET.engine;
 
 namespace CourierPluginNalogPFR.Utils

@@ -1,15 +1,12 @@
 using Courier.NET.engine;
 using Courier.NET.standard_actions;
 using MelveLin.engine;
-using Courier.NET.gui;
 using Courier.NET.DB;
 using Courier.NET;
 using MelveLin;
 using MelveLin.GUI;
 using System.Windows.Forms;
 using MimeTools;
-using MelveLin.loging;
-using Courier.NET.engine.sign.aux;
 
 namespace CourierPluginNalogPFR.standard_actions {
     /// <summary>

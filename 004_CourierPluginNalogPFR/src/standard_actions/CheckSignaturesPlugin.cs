@@ -1,8 +1,6 @@
 using MelveLin.engine;
 using Courier.NET;
 using Courier.NET.engine;
-using Courier.NET.gui;
-using Courier.NET.gui.sign;
 using System.Windows.Forms;
 
 namespace CourierPluginNalogPFR.standard_actions {

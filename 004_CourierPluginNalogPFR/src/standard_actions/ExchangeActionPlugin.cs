@@ -7,8 +7,6 @@ using Courier.NET.engine;
 
 using CourierPluginNalogPFR;
 using MelveLin.engine;
-using MelveLin.util.mail;
-using MelveLin.logging;
 using Courier.NET.standard_actions;
 using Courier.NET.GUI;
 

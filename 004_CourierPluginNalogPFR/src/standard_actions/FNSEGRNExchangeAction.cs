@@ -6,17 +6,12 @@ using MelveLin.GUI;
 using MelveLin.util;
 
 using System.IO;
-using MelveLin.databinding;
 using Courier.NET.DB;
 using MelveLin.transport;
-using Courier.NET.standard_plugins.rosstat.GUI;
-using MelveLin.mime;
 using System.Net.Mail;
 using MelveLin.network;
 using System.Threading;
 using Action = MelveLin.engine.Action;
-using MelveLin.transport.rs;
-using Courier.NET.standard_plugins.rosstat;
 using Courier.NET.standard_actions;
 using CourierNETLib;
 using System.Xml;

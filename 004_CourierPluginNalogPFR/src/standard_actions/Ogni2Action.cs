@@ -1,5 +1,4 @@
 using Courier.NET.engine;
-using Courier.NET.PluginAttributes;
 using SHDocVw;
 using System.IO;
 using System.Windows.Forms;

@@ -4,22 +4,13 @@ using MelveLin.GUI;
 using System.Windows.Forms;
 using MelveLin.util;
 
-using Courier.NET.standard_plugins.nbo;
-using MelveLin.security;
 using System.IO;
 using Courier.NET.DB;
 using System.Security.Cryptography.X509Certificates;
-using Courier.NET.services;
 using Courier.NET;
 using MelveLin.mns;
 using TcKs.MSOffice.Excel;
-using MelveLin.databinding;
-using Courier.NET.standard_plugins.rosstat;
-using CourierPluginNalogPFR.standard_plugins.fns;
 using Microsoft.Win32;
-using GostCryptography.Pkcs;
-using GostCryptography.Base;
-using GostCryptography.Gost_34_10_2001;
 using GostCryptography.Native;
 using CourierPluginNalogPFR.Utils;
 

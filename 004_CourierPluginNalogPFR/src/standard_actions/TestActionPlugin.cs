@@ -2,48 +2,31 @@ using System;
 using System.Collections.Generic;
 using MelveLin.engine;
 using Courier.NET.engine;
-using MelveLin.data;
-using MelveLin.databinding;
 using System.Windows.Forms;
-using MelveLin.crypto;
 using System.IO;
 
 
 using MelveLin.GUI;
-using MelveLin.exceptions;
-using MelveLin.engine.exec;
-using Courier.NET.services.clipboard;
-using MelveLin.update;
 
 
 using CourierNETLib;
 using Courier.NET.DB;
-using Courier.NET.standard_plugins.rosstat.GUI;
 using MelveLin.util;
 using TcKs.MSOffice.Excel;
-using MelveLin.GUI.doctranslit;
 using Courier.NET.GUI;
 using System.IO.Pipes;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using CourierPluginNalogPFR.standard_plugins.rosstat;
 using MelveLin.network;
-using Courier.NET.standard_plugins.rosstat;
 using System.Security.Cryptography.Xml;
 using System.Runtime.Serialization.Json;
 using System.Linq;
 using MelveLin.transport;
 using CourierPluginNalogPFR.standard_plugins.egrul;
-using CourierPluginStandard.egrul;
 using System.Security.Cryptography.X509Certificates;
-using CourierPluginNalogPFR.standard_plugins.rosstat.ExtraDocScheme520;
-using CourierPluginNalogPFR.standard_plugins.rosstat.ExtraDocScheme540;
-using MelveLin.security;
-using GostCryptography.Gost_28147_89;
 using System.CodeDom.Compiler;
 using System.Net.Security;
-using Courier.NET.services;
-using MelveLin.gui.browserkit;
 using CourierPluginNalogPFR.Utils;
 
 namespace CourierPluginNalogPFR.standard_actions

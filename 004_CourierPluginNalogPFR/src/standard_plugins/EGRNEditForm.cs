@@ -6,7 +6,6 @@ using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.standard_plugins;
 using Courier.NET.updates;
-using CourierNETLib.engine;
 
 namespace CourierPluginNalogPFR.standard_plugins {
     public class EGRNEditForm : CSCPSOSForm {

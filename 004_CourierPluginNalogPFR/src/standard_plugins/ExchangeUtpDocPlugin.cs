@@ -2,7 +2,6 @@ using MelveLin.util;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.standard_plugins.pfr;
-using CourierNETLib.engine;
 
 namespace CourierPluginNalogPFR.standard_plugins {
     [CourierDocPlugin]

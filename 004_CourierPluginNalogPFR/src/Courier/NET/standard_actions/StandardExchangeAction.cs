@@ -14,7 +14,6 @@ using MelveLin.transport;
 using MelveLin.GUI;
 using MelveLin.util;
 using DotRas;
-using MelveLin.tls;
 
 namespace Courier.NET.standard_actions
 {

@@ -9,8 +9,6 @@ using MelveLin.GUI;
 using Courier.NET.DB;
 using System.IO;
 using System.Data.SqlClient;
-using MelveLin.GUI.gen;
-using MelveLin.db;
 
 namespace Courier.NET.standard_actions
 {
