@@ -97,7 +97,8 @@ namespace CourierTests
             string cwd = Directory.GetCurrentDirectory();
             try
             {
-                Directory.SetCurrentDirectory(programDir());
+                // the engine first, as Main does: plug-ins read it while they register
+                Courier.NET.Program.createEngine(programDir());
                 CourierPluginsManager pm = new CourierPluginsManager();
                 pm.loadPlugins();
                 // import and exchange plug-ins of 004 are not in the build yet
