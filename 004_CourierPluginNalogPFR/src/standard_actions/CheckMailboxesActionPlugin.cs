@@ -6,7 +6,6 @@ using Courier.NET;
 using MelveLin;
 using MelveLin.GUI;
 using System.Windows.Forms;
-using MimeTools;
 
 namespace CourierPluginNalogPFR.standard_actions {
     /// <summary>

@@ -2,7 +2,6 @@ using System;
 using ICSharpCode.SharpZipLib.Zip;
 using System.IO;
 using MelveLin.util;
-using MimeTools;
 using System.Data.SqlClient;
 using System.Security.Cryptography.X509Certificates;
 

@@ -17,26 +17,6 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.Documents{
 
 		public SignerExtraInfo signerExtraInfo;
 
-		public AbonentInfo(){
-		}
-
-		public AbonentInfo(string name, string inn, string kpp){
-			this.name = name;
-			this.inn = inn;
-			this.kpp = kpp;
-		}
-
-		/// <summary>
-		/// Сведения об абоненте (generateXml) добавляются дочерним узлом parent. Флаги вызова
-		/// (сведения отправителя / с адресом) на состав узла не влияют.
-		/// </summary>
-		public XmlElement appendAbonentInfoXML(XmlNode parent, string ulTagName, string flTagName, bool isSender, bool withAddress){
-			XmlDocument xml = parent as XmlDocument ?? parent.OwnerDocument;
-			XmlElement node = generateXml(xml, ulTagName, flTagName);
-			parent.AppendChild(node);
-			return node;
-		}
-
 		/// <summary>
 		/// Узел подписанта: признак ПрПодп, должность, ИНН физлица (12 знаков), ФИО (из fio или
 		/// из наименования "Фамилия Имя Отчество")

@@ -10,6 +10,5 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.Documents {
 		public AbonentInfo senderInfo = new AbonentInfo();
 		public AbonentInfo signerInfo = new AbonentInfo();
 		public string TaxCode;
-		public DateTime DocDate = DateTime.Now;
 	}
 }
