@@ -1,6 +1,11 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Xml;
+using Courier.NET.DB;
+using MelveLin.util;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.GOST
 {
@@ -24,6 +29,31 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.GOST
             }
             res.PreserveWhitespace = true;
             return res;
+        }
+
+        /// <summary>
+        /// Личный сертификат учетной записи для подписи запросов к сервису СФР: с правом rights,
+        /// а если таких нет - с правом подписи
+        /// </summary>
+        public static X509Certificate2 findClientCert(CourierAbonent account, int rights, string serviceName)
+        {
+            List<CourierCert> certs = account.getMyCertificatesForSigning(rights, false);
+            if (certs.Count == 0)
+                certs = account.getMyCertificatesForSigning(1, false);
+            foreach (CourierCert cert in certs)
+            {
+                try
+                {
+                    X509Certificate2 res = CryptUtils.getCertFromStore(cert.Thumbprint, StoreName.My, StoreLocation.CurrentUser);
+                    if (res != null)
+                        return res;
+                }
+                catch (Exception ex)
+                {
+                    RennefenLogger.warn("Сертификат " + cert.Thumbprint + " недоступен: " + ex.Message);
+                }
+            }
+            throw new Exception("Не найдено ни одного личного сертификата учетной записи " + account.code + " для подписи запросов к " + serviceName + "!");
         }
     }
 }

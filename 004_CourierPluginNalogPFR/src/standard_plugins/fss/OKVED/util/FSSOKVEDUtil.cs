@@ -50,25 +50,9 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.OKVED.util
 
         private X509Certificate2 getClientCert()
         {
-            if (ClientCert != null)
-                return ClientCert;
-            List<CourierCert> certs = Account.getMyCertificatesForSigning(8192 /* SignFSSDocPlugin.FSS_OKVED_FLAGS */, false);
-            if (certs.Count == 0)
-                certs = Account.getMyCertificatesForSigning(1, false);
-            foreach (CourierCert cert in certs)
-            {
-                try
-                {
-                    ClientCert = CryptUtils.getCertFromStore(cert.Thumbprint, StoreName.My, StoreLocation.CurrentUser);
-                    if (ClientCert != null)
-                        return ClientCert;
-                }
-                catch (Exception ex)
-                {
-                    RennefenLogger.warn("Сертификат " + cert.Thumbprint + " недоступен: " + ex.Message);
-                }
-            }
-            throw new Exception("Не найдено ни одного личного сертификата учетной записи " + Account.code + " для подписи запросов к сервису ОВЭД!");
+            if (ClientCert == null)
+                ClientCert = FSSGOSTUtil.findClientCert(Account, 8192 /* SignFSSDocPlugin.FSS_OKVED_FLAGS */, "сервису ОВЭД");
+            return ClientCert;
         }
 
         private XmlDocument sign(XmlDocument soap)

@@ -8,6 +8,7 @@ using System.Xml;
 using MelveLin.util;
 using Courier.NET.DB;
 using Courier.NET.engine;
+using CourierPluginNalogPFR.standard_plugins.fss.GOST;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.util
 {
@@ -54,25 +55,9 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.util
 		/// </summary>
 		private X509Certificate2 getClientCert()
 		{
-			if (clientCert != null)
-				return clientCert;
-			List<CourierCert> certs = Account.getMyCertificatesForSigning(16384 /* SignFSSDocPlugin.FSS_SEDO_FLAGS */, false);
-			if (certs.Count == 0)
-				certs = Account.getMyCertificatesForSigning(1, false);
-			foreach (CourierCert cert in certs)
-			{
-				try
-				{
-					clientCert = CryptUtils.getCertFromStore(cert.Thumbprint, StoreName.My, StoreLocation.CurrentUser);
-					if (clientCert != null)
-						return clientCert;
-				}
-				catch (Exception ex)
-				{
-					RennefenLogger.warn("Сертификат " + cert.Thumbprint + " недоступен: " + ex.Message);
-				}
-			}
-			throw new Exception("Не найдено ни одного личного сертификата учетной записи " + Account.code + " для подписи запросов к СЭДО!");
+			if (clientCert == null)
+				clientCert = FSSGOSTUtil.findClientCert(Account, 16384 /* SignFSSDocPlugin.FSS_SEDO_FLAGS */, "СЭДО");
+			return clientCert;
 		}
 
 		private XmlDocument sign(FSSEDORequestBase request, XmlDocument data)
