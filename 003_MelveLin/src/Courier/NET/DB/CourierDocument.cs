@@ -19,8 +19,9 @@ namespace Courier.NET.DB
 		/// </summary>
 		public enum DocumentExtendedState { NONE, UNREAD, PENDING, DELIVERED, CONFIRMED, ACCEPTED, REJECTED, ERROR, ANSWER, CANCELLED }
 
-		public const string XML_ROOT = "COURIER";
-		public const string XML_DOC = "DOCUMENT";
+		public const string XML_ROOT = "Сообщение";
+		public const string XML_INFO = "Инфо";
+		public const string XML_DOC = "Документ";
 
 		private CourierAbonent senderAbn;
 		private CourierAbonent recipientAbn;
@@ -381,19 +382,44 @@ namespace Courier.NET.DB
 
 		#region заголовки и XML содержимого
 		/// <summary>
-		/// Новый XML содержимого: корень COURIER и узел DOCUMENT с типом документа
+		/// Новый XML содержимого: корень Сообщение, узел Инфо (имя файла, описание, отправитель, получатель)
+		/// и пустой узел Документ с типом документа
 		/// </summary>
-		public XmlDocument generateXmlHeaders()
+		public XmlDocument generateXmlHeaders() { return generateXmlHeaders(null); }
+
+		/// <summary>
+		/// XML содержимого с заголовками по текущим полям документа; docNode (если задан) становится узлом Документ
+		/// </summary>
+		public XmlDocument generateXmlHeaders(XmlNode docNode)
 		{
 			XmlDocument xml = new XmlDocument();
 			xml.AppendChild(xml.CreateXmlDeclaration("1.0", "utf-8", null));
 			XmlElement root = xml.CreateElement(XML_ROOT);
 			xml.AppendChild(root);
+			XmlElement info = xml.CreateElement(XML_INFO);
+			root.AppendChild(info);
+			info.SetAttribute("ИмяФайла", filename ?? "");
+			info.SetAttribute("Описание", description ?? "");
+			info.SetAttribute("Тип", docType ?? "");
+			info.SetAttribute("Код", Code ?? "");
+			info.SetAttribute("Версия", version ?? "");
+			XmlElement snd = xml.CreateElement("Отправитель");
+			snd.SetAttribute("Код", sender != null ? sender.code ?? "" : "");
+			info.AppendChild(snd);
+			XmlElement rcv = xml.CreateElement("Получатель");
+			rcv.SetAttribute("Код", recipient != null ? recipient.code ?? "" : "");
+			info.AppendChild(rcv);
+			if (docNode != null && docNode.Name == XML_DOC)
+			{
+				root.AppendChild(xml.ImportNode(docNode, true));
+				return xml;
+			}
 			XmlElement doc = xml.CreateElement(XML_DOC);
 			root.AppendChild(doc);
 			doc.SetAttribute("type", docType ?? "");
 			doc.SetAttribute("code", Code ?? "");
 			doc.SetAttribute("version", version ?? "");
+			if (docNode != null) doc.AppendChild(xml.ImportNode(docNode, true));
 			return xml;
 		}
 
