@@ -44,9 +44,9 @@ namespace CourierPluginNalogPFR
             // Only "4.02" and "4.03" set the form version; any other DocVersion leaves ВерсФорм at
             // its default value.
             if (this.DocVersion == "4.02") {
-                irm.ВерсФорм = ФайлВерсФорм.Item402;
+                irm.ВерсФорм = standard_plugins.nalog534.Documents.ION4.ФайлВерсФорм.Item402;
             } else if (this.DocVersion == "4.03") {
-                irm.ВерсФорм = ФайлВерсФорм.Item403;
+                irm.ВерсФорм = standard_plugins.nalog534.Documents.ION4.ФайлВерсФорм.Item403;
             }
             irm.КолДок = "1";
             irm.ТипИнф = ФайлТипИнф.ЗАПРОСИНФУСЛ;

@@ -11,7 +11,6 @@ using MelveLin.transport;
 using System.Net.Mail;
 using MelveLin.network;
 using System.Threading;
-using Action = MelveLin.engine.Action;
 using Courier.NET.standard_actions;
 using CourierNETLib;
 using System.Xml;

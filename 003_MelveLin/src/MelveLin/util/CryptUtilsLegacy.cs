@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Security.Cryptography.Pkcs;
 using System.Security.Cryptography.X509Certificates;
@@ -60,6 +61,26 @@ namespace MelveLin.util
         {
             EnvelopedCms ecms;
             return CryptUtils.decrypt(content, null, out ecms);
+        }
+
+        /// <summary>
+        /// Decrypts with the key of the certificate of the given thumbprint (from the personal store).
+        /// </summary>
+        public byte[] decryptFile(byte[] content, string thumbprint)
+        {
+            EnvelopedCms ecms;
+            return CryptUtils.decrypt(content, new X509Certificate2Collection(CryptUtils.getCertFromStore(thumbprint, StoreName.My, StoreLocation.CurrentUser)), out ecms);
+        }
+
+        /// <summary>
+        /// Thumbprint of the signer's certificate carried in a detached signature.
+        /// </summary>
+        public string getSignerCertBySignFile(byte[] signature)
+        {
+            List<X509Certificate2> certs = CryptUtils.getSignerCerts(signature);
+            if (certs == null || certs.Count == 0)
+                throw new Exception("В подписи нет сертификата подписанта");
+            return certs[0].Thumbprint;
         }
     }
 }

@@ -1,5 +1,6 @@
 using MelveLin.GUI;
 using MelveLin.util;
+using MelveLin.engine;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;

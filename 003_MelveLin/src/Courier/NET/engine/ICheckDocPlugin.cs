@@ -16,6 +16,11 @@ namespace Courier.NET.engine
         bool check();
 
         /// <summary>
+        /// Проверить содержимое документа (например, правленое в форме, до сохранения)
+        /// </summary>
+        bool check(byte[] content);
+
+        /// <summary>
         /// Ошибки последней проверки
         /// </summary>
         List<IMNSFormatError> getErrorList();

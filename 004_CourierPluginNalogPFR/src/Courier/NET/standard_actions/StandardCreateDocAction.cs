@@ -62,7 +62,7 @@ namespace Courier.NET.standard_actions
             return createDocument(engine, type, code, version, null);
         }
 
-        public static bool createDocument(CourierEngine engine, string doctype, string code, string version, CourierDocument docToClone, CourierDocument originalDocument = null)
+        public bool createDocument(CourierEngine engine, string doctype, string code, string version, CourierDocument docToClone, CourierDocument originalDocument = null)
         {
             // Resolves the creation plugin by type, code and version before delegating; docToClone
             // may be null for a fresh document.
@@ -70,7 +70,7 @@ namespace Courier.NET.standard_actions
             return createDocument(engine, doctype, code, version, cdPlugin, docToClone, originalDocument);
         }           
             
-        public static bool createDocument(CourierEngine engine, string doctype, string code, string version, ICreateDocPlugin plugin, CourierDocument docToClone, CourierDocument originalDocument = null)
+        public bool createDocument(CourierEngine engine, string doctype, string code, string version, ICreateDocPlugin plugin, CourierDocument docToClone, CourierDocument originalDocument = null, object extraData = null)
         {
             // A null plugin is looked up here, so callers may pass either a plugin or just the
             // identifiers.
