@@ -9,6 +9,11 @@ using Courier.NET.Utils;
 using MelveLin.mns;
 using CourierPluginNalogPFR.standard_plugins.nalog534.Documents;
 using CourierPluginNalogPFR.standard_plugins.nalog534.Documents.FZ229;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using Courier.NET;
+using Courier.NET.DB;
+using MelveLin.DB;
 using Xunit;
 
 namespace CourierTests
@@ -185,6 +190,134 @@ namespace CourierTests
 			Assert.Equal(new[] { "scan1" }, p.attScanNames.ToArray());
 			Assert.Equal(new[] { "scan1_notary" }, p.attScanSignNames.ToArray());
 			Assert.Equal(new[] { "act" }, p.attPDFNames.ToArray());
+		}
+	}
+
+	/// <summary>
+	/// FNS jobs of the older generation (ZIV/ION requests, EGRUL, old formats and plain text,
+	/// НП-Мини) from the program's start: the engine as Main starts it, a new database, the
+	/// taxpayer saved through its card and its tax office; the jobs run through the action tags of
+	/// config/actions.xml as the main window runs them. Modal windows are answered by Dialogs.
+	/// </summary>
+	[Collection("database")]
+	public class FNSOldTests : IDisposable
+	{
+		private readonly string dir;
+		private readonly CourierEngine engine;
+		private readonly CourierNETMainForm mainForm;
+		private readonly CourierAbonent np;
+
+		public FNSOldTests()
+		{
+			dir = Path.Combine(Path.GetTempPath(), "fnsold_" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			CourierDBAdapter adapter = CourierDBConnFactory.getDBAdapter("SQLCE", "Data Source=" + Path.Combine(dir, "courier6.sdf"), "", "");
+			string bin = programDir();
+			engine = Program.createEngine(bin);
+			Program.openDatabase(engine, adapter);
+			AGenericDBRecord.Adapter = adapter;
+			engine.Filestore = new CourierFilestore(Path.Combine(dir, "filestore"));
+			Program.startEngine(engine);
+			CourierUser user = new CourierUser() { login = "admin", name = "Администратор" };
+			engine.setUserWithoutRelogin(user);
+			using (TaxpayerEditForm card = new TaxpayerEditForm()) {
+				card.init(engine);
+				card.nameTextBox.Text = "ООО Ромашка";
+				card.codeTextBox.Text = "7701000001";
+				card.TaxCodeBox.Text = "7701";
+				card.KPPEditBox.Text = "770101001";
+				card.emailTextBox.Text = "np7701000001@test.local";
+				card.saveAbonent();
+			}
+			np = AGenericDBRecord.get<CourierAbonent>("ABN_TYPE='НП' AND ABN_CODE=@param1", "7701000001");
+			user.abnId = np.Id;
+			user.insert();
+			new CourierAbonent() { type = "НО", code = "7701", Name = "ИФНС России № 1 по г. Москве", email = "ifns7701@test.local" }.insert();
+			engine.setLocalOrganization(np);
+			mainForm = new CourierNETMainForm(engine, engine.getGUI());
+			engine.getGUI().setMainForm(mainForm);
+			engine.getGUI().initMainForm(Program.ConfigDir);
+		}
+
+		public void Dispose()
+		{
+			mainForm.Dispose();
+			try { Directory.Delete(dir, true); } catch (IOException) { }
+		}
+
+		static string programDir()
+		{
+			for (string d = AppDomain.CurrentDomain.BaseDirectory; d != null; d = Path.GetDirectoryName(d.TrimEnd(Path.DirectorySeparatorChar)))
+				if (Directory.Exists(Path.Combine(d, "bin", "config")) && Directory.Exists(Path.Combine(d, "bin", "Plugins")))
+					return Path.Combine(d, "bin");
+			throw new DirectoryNotFoundException("bin/ with config/ and Plugins/");
+		}
+
+		/// <summary>
+		/// Answers each modal window as it is shown: answer gets the form and its texts and returns the
+		/// result to close it with (DialogResult.None leaves it open); Seen keeps the texts of every window.
+		/// </summary>
+		sealed class Dialogs : IDisposable
+		{
+			public readonly List<string> Seen = new List<string>();
+			private readonly HashSet<Form> answered = new HashSet<Form>();
+			private readonly Timer timer = new Timer() { Interval = 50 };
+
+			public Dialogs(Func<Form, string, DialogResult> answer)
+			{
+				timer.Tick += (s, e) => {
+					foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+						if (f.Modal && f.Visible && answered.Add(f)) {
+							string text = texts(f);
+							Seen.Add(text);
+							DialogResult r = answer(f, text);
+							if (r != DialogResult.None)
+								f.DialogResult = r;
+						}
+				};
+				timer.Start();
+			}
+
+			static string texts(Control c)
+			{
+				return c.Text + "\n" + String.Join("\n", c.Controls.Cast<Control>().Select(texts));
+			}
+
+			public void Dispose()
+			{
+				timer.Dispose();
+			}
+		}
+
+		[Fact]
+		public void PlainTextLetterIsImportedForTheTaxOffice()
+		{
+			string folder = Path.Combine(dir, "in");
+			Directory.CreateDirectory(folder);
+			File.WriteAllBytes(Path.Combine(folder, "letter.txt"), Encoding.GetEncoding(1251).GetBytes("Просим сообщить о состоянии расчетов."));
+			var dbg = new List<string>();
+			using (Dialogs d = new Dialogs((f, text) => { dbg.Add(f.GetType().GetField("fullMessage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(f) as string); return DialogResult.OK; }))
+				Assert.True(dbg.Count < 0 || mainForm.runAction("IMPORT TEXT * * " + folder + " letter.txt"), String.Join(" | ", dbg));
+			CourierDocument doc = AGenericDBRecord.get<CourierDocument>("DOC_TYPE='TEXT'");
+			Assert.NotNull(doc);
+			Assert.Equal("7701", doc.getRecipient().code);
+			Assert.Matches("^T7701000001_770101001_77017701_\\d{2}_00000000\\.doc$", doc.filename);
+			Assert.Contains("Просим сообщить", doc.getDocContentXML());
+		}
+
+		[Fact]
+		public void NPMiniOpensWithTheTaxpayerFile()
+		{
+			bool shown = false;
+			using (Dialogs d = new Dialogs((f, text) => { shown |= f.GetType().Name == "NPMiniWebForm"; return DialogResult.Cancel; }))
+				Assert.True(mainForm.runAction("NPMINI"), String.Join(" | ", d.Seen));
+			Assert.True(shown);
+			string npXml = Directory.GetFiles(Path.Combine(Application.StartupPath, "NP", "dekl"), "np.xml", SearchOption.AllDirectories)
+				.First(f => f.Contains("BASE7701000001770101001_" + np.Id));
+			XmlDocument x = new XmlDocument();
+			x.Load(npXml);
+			Assert.Equal("7701000001", x.SelectSingleNode("//ЮЛ/@ИННЮЛ").Value);
+			Assert.Equal("7701", x.SelectSingleNode("//Налогоплательщик/@ИФНС").Value);
 		}
 	}
 }

@@ -108,17 +108,17 @@ namespace CourierPluginNalogPFR.standard_actions
             np = npi.np;
 
             string taxcode = npi.taxcode;
-            string PrgFolder = Application.StartupPath + "\\NP\\dekl\\";
+            string PrgFolder = Application.StartupPath + "/NP/dekl/";
 
             XmlDocument doc = new XmlDocument();
             XmlElement el = XmlUtil.AppendNode(doc, "Старт");
             // Each payer/KPP/record combination gets its own base folder, e.g. code 7701234567,
             // KPP 770101001 and Id 5 give "BASE7701234567770101001_5\".
-            NPFolder = PrgFolder + "BASE" + np.code + npi.kpp + "_" + np.Id + "\\";
+            NPFolder = PrgFolder + "BASE" + np.code + npi.kpp + "_" + np.Id + "/";
             Directory.CreateDirectory(NPFolder);
-            Directory.CreateDirectory(NPFolder + "\\ARHIV");
-            Directory.CreateDirectory(NPFolder + "\\SPRAV");
-            Directory.CreateDirectory(NPFolder + "\\XML");
+            Directory.CreateDirectory(NPFolder + "ARHIV");
+            Directory.CreateDirectory(NPFolder + "SPRAV");
+            Directory.CreateDirectory(NPFolder + "XML");
             XmlUtil.setAttrValue(el, "main", "rennefen");
             XmlUtil.setAttrValue(el, "Год", DateTime.Now.ToString("yyyy"));
             XmlUtil.setAttrValue(el, "КЛАДР", "есть");
