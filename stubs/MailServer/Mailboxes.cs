@@ -26,18 +26,35 @@ namespace StubServers.Mail
 		/// <summary>True when users.txt has this address with this password (read anew each time).</summary>
 		public bool CheckPassword(string address, string password)
 		{
+			string[] user = Find(address);
+			return user != null && user.Length > 1 && user[1].Trim() == password;
+		}
+
+		/// <summary>
+		/// The mailbox address of a login: the address itself, or for a login without "@" (as the
+		/// program logs in, with the part before "@") the address of users.txt that starts with it.
+		/// </summary>
+		public string Address(string login)
+		{
+			string[] user = Find(login);
+			return user == null ? login : user[0];
+		}
+
+		private string[] Find(string login)
+		{
 			if (!File.Exists(UsersFile))
-				return false;
+				return null;
 			foreach (string raw in File.ReadAllLines(UsersFile))
 			{
 				string line = raw.Trim();
 				if (line.Length == 0 || line.StartsWith("#"))
 					continue;
 				string[] parts = line.Split(new[] { ' ', '\t' }, 2, StringSplitOptions.RemoveEmptyEntries);
-				if (parts[0].Equals(address, StringComparison.OrdinalIgnoreCase))
-					return parts.Length > 1 && parts[1].Trim() == password;
+				if (parts[0].Equals(login, StringComparison.OrdinalIgnoreCase)
+					|| (login.IndexOf('@') < 0 && parts[0].StartsWith(login + "@", StringComparison.OrdinalIgnoreCase)))
+					return parts;
 			}
-			return false;
+			return null;
 		}
 
 		public string Folder(string address)

@@ -166,7 +166,7 @@ namespace StubServers.Mail
 				return;
 			}
 			mailbox = name;
-			messages = boxes.List(name);
+			messages = boxes.List(boxes.Address(name));
 			deleted = new bool[messages.Count];
 			Console.WriteLine("POP3 login " + name + ", " + messages.Count + " message(s)");
 			io.WriteLine("+OK " + messages.Count + " message(s)");
