@@ -686,5 +686,13 @@ namespace MelveLin.GUI
         }
 
         #endregion
+
+        /// <summary>
+        /// Прокси программы (раздел Updater) для обращений к веб-сервисам
+        /// </summary>
+        public void setProxySettings()
+        {
+            Courier.NET.updates.UpdatesLoader.setProxySettings();
+        }
     }
 }

@@ -673,5 +673,9 @@ namespace Courier.NET.DB
 		}
 		#endregion
 
+		public int attachFile(string fileName, byte[] content, string attDocType)
+		{
+			return attachFile(fileName, content, attDocType, true);
+		}
 	}
 }

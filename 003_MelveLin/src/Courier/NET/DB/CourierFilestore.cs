@@ -99,5 +99,11 @@ namespace Courier.NET.DB
 			string dir = Path.Combine(RootPath, docId.ToString());
 			if (Directory.Exists(dir)) Directory.Delete(dir, true);
 		}
+
+		public Stream readStream(int docId, string fileName, bool mustExist)
+		{
+			byte[] data = readFile(docId, fileName, mustExist);
+			return data == null ? null : new MemoryStream(data);
+		}
 	}
 }

@@ -135,5 +135,13 @@ namespace Courier.NET.DB
 		{
 			return getUserGroups().Exists(g => g.Id == groupId);
 		}
+
+		/// <summary>
+		/// Пользователь в группе; группа не задана (null) - ограничения нет
+		/// </summary>
+		public bool isUserInGroup(CourierUserGroup group)
+		{
+			return group == null || isUserInGroup(group.Id);
+		}
 	}
 }

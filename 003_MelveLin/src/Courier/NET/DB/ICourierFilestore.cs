@@ -20,5 +20,9 @@ namespace Courier.NET.DB
 		void deleteFile(int docId, string fileName);
 		void updateFileName(int docId, string oldName, string newName);
 		void deleteFiles(int docId);
+		/// <summary>
+		/// Поток чтения файла; mustExist - исключение, если файла нет (иначе null)
+		/// </summary>
+		System.IO.Stream readStream(int docId, string fileName, bool mustExist);
 	}
 }

@@ -282,5 +282,13 @@ namespace Courier.NET.VisualComponents
 				e.Handled = true;
 			}
 		}
+
+		/// <summary>
+		/// В полях формы есть ошибки (форма сохранена с ошибками)
+		/// </summary>
+		public bool HasErrors
+		{
+			get { string errors; return !checkFields(out errors); }
+		}
 	}
 }
