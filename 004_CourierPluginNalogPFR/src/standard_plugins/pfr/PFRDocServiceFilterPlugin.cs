@@ -168,7 +168,7 @@ namespace CourierPluginNalogPFR.standard_plugins.pfr
 			// 
 			this.FileNameBox.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
-			this.FileNameBox.CurrentSearchType = MelveLin.VisualControls.FragmentTextBox.TextSearchTypes.Fragment;
+			this.FileNameBox.CurrentSearchType = MelveLin.VisualControls.FragmentTextBox.TextSearchTypes.FRAGMENT;
 			this.FileNameBox.Location = new System.Drawing.Point(501, 0);
 			this.FileNameBox.Name = "FileNameBox";
 			this.FileNameBox.Size = new System.Drawing.Size(247, 28);
