@@ -89,6 +89,9 @@ namespace Courier.NET.engine
 
         public void setLocalOrganization(CourierAbonent abn)
         {
+            // учетная запись - в классе, который плагин задает для ее типа (например, респондент Росстата)
+            if (PluginsManager != null)
+                abn = PluginsManager.getTypedAbonent(abn);
             localOrg = abn;
             localOrganization = abn;
         }

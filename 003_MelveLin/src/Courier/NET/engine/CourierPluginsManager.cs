@@ -62,6 +62,8 @@ namespace Courier.NET.engine
                 register(abnFormPlugins, propertyOf(form, "AbnType") ?? "", type);
                 if (form is IDisposable) ((IDisposable)form).Dispose();
             }
+            else if (typeof(CourierAbonent).IsAssignableFrom(type) && type.GetField("ABN_TYPE") != null)
+                abonentClasses[(string)type.GetField("ABN_TYPE").GetValue(null)] = type;
         }
 
         private static string propertyOf(object obj, string name)
@@ -272,6 +274,25 @@ namespace Courier.NET.engine
                 case "folder": return treeFolderPlugins.Keys;
             }
             return new List<string>();
+        }
+        #endregion
+
+        #region abonent classes
+        /// <summary>
+        /// Классы учетных записей, которые плагины задают для своих типов абонентов (константа ABN_TYPE)
+        /// </summary>
+        protected Dictionary<string, Type> abonentClasses = new Dictionary<string, Type>();
+
+        /// <summary>
+        /// Учетная запись в классе, заданном плагином для ее типа (или она сама)
+        /// </summary>
+        public CourierAbonent getTypedAbonent(CourierAbonent abn)
+        {
+            Type type;
+            if (abn == null || abn.type == null || !abonentClasses.TryGetValue(abn.type, out type) || type.IsInstanceOfType(abn))
+                return abn;
+            CourierAbonent typed = (CourierAbonent)Activator.CreateInstance(type);
+            return ((AGenericDBRecord)typed).getById(abn.Id) ? typed : abn;
         }
         #endregion
     }
