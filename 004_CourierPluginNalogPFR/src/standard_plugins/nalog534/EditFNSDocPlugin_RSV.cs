@@ -1,6 +1,7 @@
 using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;
+using MelveLin.GUI;
 using System;
 using System.IO;
 using System.Xml;

@@ -436,6 +436,11 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
         /// </summary>
         public virtual UniFormDocument createRecvNotificationUniDoc(byte[] content, CourierDocument doc)
         {
+            return createRecvNotificationUniDoc(content, doc, confirmationDocType, confirmationDocTypeCode);
+        }
+
+        public virtual UniFormDocument createRecvNotificationUniDoc(byte[] content, CourierDocument doc, string confirmationDocType, string confirmationDocTypeCode)
+        {
             UniFormDocument uniDoc = new UniFormDocument()
             {
                 DocContent = content,

@@ -16,6 +16,11 @@ namespace MelveLin.mns.Format534
 
         public string ErrorCode { get; private set; }
 
+        /// <summary>
+        /// Текст ошибки для сообщения об ошибке (текстОшибки)
+        /// </summary>
+        public string ErrorMessage { get { return Message; } }
+
         public Exception534(string message, string errorCode) : base(message)
         {
             ErrorCode = errorCode;

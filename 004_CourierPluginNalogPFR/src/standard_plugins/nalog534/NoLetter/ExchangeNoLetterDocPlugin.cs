@@ -9,6 +9,7 @@ using MelveLin.util;
 using MelveLin.transport;
 using CourierPluginNalogPFR.standard_plugins.nalog534.Documents;
 using Courier.NET.engine;
+using MelveLin.mns.Format534;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534.NoLetter {
     [CourierDocPlugin]

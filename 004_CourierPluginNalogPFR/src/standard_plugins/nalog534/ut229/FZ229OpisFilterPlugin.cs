@@ -32,7 +32,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229 {
 			InitializeComponent();
 			IconsCache ic = new IconsCache();
 			RefAgencyBtn.Image = (Image)ic.getIcon("kaddressbook.png", 16);
-			FileNameEdit.CurrentSearchType = FragmentTextBox.TextSearchTypes.Contains;
+			FileNameEdit.CurrentSearchType = FragmentTextBox.TextSearchTypes.FRAGMENT;
 		}
 	
 		/// <summary>
@@ -81,7 +81,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229 {
 			DateTrebPicker.Text = "";
 			KNDEdit.Text = "";
 			IdPolBox.Text = "";
-			FileNameEdit.setSearchType(FragmentTextBox.TextSearchTypes.Contains);
+			FileNameEdit.setSearchType(FragmentTextBox.TextSearchTypes.FRAGMENT);
 		}
 
 		/// <summary>

@@ -10,6 +10,7 @@ using Courier.NET.VisualComponents;
 using MelveLin.mns;
 using Courier.NET.DB;
 using MelveLin.GUI;
+using Courier.NET.GUI;
 using System.Drawing;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229
