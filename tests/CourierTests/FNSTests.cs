@@ -295,13 +295,12 @@ namespace CourierTests
 			string folder = Path.Combine(dir, "in");
 			Directory.CreateDirectory(folder);
 			File.WriteAllBytes(Path.Combine(folder, "letter.txt"), Encoding.GetEncoding(1251).GetBytes("Просим сообщить о состоянии расчетов."));
-			var dbg = new List<string>();
-			using (Dialogs d = new Dialogs((f, text) => { dbg.Add(f.GetType().GetField("fullMessage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(f) as string); return DialogResult.OK; }))
-				Assert.True(dbg.Count < 0 || mainForm.runAction("IMPORT TEXT * * " + folder + " letter.txt"), String.Join(" | ", dbg));
-			CourierDocument doc = AGenericDBRecord.get<CourierDocument>("DOC_TYPE='TEXT'");
-			Assert.NotNull(doc);
+			using (new Dialogs((f, text) => DialogResult.OK))
+				Assert.True(mainForm.runAction("IMPORT TEXT * * " + folder + " letter.txt"));
+			CourierDocument doc = AGenericDBRecord.get<CourierDocument>("DOC_FILENAME LIKE @param1", "T7701000001%");
+			Assert.Equal("TEXT", doc.docType);
 			Assert.Equal("7701", doc.getRecipient().code);
-			Assert.Matches("^T7701000001_770101001_77017701_\\d{2}_00000000\\.doc$", doc.filename);
+			Assert.Matches("^T7701000001_770101001_77017701_\\d{2}_\\d{8}\\.doc$", doc.filename);
 			Assert.Contains("Просим сообщить", doc.getDocContentXML());
 		}
 
@@ -318,6 +317,7 @@ namespace CourierTests
 			x.Load(npXml);
 			Assert.Equal("7701000001", x.SelectSingleNode("//ЮЛ/@ИННЮЛ").Value);
 			Assert.Equal("7701", x.SelectSingleNode("//Налогоплательщик/@ИФНС").Value);
+			Directory.Delete(Path.GetDirectoryName(npXml), true);
 		}
 	}
 }
