@@ -686,5 +686,13 @@ namespace MelveLin.GUI
         }
 
         #endregion
-    }
+    
+        /// <summary>
+        /// Прокси для HTTP-запросов по настройкам программы (раздел Updater)
+        /// </summary>
+        public void setProxySettings()
+        {
+            Courier.NET.updates.UpdatesLoader.setProxySettings();
+        }
+}
 }

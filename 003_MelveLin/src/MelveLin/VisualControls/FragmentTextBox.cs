@@ -28,7 +28,12 @@ namespace MelveLin.VisualControls
             FRAGMENT_RIGHT,
             LIKE,
             COMMALIST,
-            EMPTY
+            EMPTY,
+            /// <summary>
+            /// Прежние имена режима "фрагмент"
+            /// </summary>
+            Fragment = FRAGMENT,
+            Contains = FRAGMENT
         }
         /// <summary>
         /// Текущий используемый режим отбора

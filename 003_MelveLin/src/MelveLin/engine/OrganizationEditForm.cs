@@ -12,12 +12,12 @@ namespace MelveLin.engine
 	[Courier.NET.engine.CourierDocForm]
 	public class OrganizationEditForm : CourierDocumentBaseForm
 	{
-		public CourierTextBox OGRNEdit, OKPOEdit, OkvedEdit, PhoneNumberEdit, EmailEdit;
+		public CourierTextBox OGRNEdit, OKPOEdit, OKATOEdit, OkvedEdit, PhoneNumberEdit, EmailEdit;
 		public CourierSubEdit AddressEdit;
-		public CourierTextBox lastName, firstName, middleName, inn, passportNumEdit, fmsEdit;
+		public CourierTextBox lastNameTB, firstNameTB, middleNameTB, positionTextBox, inn, passportNumEdit, fmsEdit;
 		public CourierComboBox passportType;
 		public CourierDatePicker passportDate;
-		public CourierGroupBox GlavBuhGroupBox, BankInfoGroupBox, DirectorGroupBox;
+		public CourierGroupBox GlavBuhGroupBox, BankInfoGroupBox, DirectorGroupBox, identityCardGB;
 		public CourierTextBox buhLastName, buhFirstName, buhMiddleName, bankName, bankBIK, bankAccount, bankCorrAccount;
 
 		private FlowLayoutPanel mainPanel;
@@ -36,6 +36,7 @@ namespace MelveLin.engine
 
 			OGRNEdit = addText(mainPanel, "ОГРН (ОГРНИП):", "OGRN", true);
 			OKPOEdit = addText(mainPanel, "ОКПО:", "OKPO", false);
+			OKATOEdit = addText(mainPanel, "ОКАТО:", "OKATO", false);
 			OkvedEdit = addText(mainPanel, "ОКВЭД:", "OKVED", false);
 			PhoneNumberEdit = addText(mainPanel, "Телефон:", "Phone", false);
 			EmailEdit = addText(mainPanel, "Адрес эл. почты:", "Email", false);
@@ -47,23 +48,25 @@ namespace MelveLin.engine
 			AddressEdit.Size = new Size(520, 40);
 			mainPanel.Controls.Add(AddressEdit);
 
-			DirectorGroupBox = addGroup(mainPanel, "Руководитель", 7);
-			lastName = addText(DirectorGroupBox, "Фамилия:", "LastName1", true);
-			firstName = addText(DirectorGroupBox, "Имя:", "FirstName1", true);
-			middleName = addText(DirectorGroupBox, "Отчество:", "MiddleName1", false);
+			DirectorGroupBox = addGroup(mainPanel, "Руководитель", 5);
+			lastNameTB = addText(DirectorGroupBox, "Фамилия:", "LastName1", true);
+			firstNameTB = addText(DirectorGroupBox, "Имя:", "FirstName1", true);
+			middleNameTB = addText(DirectorGroupBox, "Отчество:", "MiddleName1", false);
+			positionTextBox = addText(DirectorGroupBox, "Должность:", "Должность", false);
 			inn = addText(DirectorGroupBox, "ИНН:", "ИННФЛ", false);
 			inn.CheckPattern = "^[0-9]{12}$";
 			passportType = new CourierComboBox();
 			passportType.XmlTagName = "PassportType";
 			passportType.Description = "Вид документа";
 			passportType.Items.AddRange(new object[] { "Паспорт гражданина РФ|21", "Иной документ|91" });
-			addRow(DirectorGroupBox, "Документ:", passportType);
-			passportNumEdit = addText(DirectorGroupBox, "Серия и номер:", "PassportNum", false);
+			identityCardGB = addGroup(mainPanel, "Документ, удостоверяющий личность руководителя", 4);
+			addRow(identityCardGB, "Документ:", passportType);
+			passportNumEdit = addText(identityCardGB, "Серия и номер:", "PassportNum", false);
 			passportDate = new CourierDatePicker();
 			passportDate.XmlTagName = "PassportDate";
 			passportDate.Description = "Дата выдачи";
-			addRow(DirectorGroupBox, "Дата выдачи:", passportDate);
-			fmsEdit = addText(DirectorGroupBox, "Кем выдан:", "PassportIssuer", false);
+			addRow(identityCardGB, "Дата выдачи:", passportDate);
+			fmsEdit = addText(identityCardGB, "Кем выдан:", "PassportIssuer", false);
 			passportType.Required = passportNumEdit.Required = passportDate.Required = fmsEdit.Required = false;
 
 			GlavBuhGroupBox = addGroup(mainPanel, "Главный бухгалтер", 3);

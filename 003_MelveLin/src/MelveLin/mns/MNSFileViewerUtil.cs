@@ -301,6 +301,11 @@ namespace MelveLin.mns
             return header;
         }
 
+        public static void viewXMLMNSFile(string filename, byte[] content)
+        {
+            viewXMLMNSFile(filename, content, true);
+        }
+
         public static void viewXMLMNSFile(string filename, byte[] content, bool modal, string appendHtmlToBody = "")
         {
             GenericArmGUI.showProgressForm("Парсинг заголовков...", -1);

@@ -106,6 +106,11 @@ namespace MelveLin.transport
             return docs.Find(d => d.DocType == type);
         }
 
+        public UniFormDocument getDocByTypeCode(string typeCode)
+        {
+            return docs.Find(d => d.DocTypeCode == typeCode);
+        }
+
         IUniFormDocument IUniFormatContainer.getDocByType(string type)
         {
             return getDocByType(type);

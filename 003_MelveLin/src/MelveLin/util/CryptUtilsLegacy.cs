@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Security.Cryptography.Pkcs;
 using System.Security.Cryptography.X509Certificates;
@@ -60,6 +61,25 @@ namespace MelveLin.util
         {
             EnvelopedCms ecms;
             return CryptUtils.decrypt(content, null, out ecms);
+        }
+
+        /// <summary>
+        /// Decrypts with the certificate of the given thumbprint from the user's store.
+        /// </summary>
+        public byte[] decryptFile(byte[] content, string thumbprint)
+        {
+            EnvelopedCms ecms;
+            X509Certificate2 cert = CryptUtils.getCertFromStore(thumbprint, StoreName.My, StoreLocation.CurrentUser);
+            return CryptUtils.decrypt(content, cert == null ? null : new X509Certificate2Collection(cert), out ecms);
+        }
+
+        /// <summary>
+        /// Thumbprint of the signer's certificate of a detached signature ("" when it carries none).
+        /// </summary>
+        public string getSignerCertBySignFile(byte[] signature)
+        {
+            List<X509Certificate2> certs = CryptUtils.getSignerCerts(signature);
+            return certs.Count > 0 ? certs[0].Thumbprint : "";
         }
     }
 }

@@ -194,7 +194,7 @@ namespace MelveLin.util
             return res;
         }
 
-        public static List<XmlNode> getSubnodesByLocalName(XmlNode node, string localName)
+        public static List<XmlNode> getSubnodesByLocalName(this XmlNode node, string localName)
         {
             List<XmlNode> res = new List<XmlNode>();
             if (node == null) return res;
@@ -250,7 +250,7 @@ namespace MelveLin.util
         /// <summary>
         /// Text of the first node the XPath selects, or "" when it selects nothing.
         /// </summary>
-        public static string getXpathNodeTextValue(XmlNode xml, string xpath)
+        public static string getXpathNodeTextValue(this XmlNode xml, string xpath)
         {
             XmlNode n = xml == null ? null : xml.SelectSingleNode(xpath);
             return n == null ? "" : n.InnerText;

@@ -1,4 +1,5 @@
 using MelveLin.GUI;
+using MelveLin.engine;
 using MelveLin.util;
 using Courier.NET.DB;
 using Courier.NET.engine;

@@ -259,5 +259,28 @@ namespace Courier.NET.DB
 			return res.Count > 0 ? res : all.FindAll(c => !c.IsRevoked);
 		}
 		#endregion
-	}
+	
+		/// <summary>
+		/// Сертификат абонента для подписи, закрытый ключ которого есть в хранилище "Личные" (первый действующий
+		/// сертификат шифрования); cert - он же из хранилища; null, если такого нет
+		/// </summary>
+		public CourierCert chooseCryptCertForSignFromMY(out System.Security.Cryptography.X509Certificates.X509Certificate2 cert)
+		{
+			cert = null;
+			foreach (CourierCert c in getCertificatesForCrypting())
+			{
+				if (c.EndDate.HasValue && c.EndDate.Value < DateTime.Now) continue;
+				cert = MelveLin.util.CryptUtils.getCertFromStore(c.Thumbprint, System.Security.Cryptography.X509Certificates.StoreName.My, System.Security.Cryptography.X509Certificates.StoreLocation.CurrentUser);
+				if (cert != null && MelveLin.util.CryptUtils.hasPrivateKey(cert)) return c;
+			}
+			cert = null;
+			return null;
+		}
+
+		public CourierCert chooseCryptCertForSignFromMY()
+		{
+			System.Security.Cryptography.X509Certificates.X509Certificate2 cert;
+			return chooseCryptCertForSignFromMY(out cert);
+		}
+}
 }

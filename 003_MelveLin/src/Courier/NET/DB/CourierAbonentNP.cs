@@ -46,6 +46,14 @@ namespace Courier.NET.DB
 			return !String.IsNullOrEmpty(director) && !String.Equals(normalize(director), normalize(signerFIO), StringComparison.OrdinalIgnoreCase);
 		}
 
+		/// <summary>
+		/// То же для подписанта из справочника физлиц (Фамилия, Имя, Отчество в Value, Val2, Val3)
+		/// </summary>
+		public static bool isAddOwnWarrantNeeded(CourierAbonent abn, CourierRefEntry signer)
+		{
+			return signer != null && isAddOwnWarrantNeeded(abn, (signer.Value + " " + signer.Val2 + " " + signer.Val3).Trim(), "1");
+		}
+
 		private static string normalize(string fio)
 		{
 			return String.Join(" ", fio.Replace('ё', 'е').Replace('Ё', 'Е').Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries));

@@ -673,5 +673,63 @@ namespace Courier.NET.DB
 		}
 		#endregion
 
-	}
+	
+		#region выборки, копия и заголовки для плагинов
+		/// <summary>
+		/// Документы с условием where в порядке orderBy; читатель закрывает соединение при закрытии
+		/// </summary>
+		public DbDataReader getAll(string where, string orderBy)
+		{
+			string q = SelectQuery;
+			if (!String.IsNullOrEmpty(where)) q += " WHERE " + where;
+			if (!String.IsNullOrEmpty(orderBy)) q += " ORDER BY " + orderBy;
+			DbConnection conn = openConnection();
+			return command(conn, q, null).ExecuteReader(System.Data.CommandBehavior.CloseConnection);
+		}
+
+		/// <summary>
+		/// Копия документа без Id (не записана в БД) с новым GUID; withAttachments - записать ее и вложить файлы вложений
+		/// </summary>
+		public CourierDocument Clone(bool withAttachments)
+		{
+			CourierDocument c = (CourierDocument)MemberwiseClone();
+			c.id = 0;
+			c.GUID = Guid.NewGuid().ToString("N").ToUpper();
+			c.headers = new Dictionary<string, string>(headers);
+			c.dbFields = dbFields == null ? null : new Dictionary<string, object>(dbFields);
+			if (withAttachments)
+			{
+				c.insert();
+				foreach (CourierAttachment a in getAttachments())
+					c.attachFile(a.FileName, a.getFile(), a.attDocType, hasAttachments);
+			}
+			return c;
+		}
+
+		/// <summary>
+		/// Заголовки документа из DOC_HEADERS: имя - значение
+		/// </summary>
+		public Dictionary<string, string> getHeaders()
+		{
+			Dictionary<string, string> res = new Dictionary<string, string>();
+			foreach (CourierDocHeaders h in getAll<CourierDocHeaders>("HEADER_DOC_ID=@param1", "HEADER_ID", Id))
+				res[h.Name] = h.headerValue;
+			return res;
+		}
+
+		/// <summary>
+		/// Прочитать в headers заголовки, записанные из XML содержимого
+		/// </summary>
+		public void loadHeadersXml()
+		{
+			foreach (KeyValuePair<string, string> h in getHeaders()) headers[h.Key] = h.Value;
+		}
+
+		public List<CourierSignature> getSignatures() { return getSignatures(false, false); }
+
+		public int attachFile(string filePath, string attDocType) { return attachFile(filePath, attDocType, Guid.NewGuid().ToString("N").ToUpper()); }
+
+		public int attachFile(string fileName, byte[] content, string attDocType) { return attachFile(fileName, content, attDocType, true); }
+		#endregion
+}
 }

@@ -99,5 +99,17 @@ namespace Courier.NET.DB
 			string dir = Path.Combine(RootPath, docId.ToString());
 			if (Directory.Exists(dir)) Directory.Delete(dir, true);
 		}
-	}
+	
+		public byte[] readFile(int docId, int attId)
+		{
+			CourierAttachment a = CourierAttachment.get("ATT_ID=@param1", attId);
+			return a == null ? null : readFile(docId, a.StoreFileName, false);
+		}
+
+		public Stream readStream(int docId, string fileName, bool mustExist)
+		{
+			byte[] b = readFile(docId, fileName, mustExist);
+			return b == null ? null : new MemoryStream(b);
+		}
+}
 }

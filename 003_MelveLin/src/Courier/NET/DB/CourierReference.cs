@@ -8,6 +8,10 @@ namespace Courier.NET.DB
 	/// </summary>
 	public class CourierReference
 	{
+		public CourierReference() { }
+
+		public CourierReference(MelveLin.engine.GenericArmEngine engine) { }
+
 		/// <summary>
 		/// Запись категории по ключу или null
 		/// </summary>

@@ -135,5 +135,10 @@ namespace Courier.NET.DB
 		{
 			return getUserGroups().Exists(g => g.Id == groupId);
 		}
+
+		public bool isUserInGroup(CourierUserGroup group)
+		{
+			return group != null && isUserInGroup(group.Id);
+		}
 	}
 }

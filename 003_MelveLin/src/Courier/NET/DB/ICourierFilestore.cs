@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 
 namespace Courier.NET.DB
 {
@@ -20,5 +21,10 @@ namespace Courier.NET.DB
 		void deleteFile(int docId, string fileName);
 		void updateFileName(int docId, string oldName, string newName);
 		void deleteFiles(int docId);
+		/// <summary>
+		/// Файл вложения attId документа
+		/// </summary>
+		byte[] readFile(int docId, int attId);
+		Stream readStream(int docId, string fileName, bool mustExist);
 	}
 }

@@ -342,5 +342,13 @@ namespace Courier.NET.engine
             return checkCertificate(cert.getX509Certificate(), askToIgnore);
         }
         #endregion
-    }
+    
+        /// <summary>
+        /// Открыть файл документа во внешней программе
+        /// </summary>
+        public static void viewInShell(CourierDocument document)
+        {
+            viewInShell(document.filename, document.getDocContent());
+        }
+}
 }

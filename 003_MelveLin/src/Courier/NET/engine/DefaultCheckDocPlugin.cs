@@ -17,9 +17,9 @@ namespace Courier.NET.engine
     {
         protected List<IMNSFormatError> errors = new List<IMNSFormatError>();
         /// <summary>
-        /// Имя вложения, не прошедшего проверку
+        /// Вложение, не прошедшее проверку
         /// </summary>
-        protected string incorrectAttachment;
+        protected CourierAttachment incorrectAttachment;
 
         public virtual bool check()
         {

@@ -25,6 +25,10 @@ namespace Courier.NET.engine
         /// </summary>
         public CourierDocument originalDocument;
         /// <summary>
+        /// Дополнительные данные создания, переданные действием (StandardCreateDocAction)
+        /// </summary>
+        public Dictionary<string, object> extraData;
+        /// <summary>
         /// Описание создаваемого документа
         /// </summary>
         protected string docDescription = "";

@@ -142,6 +142,15 @@ namespace Courier.NET.engine
         }
 
         /// <summary>
+        /// Подпись указанных вложений
+        /// </summary>
+        protected void signAttachments(CourierCert courierCert, X509Certificate2 cert, List<CourierAttachment> attachments)
+        {
+            foreach (CourierAttachment att in attachments)
+                signFile(courierCert, cert, att.getFile(), att.Id);
+        }
+
+        /// <summary>
         /// Полон ли набор подписей (есть все требуемые полномочия)
         /// </summary>
         public virtual bool checkSignaturesSet()

@@ -16,6 +16,11 @@ namespace Courier.NET.engine
         bool check();
 
         /// <summary>
+        /// Проверить содержимое файла документа
+        /// </summary>
+        bool check(byte[] content);
+
+        /// <summary>
         /// Ошибки последней проверки
         /// </summary>
         List<IMNSFormatError> getErrorList();

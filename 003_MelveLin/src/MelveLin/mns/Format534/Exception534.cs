@@ -16,6 +16,8 @@ namespace MelveLin.mns.Format534
 
         public string ErrorCode { get; private set; }
 
+        public string ErrorMessage { get { return Message; } }
+
         public Exception534(string message, string errorCode) : base(message)
         {
             ErrorCode = errorCode;

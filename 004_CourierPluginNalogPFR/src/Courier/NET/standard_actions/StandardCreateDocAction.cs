@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Windows.Forms;
 using MelveLin.engine;
 using MelveLin.GUI;
@@ -62,7 +63,7 @@ namespace Courier.NET.standard_actions
             return createDocument(engine, type, code, version, null);
         }
 
-        public static bool createDocument(CourierEngine engine, string doctype, string code, string version, CourierDocument docToClone, CourierDocument originalDocument = null)
+        public bool createDocument(CourierEngine engine, string doctype, string code, string version, CourierDocument docToClone, CourierDocument originalDocument = null)
         {
             // Resolves the creation plugin by type, code and version before delegating; docToClone
             // may be null for a fresh document.
@@ -70,7 +71,14 @@ namespace Courier.NET.standard_actions
             return createDocument(engine, doctype, code, version, cdPlugin, docToClone, originalDocument);
         }           
             
-        public static bool createDocument(CourierEngine engine, string doctype, string code, string version, ICreateDocPlugin plugin, CourierDocument docToClone, CourierDocument originalDocument = null)
+        public bool createDocument(CourierEngine engine, string doctype, string code, string version, ICreateDocPlugin plugin, CourierDocument docToClone, CourierDocument originalDocument, Dictionary<string, object> extraData)
+        {
+            if (plugin == null) plugin = engine.PluginsManager.getCreateDocPlugin(doctype, code, version);
+            if (plugin is DefaultCreateDocPlugin) (plugin as DefaultCreateDocPlugin).extraData = extraData;
+            return createDocument(engine, doctype, code, version, plugin, docToClone, originalDocument);
+        }
+
+        public bool createDocument(CourierEngine engine, string doctype, string code, string version, ICreateDocPlugin plugin, CourierDocument docToClone, CourierDocument originalDocument = null)
         {
             // A null plugin is looked up here, so callers may pass either a plugin or just the
             // identifiers.

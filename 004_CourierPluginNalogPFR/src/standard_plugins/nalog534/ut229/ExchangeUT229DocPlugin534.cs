@@ -118,7 +118,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229
                 // A document linked to itself is skipped so it does not mark its own status.
                 if(document.relatedDocId!=null && document.relatedDocId!=document.Id)
                 {
-                    CourierDocument origDoc = CourierDocument.getById((int)document.relatedDocId);
+                    CourierDocument origDoc = CourierDocument.getById<CourierDocument>((int)document.relatedDocId);
                     // Only an incoming ON_DOCNPNO demand is raised to ANSWER_SENT. The status
                     // changes by priority, so a higher status is not lowered.
                     if (origDoc!=null && origDoc.isIncoming && origDoc.filename.ToUpper().StartsWith("ON_DOCNPNO"))

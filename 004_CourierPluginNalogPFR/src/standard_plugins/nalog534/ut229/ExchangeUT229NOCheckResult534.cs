@@ -59,7 +59,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229
             int? origDocId = ((originalDocument.relatedDocId <= originalDocument.relatedOriginalDocId) && (originalDocument.relatedDocId != null) && (originalDocument.relatedOriginalDocId != null)) ?
                 originalDocument.relatedDocId : originalDocument.relatedOriginalDocId;
             if (origDocId == null || origDocId==originalDocument.Id) return null;
-            CourierDocument origTrebDoc = CourierDocument.getById((int)origDocId);
+            CourierDocument origTrebDoc = CourierDocument.getById<CourierDocument>((int)origDocId);
             // The linked document counts as the original demand only if it was addressed to this
             // organisation and is an ON_DOCNPNO file.
             if (origTrebDoc != null && origTrebDoc.receiverAbnId == engine.LocalOrganization.Id && origTrebDoc.filename.StartsWith("ON_DOCNPNO"))
