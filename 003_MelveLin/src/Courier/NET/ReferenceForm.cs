@@ -146,5 +146,18 @@ namespace Courier.NET
 			fillList(null);
 			ShowDialog();
 		}
+
+		/// <summary>
+		/// Запись, добавленная в справочник при открытом окне: в конец списка
+		/// </summary>
+		public ListViewItem addEntryItem(CourierRefEntry e)
+		{
+			entries.Add(e);
+			ListViewItem item = new ListViewItem(e.Key);
+			item.SubItems.Add((e.Value + " " + e.Val2 + " " + e.Val3).Trim());
+			item.Tag = e;
+			list.Items.Add(item);
+			return item;
+		}
 	}
 }

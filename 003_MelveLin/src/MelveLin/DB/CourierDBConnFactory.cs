@@ -71,6 +71,9 @@ namespace MelveLin.DB
 		{
 			if (schemaExists(adapter)) return false;
 			string script = File.ReadAllText(getSchemaFilePath(), Encoding.UTF8);
+			// справочники программы - после схемы (sql/references.sql)
+			string refs = Path.Combine(Path.GetDirectoryName(getSchemaFilePath()), "references.sql");
+			if (File.Exists(refs)) script += "\n" + File.ReadAllText(refs, Encoding.UTF8);
 			using (DbConnection conn = adapter.getDBConnection())
 			{
 				conn.Open();

@@ -19,5 +19,10 @@ namespace MelveLin.transport
         {
             ROOT_TAG = "пакет";
         }
+
+        public PFRUniContainer(string file)
+            : this(System.IO.Path.GetFileName(file), System.IO.File.ReadAllBytes(file))
+        {
+        }
     }
 }

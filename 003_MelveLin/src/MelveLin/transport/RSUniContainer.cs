@@ -30,6 +30,11 @@ namespace MelveLin.transport
             ROOT_TAG = "пакет";
         }
 
+        public RSUniContainer(string file)
+            : this(System.IO.Path.GetFileName(file), System.IO.File.ReadAllBytes(file))
+        {
+        }
+
         protected override UniFormDocument createDocument(XmlNode node, List<MemoryFile> files)
         {
             return new RSUniDocument(node, files);
