@@ -296,7 +296,24 @@ namespace CourierPluginNalogPFR.autoscript
             catch { }
         }
 
+        /// <summary>
+        /// Запуск из меню: настройки (сохраненные в файле плагина), затем прогоны в окне монитора
+        /// лога - первый сразу, следующие по его таймеру каждые 5 минут, пока скрипт не остановлен.
+        /// </summary>
         public bool execute(GenericArmEngine eng, string parameter)
+        {
+            engine = eng as CourierEngine;
+            if (!showSettingsForm()) return false;
+            AutoScripterSettings.IsAutoScripterCancelled = false;
+            AutoScripterSettings.IsAutoScriptRunning = true;
+            LogMonitorForm monitor = new LogMonitorForm();
+            monitor.setAutoScriptTimer(5 * 60 * 1000, () => runScript(eng, parameter));
+            monitor.FormClosed += (s, e) => AutoScripterSettings.IsAutoScriptRunning = false;
+            monitor.Show();
+            return true;
+        }
+
+        public bool runScript(GenericArmEngine eng, string parameter)
         {
             // Stages act only on the local organization. The abonent selection is not used here.
             engine = eng as CourierEngine;
