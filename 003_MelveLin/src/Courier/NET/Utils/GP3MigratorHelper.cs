@@ -11,9 +11,9 @@ namespace Courier.NET.Utils
     /// </summary>
     public class GP3MigratorHelper
     {
-        private CourierEngine engine;
+        private MelveLin.engine.GenericArmEngine engine;
 
-        public GP3MigratorHelper(CourierEngine engine)
+        public GP3MigratorHelper(MelveLin.engine.GenericArmEngine engine)
         {
             this.engine = engine;
         }
