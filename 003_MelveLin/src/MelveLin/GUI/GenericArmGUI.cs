@@ -686,13 +686,13 @@ namespace MelveLin.GUI
         }
 
         #endregion
-
+    
         /// <summary>
-        /// Прокси программы (раздел Updater) для обращений к веб-сервисам
+        /// Прокси для HTTP-запросов по настройкам программы (раздел Updater)
         /// </summary>
         public void setProxySettings()
         {
             Courier.NET.updates.UpdatesLoader.setProxySettings();
         }
-    }
+}
 }

@@ -52,7 +52,7 @@ namespace MelveLin.engine
 			lastNameTB = addText(DirectorGroupBox, "Фамилия:", "LastName1", true);
 			firstNameTB = addText(DirectorGroupBox, "Имя:", "FirstName1", true);
 			middleNameTB = addText(DirectorGroupBox, "Отчество:", "MiddleName1", false);
-			positionTextBox = addText(DirectorGroupBox, "Должность:", "Position", false);
+			positionTextBox = addText(DirectorGroupBox, "Должность:", "Должность", false);
 			inn = addText(DirectorGroupBox, "ИНН:", "ИННФЛ", false);
 			inn.CheckPattern = "^[0-9]{12}$";
 			identityCardGB = addGroup(mainPanel, "Документ, удостоверяющий личность", 4);
@@ -60,6 +60,7 @@ namespace MelveLin.engine
 			passportType.XmlTagName = "PassportType";
 			passportType.Description = "Вид документа";
 			passportType.Items.AddRange(new object[] { "Паспорт гражданина РФ|21", "Иной документ|91" });
+			identityCardGB = addGroup(mainPanel, "Документ, удостоверяющий личность руководителя", 4);
 			addRow(identityCardGB, "Документ:", passportType);
 			passportNumEdit = addText(identityCardGB, "Серия и номер:", "PassportNum", false);
 			passportDate = new CourierDatePicker();

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 
 namespace Courier.NET.DB
 {
@@ -21,8 +22,9 @@ namespace Courier.NET.DB
 		void updateFileName(int docId, string oldName, string newName);
 		void deleteFiles(int docId);
 		/// <summary>
-		/// Поток чтения файла; mustExist - исключение, если файла нет (иначе null)
+		/// Файл вложения attId документа
 		/// </summary>
-		System.IO.Stream readStream(int docId, string fileName, bool mustExist);
+		byte[] readFile(int docId, int attId);
+		Stream readStream(int docId, string fileName, bool mustExist);
 	}
 }
