@@ -227,6 +227,7 @@ namespace CourierTests
 				card.TaxCodeBox.Text = "7701";
 				card.KPPEditBox.Text = "770101001";
 				card.emailTextBox.Text = "np7701000001@test.local";
+				card.identifierTextBox.Text = "2AE7701000001";
 				card.saveAbonent();
 			}
 			np = AGenericDBRecord.get<CourierAbonent>("ABN_TYPE='НП' AND ABN_CODE=@param1", "7701000001");
@@ -318,6 +319,24 @@ namespace CourierTests
 			Assert.Equal("7701000001", x.SelectSingleNode("//ЮЛ/@ИННЮЛ").Value);
 			Assert.Equal("7701", x.SelectSingleNode("//Налогоплательщик/@ИФНС").Value);
 			Directory.Delete(Path.GetDirectoryName(npXml), true);
+		}
+
+		[Fact]
+		public void EgrulRequestIsMadeInItsForm()
+		{
+			new CourierAbonent() { type = "ЕГРН", code = "EGRN01", Name = "Оператор ЕГРН", email = "egrn@test.local" }.insert();
+			np.setExtInfoProperty("EGRN_SOS", "EGRN01");
+			using (new Dialogs((f, text) => {
+				if (f is CourierPluginNalogPFR.standard_plugins.egrul.EGRULQueryForm)
+					f.Controls.Find("INN", true)[0].Text = "7702000002";
+				return DialogResult.OK;
+			}))
+				Assert.True(mainForm.runAction("CREATE EGRUL REQUEST"));
+			CourierDocument doc = AGenericDBRecord.get<CourierDocument>("DOC_FILENAME LIKE @param1", "EGRUL_7701000001_770101001_%");
+			Assert.Equal("CHECKED", doc.state);
+			Assert.Contains("ИНН:7702000002", doc.description);
+			string request = Encoding.UTF8.GetString(engine.getFileStore().readFile(doc.Id, doc.filename));
+			Assert.Contains("7702000002", request);
 		}
 	}
 }
