@@ -322,7 +322,7 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void EgrulRequestIsMadeInItsForm()
+		public void EgrulRequestIsMadeInItsFormAndSigned()
 		{
 			new CourierAbonent() { type = "ЕГРН", code = "EGRN01", Name = "Оператор ЕГРН", email = "egrn@test.local" }.insert();
 			np.setExtInfoProperty("EGRN_SOS", "EGRN01");
@@ -337,6 +337,16 @@ namespace CourierTests
 			Assert.Contains("ИНН:7702000002", doc.description);
 			string request = Encoding.UTF8.GetString(engine.getFileStore().readFile(doc.Id, doc.filename));
 			Assert.Contains("7702000002", request);
+
+			// signed with the certificate of the taxpayer's INN, as EGRULSignDocPlugin requires
+			System.Security.Cryptography.X509Certificates.X509Certificate2 cert = TransportTests.makeGostCert("Иванов Иван,1.2.643.3.131.1.1=7701000001");
+			new CourierCert() { UserId = engine.User.Id, Thumbprint = cert.Thumbprint, OwnerFIO = "Иванов Иван", SignRights = 1,
+				CertFile = cert.RawData, StartDate = cert.NotBefore, EndDate = cert.NotAfter }.insert();
+			using (new Dialogs((f, text) => DialogResult.OK))
+				Assert.True(doc.getDocPlugin().performAction("SIGN", null));
+			doc = AGenericDBRecord.get<CourierDocument>("DOC_ID=@param1", doc.Id);
+			Assert.Equal("SIGNED", doc.state);
+			Assert.Single(doc.getSignatures(false, false));
 		}
 	}
 }
