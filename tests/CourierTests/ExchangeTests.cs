@@ -1,12 +1,34 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography.Pkcs;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
+using System.Windows.Forms;
+using Courier.NET;
+using Courier.NET.DB;
+using Courier.NET.engine;
+using Courier.NET.GUI;
+using GostCryptography.Cryptography;
+using MelveLin.DB;
+using MelveLin.GUI;
 using MelveLin.network;
 using MelveLin.network.mime;
+using MelveLin.transport;
+using MelveLin.util;
+using Org.BouncyCastle.Asn1.Rosstandart;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Generators;
+using Org.BouncyCastle.Crypto.Operators;
+using Org.BouncyCastle.Crypto.Parameters;
+using Org.BouncyCastle.Math;
+using Org.BouncyCastle.Security;
+using Org.BouncyCastle.X509;
 using Xunit;
 
 namespace CourierTests
@@ -253,5 +275,242 @@ namespace CourierTests
 				Assert.Equal(10, client.currentMsgSize);
 			}
 		}
-	}
+	
+		#region the program's start with the stand-in mail server
+
+		static string repoDir()
+		{
+			for (string d = Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory); d != null; d = Path.GetDirectoryName(d))
+				if (File.Exists(Path.Combine(d, "bin", "Courier.NET.exe")) && File.Exists(Path.Combine(d, "stubs", "bin", "MailServer.exe")))
+					return d;
+			throw new DirectoryNotFoundException("bin/Courier.NET.exe and stubs/bin/MailServer.exe");
+		}
+
+		// A GOST R 34.10-2012 certificate with its key in the key container and in the user's store
+		// (where the program looks for the key to decrypt with).
+		static X509Certificate2 gostCert(string cn)
+		{
+			Environment.SetEnvironmentVariable("GOST_KEYS_DIR", Path.Combine(Path.GetTempPath(), "courier-test-gost-keys"));
+			SecureRandom random = new SecureRandom();
+			var oid = RosstandartObjectIdentifiers.id_tc26_gost_3410_12_256_paramSetA;
+			var domain = new ECGost3410Parameters(new ECNamedDomainParameters(oid, ECGost3410NamedCurves.GetByOid(oid)), oid, RosstandartObjectIdentifiers.id_tc26_gost_3411_12_256, null);
+			ECKeyPairGenerator gen = new ECKeyPairGenerator("ECGOST3410");
+			gen.Init(new ECKeyGenerationParameters(domain, random));
+			AsymmetricCipherKeyPair pair = gen.GenerateKeyPair();
+			X509V3CertificateGenerator cg = new X509V3CertificateGenerator();
+			var name = new Org.BouncyCastle.Asn1.X509.X509Name("CN=" + cn);
+			cg.SetSerialNumber(BigInteger.ProbablePrime(64, random));
+			cg.SetIssuerDN(name);
+			cg.SetSubjectDN(name);
+			cg.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+			cg.SetNotAfter(DateTime.UtcNow.AddYears(1));
+			cg.SetPublicKey(pair.Public);
+			X509Certificate2 cert = new X509Certificate2(cg.Generate(new Asn1SignatureFactory("GOST3411-2012-256WITHECGOST3410-2012-256", pair.Private)).GetEncoded());
+			GostKeyContainer.Save(cert, pair.Private);
+			return cert;
+		}
+
+		static CourierCert certOf(CourierAbonent abn, X509Certificate2 x)
+		{
+			CourierUser u = abn.getDefaultUser();
+			if (u == null)
+			{
+				u = new CourierUser { login = "u" + abn.code, name = abn.Name, abnId = abn.Id };
+				u.insert();
+			}
+			CourierCert c = new CourierCert { UserId = u.Id, Thumbprint = x.Thumbprint, OwnerFIO = x.GetNameInfo(X509NameType.SimpleName, false),
+				SignRights = 0x7FFFFFFF, IsForEncryption = true, StartDate = x.NotBefore, EndDate = x.NotAfter, CertFile = x.RawData };
+			c.insert();
+			return c;
+		}
+
+		/// <summary>
+		/// The program as Main starts it (engine, plug-ins, actions, a new database, the main window),
+		/// a taxpayer whose account is on the stand-in mail server, its tax office, and a modal-dialog
+		/// closer that keeps what the dialogs said.
+		/// </summary>
+		class ProgramWithMailServer : IDisposable
+		{
+			public readonly string Dir = Path.Combine(Path.GetTempPath(), "courier_exch_" + Guid.NewGuid().ToString("N"));
+			public readonly string MailData;
+			public CourierEngine Engine;
+			public CourierAbonent Org, TaxOffice;
+			public X509Certificate2 OrgCert, TaxOfficeCert;
+			public readonly List<string> Dialogs = new List<string>();
+			Process server;
+			System.Windows.Forms.Timer closer;
+
+			public ProgramWithMailServer()
+			{
+				Directory.CreateDirectory(Dir);
+				string repo = repoDir();
+				MailData = Path.Combine(Dir, "mail");
+				Directory.CreateDirectory(MailData);
+				File.WriteAllText(Path.Combine(MailData, "users.txt"), "7701234567@mail.local secret\n7701@mail.local fns\n");
+				int smtp = freePort(), pop3 = freePort();
+				server = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(repo, "stubs", "bin", "MailServer.exe") + "\" --smtp-port " + smtp + " --pop3-port " + pop3 + " --data \"" + MailData + "\"")
+					{ UseShellExecute = false, RedirectStandardOutput = true });
+				server.OutputDataReceived += (s, e) => { };
+				server.BeginOutputReadLine();
+				for (int i = 0; i < 100; i++)
+				{
+					try { using (new TcpClient("127.0.0.1", pop3)) break; }
+					catch (SocketException) { Thread.Sleep(100); }
+				}
+
+				Engine = Program.createEngine(Path.Combine(repo, "bin"));
+				Program.startEngine(Engine);
+				Program.openDatabase(Engine, CourierDBConnFactory.getDBAdapter("SQLCE", "Data Source=" + Path.Combine(Dir, "courier6.sdf"), "", ""));
+				Engine.Filestore = new CourierFilestore(Path.Combine(Dir, "filestore"));
+
+				CourierAbonent oper = new CourierAbonent { Name = "Оператор", code = "2AA", subjectIdentifier = "2AA", type = "Оператор", email = "operator@mail.local" };
+				oper.insert();
+				oper.setExtInfoProperty("host", "127.0.0.1");
+				oper.setExtInfoProperty("smtpport", smtp.ToString());
+				oper.setExtInfoProperty("pop3port", pop3.ToString());
+				Org = new CourierAbonent { Name = "ООО Ромашка", code = "7701234567", subjectIdentifier = "2AA7701234567770101001", type = "НП", email = "7701234567@mail.local", local = true, mailServerId = oper.Id };
+				Org.insert();
+				Org.setExtInfoProperty("КПП", "770101001");
+				Org.setExtInfoProperty("ПарольСОЭД", "secret");
+				TaxOffice = new CourierAbonent { Name = "ИФНС России № 1 по г. Москве", code = "7701", type = "НО", email = "7701@mail.local" };
+				TaxOffice.insert();
+				CourierUser user = new CourierUser { login = "test", name = "Иванов Иван", abnId = Org.Id };
+				user.insert();
+				string login = "test";
+				Assert.True(Engine.switchUserAccount(ref login, Org.Id));
+				OrgCert = gostCert("Иванов Иван");
+				certOf(Org, OrgCert);
+				TaxOfficeCert = gostCert("ИФНС 7701");
+				certOf(TaxOffice, TaxOfficeCert);
+				X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+				store.Open(OpenFlags.ReadWrite);
+				store.Add(OrgCert);
+				store.Close();
+
+				CourierGUI gui = Engine.getGUI();
+				CourierNETMainForm form = new CourierNETMainForm(Engine, gui);
+				gui.setMainForm(form);
+				gui.initMainForm(Program.ConfigDir);
+
+				closer = new System.Windows.Forms.Timer { Interval = 300 };
+				closer.Tick += (s, e) =>
+				{
+					foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+						if (f.Modal)
+						{
+							Dialogs.Add(String.Join(" ", f.Controls.Cast<Control>().SelectMany(allControls).Select(c => c.Text).Where(x => !String.IsNullOrEmpty(x))));
+							f.DialogResult = DialogResult.OK;
+						}
+				};
+				closer.Start();
+			}
+
+			static IEnumerable<Control> allControls(Control c)
+			{
+				return new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(allControls));
+			}
+
+			public List<string> Mailbox(string address)
+			{
+				string d = Path.Combine(MailData, address);
+				return Directory.Exists(d) ? Directory.GetFiles(d, "*.eml").OrderBy(f => f).ToList() : new List<string>();
+			}
+
+			public void Dispose()
+			{
+				closer.Stop();
+				try { server.Kill(); } catch (InvalidOperationException) { }
+				X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+				store.Open(OpenFlags.ReadWrite);
+				store.Remove(OrgCert);
+				store.Close();
+				try { Directory.Delete(Dir, true); } catch (IOException) { }
+			}
+		}
+
+		static byte[] cp1251(string s) { return Encoding.GetEncoding(1251).GetBytes(s); }
+
+		const string Nds =
+			"<?xml version=\"1.0\" encoding=\"windows-1251\"?>" +
+			"<Файл ИдФайл=\"NO_NDS_7701_7701_7701234567770101001_20250120_A1\" ВерсПрог=\"Courier\" ВерсФорм=\"5.08\">" +
+			"<Документ КНД=\"1151001\" ДатаДок=\"20.01.2025\" Период=\"24\" ОтчетГод=\"2024\" КодНО=\"7701\" НомКорр=\"0\" ПоМесту=\"214\">" +
+			"<СвНП><НПЮЛ НаимОрг=\"ООО Ромашка\" ИННЮЛ=\"7701234567\" КПП=\"770101001\"/></СвНП>" +
+			"<Подписант ПрПодп=\"1\"><ФИО Фамилия=\"Иванов\" Имя=\"Иван\"/></Подписант>" +
+			"<НДС><СумУплНП/></НДС></Документ></Файл>";
+
+		/// <summary>
+		/// Job 1 over mail: a declaration signed and encrypted by its plug-ins goes out with MAIL to the
+		/// tax office's mailbox on the stand-in server; the tax office's notice of receipt, put in the
+		/// taxpayer's mailbox, is received, decrypted and handled by its exchange plug-in, which marks
+		/// the declaration delivered; a wrong password is refused with the server's message.
+		/// </summary>
+		[Fact]
+		public void MailSendsSignedEncryptedReportAndHandlesTheTaxOfficesReply()
+		{
+			using (var p = new ProgramWithMailServer())
+			{
+				CourierDocument doc = new CourierDocument(p.Engine.getDBConnection(), p.Engine);
+				doc.init("NALOGXML534", "", "", "NO_NDS_7701_7701_7701234567770101001_20250120_A1.xml", "Декларация НДС", p.Org.Id, p.TaxOffice.Id, "CHECKED");
+				doc.insert();
+				p.Engine.getFileStore().writeFile(doc.Id, doc.filename, cp1251(Nds));
+				CourierCert orgCert = p.Engine.User.getCryptCert();
+				Assert.True(p.Engine.PluginsManager.getSignDocPlugin(doc).sign(orgCert), String.Join("\n", p.Dialogs));
+				DefaultDocumentPlugin type = (DefaultDocumentPlugin)p.Engine.PluginsManager.getDocPlugin(doc.docType);
+				doc.getById(doc.Id);
+				type.setDocument(doc);
+				Assert.True(type.performAction("CRYPT"), String.Join("\n", p.Dialogs));
+
+				Assert.True(p.Engine.performAction("MAIL SEND"), String.Join("\n", p.Dialogs));
+				doc.getById(doc.Id);
+				Assert.Equal("SENT", doc.state);
+				var sent = p.Mailbox("7701@mail.local");
+				Assert.Single(sent);
+				SharpMessage msg = new SharpMessage(new MemoryStream(File.ReadAllBytes(sent[0])));
+				Assert.Equal("7701234567@mail.local", msg.FromAddress);
+				string attName = msg.Attachments[0].Name;
+				Assert.StartsWith("FNS_2AA7701234567770101001_7701_" + doc.GUID + "_01_01_", attName);
+				var outgoing = new UniFormatContainer(attName, ((MemoryStream)msg.Attachments[0].Stream).ToArray());
+				UniFormDocument decl = outgoing.Docs.First(d => d.DocType == "декларация");
+				Assert.True(decl.Crypted);
+				Assert.NotEmpty(decl.SignList);
+				decl.decrypt(new X509Certificate2Collection(p.TaxOfficeCert));
+				decl.decompress();
+				Assert.Equal(cp1251(Nds), decl.DocContent);
+
+				// the tax office's notice of receipt, signed by it and encrypted for the taxpayer
+				var reply = new UniFormatContainer(new UniFormatAbonent("7701", "налоговыйОрган"), new UniFormatAbonent("2AA7701234567770101001", "абонент"),
+					doc.GUID, "Декларация", "ИзвещениеДекларацияНО") { ExchangeTypeCode = "01", TransactionTypeCode = "02", FormatVersion = "ФНС:1.0" };
+				reply.FileName = "FNS_7701_2AA7701234567770101001_" + doc.GUID + "_01_02_09.zip";
+				UniFormDocument izv = new UniFormDocument { DocType = "извещениеОПолучении", DocTypeCode = "09", DocFileName = Guid.NewGuid().ToString("N") + ".bin",
+					UseOriginalFileName = true, OriginalDocFileName = "IZ_NOPOL_7701_7701_7701234567770101001_20250121_1.xml", DocContentType = "xml",
+					DocContent = cp1251("<?xml version=\"1.0\" encoding=\"windows-1251\"?><Файл ИдФайл=\"IZ_NOPOL\"><Документ/></Файл>") };
+				SignedCms cms;
+				izv.appendSignature(CryptUtils.sign(izv.DocContent, p.TaxOfficeCert, out cms, true), "налоговыйОрган");
+				izv.compress();
+				izv.encrypt(new X509Certificate2Collection(p.OrgCert));
+				reply.addDocument(izv);
+				var composer = new SimpleSMTPMessage("7701@mail.local", "ИФНС");
+				string eml = composer.composeMessage("7701234567@mail.local", "ООО Ромашка", "ФНС:1.0-извещениеОПолучении", reply.FileName, reply.createContainer(), new string[0]);
+				string box = Path.Combine(p.MailData, "7701234567@mail.local");
+				Directory.CreateDirectory(box);
+				File.WriteAllText(Path.Combine(box, "20250121000000000-000001.eml"), eml, Encoding.ASCII);
+
+				Assert.True(p.Engine.performAction("MAIL RECEIVE"), String.Join("\n", p.Dialogs));
+				Assert.Empty(p.Mailbox("7701234567@mail.local"));
+				CourierDocument notice = AGenericDBRecord.get<CourierDocument>("DOC_INCOMING=@param1 AND DOC_GUID=@param2", true, doc.GUID);
+				Assert.NotNull(notice);
+				Assert.Equal("PROCESSED", notice.state);
+				doc.getById(doc.Id);
+				Assert.Equal("DELIVERED", doc.extState);
+
+				// a wrong password: the server's refusal is shown
+				p.Org.setExtInfoProperty("ПарольСОЭД", "wrong");
+				p.Engine.LocalOrganization.refresh();
+				p.Dialogs.Clear();
+				p.Engine.performAction("MAIL RECEIVE");
+				Assert.Contains(p.Dialogs, d => d.Contains("wrong user name or password"));
+			}
+		}
+		#endregion
+}
 }

@@ -88,6 +88,9 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
             try
             {
                 incomingContainer = container;
+                if (container.Docs.Exists(d => d.Crypted))
+                    container.decryptAllDocs(certsToDecrypt);
+                container.decompressAllDocs();
 
                 findOriginalDocId(container);
                 if (originalDocId == 0)

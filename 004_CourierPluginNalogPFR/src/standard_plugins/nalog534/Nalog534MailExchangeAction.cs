@@ -5,6 +5,9 @@ using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.standard_actions;
 using CourierPluginNalogPFR.standard_plugins.rosstat;
+using MelveLin.network;
+using MelveLin.network.mime;
+using MelveLin.transport;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534
 {
@@ -69,7 +72,17 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
             return new Filename534Parser(filename);
         }
 
-        protected override CourierDocument initIncomingDocument(CourierAbonent sender, string filename)
+        /// <summary>
+        /// Формат письма определяется по имени вложения до внесения письма в БД (наследники читают oldFormat в initIncomingDocument)
+        /// </summary>
+        protected override bool processIncomingMessage(SharpMessage msg, SimpleSingleAttachmentMessage bigMessage = null)
+        {
+            string attachName = bigMessage != null ? bigMessage.AttName : (msg.Attachments.Count > 0 ? msg.Attachments[0].Name : "");
+            isOldFormatName(attachName);
+            return base.processIncomingMessage(msg, bigMessage);
+        }
+
+        private bool isOldFormatName(string filename)
         {
             try
             {
@@ -81,7 +94,41 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
                 RennefenLogger.info("Имя вложения " + filename + " не в формате 534 - принимаем как сообщение старого формата");
                 oldFormat = true;
             }
-            return base.initIncomingDocument(sender, filename);
+            return oldFormat;
+        }
+
+        /// <summary>
+        /// Сообщение 534: тип NALOG534IN, код - коды типа документооборота и транзакции из имени файла
+        /// </summary>
+        protected override CourierDocument initIncomingDocument(CourierAbonent sender, string filename)
+        {
+            if (isOldFormatName(filename))
+                return base.initIncomingDocument(sender, filename);
+            Filename534Parser fnparser = getFilenameParser(filename);
+            CourierDocument ndoc = base.initIncomingDocument(sender, filename);
+            ndoc.docType = ExchangeIncomingDocPlugin534.DOCTYPE534_IN_OUT;
+            ndoc.Code = fnparser.ExchangeTypeCode + "_" + fnparser.TransactionTypeCode;
+            return ndoc;
+        }
+
+        /// <summary>
+        /// Тип, заданный по имени файла, сохраняется; сообщения старого формата (UNKNOWN) разбираются по описанию контейнера
+        /// </summary>
+        protected override void processIncomingMessage(CourierDocument doc, byte[] containerBytes)
+        {
+            if (doc.docType == "UNKNOWN")
+            {
+                base.processIncomingMessage(doc, containerBytes);
+                return;
+            }
+            UniFormatContainer container = createIncomingContainer(doc.filename, containerBytes);
+            doc.GUID = container.ExchangeId;
+            doc.update();
+            IExchangeDocPlugin exchPlugin = engine.PluginsManager.getExchangeDocPlugin(doc);
+            RennefenLogger.info("Плагин-обработчик: " + exchPlugin.GetType().Name);
+            bool res = exchPlugin is DefaultExchangeDocPlugin ? (exchPlugin as DefaultExchangeDocPlugin).processIncoming(container) : exchPlugin.processIncoming(containerBytes);
+            if (!res)
+                writeToLog("Ошибка обработки сообщения " + doc.filename + ": " + exchPlugin.getErrorMessageForIncoming(), ICON_ERROR);
         }
 
         /// <summary>

@@ -70,14 +70,14 @@ namespace Courier.NET.engine
         }
 
         /// <summary>
-        /// Подготовка к отправке: контейнер, зашифрованный на сертификаты получателя, в хранилище
+        /// Подготовка к отправке: контейнер, зашифрованный на сертификаты получателя, в хранилище (файл документа + ".zip", его отправляет обмен)
         /// </summary>
         public virtual bool prepareToSend(X509Certificate2Collection rcptCerts)
         {
             UniFormatContainer container = prepareContainer(rcptCerts);
             if (container == null)
                 return false;
-            engine.getFileStore().writeFile(document.Id, generateAttachmentName(document),
+            engine.getFileStore().writeFile(document.Id, document.filename + ".zip",
                 container.createContainer(addPackDescSignature ? userCryptCert : null));
             document.addDocHistoryItem("INFO", "CRYPT", "Документ подготовлен к отправке");
             return true;

@@ -36,7 +36,7 @@ namespace Courier.NET.standard_plugins.nalog_old
         }
 
 
-        protected override bool processIncomingMessage(SharpMessage msg)
+        protected override bool processIncomingMessage(SharpMessage msg, SimpleSingleAttachmentMessage bigMessage = null)
         {
             List<CourierAbonent> abs = AGenericDBRecord.getAll<CourierAbonent>("ABN_EMAIL=@param1", "", msg.FromAddress);
             if (abs.Count == 0)
