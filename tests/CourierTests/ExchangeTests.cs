@@ -21,6 +21,7 @@ using MelveLin.network;
 using MelveLin.network.mime;
 using MelveLin.transport;
 using MelveLin.util;
+using Org.BouncyCastle.Asn1.CryptoPro;
 using Org.BouncyCastle.Asn1.Rosstandart;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Crypto.Generators;

@@ -1,35 +1,39 @@
 using System;
+using System.Collections.Generic;
+using Courier.NET.DB;
 using Courier.NET.engine;
-using MelveLin.engine;
 
 namespace Courier.NET.Utils
 {
     /// <summary>
-    /// Учетные записи, перенесенные на новый шлюз ГП-3: их адреса перечислены в настройке
-    /// GP3/Accounts через ";" или ",".
+    /// Переход учетных записей на ГП-3: новая учетная запись ГП-3 - та, у которой в карточке
+    /// установлено свойство IsGP3 (или включен режим ГП-3 сервера: MailServer/GP3Mode)
     /// </summary>
     public class GP3MigratorHelper
     {
-        private CourierEngine engine;
+        private MelveLin.engine.GenericArmEngine engine;
 
-        public GP3MigratorHelper(CourierEngine engine)
+        public GP3MigratorHelper(MelveLin.engine.GenericArmEngine engine)
         {
             this.engine = engine;
         }
 
-        public bool isNewGP3Account(string email)
+        public static bool isNewGP3Account(CourierAbonent abn)
         {
-            return isNewGP3Account(email, engine);
+            if (abn == null) return false;
+            CourierEngine engine = CourierEngine.Instance;
+            if (engine != null && engine.getBoolSetting("MailServer", "GP3Mode", false)) return true;
+            return abn.getExtProperty("IsGP3").Equals("true", StringComparison.OrdinalIgnoreCase);
         }
 
-        public static bool isNewGP3Account(string email, GenericArmEngine engine = null)
+        /// <summary>
+        /// Учетная запись (своя организация) с адресом email - новая учетная запись ГП-3
+        /// </summary>
+        public static bool isNewGP3Account(string email)
         {
             if (String.IsNullOrEmpty(email)) return false;
-            if (engine == null) engine = CourierEngine.Instance;
-            string accounts = engine == null ? "" : engine.getSetting("GP3", "Accounts", "");
-            foreach (string a in accounts.Split(new char[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries))
-                if (a.Trim().Equals(email.Trim(), StringComparison.OrdinalIgnoreCase)) return true;
-            return false;
+            List<CourierAbonent> l = AGenericDBRecord.getAll<CourierAbonent>("ABN_EMAIL=@param1 AND ABN_LOCAL=@param2", "ABN_ID", email, true);
+            return l.Count > 0 && isNewGP3Account(l[0]);
         }
     }
 }

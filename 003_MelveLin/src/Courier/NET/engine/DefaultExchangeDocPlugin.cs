@@ -22,7 +22,7 @@ namespace Courier.NET.engine
         protected int? originalDocId;
         protected UniFormDocument mainUniDocument;
         protected byte[] mainDocContent;
-        protected string errorMsgForIncoming = "";
+        public string errorMsgForIncoming = "";
         protected string errorCodeForIncoming = "";
         protected Exception errorException;
         protected CourierAbonent remoteAbn;
@@ -426,5 +426,41 @@ namespace Courier.NET.engine
             return Path.GetFileNameWithoutExtension(name).Substring(0, 64 - ext.Length) + ext;
         }
         #endregion
-    }
+    
+        #region для плагинов обмена
+        /// <summary>
+        /// Сертификаты шифрования другой стороны документа (получателя исходящего, отправителя входящего);
+        /// withOwnCert - и сертификат шифрования текущего пользователя, чтобы отправленное можно было прочитать
+        /// </summary>
+        public virtual X509Certificate2Collection calcRecipientCerts(bool withOwnCert)
+        {
+            CourierAbonent contragent = document.getContragent();
+            X509Certificate2Collection certs = contragent == null ? new X509Certificate2Collection() : contragent.getX509CertificatesForCrypting();
+            CourierCert own = withOwnCert && engine.User != null ? engine.User.getCryptCert() : null;
+            X509Certificate2 ownX509 = own == null ? null : own.getX509Certificate();
+            if (ownX509 != null) certs.Add(ownX509);
+            return certs;
+        }
+
+        /// <summary>
+        /// Записать подпись входящего в БД: к документу и вложению newAttId (или oldAttId)
+        /// </summary>
+        protected void deploySignature(CourierSignature sign, int? newAttId, int? oldAttId)
+        {
+            sign.DocId = document.Id;
+            sign.AttId = newAttId ?? oldAttId;
+            sign.insert();
+        }
+
+        /// <summary>
+        /// Исходный документ, с которым связан текущий (по relatedOriginalDocId, иначе relatedDocId), или null
+        /// </summary>
+        protected CourierDocument getOrigRelatedDocument()
+        {
+            int? origId = document.relatedOriginalDocId ?? document.relatedDocId;
+            if (!origId.HasValue || origId.Value == document.Id) return null;
+            return AGenericDBRecord.getById<CourierDocument>(origId.Value);
+        }
+        #endregion
+}
 }

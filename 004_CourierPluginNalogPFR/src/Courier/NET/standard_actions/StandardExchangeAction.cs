@@ -308,7 +308,7 @@ namespace Courier.NET.standard_actions
                             {
                                 Courier.NET.Utils.GP3MigratorHelper gp3Helper = new Courier.NET.Utils.GP3MigratorHelper(CourierEngine.Instance);
                                 //если true: блокируем проверку/отправку неновых аккаунтов
-                                bool lockNewGP3Account = engine.getSetting("GP3", "LockSendMail", "False").Equals("true", StringComparison.CurrentCultureIgnoreCase) && !gp3Helper.isNewGP3Account(account.email);
+                                bool lockNewGP3Account = engine.getSetting("GP3", "LockSendMail", "False").Equals("true", StringComparison.CurrentCultureIgnoreCase) && !Courier.NET.Utils.GP3MigratorHelper.isNewGP3Account(account.email);
                                 // The active account is always exchanged; any other is skipped
                                 // only when its AutoCheckMail property reads "false",
                                 // case-insensitively.
