@@ -348,5 +348,23 @@ namespace CourierTests
 			Assert.Equal("SIGNED", doc.state);
 			Assert.Single(doc.getSignatures(false, false));
 		}
+
+		[Fact]
+		public void IonRequestIsMadeInItsForm()
+		{
+			using (new Dialogs((f, text) => {
+				CourierPluginNalogPFR.CreateInfoRequest5Form form = f as CourierPluginNalogPFR.CreateInfoRequest5Form;
+				if (form != null)
+					form.taxAgency.setValue("7701");
+				return DialogResult.OK;
+			}))
+				Assert.True(mainForm.runAction("CREATE IONALL"));
+			CourierDocument doc = AGenericDBRecord.get<CourierDocument>("DOC_FILENAME LIKE @param1", "IU_ZAPR_7701_7701_7701000001770101001_%");
+			Assert.Equal("NALOGION534", doc.docType);
+			Assert.Equal("7701", doc.getRecipient().code);
+			XmlDocument request = new XmlDocument();
+			request.Load(new MemoryStream(engine.getFileStore().readFile(doc.Id, doc.filename)));
+			Assert.Equal("1166101", request.SelectSingleNode("/Файл/Документ/@КНД").Value);
+		}
 	}
 }
