@@ -353,18 +353,16 @@ namespace CourierTests
 		public void IonRequestIsMadeInItsForm()
 		{
 			using (new Dialogs((f, text) => {
-				CourierPluginNalogPFR.CreateInfoRequest5Form form = f as CourierPluginNalogPFR.CreateInfoRequest5Form;
+				Courier.NET.CreateInfoRequestForm form = f as Courier.NET.CreateInfoRequestForm;
 				if (form != null)
 					form.taxAgency.setValue("7701");
 				return DialogResult.OK;
 			}))
-				Assert.True(mainForm.runAction("CREATE IONALL"));
-			CourierDocument doc = AGenericDBRecord.get<CourierDocument>("DOC_FILENAME LIKE @param1", "IU_ZAPR_7701_7701_7701000001770101001_%");
-			Assert.Equal("NALOGION534", doc.docType);
+				Assert.True(mainForm.runAction("CREATE ION-REQUEST"));
+			CourierDocument doc = AGenericDBRecord.get<CourierDocument>("DOC_FILENAME LIKE @param1", "NP_NO_7701_7701000001770101001_%");
+			Assert.Equal("ION-REQUEST", doc.docType);
 			Assert.Equal("7701", doc.getRecipient().code);
-			XmlDocument request = new XmlDocument();
-			request.Load(new MemoryStream(engine.getFileStore().readFile(doc.Id, doc.filename)));
-			Assert.Equal("1166101", request.SelectSingleNode("/Файл/Документ/@КНД").Value);
+			Assert.Contains("7701000001", Encoding.GetEncoding(1251).GetString(engine.getFileStore().readFile(doc.Id, doc.filename)));
 		}
 	}
 }
