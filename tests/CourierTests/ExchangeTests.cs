@@ -306,6 +306,8 @@ namespace CourierTests
 			cg.SetNotBefore(DateTime.UtcNow.AddDays(-1));
 			cg.SetNotAfter(DateTime.UtcNow.AddYears(1));
 			cg.SetPublicKey(pair.Public);
+			// Mono's store names a certificate file by its key identifier (it cannot hash a GOST one)
+			cg.AddExtension(Org.BouncyCastle.Asn1.X509.X509Extensions.SubjectKeyIdentifier, false, new Org.BouncyCastle.X509.Extension.SubjectKeyIdentifierStructure(pair.Public));
 			X509Certificate2 cert = new X509Certificate2(cg.Generate(new Asn1SignatureFactory("GOST3411-2012-256WITHECGOST3410-2012-256", pair.Private)).GetEncoded());
 			GostKeyContainer.Save(cert, pair.Private);
 			return cert;
@@ -330,7 +332,7 @@ namespace CourierTests
 		/// a taxpayer whose account is on the stand-in mail server, its tax office, and a modal-dialog
 		/// closer that keeps what the dialogs said.
 		/// </summary>
-		class ProgramWithMailServer : IDisposable
+		internal class ProgramWithMailServer : IDisposable
 		{
 			public readonly string Dir = Path.Combine(Path.GetTempPath(), "courier_exch_" + Guid.NewGuid().ToString("N"));
 			public readonly string MailData;

@@ -364,5 +364,42 @@ namespace CourierTests
 			Assert.Equal("7701", doc.getRecipient().code);
 			Assert.Contains("7701000001", Encoding.GetEncoding(1251).GetString(engine.getFileStore().readFile(doc.Id, doc.filename)));
 		}
+
+		/// <summary>A report of the old text format (3.x, code page 866), as its import reads it</summary>
+		const string OldReport = "ИдФайл:O7701234567_770101001_77017701_25_00000001\r\nВерФОтч:3.00\r\nКНД:1151001\r\n" +
+			"ИННЮЛ:7701234567\r\nКПП:770101001\r\nКодНО:7701\r\nНаимОрг:ООО Ромашка\r\nПериодОтч:24\r\nГодПериодОтч:2024\r\n###\r\n";
+
+		[Fact]
+		public void OldFormatReportAndPlainTextLetterAreImportedAndSentByOldFormatMail()
+		{
+			// the program on the stand-in mail server, with its own database (the engine's)
+			AGenericDBRecord.Adapter = null;
+			using (var p = new ExchangeTests.ProgramWithMailServer())
+			{
+				string folder = Path.Combine(p.Dir, "in");
+				Directory.CreateDirectory(folder);
+				File.WriteAllBytes(Path.Combine(folder, "O7701234567_770101001_77017701_25_00000001.txt"), Encoding.GetEncoding(866).GetBytes(OldReport));
+				File.WriteAllBytes(Path.Combine(folder, "letter.txt"), Encoding.GetEncoding(1251).GetBytes("Просим сообщить о состоянии расчетов."));
+				Assert.True(p.Engine.performAction("IMPORT NALOG * * " + folder + " O7701234567_770101001_77017701_25_00000001.txt"), String.Join("\n", p.Dialogs));
+				Assert.True(p.Engine.performAction("IMPORT TEXT * * " + folder + " letter.txt"), String.Join("\n", p.Dialogs));
+				List<CourierDocument> docs = AGenericDBRecord.getAll<CourierDocument>("DOC_INCOMING=@param1", "DOC_ID", false);
+				Assert.Equal(new[] { "NALOG", "TEXT" }, docs.Select(d => d.docType).ToArray());
+				foreach (CourierDocument doc in docs)
+				{
+					Assert.True(p.Engine.PluginsManager.getSignDocPlugin(doc).sign(p.Engine.User.getCryptCert()), String.Join("\n", p.Dialogs));
+					DefaultDocumentPlugin type = (DefaultDocumentPlugin)p.Engine.PluginsManager.getDocPlugin(doc.docType);
+					doc.getById(doc.Id);
+					type.setDocument(doc);
+					Assert.True(type.performAction("CRYPT"), String.Join("\n", p.Dialogs));
+				}
+				Assert.True(p.Engine.performAction("EXCHANGE_MAIL_OLD"), String.Join("\n", p.Dialogs));
+				Assert.Equal(2, p.Mailbox("7701@mail.local").Count);
+				foreach (CourierDocument doc in docs)
+				{
+					doc.getById(doc.Id);
+					Assert.Equal("SENT", doc.state);
+				}
+			}
+		}
 	}
 }

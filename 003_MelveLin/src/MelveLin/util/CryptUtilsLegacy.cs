@@ -51,6 +51,12 @@ namespace MelveLin.util
             X509Certificate2Collection certs = new X509Certificate2Collection();
             X509Certificate2 rcpt = CryptUtils.findCertByThumb(rcptThumbprint, false);
             if (rcpt == null)
+            {
+                // the recipient's certificate as registered on its card
+                Courier.NET.DB.CourierCert c = Courier.NET.DB.AGenericDBRecord.get<Courier.NET.DB.CourierCert>("CERT_THUMBPRINT=@param1", rcptThumbprint);
+                if (c != null) rcpt = c.getX509Certificate();
+            }
+            if (rcpt == null)
                 throw new Exception("Сертификат получателя " + rcptThumbprint + " не найден");
             certs.Add(rcpt);
             certs.Add(CryptUtils.getCertFromStore(senderThumbprint, StoreName.My, StoreLocation.CurrentUser));
