@@ -434,6 +434,27 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
         /// <summary>
         /// Извещение подписывается действующим сертификатом текущей организации с признаком шифрования
         /// </summary>
+        /// <summary>
+        /// Извещение с заданными типом и кодом документа
+        /// </summary>
+        public virtual UniFormDocument createRecvNotificationUniDoc(byte[] content, CourierDocument doc, string docType, string docTypeCode)
+        {
+            UniFormDocument uniDoc = createRecvNotificationUniDoc(content, doc);
+            uniDoc.DocType = docType;
+            uniDoc.DocTypeCode = docTypeCode;
+            return uniDoc;
+        }
+
+        /// <summary>
+        /// Входящий контейнер документа из хранилища (файл &lt;имя&gt;.zip), расшифрованный
+        /// </summary>
+        public void loadIncomingContainerFromFileStore()
+        {
+            incomingContainer = new UniFormatContainer(document.filename, engine.getFileStore().readFile(document.Id, document.filename + ".zip"));
+            if (incomingContainer.Docs.Exists(d => d.Crypted))
+                incomingContainer.decryptAllDocs(certsToDecrypt);
+        }
+
         public virtual UniFormDocument createRecvNotificationUniDoc(byte[] content, CourierDocument doc)
         {
             UniFormDocument uniDoc = new UniFormDocument()

@@ -105,6 +105,14 @@ namespace Courier.NET.VisualComponents
 		}
 
 		/// <summary>
+		/// Есть ли в полях формы ошибки заполнения
+		/// </summary>
+		public bool HasErrors
+		{
+			get { string errors; return !checkFields(out errors); }
+		}
+
+		/// <summary>
 		/// Полная проверка формы: поля, затем customCheck()
 		/// </summary>
 		public bool checkForm(bool showMessages)

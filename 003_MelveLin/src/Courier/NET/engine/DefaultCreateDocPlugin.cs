@@ -19,7 +19,7 @@ namespace Courier.NET.engine
         /// <summary>
         /// Форма редактирования создаваемого документа
         /// </summary>
-        protected CourierExtDocForm form;
+        protected CourierDocumentBaseForm form;
         /// <summary>
         /// Исходный документ (при создании по образцу или ответе); задается и вызывающим до createDoc
         /// </summary>
@@ -98,11 +98,11 @@ namespace Courier.NET.engine
         /// <summary>
         /// Форма документа, зарегистрированная для типа/кода/версии ([CourierDocForm])
         /// </summary>
-        protected CourierExtDocForm loadDocEditForm(string doctype, string code, string version)
+        protected CourierDocumentBaseForm loadDocEditForm(string doctype, string code, string version)
         {
-            CourierExtDocForm f = engine.PluginsManager.getDocFormPlugin(doctype, code, version) as CourierExtDocForm;
-            if (f != null)
-                f.docPlugin = this;
+            CourierDocumentBaseForm f = engine.PluginsManager.getDocFormPlugin(doctype, code, version) as CourierDocumentBaseForm;
+            if (f is CourierExtDocForm)
+                (f as CourierExtDocForm).docPlugin = this;
             return f;
         }
 

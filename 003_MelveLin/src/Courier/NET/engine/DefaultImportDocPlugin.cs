@@ -45,6 +45,14 @@ namespace Courier.NET.engine
         protected CourierAbonent recipient;
         protected List<string> importedAttachments = new List<string>();
         protected List<CourierDocument> importedDocs = new List<CourierDocument>();
+        /// <summary>
+        /// Окно импорта (файл, получатель, описание, результат ФЛК); не показывается в тихом режиме
+        /// </summary>
+        protected DefaultImportDocForm cdf;
+        /// <summary>
+        /// Доступна ли в окне импорта печатная форма документа
+        /// </summary>
+        protected bool isPreviewDocEnabled = false;
 
         /// <summary>
         /// Дополнительный параметр импорта (например, отчетный период)
@@ -102,6 +110,9 @@ namespace Courier.NET.engine
             checkImportAvailability();
             content = File.ReadAllBytes(filename);
             docstr = encoding.GetString(content, 0, Math.Min(content.Length, 1048576));
+            cdf = new DefaultImportDocForm();
+            cdf.plugin = this;
+            cdf.SetEnableViewFormLink = isPreviewDocEnabled;
             if (!parseFile(filename, content))
                 return false;
             if (!noFLKMode && errors != null && errors.Count > 0 && !askToIgnoreErrors(errors, content))
@@ -115,8 +126,24 @@ namespace Courier.NET.engine
             }
             if (recipient == null)
                 recipient = rcpts[0];
+            string description = null;
+            if (!silentMode && !AutoScripterSettings.IsAutoScriptRunning)
+            {
+                foreach (CourierAbonent r in rcpts) cdf.RcptBox.Items.Add(r.code + " " + r.Name);
+                cdf.RcptBox.SelectedIndex = Math.Max(0, rcpts.FindIndex(r => r.Id == recipient.Id));
+                cdf.FileInfoPanel.Text = "Файл: " + Path.GetFileName(filename);
+                cdf.FileNameBox.Text = internalName;
+                cdf.SubjectBox.Text = generateDescription();
+                cdf.MsgTextBox.Text = docstr.Length > 4096 ? docstr.Substring(0, 4096) + "\r\n[Выведены первые 4кб файла]" : docstr;
+                if (cdf.ShowDialog() != DialogResult.OK)
+                    return false;
+                recipient = rcpts[cdf.RcptBox.SelectedIndex];
+                internalName = cdf.FileNameBox.Text.Trim();
+                description = cdf.SubjectBox.Text.Trim();
+            }
             bool docChecked = !noFLKMode && (errors == null || errors.Count == 0);
             initDocument(internalName, docChecked);
+            if (!String.IsNullOrEmpty(description)) document.description = description;
             document.insert();
             engine.getFileStore().writeFile(document.Id, internalName, content);
             XmlDocument xml = generateXmlContent();

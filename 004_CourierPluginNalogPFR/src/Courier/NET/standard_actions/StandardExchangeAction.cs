@@ -50,6 +50,10 @@ namespace Courier.NET.standard_actions
 
         private bool sendConfirmations;
         public static bool IsExchangeActive = false;
+        /// <summary>
+        /// Принятые документы, которые обработка входящих пропускает (нет прав на их группу доступа)
+        /// </summary>
+        public static List<int> incomingDocsToSkip = new List<int>();
 
 
         public RasConnection ras = null;
@@ -726,6 +730,7 @@ namespace Courier.NET.standard_actions
             int dc = 0;
             foreach (CourierDocument doc in incomingDocs)
             {
+                if (incomingDocsToSkip.Contains(doc.Id)) continue;
                 try
                 {
                     dc++;
@@ -780,6 +785,15 @@ namespace Courier.NET.standard_actions
         /// вынесено в отдельный метод, чтобы переопределить(например, для СПРАВКИ)
         /// </summary>
         /// <param name="containerBytes"></param>
+        /// <summary>
+        /// Режим приема без обработки (MailServer/RecieveWithNoProcessing): принятое только записывается
+        /// с типом по контейнеру, обрабатывается потом
+        /// </summary>
+        protected bool isRecieveWithNoProcessingMode()
+        {
+            return engine.getBoolSetting("MailServer", "RecieveWithNoProcessing", false);
+        }
+
         protected virtual void processIncomingMessage(CourierDocument doc, byte[] containerBytes)
         {
 

@@ -47,7 +47,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229
             IconsCache icons = new IconsCache();
             RefAgencyBtn.Image = icons.getIcon("kaddressbook.png", 16); 
             RefAgencyBtn2.Image = icons.getIcon("kaddressbook.png", 16);
-            FileNameEdit.CurrentSearchType = TextSearchTypes.SEARCH_BEGINS_WITH;
+            FileNameEdit.CurrentSearchType = FragmentTextBox.TextSearchTypes.FRAGMENT_LEFT;
         }
 
         /// <summary>Формирует фрагмент выражения sql (после where) для фильтрации документов</summary>
@@ -148,7 +148,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229
             KodNOBox.Text = "";
             // Restores the begins-with search mode set in the constructor, which the base reset
             // may have changed.
-            FileNameEdit.setSearchType(TextSearchTypes.SEARCH_BEGINS_WITH);
+            FileNameEdit.setSearchType(FragmentTextBox.TextSearchTypes.FRAGMENT_LEFT);
 
         } // resetFilter
 
