@@ -1,5 +1,14 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Security.Cryptography.X509Certificates;
+using System.Windows.Forms;
+using Courier.NET;
+using Courier.NET.DB;
+using Courier.NET.engine;
+using MelveLin.DB;
 using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
@@ -16,6 +25,153 @@ using Xunit;
 
 namespace CourierTests
 {
+	/// <summary>
+	/// The program started as Main starts it (settings, plug-ins, actions, a new database, an
+	/// organisation of type КлиентФСС with its user and certificate, the fund's card with the
+	/// gateway's certificate), working against the gateway stand-in (stubs/bin/GatewayServer.exe) on a
+	/// free port of 127.0.0.1; the settings' gateway addresses point at it.
+	/// </summary>
+	class FssProgram : IDisposable
+	{
+		public const string RegNum = "7701000001";
+		public readonly string Dir = Path.Combine(Path.GetTempPath(), "courier_fss_" + Guid.NewGuid().ToString("N"));
+		public readonly string GatewayData;
+		public readonly CourierEngine Engine;
+		public readonly CourierAbonent Org;
+		readonly Process gateway;
+
+		static string repoDir()
+		{
+			for (string d = Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory); d != null; d = Path.GetDirectoryName(d))
+				if (File.Exists(Path.Combine(d, "bin", "Courier.NET.exe")) && File.Exists(Path.Combine(d, "stubs", "bin", "GatewayServer.exe")))
+					return d;
+			throw new DirectoryNotFoundException("bin/Courier.NET.exe and stubs/bin/GatewayServer.exe");
+		}
+
+		public FssProgram()
+		{
+			Directory.CreateDirectory(Dir);
+			string repo = repoDir();
+			System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			GatewayData = Path.Combine(Dir, "gateway");
+			gateway = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(repo, "stubs", "bin", "GatewayServer.exe") + "\" --port " + port + " --data \"" + GatewayData + "\"")
+				{ UseShellExecute = false, RedirectStandardOutput = true });
+			gateway.StandardOutput.ReadLine();
+			new Thread(() => { try { while (gateway.StandardOutput.ReadLine() != null) { } } catch (Exception) { } }) { IsBackground = true }.Start();
+
+			string bin = Path.Combine(repo, "bin");
+			Engine = Program.createEngine(bin);
+			string settings = Path.Combine(Dir, "settings.xml");
+			File.WriteAllText(settings, File.ReadAllText(Path.Combine(bin, "config", "settings.xml")).Replace("127.0.0.1:8091", "127.0.0.1:" + port));
+			Engine.loadSettings(settings);
+			Program.openDatabase(Engine, CourierDBConnFactory.getDBAdapter("SQLCE", "Data Source=" + Path.Combine(Dir, "courier6.sdf"), "", ""));
+			Engine.Filestore = new CourierFilestore(Path.Combine(Dir, "filestore"));
+			Program.startEngine(Engine);
+
+			Org = new CourierAbonent { Name = "ООО Ромашка", code = RegNum, CardId = "7701234567", type = "КлиентФСС", local = true };
+			Org.insert();
+			CourierUser user = new CourierUser { login = "fss", name = "Иванов Иван", abnId = Org.Id };
+			user.insert();
+			X509Certificate2 mine = TransportTests.makeGostCert("ООО Ромашка " + Guid.NewGuid().ToString("N"));
+			using (X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser))
+			{
+				store.Open(OpenFlags.ReadWrite);
+				store.Add(mine);
+			}
+			addCert(user, mine);
+
+			CourierAbonent fund = new CourierAbonent { Name = "СФР", code = "SFR", type = "Оператор" };
+			fund.insert();
+			CourierUser fundUser = new CourierUser { login = "sfr", name = "СФР", abnId = fund.Id };
+			fundUser.insert();
+			addCert(fundUser, new X509Certificate2(Path.Combine(GatewayData, "fund.cer")));
+
+			string login = user.login;
+			Assert.True(Engine.switchUserAccount(ref login, Org.Id));
+		}
+
+		static void addCert(CourierUser user, X509Certificate2 cert)
+		{
+			new CourierCert { UserId = user.Id, Thumbprint = cert.Thumbprint, OwnerFIO = cert.GetNameInfo(X509NameType.SimpleName, false), SignRights = int.MaxValue,
+				StartDate = cert.NotBefore, EndDate = cert.NotAfter, CertFile = cert.RawData }.insert();
+		}
+
+		public List<CourierDocument> docs(string code)
+		{
+			return AGenericDBRecord.getAll<CourierDocument>("DOC_ID>0", "DOC_ID").FindAll(d => d.Code == code);
+		}
+
+		public void Dispose()
+		{
+			try { gateway.Kill(); } catch (Exception) { }
+			try { Directory.Delete(Dir, true); } catch (Exception) { }
+		}
+	}
+
+	/// <summary>
+	/// Answers the program's windows as a user would: while an action runs, each window that opens is
+	/// given to the first waiting answer for its type (filled in and confirmed); any other window is
+	/// noted with its texts and closed.
+	/// </summary>
+	class Answers : IDisposable
+	{
+		readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 150 };
+		readonly List<KeyValuePair<string, Action<Form>>> waiting = new List<KeyValuePair<string, Action<Form>>>();
+		public readonly List<string> Unasked = new List<string>();
+
+		public Answers()
+		{
+			timer.Tick += (s, e) => tick();
+			timer.Start();
+		}
+
+		public Answers On(string formType, Action<Form> answer)
+		{
+			waiting.Add(new KeyValuePair<string, Action<Form>>(formType, answer));
+			return this;
+		}
+
+		public static IEnumerable<Control> all(Control c)
+		{
+			foreach (Control child in c.Controls)
+			{
+				yield return child;
+				foreach (Control cc in all(child))
+					yield return cc;
+			}
+		}
+
+		void tick()
+		{
+			foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+			{
+				if (!f.Visible || !f.Modal)
+					continue;
+				int i = waiting.FindIndex(w => w.Key == f.GetType().Name);
+				if (i >= 0)
+				{
+					Action<Form> answer = waiting[i].Value;
+					waiting.RemoveAt(i);
+					answer(f);
+				}
+				else
+				{
+					Unasked.Add(f.GetType().Name + ": " + string.Join(" | ", all(f).Where(c => c is Label || c is TextBoxBase).Select(c => c.Text).Where(s => !string.IsNullOrEmpty(s))));
+					f.DialogResult = DialogResult.Cancel;
+				}
+			}
+		}
+
+		public void Dispose()
+		{
+			timer.Dispose();
+		}
+	}
+
+	[Collection("database")]
 	public class FSSTests
 	{
 		// A loopback HTTP endpoint answering each POST with the reply the test gives for the request body.
@@ -77,8 +233,54 @@ namespace CourierTests
 				+ "</a:Action></s:Header><s:Body>" + body + "</s:Body></s:Envelope>";
 		}
 
+		static void ok(Form f)
+		{
+			(f.AcceptButton ?? Answers.all(f).OfType<Button>().First(b => b.DialogResult == DialogResult.OK || b.Text == "OK")).PerformClick();
+		}
+
+		/// <summary>
+		/// "Получить ЭЛН" with a number and no SNILS: the fund refuses and the program shows its message; nothing is stored.
+		/// </summary>
 		[Fact]
-		public void Job19_Form4FileGoesThroughExtServiceContractAndGetsItsId()
+		public void Job20a_ElnRequestWithEmptySnilsIsRefusedWithTheFundsMessage()
+		{
+			using (FssProgram p = new FssProgram())
+			using (Answers answers = new Answers().On("InputELNSNILSForm", f =>
+				{
+					((CourierPluginNalogPFR.standard_plugins.fss.FSSELN.InputELNSNILSForm)f).ELNNumEdit.setValue("900000000001");
+					ok(f);
+				}))
+			{
+				Assert.False(p.Engine.performAction("GET_ELN"));
+				Assert.Contains(answers.Unasked, s => s.Contains("Не указан СНИЛС застрахованного лица"));
+				Assert.Empty(p.docs("ЭЛН"));
+			}
+		}
+
+		/// <summary>
+		/// "Получить ЭЛН" by number and SNILS from the fund's gateway: the signed reply is checked and kept
+		/// as an unread incoming ЭЛН; its answer is made, signed and sent to the gateway, which keeps its row.
+		/// </summary>
+		[Fact]
+		public void Job20_ElnFetchedAnsweredSignedAndSent()
+		{
+			using (FssProgram p = new FssProgram())
+			{
+				File.WriteAllText(Path.Combine(p.GatewayData, "eln", "900000000001.xml"), "<ROW><LN_CODE>900000000001</LN_CODE><SNILS>12345678901</SNILS>"
+					+ "<SURNAME>Петров</SURNAME><NAME>Петр</NAME><PATRONIMIC>Петрович</PATRONIMIC><LN_DATE>2024-03-01</LN_DATE><LN_STATE>030</LN_STATE></ROW>");
+				using (Answers answers = new Answers().On("InputELNSNILSForm", ok))
+				{
+					Assert.True(p.Engine.performAction("GET_ELN 900000000001 12345678901"), string.Join("\n", answers.Unasked));
+					CourierDocument eln = Assert.Single(p.docs("ЭЛН"));
+					Assert.True(eln.isIncoming);
+					Assert.Equal("UNREAD", eln.extState);
+					Assert.Equal("Петров Петр Петрович", eln.getHeader("FIO"));
+				}
+			}
+		}
+
+		[Fact]
+		public void Form4FileGoesThroughExtServiceContractAndGetsItsId()
 		{
 			using (SoapEndpoint ep = new SoapEndpoint(req => soap12(
 				"<SendFileResponse xmlns=\"http://tempuri.org/\"><SendFileResult xmlns:b=\"" + Fss4Model + "\"><b:ExtID>20240115-123456-987654321-123</b:ExtID><b:RegNum>7701000001</b:RegNum></SendFileResult></SendFileResponse>",
@@ -118,7 +320,7 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job20_ElnRequestWithEmptySnilsComesBackRefusedWithTheFundsMessage()
+		public void ElnRequestWithEmptySnilsComesBackRefusedWithTheFundsMessage()
 		{
 			using (SoapEndpoint ep = new SoapEndpoint(req => soap12(
 				"<getPrivateLNDataResponse xmlns=\"http://ru/ibs/fss/ln/ws/FileOperationsLn.wsdl\"><FileOperationsLnUserGetPrivateLNDataOut><REQUEST_ID>42</REQUEST_ID><STATUS>"
@@ -136,7 +338,7 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job21_OkvedConfirmationGetsTransportIdAndThenItsResult()
+		public void OkvedConfirmationGetsTransportIdAndThenItsResult()
 		{
 			const string ns = "http://ws.fss.ru/services/okvedconfirm";
 			using (SoapEndpoint ep = new SoapEndpoint(req => req.Contains("getResultByIdRequest")
@@ -167,7 +369,7 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job22_SedoMessageListOfTheFundIsRead()
+		public void SedoMessageListOfTheFundIsRead()
 		{
 			FSSMailListInfo list = new FSSMailListInfo(xml("<result><messageCount>2</messageCount>"
 				+ "<messageList><uuid>u-1</uuid><messageType>12</messageType><recipientId>7701000001</recipientId><regNumSfr>7701000001</regNumSfr>"
@@ -185,7 +387,7 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job23_PendingSedoMessagesSurviveTheirFileAndUndatedOnesNeverExpire()
+		public void PendingSedoMessagesSurviveTheirFileAndUndatedOnesNeverExpire()
 		{
 			FSSMailListInfo list = new FSSMailListInfo(xml("<result><messageCount>1</messageCount><messageList><uuid>u-9</uuid><messageType>303</messageType>"
 				+ "<interactionType>2</interactionType><recipientId>7701000001</recipientId></messageList></result>"));
@@ -206,7 +408,7 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job24_SedoAnswerDatesAndNamesAreTakenAsTheFundWritesThem()
+		public void SedoAnswerDatesAndNamesAreTakenAsTheFundWritesThem()
 		{
 			Assert.Equal("10.03.2024", FSSEDOVnimUtilProxy.date("2024-03-10+03:00"));
 			XmlDocument d = new XmlDocument();
@@ -292,7 +494,7 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job22_SedoGatewayListOfWaitingMessagesIsReadFromItsReply()
+		public void SedoGatewayListOfWaitingMessagesIsReadFromItsReply()
 		{
 			var resp = new FSSGetCntMessageResponse(soap11("<ns:getCntMessageResponse xmlns:ns=\"http://www.fss.ru/integration/types/sedo/v01\"><result><messageCount>1</messageCount>"
 				+ "<messageList><uuid>u-5</uuid><messageType>1001</messageType><recipientId>7701000001</recipientId></messageList></result></ns:getCntMessageResponse>"));
@@ -315,7 +517,7 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job20_ElnAnswerRefusedByTheFundKeepsEachErrorWithItsCode()
+		public void ElnAnswerRefusedByTheFundKeepsEachErrorWithItsCode()
 		{
 			const string ns = "http://ru/ibs/fss/ln/ws/FileOperationsLn.wsdl";
 			var resp = new FSSELNReestrResponse(soap11("<fil:prParseReestrFileResponse xmlns:fil=\"" + ns + "\"><fil:WSResult><fil:REQUEST_ID>77</fil:REQUEST_ID>"

@@ -70,7 +70,7 @@ namespace CourierTests
 		/// <summary>
 		/// A self-signed GOST R 34.10-2012 (256) certificate whose key is put in the key container.
 		/// </summary>
-		private static X509Certificate2 makeGostCert(string cn)
+		internal static X509Certificate2 makeGostCert(string cn)
 		{
 			Environment.SetEnvironmentVariable("GOST_KEYS_DIR", Path.Combine(Path.GetTempPath(), "courier-test-gost-keys"));
 			SecureRandom random = new SecureRandom();
@@ -87,6 +87,8 @@ namespace CourierTests
 			cg.SetNotBefore(DateTime.UtcNow.AddDays(-1));
 			cg.SetNotAfter(DateTime.UtcNow.AddYears(1));
 			cg.SetPublicKey(pair.Public);
+			// Mono's certificate store names a certificate's file by its key identifier (it cannot hash a GOST certificate)
+			cg.AddExtension(X509Extensions.SubjectKeyIdentifier, false, new Org.BouncyCastle.X509.Extension.SubjectKeyIdentifierStructure(pair.Public));
 			var bcCert = cg.Generate(new Asn1SignatureFactory("GOST3411-2012-256WITHECGOST3410-2012-256", pair.Private));
 			X509Certificate2 cert = new X509Certificate2(bcCert.GetEncoded());
 			GostKeyContainer.Save(cert, pair.Private);
