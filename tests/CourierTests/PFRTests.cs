@@ -1,8 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
+using System.Windows.Forms;
+using System.Xml;
+using Courier.NET;
 using Courier.NET.DB;
+using Courier.NET.engine;
 using CourierPluginNalogPFR.standard_plugins.nalog534.ION;
 using CourierPluginNalogPFR.standard_plugins.rosstat;
 using MelveLin;
@@ -36,6 +41,124 @@ namespace CourierTests
 			AGenericDBRecord.Adapter = null;
 			CourierFilestore.Current = null;
 			try { Directory.Delete(dir, true); } catch (IOException) { }
+		}
+
+		/// <summary>
+		/// The program folder the build writes (bin/ at the repository root, with Plugins/ and config/).
+		/// </summary>
+		static string programDir()
+		{
+			for (string d = Path.GetDirectoryName(new Uri(typeof(PFRTests).Assembly.CodeBase).LocalPath); d != null; d = Path.GetDirectoryName(d))
+				if (File.Exists(Path.Combine(d, "bin", "Courier.NET.exe")) && Directory.Exists(Path.Combine(d, "bin", "config")))
+					return Path.Combine(d, "bin");
+			throw new DirectoryNotFoundException("bin/");
+		}
+
+		/// <summary>
+		/// The program as Main starts it (engine, database, plug-ins and actions) on this test's new
+		/// database, logged in to a new organisation of the given type
+		/// </summary>
+		private CourierEngine startProgram(string orgType, string code, params string[] extInfo)
+		{
+			CourierEngine engine = Program.createEngine(programDir());
+			Program.openDatabase(engine, CourierDBConnFactory.getDBAdapter("SQLCE", "Data Source=" + Path.Combine(dir, "courier6.sdf"), "", ""));
+			engine.Filestore = CourierFilestore.Current = new CourierFilestore(Path.Combine(dir, "files"));
+			Program.startEngine(engine);
+			PfrDocTypes.load(programDir());
+			// the operator whose server the organisation exchanges through
+			CourierAbonent op = new CourierAbonent { Name = "Оператор ЭДО", code = "2AE", type = "Оператор", subjectIdentifier = "2AE", email = "op@127.0.0.1" };
+			op.insert();
+			CourierAbonent org = new CourierAbonent { Name = "ООО Ромашка", code = code, type = orgType, local = true, mailServerId = op.Id };
+			org.insert();
+			for (int i = 0; i + 1 < extInfo.Length; i += 2)
+				org.setExtInfoProperty(extInfo[i], extInfo[i + 1], true);
+			CourierUser user = new CourierUser { login = "user", name = "Иванов И.И.", abnId = org.Id };
+			user.insert();
+			addCert(user, "Иванов Иван Иванович");
+			string login = "user";
+			Assert.True(engine.switchUserAccount(ref login, org.Id));
+			CourierNETMainForm form = new CourierNETMainForm(engine, engine.getGUI());
+			engine.getGUI().setMainForm(form);
+			engine.getGUI().initMainForm(Program.ConfigDir);
+			return engine;
+		}
+
+		/// <summary>
+		/// A GOST certificate (with its key) of the user, with every signing right, also for encryption
+		/// </summary>
+		private static CourierCert addCert(CourierUser user, string fio)
+		{
+			System.Security.Cryptography.X509Certificates.X509Certificate2 x = TransportTests.makeGostCert(fio);
+			CourierCert cert = new CourierCert { UserId = user.Id, Thumbprint = x.Thumbprint, OwnerFIO = fio, SignRights = 0xFFFF,
+				StartDate = x.NotBefore, EndDate = x.NotAfter, IsForEncryption = true, CertFile = x.RawData };
+			cert.insert();
+			// the user's own certificate is also in his personal store (Mono's store folder), for the
+			// technical signature of the containers
+			string my = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ".mono", "certs", "My");
+			Directory.CreateDirectory(my);
+			File.WriteAllBytes(Path.Combine(my, x.Thumbprint + ".cer"), x.RawData);
+			return cert;
+		}
+
+		/// <summary>
+		/// A recipient with its user and encryption certificate
+		/// </summary>
+		private static CourierAbonent recipient(string name, string code, string type)
+		{
+			CourierAbonent a = abonent(name, code, type);
+			CourierUser u = new CourierUser { login = code, name = name, abnId = a.Id };
+			u.insert();
+			addCert(u, name);
+			return a;
+		}
+
+		/// <summary>
+		/// The parser of PFR files reads its descriptions from the program folder
+		/// (Application.StartupPath), which under the test runner is the runner's folder
+		/// </summary>
+		private class PfrDocTypes : MelveLin.pfr.PFRFileParser
+		{
+			private PfrDocTypes() : base(null) { }
+			public static void load(string programDir) { pfrDocTypes = MelveLin.util.SimplePropertiesReader.readProperties(Path.Combine(programDir, "ref", "PfrDocTypes.txt")); }
+		}
+
+		/// <summary>
+		/// Answers the program's modal windows as a user would (OK, or the given answer) and keeps
+		/// their texts
+		/// </summary>
+		private class DialogAnswerer : IDisposable
+		{
+			private readonly Timer timer = new Timer { Interval = 150 };
+			public readonly List<string> Texts = new List<string>();
+
+			public DialogAnswerer(DialogResult answer = DialogResult.OK)
+			{
+				timer.Tick += delegate
+				{
+					foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+					{
+						if (!f.Modal || !f.Visible) continue;
+						Texts.Add(f.Text + ": " + allText(f));
+						if (answer == DialogResult.OK && f.AcceptButton != null)
+							f.AcceptButton.PerformClick();
+						if (f.Visible)
+							f.DialogResult = answer;
+					}
+				};
+				timer.Start();
+			}
+
+			private static string allText(Control c)
+			{
+				return String.Join(" ", c.Controls.Cast<Control>().Select(x => x.Text + " " + allText(x)).Where(s => s.Trim().Length > 0));
+			}
+
+			public void Dispose() { timer.Dispose(); }
+		}
+
+		private static CourierDocument lastDocument()
+		{
+			return AGenericDBRecord.get<CourierDocument>("DOC_ID=(SELECT MAX(DOC_ID) FROM DOCS)");
 		}
 
 		private static CourierAbonent abonent(string name, string code, string type)
@@ -142,6 +265,46 @@ namespace CourierTests
 			Assert.Equal("0A1B2C", p.Guid);
 			Assert.Equal("4", p.ExchangeTypeCode);
 			Assert.Equal("1", p.TransactionTypeCode);
+		}
+
+		private string szvmFile(string regNum)
+		{
+			string f = Path.Combine(dir, "PFR-700-Y-2024-ORG-" + regNum + "-DCK-00001-DPT-000000-DCK-00000.XML");
+			File.WriteAllText(f, "<?xml version=\"1.0\" encoding=\"UTF-8\"?><ЭДПФР xmlns=\"http://пф.рф/СЗВ-М/2017-01-01\"><СЗВ-М>" +
+				"<Страхователь><РегНомер>" + regNum + "</РегНомер><ИНН>7701000001</ИНН><КПП>770101001</КПП><НаименованиеКраткое>ООО Ромашка</НаименованиеКраткое></Страхователь>" +
+				"<ОтчетныйПериод><Месяц>01</Месяц><КалендарныйГод>2024</КалендарныйГод></ОтчетныйПериод><ТипФормы>ИСХД</ТипФормы>" +
+				"<СписокЗЛ><ЗЛ><НомерП_П>1</НомерП_П><ФИО><Фамилия>Петров</Фамилия><Имя>Петр</Имя></ФИО><СНИЛС>112-233-445 95</СНИЛС></ЗЛ></СписокЗЛ></СЗВ-М>" +
+				"<СлужебнаяИнформация><GUID>" + Guid.NewGuid() + "</GUID><ДатаВремя>2024-02-05T10:00:00</ДатаВремя></СлужебнаяИнформация></ЭДПФР>", new UTF8Encoding(false));
+			return f;
+		}
+
+		[Fact]
+		public void Job15_PersonifiedReportIsImportedCheckedSignedAndPacked()
+		{
+			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
+			recipient("УПФР в г. Москве", "087-001", "ПФР");
+			szvmFile("087-001-000001");
+			// no outside format checker (CheckPFR, ПОПД СФР) here: it is turned off in the settings
+			XmlElement checkPfr = engine.Settings.CreateElement("CheckPFR");
+			checkPfr.SetAttribute("enabled", "false");
+			engine.Settings.DocumentElement.AppendChild(checkPfr);
+			CourierDocument doc;
+			using (DialogAnswerer dialogs = new DialogAnswerer())
+			{
+				Assert.True(engine.performAction("IMPORT СведенияПФР сведения * " + dir + " PFR-*.XML"), String.Join("\n", dialogs.Texts));
+				doc = lastDocument();
+				Assert.Equal("СведенияПФР", doc.docType);
+				// the user confirms the import without the format check
+				Assert.Contains(dialogs.Texts, s => s.Contains("Форматно-логический контроль не производился"));
+				Assert.Equal("CHECKED", doc.state);
+				Assert.Equal("NOFLK", doc.extState);
+
+				Assert.True(doc.getDocPlugin().performAction("SIGN"), String.Join("\n", dialogs.Texts));
+				doc = AGenericDBRecord.getById<CourierDocument>(doc.Id);
+				Assert.Equal("SIGNED", doc.state);
+				Assert.True(doc.getDocPlugin().performAction("CRYPT"), String.Join("\n", dialogs.Texts));
+				Assert.Equal("CRYPTED", AGenericDBRecord.getById<CourierDocument>(doc.Id).state);
+			}
 		}
 
 		private string ionFile(string knd)

@@ -70,7 +70,7 @@ namespace CourierTests
 		/// <summary>
 		/// A self-signed GOST R 34.10-2012 (256) certificate whose key is put in the key container.
 		/// </summary>
-		private static X509Certificate2 makeGostCert(string cn)
+		internal static X509Certificate2 makeGostCert(string cn)
 		{
 			Environment.SetEnvironmentVariable("GOST_KEYS_DIR", Path.Combine(Path.GetTempPath(), "courier-test-gost-keys"));
 			SecureRandom random = new SecureRandom();

@@ -51,14 +51,15 @@ namespace Courier.NET.Utils
         }
 
         /// <summary>
-        /// The files that fail the check, with the reason.
+        /// The scans (image files) that fail the check, with the reason; other files (reports,
+        /// PDF) are not scans and are not checked.
         /// </summary>
         public static Dictionary<string, string> checkImagesPack(List<string> files)
         {
             Dictionary<string, string> res = new Dictionary<string, string>();
             foreach (string f in files)
             {
-                string err = checkImage(f);
+                string err = isImageFile(f) ? checkImage(f) : null;
                 if (err != null && !res.ContainsKey(f ?? "")) res.Add(f ?? "", err);
             }
             return res;
