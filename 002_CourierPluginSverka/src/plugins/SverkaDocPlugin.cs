@@ -109,7 +109,7 @@ namespace CourierPluginSverka.plugins
                 // generate result
                 SverkaResultXmlDocument res = generateSverkaResultXml(vyp1, vyp2, errs, (rcpt == null ? CourierEngine.Instance.LocalOrganization : rcpt));
                 byte[] cont = res.getXmlContent();
-                MNSFileViewerUtil.viewFile(res.idFile + ".xml", cont);
+                MNSFileViewerUtil.viewFile(res.idFile + ".xml", cont, true);
             }
             return errs;
         }

@@ -9,10 +9,12 @@ using MelveLin.engine;
 using Courier.NET.GUI;
 using Courier.NET.engine;
 using MelveLin.transport;
+using MelveLin.DBUtil;
 using MelveLin.GUI;
 using MelveLin.mns.Format534;
 using CourierPluginSverka.util;
 using CourierPluginSverka.documents;
+using CourierPluginNalogPFR.standard_plugins.nalog534;
 using CourierPluginNalogPFR.standard_plugins.nalog534.Documents;
 
 namespace CourierPluginSverka.plugins.exchange

@@ -1,5 +1,6 @@
 using Courier.NET.engine;
 using MelveLin.transport;
+using MelveLin.DBUtil;
 using Courier.NET.DB;
 using MelveLin.util;
 using System.Xml;
