@@ -112,7 +112,7 @@ namespace CourierPluginSverka.actions
 
             // The outcome of the edit form decides the return value; the account is already
             // inserted even if editing is cancelled.
-            ICourierAbnBaseForm editForm = CourierEngine.Instance.PluginsManager.getAbonentEditFormPlugin(account);
+            ICourierAbnBaseForm editForm = CourierEngine.Instance.PluginsManager.getAbonentEditFormPlugin(account) ?? new Courier.NET.EditAbonentForm { AbnType = account.type };
             editForm.init(CourierEngine.Instance);
             return editForm.edit(account);
 
