@@ -8,6 +8,7 @@ using Courier.NET;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using MelveLin.DB;
+using MelveLin.GUI;
 using Xunit;
 
 namespace CourierTests
@@ -23,6 +24,7 @@ namespace CourierTests
 		static readonly string[] B = { "7702000002", "770201001" };
 		private readonly string dir;
 		private readonly CourierEngine engine;
+		private CourierNETMainForm mainForm;
 
 		public SverkaTests()
 		{
@@ -30,14 +32,16 @@ namespace CourierTests
 			Directory.CreateDirectory(dir);
 			CourierDBAdapter adapter = CourierDBConnFactory.getDBAdapter("SQLCE", "Data Source=" + Path.Combine(dir, "courier6.sdf"), "", "");
 			engine = Program.createEngine(programDir());
-			Program.startEngine(engine);
 			Program.openDatabase(engine, adapter);
 			AGenericDBRecord.Adapter = adapter;
 			engine.Filestore = new CourierFilestore(Path.Combine(dir, "filestore"));
+			Program.startEngine(engine);
 		}
 
 		public void Dispose()
 		{
+			if (mainForm != null)
+				mainForm.Dispose();
 			try { Directory.Delete(dir, true); } catch (IOException) { }
 		}
 
@@ -129,7 +133,72 @@ namespace CourierTests
 			}
 			CourierAbonent account = AGenericDBRecord.get<CourierAbonent>("ABN_TYPE='СверкаКлиент' AND ABN_CODE=@param1", innKpp[0]);
 			engine.setLocalOrganization(account);
+			mainForm = new CourierNETMainForm(engine, engine.getGUI());
+			engine.getGUI().setMainForm(mainForm);
+			engine.getGUI().initMainForm(Program.ConfigDir);
 			return account;
+		}
+
+		private static string party(string[] innKpp)
+		{
+			return "<СведЮЛ ИННЮЛ=\"" + innKpp[0] + "\" КПП=\"" + innKpp[1] + "\"/>";
+		}
+
+		/// <summary>Line: invoice number, date, counterparty, VAT, sum with VAT</summary>
+		private static object[] line(string num, string date, string[] ctr, decimal nds, decimal sum)
+		{
+			return new object[] { num, date, ctr, nds, sum };
+		}
+
+		/// <summary>
+		/// A purchase (NO_NDS.8) or sales (NO_NDS.9) book of format 5.08 in its own folder, as the import reads it
+		/// </summary>
+		private string writeBook(string name, bool purchase, params object[][] lines)
+		{
+			var c = System.Globalization.CultureInfo.InvariantCulture;
+			StringBuilder sb = new StringBuilder("<?xml version=\"1.0\" encoding=\"windows-1251\"?>\r\n<Файл ИдФайл=\"" + Path.GetFileNameWithoutExtension(name) + "\" ВерсПрог=\"Тест\" ВерсФорм=\"5.08\">\r\n");
+			sb.Append(purchase ? "<Документ Индекс=\"0000080\" НомКорр=\"0\">\r\n<КнигаПокуп>\r\n" : "<Документ Индекс=\"0000090\" НомКорр=\"0\">\r\n<КнигаПрод>\r\n");
+			int n = 0;
+			foreach (object[] l in lines)
+			{
+				decimal nds = (decimal)l[3], sum = (decimal)l[4];
+				if (purchase)
+					sb.AppendFormat(c, "<КнПокСтр НомерПор=\"{0}\" НомСчФПрод=\"{1}\" ДатаСчФПрод=\"{2}\" СтоимПокупВ=\"{3:0.00}\" СумНДСВыч=\"{4:0.00}\"><КодВидОпер>01</КодВидОпер><СвПрод>{5}</СвПрод></КнПокСтр>\r\n",
+						++n, l[0], l[1], sum, nds, party((string[])l[2]));
+				else
+					sb.AppendFormat(c, "<КнПродСтр НомерПор=\"{0}\" НомСчФПрод=\"{1}\" ДатаСчФПрод=\"{2}\" СтоимПродСФ=\"{3:0.00}\" СтоимПродСФ20=\"{4:0.00}\" СумНДССФ20=\"{5:0.00}\"><КодВидОпер>01</КодВидОпер><СвПокуп>{6}</СвПокуп></КнПродСтр>\r\n",
+						++n, l[0], l[1], sum, sum - nds, nds, party((string[])l[2]));
+			}
+			sb.Append(purchase ? "</КнигаПокуп>\r\n" : "</КнигаПрод>\r\n").Append("</Документ>\r\n</Файл>\r\n");
+			string folder = Path.Combine(dir, Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			string path = Path.Combine(folder, name);
+			File.WriteAllBytes(path, Encoding.GetEncoding(1251).GetBytes(sb.ToString()));
+			return path;
+		}
+
+		/// <summary>
+		/// The book imported by the Import menu's action (IMPORT Сверка КнигаПокупок/КнигаПродаж) from the
+		/// book's folder; the import window is confirmed, the other windows answered OK.
+		/// </summary>
+		private CourierDocument importBook(string path, Dialogs dialogs = null)
+		{
+			string code = Path.GetFileName(path).StartsWith("NO_NDS.8") ? "КнигаПокупок" : "КнигаПродаж";
+			using (dialogs ?? new Dialogs((f, text) => DialogResult.OK))
+				mainForm.runAction("IMPORT Сверка " + code + " * " + Path.GetDirectoryName(path) + " " + Path.GetFileName(path));
+			return AGenericDBRecord.get<CourierDocument>("DOC_FILENAME=@param1 AND DOC_STATE='STORED'", Path.GetFileName(path));
+		}
+
+		private string purchaseBookOfB()
+		{
+			return writeBook("NO_NDS.8_7702_7702_7702000002770201001_20240720_1.xml", true,
+				line("101", "10.04.2024", A, 200m, 1200m), line("102", "15.05.2024", A, 100m, 600m));
+		}
+
+		private string salesBookOfA()
+		{
+			return writeBook("NO_NDS.9_7701_7701_7701000001770101001_20240720_1.xml", false,
+				line("101", "10.04.2024", B, 200m, 1200m), line("102", "15.05.2024", B, 100m, 650m));
 		}
 
 		// Job 27: the Сверка account is made from the taxpayer card; the taxpayer's user moves to it.
@@ -142,6 +211,36 @@ namespace CourierTests
 			Assert.Equal("ООО Покупатель", account.Name);
 			Assert.Equal(8, account.getExtProperty("Пароль").Length);
 			Assert.NotNull(AGenericDBRecord.get<CourierUser>("USER_ABN_ID=@param1 AND USER_LOGIN=@param2", account.Id, "admin" + B[0]));
+		}
+		// Job 27: a purchase book and a sales book are imported from files; each is stored with its totals.
+		[Fact]
+		public void PurchaseAndSalesBooksAreImported()
+		{
+			sverkaAccount("ООО Покупатель", B);
+			CourierDocument purchases = importBook(purchaseBookOfB());
+			CourierDocument sales = importBook(salesBookOfA());
+			Assert.Equal("КнигаПокупок", purchases.Code);
+			Assert.Equal("КнигаПродаж", sales.Code);
+			Assert.Equal("2", purchases.getXmlDocHeader(purchases.getDocumentXmlNode(), "ВсегоСделок"));
+			Assert.Equal("1800.00", purchases.getXmlDocHeader(purchases.getDocumentXmlNode(), "ВсегоСумма"));
+			Assert.Equal("300.00", sales.getXmlDocHeader(sales.getDocumentXmlNode(), "ВсегоНДС"));
+			Assert.Equal("2-2024", purchases.getXmlDocHeader(purchases.getDocumentXmlNode(), "Квартал"));
+		}
+
+		// Job 27: a book whose line is broken is refused with the parser's message (its line), nothing is stored.
+		[Fact]
+		public void BookWithBrokenLineIsRefusedWithItsMessage()
+		{
+			sverkaAccount("ООО Покупатель", B);
+			string good = purchaseBookOfB();
+			string broken = Path.Combine(Path.GetDirectoryName(good), "NO_NDS.8_7702_7702_7702000002770201001_20240721_2.xml");
+			Encoding enc = Encoding.GetEncoding(1251);
+			File.WriteAllBytes(broken, enc.GetBytes(enc.GetString(File.ReadAllBytes(good)).Replace("НомСчФПрод=\"102\"", "НомСчФПрод=102\"")));
+			File.Delete(good);
+			Dialogs dialogs = new Dialogs((f, text) => DialogResult.OK);
+			Assert.Null(importBook(broken, dialogs));
+			Assert.Contains(dialogs.Seen, text => text.Contains("Ошибка выполнения действия IMPORT") && text.Contains("Line 6"));
+			Assert.Null(AGenericDBRecord.get<CourierDocument>("DOC_FILENAME=@param1", Path.GetFileName(broken)));
 		}
 	}
 }
