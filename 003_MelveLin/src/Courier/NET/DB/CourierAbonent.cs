@@ -259,31 +259,28 @@ namespace Courier.NET.DB
 			return res.Count > 0 ? res : all.FindAll(c => !c.IsRevoked);
 		}
 		#endregion
-
-		#region Сертификат шифрования для подписи (сверка, 229-ФЗ)
+	
 		/// <summary>
-		/// Первый действующий сертификат шифрования абонента, ключ которого есть в личном хранилище (MY);
-		/// null, если такого нет
+		/// Сертификат абонента для подписи, закрытый ключ которого есть в хранилище "Личные" (первый действующий
+		/// сертификат шифрования); cert - он же из хранилища; null, если такого нет
 		/// </summary>
-		public CourierCert chooseCryptCertForSignFromMY()
-		{
-			System.Security.Cryptography.X509Certificates.X509Certificate2 cert;
-			return chooseCryptCertForSignFromMY(out cert);
-		}
-
 		public CourierCert chooseCryptCertForSignFromMY(out System.Security.Cryptography.X509Certificates.X509Certificate2 cert)
 		{
 			cert = null;
 			foreach (CourierCert c in getCertificatesForCrypting())
 			{
-				if (!c.IsForEncryption || (c.EndDate.HasValue && c.EndDate.Value < DateTime.Now))
-					continue;
-				cert = MelveLin.util.CryptUtils.findCertByThumb(c.Thumbprint, true);
-				if (cert != null)
-					return c;
+				if (c.EndDate.HasValue && c.EndDate.Value < DateTime.Now) continue;
+				cert = MelveLin.util.CryptUtils.getCertFromStore(c.Thumbprint, System.Security.Cryptography.X509Certificates.StoreName.My, System.Security.Cryptography.X509Certificates.StoreLocation.CurrentUser);
+				if (cert != null && MelveLin.util.CryptUtils.hasPrivateKey(cert)) return c;
 			}
+			cert = null;
 			return null;
 		}
-		#endregion
-	}
+
+		public CourierCert chooseCryptCertForSignFromMY()
+		{
+			System.Security.Cryptography.X509Certificates.X509Certificate2 cert;
+			return chooseCryptCertForSignFromMY(out cert);
+		}
+}
 }
