@@ -2,9 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml;
+using Courier.NET;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;
@@ -15,6 +18,7 @@ using CourierPluginNalogPFR.standard_actions;
 using MelveLin.DB;
 using MelveLin.engine;
 using MelveLin.GUI;
+using MelveLin.transport;
 using MelveLin.util;
 using Xunit;
 
@@ -47,28 +51,82 @@ namespace CourierTests
 		{
 			dir = Path.Combine(Path.GetTempPath(), "courier_tools_" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dir);
-			CourierDBAdapter adapter = CourierDBConnFactory.getDBAdapter("SQLCE", "Data Source=" + Path.Combine(dir, "courier.sdf"), "", "");
-			CourierDBConnFactory.ensureSchema(adapter);
-			AGenericDBRecord.Adapter = adapter;
-			CourierFilestore.Current = new CourierFilestore(Path.Combine(dir, "files"));
-			DBHelper.dbFactory = System.Data.SqlServerCe.SqlCeProviderFactory.Instance;
-			DBHelper.ConnectionString = adapter.ConnectionString;
-
-			engine = new CourierEngine();
-			engine.dbAdapter = adapter;
-			gui = new TestGUI(engine);
-			org = new CourierAbonent { Name = "ООО Ромашка", code = "7701000001", type = "НП" };
-			org.insert();
-			engine.setLocalOrganization(org);
+			AGenericDBRecord.Adapter = null;
+			CourierFilestore.Current = null;
 			CourierEngine.CorporateMode = false;
+			// as Main: settings, GUI, the database of the login (a new one), plug-ins and actions
+			engine = Program.createEngine(programDir());
+			gui = new TestGUI(engine);
+			engine.setGUI(gui);
+			Program.openDatabase(engine, CourierDBConnFactory.getDBAdapter("SQLCE", "Data Source=" + Path.Combine(dir, "courier6.sdf"), "", ""));
+			engine.Filestore = new CourierFilestore(Path.Combine(dir, "filestore"));
+			GenericArmEngine.TempPath = Path.Combine(dir, "tmp");
+			Program.startEngine(engine);
+			CourierUser user = new CourierUser { login = "admin", name = "admin" };
+			engine.setUserWithoutRelogin(user);
+			org = new CourierAbonent { Name = "ООО Ромашка", code = "7701000001", type = "НП", local = true };
+			org.insert();
+			user.abnId = org.Id;
+			user.insert();
+			engine.setLocalOrganization(org);
 		}
 
 		public void Dispose()
 		{
+			Application.Idle -= onIdle;
 			CourierEngine.CorporateMode = false;
 			AGenericDBRecord.Adapter = null;
 			CourierFilestore.Current = null;
+			GenericArmEngine.TempPath = null;
 			try { Directory.Delete(dir, true); } catch (IOException) { }
+		}
+
+		/// <summary>
+		/// The program folder the build writes (bin/ with Plugins/ and config/)
+		/// </summary>
+		private static string programDir()
+		{
+			for (string d = AppDomain.CurrentDomain.BaseDirectory; d != null; d = Path.GetDirectoryName(d))
+				if (File.Exists(Path.Combine(d, "bin", "Courier.NET.exe")) && Directory.Exists(Path.Combine(d, "bin", "Plugins")))
+					return Path.Combine(d, "bin");
+			throw new DirectoryNotFoundException("bin/ with Courier.NET.exe and Plugins/");
+		}
+
+		/// <summary>
+		/// The user's answer to the program's windows opened while an action runs (modal ones
+		/// included): called once for each window; the windows it does not answer are closed
+		/// </summary>
+		private Func<Form, bool> answer;
+		private readonly List<Form> answered = new List<Form>();
+		private readonly List<string> windows = new List<string>();
+
+		private void onIdle(object sender, EventArgs e)
+		{
+			foreach (Form f in new List<Form>(Application.OpenForms.Cast<Form>()))
+			{
+				if (!f.Visible || answered.Contains(f)) continue;
+				answered.Add(f);
+				windows.Add(f.GetType().Name + ": " + f.Text);
+				if (answer == null || !answer(f))
+					f.DialogResult = DialogResult.Cancel;
+			}
+		}
+
+		private bool runAction(string action, Func<Form, bool> user)
+		{
+			answer = user;
+			Application.Idle -= onIdle;
+			Application.Idle += onIdle;
+			return engine.performAction(action);
+		}
+
+		private static IEnumerable<Control> controls(Control c)
+		{
+			foreach (Control x in c.Controls)
+			{
+				yield return x;
+				foreach (Control y in controls(x)) yield return y;
+			}
 		}
 
 		/// <summary>
@@ -107,20 +165,6 @@ namespace CourierTests
 			return doc;
 		}
 
-		private static void runScript(DbConnection conn, string file)
-		{
-			foreach (string stmt in File.ReadAllText(file, Encoding.UTF8).Split(new[] { ";\n", ";\r\n" }, StringSplitOptions.RemoveEmptyEntries))
-			{
-				string sql = string.Join("\n", Array.FindAll(stmt.Split('\n'), l => !l.TrimStart().StartsWith("--"))).Trim();
-				if (sql.Length == 0) continue;
-				using (DbCommand cmd = conn.CreateCommand())
-				{
-					cmd.CommandText = sql.TrimEnd(';');
-					cmd.ExecuteNonQuery();
-				}
-			}
-		}
-
 		// Job 28: AutoScript stays behind the licence check: in corporate mode with no key it refuses.
 		[Fact]
 		public void AutoScriptRefusesWithoutLicenceInCorporateMode()
@@ -130,6 +174,38 @@ namespace CourierTests
 			CourierEngine.CorporateMode = true;
 			Assert.False(engine.checkCurrentLicense());
 			Assert.False(plugin.isAvailableInCurrentMode());
+		}
+
+		// Job 28: AutoScript from its menu action: its settings form, then a run in the log monitor;
+		// the import stops at the licence check (no key here) and the log says so.
+		[Fact]
+		public void AutoScriptRunFromItsActionStopsAtTheLicenceCheck()
+		{
+			string import = Path.Combine(dir, "import");
+			Directory.CreateDirectory(import);
+			File.WriteAllText(Path.Combine(import, "NO_NDS_7701_7701_7701000001770101001_20261214_1.xml"), "<Файл/>");
+			IActionPlugin plugin = GenericArmGUI.ActionList.getAction("AUTOSCRIPT_FNS").getActionPlugin();
+			typeof(AutoScriptGenericPlugin).GetField("settingsFilename", BindingFlags.NonPublic | BindingFlags.Instance)
+				.SetValue(plugin, Path.Combine(dir, "AutoScriptFNSPlugin.xml"));
+			int logged = RennefenLogger.logBuilder.Count;
+			Assert.True(runAction("AUTOSCRIPT_FNS", f =>
+			{
+				AutoScriptAllExchangeSettingsForm s = f as AutoScriptAllExchangeSettingsForm;
+				if (s == null) return false;
+				s.ImportAllBox.Checked = true;
+				s.ImportFolderEdit.Text = import;
+				s.ImportFromSubfoldersBox.Checked = s.SignAllBox.Checked = s.EncryptAllBox.Checked = s.ExchangeBox.Checked = false;
+				s.DialogResult = DialogResult.OK;
+				return true;
+			}));
+			Func<bool> refused = () => RennefenLogger.logBuilder.Skip(logged).Any(l => l.Text.Contains("по направлению ФНС не запущен"));
+			for (int i = 0; i < 100 && !refused(); i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
+			Assert.True(refused());
+			Assert.True(AutoScripterSettings.IsAutoScriptRunning);
+			Assert.Empty(AGenericDBRecord.getAll<CourierDocument>("DOC_ID>0", "DOC_ID"));
+			Assert.Contains(import, File.ReadAllText(Path.Combine(dir, "AutoScriptFNSPlugin.xml"), Encoding.GetEncoding(1251)));
+			AutoScripterSettings.IsAutoScriptRunning = false;
+			LogMonitorForm.Instance.Close();
 		}
 
 		// Job 36: settings changed in a plug-in are kept for the next start (a new plug-in instance).
@@ -191,6 +267,28 @@ namespace CourierTests
 			Assert.Contains("За указанный период документов нет", april);
 		}
 
+		// Job 29: the documents shown in the main window's list as HTML and Excel (menu: REPORTS
+		// CURRENTLIST HTML / EXCEL).
+		[Fact]
+		public void CurrentListIsSavedAsHtmlAndExcel()
+		{
+			document("NO_NDS_7701_7701_1.xml", DateTime.Now);
+			using (CourierNETMainForm form = new CourierNETMainForm(engine, gui))
+			{
+				gui.setMainForm(form);
+				gui.initMainForm(Program.ConfigDir);
+				gui.selectGUIFolder("SIGNING");
+				Assert.Equal(1, form.getDocList().Items.Count);
+				runAction("REPORTS CURRENTLIST HTML", null);
+				runAction("REPORTS CURRENTLIST EXCEL", null);
+			}
+			string html = File.ReadAllText(new DirectoryInfo(GenericArmEngine.TempPath).GetFiles("*.html").Single().FullName, Encoding.GetEncoding(1251));
+			Assert.Contains("NO_NDS_7701_7701_1.xml", html);
+			byte[] xlsx = File.ReadAllBytes(new DirectoryInfo(GenericArmEngine.TempPath).GetFiles("*.xlsx").Single().FullName);
+			string strings = Encoding.UTF8.GetString(ZipUtils.unzipToMemory(xlsx, null).Find(m => m.FileName.EndsWith("sharedStrings.xml")).Content);
+			Assert.Contains("NO_NDS_7701_7701_1.xml", strings);
+		}
+
 		// The last day of a period counts whole: a document made in its evening is in the report.
 		[Fact]
 		public void ReportPeriodEndTakesTheWholeLastDay()
@@ -221,24 +319,26 @@ namespace CourierTests
 			Assert.Empty(data.DocumentElement.ChildNodes);
 		}
 
-		// Job 30: the reference books shipped in sql/references.sql, searched by category and text;
-		// КБК rows are coloured by the kind of payment.
+		// Job 30: the reference books of a new database (sql/references.sql) opened from the menu
+		// (REFERENCE KBK) and searched in the window; КБК rows are coloured by the kind of payment.
 		[Fact]
 		public void ReferenceBookIsSearchedAndKbkColoured()
 		{
-			using (DbConnection conn = engine.getDBConnection())
+			List<string> found = null;
+			runAction("REFERENCE KBK", f =>
 			{
-				conn.Open();
-				runScript(conn, programFile("sql/references.sql"));
-			}
-			List<CourierRefEntry> kbk = engine.Reference.getAllEntries("KBK");
-			Assert.True(kbk.Count >= 10);
-			CourierRefEntry ndfl = kbk.Find(e => e.Value.Contains("НДФЛ") && e.Key.Substring(13, 4) == "1000");
-			Assert.NotNull(ndfl);
+				if (!(f is Courier.NET.ReferenceForm)) return false;
+				controls(f).OfType<TextBox>().First().Text = "НДФЛ";
+				found = controls(f).OfType<ListView>().First().Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToList();
+				f.DialogResult = DialogResult.Cancel;
+				return true;
+			});
+			Assert.Equal(3, found.Count);
+			Assert.All(found, v => Assert.Contains("НДФЛ", v));
+			CourierRefEntry ndfl = engine.Reference.getAllEntries("KBK").Find(e => e.Value.Contains("НДФЛ") && e.Key.Substring(13, 4) == "1000");
 			Assert.Equal(System.Drawing.Color.FromArgb(220, 255, 220), ReferenceKBKPlugin.getKBKItemColor(ndfl.Key));
 			Assert.Equal(System.Drawing.Color.FromArgb(255, 255, 220), ReferenceKBKPlugin.getKBKItemColor("18210301000012000110"));
 			Assert.Equal(System.Drawing.Color.White, ReferenceKBKPlugin.getKBKItemColor("1821"));
-			Assert.Contains("KBK", engine.Reference.getCategories());
 			Assert.Contains("OKTMO", engine.Reference.getCategories());
 		}
 
@@ -265,16 +365,15 @@ namespace CourierTests
 			predst.setExtInfoProperty("WarrantFromDate", dover.StartDate.Value.ToString("dd.MM.yyyy"), false);
 			predst.setExtInfoProperty("WarrantToDate", dover.EndDate.Value.ToString("dd.MM.yyyy"), true);
 
-			FNSCheckDoverTermsAction action = new FNSCheckDoverTermsAction();
-			action.execute(engine, "QUICKWARN");
+			engine.performAction("CHECK_DOVER_TERMS QUICKWARN");
 			Assert.False(gui.Warnings.ContainsKey("WARN_DOVER"));
 
 			predst.setExtInfoProperty("WarrantToDate", DateTime.Today.AddDays(5).ToString("dd.MM.yyyy"), true);
-			action.execute(engine, "QUICKWARN");
+			engine.performAction("CHECK_DOVER_TERMS QUICKWARN");
 			Assert.Contains("#cc_action_CHECK_DOVER_TERMS", gui.Warnings["WARN_DOVER"]);
 
 			predst.setExtInfoProperty("WarrantToDate", DateTime.Today.AddYears(1).ToString("dd.MM.yyyy"), true);
-			action.execute(engine, "QUICKWARN");
+			engine.performAction("CHECK_DOVER_TERMS QUICKWARN");
 			Assert.False(gui.Warnings.ContainsKey("WARN_DOVER"));
 		}
 
