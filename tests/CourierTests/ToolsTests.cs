@@ -377,6 +377,26 @@ namespace CourierTests
 			Assert.False(gui.Warnings.ContainsKey("WARN_DOVER"));
 		}
 
+		// Job 31: a representative's card with a power of attorney ending in five days: saving the
+		// card raises the banner warning that links to the terms page.
+		[Fact]
+		public void RepresentativeCardWithExpiringPowerOfAttorneyWarns()
+		{
+			using (PredstLicoEditForm card = new PredstLicoEditForm())
+			{
+				card.init(engine);
+				controls(card).OfType<TextBox>().First(c => c.Name == "innTb").Text = "770100000101";
+				var byTag = controls(card).OfType<Courier.NET.VisualComponents.CourierDatePicker>().ToDictionary(c => c.XmlTagName);
+				// the dates are ticked and set, as the user does
+				byTag["WarrantFromDate"].setValue(DateTime.Today.AddYears(-1).ToString("dd.MM.yyyy"));
+				byTag["WarrantToDate"].setValue(DateTime.Today.AddDays(5).ToString("dd.MM.yyyy"));
+				card.saveAbonent();
+			}
+			CourierAbonent predst = AGenericDBRecord.get<CourierAbonent>("ABN_TYPE=@param1", "ПредстЛицо");
+			Assert.Equal(DateTime.Today.AddDays(5).ToString("dd.MM.yyyy"), predst.getExtProperty("WarrantToDate"));
+			Assert.Contains("#cc_action_CHECK_DOVER_TERMS", gui.Warnings["WARN_DOVER"]);
+		}
+
 		// Job 32: the system information page: the system, crypto and program sections.
 		[Fact]
 		public void SystemInformationPageIsBuilt()
