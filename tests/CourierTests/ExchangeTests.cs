@@ -306,6 +306,8 @@ namespace CourierTests
 			cg.SetNotBefore(DateTime.UtcNow.AddDays(-1));
 			cg.SetNotAfter(DateTime.UtcNow.AddYears(1));
 			cg.SetPublicKey(pair.Public);
+			// Mono's store names a certificate's file by its key identifier
+			cg.AddExtension(Org.BouncyCastle.Asn1.X509.X509Extensions.SubjectKeyIdentifier, false, new Org.BouncyCastle.Asn1.X509.SubjectKeyIdentifier(Guid.NewGuid().ToByteArray()));
 			X509Certificate2 cert = new X509Certificate2(cg.Generate(new Asn1SignatureFactory("GOST3411-2012-256WITHECGOST3410-2012-256", pair.Private)).GetEncoded());
 			GostKeyContainer.Save(cert, pair.Private);
 			return cert;

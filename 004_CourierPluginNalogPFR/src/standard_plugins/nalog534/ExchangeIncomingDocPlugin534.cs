@@ -435,20 +435,6 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
         }
 
         /// <summary>
-        /// Извещение подписывается действующим сертификатом текущей организации с признаком шифрования
-        /// </summary>
-        /// <summary>
-        /// Извещение с заданными типом и кодом документа
-        /// </summary>
-        public virtual UniFormDocument createRecvNotificationUniDoc(byte[] content, CourierDocument doc, string docType, string docTypeCode)
-        {
-            UniFormDocument uniDoc = createRecvNotificationUniDoc(content, doc);
-            uniDoc.DocType = docType;
-            uniDoc.DocTypeCode = docTypeCode;
-            return uniDoc;
-        }
-
-        /// <summary>
         /// Входящий контейнер документа из хранилища (файл &lt;имя&gt;.zip), расшифрованный
         /// </summary>
         public void loadIncomingContainerFromFileStore()
@@ -463,6 +449,9 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
             return createRecvNotificationUniDoc(content, doc, confirmationDocType, confirmationDocTypeCode);
         }
 
+        /// <summary>
+        /// Извещение подписывается действующим сертификатом текущей организации с признаком шифрования
+        /// </summary>
         public virtual UniFormDocument createRecvNotificationUniDoc(byte[] content, CourierDocument doc, string confirmationDocType, string confirmationDocTypeCode)
         {
             UniFormDocument uniDoc = new UniFormDocument()

@@ -290,13 +290,5 @@ namespace Courier.NET.VisualComponents
 				e.Handled = true;
 			}
 		}
-
-		/// <summary>
-		/// В полях формы есть ошибки (форма сохранена с ошибками)
-		/// </summary>
-		public bool HasErrors
-		{
-			get { string errors; return !checkFields(out errors); }
-		}
 	}
 }

@@ -1167,18 +1167,6 @@ namespace Courier.NET.standard_actions
             return res;
         }
 
-        /// <summary>
-        /// Входящие документы, пропущенные при обработке (документ другой группы доступа)
-        /// </summary>
-        public static List<int> incomingDocsToSkip = new List<int>();
-
-        /// <summary>
-        /// Прием без обработки (MailServer/ReceiveWithNoProcessing): тип принятого сообщения определяется сразу по контейнеру
-        /// </summary>
-        protected bool isRecieveWithNoProcessingMode()
-        {
-            return engine.getBoolSetting("MailServer", "ReceiveWithNoProcessing", false);
-        }
 
     }
     
