@@ -87,6 +87,8 @@ namespace CourierTests
 			cg.SetNotBefore(DateTime.UtcNow.AddDays(-1));
 			cg.SetNotAfter(DateTime.UtcNow.AddYears(1));
 			cg.SetPublicKey(pair.Public);
+			// Mono's certificate store names a certificate's file by its key identifier (it cannot hash a GOST certificate)
+			cg.AddExtension(X509Extensions.SubjectKeyIdentifier, false, new Org.BouncyCastle.X509.Extension.SubjectKeyIdentifierStructure(pair.Public));
 			var bcCert = cg.Generate(new Asn1SignatureFactory("GOST3411-2012-256WITHECGOST3410-2012-256", pair.Private));
 			X509Certificate2 cert = new X509Certificate2(bcCert.GetEncoded());
 			GostKeyContainer.Save(cert, pair.Private);

@@ -435,13 +435,23 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
         }
 
         /// <summary>
-        /// Извещение подписывается действующим сертификатом текущей организации с признаком шифрования
+        /// Входящий контейнер документа из хранилища (файл &lt;имя&gt;.zip), расшифрованный
         /// </summary>
+        public void loadIncomingContainerFromFileStore()
+        {
+            incomingContainer = new UniFormatContainer(document.filename, engine.getFileStore().readFile(document.Id, document.filename + ".zip"));
+            if (incomingContainer.Docs.Exists(d => d.Crypted))
+                incomingContainer.decryptAllDocs(certsToDecrypt);
+        }
+
         public virtual UniFormDocument createRecvNotificationUniDoc(byte[] content, CourierDocument doc)
         {
             return createRecvNotificationUniDoc(content, doc, confirmationDocType, confirmationDocTypeCode);
         }
 
+        /// <summary>
+        /// Извещение подписывается действующим сертификатом текущей организации с признаком шифрования
+        /// </summary>
         public virtual UniFormDocument createRecvNotificationUniDoc(byte[] content, CourierDocument doc, string confirmationDocType, string confirmationDocTypeCode)
         {
             UniFormDocument uniDoc = new UniFormDocument()
