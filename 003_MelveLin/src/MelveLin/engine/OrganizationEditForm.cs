@@ -55,7 +55,6 @@ namespace MelveLin.engine
 			positionTextBox = addText(DirectorGroupBox, "Должность:", "Должность", false);
 			inn = addText(DirectorGroupBox, "ИНН:", "ИННФЛ", false);
 			inn.CheckPattern = "^[0-9]{12}$";
-			identityCardGB = addGroup(mainPanel, "Документ, удостоверяющий личность", 4);
 			passportType = new CourierComboBox();
 			passportType.XmlTagName = "PassportType";
 			passportType.Description = "Вид документа";
