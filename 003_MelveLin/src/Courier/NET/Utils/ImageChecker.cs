@@ -58,6 +58,8 @@ namespace Courier.NET.Utils
             Dictionary<string, string> res = new Dictionary<string, string>();
             foreach (string f in files)
             {
+                // only scans are checked: report files and other attachments pass
+                if (!isImageFile(f)) continue;
                 string err = checkImage(f);
                 if (err != null && !res.ContainsKey(f ?? "")) res.Add(f ?? "", err);
             }

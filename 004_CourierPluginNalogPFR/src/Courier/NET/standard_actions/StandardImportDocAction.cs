@@ -72,7 +72,7 @@ namespace Courier.NET.standard_actions
             CourierAbonent abn = engine.LocalOrganization ;
             
             string auxErrorText = "";
-            if (!plugin.isAvailableForAbonent(abn, ref auxErrorText))
+            if (!plugin.isAvailableForAbonent(abn, out auxErrorText))
             {
                 if (string.IsNullOrEmpty(auxErrorText))
                     auxErrorText = "Импорт данного типа (" + parameter + ") документов недоступен для выбранной организации-отправителя "
