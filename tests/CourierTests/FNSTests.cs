@@ -238,6 +238,7 @@ namespace CourierTests
 			mainForm = new CourierNETMainForm(engine, engine.getGUI());
 			engine.getGUI().setMainForm(mainForm);
 			engine.getGUI().initMainForm(Program.ConfigDir);
+			IntPtr mainWindow = mainForm.Handle;
 		}
 
 		public void Dispose()
