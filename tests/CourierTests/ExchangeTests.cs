@@ -332,7 +332,7 @@ namespace CourierTests
 		/// a taxpayer whose account is on the stand-in mail server, its tax office, and a modal-dialog
 		/// closer that keeps what the dialogs said.
 		/// </summary>
-		class ProgramWithMailServer : IDisposable
+		internal class ProgramWithMailServer : IDisposable
 		{
 			public readonly string Dir = Path.Combine(Path.GetTempPath(), "courier_exch_" + Guid.NewGuid().ToString("N"));
 			public readonly string MailData;

@@ -321,3 +321,68 @@ namespace CourierTests
 		}
 	}
 }
+
+namespace CourierTests
+{
+	/// <summary>
+	/// FNS 534 jobs from the program's start (ExchangeTests.ProgramWithMailServer: the engine as Main
+	/// starts it, a new database, the main window, the taxpayer on the stand-in mail server and its
+	/// tax office); files are imported with the IMPORT action tag as the menu runs it, documents go on
+	/// through their document plug-in's actions. Dialogs are answered OK and kept in p.Dialogs.
+	/// </summary>
+	[Collection("database")]
+	public class FNS534Tests
+	{
+		static string importFolder(ExchangeTests.ProgramWithMailServer p, string name, string xml)
+		{
+			string folder = Path.Combine(p.Dir, "import_" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			File.WriteAllBytes(Path.Combine(folder, name), Encoding.GetEncoding(1251).GetBytes(xml));
+			return folder;
+		}
+
+		static string fileId(string prefix)
+		{
+			return prefix + "_7701_7701_7701234567770101001_20250120_" + Guid.NewGuid().ToString().ToUpper();
+		}
+
+		static string file(string id, string format, string documentXml)
+		{
+			return "<?xml version=\"1.0\" encoding=\"windows-1251\"?><Файл ИдФайл=\"" + id + "\" ВерсПрог=\"1\" ВерсФорм=\"" + format + "\">" + documentXml + "</Файл>";
+		}
+
+		const string Payer = "<СвНП><НПЮЛ НаимОрг=\"ООО Ромашка\" ИННЮЛ=\"7701234567\" КПП=\"770101001\"/></СвНП><Подписант ПрПодп=\"1\"><ФИО Фамилия=\"Иванов\" Имя=\"Иван\"/></Подписант>";
+
+		static CourierDocument imported(string id)
+		{
+			return AGenericDBRecord.get<CourierDocument>("DOC_FILENAME LIKE @param1", id + "%");
+		}
+
+		[Fact]
+		public void Job7_ReportIsImportedCheckedSignedEncryptedAndSent()
+		{
+			using (var p = new ExchangeTests.ProgramWithMailServer())
+			{
+				string id = fileId("NO_NDS");
+				string folder = importFolder(p, id + ".xml", file(id, "5.08", "<Документ КНД=\"1151001\" ДатаДок=\"20.01.2025\" Период=\"24\" ОтчетГод=\"2024\" КодНО=\"7701\" НомКорр=\"0\" ПоМесту=\"214\">" + Payer + "<НДС/></Документ>"));
+				Assert.True(p.Engine.performAction("IMPORT NALOGXML534 * * " + folder + " NO_*.xml"), String.Join("\n", p.Dialogs));
+				CourierDocument doc = imported(id);
+				Assert.Equal("CHECKED", doc.state);
+				Assert.Equal(p.TaxOffice.Id, doc.receiverAbnId);
+				Assert.Contains("1151001", doc.Code);
+
+				DefaultDocumentPlugin type = (DefaultDocumentPlugin)p.Engine.PluginsManager.getDocPlugin(doc.docType);
+				foreach (string action in new[] { "CHECK", "SIGN", "CRYPT" })
+				{
+					doc.getById(doc.Id);
+					type.setDocument(doc);
+					Assert.True(type.performAction(action, ""), action + ": " + String.Join("\n", p.Dialogs));
+				}
+				Assert.True(p.Engine.performAction("MAIL SEND"), String.Join("\n", p.Dialogs));
+				doc.getById(doc.Id);
+				Assert.Equal("SENT", doc.state);
+				Assert.Single(p.Mailbox("7701@mail.local"));
+			}
+		}
+	}
+}

@@ -74,6 +74,10 @@ namespace Courier.NET.engine
                 return false;
             engine.checkCertificate(courierCert, false);
             X509Certificate2 cert = courierCert.getX509Certificate();
+            // the exchange plug-in prepares what goes signed with the document (e.g. the 534 description)
+            DefaultExchangeDocPlugin exchange = engine.PluginsManager.getExchangeDocPlugin(document) as DefaultExchangeDocPlugin;
+            if (exchange != null && !exchange.prepareToSign())
+                return false;
             beforeDocSigning();
             string fname = String.IsNullOrEmpty(mainFileName) ? document.filename : mainFileName;
             byte[] content = engine.getFileStore().readFile(document.Id, fname);
