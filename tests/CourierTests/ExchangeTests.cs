@@ -340,6 +340,8 @@ namespace CourierTests
 			public CourierAbonent Org, TaxOffice;
 			public X509Certificate2 OrgCert, TaxOfficeCert;
 			public readonly List<string> Dialogs = new List<string>();
+			/// <summary>The answer to a dialog by its texts (OK unless a test says otherwise)</summary>
+			public Func<string, DialogResult> Answer = text => DialogResult.OK;
 			Process server;
 			System.Windows.Forms.Timer closer;
 
@@ -401,8 +403,9 @@ namespace CourierTests
 					foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
 						if (f.Modal)
 						{
-							Dialogs.Add(String.Join(" ", f.Controls.Cast<Control>().SelectMany(allControls).Select(c => c.Text).Where(x => !String.IsNullOrEmpty(x))));
-							f.DialogResult = DialogResult.OK;
+							string text = String.Join(" ", f.Controls.Cast<Control>().SelectMany(allControls).Select(c => c.Text).Where(x => !String.IsNullOrEmpty(x)));
+							Dialogs.Add(text);
+							f.DialogResult = Answer(text);
 						}
 				};
 				closer.Start();
@@ -456,6 +459,7 @@ namespace CourierTests
 				doc.init("NALOGXML534", "", "", "NO_NDS_7701_7701_7701234567770101001_20250120_A1.xml", "Декларация НДС", p.Org.Id, p.TaxOffice.Id, "CHECKED");
 				doc.insert();
 				p.Engine.getFileStore().writeFile(doc.Id, doc.filename, cp1251(Nds));
+				doc.insertDocContentXML(doc.generateXmlHeaders());
 				CourierCert orgCert = p.Engine.User.getCryptCert();
 				Assert.True(p.Engine.PluginsManager.getSignDocPlugin(doc).sign(orgCert), String.Join("\n", p.Dialogs));
 				DefaultDocumentPlugin type = (DefaultDocumentPlugin)p.Engine.PluginsManager.getDocPlugin(doc.docType);

@@ -14,6 +14,7 @@ using System.Windows.Forms;
 using Courier.NET;
 using Courier.NET.DB;
 using MelveLin.DB;
+using MelveLin.GUI;
 using Xunit;
 
 namespace CourierTests
@@ -382,6 +383,47 @@ namespace CourierTests
 				doc.getById(doc.Id);
 				Assert.Equal("SENT", doc.state);
 				Assert.Single(p.Mailbox("7701@mail.local"));
+			}
+		}
+			[Fact]
+		public void Job11_CustomsUnionStatementAndBankGuaranteeNoticeAreImported()
+		{
+			using (var p = new ExchangeTests.ProgramWithMailServer())
+			{
+				string tc = fileId("ON_ZVLRPOK");
+				string folder = importFolder(p, tc + ".xml", file(tc, "5.03", "<Документ КНД=\"1151088\" ДатаДок=\"20.01.2025\" КодНО=\"7701\">" + Payer +
+					"<ЗаявВвоз НомЗаяв=\"15\" ДатаЗаяв=\"19.01.2025\"/></Документ>"));
+				Assert.True(p.Engine.performAction("IMPORT TCZAYAV534 * * " + folder + " ON_*.xml"), String.Join("\n", p.Dialogs));
+				CourierDocument doc = imported(tc);
+				Assert.Equal("TCZAYAV534", doc.docType);
+				Assert.Equal("CHECKED", doc.state);
+				Assert.Equal("15", doc.getHeader("НомерНП"));
+
+				string bg = fileId("VO_FVBG");
+				folder = importFolder(p, bg + ".xml", file(bg, "5.01", "<Документ КНД=\"1114315\" ДатаДок=\"20.01.2025\" КодНО=\"7701\">" + Payer +
+					"<СвГар НомУвед=\"7\" НомГар=\"БГ-101\" НомДогГар=\"Д-5\"/></Документ>"));
+				Assert.True(p.Engine.performAction("IMPORT FVBG534 * * " + folder + " VO_*.xml"), String.Join("\n", p.Dialogs));
+				doc = imported(bg);
+				Assert.Equal("FVBG534", doc.docType);
+				Assert.Equal("CHECKED", doc.state);
+				Assert.Equal("БГ-101", doc.getHeader("НомГар"));
+			}
+		}
+
+		[Fact]
+		public void ImportOfAFileOfTheWrongFormatIsRefusedWithItsMessage()
+		{
+			using (var p = new ExchangeTests.ProgramWithMailServer())
+			{
+				string id = fileId("NO_NDS");
+				string folder = importFolder(p, id + ".xml", "Декларация НДС за 4 квартал");
+				// the checker warns from its own thread through the main window, which is on screen
+				Assert.NotEqual(IntPtr.Zero, GenericArmGUI.mainForm.Handle);
+				// the user does not import a file with errors
+				p.Answer = text => text.Contains("несмотря на ошибки") ? DialogResult.Cancel : DialogResult.OK;
+				Assert.False(p.Engine.performAction("IMPORT NALOGXML534 * * " + folder + " NO_*.xml"));
+				Assert.Null(imported(id));
+				Assert.Contains(p.Dialogs, d => d.Contains("не является корректным XML"));
 			}
 		}
 	}

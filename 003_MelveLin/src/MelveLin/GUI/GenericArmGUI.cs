@@ -324,6 +324,11 @@ namespace MelveLin.GUI
         public void showWarningMessage(string msg, CustomDialogBox.NeverAskAgainInfo? neverAskAgain = null)
         {
             RennefenLogger.warn(msg);
+            if (mainForm != null && mainForm.IsHandleCreated && mainForm.InvokeRequired)
+            {
+                mainForm.Invoke(new MethodInvoker(() => showWarningMessage(msg, neverAskAgain)));
+                return;
+            }
             hideProgressForm();
             new CustomDialogBox().showWarningBox(msg, MessageBoxButtons.OK, neverAskAgain);
         }
