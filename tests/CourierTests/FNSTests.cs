@@ -15,6 +15,11 @@ using Courier.NET;
 using Courier.NET.DB;
 using MelveLin.DB;
 using MelveLin.GUI;
+using MelveLin.network;
+using MelveLin.transport;
+using MelveLin.util;
+using System.Security.Cryptography.Pkcs;
+using System.Security.Cryptography.X509Certificates;
 using Xunit;
 
 namespace CourierTests
@@ -383,7 +388,46 @@ namespace CourierTests
 				doc.getById(doc.Id);
 				Assert.Equal("SENT", doc.state);
 				Assert.Single(p.Mailbox("7701@mail.local"));
+
+				// the tax office's receipt (КвитПрием, 01_04) and its processing protocol (01_07)
+				reply(p, doc, "ИзвещениеРезультатПриемаНО", "04", "квитанцияОПриеме", "KV_NONDS",
+					"<Документ КНД=\"1166007\"><СвКвит ИмяОбрабФайла=\"" + id + "\" РегНом=\"00000000123456789\" ДатаПрин=\"21.01.2025\"/></Документ>");
+				reply(p, doc, "ИзвещениеРезультатОбработкиНО", "07", "извещениеОВводе", "IV_NONDS",
+					"<Документ КНД=\"1166002\"><СвИзвещВ ИмяОбрабФайла=\"" + id + "\"/></Документ>");
+				Assert.True(p.Engine.performAction("MAIL RECEIVE"), String.Join("\n", p.Dialogs));
+				Assert.Empty(p.Mailbox("7701234567@mail.local"));
+				doc.getById(doc.Id);
+				Assert.Equal("EOD_OK", doc.extState);
+				List<CourierDocument> answers = AGenericDBRecord.getAll<CourierDocument>("DOC_INCOMING=@param1 AND DOC_GUID=@param2", "", true, doc.GUID);
+				Assert.Equal(2, answers.Count);
+				Assert.All(answers, a => Assert.Equal("PROCESSED", a.state));
+				Assert.Contains(answers, a => a.getFile() != null && Encoding.GetEncoding(1251).GetString(a.getFile()).Contains("00000000123456789"));
 			}
+		}
+
+		/// <summary>
+		/// An answer of the tax office to a sent declaration (exchange 01, the given transaction),
+		/// signed by it and encrypted for the taxpayer, put in the taxpayer's mailbox.
+		/// </summary>
+		static void reply(ExchangeTests.ProgramWithMailServer p, CourierDocument doc, string transaction, string code, string docType, string prefix, string documentXml)
+		{
+			var container = new UniFormatContainer(new UniFormatAbonent("7701", "налоговыйОрган"), new UniFormatAbonent("2AA7701234567770101001", "абонент"),
+				doc.GUID, "Декларация", transaction) { ExchangeTypeCode = "01", TransactionTypeCode = code, FormatVersion = "ФНС:1.0" };
+			container.FileName = "FNS_7701_2AA7701234567770101001_" + doc.GUID + "_01_" + code + "_00.zip";
+			string name = prefix + "_7701_7701_7701234567770101001_20250121_" + Guid.NewGuid().ToString("N");
+			UniFormDocument answer = new UniFormDocument { DocType = docType, DocTypeCode = code == "04" ? "06" : "08", DocFileName = Guid.NewGuid().ToString("N") + ".bin",
+				UseOriginalFileName = true, OriginalDocFileName = name + ".xml", DocContentType = "xml",
+				DocContent = Encoding.GetEncoding(1251).GetBytes(file(name, "5.01", documentXml)) };
+			SignedCms cms;
+			answer.appendSignature(CryptUtils.sign(answer.DocContent, p.TaxOfficeCert, out cms, true), "налоговыйОрган");
+			answer.compress();
+			answer.encrypt(new X509Certificate2Collection(p.OrgCert));
+			container.addDocument(answer);
+			string eml = new SimpleSMTPMessage("7701@mail.local", "ИФНС").composeMessage("7701234567@mail.local", "ООО Ромашка", "ФНС:1.0-" + docType,
+				container.FileName, container.createContainer(), new string[0]);
+			string box = Path.Combine(p.MailData, "7701234567@mail.local");
+			Directory.CreateDirectory(box);
+			File.WriteAllText(Path.Combine(box, DateTime.Now.ToString("yyyyMMddHHmmssfff") + "-" + code + ".eml"), eml, Encoding.ASCII);
 		}
 			[Fact]
 		public void Job11_CustomsUnionStatementAndBankGuaranteeNoticeAreImported()
