@@ -14,6 +14,12 @@ using System.Windows.Forms;
 using Courier.NET;
 using Courier.NET.DB;
 using MelveLin.DB;
+using MelveLin.GUI;
+using MelveLin.network;
+using MelveLin.transport;
+using MelveLin.util;
+using System.Security.Cryptography.Pkcs;
+using System.Security.Cryptography.X509Certificates;
 using Xunit;
 
 namespace CourierTests
@@ -400,6 +406,151 @@ namespace CourierTests
 					doc.getById(doc.Id);
 					Assert.Equal("SENT", doc.state);
 				}
+			}
+		}
+	}
+}
+
+namespace CourierTests
+{
+	/// <summary>
+	/// FNS 534 jobs from the program's start (ExchangeTests.ProgramWithMailServer: the engine as Main
+	/// starts it, a new database, the main window, the taxpayer on the stand-in mail server and its
+	/// tax office); files are imported with the IMPORT action tag as the menu runs it, documents go on
+	/// through their document plug-in's actions. Dialogs are answered OK and kept in p.Dialogs.
+	/// </summary>
+	[Collection("database")]
+	public class FNS534Tests
+	{
+		static string importFolder(ExchangeTests.ProgramWithMailServer p, string name, string xml)
+		{
+			string folder = Path.Combine(p.Dir, "import_" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			File.WriteAllBytes(Path.Combine(folder, name), Encoding.GetEncoding(1251).GetBytes(xml));
+			return folder;
+		}
+
+		static string fileId(string prefix)
+		{
+			return prefix + "_7701_7701_7701234567770101001_20250120_" + Guid.NewGuid().ToString().ToUpper();
+		}
+
+		static string file(string id, string format, string documentXml)
+		{
+			return "<?xml version=\"1.0\" encoding=\"windows-1251\"?><Файл ИдФайл=\"" + id + "\" ВерсПрог=\"1\" ВерсФорм=\"" + format + "\">" + documentXml + "</Файл>";
+		}
+
+		const string Payer = "<СвНП><НПЮЛ НаимОрг=\"ООО Ромашка\" ИННЮЛ=\"7701234567\" КПП=\"770101001\"/></СвНП><Подписант ПрПодп=\"1\"><ФИО Фамилия=\"Иванов\" Имя=\"Иван\"/></Подписант>";
+
+		static CourierDocument imported(string id)
+		{
+			return AGenericDBRecord.get<CourierDocument>("DOC_FILENAME LIKE @param1", id + "%");
+		}
+
+		[Fact]
+		public void Job7_ReportIsImportedCheckedSignedEncryptedAndSent()
+		{
+			using (var p = new ExchangeTests.ProgramWithMailServer())
+			{
+				string id = fileId("NO_NDS");
+				string folder = importFolder(p, id + ".xml", file(id, "5.08", "<Документ КНД=\"1151001\" ДатаДок=\"20.01.2025\" Период=\"24\" ОтчетГод=\"2024\" КодНО=\"7701\" НомКорр=\"0\" ПоМесту=\"214\">" + Payer + "<НДС/></Документ>"));
+				Assert.True(p.Engine.performAction("IMPORT NALOGXML534 * * " + folder + " NO_*.xml"), String.Join("\n", p.Dialogs));
+				CourierDocument doc = imported(id);
+				Assert.Equal("CHECKED", doc.state);
+				Assert.Equal(p.TaxOffice.Id, doc.receiverAbnId);
+				Assert.Contains("1151001", doc.Code);
+
+				DefaultDocumentPlugin type = (DefaultDocumentPlugin)p.Engine.PluginsManager.getDocPlugin(doc.docType);
+				foreach (string action in new[] { "CHECK", "SIGN", "CRYPT" })
+				{
+					doc.getById(doc.Id);
+					type.setDocument(doc);
+					Assert.True(type.performAction(action, ""), action + ": " + String.Join("\n", p.Dialogs));
+				}
+				Assert.True(p.Engine.performAction("MAIL SEND"), String.Join("\n", p.Dialogs));
+				doc.getById(doc.Id);
+				Assert.Equal("SENT", doc.state);
+				Assert.Single(p.Mailbox("7701@mail.local"));
+
+				// the tax office's receipt (КвитПрием, 01_04) and its processing protocol (01_07)
+				reply(p, doc, "ИзвещениеРезультатПриемаНО", "04", "квитанцияОПриеме", "KV_NONDS",
+					"<Документ КНД=\"1166007\"><СвКвит ИмяОбрабФайла=\"" + id + "\" РегНом=\"00000000123456789\" ДатаПрин=\"21.01.2025\"/></Документ>");
+				reply(p, doc, "ИзвещениеРезультатОбработкиНО", "07", "извещениеОВводе", "IV_NONDS",
+					"<Документ КНД=\"1166002\"><СвИзвещВ ИмяОбрабФайла=\"" + id + "\"/></Документ>");
+				Assert.True(p.Engine.performAction("MAIL RECEIVE"), String.Join("\n", p.Dialogs));
+				Assert.Empty(p.Mailbox("7701234567@mail.local"));
+				doc.getById(doc.Id);
+				Assert.Equal("EOD_OK", doc.extState);
+				List<CourierDocument> answers = AGenericDBRecord.getAll<CourierDocument>("DOC_INCOMING=@param1 AND DOC_GUID=@param2", "", true, doc.GUID);
+				Assert.Equal(2, answers.Count);
+				Assert.All(answers, a => Assert.Equal("PROCESSED", a.state));
+				Assert.Contains(answers, a => a.getFile() != null && Encoding.GetEncoding(1251).GetString(a.getFile()).Contains("00000000123456789"));
+			}
+		}
+
+		/// <summary>
+		/// An answer of the tax office to a sent declaration (exchange 01, the given transaction),
+		/// signed by it and encrypted for the taxpayer, put in the taxpayer's mailbox.
+		/// </summary>
+		static void reply(ExchangeTests.ProgramWithMailServer p, CourierDocument doc, string transaction, string code, string docType, string prefix, string documentXml)
+		{
+			var container = new UniFormatContainer(new UniFormatAbonent("7701", "налоговыйОрган"), new UniFormatAbonent("2AA7701234567770101001", "абонент"),
+				doc.GUID, "Декларация", transaction) { ExchangeTypeCode = "01", TransactionTypeCode = code, FormatVersion = "ФНС:1.0" };
+			container.FileName = "FNS_7701_2AA7701234567770101001_" + doc.GUID + "_01_" + code + "_00.zip";
+			string name = prefix + "_7701_7701_7701234567770101001_20250121_" + Guid.NewGuid().ToString("N");
+			UniFormDocument answer = new UniFormDocument { DocType = docType, DocTypeCode = code == "04" ? "06" : "08", DocFileName = Guid.NewGuid().ToString("N") + ".bin",
+				UseOriginalFileName = true, OriginalDocFileName = name + ".xml", DocContentType = "xml",
+				DocContent = Encoding.GetEncoding(1251).GetBytes(file(name, "5.01", documentXml)) };
+			SignedCms cms;
+			answer.appendSignature(CryptUtils.sign(answer.DocContent, p.TaxOfficeCert, out cms, true), "налоговыйОрган");
+			answer.compress();
+			answer.encrypt(new X509Certificate2Collection(p.OrgCert));
+			container.addDocument(answer);
+			string eml = new SimpleSMTPMessage("7701@mail.local", "ИФНС").composeMessage("7701234567@mail.local", "ООО Ромашка", "ФНС:1.0-" + docType,
+				container.FileName, container.createContainer(), new string[0]);
+			string box = Path.Combine(p.MailData, "7701234567@mail.local");
+			Directory.CreateDirectory(box);
+			File.WriteAllText(Path.Combine(box, DateTime.Now.ToString("yyyyMMddHHmmssfff") + "-" + code + ".eml"), eml, Encoding.ASCII);
+		}
+			[Fact]
+		public void Job11_CustomsUnionStatementAndBankGuaranteeNoticeAreImported()
+		{
+			using (var p = new ExchangeTests.ProgramWithMailServer())
+			{
+				string tc = fileId("ON_ZVLRPOK");
+				string folder = importFolder(p, tc + ".xml", file(tc, "5.03", "<Документ КНД=\"1151088\" ДатаДок=\"20.01.2025\" КодНО=\"7701\">" + Payer +
+					"<ЗаявВвоз НомЗаяв=\"15\" ДатаЗаяв=\"19.01.2025\"/></Документ>"));
+				Assert.True(p.Engine.performAction("IMPORT TCZAYAV534 * * " + folder + " ON_*.xml"), String.Join("\n", p.Dialogs));
+				CourierDocument doc = imported(tc);
+				Assert.Equal("TCZAYAV534", doc.docType);
+				Assert.Equal("CHECKED", doc.state);
+				Assert.Equal("15", doc.getHeader("НомерНП"));
+
+				string bg = fileId("VO_FVBG");
+				folder = importFolder(p, bg + ".xml", file(bg, "5.01", "<Документ КНД=\"1114315\" ДатаДок=\"20.01.2025\" КодНО=\"7701\">" + Payer +
+					"<СвГар НомУвед=\"7\" НомГар=\"БГ-101\" НомДогГар=\"Д-5\"/></Документ>"));
+				Assert.True(p.Engine.performAction("IMPORT FVBG534 * * " + folder + " VO_*.xml"), String.Join("\n", p.Dialogs));
+				doc = imported(bg);
+				Assert.Equal("FVBG534", doc.docType);
+				Assert.Equal("CHECKED", doc.state);
+				Assert.Equal("БГ-101", doc.getHeader("НомГар"));
+			}
+		}
+
+		[Fact]
+		public void ImportOfAFileOfTheWrongFormatIsRefusedWithItsMessage()
+		{
+			using (var p = new ExchangeTests.ProgramWithMailServer())
+			{
+				string id = fileId("NO_NDS");
+				string folder = importFolder(p, id + ".xml", "Декларация НДС за 4 квартал");
+				// the checker warns from its own thread through the main window, which is on screen
+				Assert.NotEqual(IntPtr.Zero, GenericArmGUI.mainForm.Handle);
+				// the user does not import a file with errors
+				p.Answer = text => text.Contains("несмотря на ошибки") ? DialogResult.Cancel : DialogResult.OK;
+				Assert.False(p.Engine.performAction("IMPORT NALOGXML534 * * " + folder + " NO_*.xml"));
+				Assert.Null(imported(id));
+				Assert.Contains(p.Dialogs, d => d.Contains("не является корректным XML"));
 			}
 		}
 	}
