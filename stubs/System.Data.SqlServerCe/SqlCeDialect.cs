@@ -15,6 +15,12 @@ namespace System.Data.SqlServerCe
 			"(SELECT m.name AS TABLE_NAME, p.name AS COLUMN_NAME, p.type AS DATA_TYPE, p.cid + 1 AS ORDINAL_POSITION " +
 			"FROM sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type IN ('table','view') AND m.name NOT LIKE 'sqlite_%')";
 
+		// sp_helplogins: the program's users (USERS) as logins, then as users of this database with their roles
+		private const string HelpLogins =
+			"SELECT DISTINCT USER_LOGIN AS LoginName, 'yes' AS AUser, 'courier' AS DefDBName, 'russian' AS DefLangName FROM USERS WHERE USER_DELETED=0; " +
+			"SELECT USER_LOGIN AS LoginName, 'courier' AS DBName, USER_NAME AS UserName, 'User' AS UserOrAlias FROM USERS WHERE USER_DELETED=0 " +
+			"UNION ALL SELECT USER_LOGIN, 'courier', ROLE_NAME, 'MemberOf' FROM USERS JOIN ROLES ON USER_ROLE_ID=ROLE_ID WHERE USER_DELETED=0";
+
 		private static readonly Regex Top = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP\s*(\(\s*(\d+)\s*\)|(\d+))\s*", RegexOptions.IgnoreCase);
 
 		private static readonly Tuple<Regex, string>[] Rules =
@@ -26,6 +32,7 @@ namespace System.Data.SqlServerCe
 			Tuple.Create(new Regex(@"\bDATEPART\s*\(\s*([A-Za-z]+)\s*,", RegexOptions.IgnoreCase), "DATEPART('$1',"),
 			Tuple.Create(new Regex(@"\bINFORMATION_SCHEMA\.TABLES\b", RegexOptions.IgnoreCase), InfoSchemaTables),
 			Tuple.Create(new Regex(@"\bINFORMATION_SCHEMA\.COLUMNS\b", RegexOptions.IgnoreCase), InfoSchemaColumns),
+			Tuple.Create(new Regex(@"^\s*(EXEC\s+)?sp_helplogins\s*;?\s*$", RegexOptions.IgnoreCase), HelpLogins),
 		};
 
 		public static string Translate(string sql)

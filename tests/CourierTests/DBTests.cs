@@ -25,12 +25,14 @@ namespace CourierTests
 			CourierFilestore.Current = new CourierFilestore(Path.Combine(dir, "files"));
 			MelveLin.util.DBHelper.dbFactory = System.Data.SqlServerCe.SqlCeProviderFactory.Instance;
 			MelveLin.util.DBHelper.ConnectionString = adapter.ConnectionString;
+			MelveLin.util.DBHelper.DBEngine = null;
 		}
 
 		public void Dispose()
 		{
 			AGenericDBRecord.Adapter = null;
 			CourierFilestore.Current = null;
+			MelveLin.util.DBHelper.DBEngine = null;
 			try { Directory.Delete(dir, true); } catch (IOException) { }
 		}
 
@@ -128,6 +130,30 @@ namespace CourierTests
 			var table = new System.Data.DataTable();
 			select.Fill(table);
 			Assert.Equal("ИФНС 1", table.Rows[0]["ABN_NAME"]);
+		}
+
+		private class UsersPage : DBUsersInfoPlugin
+		{
+			public string users() { return GetDBUsersInfo().ToString(); }
+		}
+
+		/// <summary>
+		/// The DB users page (DBUSERS_INFO) on the database the program opened: its sp_helplogins lists the program's users
+		/// </summary>
+		[Fact]
+		public void DbUsersPageListsTheProgramUsersWithTheirRoles()
+		{
+			Courier.NET.engine.CourierEngine engine = Courier.NET.Program.createEngine(StartTests.programDir());
+			Courier.NET.Program.openDatabase(engine, AGenericDBRecord.Adapter);
+			CourierAbonent org = abonent("ООО Ромашка", "7701000001", "НП");
+			AGenericDBRecord.executeNonQuery("INSERT INTO ROLES (ROLE_NAME) VALUES (@param1)", "Бухгалтер");
+			int role = Convert.ToInt32(AGenericDBRecord.executeScalar("SELECT MAX(ROLE_ID) FROM ROLES"));
+			new CourierUser { login = "ivanov", name = "Иванов И.И.", abnId = org.Id, roleId = role }.insert();
+
+			string html = new UsersPage().users();
+			Assert.DoesNotContain("Ошибка", html);
+			Assert.Contains("<b>ivanov</b>", html);
+			Assert.Contains("<b>Имя:</b> Иванов И.И., <b>Роли</b>: Бухгалтер", html);
 		}
 
 		[Fact]

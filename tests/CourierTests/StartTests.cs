@@ -25,7 +25,7 @@ namespace CourierTests
         /// <summary>
         /// The program folder the build writes (bin/ at the repository root, with Plugins/ and config/).
         /// </summary>
-        static string programDir()
+        internal static string programDir()
         {
             string[] starts = { AppDomain.CurrentDomain.BaseDirectory, new Uri(typeof(StartTests).Assembly.CodeBase).LocalPath, Directory.GetCurrentDirectory() };
             foreach (string start in starts)

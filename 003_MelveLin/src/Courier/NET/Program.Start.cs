@@ -56,6 +56,7 @@ namespace Courier.NET
 			engine.dbAdapter = adapter;
 			engine.Filestore = new CourierFilestore(Path.Combine(ProgramDir, "filestore"));
 			DBHelper.ConnectionString = adapter.ConnectionString;
+			DBHelper.DBEngine = engine;
 			if (adapter is CourierSQLCEDBAdapter)
 				DBHelper.dbFactory = System.Data.SqlServerCe.SqlCeProviderFactory.Instance;
 			else
