@@ -130,5 +130,24 @@ namespace CourierTests
 			Assert.Equal("770101001", saved.getExtProperty("КПП"));
 			Assert.Equal("7701", saved.getExtProperty("КодНО"));
 		}
+
+		/// <summary>
+		/// The log monitor (opened by the autoscript actions) lists what the program logged since its start
+		/// </summary>
+		[Fact]
+		public void LogMonitorShowsWhatTheProgramLogged()
+		{
+			CourierEngine engine = Program.createEngine(programDir());
+			Program.startEngine(engine);
+			string mark = "проверка монитора " + Guid.NewGuid().ToString("N");
+			MelveLin.util.RennefenLogger.warn(mark);
+			using (MelveLin.GUI.LogMonitorForm monitor = new MelveLin.GUI.LogMonitorForm()) {
+				monitor.refresh();
+				ListView list = (ListView)monitor.Controls.Find("logList", true)[0];
+				var rows = System.Linq.Enumerable.Cast<ListViewItem>(list.Items);
+				Assert.Contains(rows, i => i.SubItems[1].Text == "WARN" && i.SubItems[2].Text == mark);
+				Assert.Contains(rows, i => i.SubItems[1].Text == "INFO" && i.SubItems[2].Text.StartsWith("Загружено действий"));
+			}
+		}
 	}
 }
