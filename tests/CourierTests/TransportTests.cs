@@ -137,5 +137,82 @@ namespace CourierTests
 			Assert.Equal("Иванов Иван Иванович", ASN1Parser.getName(dn));
 			Assert.Equal("ООО \"Ромашка, М\"", ASN1Parser.getCompany(dn));
 		}
+
+		/// <summary>
+		/// From the program's start: an NDS report of the FNS plug-ins is checked by its check plug-in, signed by its sign
+		/// plug-in with the user's certificate, packed and encrypted for the tax office's certificate by its exchange plug-in;
+		/// the stored signature checks against the file and no longer after the file changes.
+		/// </summary>
+		[Fact]
+		public void ReportIsCheckedSignedAndEncryptedAndItsSignatureFollowsTheFile()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "courier_transport_" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			try
+			{
+				var adapter = MelveLin.DB.CourierDBConnFactory.getDBAdapter("SQLCE", "Data Source=" + Path.Combine(dir, "courier6.sdf"), "", "");
+				var engine = Courier.NET.Program.createEngine(StartTests.programDir());
+				Courier.NET.Program.startEngine(engine);
+				Courier.NET.Program.openDatabase(engine, adapter);
+				engine.Filestore = new Courier.NET.DB.CourierFilestore(Path.Combine(dir, "files"));
+				var org = new Courier.NET.DB.CourierAbonent { Name = "ООО Ромашка", code = "7701234567", type = "НП", local = true, subjectIdentifier = "2AE7701234567" };
+				org.insert();
+				var ifns = new Courier.NET.DB.CourierAbonent { Name = "ИФНС 7701", code = "7701", type = "НО", subjectIdentifier = "2AA7701" };
+				ifns.insert();
+				var user = new Courier.NET.DB.CourierUser { login = "admin", name = "Иванов", abnId = org.Id };
+				user.insert();
+				var ifnsUser = new Courier.NET.DB.CourierUser { login = "ifns", name = "ИФНС", abnId = ifns.Id };
+				ifnsUser.insert();
+				engine.setUserWithoutRelogin(user);
+				engine.setLocalOrganization(org);
+				X509Certificate2 mine = makeGostCert("Иванов Иван");
+				var myCert = new Courier.NET.DB.CourierCert { UserId = user.Id, Thumbprint = mine.Thumbprint, OwnerFIO = "Иванов Иван", SignRights = 1, CertFile = mine.RawData, EndDate = DateTime.Now.AddYears(1) };
+				myCert.insert();
+				X509Certificate2 taxOffice = makeGostCert("ИФНС 7701");
+				new Courier.NET.DB.CourierCert { UserId = ifnsUser.Id, Thumbprint = taxOffice.Thumbprint, OwnerFIO = "ИФНС", IsForEncryption = true, CertFile = taxOffice.RawData, EndDate = DateTime.Now.AddYears(1) }.insert();
+
+				// the report as the import stores it: file, content XML with the form's headers, signer header
+				string fname = "NO_NDS_7701_7701_7701234567770101001_20250120_A1.xml";
+				var doc = new Courier.NET.DB.CourierDocument(null, engine);
+				doc.init("NALOGXML534", "1151001", "5.08", fname, "НДС", org.Id, ifns.Id, "DRAFT");
+				doc.insert();
+				engine.getFileStore().writeFile(doc.Id, fname, cp1251(GoodNds));
+				System.Xml.XmlDocument xml = doc.generateXmlHeaders();
+				System.Xml.XmlNode docNode = doc.getDocumentXmlNode(xml);
+				foreach (string[] a in new[] { new[] { "КНД", "1151001" }, new[] { "ГодОтч", "2024" }, new[] { "ПериодОтч", "24" }, new[] { "КодНОРег", "7701" }, new[] { "ИдПол", "7701" } })
+					XmlUtil.setAttrValue(docNode, a[0], a[1]);
+				doc.addXmlDocHeader(docNode, "Подписант", "Иванов Иван");
+				doc.insertDocContentXML(xml);
+				doc.setHeader("УПФИО", "");
+
+				var check = engine.PluginsManager.getCheckDocPlugin(doc);
+				Assert.True(check.check(cp1251(GoodNds)), String.Join("; ", System.Linq.Enumerable.Select(check.getErrorList(), e => e.getErrorCode() + " " + e.getErrorDesc())));
+				Assert.False(check.check(cp1251(GoodNds.Replace("7701234567", "770123456"))));
+				Assert.Contains(check.getErrorList(), e => e.getErrorDesc().Contains("ИННЮЛ"));
+				doc.updateDocState("CHECKED");
+
+				// signing as the SIGN action does it: the exchange plug-in prepares the package description first
+				var exchange = (Courier.NET.engine.DefaultExchangeDocPlugin)engine.PluginsManager.getExchangeDocPlugin(doc);
+				Assert.True(exchange.prepareToSign());
+				var sign = (Courier.NET.engine.DefaultSignDocPlugin)engine.PluginsManager.getSignDocPlugin(doc);
+				Assert.True(sign.sign(myCert));
+				var signature = Assert.Single(doc.getSignatures(false, false));
+				SignedCms cms;
+				CryptUtils.checkDetachedSignature(engine.getFileStore().readFile(doc.Id, fname), signature.File, out cms);
+
+				var container = exchange.prepareContainer(ifns.getX509CertificatesForCrypting());
+				Assert.Contains(container.Docs, d => d.Crypted);
+
+				byte[] changed = cp1251(GoodNds.Replace("ООО Ромашка", "ООО Ромашкa"));
+				engine.getFileStore().writeFile(doc.Id, fname, changed);
+				Assert.Throws<CryptographicException>(() => CryptUtils.checkDetachedSignature(changed, signature.File, out cms));
+			}
+			finally
+			{
+				Courier.NET.DB.AGenericDBRecord.Adapter = null;
+				DBHelper.DBEngine = null;
+				try { Directory.Delete(dir, true); } catch (IOException) { }
+			}
+		}
 	}
 }
