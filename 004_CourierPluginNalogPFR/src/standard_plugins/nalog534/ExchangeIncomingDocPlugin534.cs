@@ -88,6 +88,9 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
             try
             {
                 incomingContainer = container;
+                if (container.Docs.Exists(d => d.Crypted))
+                    container.decryptAllDocs(certsToDecrypt);
+                container.decompressAllDocs();
 
                 findOriginalDocId(container);
                 if (originalDocId == 0)
@@ -432,20 +435,6 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
         }
 
         /// <summary>
-        /// Извещение подписывается действующим сертификатом текущей организации с признаком шифрования
-        /// </summary>
-        /// <summary>
-        /// Извещение с заданными типом и кодом документа
-        /// </summary>
-        public virtual UniFormDocument createRecvNotificationUniDoc(byte[] content, CourierDocument doc, string docType, string docTypeCode)
-        {
-            UniFormDocument uniDoc = createRecvNotificationUniDoc(content, doc);
-            uniDoc.DocType = docType;
-            uniDoc.DocTypeCode = docTypeCode;
-            return uniDoc;
-        }
-
-        /// <summary>
         /// Входящий контейнер документа из хранилища (файл &lt;имя&gt;.zip), расшифрованный
         /// </summary>
         public void loadIncomingContainerFromFileStore()
@@ -456,6 +445,14 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
         }
 
         public virtual UniFormDocument createRecvNotificationUniDoc(byte[] content, CourierDocument doc)
+        {
+            return createRecvNotificationUniDoc(content, doc, confirmationDocType, confirmationDocTypeCode);
+        }
+
+        /// <summary>
+        /// Извещение подписывается действующим сертификатом текущей организации с признаком шифрования
+        /// </summary>
+        public virtual UniFormDocument createRecvNotificationUniDoc(byte[] content, CourierDocument doc, string confirmationDocType, string confirmationDocTypeCode)
         {
             UniFormDocument uniDoc = new UniFormDocument()
             {
