@@ -456,6 +456,7 @@ namespace CourierTests
 				doc.init("NALOGXML534", "", "", "NO_NDS_7701_7701_7701234567770101001_20250120_A1.xml", "Декларация НДС", p.Org.Id, p.TaxOffice.Id, "CHECKED");
 				doc.insert();
 				p.Engine.getFileStore().writeFile(doc.Id, doc.filename, cp1251(Nds));
+				doc.insertDocContentXML(doc.generateXmlHeaders());
 				CourierCert orgCert = p.Engine.User.getCryptCert();
 				Assert.True(p.Engine.PluginsManager.getSignDocPlugin(doc).sign(orgCert), String.Join("\n", p.Dialogs));
 				DefaultDocumentPlugin type = (DefaultDocumentPlugin)p.Engine.PluginsManager.getDocPlugin(doc.docType);

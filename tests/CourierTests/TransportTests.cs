@@ -193,15 +193,13 @@ namespace CourierTests
 				Assert.Contains(check.getErrorList(), e => e.getErrorDesc().Contains("ИННЮЛ"));
 				doc.updateDocState("CHECKED");
 
-				// signing as the SIGN action does it: the exchange plug-in prepares the package description first
-				var exchange = (Courier.NET.engine.DefaultExchangeDocPlugin)engine.PluginsManager.getExchangeDocPlugin(doc);
-				Assert.True(exchange.prepareToSign());
 				var sign = (Courier.NET.engine.DefaultSignDocPlugin)engine.PluginsManager.getSignDocPlugin(doc);
 				Assert.True(sign.sign(myCert));
 				var signature = Assert.Single(doc.getSignatures(false, false));
 				SignedCms cms;
 				CryptUtils.checkDetachedSignature(engine.getFileStore().readFile(doc.Id, fname), signature.File, out cms);
 
+				var exchange = (Courier.NET.engine.DefaultExchangeDocPlugin)engine.PluginsManager.getExchangeDocPlugin(doc);
 				var container = exchange.prepareContainer(ifns.getX509CertificatesForCrypting());
 				Assert.Contains(container.Docs, d => d.Crypted);
 

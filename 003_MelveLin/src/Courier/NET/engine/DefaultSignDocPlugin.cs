@@ -75,6 +75,10 @@ namespace Courier.NET.engine
             engine.checkCertificate(courierCert, false);
             X509Certificate2 cert = courierCert.getX509Certificate();
             beforeDocSigning();
+            // плагин обмена готовит подписываемое вместе с документом (например, описание пакета)
+            DefaultExchangeDocPlugin exchange = engine.PluginsManager.getExchangeDocPlugin(document) as DefaultExchangeDocPlugin;
+            if (exchange != null && !exchange.prepareToSign())
+                return false;
             string fname = String.IsNullOrEmpty(mainFileName) ? document.filename : mainFileName;
             byte[] content = engine.getFileStore().readFile(document.Id, fname);
             signFile(courierCert, cert, content, null);
