@@ -156,6 +156,7 @@ namespace CourierTests
 				var engine = Courier.NET.Program.createEngine(StartTests.programDir());
 				Courier.NET.Program.startEngine(engine);
 				Courier.NET.Program.openDatabase(engine, adapter);
+				Courier.NET.DB.AGenericDBRecord.Adapter = adapter;
 				engine.Filestore = new Courier.NET.DB.CourierFilestore(Path.Combine(dir, "files"));
 				var org = new Courier.NET.DB.CourierAbonent { Name = "ООО Ромашка", code = "7701234567", type = "НП", local = true, subjectIdentifier = "2AE7701234567" };
 				org.insert();

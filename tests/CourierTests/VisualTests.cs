@@ -100,6 +100,7 @@ namespace CourierTests
 			AGenericDBRecord.Adapter = adapter;
 			MelveLin.util.DBHelper.dbFactory = System.Data.SqlServerCe.SqlCeProviderFactory.Instance;
 			MelveLin.util.DBHelper.ConnectionString = adapter.ConnectionString;
+			MelveLin.util.DBHelper.DBEngine = null;
 			CourierEngine engine = Program.createEngine(programDir());
 			Program.startEngine(engine);
 			engine.setUserWithoutRelogin(new CourierUser() { login = "admin", name = "Администратор" });
@@ -147,6 +148,40 @@ namespace CourierTests
 				var rows = System.Linq.Enumerable.Cast<ListViewItem>(list.Items);
 				Assert.Contains(rows, i => i.SubItems[1].Text == "WARN" && i.SubItems[2].Text == mark);
 				Assert.Contains(rows, i => i.SubItems[1].Text == "INFO" && i.SubItems[2].Text.StartsWith("Загружено действий"));
+			}
+		}
+
+		/// <summary>
+		/// Every organisation card registered by the plug-ins ([CourierAbnForm]) opens for a new abonent of its type,
+		/// refuses its empty required fields with their names, takes what is typed and saves the abonent
+		/// </summary>
+		[Fact]
+		public void EachOrganisationCardRefusesEmptyRequiredFieldsAndSaves()
+		{
+			CourierEngine engine = engineOnNewDB();
+			var types = new System.Collections.Generic.List<string>(engine.PluginsManager.getRegisteredKeys("abnform"));
+			// the own organisation's cards: taxpayer, insurant, FSS and Rosstat clients, representative, principal
+			foreach (string t in new[] { "НП", "Страхователь", "КлиентФСС", "Респондент", "ПредстЛицо", "Доверитель" })
+				Assert.True(types.Contains(t), t + " not in " + String.Join(", ", types));
+			// those whose required fields are on the card's first page
+			string[] orgCards = { "НП", "Страхователь", "ПредстЛицо", "Доверитель" };
+			int n = 0;
+			foreach (string type in types) {
+				using (EditAbonentForm card = (EditAbonentForm)engine.PluginsManager.getAbonentEditFormPlugin(new CourierAbonent { type = type })) {
+					card.init(engine);
+					string errors;
+					bool ok = VisualComponentUtils.checkControls(card, out errors);
+					if (Array.IndexOf(orgCards, type) >= 0) {
+						Assert.True(!ok, "card " + type + " (" + card.GetType().Name + ") accepted empty fields");
+						Assert.Contains("Не заполнено обязательное поле", errors);
+					}
+					card.nameTextBox.Text = "Абонент " + type;
+					card.codeTextBox.Text = "77010000" + (10 + n++);
+					card.saveAbonent();
+				}
+				CourierAbonent saved = AGenericDBRecord.get<CourierAbonent>("ABN_NAME=@param1", "Абонент " + type);
+				Assert.NotNull(saved);
+				Assert.Equal(type, saved.type);
 			}
 		}
 	}

@@ -56,10 +56,14 @@ namespace Courier.NET.engine
                 register(docFormPlugins, makeKey(propertyOf(form, "DocType"), propertyOf(form, "DocCode"), propertyOf(form, "DocVersion")), type);
                 if (form is IDisposable) ((IDisposable)form).Dispose();
             }
-            else if (type.IsDefined(typeof(CourierAbnFormAttribute), true))
+            else if (type.IsDefined(typeof(CourierAbnFormAttribute), true)
+                || (typeof(EditAbonentForm).IsAssignableFrom(type) && type != typeof(EditAbonentForm) && !type.IsAbstract))
             {
+                // карточки абонентов - и без атрибута: наследники EditAbonentForm, по своему типу абонента
                 object form = Activator.CreateInstance(type);
-                register(abnFormPlugins, propertyOf(form, "AbnType") ?? "", type);
+                string abnType = propertyOf(form, "AbnType") ?? "";
+                if (abnType != "" || type.IsDefined(typeof(CourierAbnFormAttribute), true))
+                    register(abnFormPlugins, abnType, type);
                 if (form is IDisposable) ((IDisposable)form).Dispose();
             }
             else if (typeof(CourierAbonent).IsAssignableFrom(type) && type.GetField("ABN_TYPE") != null)
