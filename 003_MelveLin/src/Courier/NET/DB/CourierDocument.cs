@@ -530,7 +530,7 @@ namespace Courier.NET.DB
 		}
 
 		/// <summary>
-		/// Значение заголовка из DOC_HEADERS (пустая строка, если нет: вызывающие сразу работают со строкой)
+		/// Значение заголовка из DOC_HEADERS ("", если нет)
 		/// </summary>
 		public string getHeader(string name)
 		{
