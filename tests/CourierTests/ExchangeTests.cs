@@ -306,6 +306,8 @@ namespace CourierTests
 			cg.SetNotBefore(DateTime.UtcNow.AddDays(-1));
 			cg.SetNotAfter(DateTime.UtcNow.AddYears(1));
 			cg.SetPublicKey(pair.Public);
+			// Mono's store names a certificate's file by its key identifier
+			cg.AddExtension(Org.BouncyCastle.Asn1.X509.X509Extensions.SubjectKeyIdentifier, false, new Org.BouncyCastle.Asn1.X509.SubjectKeyIdentifier(Guid.NewGuid().ToByteArray()));
 			X509Certificate2 cert = new X509Certificate2(cg.Generate(new Asn1SignatureFactory("GOST3411-2012-256WITHECGOST3410-2012-256", pair.Private)).GetEncoded());
 			GostKeyContainer.Save(cert, pair.Private);
 			return cert;
@@ -392,7 +394,6 @@ namespace CourierTests
 				CourierNETMainForm form = new CourierNETMainForm(Engine, gui);
 				gui.setMainForm(form);
 				gui.initMainForm(Program.ConfigDir);
-
 				closer = new System.Windows.Forms.Timer { Interval = 300 };
 				closer.Tick += (s, e) =>
 				{
@@ -404,6 +405,10 @@ namespace CourierTests
 						}
 				};
 				closer.Start();
+				form.Show();
+				gui.selectGUIFolder("OUTBOX");
+				Application.DoEvents();
+
 			}
 
 			static IEnumerable<Control> allControls(Control c)
@@ -453,9 +458,18 @@ namespace CourierTests
 				CourierDocument doc = new CourierDocument(p.Engine.getDBConnection(), p.Engine);
 				doc.init("NALOGXML534", "", "", "NO_NDS_7701_7701_7701234567770101001_20250120_A1.xml", "Декларация НДС", p.Org.Id, p.TaxOffice.Id, "CHECKED");
 				doc.insert();
+				doc.setHeader("Подписант", "Иванов Иван");
+				// the declaration's details as its import writes them
+				System.Xml.XmlDocument content = doc.generateXmlHeaders();
+				foreach (var a in new[] { "КНД=1151001", "НаимФОтч=Декларация по НДС", "ГодОтч=2024", "ПериодОтч=24", "КодНОРег=7701", "КоррНом=0" })
+					((System.Xml.XmlElement)doc.getDocumentXmlNode(content)).SetAttribute(a.Split('=')[0], a.Split('=')[1]);
+				doc.updateDocContentXML(content);
 				p.Engine.getFileStore().writeFile(doc.Id, doc.filename, cp1251(Nds));
 				CourierCert orgCert = p.Engine.User.getCryptCert();
-				Assert.True(p.Engine.PluginsManager.getSignDocPlugin(doc).sign(orgCert), String.Join("\n", p.Dialogs));
+				Assert.True(orgCert != null, "user " + p.Engine.User.Id + "/" + p.Org.getDefaultUser().Id + " certs " + String.Join(",", AGenericDBRecord.getAll<CourierCert>("", "").Select(c => c.UserId + ":" + c.EndDate + ":" + c.RevokeDate)));
+				ISignDocPlugin signer = p.Engine.PluginsManager.getSignDocPlugin(doc);
+				Assert.True(signer != null, String.Join(",", p.Engine.PluginsManager.getRegisteredKeys("sign")));
+				Assert.True(signer.sign(orgCert), String.Join("\n", p.Dialogs));
 				DefaultDocumentPlugin type = (DefaultDocumentPlugin)p.Engine.PluginsManager.getDocPlugin(doc.docType);
 				doc.getById(doc.Id);
 				type.setDocument(doc);

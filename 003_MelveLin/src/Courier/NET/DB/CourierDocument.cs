@@ -530,12 +530,12 @@ namespace Courier.NET.DB
 		}
 
 		/// <summary>
-		/// Значение заголовка из DOC_HEADERS (null, если нет)
+		/// Значение заголовка из DOC_HEADERS (пустая строка, если нет)
 		/// </summary>
 		public string getHeader(string name)
 		{
 			object o = executeScalar("SELECT MAX(HEADER_VALUE) FROM DOC_HEADERS WHERE HEADER_DOC_ID=@param1 AND HEADER_NAME=@param2", Id, name);
-			return o == null ? null : o.ToString();
+			return o == null ? "" : o.ToString();
 		}
 
 		public void setHeader(string name, string value)

@@ -75,6 +75,10 @@ namespace Courier.NET.engine
             engine.checkCertificate(courierCert, false);
             X509Certificate2 cert = courierCert.getX509Certificate();
             beforeDocSigning();
+            // описание пакета и прочее, что плагин обмена готовит к подписи
+            DefaultExchangeDocPlugin exchange = engine.PluginsManager.getExchangeDocPlugin(document) as DefaultExchangeDocPlugin;
+            if (exchange != null && !exchange.prepareToSign())
+                return false;
             string fname = String.IsNullOrEmpty(mainFileName) ? document.filename : mainFileName;
             byte[] content = engine.getFileStore().readFile(document.Id, fname);
             signFile(courierCert, cert, content, null);
@@ -139,6 +143,15 @@ namespace Courier.NET.engine
                     continue;
                 signFile(courierCert, cert, att.getFile(), att.Id);
             }
+        }
+
+        /// <summary>
+        /// Подпись указанных вложений
+        /// </summary>
+        protected void signAttachments(CourierCert courierCert, X509Certificate2 cert, List<CourierAttachment> attachments)
+        {
+            foreach (CourierAttachment att in attachments)
+                signFile(courierCert, cert, att.getFile(), att.Id);
         }
 
         /// <summary>
