@@ -340,7 +340,8 @@ namespace CourierTests
 			public CourierAbonent Org, TaxOffice;
 			public X509Certificate2 OrgCert, TaxOfficeCert;
 			public readonly List<string> Dialogs = new List<string>();
-			Process server;
+			public string PortalUrl;
+			Process server, portal;
 			System.Windows.Forms.Timer closer;
 
 			public ProgramWithMailServer()
@@ -355,11 +356,21 @@ namespace CourierTests
 					{ UseShellExecute = false, RedirectStandardOutput = true });
 				server.OutputDataReceived += (s, e) => { };
 				server.BeginOutputReadLine();
-				for (int i = 0; i < 100; i++)
-				{
-					try { using (new TcpClient("127.0.0.1", pop3)) break; }
-					catch (SocketException) { Thread.Sleep(100); }
-				}
+				string portalData = Path.Combine(Dir, "portal");
+				Directory.CreateDirectory(portalData);
+				File.Copy(Path.Combine(MailData, "users.txt"), Path.Combine(portalData, "users.txt"));
+				int http = freePort();
+				PortalUrl = "http://127.0.0.1:" + http + "/SOEDHttpPortal";
+				portal = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(repo, "stubs", "bin", "PortalServer.exe") + "\" --port " + http + " --data \"" + portalData + "\"")
+					{ UseShellExecute = false, RedirectStandardOutput = true });
+				portal.OutputDataReceived += (s, e) => { };
+				portal.BeginOutputReadLine();
+				foreach (int port in new[] { pop3, http })
+					for (int i = 0; i < 100; i++)
+					{
+						try { using (new TcpClient("127.0.0.1", port)) break; }
+						catch (SocketException) { Thread.Sleep(100); }
+					}
 
 				Engine = Program.createEngine(Path.Combine(repo, "bin"));
 				Program.startEngine(Engine);
@@ -425,7 +436,8 @@ namespace CourierTests
 			public void Dispose()
 			{
 				closer.Stop();
-				try { server.Kill(); } catch (InvalidOperationException) { }
+				foreach (Process s in new[] { server, portal })
+					try { s.Kill(); } catch (InvalidOperationException) { }
 				X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
 				store.Open(OpenFlags.ReadWrite);
 				store.Remove(OrgCert);
@@ -445,78 +457,101 @@ namespace CourierTests
 			"<НДС><СумУплНП/></НДС></Документ></Файл>";
 
 		/// <summary>
-		/// Job 1 over mail: a declaration signed and encrypted by its plug-ins goes out with MAIL to the
-		/// tax office's mailbox on the stand-in server; the tax office's notice of receipt, put in the
-		/// taxpayer's mailbox, is received, decrypted and handled by its exchange plug-in, which marks
-		/// the declaration delivered; a wrong password is refused with the server's message.
+		/// A declaration to the tax office, signed and encrypted by its plug-ins (SIGN, CRYPT).
+		/// </summary>
+		static CourierDocument declaration(ProgramWithMailServer p)
+		{
+			CourierDocument doc = new CourierDocument(p.Engine.getDBConnection(), p.Engine);
+			doc.init("NALOGXML534", "", "", "NO_NDS_7701_7701_7701234567770101001_20250120_A1.xml", "Декларация НДС", p.Org.Id, p.TaxOffice.Id, "CHECKED");
+			doc.insert();
+			doc.setHeader("Подписант", "Иванов Иван");
+			// the declaration's details as its import writes them
+			System.Xml.XmlDocument content = doc.generateXmlHeaders();
+			foreach (var a in new[] { "КНД=1151001", "НаимФОтч=Декларация по НДС", "ГодОтч=2024", "ПериодОтч=24", "КодНОРег=7701", "КоррНом=0" })
+				((System.Xml.XmlElement)doc.getDocumentXmlNode(content)).SetAttribute(a.Split('=')[0], a.Split('=')[1]);
+			doc.updateDocContentXML(content);
+			p.Engine.getFileStore().writeFile(doc.Id, doc.filename, cp1251(Nds));
+			Assert.True(p.Engine.PluginsManager.getSignDocPlugin(doc).sign(p.Engine.User.getCryptCert()), String.Join("\n", p.Dialogs));
+			DefaultDocumentPlugin type = (DefaultDocumentPlugin)p.Engine.PluginsManager.getDocPlugin(doc.docType);
+			doc.getById(doc.Id);
+			type.setDocument(doc);
+			Assert.True(type.performAction("CRYPT"), String.Join("\n", p.Dialogs));
+			return doc;
+		}
+
+		/// <summary>
+		/// The container as it left: the declaration encrypted for the tax office, with its signature.
+		/// </summary>
+		static void assertSentDeclaration(ProgramWithMailServer p, CourierDocument doc, string attName, byte[] container)
+		{
+			doc.getById(doc.Id);
+			Assert.Equal("SENT", doc.state);
+			Assert.StartsWith("FNS_2AA7701234567770101001_7701_" + doc.GUID + "_01_01_", attName);
+			UniFormDocument decl = new UniFormatContainer(attName, container).Docs.First(d => d.DocType == "декларация");
+			Assert.True(decl.Crypted);
+			Assert.NotEmpty(decl.SignList);
+			decl.decrypt(new X509Certificate2Collection(p.TaxOfficeCert));
+			decl.decompress();
+			Assert.Equal(cp1251(Nds), decl.DocContent);
+		}
+
+		/// <summary>
+		/// The tax office's notice of receipt of the declaration, signed by it and encrypted for the taxpayer.
+		/// </summary>
+		static byte[] noticeOfReceipt(ProgramWithMailServer p, CourierDocument doc, out string name)
+		{
+			var reply = new UniFormatContainer(new UniFormatAbonent("7701", "налоговыйОрган"), new UniFormatAbonent("2AA7701234567770101001", "абонент"),
+				doc.GUID, "Декларация", "ИзвещениеДекларацияНО") { ExchangeTypeCode = "01", TransactionTypeCode = "02", FormatVersion = "ФНС:1.0" };
+			name = reply.FileName = "FNS_7701_2AA7701234567770101001_" + doc.GUID + "_01_02_09.zip";
+			UniFormDocument izv = new UniFormDocument { DocType = "извещениеОПолучении", DocTypeCode = "09", DocFileName = Guid.NewGuid().ToString("N") + ".bin",
+				UseOriginalFileName = true, OriginalDocFileName = "IZ_NOPOL_7701_7701_7701234567770101001_20250121_1.xml", DocContentType = "xml",
+				DocContent = cp1251("<?xml version=\"1.0\" encoding=\"windows-1251\"?><Файл ИдФайл=\"IZ_NOPOL\"><Документ/></Файл>") };
+			SignedCms cms;
+			izv.appendSignature(CryptUtils.sign(izv.DocContent, p.TaxOfficeCert, out cms, true), "налоговыйОрган");
+			izv.compress();
+			izv.encrypt(new X509Certificate2Collection(p.OrgCert));
+			reply.addDocument(izv);
+			return reply.createContainer();
+		}
+
+		static void assertDelivered(CourierDocument doc)
+		{
+			CourierDocument notice = AGenericDBRecord.get<CourierDocument>("DOC_INCOMING=@param1 AND DOC_GUID=@param2", true, doc.GUID);
+			Assert.NotNull(notice);
+			Assert.Equal("PROCESSED", notice.state);
+			doc.getById(doc.Id);
+			Assert.Equal("DELIVERED", doc.extState);
+		}
+
+		/// <summary>
+		/// Job 1 over mail: MAIL sends the declaration to the tax office's mailbox on the stand-in server;
+		/// the tax office's notice of receipt, put in the taxpayer's mailbox, is received, decrypted and
+		/// handled by its exchange plug-in, which marks the declaration delivered; a wrong password is
+		/// refused with the server's message.
 		/// </summary>
 		[Fact]
 		public void MailSendsSignedEncryptedReportAndHandlesTheTaxOfficesReply()
 		{
 			using (var p = new ProgramWithMailServer())
 			{
-				CourierDocument doc = new CourierDocument(p.Engine.getDBConnection(), p.Engine);
-				doc.init("NALOGXML534", "", "", "NO_NDS_7701_7701_7701234567770101001_20250120_A1.xml", "Декларация НДС", p.Org.Id, p.TaxOffice.Id, "CHECKED");
-				doc.insert();
-				doc.setHeader("Подписант", "Иванов Иван");
-				// the declaration's details as its import writes them
-				System.Xml.XmlDocument content = doc.generateXmlHeaders();
-				foreach (var a in new[] { "КНД=1151001", "НаимФОтч=Декларация по НДС", "ГодОтч=2024", "ПериодОтч=24", "КодНОРег=7701", "КоррНом=0" })
-					((System.Xml.XmlElement)doc.getDocumentXmlNode(content)).SetAttribute(a.Split('=')[0], a.Split('=')[1]);
-				doc.updateDocContentXML(content);
-				p.Engine.getFileStore().writeFile(doc.Id, doc.filename, cp1251(Nds));
-				CourierCert orgCert = p.Engine.User.getCryptCert();
-				Assert.True(orgCert != null, "user " + p.Engine.User.Id + "/" + p.Org.getDefaultUser().Id + " certs " + String.Join(",", AGenericDBRecord.getAll<CourierCert>("", "").Select(c => c.UserId + ":" + c.EndDate + ":" + c.RevokeDate)));
-				ISignDocPlugin signer = p.Engine.PluginsManager.getSignDocPlugin(doc);
-				Assert.True(signer != null, String.Join(",", p.Engine.PluginsManager.getRegisteredKeys("sign")));
-				Assert.True(signer.sign(orgCert), String.Join("\n", p.Dialogs));
-				DefaultDocumentPlugin type = (DefaultDocumentPlugin)p.Engine.PluginsManager.getDocPlugin(doc.docType);
-				doc.getById(doc.Id);
-				type.setDocument(doc);
-				Assert.True(type.performAction("CRYPT"), String.Join("\n", p.Dialogs));
-
+				CourierDocument doc = declaration(p);
 				Assert.True(p.Engine.performAction("MAIL SEND"), String.Join("\n", p.Dialogs));
-				doc.getById(doc.Id);
-				Assert.Equal("SENT", doc.state);
 				var sent = p.Mailbox("7701@mail.local");
 				Assert.Single(sent);
 				SharpMessage msg = new SharpMessage(new MemoryStream(File.ReadAllBytes(sent[0])));
 				Assert.Equal("7701234567@mail.local", msg.FromAddress);
-				string attName = msg.Attachments[0].Name;
-				Assert.StartsWith("FNS_2AA7701234567770101001_7701_" + doc.GUID + "_01_01_", attName);
-				var outgoing = new UniFormatContainer(attName, ((MemoryStream)msg.Attachments[0].Stream).ToArray());
-				UniFormDocument decl = outgoing.Docs.First(d => d.DocType == "декларация");
-				Assert.True(decl.Crypted);
-				Assert.NotEmpty(decl.SignList);
-				decl.decrypt(new X509Certificate2Collection(p.TaxOfficeCert));
-				decl.decompress();
-				Assert.Equal(cp1251(Nds), decl.DocContent);
+				assertSentDeclaration(p, doc, msg.Attachments[0].Name, ((MemoryStream)msg.Attachments[0].Stream).ToArray());
 
-				// the tax office's notice of receipt, signed by it and encrypted for the taxpayer
-				var reply = new UniFormatContainer(new UniFormatAbonent("7701", "налоговыйОрган"), new UniFormatAbonent("2AA7701234567770101001", "абонент"),
-					doc.GUID, "Декларация", "ИзвещениеДекларацияНО") { ExchangeTypeCode = "01", TransactionTypeCode = "02", FormatVersion = "ФНС:1.0" };
-				reply.FileName = "FNS_7701_2AA7701234567770101001_" + doc.GUID + "_01_02_09.zip";
-				UniFormDocument izv = new UniFormDocument { DocType = "извещениеОПолучении", DocTypeCode = "09", DocFileName = Guid.NewGuid().ToString("N") + ".bin",
-					UseOriginalFileName = true, OriginalDocFileName = "IZ_NOPOL_7701_7701_7701234567770101001_20250121_1.xml", DocContentType = "xml",
-					DocContent = cp1251("<?xml version=\"1.0\" encoding=\"windows-1251\"?><Файл ИдФайл=\"IZ_NOPOL\"><Документ/></Файл>") };
-				SignedCms cms;
-				izv.appendSignature(CryptUtils.sign(izv.DocContent, p.TaxOfficeCert, out cms, true), "налоговыйОрган");
-				izv.compress();
-				izv.encrypt(new X509Certificate2Collection(p.OrgCert));
-				reply.addDocument(izv);
-				var composer = new SimpleSMTPMessage("7701@mail.local", "ИФНС");
-				string eml = composer.composeMessage("7701234567@mail.local", "ООО Ромашка", "ФНС:1.0-извещениеОПолучении", reply.FileName, reply.createContainer(), new string[0]);
+				string name;
+				byte[] reply = noticeOfReceipt(p, doc, out name);
+				string eml = new SimpleSMTPMessage("7701@mail.local", "ИФНС").composeMessage("7701234567@mail.local", "ООО Ромашка", "ФНС:1.0-извещениеОПолучении", name, reply, new string[0]);
 				string box = Path.Combine(p.MailData, "7701234567@mail.local");
 				Directory.CreateDirectory(box);
 				File.WriteAllText(Path.Combine(box, "20250121000000000-000001.eml"), eml, Encoding.ASCII);
 
 				Assert.True(p.Engine.performAction("MAIL RECEIVE"), String.Join("\n", p.Dialogs));
 				Assert.Empty(p.Mailbox("7701234567@mail.local"));
-				CourierDocument notice = AGenericDBRecord.get<CourierDocument>("DOC_INCOMING=@param1 AND DOC_GUID=@param2", true, doc.GUID);
-				Assert.NotNull(notice);
-				Assert.Equal("PROCESSED", notice.state);
-				doc.getById(doc.Id);
-				Assert.Equal("DELIVERED", doc.extState);
+				assertDelivered(doc);
 
 				// a wrong password: the server's refusal is shown
 				p.Org.setExtInfoProperty("ПарольСОЭД", "wrong");
@@ -524,6 +559,41 @@ namespace CourierTests
 				p.Dialogs.Clear();
 				p.Engine.performAction("MAIL RECEIVE");
 				Assert.Contains(p.Dialogs, d => d.Contains("wrong user name or password"));
+			}
+		}
+
+		/// <summary>
+		/// Job 1 over the HTTP portal (MailServer/HttpPortal on, the account's portal address on its card):
+		/// MAIL posts the declaration to the tax office on the stand-in portal and takes the notice of
+		/// receipt the tax office posted back; a wrong password is refused with the portal's message.
+		/// </summary>
+		[Fact]
+		public void PortalSendsReportAndHandlesTheTaxOfficesReply()
+		{
+			using (var p = new ProgramWithMailServer())
+			{
+				((System.Xml.XmlElement)p.Engine.Settings.SelectSingleNode("Settings/MailServer")).SetAttribute("HttpPortal", "true");
+				p.Org.setExtInfoProperty("host", p.PortalUrl);
+				p.Engine.LocalOrganization.refresh();
+				CourierDocument doc = declaration(p);
+				Assert.True(p.Engine.performAction("MAIL SEND"), String.Join("\n", p.Dialogs));
+				var taxOffice = new SOEDHttpPortalClient { Url = p.PortalUrl, Email = "7701@mail.local", Password = "fns" };
+				List<HttpMsgInfo> got = taxOffice.GetMessageList();
+				Assert.Single(got);
+				Assert.Equal("7701234567@mail.local", got[0].From);
+				assertSentDeclaration(p, doc, got[0].Filename, taxOffice.getMessage(got[0].Id, got[0].Filename));
+
+				string name, warning;
+				byte[] reply = noticeOfReceipt(p, doc, out name);
+				Assert.NotNull(taxOffice.PostMessage(name, doc.GUID, "7701234567@mail.local", reply, out warning));
+				Assert.True(p.Engine.performAction("MAIL RECEIVE"), String.Join("\n", p.Dialogs));
+				assertDelivered(doc);
+
+				p.Org.setExtInfoProperty("ПарольСОЭД", "wrong");
+				p.Engine.LocalOrganization.refresh();
+				p.Dialogs.Clear();
+				p.Engine.performAction("MAIL RECEIVE");
+				Assert.Contains(p.Dialogs, d => d.Contains("пароль") || d.Contains("password"));
 			}
 		}
 		#endregion

@@ -129,7 +129,7 @@ namespace CourierPluginNalogPFR.standard_actions
 				string xSubject = "KND: " + doc.getHeader ("КНД");
 				// The body out-parameter holds portal remarks; a null result means the post was
 				// not accepted.
-				XmlDocument acceptMsg = client.PostMessage(attName, (exchDocPlugin as GenericExchangeDocPlugin).setXMessageId(doc.GUID), getRecipientEmail(doc), attachment, out body, 0, "", xSubject);
+				XmlDocument acceptMsg = client.PostMessage(attName, (exchDocPlugin as DefaultExchangeDocPlugin).setXMessageId(doc.GUID), getRecipientEmail(doc), attachment, out body, 0, "", xSubject);
 				if (!string.IsNullOrEmpty(body)) {
 					doc.addDocHistoryItem("WARN", "MAIL", body);
 				}

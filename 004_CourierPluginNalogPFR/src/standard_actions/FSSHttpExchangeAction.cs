@@ -146,9 +146,9 @@ namespace CourierPluginNalogPFR.standard_actions
                     throw new Exception("Попытка отправки пустого вложения!");
                 String attachmentName = plugin.generateAttachmentName(doc);
                 String postServerResponse = "";
-                // The plugin is cast to GenericExchangeDocPlugin here, so any other plugin type
+                // The plugin is cast to DefaultExchangeDocPlugin here, so any other plugin type
                 // makes this line throw, which ends in the catch below.
-                String messageID = (plugin as GenericExchangeDocPlugin).setXMessageId(doc.GUID);
+                String messageID = (plugin as DefaultExchangeDocPlugin).setXMessageId(doc.GUID);
                 string recipientEmail = doc.recipient.code + "@" + getPostServerDomain();
                 RennefenLogger.info("X-Message-ID=" + messageID + " Email=" + recipientEmail + " Filename=" + attachmentName + ", длина=" + body.Length);
                 XmlDocument docResponse = client.PostMessage(attachmentName, messageID, recipientEmail, body, out postServerResponse, 0, "ПФР: " + doc.docType + "-" + doc.Code, "");

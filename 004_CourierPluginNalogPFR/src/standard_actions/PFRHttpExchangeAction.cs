@@ -123,7 +123,7 @@ namespace CourierPluginNalogPFR.standard_actions
         string attachname = docPlugin.generateAttachmentName(doc);
 
         string resultMsg = "";
-        string xMessageId = (docPlugin as GenericExchangeDocPlugin).setXMessageId(doc.GUID);
+        string xMessageId = (docPlugin as DefaultExchangeDocPlugin).setXMessageId(doc.GUID);
         string recipient = doc.recipient.code + "@" + getPostServerDomain();
 
         RennefenLogger.info("X-Message-ID=" + xMessageId + " Email=" + recipient + " Filename=" + attachname + ", длина=" + content.Length);

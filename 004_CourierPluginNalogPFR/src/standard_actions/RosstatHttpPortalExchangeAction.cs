@@ -152,7 +152,7 @@ namespace CourierPluginNalogPFR.standard_actions
                     throw new Exception("Попытка отправки пустого вложения!");
                 string filename = plugin.generateAttachmentName(doc);
                 string S1 = "";
-                string xMessageId = (plugin as GenericExchangeDocPlugin ).setXMessageId(doc.GUID);
+                string xMessageId = (plugin as DefaultExchangeDocPlugin).setXMessageId(doc.GUID);
 
                 RennefenLogger.info("X-Message-ID=" + xMessageId + " Email=" + doc.recipient.email + " Filename=" + filename);
                 XmlDocument xmlAnswer = 

@@ -16,7 +16,7 @@ namespace MelveLin.network
         /// <summary>
         /// Идентификатор обмена для отправки: GUID документа, а без него - новый
         /// </summary>
-        public string setXMessageId(string messageId)
+        public override string setXMessageId(string messageId)
         {
             xMessageId = string.IsNullOrEmpty(messageId) ? Guid.NewGuid().ToString() : messageId;
             return xMessageId;
