@@ -1,4 +1,5 @@
 using MelveLin.GUI;
+using MelveLin.engine;
 using MelveLin.util;
 using MelveLin.engine;
 using Courier.NET.DB;

@@ -16,7 +16,7 @@ namespace Courier.NET.engine
         bool check();
 
         /// <summary>
-        /// Проверить содержимое документа (например, правленое в форме, до сохранения)
+        /// Проверить содержимое файла документа
         /// </summary>
         bool check(byte[] content);
 
