@@ -596,6 +596,27 @@ namespace CourierTests
 				Assert.Contains(p.Dialogs, d => d.Contains("пароль") || d.Contains("password"));
 			}
 		}
+		/// <summary>
+		/// Job 2: the main window's mailbox check (MAIL CHECKMAIL) counts the waiting mail, leaves it
+		/// on the server and tells of it in the tray.
+		/// </summary>
+		[Fact]
+		public void MailboxCheckTellsOfWaitingMailAndLeavesIt()
+		{
+			using (var p = new ProgramWithMailServer())
+			{
+				string box = Path.Combine(p.MailData, "7701234567@mail.local");
+				Directory.CreateDirectory(box);
+				File.WriteAllText(Path.Combine(box, "20250121000000000-000001.eml"), new SimpleSMTPMessage("7701@mail.local", "ИФНС")
+					.composeMessage("7701234567@mail.local", "ООО Ромашка", "Письмо", "letter.zip", new byte[3000], new string[0]), Encoding.ASCII);
+				Assert.True(p.Engine.performAction("MAIL CHECKMAIL"), String.Join("\n", p.Dialogs));
+				Assert.Single(p.Mailbox("7701234567@mail.local"));
+				NotifyIcon tray = p.Engine.getGUI().getTrayIcon();
+				Assert.Equal("Проверьте почтовый ящик!", tray.BalloonTipTitle);
+				Assert.Contains("ООО Ромашка", tray.BalloonTipText);
+				Assert.Contains("Неполученная почта: 1", tray.BalloonTipText);
+			}
+		}
 		#endregion
 }
 }

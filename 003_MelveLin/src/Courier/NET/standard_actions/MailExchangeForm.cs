@@ -25,6 +25,8 @@ namespace Courier.NET.standard_actions
 		public MailExchangeForm()
 		{
 			InitializeComponent();
+			// состояние обмена выводится через BeginInvoke и тогда, когда окно не показывается (проверка ящика)
+			CreateHandle();
 		}
 
 		private void InitializeComponent()
