@@ -376,6 +376,7 @@ namespace CourierTests
 				Program.startEngine(Engine);
 				Program.openDatabase(Engine, CourierDBConnFactory.getDBAdapter("SQLCE", "Data Source=" + Path.Combine(Dir, "courier6.sdf"), "", ""));
 				Engine.Filestore = new CourierFilestore(Path.Combine(Dir, "filestore"));
+				AGenericDBRecord.Adapter = null; // records go to the engine's database (other tests set their own)
 
 				CourierAbonent oper = new CourierAbonent { Name = "Оператор", code = "2AA", subjectIdentifier = "2AA", type = "Оператор", email = "operator@mail.local" };
 				oper.insert();
