@@ -438,7 +438,7 @@ namespace CourierTests
 			{
 				closer.Stop();
 				foreach (Process s in new[] { server, portal })
-					try { s.Kill(); } catch (InvalidOperationException) { }
+					try { s.Kill(); s.WaitForExit(5000); } catch (InvalidOperationException) { }
 				X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
 				store.Open(OpenFlags.ReadWrite);
 				store.Remove(OrgCert);
