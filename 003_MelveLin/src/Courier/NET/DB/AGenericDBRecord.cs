@@ -288,17 +288,5 @@ namespace Courier.NET.DB
 			return v ?? DBNull.Value;
 		}
 		#endregion
-
-		/// <summary>
-		/// Записи таблицы этой записи с условием where в порядке orderBy, читателем (закрытие читателя закрывает соединение)
-		/// </summary>
-		public DbDataReader getAll(string where, string orderBy)
-		{
-			string q = SelectQuery;
-			if (!String.IsNullOrEmpty(where)) q += " WHERE " + where;
-			if (!String.IsNullOrEmpty(orderBy)) q += " ORDER BY " + orderBy;
-			DbConnection conn = openConnection();
-			return command(conn, q, null).ExecuteReader(CommandBehavior.CloseConnection);
-		}
 	}
 }
