@@ -616,6 +616,17 @@ namespace CourierTests
 				Assert.Equal("Проверьте почтовый ящик!", tray.BalloonTipTitle);
 				Assert.Contains("ООО Ромашка", tray.BalloonTipText);
 				Assert.Contains("Неполученная почта: 1", tray.BalloonTipText);
+
+				// CHECKMAILBOXES (Обмен > Проверка почтовых ящиков) checks the portal account too
+				((System.Xml.XmlElement)p.Engine.Settings.SelectSingleNode("Settings/MailServer")).SetAttribute("HttpPortal", "true");
+				p.Org.setExtInfoProperty("host", p.PortalUrl);
+				p.Engine.LocalOrganization.refresh();
+				string warning;
+				Assert.NotNull(new SOEDHttpPortalClient { Url = p.PortalUrl, Email = "7701@mail.local", Password = "fns" }
+					.PostMessage("FNS_7701_2AA7701234567770101001_X_01_02_09.zip", "X", "7701234567@mail.local", new byte[2000], out warning));
+				tray.BalloonTipText = "";
+				Assert.True(p.Engine.performAction("CHECKMAILBOXES"), String.Join("\n", p.Dialogs));
+				Assert.Contains("Неполученная почта: 1", tray.BalloonTipText);
 			}
 		}
 		#endregion
