@@ -379,8 +379,6 @@ namespace CourierTests
 		[Fact]
 		public void OldFormatReportAndPlainTextLetterAreImportedAndSentByOldFormatMail()
 		{
-			// the program on the stand-in mail server, with its own database (the engine's)
-			AGenericDBRecord.Adapter = null;
 			using (var p = new ExchangeTests.ProgramWithMailServer())
 			{
 				string folder = Path.Combine(p.Dir, "in");

@@ -372,9 +372,7 @@ namespace MelveLin.mns
                         else
                         {
                             // Shown from the worker thread, not the UI thread.
-                            // shown on the main window's thread: Mono's forms live on one thread only
-                            System.Windows.Forms.MethodInvoker warn = () => GenericArmGUI.getInstance().showWarningMessage("Поскольку парсер не смог определить имя необходимой XSD-схемы, дополнительные проверки Schematron запущены не будут.");
-                            if (GenericArmGUI.mainForm != null && GenericArmGUI.mainForm.IsHandleCreated) GenericArmGUI.mainForm.Invoke(warn); else warn();
+                            GenericArmGUI.getInstance().showWarningMessage("Поскольку парсер не смог определить имя необходимой XSD-схемы, дополнительные проверки Schematron запущены не будут.");
                         }
                     }
                 }
