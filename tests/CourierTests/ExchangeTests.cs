@@ -340,6 +340,8 @@ namespace CourierTests
 			public CourierAbonent Org, TaxOffice;
 			public X509Certificate2 OrgCert, TaxOfficeCert;
 			public readonly List<string> Dialogs = new List<string>();
+			/// <summary>The answer to a dialog by its texts (OK unless a test says otherwise)</summary>
+			public Func<string, DialogResult> Answer = text => DialogResult.OK;
 			public string PortalUrl;
 			Process server, portal;
 			System.Windows.Forms.Timer closer;
@@ -412,8 +414,9 @@ namespace CourierTests
 					foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
 						if (f.Modal)
 						{
-							Dialogs.Add(String.Join(" ", f.Controls.Cast<Control>().SelectMany(allControls).Select(c => c.Text).Where(x => !String.IsNullOrEmpty(x))));
-							f.DialogResult = DialogResult.OK;
+							string text = String.Join(" ", f.Controls.Cast<Control>().SelectMany(allControls).Select(c => c.Text).Where(x => !String.IsNullOrEmpty(x)));
+							Dialogs.Add(text);
+							f.DialogResult = Answer(text);
 						}
 				};
 				closer.Start();
