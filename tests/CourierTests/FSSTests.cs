@@ -276,6 +276,19 @@ namespace CourierTests
 					Assert.Equal("UNREAD", eln.extState);
 					Assert.Equal("Петров Петр Петрович", eln.getHeader("FIO"));
 				}
+				CourierDocument eln1 = p.docs("ЭЛН")[0];
+				using (Answers answers = new Answers().On("FSSELNEditForm20", ok))
+				{
+					Assert.True(eln1.getDocPlugin().performAction("CREATE_ANSWER"), string.Join("\n", answers.Unasked));
+					CourierDocument answer = Assert.Single(p.docs("ЭЛН_Ответ"));
+					Assert.Equal("CHECKED", answer.state);
+					// the answer is signed as it is sent (the SOAP request carries the signature)
+					Assert.False(answer.getDocPlugin().isActionEnabled("SIGN"));
+					Assert.True(answer.getDocPlugin().performAction("SEND_TO_SERVER"), string.Join("\n", answers.Unasked));
+					answer = AGenericDBRecord.getById<CourierDocument>(answer.Id);
+					Assert.Equal("SENT", answer.state);
+				}
+				Assert.Contains(Directory.GetFiles(Path.Combine(p.GatewayData, "eln")), f => Path.GetFileName(f).StartsWith("request-"));
 			}
 		}
 
