@@ -38,6 +38,7 @@ namespace CourierTests
 		public readonly string GatewayData;
 		public readonly CourierEngine Engine;
 		public readonly CourierAbonent Org;
+		public readonly CourierNETMainForm Main;
 		readonly Process gateway;
 
 		static string repoDir()
@@ -91,6 +92,10 @@ namespace CourierTests
 
 			string login = user.login;
 			Assert.True(Engine.switchUserAccount(ref login, Org.Id));
+			// the main window as Main opens it (not shown): folders, lists and actions work on it
+			Main = new CourierNETMainForm(Engine, Engine.getGUI());
+			Engine.getGUI().setMainForm(Main);
+			Engine.getGUI().initMainForm(Program.ConfigDir);
 		}
 
 		static void addCert(CourierUser user, X509Certificate2 cert)
@@ -106,6 +111,7 @@ namespace CourierTests
 
 		public void Dispose()
 		{
+			try { Main.Dispose(); } catch (Exception) { }
 			try { gateway.Kill(); } catch (Exception) { }
 			try { Directory.Delete(Dir, true); } catch (Exception) { }
 		}
@@ -121,6 +127,7 @@ namespace CourierTests
 		readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 150 };
 		readonly List<KeyValuePair<string, Action<Form>>> waiting = new List<KeyValuePair<string, Action<Form>>>();
 		public readonly List<string> Unasked = new List<string>();
+		readonly HashSet<Form> answered = new HashSet<Form>();
 
 		public Answers()
 		{
@@ -146,19 +153,25 @@ namespace CourierTests
 
 		void tick()
 		{
-			foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+			List<Form> open = Application.OpenForms.Cast<Form>().ToList();
+			// Mono's message box is not among the open forms: it is the active one
+			if (Form.ActiveForm != null && !open.Contains(Form.ActiveForm))
+				open.Add(Form.ActiveForm);
+			foreach (Form f in open)
 			{
 				if (!f.Visible || !f.Modal)
 					continue;
 				int i = waiting.FindIndex(w => w.Key == f.GetType().Name);
-				if (i >= 0)
+				if (i >= 0 && !answered.Contains(f))
 				{
 					Action<Form> answer = waiting[i].Value;
 					waiting.RemoveAt(i);
+					answered.Add(f);
 					answer(f);
 				}
 				else
 				{
+					// a window not asked for, or one that stayed open after its answer
 					Unasked.Add(f.GetType().Name + ": " + string.Join(" | ", all(f).Where(c => c is Label || c is TextBoxBase).Select(c => c.Text).Where(s => !string.IsNullOrEmpty(s))));
 					f.DialogResult = DialogResult.Cancel;
 				}
@@ -289,6 +302,35 @@ namespace CourierTests
 					Assert.Equal("SENT", answer.state);
 				}
 				Assert.Contains(Directory.GetFiles(Path.Combine(p.GatewayData, "eln")), f => Path.GetFileName(f).StartsWith("request-"));
+			}
+		}
+
+		/// <summary>
+		/// "Создать документ ФСС ОКВЭД_Заяв": the confirmation of the main activity is filled from the
+		/// organisation's card, sent to the OKVED gateway (signed as it is sent) and its result asked.
+		/// </summary>
+		[Fact]
+		public void Job21_OkvedConfirmationMadeAndSent()
+		{
+			using (FssProgram p = new FssProgram())
+			using (Answers answers = new Answers().On("OKVEDConfirmForm", f =>
+				{
+					var form = (CourierPluginNalogPFR.standard_plugins.fss.OKVED.util.OKVEDConfirmForm)f;
+					form.YearEdit.setValue("2023");
+					form.OKVEDEdit.setValue("62.01");
+					form.IncomeShareEdit.setValue("100");
+					ok(f);
+				}))
+			{
+				Assert.True(p.Engine.performAction("CREATE ФСС ОКВЭД_Заяв"), string.Join("\n", answers.Unasked));
+				CourierDocument req = Assert.Single(p.docs("ОКВЭД_Заяв"));
+				Assert.Equal("CHECKED", req.state);
+				Assert.True(req.getDocPlugin().performAction("SEND_TO_SERVER"), string.Join("\n", answers.Unasked));
+				req = AGenericDBRecord.getById<CourierDocument>(req.Id);
+				Assert.Equal("SENT", req.state);
+				string kept = File.ReadAllText(Directory.GetFiles(Path.Combine(p.GatewayData, "okved"))[0]);
+				Assert.Contains("62.01", kept);
+				Assert.True(req.getDocPlugin().performAction("QUERY_PROCESS_RESULT"), string.Join("\n", answers.Unasked));
 			}
 		}
 

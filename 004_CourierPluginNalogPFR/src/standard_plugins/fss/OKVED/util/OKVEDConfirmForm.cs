@@ -63,6 +63,9 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.OKVED.util
             OKVEDEdit.CheckPattern = "^[0-9]{2}(\\.[0-9]{1,2}){0,2}$";
             IncomeShareEdit = field("Доля доходов от этого вида, %", "incomeShare", 6, false);
             YearEdit.Required = OKVEDEdit.Required = true;
+            // the statement goes to the fund: the tax office, payer and signer of the document form's header are not asked
+            if (headerGroupBox != null)
+                Controls.Remove(headerGroupBox);
 
         }
 
