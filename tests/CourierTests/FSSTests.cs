@@ -248,7 +248,11 @@ namespace CourierTests
 
 		static void ok(Form f)
 		{
-			(f.AcceptButton ?? Answers.all(f).OfType<Button>().First(b => b.DialogResult == DialogResult.OK || b.Text == "OK")).PerformClick();
+			IButtonControl b = f.AcceptButton ?? Answers.all(f).OfType<Button>().FirstOrDefault(x => x.DialogResult == DialogResult.OK || x.DialogResult == DialogResult.Yes || x.Text == "OK");
+			if (b != null)
+				b.PerformClick();
+			else
+				f.DialogResult = DialogResult.OK;
 		}
 
 		/// <summary>
@@ -331,6 +335,29 @@ namespace CourierTests
 				string kept = File.ReadAllText(Directory.GetFiles(Path.Combine(p.GatewayData, "okved"))[0]);
 				Assert.Contains("62.01", kept);
 				Assert.True(req.getDocPlugin().performAction("QUERY_PROCESS_RESULT"), string.Join("\n", answers.Unasked));
+			}
+		}
+
+		/// <summary>
+		/// "Создать документ ФССЭДО ПодпСтр": the insurer's SEDO subscription is made, signed ("Зашифровать")
+		/// and sent by the SEDO exchange, which also receives the fund's answer queued for it and shows it.
+		/// </summary>
+		[Fact]
+		public void Job22_SedoSubscriptionSentAndTheFundsAnswerReceived()
+		{
+			using (FssProgram p = new FssProgram())
+			using (Answers answers = new Answers().On("CustomDialogBox", ok))
+			{
+				Assert.True(p.Engine.performAction("CREATE ФССЭДО ПодпСтр"), string.Join("\n", answers.Unasked));
+				CourierDocument sub = Assert.Single(p.docs("ПодпСтр"));
+				Assert.True(sub.getDocPlugin().performAction("CRYPT"), string.Join("\n", answers.Unasked));
+				Assert.Equal("CRYPTED", AGenericDBRecord.getById<CourierDocument>(sub.Id).state);
+				Assert.True(p.Engine.performAction("EXCHANGE_FSSEDO"), string.Join("\n", answers.Unasked));
+				Assert.Equal("SENT", AGenericDBRecord.getById<CourierDocument>(sub.Id).state);
+				Assert.Single(Directory.GetFiles(Path.Combine(p.GatewayData, "sedo", "sent")));
+				CourierDocument incoming = AGenericDBRecord.getAll<CourierDocument>("DOC_INCOMING=@param1", "DOC_ID", true).Single();
+				Assert.Equal("ФССЭДО", incoming.docType);
+				Assert.Equal("UNREAD", incoming.extState);
 			}
 		}
 
