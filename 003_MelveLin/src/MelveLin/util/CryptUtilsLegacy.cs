@@ -64,23 +64,22 @@ namespace MelveLin.util
         }
 
         /// <summary>
-        /// Decrypts with the key of the certificate of the given thumbprint (from the personal store).
+        /// Decrypts with the certificate of the given thumbprint from the user's store.
         /// </summary>
         public byte[] decryptFile(byte[] content, string thumbprint)
         {
             EnvelopedCms ecms;
-            return CryptUtils.decrypt(content, new X509Certificate2Collection(CryptUtils.getCertFromStore(thumbprint, StoreName.My, StoreLocation.CurrentUser)), out ecms);
+            X509Certificate2 cert = CryptUtils.getCertFromStore(thumbprint, StoreName.My, StoreLocation.CurrentUser);
+            return CryptUtils.decrypt(content, cert == null ? null : new X509Certificate2Collection(cert), out ecms);
         }
 
         /// <summary>
-        /// Thumbprint of the signer's certificate carried in a detached signature.
+        /// Thumbprint of the signer's certificate of a detached signature ("" when it carries none).
         /// </summary>
         public string getSignerCertBySignFile(byte[] signature)
         {
             List<X509Certificate2> certs = CryptUtils.getSignerCerts(signature);
-            if (certs == null || certs.Count == 0)
-                throw new Exception("В подписи нет сертификата подписанта");
-            return certs[0].Thumbprint;
+            return certs.Count > 0 ? certs[0].Thumbprint : "";
         }
     }
 }

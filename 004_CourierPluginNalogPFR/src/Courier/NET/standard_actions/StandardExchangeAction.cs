@@ -50,6 +50,10 @@ namespace Courier.NET.standard_actions
 
         private bool sendConfirmations;
         public static bool IsExchangeActive = false;
+        /// <summary>
+        /// Принятые документы, которые обработка входящих пропускает (нет прав на их группу доступа)
+        /// </summary>
+        public static List<int> incomingDocsToSkip = new List<int>();
 
 
         public RasConnection ras = null;
@@ -308,7 +312,7 @@ namespace Courier.NET.standard_actions
                             {
                                 Courier.NET.Utils.GP3MigratorHelper gp3Helper = new Courier.NET.Utils.GP3MigratorHelper(CourierEngine.Instance);
                                 //если true: блокируем проверку/отправку неновых аккаунтов
-                                bool lockNewGP3Account = engine.getSetting("GP3", "LockSendMail", "False").Equals("true", StringComparison.CurrentCultureIgnoreCase) && !gp3Helper.isNewGP3Account(account.email);
+                                bool lockNewGP3Account = engine.getSetting("GP3", "LockSendMail", "False").Equals("true", StringComparison.CurrentCultureIgnoreCase) && !Courier.NET.Utils.GP3MigratorHelper.isNewGP3Account(account.email);
                                 // The active account is always exchanged; any other is skipped
                                 // only when its AutoCheckMail property reads "false",
                                 // case-insensitively.
@@ -726,6 +730,7 @@ namespace Courier.NET.standard_actions
             int dc = 0;
             foreach (CourierDocument doc in incomingDocs)
             {
+                if (incomingDocsToSkip.Contains(doc.Id)) continue;
                 try
                 {
                     dc++;
@@ -780,6 +785,15 @@ namespace Courier.NET.standard_actions
         /// вынесено в отдельный метод, чтобы переопределить(например, для СПРАВКИ)
         /// </summary>
         /// <param name="containerBytes"></param>
+        /// <summary>
+        /// Режим приема без обработки (MailServer/RecieveWithNoProcessing): принятое только записывается
+        /// с типом по контейнеру, обрабатывается потом
+        /// </summary>
+        protected bool isRecieveWithNoProcessingMode()
+        {
+            return engine.getBoolSetting("MailServer", "RecieveWithNoProcessing", false);
+        }
+
         protected virtual void processIncomingMessage(CourierDocument doc, byte[] containerBytes)
         {
 
@@ -1153,18 +1167,6 @@ namespace Courier.NET.standard_actions
             return res;
         }
 
-        /// <summary>
-        /// Входящие документы, пропущенные при обработке (документ другой группы доступа)
-        /// </summary>
-        public static List<int> incomingDocsToSkip = new List<int>();
-
-        /// <summary>
-        /// Прием без обработки (MailServer/ReceiveWithNoProcessing): тип принятого сообщения определяется сразу по контейнеру
-        /// </summary>
-        protected bool isRecieveWithNoProcessingMode()
-        {
-            return engine.getBoolSetting("MailServer", "ReceiveWithNoProcessing", false);
-        }
 
     }
     
