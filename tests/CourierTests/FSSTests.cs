@@ -74,6 +74,7 @@ namespace CourierTests
 
 			Org = new CourierAbonent { Name = "ООО Ромашка", code = RegNum, CardId = "7701234567", type = "КлиентФСС", local = true };
 			Org.insert();
+			CourierAbonentFSSClient.setRegNumSFR(Org, RegNum);
 			CourierUser user = new CourierUser { login = "fss", name = "Иванов Иван", abnId = Org.Id };
 			user.insert();
 			X509Certificate2 mine = TransportTests.makeGostCert("ООО Ромашка " + Guid.NewGuid().ToString("N"));
@@ -96,6 +97,7 @@ namespace CourierTests
 			Main = new CourierNETMainForm(Engine, Engine.getGUI());
 			Engine.getGUI().setMainForm(Main);
 			Engine.getGUI().initMainForm(Program.ConfigDir);
+			Engine.getGUI().selectGUIFolder("DRAFT");
 		}
 
 		static void addCert(CourierUser user, X509Certificate2 cert)
@@ -358,6 +360,40 @@ namespace CourierTests
 				CourierDocument incoming = AGenericDBRecord.getAll<CourierDocument>("DOC_INCOMING=@param1", "DOC_ID", true).Single();
 				Assert.Equal("ФССЭДО", incoming.docType);
 				Assert.Equal("UNREAD", incoming.extState);
+			}
+		}
+
+		/// <summary>
+		/// A letter of SFR (SEDO message 1001) queued at the gateway is received by the SEDO exchange; the
+		/// letter to SFR answering it ("Ответить") is written, signed and sent.
+		/// </summary>
+		[Fact]
+		public void Job24_LetterToSfrSent()
+		{
+			using (FssProgram p = new FssProgram())
+			using (Answers answers = new Answers().On("FSSEDOEditSfrMsgForm", f =>
+				{
+					var form = (CourierPluginNalogPFR.standard_plugins.fss.SEDO.LetterSFR.FSSEDOEditSfrMsgForm)f;
+					form.SubjectBox.Text = "Уточнение реквизитов";
+					form.MsgTextBox.Text = "Реквизиты для перечисления пособия прилагаем.";
+					ok(f);
+				}))
+			{
+				string inbox = Path.Combine(p.GatewayData, "sedo", FssProgram.RegNum);
+				Directory.CreateDirectory(inbox);
+				File.WriteAllText(Path.Combine(inbox, "1001_letter.xml"), "<appealMessage xmlns=\"http://www.fss.ru/integration/types/sedo/appeal/v01\">"
+					+ "<appealTitle>Запрос реквизитов</appealTitle><appealText>Сообщите реквизиты.</appealText></appealMessage>");
+				Assert.True(p.Engine.performAction("EXCHANGE_FSSEDO"), string.Join("\n", answers.Unasked));
+				Assert.True(p.docs("1001").Count == 1, string.Join(",", Directory.GetFileSystemEntries(Path.Combine(p.GatewayData, "sedo"), "*", SearchOption.AllDirectories)) + string.Join("\n", answers.Unasked));
+				CourierDocument sfrLetter = p.docs("1001")[0];
+
+				Assert.True(sfrLetter.getDocPlugin().performAction("REPLY"), string.Join("\n", answers.Unasked));
+				CourierDocument letter = Assert.Single(p.docs("Обращение"));
+				Assert.Equal("Уточнение реквизитов", letter.description);
+				Assert.True(letter.getDocPlugin().performAction("CRYPT"), string.Join("\n", answers.Unasked));
+				Assert.True(p.Engine.performAction("EXCHANGE_FSSEDO"), string.Join("\n", answers.Unasked));
+				Assert.Equal("SENT", AGenericDBRecord.getById<CourierDocument>(letter.Id).state);
+				Assert.Single(Directory.GetFiles(Path.Combine(p.GatewayData, "sedo", "sent")));
 			}
 		}
 
