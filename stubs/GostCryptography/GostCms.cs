@@ -46,6 +46,17 @@ namespace GostCryptography.Cryptography
 			return gen.Generate(new CmsProcessableByteArray(data), false).GetEncoded("DER");
 		}
 
+		/// <summary>CMS SignedData holding the data itself (attached signature), with the signer's certificate.</summary>
+		public static byte[] SignAttached(byte[] data, X509Certificate2 cert)
+		{
+			AsymmetricKeyParameter key = GostKeyContainer.Load(cert.Thumbprint);
+			BcCert bcCert = bc(cert);
+			CmsSignedDataGenerator gen = new CmsSignedDataGenerator();
+			gen.AddSignerInfoGenerator(new SignerInfoGeneratorBuilder().Build(new Asn1SignatureFactory(SignatureAlgorithmFor(cert), key), bcCert));
+			gen.AddCertificate(bcCert);
+			return gen.Generate(new CmsProcessableByteArray(data), true).GetEncoded("DER");
+		}
+
 		/// <summary>
 		/// Checks every signer of a detached CMS signature against the data. Returns the signers'
 		/// certificates; throws CryptographicException when a signature does not match.

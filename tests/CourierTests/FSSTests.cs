@@ -72,7 +72,7 @@ namespace CourierTests
 			Engine.Filestore = new CourierFilestore(Path.Combine(Dir, "filestore"));
 			Program.startEngine(Engine);
 
-			Org = new CourierAbonent { Name = "ООО Ромашка", code = RegNum, CardId = "7701234567", type = "КлиентФСС", local = true };
+			Org = new CourierAbonent { Name = "ООО Ромашка", code = RegNum, CardId = "7707083893", type = "КлиентФСС", local = true };
 			Org.insert();
 			CourierAbonentFSSClient.setRegNumSFR(Org, RegNum);
 			CourierUser user = new CourierUser { login = "fss", name = "Иванов Иван", abnId = Org.Id };
@@ -87,6 +87,7 @@ namespace CourierTests
 
 			CourierAbonent fund = new CourierAbonent { Name = "СФР", code = "SFR", type = "Оператор" };
 			fund.insert();
+			fund.setExtInfoProperty("FSSSite", Engine.getSetting("FSS", "FSSSite", ""));
 			CourierUser fundUser = new CourierUser { login = "sfr", name = "СФР", abnId = fund.Id };
 			fundUser.insert();
 			addCert(fundUser, new X509Certificate2(Path.Combine(GatewayData, "fund.cer")));
@@ -255,6 +256,34 @@ namespace CourierTests
 				b.PerformClick();
 			else
 				f.DialogResult = DialogResult.OK;
+		}
+
+		/// <summary>
+		/// "Импорт документа ФСС Форма4" from a folder: the report is checked on import, signed, encrypted
+		/// ("Зашифровать"), sent by "Обмен с СФР (ФСС)" to the fund's upload page and its protocol fetched.
+		/// </summary>
+		[Fact]
+		public void Job19_Form4ImportedCheckedSignedSentAndItsProtocolFetched()
+		{
+			using (FssProgram p = new FssProgram())
+			using (Answers answers = new Answers().On("DefaultImportDocForm", ok))
+			{
+				string dir = Path.Combine(p.Dir, "import");
+				Directory.CreateDirectory(dir);
+				File.WriteAllText(Path.Combine(dir, FssProgram.RegNum + "_2023_12.xml"), "<?xml version=\"1.0\" encoding=\"windows-1251\"?>"
+					+ "<F4REPORT><TITLE REG_NUM=\"" + FssProgram.RegNum + "\" YEAR_NUM=\"2023\" QUART_NUM=\"12\" INN=\"7707083893\" NAME=\"ООО Ромашка\"/><R1/></F4REPORT>", Encoding.GetEncoding(1251));
+				Assert.True(p.Engine.performAction("IMPORT ФСС Форма4 * " + dir + " *.xml"), string.Join("\n", answers.Unasked));
+				CourierDocument f4 = Assert.Single(p.docs("Форма4"));
+				Assert.True(f4.state == "CHECKED", string.Join("\n", answers.Unasked));
+				Assert.True(f4.getDocPlugin().performAction("SIGN"), string.Join("\n", answers.Unasked));
+				Assert.True(f4.getDocPlugin().performAction("CRYPT"), string.Join("\n", answers.Unasked));
+				Assert.Equal("CRYPTED", AGenericDBRecord.getById<CourierDocument>(f4.Id).state);
+				Assert.True(p.Engine.performAction("EXCHANGE_FSS"), string.Join("\n", answers.Unasked));
+				f4 = AGenericDBRecord.getById<CourierDocument>(f4.Id);
+				Assert.Equal("SENT", f4.state);
+				Assert.NotEmpty(Directory.GetFiles(Path.Combine(p.GatewayData, "uploads")));
+				Assert.True(f4.getDocPlugin().performAction("FSS_GETPROTOCOL"), string.Join("\n", answers.Unasked));
+			}
 		}
 
 		/// <summary>
@@ -466,7 +495,7 @@ namespace CourierTests
 				: soap12("<okvedConfirmResponse xmlns=\"" + ns + "\"><transportId>T-1</transportId><requestStatus>REGISTERED</requestStatus><crDate>2024-02-01</crDate></okvedConfirmResponse>", "r")))
 			{
 				var client = new OkvedConfirmOpenServiceClient("OkvedConfirmOpenServicePort", ep.Url);
-				var request = new OKVEDConfirmationRequestType() { insurerInfo = new insurerInfoType() { regNumFund = "7701000001", INN = "7701234567" } };
+				var request = new OKVEDConfirmationRequestType() { insurerInfo = new insurerInfoType() { regNumFund = "7701000001", INN = "7707083893" } };
 				baseResponse sent = client.confirmOkved(request);
 				Assert.Equal("T-1", sent.transportId);
 				Assert.Equal(enumRequestStatus.REGISTERED, sent.requestStatus);
@@ -492,7 +521,7 @@ namespace CourierTests
 			FSSMailListInfo list = new FSSMailListInfo(xml("<result><messageCount>2</messageCount>"
 				+ "<messageList><uuid>u-1</uuid><messageType>12</messageType><recipientId>7701000001</recipientId><regNumSfr>7701000001</regNumSfr>"
 				+ "<needConfirm>true</needConfirm><messageDate>2024-03-10T12:30:00.000+03:00</messageDate><expiryDate>2024-04-10+03:00</expiryDate></messageList>"
-				+ "<messageList><uuid>u-2</uuid><messageType>1001</messageType><org><ogrn>1</ogrn><inn>7701234567</inn></org></messageList></result>"));
+				+ "<messageList><uuid>u-2</uuid><messageType>1001</messageType><org><ogrn>1</ogrn><inn>7707083893</inn></org></messageList></result>"));
 			Assert.Equal(2, list.msgList.Count);
 			Assert.Equal("u-1", list.msgList[0].uuid);
 			Assert.Equal("12", list.msgList[0].messageType);
@@ -501,7 +530,7 @@ namespace CourierTests
 			Assert.Equal(new DateTimeOffset(2024, 3, 10, 12, 30, 0, TimeSpan.FromHours(3)).LocalDateTime, list.msgList[0].messageDate);
 			// a message about an organisation (org block) is of interaction type 3
 			Assert.Equal("3", list.msgList[1].interactionType);
-			Assert.Equal("7701234567", list.msgList[1].Organization.Inn);
+			Assert.Equal("7707083893", list.msgList[1].Organization.Inn);
 		}
 
 		[Fact]

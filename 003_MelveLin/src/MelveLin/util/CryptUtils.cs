@@ -107,9 +107,7 @@ namespace MelveLin.util
             byte[] result;
             if (isGost(cert))
             {
-                if (!detached)
-                    throw new NotSupportedException("Для сертификатов ГОСТ поддерживается только отсоединенная подпись");
-                result = GostCms.SignDetached(content, cert);
+                result = detached ? GostCms.SignDetached(content, cert) : GostCms.SignAttached(content, cert);
                 signedCms = decodeSignedCms(content, result);
             }
             else
