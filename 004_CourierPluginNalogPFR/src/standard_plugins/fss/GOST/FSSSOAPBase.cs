@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Net;
 using System.Text;
 using System.Xml;
 using Courier.NET.DB;
@@ -90,6 +92,40 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.GOST
             nsmgr.AddNamespace("wsu", WSU_NAMESPACE);
             nsmgr.AddNamespace("xenc", XENC_NAMESPACE);
             addExtraNamespaces(nsmgr);
+        }
+
+        /// <summary>
+        /// POST SOAP-сообщения на шлюз СФР (ЭЛН, ОВЭД, СЭДО); возвращает текст ответа (в т.ч. SOAP Fault с кодом 500)
+        /// </summary>
+        public static string post(string url, XmlDocument soap, string soapAction, string serviceName)
+        {
+            byte[] data = new UTF8Encoding(false).GetBytes(soap.OuterXml);
+            HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
+            req.Method = "POST";
+            req.ContentType = "text/xml; charset=utf-8";
+            req.Headers.Add("SOAPAction", "\"" + soapAction + "\"");
+            req.ContentLength = data.Length;
+            req.Timeout = 300000;
+            using (Stream s = req.GetRequestStream())
+                s.Write(data, 0, data.Length);
+            HttpWebResponse resp;
+            try
+            {
+                resp = (HttpWebResponse)req.GetResponse();
+            }
+            catch (WebException ex)
+            {
+                resp = ex.Response as HttpWebResponse;
+                if (resp == null)
+                    throw;
+            }
+            using (resp)
+            using (StreamReader r = new StreamReader(resp.GetResponseStream(), Encoding.UTF8))
+            {
+                string res = r.ReadToEnd();
+                RennefenLogger.infoDevMode("Ответ " + serviceName + ":\r\n" + res);
+                return res;
+            }
         }
 
         public static XmlElement getBodyNode(XmlDocument doc)

@@ -71,33 +71,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.OKVED.util
         {
             if (string.IsNullOrEmpty(ServiceUrl))
                 throw new Exception("В настройках не введен URL портала СФР ОКВЭД!");
-            byte[] data = new UTF8Encoding(false).GetBytes(soap.OuterXml);
-            HttpWebRequest req = (HttpWebRequest)WebRequest.Create(ServiceUrl);
-            req.Method = "POST";
-            req.ContentType = "text/xml; charset=utf-8";
-            req.Headers.Add("SOAPAction", "\"" + GTW_NS + "/OkvedConfirmOpenService/" + action + "\"");
-            req.ContentLength = data.Length;
-            req.Timeout = 300000;
-            using (Stream s = req.GetRequestStream())
-                s.Write(data, 0, data.Length);
-            HttpWebResponse resp;
-            try
-            {
-                resp = (HttpWebResponse)req.GetResponse();
-            }
-            catch (WebException ex)
-            {
-                resp = ex.Response as HttpWebResponse;
-                if (resp == null)
-                    throw;
-            }
-            using (resp)
-            using (StreamReader r = new StreamReader(resp.GetResponseStream(), Encoding.UTF8))
-            {
-                string res = r.ReadToEnd();
-                RennefenLogger.infoDevMode("Ответ сервиса ОВЭД:\r\n" + res);
-                return res;
-            }
+            return FSSSOAPBase.post(ServiceUrl, soap, GTW_NS + "/OkvedConfirmOpenService/" + action, "сервиса ОВЭД");
         }
 
         /// <summary>

@@ -73,33 +73,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.util
 		{
 			if (string.IsNullOrEmpty(ServiceUrl))
 				throw new Exception("В настройках не введен URL сервиса СЭДО СФР!");
-			byte[] data = new UTF8Encoding(false).GetBytes(soap.OuterXml);
-			HttpWebRequest req = (HttpWebRequest)WebRequest.Create(ServiceUrl);
-			req.Method = "POST";
-			req.ContentType = "text/xml; charset=utf-8";
-			req.Headers.Add("SOAPAction", "\"\"");
-			req.ContentLength = data.Length;
-			req.Timeout = 300000;
-			using (Stream s = req.GetRequestStream())
-				s.Write(data, 0, data.Length);
-			HttpWebResponse resp;
-			try
-			{
-				resp = (HttpWebResponse)req.GetResponse();
-			}
-			catch (WebException ex)
-			{
-				resp = ex.Response as HttpWebResponse;
-				if (resp == null)
-					throw;
-			}
-			using (resp)
-			using (StreamReader r = new StreamReader(resp.GetResponseStream(), Encoding.UTF8))
-			{
-				string res = r.ReadToEnd();
-				RennefenLogger.infoDevMode("Ответ СЭДО:\r\n" + res);
-				return res;
-			}
+			return FSSSOAPBase.post(ServiceUrl, soap, "", "СЭДО");
 		}
 
 		/// <summary>
