@@ -38,6 +38,7 @@ namespace CourierTests
 		public readonly string GatewayData;
 		public readonly CourierEngine Engine;
 		public readonly CourierAbonent Org;
+		public readonly CourierNETMainForm Main;
 		readonly Process gateway;
 
 		static string repoDir()
@@ -71,8 +72,9 @@ namespace CourierTests
 			Engine.Filestore = new CourierFilestore(Path.Combine(Dir, "filestore"));
 			Program.startEngine(Engine);
 
-			Org = new CourierAbonent { Name = "ООО Ромашка", code = RegNum, CardId = "7701234567", type = "КлиентФСС", local = true };
+			Org = new CourierAbonent { Name = "ООО Ромашка", code = RegNum, CardId = "7707083893", type = "КлиентФСС", local = true };
 			Org.insert();
+			CourierAbonentFSSClient.setRegNumSFR(Org, RegNum);
 			CourierUser user = new CourierUser { login = "fss", name = "Иванов Иван", abnId = Org.Id };
 			user.insert();
 			X509Certificate2 mine = TransportTests.makeGostCert("ООО Ромашка " + Guid.NewGuid().ToString("N"));
@@ -85,12 +87,18 @@ namespace CourierTests
 
 			CourierAbonent fund = new CourierAbonent { Name = "СФР", code = "SFR", type = "Оператор" };
 			fund.insert();
+			fund.setExtInfoProperty("FSSSite", Engine.getSetting("FSS", "FSSSite", ""));
 			CourierUser fundUser = new CourierUser { login = "sfr", name = "СФР", abnId = fund.Id };
 			fundUser.insert();
 			addCert(fundUser, new X509Certificate2(Path.Combine(GatewayData, "fund.cer")));
 
 			string login = user.login;
 			Assert.True(Engine.switchUserAccount(ref login, Org.Id));
+			// the main window as Main opens it (not shown): folders, lists and actions work on it
+			Main = new CourierNETMainForm(Engine, Engine.getGUI());
+			Engine.getGUI().setMainForm(Main);
+			Engine.getGUI().initMainForm(Program.ConfigDir);
+			Engine.getGUI().selectGUIFolder("DRAFT");
 		}
 
 		static void addCert(CourierUser user, X509Certificate2 cert)
@@ -106,6 +114,7 @@ namespace CourierTests
 
 		public void Dispose()
 		{
+			try { Main.Dispose(); } catch (Exception) { }
 			try { gateway.Kill(); } catch (Exception) { }
 			try { Directory.Delete(Dir, true); } catch (Exception) { }
 		}
@@ -121,6 +130,7 @@ namespace CourierTests
 		readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 150 };
 		readonly List<KeyValuePair<string, Action<Form>>> waiting = new List<KeyValuePair<string, Action<Form>>>();
 		public readonly List<string> Unasked = new List<string>();
+		readonly HashSet<Form> answered = new HashSet<Form>();
 
 		public Answers()
 		{
@@ -146,19 +156,25 @@ namespace CourierTests
 
 		void tick()
 		{
-			foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+			List<Form> open = Application.OpenForms.Cast<Form>().ToList();
+			// Mono's message box is not among the open forms: it is the active one
+			if (Form.ActiveForm != null && !open.Contains(Form.ActiveForm))
+				open.Add(Form.ActiveForm);
+			foreach (Form f in open)
 			{
 				if (!f.Visible || !f.Modal)
 					continue;
 				int i = waiting.FindIndex(w => w.Key == f.GetType().Name);
-				if (i >= 0)
+				if (i >= 0 && !answered.Contains(f))
 				{
 					Action<Form> answer = waiting[i].Value;
 					waiting.RemoveAt(i);
+					answered.Add(f);
 					answer(f);
 				}
 				else
 				{
+					// a window not asked for, or one that stayed open after its answer
 					Unasked.Add(f.GetType().Name + ": " + string.Join(" | ", all(f).Where(c => c is Label || c is TextBoxBase).Select(c => c.Text).Where(s => !string.IsNullOrEmpty(s))));
 					f.DialogResult = DialogResult.Cancel;
 				}
@@ -235,7 +251,39 @@ namespace CourierTests
 
 		static void ok(Form f)
 		{
-			(f.AcceptButton ?? Answers.all(f).OfType<Button>().First(b => b.DialogResult == DialogResult.OK || b.Text == "OK")).PerformClick();
+			IButtonControl b = f.AcceptButton ?? Answers.all(f).OfType<Button>().FirstOrDefault(x => x.DialogResult == DialogResult.OK || x.DialogResult == DialogResult.Yes || x.Text == "OK");
+			if (b != null)
+				b.PerformClick();
+			else
+				f.DialogResult = DialogResult.OK;
+		}
+
+		/// <summary>
+		/// "Импорт документа ФСС Форма4" from a folder: the report is checked on import, signed, encrypted
+		/// ("Зашифровать"), sent by "Обмен с СФР (ФСС)" to the fund's upload page and its protocol fetched.
+		/// </summary>
+		[Fact]
+		public void Job19_Form4ImportedCheckedSignedSentAndItsProtocolFetched()
+		{
+			using (FssProgram p = new FssProgram())
+			using (Answers answers = new Answers().On("DefaultImportDocForm", ok))
+			{
+				string dir = Path.Combine(p.Dir, "import");
+				Directory.CreateDirectory(dir);
+				File.WriteAllText(Path.Combine(dir, FssProgram.RegNum + "_2023_12.xml"), "<?xml version=\"1.0\" encoding=\"windows-1251\"?>"
+					+ "<F4REPORT><TITLE REG_NUM=\"" + FssProgram.RegNum + "\" YEAR_NUM=\"2023\" QUART_NUM=\"12\" INN=\"7707083893\" NAME=\"ООО Ромашка\"/><R1/></F4REPORT>", Encoding.GetEncoding(1251));
+				Assert.True(p.Engine.performAction("IMPORT ФСС Форма4 * " + dir + " *.xml"), string.Join("\n", answers.Unasked));
+				CourierDocument f4 = Assert.Single(p.docs("Форма4"));
+				Assert.True(f4.state == "CHECKED", string.Join("\n", answers.Unasked));
+				Assert.True(f4.getDocPlugin().performAction("SIGN"), string.Join("\n", answers.Unasked));
+				Assert.True(f4.getDocPlugin().performAction("CRYPT"), string.Join("\n", answers.Unasked));
+				Assert.Equal("CRYPTED", AGenericDBRecord.getById<CourierDocument>(f4.Id).state);
+				Assert.True(p.Engine.performAction("EXCHANGE_FSS"), string.Join("\n", answers.Unasked));
+				f4 = AGenericDBRecord.getById<CourierDocument>(f4.Id);
+				Assert.Equal("SENT", f4.state);
+				Assert.NotEmpty(Directory.GetFiles(Path.Combine(p.GatewayData, "uploads")));
+				Assert.True(f4.getDocPlugin().performAction("FSS_GETPROTOCOL"), string.Join("\n", answers.Unasked));
+			}
 		}
 
 		/// <summary>
@@ -276,6 +324,105 @@ namespace CourierTests
 					Assert.Equal("UNREAD", eln.extState);
 					Assert.Equal("Петров Петр Петрович", eln.getHeader("FIO"));
 				}
+				CourierDocument eln1 = p.docs("ЭЛН")[0];
+				using (Answers answers = new Answers().On("FSSELNEditForm20", ok))
+				{
+					Assert.True(eln1.getDocPlugin().performAction("CREATE_ANSWER"), string.Join("\n", answers.Unasked));
+					CourierDocument answer = Assert.Single(p.docs("ЭЛН_Ответ"));
+					Assert.Equal("CHECKED", answer.state);
+					// the answer is signed as it is sent (the SOAP request carries the signature)
+					Assert.False(answer.getDocPlugin().isActionEnabled("SIGN"));
+					Assert.True(answer.getDocPlugin().performAction("SEND_TO_SERVER"), string.Join("\n", answers.Unasked));
+					answer = AGenericDBRecord.getById<CourierDocument>(answer.Id);
+					Assert.Equal("SENT", answer.state);
+				}
+				Assert.Contains(Directory.GetFiles(Path.Combine(p.GatewayData, "eln")), f => Path.GetFileName(f).StartsWith("request-"));
+			}
+		}
+
+		/// <summary>
+		/// "Создать документ ФСС ОКВЭД_Заяв": the confirmation of the main activity is filled from the
+		/// organisation's card, sent to the OKVED gateway (signed as it is sent) and its result asked.
+		/// </summary>
+		[Fact]
+		public void Job21_OkvedConfirmationMadeAndSent()
+		{
+			using (FssProgram p = new FssProgram())
+			using (Answers answers = new Answers().On("OKVEDConfirmForm", f =>
+				{
+					var form = (CourierPluginNalogPFR.standard_plugins.fss.OKVED.util.OKVEDConfirmForm)f;
+					form.YearEdit.setValue("2023");
+					form.OKVEDEdit.setValue("62.01");
+					form.IncomeShareEdit.setValue("100");
+					ok(f);
+				}))
+			{
+				Assert.True(p.Engine.performAction("CREATE ФСС ОКВЭД_Заяв"), string.Join("\n", answers.Unasked));
+				CourierDocument req = Assert.Single(p.docs("ОКВЭД_Заяв"));
+				Assert.Equal("CHECKED", req.state);
+				Assert.True(req.getDocPlugin().performAction("SEND_TO_SERVER"), string.Join("\n", answers.Unasked));
+				req = AGenericDBRecord.getById<CourierDocument>(req.Id);
+				Assert.Equal("SENT", req.state);
+				string kept = File.ReadAllText(Directory.GetFiles(Path.Combine(p.GatewayData, "okved"))[0]);
+				Assert.Contains("62.01", kept);
+				Assert.True(req.getDocPlugin().performAction("QUERY_PROCESS_RESULT"), string.Join("\n", answers.Unasked));
+			}
+		}
+
+		/// <summary>
+		/// "Создать документ ФССЭДО ПодпСтр": the insurer's SEDO subscription is made, signed ("Зашифровать")
+		/// and sent by the SEDO exchange, which also receives the fund's answer queued for it and shows it.
+		/// </summary>
+		[Fact]
+		public void Job22_SedoSubscriptionSentAndTheFundsAnswerReceived()
+		{
+			using (FssProgram p = new FssProgram())
+			using (Answers answers = new Answers().On("CustomDialogBox", ok))
+			{
+				Assert.True(p.Engine.performAction("CREATE ФССЭДО ПодпСтр"), string.Join("\n", answers.Unasked));
+				CourierDocument sub = Assert.Single(p.docs("ПодпСтр"));
+				Assert.True(sub.getDocPlugin().performAction("CRYPT"), string.Join("\n", answers.Unasked));
+				Assert.Equal("CRYPTED", AGenericDBRecord.getById<CourierDocument>(sub.Id).state);
+				Assert.True(p.Engine.performAction("EXCHANGE_FSSEDO"), string.Join("\n", answers.Unasked));
+				Assert.Equal("SENT", AGenericDBRecord.getById<CourierDocument>(sub.Id).state);
+				Assert.Single(Directory.GetFiles(Path.Combine(p.GatewayData, "sedo", "sent")));
+				CourierDocument incoming = AGenericDBRecord.getAll<CourierDocument>("DOC_INCOMING=@param1", "DOC_ID", true).Single();
+				Assert.Equal("ФССЭДО", incoming.docType);
+				Assert.Equal("UNREAD", incoming.extState);
+			}
+		}
+
+		/// <summary>
+		/// A letter of SFR (SEDO message 1001) queued at the gateway is received by the SEDO exchange; the
+		/// letter to SFR answering it ("Ответить") is written, signed and sent.
+		/// </summary>
+		[Fact]
+		public void Job24_LetterToSfrSent()
+		{
+			using (FssProgram p = new FssProgram())
+			using (Answers answers = new Answers().On("FSSEDOEditSfrMsgForm", f =>
+				{
+					var form = (CourierPluginNalogPFR.standard_plugins.fss.SEDO.LetterSFR.FSSEDOEditSfrMsgForm)f;
+					form.SubjectBox.Text = "Уточнение реквизитов";
+					form.MsgTextBox.Text = "Реквизиты для перечисления пособия прилагаем.";
+					ok(f);
+				}))
+			{
+				string inbox = Path.Combine(p.GatewayData, "sedo", FssProgram.RegNum);
+				Directory.CreateDirectory(inbox);
+				File.WriteAllText(Path.Combine(inbox, "1001_letter.xml"), "<appealMessage xmlns=\"http://www.fss.ru/integration/types/sedo/appeal/v01\">"
+					+ "<appealTitle>Запрос реквизитов</appealTitle><appealText>Сообщите реквизиты.</appealText></appealMessage>");
+				Assert.True(p.Engine.performAction("EXCHANGE_FSSEDO"), string.Join("\n", answers.Unasked));
+				Assert.True(p.docs("1001").Count == 1, string.Join(",", Directory.GetFileSystemEntries(Path.Combine(p.GatewayData, "sedo"), "*", SearchOption.AllDirectories)) + string.Join("\n", answers.Unasked));
+				CourierDocument sfrLetter = p.docs("1001")[0];
+
+				Assert.True(sfrLetter.getDocPlugin().performAction("REPLY"), string.Join("\n", answers.Unasked));
+				CourierDocument letter = Assert.Single(p.docs("Обращение"));
+				Assert.Equal("Уточнение реквизитов", letter.description);
+				Assert.True(letter.getDocPlugin().performAction("CRYPT"), string.Join("\n", answers.Unasked));
+				Assert.True(p.Engine.performAction("EXCHANGE_FSSEDO"), string.Join("\n", answers.Unasked));
+				Assert.Equal("SENT", AGenericDBRecord.getById<CourierDocument>(letter.Id).state);
+				Assert.Single(Directory.GetFiles(Path.Combine(p.GatewayData, "sedo", "sent")));
 			}
 		}
 
@@ -348,7 +495,7 @@ namespace CourierTests
 				: soap12("<okvedConfirmResponse xmlns=\"" + ns + "\"><transportId>T-1</transportId><requestStatus>REGISTERED</requestStatus><crDate>2024-02-01</crDate></okvedConfirmResponse>", "r")))
 			{
 				var client = new OkvedConfirmOpenServiceClient("OkvedConfirmOpenServicePort", ep.Url);
-				var request = new OKVEDConfirmationRequestType() { insurerInfo = new insurerInfoType() { regNumFund = "7701000001", INN = "7701234567" } };
+				var request = new OKVEDConfirmationRequestType() { insurerInfo = new insurerInfoType() { regNumFund = "7701000001", INN = "7707083893" } };
 				baseResponse sent = client.confirmOkved(request);
 				Assert.Equal("T-1", sent.transportId);
 				Assert.Equal(enumRequestStatus.REGISTERED, sent.requestStatus);
@@ -374,7 +521,7 @@ namespace CourierTests
 			FSSMailListInfo list = new FSSMailListInfo(xml("<result><messageCount>2</messageCount>"
 				+ "<messageList><uuid>u-1</uuid><messageType>12</messageType><recipientId>7701000001</recipientId><regNumSfr>7701000001</regNumSfr>"
 				+ "<needConfirm>true</needConfirm><messageDate>2024-03-10T12:30:00.000+03:00</messageDate><expiryDate>2024-04-10+03:00</expiryDate></messageList>"
-				+ "<messageList><uuid>u-2</uuid><messageType>1001</messageType><org><ogrn>1</ogrn><inn>7701234567</inn></org></messageList></result>"));
+				+ "<messageList><uuid>u-2</uuid><messageType>1001</messageType><org><ogrn>1</ogrn><inn>7707083893</inn></org></messageList></result>"));
 			Assert.Equal(2, list.msgList.Count);
 			Assert.Equal("u-1", list.msgList[0].uuid);
 			Assert.Equal("12", list.msgList[0].messageType);
@@ -383,7 +530,7 @@ namespace CourierTests
 			Assert.Equal(new DateTimeOffset(2024, 3, 10, 12, 30, 0, TimeSpan.FromHours(3)).LocalDateTime, list.msgList[0].messageDate);
 			// a message about an organisation (org block) is of interaction type 3
 			Assert.Equal("3", list.msgList[1].interactionType);
-			Assert.Equal("7701234567", list.msgList[1].Organization.Inn);
+			Assert.Equal("7707083893", list.msgList[1].Organization.Inn);
 		}
 
 		[Fact]
