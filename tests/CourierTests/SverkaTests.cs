@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Courier.NET;
 using Courier.NET.DB;
 using Courier.NET.engine;
+using Courier.NET.GUI;
 using MelveLin.DB;
 using MelveLin.GUI;
 using Xunit;
@@ -22,6 +23,7 @@ namespace CourierTests
 	{
 		static readonly string[] A = { "7701000001", "770101001" };
 		static readonly string[] B = { "7702000002", "770201001" };
+		static readonly string[] C = { "7703000003", "770301001" };
 		private readonly string dir;
 		private readonly CourierEngine engine;
 		private CourierNETMainForm mainForm;
@@ -40,6 +42,8 @@ namespace CourierTests
 
 		public void Dispose()
 		{
+			if (portal != null && !portal.HasExited)
+				portal.Kill();
 			if (mainForm != null)
 				mainForm.Dispose();
 			try { Directory.Delete(dir, true); } catch (IOException) { }
@@ -60,6 +64,8 @@ namespace CourierTests
 		sealed class Dialogs : IDisposable
 		{
 			public readonly List<string> Seen = new List<string>();
+			/// <summary>Texts of the error windows (ErrorBox) shown</summary>
+			public readonly List<string> Errors = new List<string>();
 			private readonly HashSet<Form> answered = new HashSet<Form>();
 			private readonly Timer timer = new Timer() { Interval = 50 };
 
@@ -72,6 +78,8 @@ namespace CourierTests
 						{
 							string text = texts(f);
 							Seen.Add(text);
+							if (f.GetType().Name == "ErrorBox")
+								Errors.Add(text);
 							DialogResult r = answer(f, text);
 							if (r != DialogResult.None)
 								f.DialogResult = r;
@@ -199,6 +207,60 @@ namespace CourierTests
 		{
 			return writeBook("NO_NDS.9_7701_7701_7701000001770101001_20240720_1.xml", false,
 				line("101", "10.04.2024", B, 200m, 1200m), line("102", "15.05.2024", B, 100m, 650m));
+		}
+
+		private System.Diagnostics.Process portal;
+		private string portalData;
+
+		/// <summary>
+		/// The portal stand-in (stubs/PortalServer) on a free port with its own data folder; the program's
+		/// settings point [SverkaParams] at it. Parties: INN/KPP and name, registered as Сверка participants.
+		/// </summary>
+		private void startPortal(params string[][] parties)
+		{
+			var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			l.Start();
+			int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+			l.Stop();
+			portalData = Path.Combine(dir, "portal");
+			Directory.CreateDirectory(portalData);
+			File.WriteAllText(Path.Combine(portalData, "contragents.xml"), "<Абоненты>" + String.Concat(parties.Select(p =>
+				"<Абонент Тип=\"УчастникСверки\" ИНН=\"" + p[0] + "\" КПП=\"" + p[1] + "\" Наим=\"" + p[2] + "\" Идентификатор=\"SV" + p[0] + "000000000\"/>")) + "</Абоненты>", Encoding.UTF8);
+			File.WriteAllText(Path.Combine(portalData, "users.txt"), "");
+			string repo = Path.GetDirectoryName(programDir());
+			portal = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "\"" + Path.Combine(repo, "stubs", "bin", "PortalServer.exe") + "\" --port " + port + " --data \"" + portalData + "\"") { UseShellExecute = false });
+			for (int i = 0; i < 100; i++)
+				try { new System.Net.Sockets.TcpClient("127.0.0.1", port).Close(); break; } catch (System.Net.Sockets.SocketException) { System.Threading.Thread.Sleep(100); }
+			string settings = Path.Combine(dir, "settings.xml");
+			File.WriteAllText(settings, File.ReadAllText(Path.Combine(Program.ConfigDir, "settings.xml")).Replace("127.0.0.1:8090", "127.0.0.1:" + port));
+			engine.loadSettings(settings);
+		}
+
+		/// <summary>
+		/// The portal account of a Сверка account (its identifier at [SverkaParams] PostServerDomain, its password)
+		/// </summary>
+		private void portalUser(CourierAbonent account)
+		{
+			File.AppendAllText(Path.Combine(portalData, "users.txt"), account.subjectIdentifier + "@localhost " + account.getExtProperty("Пароль") + "\n");
+		}
+
+		/// <summary>
+		/// Invitations for the counterparties of a book made by the Create menu's action CREATE_INVITATIONS:
+		/// the book and its quarter are taken as offered, every counterparty of the book is ticked.
+		/// </summary>
+		private List<CourierDocument> makeInvitations()
+		{
+			Dialogs dialogs;
+			using (dialogs = new Dialogs((f, text) =>
+			{
+				if (f.GetType().Name == "GenerateSverkaInvitationForm")
+					foreach (ListViewItem it in ((SelectListItemForm)f).list.Items)
+						it.Checked = true;
+				return DialogResult.OK;
+			}))
+				mainForm.runAction("CREATE_INVITATIONS");
+			Assert.Empty(dialogs.Errors);
+			return AGenericDBRecord.getAll<CourierDocument>("DOC_SENDER_ABN_ID=@param1 AND DOC_TYPE_ID IN (SELECT DT_ID FROM DOC_TYPES WHERE DT_TYPE='Сверка' AND DT_CODE='Приглашение')", "DOC_ID", engine.LocalOrganization.Id);
 		}
 
 		// Job 27: the Сверка account is made from the taxpayer card; the taxpayer's user moves to it.

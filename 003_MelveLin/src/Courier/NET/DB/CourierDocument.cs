@@ -577,7 +577,8 @@ namespace Courier.NET.DB
 
 		public List<CourierAttachment> getAttachments(string attDocType)
 		{
-			return getAll<CourierAttachment>("ATT_DOC_ID=@param1 AND ATT_DOC_TYPE=@param2", "ATT_ID", Id, attDocType);
+			// вид вложения - без учета регистра, как его сравнивает SQL Server ("выписка" и "Выписка")
+			return getAttachments().FindAll(a => String.Equals(a.attDocType, attDocType, StringComparison.InvariantCultureIgnoreCase));
 		}
 
 		public int attachFile(string filePath, string attDocType, string guid) { return attachFile(Path.GetFileName(filePath), File.ReadAllBytes(filePath), attDocType, guid, true); }

@@ -16,7 +16,7 @@ namespace Courier.NET.engine
     /// Плагин-тип документа: доступность действий над документом по его состоянию и их выполнение
     /// через плагины редактирования, проверки, подписи и обмена того же типа.
     /// </summary>
-    public class DefaultDocumentPlugin : CourierDocPlugin, IDocumentPlugin
+    public class DefaultDocumentPlugin : GenericDocPlugin, IDocumentPlugin
     {
         /// <summary>
         /// Применима ли к документу проверка формата (CHECK)
@@ -30,11 +30,6 @@ namespace Courier.NET.engine
         /// Можно ли править описание документа
         /// </summary>
         public bool isEditDescApplicable = false;
-
-        /// <summary>
-        /// Дополнительные данные результата действия (например, текст для журнала обмена)
-        /// </summary>
-        public object ExtraData { get; set; }
 
         public string GoToFolder { get; set; }
         public string[] HotCountFoldersToRefresh { get; set; }
