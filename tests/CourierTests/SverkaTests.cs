@@ -76,7 +76,9 @@ namespace CourierTests
 					foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
 						if (f.Modal && f.Visible && answered.Add(f))
 						{
-							string text = texts(f);
+							// the texts of its controls and of its own string fields (a message box keeps its message in one)
+							string text = texts(f) + "\n" + String.Join("\n", f.GetType().GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+								.Where(fi => fi.FieldType == typeof(string)).Select(fi => fi.GetValue(f) as string));
 							Seen.Add(text);
 							if (f.GetType().Name == "ErrorBox")
 								Errors.Add(text);
