@@ -89,6 +89,9 @@ namespace Courier.NET.engine
 
         public void setLocalOrganization(CourierAbonent abn)
         {
+            // учетная запись - в классе, который плагин задает для ее типа (например, респондент Росстата)
+            if (PluginsManager != null)
+                abn = PluginsManager.getTypedAbonent(abn);
             localOrg = abn;
             localOrganization = abn;
         }
@@ -342,5 +345,13 @@ namespace Courier.NET.engine
             return checkCertificate(cert.getX509Certificate(), askToIgnore);
         }
         #endregion
-    }
+    
+        /// <summary>
+        /// Открыть файл документа во внешней программе
+        /// </summary>
+        public static void viewInShell(CourierDocument document)
+        {
+            viewInShell(document.filename, document.getDocContent());
+        }
+}
 }
