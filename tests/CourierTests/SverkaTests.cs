@@ -306,5 +306,42 @@ namespace CourierTests
 			Assert.Contains(dialogs.Seen, text => text.Contains("Ошибка выполнения действия IMPORT") && text.Contains("Line 6"));
 			Assert.Null(AGenericDBRecord.get<CourierDocument>("DOC_FILENAME=@param1", Path.GetFileName(broken)));
 		}
-	}
+			// Job 27: invitations are made for the counterparties of an imported book, each with its extract.
+		[Fact]
+		public void InvitationsAreMadeForCounterpartiesOfBook()
+		{
+			startPortal(new[] { A[0], A[1], "ООО Продавец" }, new[] { C[0], C[1], "ООО Поставщик" });
+			sverkaAccount("ООО Покупатель", B);
+			importBook(writeBook("NO_NDS.8_7702_7702_7702000002770201001_20240720_1.xml", true,
+				line("101", "10.04.2024", A, 200m, 1200m), line("102", "15.05.2024", A, 100m, 600m), line("7", "20.05.2024", C, 50m, 300m)));
+			List<CourierDocument> invs = makeInvitations();
+			Assert.Equal(2, invs.Count);
+			Assert.Equal(new[] { A[0], C[0] }, invs.Select(i => i.recipient.code).OrderBy(s => s).ToArray());
+			Assert.All(invs, i => Assert.Single(i.getAttachments("Выписка")));
+		}
+		// Job 27: a new import of the purchase book compared with the earlier one (SVERKA_COMPARE_BOOKS, thorough
+		// comparison) and the book's report (SVERKA_BOOK_REPORT): both shown, then kept as the book's protocols.
+		[Fact]
+		public void BooksAreComparedAndReportShown()
+		{
+			sverkaAccount("ООО Покупатель", B);
+			CourierDocument first = importBook(writeBook("NO_NDS.8_7702_7702_7702000002770201001_20240720_1.xml", true,
+				line("101", "10.04.2024", A, 200m, 1200m), line("7", "20.05.2024", C, 50m, 300m)));
+			CourierDocument second = importBook(writeBook("NO_NDS.8_7702_7702_7702000002770201001_20240725_2.xml", true,
+				line("101", "10.04.2024", A, 210m, 1200m)));
+			Dialogs dialogs;
+			using (dialogs = new Dialogs((f, text) => text.Contains("быстрое сравнение") ? DialogResult.No : DialogResult.OK))
+			{
+				Assert.True(second.getDocPlugin().performAction("SVERKA_COMPARE_BOOKS", ""));
+				Assert.True(second.getDocPlugin().performAction("SVERKA_BOOK_REPORT", ""));
+			}
+			// the view of both (xml/9000012_1.00.xsl, 9000013_1.00.xsl beside the program) is looked up from the test host's folder here
+			List<CourierDocument> protocols = AGenericDBRecord.getAll<CourierDocument>("DOC_REL_DOC_ID=@param1", "DOC_ID", second.Id);
+			Assert.Equal(2, protocols.Count);
+			string cmp = Encoding.GetEncoding(1251).GetString(protocols[0].getFile());
+			Assert.Contains("Контрагент 7701000001 770101001: расхождение НДС 210.00 против 200.00", cmp);
+			Assert.Contains("Контрагент 7703000003 770301001 отсутствует", cmp);
+			Assert.Contains("ОтчетПоКниге", Encoding.GetEncoding(1251).GetString(protocols[1].getFile()));
+		}
+}
 }
