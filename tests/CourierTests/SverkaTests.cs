@@ -274,6 +274,7 @@ namespace CourierTests
 			Assert.Equal("SV7702000002000000000", account.subjectIdentifier);
 			Assert.Equal("ООО Покупатель", account.Name);
 			Assert.Equal(8, account.getExtProperty("Пароль").Length);
+			Assert.Contains(CourierAbonent.getLocalAbonents(), a => a.Id == account.Id);
 			Assert.NotNull(AGenericDBRecord.get<CourierUser>("USER_ABN_ID=@param1 AND USER_LOGIN=@param2", account.Id, "admin" + B[0]));
 		}
 		// Job 27: a purchase book and a sales book are imported from files; each is stored with its totals.

@@ -37,6 +37,7 @@ namespace CourierPluginSverka.actions
                 email = "",
                 subjectIdentifier = "SV",
                 type = "СверкаКлиент",
+                local = true,
                 extendedInfo = ""
             };
 
