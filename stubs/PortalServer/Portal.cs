@@ -1,7 +1,8 @@
 // Stand-in portal: the operations and their storage. Each mailbox is a folder under the data folder
 // named by its e-mail address; a message is <id>.dat (the file) with <id>.xml (sender, exchange id,
 // file name, subject, read mark). Users and passwords come from users.txt ("address password" lines),
-// contragent names from contragents.xml (<Абоненты><Абонент Тип="" ИНН="" КПП="" Наим=""/>...).
+// contragent names from contragents.xml (<Абоненты><Абонент Тип="" ИНН="" КПП="" Наим="" Идентификатор=""/>...),
+// asked for by INN or identifier.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -291,7 +292,7 @@ namespace StubServers.Portal
 				foreach (XmlElement a in all.GetElementsByTagName("Абонент"))
 				{
 					string aType = a.GetAttribute("Тип");
-					if (wanted.Contains(a.GetAttribute("ИНН")) && (aType.Length == 0 || aType == type))
+					if ((wanted.Contains(a.GetAttribute("ИНН")) || wanted.Contains(a.GetAttribute("Идентификатор"))) && (aType.Length == 0 || aType == type))
 						result.DocumentElement.AppendChild(result.ImportNode(a, true));
 				}
 			}

@@ -344,5 +344,56 @@ namespace CourierTests
 			Assert.Contains("Контрагент 7703000003 770301001 отсутствует", cmp);
 			Assert.Contains("ОтчетПоКниге", Encoding.GetEncoding(1251).GetString(protocols[1].getFile()));
 		}
+		// Job 27: an invitation is signed, prepared (CRYPT) and sent by the Сверка exchange (EXCHANGE_SVERKA_HTTP)
+		// to the portal stand-in, into the counterparty's mailbox; the counterparty's exchange takes it in.
+		[Fact]
+		public void InvitationIsSentThroughThePortal()
+		{
+			startPortal(new[] { A[0], A[1], "ООО Продавец" }, new[] { B[0], B[1], "ООО Покупатель" });
+			CourierAbonent a = sverkaAccount("ООО Продавец", A);
+			var certA = myCert("ООО Продавец");
+			CourierAbonent b = sverkaAccount("ООО Покупатель", B);
+			myCert("ООО Покупатель");
+			portalUser(a);
+			portalUser(b);
+			new CourierAbonent { Name = "Сервер Сверки", code = "SVSERVER", subjectIdentifier = "SVSERVER", type = "СверкаСервер" }.insert();
+			importBook(writeBook("NO_NDS.8_7702_7702_7702000002770201001_20240720_1.xml", true, line("101", "10.04.2024", A, 200m, 1200m)));
+			CourierDocument inv = makeInvitations().Single();
+			// the counterparty's encryption certificate on its card
+			CourierUser seller = new CourierUser { login = "ctr" + A[0], name = "Продавец", abnId = inv.recipient.Id };
+			seller.insert();
+			new CourierCert { UserId = seller.Id, Thumbprint = certA.Thumbprint, OwnerFIO = "Продавец", SignRights = 1, IsForEncryption = true,
+				StartDate = certA.NotBefore, EndDate = certA.NotAfter, CertFile = certA.RawData }.insert();
+			Dialogs dialogs;
+			using (dialogs = new Dialogs((f, text) => DialogResult.OK))
+			{
+				Assert.True(inv.getDocPlugin().performAction("SIGN", ""));
+				Assert.True(inv.getDocPlugin().performAction("CRYPT", ""));
+				mainForm.runAction("EXCHANGE_SVERKA_HTTP");
+				inv.getById(inv.Id);
+				Assert.Equal("SENT", inv.state);
+				Assert.Single(Directory.GetFiles(Path.Combine(portalData, a.subjectIdentifier.ToLower() + "@localhost"), "*.dat"));
+
+				engine.setUserWithoutRelogin(AGenericDBRecord.get<CourierUser>("USER_ABN_ID=@param1", a.Id));
+				engine.setLocalOrganization(a);
+				mainForm.runAction("EXCHANGE_SVERKA_HTTP");
+			}
+			Assert.Contains(dialogs.Seen, s => s.Contains("Отправлены сообщения:") && s.Contains("SVERKA-приглашение-ПриглашениеИС"));
+			Assert.Contains(dialogs.Seen, s => s.Contains("Получены сообщения:") && s.Contains("SVERKA-приглашение-ПриглашениеИС"));
+			Assert.NotNull(AGenericDBRecord.get<CourierDocument>("DOC_RECIPIENT_ABN_ID=@param1 AND DOC_INCOMING=1", a.Id));
+		}
+
+		private System.Security.Cryptography.X509Certificates.X509Certificate2 myCert(string name)
+		{
+			System.Security.Cryptography.X509Certificates.X509Certificate2 mine = TransportTests.makeGostCert(name + " " + Guid.NewGuid().ToString("N"));
+			using (var store = new System.Security.Cryptography.X509Certificates.X509Store(System.Security.Cryptography.X509Certificates.StoreName.My, System.Security.Cryptography.X509Certificates.StoreLocation.CurrentUser))
+			{
+				store.Open(System.Security.Cryptography.X509Certificates.OpenFlags.ReadWrite);
+				store.Add(mine);
+			}
+			new CourierCert { UserId = engine.User.Id, Thumbprint = mine.Thumbprint, OwnerFIO = name, SignRights = 1, IsForEncryption = true,
+				StartDate = mine.NotBefore, EndDate = mine.NotAfter, CertFile = mine.RawData }.insert();
+			return mine;
+		}
 }
 }

@@ -17,7 +17,7 @@ using System.Diagnostics;
 using CourierPluginSverka.util;
 
 namespace CourierPluginSverka.plugins.exchange {
-    public class SverkaExchangeDocPlugin : DefaultExchangeDocPlugin
+    public class SverkaExchangeDocPlugin : MelveLin.network.GenericExchangeDocPlugin
     {
 
         protected string mainDocType = "приглашение";

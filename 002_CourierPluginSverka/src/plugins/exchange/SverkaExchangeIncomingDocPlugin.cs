@@ -82,6 +82,9 @@ namespace CourierPluginSverka.plugins.exchange
             try
             {
                 incomingContainer = container;
+                if (container.Docs.Exists(d => d.Crypted))
+                    container.decryptAllDocs(certsToDecrypt);
+                container.decompressAllDocs();
 
                 // Zero is treated the same as "not found". After this line, only HasValue decides
                 // whether the chain is linked.

@@ -26,7 +26,7 @@ namespace Courier.NET.DB
 			}
 			List<XmlNode> result = new List<XmlNode>();
 			foreach (XmlNode node in xml.GetElementsByTagName("Абонент"))
-				if (node.getAttrValue("ИНН") == code && (kpp == null || node.getAttrValue("КПП") == kpp))
+				if ((node.getAttrValue("ИНН") == code || node.getAttrValue("Идентификатор") == code) && (kpp == null || node.getAttrValue("КПП") == kpp))
 					result.Add(node);
 			return result;
 		}
