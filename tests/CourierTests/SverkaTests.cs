@@ -142,7 +142,9 @@ namespace CourierTests
 				card.edit(np);
 			}
 			CourierAbonent account = AGenericDBRecord.get<CourierAbonent>("ABN_TYPE='СверкаКлиент' AND ABN_CODE=@param1", innKpp[0]);
-			engine.setLocalOrganization(account);
+			// the account chosen at login, as the login window does
+			string login = user.login;
+			Assert.True(engine.switchUserAccount(ref login, account.Id));
 			mainForm = new CourierNETMainForm(engine, engine.getGUI());
 			engine.getGUI().setMainForm(mainForm);
 			engine.getGUI().initMainForm(Program.ConfigDir);
@@ -345,7 +347,8 @@ namespace CourierTests
 			Assert.Contains("ОтчетПоКниге", Encoding.GetEncoding(1251).GetString(protocols[1].getFile()));
 		}
 		// Job 27: an invitation is signed, prepared (CRYPT) and sent by the Сверка exchange (EXCHANGE_SVERKA_HTTP)
-		// to the portal stand-in, into the counterparty's mailbox; the counterparty's exchange takes it in.
+		// to the portal stand-in, into the counterparty's mailbox; the counterparty's exchange takes it in and answers
+		// with a notice of receipt.
 		[Fact]
 		public void InvitationIsSentThroughThePortal()
 		{
@@ -374,13 +377,18 @@ namespace CourierTests
 				Assert.Equal("SENT", inv.state);
 				Assert.Single(Directory.GetFiles(Path.Combine(portalData, a.subjectIdentifier.ToLower() + "@localhost"), "*.dat"));
 
-				engine.setUserWithoutRelogin(AGenericDBRecord.get<CourierUser>("USER_ABN_ID=@param1", a.Id));
-				engine.setLocalOrganization(a);
+				string login = "admin" + A[0];
+				Assert.True(engine.switchUserAccount(ref login, a.Id));
 				mainForm.runAction("EXCHANGE_SVERKA_HTTP");
 			}
 			Assert.Contains(dialogs.Seen, s => s.Contains("Отправлены сообщения:") && s.Contains("SVERKA-приглашение-ПриглашениеИС"));
 			Assert.Contains(dialogs.Seen, s => s.Contains("Получены сообщения:") && s.Contains("SVERKA-приглашение-ПриглашениеИС"));
-			Assert.NotNull(AGenericDBRecord.get<CourierDocument>("DOC_RECIPIENT_ABN_ID=@param1 AND DOC_INCOMING=1", a.Id));
+			Assert.Empty(dialogs.Errors);
+			CourierDocument received = AGenericDBRecord.get<CourierDocument>("DOC_RECIPIENT_ABN_ID=@param1 AND DOC_INCOMING=1", a.Id);
+			Assert.Equal("Приглашение", received.Code);
+			Assert.Equal("PROCESSED", received.state);
+			// the notice of receipt goes back to the inviting party
+			Assert.Equal("SENT", AGenericDBRecord.get<CourierDocument>("DOC_SENDER_ABN_ID=@param1 AND DOC_REL_DOC_ID=@param2", a.Id, received.Id).state);
 		}
 
 		private System.Security.Cryptography.X509Certificates.X509Certificate2 myCert(string name)

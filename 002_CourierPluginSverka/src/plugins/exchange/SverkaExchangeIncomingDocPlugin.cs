@@ -123,7 +123,7 @@ namespace CourierPluginSverka.plugins.exchange
                     document.relatedDocId = originalDocId;
                     // The message joins the chain root of the original document, not the original
                     // itself, so every message in one exchange shares one root id.
-                    document.relatedOriginalDocId = originalDocument.relatedOriginalDocId;
+                    document.relatedOriginalDocId = originalDocument.relatedOriginalDocId ?? originalDocument.Id;
                 }
 
                 document.GUID = container.ExchangeId;
