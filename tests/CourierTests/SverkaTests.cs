@@ -346,49 +346,84 @@ namespace CourierTests
 			Assert.Contains("Контрагент 7703000003 770301001 отсутствует", cmp);
 			Assert.Contains("ОтчетПоКниге", Encoding.GetEncoding(1251).GetString(protocols[1].getFile()));
 		}
-		// Job 27: an invitation is signed, prepared (CRYPT) and sent by the Сверка exchange (EXCHANGE_SVERKA_HTTP)
-		// to the portal stand-in, into the counterparty's mailbox; the counterparty's exchange takes it in and answers
-		// with a notice of receipt.
+		// Job 27: invitations to two counterparties signed, prepared (CRYPT) and sent by the Сверка exchange
+		// (EXCHANGE_SVERKA_HTTP) through the portal stand-in; each counterparty takes its one in (a notice of
+		// receipt goes back), one accepts it (SVERKA_ACCEPT_INVITATION), the other declines it
+		// (SVERKA_DECLINE_INVITATION); the inviting party takes in the agreement and the refusal.
 		[Fact]
-		public void InvitationIsSentThroughThePortal()
+		public void InvitationsAreSentAcceptedAndDeclined()
 		{
-			startPortal(new[] { A[0], A[1], "ООО Продавец" }, new[] { B[0], B[1], "ООО Покупатель" });
-			CourierAbonent a = sverkaAccount("ООО Продавец", A);
-			var certA = myCert("ООО Продавец");
-			CourierAbonent b = sverkaAccount("ООО Покупатель", B);
-			myCert("ООО Покупатель");
-			portalUser(a);
-			portalUser(b);
-			new CourierAbonent { Name = "Сервер Сверки", code = "SVSERVER", subjectIdentifier = "SVSERVER", type = "СверкаСервер" }.insert();
-			importBook(writeBook("NO_NDS.8_7702_7702_7702000002770201001_20240720_1.xml", true, line("101", "10.04.2024", A, 200m, 1200m)));
-			CourierDocument inv = makeInvitations().Single();
-			// the counterparty's encryption certificate on its card
-			CourierUser seller = new CourierUser { login = "ctr" + A[0], name = "Продавец", abnId = inv.recipient.Id };
-			seller.insert();
-			new CourierCert { UserId = seller.Id, Thumbprint = certA.Thumbprint, OwnerFIO = "Продавец", SignRights = 1, IsForEncryption = true,
-				StartDate = certA.NotBefore, EndDate = certA.NotAfter, CertFile = certA.RawData }.insert();
-			Dialogs dialogs;
-			using (dialogs = new Dialogs((f, text) => DialogResult.OK))
+			startPortal(new[] { A[0], A[1], "ООО Продавец" }, new[] { B[0], B[1], "ООО Покупатель" }, new[] { C[0], C[1], "ООО Поставщик" });
+			var parties = new Dictionary<string, CourierAbonent>();
+			var certs = new Dictionary<string, System.Security.Cryptography.X509Certificates.X509Certificate2>();
+			foreach (string[] p in new[] { A, C, B })
 			{
-				Assert.True(inv.getDocPlugin().performAction("SIGN", ""));
-				Assert.True(inv.getDocPlugin().performAction("CRYPT", ""));
+				parties[p[0]] = sverkaAccount("ООО " + p[0], p);
+				certs[p[0]] = myCert("ООО " + p[0]);
+				portalUser(parties[p[0]]);
+			}
+			new CourierAbonent { Name = "Сервер Сверки", code = "SVSERVER", subjectIdentifier = "SVSERVER", type = "СверкаСервер" }.insert();
+			importBook(writeBook("NO_NDS.8_7702_7702_7702000002770201001_20240720_1.xml", true,
+				line("101", "10.04.2024", A, 200m, 1200m), line("7", "20.05.2024", C, 50m, 300m)));
+			List<CourierDocument> invs = makeInvitations();
+			Assert.Equal(2, invs.Count);
+			Dialogs dialogs;
+			using (dialogs = new Dialogs((f, text) =>
+			{
+				if (f.Controls.OfType<TextBox>().Any(tb => tb.Multiline && tb.Text == ""))
+					f.Controls.OfType<TextBox>().First(tb => tb.Multiline).Text = "Сделок с Вами в этом квартале нет";
+				return DialogResult.OK;
+			}))
+			{
+				foreach (CourierDocument inv in invs)
+				{
+					cardCert(inv.recipient, certs[inv.recipient.code]);
+					Assert.True(inv.getDocPlugin().performAction("SIGN", ""));
+					Assert.True(inv.getDocPlugin().performAction("CRYPT", ""));
+				}
 				mainForm.runAction("EXCHANGE_SVERKA_HTTP");
-				inv.getById(inv.Id);
-				Assert.Equal("SENT", inv.state);
-				Assert.Single(Directory.GetFiles(Path.Combine(portalData, a.subjectIdentifier.ToLower() + "@localhost"), "*.dat"));
-
-				string login = "admin" + A[0];
-				Assert.True(engine.switchUserAccount(ref login, a.Id));
+				foreach (CourierDocument inv in invs)
+				{
+					inv.getById(inv.Id);
+					Assert.Equal("SENT", inv.state);
+				}
+				// A accepts, C declines; their answers go back with the same exchange
+				foreach (string[] p in new[] { A, C })
+				{
+					string login = "admin" + p[0];
+					Assert.True(engine.switchUserAccount(ref login, parties[p[0]].Id));
+					mainForm.runAction("EXCHANGE_SVERKA_HTTP");
+					CourierDocument received = AGenericDBRecord.get<CourierDocument>("DOC_RECIPIENT_ABN_ID=@param1 AND DOC_INCOMING=1", parties[p[0]].Id);
+					Assert.Equal("PROCESSED", received.state);
+					// the inviting party's card with its encryption certificate, for the answer
+					cardCert(AGenericDBRecord.get<CourierAbonent>("ABN_ID=@param1", received.senderAbnId), certs[B[0]]);
+					Assert.True(received.getDocPlugin().performAction(p == A ? "SVERKA_ACCEPT_INVITATION" : "SVERKA_DECLINE_INVITATION", ""));
+					CourierDocument answer = AGenericDBRecord.get<CourierDocument>("DOC_SENDER_ABN_ID=@param1 AND DOC_STATE='CHECKED'", parties[p[0]].Id);
+					Assert.True(answer.getDocPlugin().performAction("SIGN", ""));
+					Assert.True(answer.getDocPlugin().performAction("CRYPT", ""));
+					mainForm.runAction("EXCHANGE_SVERKA_HTTP");
+				}
+				string loginB = "admin" + B[0];
+				Assert.True(engine.switchUserAccount(ref loginB, parties[B[0]].Id));
 				mainForm.runAction("EXCHANGE_SVERKA_HTTP");
 			}
-			Assert.Contains(dialogs.Seen, s => s.Contains("Отправлены сообщения:") && s.Contains("SVERKA-приглашение-ПриглашениеИС"));
-			Assert.Contains(dialogs.Seen, s => s.Contains("Получены сообщения:") && s.Contains("SVERKA-приглашение-ПриглашениеИС"));
 			Assert.Empty(dialogs.Errors);
-			CourierDocument received = AGenericDBRecord.get<CourierDocument>("DOC_RECIPIENT_ABN_ID=@param1 AND DOC_INCOMING=1", a.Id);
-			Assert.Equal("Приглашение", received.Code);
-			Assert.Equal("PROCESSED", received.state);
-			// the notice of receipt goes back to the inviting party
-			Assert.Equal("SENT", AGenericDBRecord.get<CourierDocument>("DOC_SENDER_ABN_ID=@param1 AND DOC_REL_DOC_ID=@param2", a.Id, received.Id).state);
+			List<CourierDocument> answers = AGenericDBRecord.getAll<CourierDocument>("DOC_RECIPIENT_ABN_ID=@param1 AND DOC_INCOMING=1", "DOC_ID", parties[B[0]].Id);
+			Assert.Contains(answers, d => d.Code == "Согласие" && d.state == "PROCESSED");
+			Assert.Contains(answers, d => d.Code == "Отказ" && d.state == "PROCESSED");
+			// the invitations show the answers
+			Assert.Equal(new[] { "ACCEPTED", "REJECTED" }, invs.Select(i => AGenericDBRecord.get<CourierDocument>("DOC_ID=@param1", i.Id).extState).ToArray());
+		}
+
+		/// <summary>
+		/// A counterparty's encryption certificate on its card (a user of the counterparty's abonent), as a user adds it
+		/// </summary>
+		private void cardCert(CourierAbonent counterparty, System.Security.Cryptography.X509Certificates.X509Certificate2 cert)
+		{
+			CourierUser u = new CourierUser { login = "ctr" + counterparty.Id, name = counterparty.Name, abnId = counterparty.Id };
+			u.insert();
+			new CourierCert { UserId = u.Id, Thumbprint = cert.Thumbprint, OwnerFIO = counterparty.Name, SignRights = 1, IsForEncryption = true,
+				StartDate = cert.NotBefore, EndDate = cert.NotAfter, CertFile = cert.RawData }.insert();
 		}
 
 		private System.Security.Cryptography.X509Certificates.X509Certificate2 myCert(string name)
