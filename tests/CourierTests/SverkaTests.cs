@@ -438,5 +438,60 @@ namespace CourierTests
 				StartDate = mine.NotBefore, EndDate = mine.NotAfter, CertFile = mine.RawData }.insert();
 			return mine;
 		}
+
+		// Job 27: the extracts exchanged and compared: the invitation carries the buyer's extract; the seller
+		// accepts it and processes it (SVERKA_PROCESS): its own extract from its sales book is compared with the
+		// buyer's, the result (with the differences) goes back and the inviting party takes it in.
+		[Fact]
+		public void ExtractsAreExchangedAndCompared()
+		{
+			startPortal(new[] { A[0], A[1], "ООО Продавец" }, new[] { B[0], B[1], "ООО Покупатель" });
+			CourierAbonent seller = sverkaAccount("ООО Продавец", A);
+			var certA = myCert("ООО Продавец");
+			portalUser(seller);
+			importBook(writeBook("NO_NDS.9_7701_7701_7701000001770101001_20240720_1.xml", false,
+				line("101", "10.04.2024", B, 200m, 1200m), line("102", "15.05.2024", B, 100m, 650m)));
+			CourierAbonent buyer = sverkaAccount("ООО Покупатель", B);
+			var certB = myCert("ООО Покупатель");
+			portalUser(buyer);
+			new CourierAbonent { Name = "Сервер Сверки", code = "SVSERVER", subjectIdentifier = "SVSERVER", type = "СверкаСервер" }.insert();
+			importBook(writeBook("NO_NDS.8_7702_7702_7702000002770201001_20240720_1.xml", true,
+				line("101", "10.04.2024", A, 200m, 1200m), line("102", "15.05.2024", A, 100m, 600m)));
+			CourierDocument inv = makeInvitations().Single();
+			Dialogs dialogs;
+			using (dialogs = new Dialogs((f, text) => DialogResult.OK))
+			{
+				cardCert(inv.recipient, certA);
+				Assert.True(inv.getDocPlugin().performAction("SIGN", ""));
+				Assert.True(inv.getDocPlugin().performAction("CRYPT", ""));
+				mainForm.runAction("EXCHANGE_SVERKA_HTTP");
+
+				string login = "admin" + A[0];
+				Assert.True(engine.switchUserAccount(ref login, seller.Id));
+				mainForm.runAction("EXCHANGE_SVERKA_HTTP");
+				CourierDocument received = AGenericDBRecord.get<CourierDocument>("DOC_RECIPIENT_ABN_ID=@param1 AND DOC_INCOMING=1", seller.Id);
+				cardCert(AGenericDBRecord.get<CourierAbonent>("ABN_ID=@param1", received.senderAbnId), certB);
+				Assert.True(received.getDocPlugin().performAction("SVERKA_ACCEPT_INVITATION", ""));
+				Assert.True(received.getDocPlugin().performAction("SVERKA_PROCESS", ""));
+				foreach (CourierDocument answer in AGenericDBRecord.getAll<CourierDocument>("DOC_SENDER_ABN_ID=@param1 AND DOC_STATE='CHECKED'", "DOC_ID", seller.Id))
+				{
+					Assert.True(answer.getDocPlugin().performAction("SIGN", ""));
+					Assert.True(answer.getDocPlugin().performAction("CRYPT", ""));
+				}
+				mainForm.runAction("EXCHANGE_SVERKA_HTTP");
+
+				login = "admin" + B[0];
+				Assert.True(engine.switchUserAccount(ref login, buyer.Id));
+				mainForm.runAction("EXCHANGE_SVERKA_HTTP");
+			}
+			// the only errors: the comparison's view, whose template (xml/9000006_1.00.xsl) the test host does not find
+			Assert.All(dialogs.Errors, e => Assert.True(e.Contains("шаблон просмотра") || e.Contains("Не удалось открыть"), e));
+			CourierDocument result = AGenericDBRecord.get<CourierDocument>("DOC_RECIPIENT_ABN_ID=@param1 AND DOC_INCOMING=1 AND DOC_TYPE_ID IN (SELECT DT_ID FROM DOC_TYPES WHERE DT_CODE='Результат')", buyer.Id);
+			Assert.Equal("PROCESSED", result.state);
+			string resultXml = Encoding.GetEncoding(1251).GetString(result.getFile());
+			Assert.Contains("Расхождение значения 'Сумма': 600.00 против 650.00 в СФ 102", resultXml);
+			// both sides see the chain ended with differences
+			Assert.Equal("EOD_UU", AGenericDBRecord.get<CourierDocument>("DOC_ID=@param1", inv.Id).extState);
+		}
 }
 }

@@ -71,6 +71,7 @@ namespace CourierPluginSverka.actions
 
             account.code = account.CardId = refAbn.code;
             account.Name = refAbn.Name;
+            account.setExtInfoProperty("КПП", refAbn.getExtProperty("КПП"), true);
             // A 10-character code is padded with nine zeros, e.g. code 1234567890 gives
             // SV1234567890000000000; other lengths are used as is.
             account.subjectIdentifier = "SV" + account.code + (account.code.Length == 10 ? "000000000" : "");

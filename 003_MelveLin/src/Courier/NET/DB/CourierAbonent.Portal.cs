@@ -82,7 +82,7 @@ namespace Courier.NET.DB
 			if (abn == null)
 			{
 				abn = new CourierAbonent();
-				abn.code = inn;
+				abn.code = node.getAttrValue("ИНН", inn);
 				abn.type = abnType;
 				abn.applyPortalInfo(node);
 				abn.insert();
