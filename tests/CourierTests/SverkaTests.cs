@@ -288,6 +288,8 @@ namespace CourierTests
 			CourierDocument sales = importBook(salesBookOfA());
 			Assert.Equal("КнигаПокупок", purchases.Code);
 			Assert.Equal("КнигаПродаж", sales.Code);
+			// a book is addressed to the organisation itself (the import plug-in's recipient condition)
+			Assert.Equal(engine.LocalOrganization.Id, purchases.receiverAbnId);
 			Assert.Equal("2", purchases.getXmlDocHeader(purchases.getDocumentXmlNode(), "ВсегоСделок"));
 			Assert.Equal("1800.00", purchases.getXmlDocHeader(purchases.getDocumentXmlNode(), "ВсегоСумма"));
 			Assert.Equal("300.00", sales.getXmlDocHeader(sales.getDocumentXmlNode(), "ВсегоНДС"));

@@ -213,6 +213,15 @@ namespace Courier.NET.engine
             return "";
         }
 
+        /// <summary>
+        /// Получатели импортируемого документа: отобранные условием getTargetAbonentsQuery, если плагин его задает
+        /// </summary>
+        public override List<CourierAbonent> getAvailableRecipients()
+        {
+            string query = getTargetAbonentsQuery();
+            return String.IsNullOrEmpty(query) ? base.getAvailableRecipients() : AGenericDBRecord.getAll<CourierAbonent>(query, "ABN_NAME");
+        }
+
         protected virtual void addMoreAttachments()
         {
         }
