@@ -396,6 +396,8 @@ namespace CourierTests
 				CourierNETMainForm form = new CourierNETMainForm(Engine, gui);
 				gui.setMainForm(form);
 				gui.initMainForm(Program.ConfigDir);
+				// a folder is open, as in the window on screen
+				gui.currentFolder = MelveLin.engine.GenericArmEngine.Folders.getFolder("DRAFT");
 
 				closer = new System.Windows.Forms.Timer { Interval = 300 };
 				closer.Tick += (s, e) =>

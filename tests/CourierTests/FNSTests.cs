@@ -411,13 +411,18 @@ namespace CourierTests
 		/// </summary>
 		static void reply(ExchangeTests.ProgramWithMailServer p, CourierDocument doc, string transaction, string code, string docType, string prefix, string documentXml)
 		{
-			var container = new UniFormatContainer(new UniFormatAbonent("7701", "налоговыйОрган"), new UniFormatAbonent("2AA7701234567770101001", "абонент"),
-				doc.GUID, "Декларация", transaction) { ExchangeTypeCode = "01", TransactionTypeCode = code, FormatVersion = "ФНС:1.0" };
-			container.FileName = "FNS_7701_2AA7701234567770101001_" + doc.GUID + "_01_" + code + "_00.zip";
 			string name = prefix + "_7701_7701_7701234567770101001_20250121_" + Guid.NewGuid().ToString("N");
-			UniFormDocument answer = new UniFormDocument { DocType = docType, DocTypeCode = code == "04" ? "06" : "08", DocFileName = Guid.NewGuid().ToString("N") + ".bin",
-				UseOriginalFileName = true, OriginalDocFileName = name + ".xml", DocContentType = "xml",
-				DocContent = Encoding.GetEncoding(1251).GetBytes(file(name, "5.01", documentXml)) };
+			deliver(p, doc.GUID, "Декларация", "01", transaction, code, docType, code == "04" ? "06" : "08", name + ".xml", file(name, "5.01", documentXml));
+		}
+
+		static void deliver(ExchangeTests.ProgramWithMailServer p, string guid, string exchange, string exchangeCode, string transaction, string code,
+			string docType, string docTypeCode, string fileName, string xml)
+		{
+			var container = new UniFormatContainer(new UniFormatAbonent("7701", "налоговыйОрган"), new UniFormatAbonent("2AA7701234567770101001", "абонент"),
+				guid, exchange, transaction) { ExchangeTypeCode = exchangeCode, TransactionTypeCode = code, FormatVersion = "ФНС:1.0" };
+			container.FileName = "FNS_7701_2AA7701234567770101001_" + guid + "_" + exchangeCode + "_" + code + "_00.zip";
+			UniFormDocument answer = new UniFormDocument { DocType = docType, DocTypeCode = docTypeCode, DocFileName = Guid.NewGuid().ToString("N") + ".bin",
+				UseOriginalFileName = true, OriginalDocFileName = fileName, DocContentType = "xml", DocContent = Encoding.GetEncoding(1251).GetBytes(xml) };
 			SignedCms cms;
 			answer.appendSignature(CryptUtils.sign(answer.DocContent, p.TaxOfficeCert, out cms, true), "налоговыйОрган");
 			answer.compress();
