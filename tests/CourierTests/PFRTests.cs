@@ -131,13 +131,14 @@ namespace CourierTests
 			private readonly Timer timer = new Timer { Interval = 150 };
 			public readonly List<string> Texts = new List<string>();
 
-			public DialogAnswerer(DialogResult answer = DialogResult.OK)
+			public DialogAnswerer(DialogResult answer = DialogResult.OK, Action<Form> fill = null)
 			{
 				timer.Tick += delegate
 				{
 					foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
 					{
 						if (!f.Modal || !f.Visible) continue;
+						if (fill != null) fill(f);
 						Texts.Add(f.Text + ": " + allText(f));
 						if (answer == DialogResult.OK && f.AcceptButton != null)
 							f.AcceptButton.PerformClick();
@@ -154,6 +155,15 @@ namespace CourierTests
 			}
 
 			public void Dispose() { timer.Dispose(); }
+
+			/// <summary>
+			/// Types text into the window's text box of that name
+			/// </summary>
+			public static void type(Form f, string box, string text)
+			{
+				foreach (Control c in f.Controls.Find(box, true))
+					if (c is TextBox && c.Text.Length == 0) c.Text = text;
+			}
 		}
 
 		private static CourierDocument lastDocument()
@@ -304,6 +314,125 @@ namespace CourierTests
 				Assert.Equal("SIGNED", doc.state);
 				Assert.True(doc.getDocPlugin().performAction("CRYPT"), String.Join("\n", dialogs.Texts));
 				Assert.Equal("CRYPTED", AGenericDBRecord.getById<CourierDocument>(doc.Id).state);
+			}
+		}
+
+		/// <summary>
+		/// Signs the document and packs it for sending (CRYPT), as the document's menu does
+		/// </summary>
+		private static void signAndPack(CourierDocument doc, DialogAnswerer dialogs)
+		{
+			Assert.True(doc.getDocPlugin().performAction("SIGN"), String.Join("\n", dialogs.Texts));
+			doc = AGenericDBRecord.getById<CourierDocument>(doc.Id);
+			Assert.Equal("SIGNED", doc.state);
+			Assert.True(doc.getDocPlugin().performAction("CRYPT"), String.Join("\n", dialogs.Texts));
+			Assert.Equal("CRYPTED", AGenericDBRecord.getById<CourierDocument>(doc.Id).state);
+		}
+
+		[Fact]
+		public void Job16_PfrEdoDocumentIsImportedSignedAndPacked()
+		{
+			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
+			recipient("СФР (ЭДО)", engine.getSetting("PFRParams", "EDPFRRegNum", "101-000"), "ПФР");
+			File.Move(szvmFile("087-001-000001"), Path.Combine(dir, "ПФР_087001_000000_СЗВ-М_20240205_" + Guid.NewGuid().ToString("N") + ".xml"));
+			XmlElement checkPfr = engine.Settings.CreateElement("CheckPFR");
+			checkPfr.SetAttribute("enabled", "false");
+			engine.Settings.DocumentElement.AppendChild(checkPfr);
+			using (DialogAnswerer dialogs = new DialogAnswerer())
+			{
+				Assert.True(engine.performAction("IMPORT СведПФР_ЭДО сведения СЗВ-М " + dir + " ПФР_*.xml"), String.Join("\n", dialogs.Texts));
+				CourierDocument doc = lastDocument();
+				Assert.Equal("СведПФР_ЭДО", doc.docType);
+				Assert.Equal("СЗВ-М", doc.version);
+				signAndPack(doc, dialogs);
+			}
+		}
+
+		[Fact]
+		public void Job17_LetterToThePfrIsWrittenSignedAndPacked()
+		{
+			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
+			recipient("УПФР в г. Москве", "087-001", "ПФР");
+			using (DialogAnswerer dialogs = new DialogAnswerer(DialogResult.OK, f => { DialogAnswerer.type(f, "SubjectBox", "Сверка"); DialogAnswerer.type(f, "MsgTextBox", "Просим провести сверку."); }))
+			{
+				Assert.True(engine.performAction("CREATE Письмо"), String.Join("\n", dialogs.Texts));
+				CourierDocument doc = lastDocument();
+				Assert.Equal("Письмо", doc.docType);
+				Assert.Equal("Сверка", doc.description);
+				signAndPack(doc, dialogs);
+			}
+		}
+
+		[Fact]
+		public void Job18_PaymentClarificationRequestIsMade()
+		{
+			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
+			recipient("УПФР в г. Москве", "087-001", "ПФР");
+			using (DialogAnswerer dialogs = new DialogAnswerer())
+			{
+				Assert.True(engine.performAction("CREATE УточнениеПлатежей"), String.Join("\n", dialogs.Texts));
+				CourierDocument doc = lastDocument();
+				Assert.Equal("УточнениеПлатежей", doc.docType);
+			}
+		}
+
+		private CourierEngine startRespondent()
+		{
+			CourierEngine engine = startProgram(CourierAbonentRespondent.ABN_TYPE, "12345678", CourierAbonentRespondent.PROP_TOGS_CODE, "45-12");
+			Assert.IsType<CourierAbonentRespondent>(engine.LocalOrganization);
+			recipient("Мосстат, отдел 12", "45-12", "Росстат");
+			return engine;
+		}
+
+		private string rosstatReport(string name, string okpo)
+		{
+			string f = Path.Combine(dir, name);
+			File.WriteAllText(f, "<?xml version=\"1.0\" encoding=\"windows-1251\"?><report code=\"0601013\" form=\"П-1\" year=\"2023\" period=\"2\">" +
+				"<title><item name=\"okpo\" value=\"" + okpo + "\"/><item name=\"name\" value=\"ООО Ромашка\"/></title>" +
+				"<sections><section code=\"1\"><row code=\"1\"><col code=\"1\">100</col></row></section></sections></report>", Encoding.GetEncoding(1251));
+			return f;
+		}
+
+		[Fact]
+		public void Job25_RosstatReportIsImportedSignedAndPacked()
+		{
+			CourierEngine engine = startRespondent();
+			rosstatReport("0601013_1_2_12345678_2023_1.xml", "12345678");
+			using (DialogAnswerer dialogs = new DialogAnswerer())
+			{
+				Assert.True(engine.performAction("IMPORT РОССТАТотчетСтат * * " + dir + " 0601013_*.xml"), String.Join("\n", dialogs.Texts));
+				CourierDocument doc = lastDocument();
+				Assert.Equal("РОССТАТотчетСтат", doc.docType);
+				Assert.Equal("0601013", doc.Code);
+				Assert.Equal("CHECKED", doc.state);
+				signAndPack(doc, dialogs);
+			}
+		}
+
+		[Fact]
+		public void Job25_ReportOfWrongFormatIsRefusedWithItsMessage()
+		{
+			CourierEngine engine = startRespondent();
+			// the OKPO inside is not the one of the file name
+			rosstatReport("0601013_1_2_12345678_2023_1.xml", "87654321");
+			using (DialogAnswerer dialogs = new DialogAnswerer())
+			{
+				Assert.False(engine.performAction("IMPORT РОССТАТотчетСтат * * " + dir + " 0601013_*.xml"));
+				Assert.Contains(dialogs.Texts, s => s.Contains("ОКПО 12345678 в имени файла не соответствует ОКПО 87654321 внутри!"));
+				Assert.Null(lastDocument());
+			}
+		}
+
+		[Fact]
+		public void Job26_RosstatLetterIsWrittenSignedAndPacked()
+		{
+			CourierEngine engine = startRespondent();
+			using (DialogAnswerer dialogs = new DialogAnswerer(DialogResult.OK, f => { DialogAnswerer.type(f, "SubjectBox", "О сроках"); DialogAnswerer.type(f, "MsgTextBox", "Просим уточнить сроки."); }))
+			{
+				Assert.True(engine.performAction("CREATE РОССТАТписьмоРеспондент письмо"), String.Join("\n", dialogs.Texts));
+				CourierDocument doc = lastDocument();
+				Assert.Equal("РОССТАТписьмоРеспондент", doc.docType);
+				signAndPack(doc, dialogs);
 			}
 		}
 
