@@ -58,7 +58,7 @@ namespace GostCryptography.Cryptography
 			ECGost3410Signer signer = new ECGost3410Signer();
 			signer.Init(true, new ParametersWithRandom(PrivateKey, new SecureRandom()));
 			Org.BouncyCastle.Math.BigInteger[] rs = signer.GenerateSignature(hash);
-			int len = ((ECKeyParameters)PrivateKey).Parameters.N.BitLength / 8;
+			int len = (((ECKeyParameters)PrivateKey).Parameters.N.BitLength + 7) / 8;
 			byte[] sig = new byte[2 * len];
 			byte[] r = rs[0].ToByteArrayUnsigned(), s = rs[1].ToByteArrayUnsigned();
 			// s || r, as GOST signatures are encoded

@@ -54,6 +54,16 @@ namespace CourierTests
 			throw new DirectoryNotFoundException("bin/");
 		}
 
+		private CourierNETMainForm mainForm;
+
+		/// <summary>
+		/// An action of the menus and toolbar, run by the main window as a click does
+		/// </summary>
+		private bool run(string action)
+		{
+			return mainForm.runAction(action);
+		}
+
 		/// <summary>
 		/// The program as Main starts it (engine, database, plug-ins and actions) on this test's new
 		/// database, logged in to a new organisation of the given type
@@ -77,8 +87,8 @@ namespace CourierTests
 			addCert(user, "Иванов Иван Иванович");
 			string login = "user";
 			Assert.True(engine.switchUserAccount(ref login, org.Id));
-			CourierNETMainForm form = new CourierNETMainForm(engine, engine.getGUI());
-			engine.getGUI().setMainForm(form);
+			mainForm = new CourierNETMainForm(engine, engine.getGUI());
+			engine.getGUI().setMainForm(mainForm);
 			engine.getGUI().initMainForm(Program.ConfigDir);
 			return engine;
 		}
@@ -88,7 +98,7 @@ namespace CourierTests
 		/// </summary>
 		private static CourierCert addCert(CourierUser user, string fio)
 		{
-			System.Security.Cryptography.X509Certificates.X509Certificate2 x = TransportTests.makeGostCert(fio);
+			System.Security.Cryptography.X509Certificates.X509Certificate2 x = TransportTests.makeGostCert(fio.Replace(",", ""));
 			CourierCert cert = new CourierCert { UserId = user.Id, Thumbprint = x.Thumbprint, OwnerFIO = fio, SignRights = 0xFFFF,
 				StartDate = x.NotBefore, EndDate = x.NotAfter, IsForEncryption = true, CertFile = x.RawData };
 			cert.insert();
@@ -301,19 +311,14 @@ namespace CourierTests
 			CourierDocument doc;
 			using (DialogAnswerer dialogs = new DialogAnswerer())
 			{
-				Assert.True(engine.performAction("IMPORT СведенияПФР сведения * " + dir + " PFR-*.XML"), String.Join("\n", dialogs.Texts));
+				Assert.True(run("IMPORT СведенияПФР сведения * " + dir + " PFR-*.XML"), String.Join("\n", dialogs.Texts));
 				doc = lastDocument();
 				Assert.Equal("СведенияПФР", doc.docType);
 				// the user confirms the import without the format check
 				Assert.Contains(dialogs.Texts, s => s.Contains("Форматно-логический контроль не производился"));
 				Assert.Equal("CHECKED", doc.state);
 				Assert.Equal("NOFLK", doc.extState);
-
-				Assert.True(doc.getDocPlugin().performAction("SIGN"), String.Join("\n", dialogs.Texts));
-				doc = AGenericDBRecord.getById<CourierDocument>(doc.Id);
-				Assert.Equal("SIGNED", doc.state);
-				Assert.True(doc.getDocPlugin().performAction("CRYPT"), String.Join("\n", dialogs.Texts));
-				Assert.Equal("CRYPTED", AGenericDBRecord.getById<CourierDocument>(doc.Id).state);
+				signAndPack(doc, dialogs);
 			}
 		}
 
@@ -340,7 +345,7 @@ namespace CourierTests
 			engine.Settings.DocumentElement.AppendChild(checkPfr);
 			using (DialogAnswerer dialogs = new DialogAnswerer())
 			{
-				Assert.True(engine.performAction("IMPORT СведПФР_ЭДО сведения СЗВ-М " + dir + " ПФР_*.xml"), String.Join("\n", dialogs.Texts));
+				Assert.True(run("IMPORT СведПФР_ЭДО сведения СЗВ-М " + dir + " ПФР_*.xml"), String.Join("\n", dialogs.Texts));
 				CourierDocument doc = lastDocument();
 				Assert.Equal("СведПФР_ЭДО", doc.docType);
 				Assert.Equal("СЗВ-М", doc.version);
@@ -355,7 +360,7 @@ namespace CourierTests
 			recipient("УПФР в г. Москве", "087-001", "ПФР");
 			using (DialogAnswerer dialogs = new DialogAnswerer(DialogResult.OK, f => { DialogAnswerer.type(f, "SubjectBox", "Сверка"); DialogAnswerer.type(f, "MsgTextBox", "Просим провести сверку."); }))
 			{
-				Assert.True(engine.performAction("CREATE Письмо"), String.Join("\n", dialogs.Texts));
+				Assert.True(run("CREATE Письмо"), String.Join("\n", dialogs.Texts));
 				CourierDocument doc = lastDocument();
 				Assert.Equal("Письмо", doc.docType);
 				Assert.Equal("Сверка", doc.description);
@@ -364,15 +369,17 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job18_PaymentClarificationRequestIsMade()
+		public void Job18_PaymentClarificationRequestIsMadeSignedAndPacked()
 		{
 			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
 			recipient("УПФР в г. Москве", "087-001", "ПФР");
 			using (DialogAnswerer dialogs = new DialogAnswerer())
 			{
-				Assert.True(engine.performAction("CREATE УточнениеПлатежей"), String.Join("\n", dialogs.Texts));
+				Assert.True(run("CREATE УточнениеПлатежей 1"), String.Join("\n", dialogs.Texts));
 				CourierDocument doc = lastDocument();
 				Assert.Equal("УточнениеПлатежей", doc.docType);
+				Assert.Equal("1", doc.Code);
+				signAndPack(doc, dialogs);
 			}
 		}
 
@@ -380,6 +387,10 @@ namespace CourierTests
 		{
 			CourierEngine engine = startProgram(CourierAbonentRespondent.ABN_TYPE, "12345678", CourierAbonentRespondent.PROP_TOGS_CODE, "45-12");
 			Assert.IsType<CourierAbonentRespondent>(engine.LocalOrganization);
+			// the respondent's identifier at the operator's transport server ([server prefix].[OKPO])
+			new CourierAbonent { Name = "Транспортный сервер", code = "2AE", type = "Сервер CSCP", subjectIdentifier = "2AE" }.insert();
+			engine.LocalOrganization.subjectIdentifier = "2AE.12345678";
+			engine.LocalOrganization.update();
 			recipient("Мосстат, отдел 12", "45-12", "Росстат");
 			return engine;
 		}
@@ -400,7 +411,7 @@ namespace CourierTests
 			rosstatReport("0601013_1_2_12345678_2023_1.xml", "12345678");
 			using (DialogAnswerer dialogs = new DialogAnswerer())
 			{
-				Assert.True(engine.performAction("IMPORT РОССТАТотчетСтат * * " + dir + " 0601013_*.xml"), String.Join("\n", dialogs.Texts));
+				Assert.True(run("IMPORT РОССТАТотчетСтат * * " + dir + " 0601013_*.xml"), String.Join("\n", dialogs.Texts));
 				CourierDocument doc = lastDocument();
 				Assert.Equal("РОССТАТотчетСтат", doc.docType);
 				Assert.Equal("0601013", doc.Code);
@@ -417,7 +428,8 @@ namespace CourierTests
 			rosstatReport("0601013_1_2_12345678_2023_1.xml", "87654321");
 			using (DialogAnswerer dialogs = new DialogAnswerer())
 			{
-				Assert.False(engine.performAction("IMPORT РОССТАТотчетСтат * * " + dir + " 0601013_*.xml"));
+				Assert.False(run("IMPORT РОССТАТотчетСтат * * " + dir + " 0601013_*.xml"));
+				Assert.Contains(dialogs.Texts, s => s.Contains("Ошибка выполнения действия IMPORT"));
 				Assert.Contains(dialogs.Texts, s => s.Contains("ОКПО 12345678 в имени файла не соответствует ОКПО 87654321 внутри!"));
 				Assert.Null(lastDocument());
 			}
@@ -429,7 +441,7 @@ namespace CourierTests
 			CourierEngine engine = startRespondent();
 			using (DialogAnswerer dialogs = new DialogAnswerer(DialogResult.OK, f => { DialogAnswerer.type(f, "SubjectBox", "О сроках"); DialogAnswerer.type(f, "MsgTextBox", "Просим уточнить сроки."); }))
 			{
-				Assert.True(engine.performAction("CREATE РОССТАТписьмоРеспондент письмо"), String.Join("\n", dialogs.Texts));
+				Assert.True(run("CREATE РОССТАТписьмоРеспондент письмо"), String.Join("\n", dialogs.Texts));
 				CourierDocument doc = lastDocument();
 				Assert.Equal("РОССТАТписьмоРеспондент", doc.docType);
 				signAndPack(doc, dialogs);
