@@ -335,7 +335,7 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job16_PfrEdoDocumentIsImportedSignedAndPacked()
+		public void Job16_PfrEdoDocumentsAreImportedMadeSignedAndPacked()
 		{
 			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
 			recipient("СФР (ЭДО)", engine.getSetting("PFRParams", "EDPFRRegNum", "101-000"), "ПФР");
@@ -349,6 +349,13 @@ namespace CourierTests
 				CourierDocument doc = lastDocument();
 				Assert.Equal("СведПФР_ЭДО", doc.docType);
 				Assert.Equal("СЗВ-М", doc.version);
+				signAndPack(doc, dialogs);
+
+				// the application to join the fund's electronic document exchange, made in its form
+				Assert.True(run("CREATE СведПФР_ЭДО сведения ЗПЭД"), String.Join("\n", dialogs.Texts));
+				doc = lastDocument();
+				Assert.Equal("ЗПЭД", doc.version);
+				Assert.StartsWith("ПФР_087-001-000001_101000_ЗПЭД_", doc.filename);
 				signAndPack(doc, dialogs);
 			}
 		}

@@ -12,6 +12,7 @@ using Courier.NET.standard_plugins;
 
 namespace CourierPluginNalogPFR.standard_plugins.pfr.edo
 {
+    [CourierDocForm]
     public class PfrZPEDDocForm : CourierDocumentBaseForm
     {
         private bool isIndividual;

@@ -6,6 +6,7 @@ using System.Windows;
 
 namespace CourierPluginNalogPFR.standard_plugins.pfr.edo.create
 {
+    [CourierDocPlugin]
     public class PFREDOCreateZPEDDocPlugin : CreatePfrEDODocPluginBase
     {
         protected override void init()
