@@ -128,6 +128,8 @@ namespace Courier.NET.GUI
 			return res.Distinct().ToArray();
 		}
 
+		private string listedDir;
+
 		private void fillList()
 		{
 			fileList.BeginUpdate();
@@ -135,6 +137,7 @@ namespace Courier.NET.GUI
 				fileList.Items.Clear();
 				previewBox.Text = "";
 				string dir = dirBox.Text.Trim();
+				listedDir = dir;
 				if (!Directory.Exists(dir)) return;
 				HashSet<string> files = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 				foreach (string mask in masks)
@@ -188,6 +191,12 @@ namespace Courier.NET.GUI
 
 		private void okBtn_Click(object sender, EventArgs e)
 		{
+			// Enter in the folder box comes here (the accept button takes it before the box's KeyDown):
+			// a folder typed there is listed first
+			if (dirBox.Text.Trim() != listedDir) {
+				fillList();
+				return;
+			}
 			if (fileList.SelectedItems.Count == 0) {
 				MessageBox.Show(this, "Выберите файл в списке", Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				return;

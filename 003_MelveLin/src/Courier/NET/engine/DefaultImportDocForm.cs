@@ -33,7 +33,8 @@ namespace Courier.NET.engine
 			MinimizeBox = false;
 			ShowInTaskbar = false;
 
-			FileInfoPanel = new GroupBox() { Text = "Файл", Dock = DockStyle.Top, Height = 150 };
+			// the containers get the form's width before their anchored controls are added (anchors keep the distances they are added with)
+			FileInfoPanel = new GroupBox() { Text = "Файл", Dock = DockStyle.Top, Height = 150, Width = ClientSize.Width };
 			Label l1 = new Label() { Text = "Имя в хранилище:", Location = new Point(10, 24), AutoSize = true };
 			FileNameBox = new TextBox() { Location = new Point(130, 21), Width = 380, ReadOnly = true, Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right };
 			EditFileNameBtn = new Button() { Text = "Изменить", Location = new Point(520, 19), Width = 90, Anchor = AnchorStyles.Top | AnchorStyles.Right };
@@ -49,7 +50,7 @@ namespace Courier.NET.engine
 
 			MsgTextBox = new TextBox() { Dock = DockStyle.Fill, Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both, WordWrap = false };
 
-			Panel bottom = new Panel() { Dock = DockStyle.Bottom, Height = 66 };
+			Panel bottom = new Panel() { Dock = DockStyle.Bottom, Height = 66, Width = ClientSize.Width };
 			flkResultLabel = new Label() { Location = new Point(10, 6), AutoSize = true, Visible = false };
 			previewDocLabel = new LinkLabel() { Text = "Печатная форма", Location = new Point(10, 40), AutoSize = true };
 			previewDocLabel.LinkClicked += (s, e) => showPrintForm();
