@@ -1167,6 +1167,7 @@ namespace Courier.NET.standard_actions
             return res;
         }
 
+
     }
     
     /* ending of class StandardExchangeAction */
