@@ -209,7 +209,7 @@ namespace CourierTests
 			}
 		}
 
-		static int freePort()
+		internal static int freePort()
 		{
 			var l = new TcpListener(IPAddress.Loopback, 0);
 			l.Start();
@@ -279,7 +279,7 @@ namespace CourierTests
 	
 		#region the program's start with the stand-in mail server
 
-		static string repoDir()
+		internal static string repoDir()
 		{
 			for (string d = Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory); d != null; d = Path.GetDirectoryName(d))
 				if (File.Exists(Path.Combine(d, "bin", "Courier.NET.exe")) && File.Exists(Path.Combine(d, "stubs", "bin", "MailServer.exe")))

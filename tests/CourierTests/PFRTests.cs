@@ -412,7 +412,7 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job25_RosstatReportIsImportedSignedAndPacked()
+		public void Job25_RosstatReportIsImportedSignedAndSent()
 		{
 			CourierEngine engine = startRespondent();
 			rosstatReport("0601013_1_2_12345678_2023_1.xml", "12345678");
@@ -424,6 +424,41 @@ namespace CourierTests
 				Assert.Equal("0601013", doc.Code);
 				Assert.Equal("CHECKED", doc.state);
 				signAndPack(doc, dialogs);
+
+				// sent with the Rosstat mail exchange through the operator's (stand-in) mail server
+				string mail = Path.Combine(dir, "mail");
+				Directory.CreateDirectory(mail);
+				File.WriteAllText(Path.Combine(mail, "users.txt"), "12345678@stat.local secret\n12345678 secret\n45-12@stat.local togs\n");
+				int smtp = ExchangeTests.freePort(), pop3 = ExchangeTests.freePort();
+				using (System.Diagnostics.Process server = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono",
+					"\"" + Path.Combine(ExchangeTests.repoDir(), "stubs", "bin", "MailServer.exe") + "\" --smtp-port " + smtp + " --pop3-port " + pop3 + " --data \"" + mail + "\"") { UseShellExecute = false }))
+				{
+					try
+					{
+						for (int i = 0; i < 100; i++)
+						{
+							try { using (new System.Net.Sockets.TcpClient("127.0.0.1", pop3)) break; }
+							catch (System.Net.Sockets.SocketException) { System.Threading.Thread.Sleep(100); }
+						}
+						CourierAbonent soed = new CourierAbonent { Name = "Сервер обмена", code = "2AE", type = "СОЭД", email = "server@stat.local" };
+						soed.insert();
+						soed.setExtInfoProperty("host", "127.0.0.1");
+						soed.setExtInfoProperty("smtpport", smtp.ToString());
+						soed.setExtInfoProperty("pop3port", pop3.ToString());
+						engine.LocalOrganization.setExtInfoProperty("РосстатEmail", "12345678@stat.local");
+						engine.LocalOrganization.setExtInfoProperty("ПарольРосстат", "secret");
+						CourierAbonent togs = AGenericDBRecord.get<CourierAbonent>("ABN_CODE=@param1", "45-12");
+						togs.email = "45-12@stat.local";
+						togs.update();
+						Assert.True(run("EXCHANGE_RS_MAIL"), String.Join("\n", dialogs.Texts));
+						Assert.Equal("SENT", AGenericDBRecord.getById<CourierDocument>(doc.Id).state);
+						Assert.Single(Directory.GetFiles(Path.Combine(mail, "45-12@stat.local"), "*.eml"));
+					}
+					finally
+					{
+						server.Kill();
+					}
+				}
 			}
 		}
 
