@@ -13,6 +13,7 @@ using CourierPluginNalogPFR.standard_plugins.rosstat;
 using MelveLin;
 using MelveLin.DB;
 using MelveLin.transport;
+using MelveLin.util;
 using Xunit;
 
 namespace CourierTests
@@ -412,7 +413,7 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job25_RosstatReportIsImportedSignedAndSent()
+		public void Job25_RosstatReportIsImportedSignedSentAndItsReceiptReceived()
 		{
 			CourierEngine engine = startRespondent();
 			rosstatReport("0601013_1_2_12345678_2023_1.xml", "12345678");
@@ -453,6 +454,29 @@ namespace CourierTests
 						Assert.True(run("EXCHANGE_RS_MAIL"), String.Join("\n", dialogs.Texts));
 						Assert.Equal("SENT", AGenericDBRecord.getById<CourierDocument>(doc.Id).state);
 						Assert.Single(Directory.GetFiles(Path.Combine(mail, "45-12@stat.local"), "*.eml"));
+
+						// the office's notice of acceptance, signed by it and encrypted for the respondent
+						RSUniContainer reply = new RSUniContainer(new UniFormatAbonent("45-12", "ТОГС"), new UniFormatAbonent("2AE.12345678", "респондент"), doc.GUID, "отчетСтат", "протокол");
+						reply.FileName = "STAT_45-12_2AE.12345678_" + doc.GUID + "_4_3.zip";
+						RSUniDocument izv = new RSUniDocument { DocType = "уведомлениеОПриеме", DocFileName = Guid.NewGuid().ToString("N") + ".bin",
+							UseOriginalFileName = true, OriginalDocFileName = "уведомление.xml", DocContentType = "xml",
+							DocContent = Encoding.GetEncoding(1251).GetBytes("<?xml version=\"1.0\" encoding=\"windows-1251\"?><уведомление>Отчет принят</уведомление>") };
+						System.Security.Cryptography.Pkcs.SignedCms cms;
+						izv.appendSignature(CryptUtils.sign(izv.DocContent, togs.getCertificates()[0].getX509Certificate(), out cms, true), "ТОГС");
+						izv.compress();
+						izv.encrypt(new System.Security.Cryptography.X509Certificates.X509Certificate2Collection(engine.User.getCertificates()[0].getX509Certificate()));
+						reply.addDocument(izv);
+						string eml = new MelveLin.network.SimpleSMTPMessage("45-12@stat.local", "Мосстат").composeMessage("12345678@stat.local", "ООО Ромашка", "Росстат", reply.FileName, reply.createContainer(), new string[0]);
+						Directory.CreateDirectory(Path.Combine(mail, "12345678"));
+						File.WriteAllText(Path.Combine(mail, "12345678", "20240121000000000-000001.eml"), eml, Encoding.ASCII);
+						Assert.True(run("EXCHANGE_RS_MAIL"), String.Join("\n", dialogs.Texts));
+						CourierDocument notice = AGenericDBRecord.get<CourierDocument>("DOC_INCOMING=@param1 AND DOC_GUID=@param2", true, doc.GUID);
+						Assert.NotNull(notice);
+						// the notice's confirmation (протоколИзвещение), signed by the respondent, went back to the office
+						Assert.Equal(2, Directory.GetFiles(Path.Combine(mail, "45-12@stat.local"), "*.eml").Length);
+						Assert.Equal("CONFIRMED", notice.extState);
+						// the report is accepted
+						Assert.Equal("ACCEPTED", AGenericDBRecord.getById<CourierDocument>(doc.Id).extState);
 					}
 					finally
 					{

@@ -69,7 +69,17 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
 
         protected virtual Filename534Parser getFilenameParser(String filename)
         {
-            return new Filename534Parser(filename);
+            Filename534Parser parser = createFilenameParser();
+            parser.parse(filename);
+            return parser;
+        }
+
+        /// <summary>
+        /// Разборщик имен вложений этого обмена (у Росстата - STAT_...)
+        /// </summary>
+        protected virtual Filename534Parser createFilenameParser()
+        {
+            return new Filename534Parser();
         }
 
         /// <summary>
@@ -126,7 +136,8 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
             doc.update();
             IExchangeDocPlugin exchPlugin = engine.PluginsManager.getExchangeDocPlugin(doc);
             RennefenLogger.info("Плагин-обработчик: " + exchPlugin.GetType().Name);
-            bool res = exchPlugin is DefaultExchangeDocPlugin ? (exchPlugin as DefaultExchangeDocPlugin).processIncoming(container) : exchPlugin.processIncoming(containerBytes);
+            // the plug-in reads the container in its own format (Росстат: RSUniContainer)
+            bool res = exchPlugin.processIncoming(containerBytes);
             if (!res)
                 writeToLog("Ошибка обработки сообщения " + doc.filename + ": " + exchPlugin.getErrorMessageForIncoming(), ICON_ERROR);
         }

@@ -110,7 +110,7 @@ namespace CourierPluginNalogPFR.standard_plugins.rosstat {
 			}
 		}
 
-		protected virtual Filename534Parser createFilenameParser() {
+		protected override Filename534Parser createFilenameParser() {
 			return new RSFilenameParser();
 		}
 

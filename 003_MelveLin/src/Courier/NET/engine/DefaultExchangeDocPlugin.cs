@@ -155,6 +155,13 @@ namespace Courier.NET.engine
 
         public virtual bool processIncoming(UniFormatContainer container)
         {
+            // исходный (отправленный) документ, на который пришел ответ, - по идентификатору обмена
+            if (originalDocument == null && isOrigDocNeeded(container) && !String.IsNullOrEmpty(container.ExchangeId))
+            {
+                originalDocId = getRelatedDocIdByGUID(document.Id, container.ExchangeId, true, true);
+                if (originalDocId != null)
+                    originalDocument = AGenericDBRecord.getById<CourierDocument>(originalDocId.Value);
+            }
             if (container.Docs.Exists(d => d.Crypted))
                 container.decryptAllDocs(certsToDecrypt);
             document.description = generateDescriptionForIncoming(container);
@@ -170,14 +177,33 @@ namespace Courier.NET.engine
 
         protected virtual void processIncomingUniDoc(UniFormDocument uniDoc, bool isMainDoc)
         {
+            // подписи проверяются по распакованному документу; полномочия подписавших - в SignRightFlags
+            // (их проверяет checkSignFlags), подписи - в БД вместе с документом или вложением
+            List<CourierSignature> signs = new List<CourierSignature>();
+            if (!uniDoc.Crypted)
+            {
+                uniDoc.decompress();
+                int flags = 0;
+                foreach (DigitalSignInfo s in uniDoc.SignList)
+                {
+                    CourierSignature cs = checkSignature(uniDoc, s);
+                    flags |= cs.Flags;
+                    signs.Add(cs);
+                }
+                if (signs.Count > 0)
+                    uniDoc.SignRightFlags = flags;
+            }
             checkSignFlags(uniDoc, isMainDoc);
+            int? attId = null;
             if (isMainDoc)
             {
                 mainUniDocument = uniDoc;
                 processMainDoc(uniDoc);
             }
             else
-                deployAttachment(uniDoc);
+                attId = deployAttachment(uniDoc);
+            foreach (CourierSignature cs in signs)
+                deploySignature(cs, attId, null);
         }
 
         protected virtual void processMainDoc(UniFormDocument uniDoc)
