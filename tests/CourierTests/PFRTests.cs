@@ -21,7 +21,7 @@ namespace CourierTests
 	/// <summary>
 	/// PFR and Rosstat: recipients of a Rosstat respondent (territorial offices and the regions'
 	/// single intake modules), Rosstat file names and the ION request file filter, on a new
-	/// single-user database
+	/// single-user database; the jobs of the PFR and Rosstat plug-ins from the program's start
 	/// </summary>
 	public class PFRTests : IDisposable
 	{
@@ -299,16 +299,23 @@ namespace CourierTests
 			return f;
 		}
 
+		/// <summary>
+		/// No outside format checker of PFR reports (CheckPFR, ПОПД СФР) here: it is turned off in the settings
+		/// </summary>
+		private static void noOutsideFormatChecker(CourierEngine engine)
+		{
+			XmlElement checkPfr = engine.Settings.CreateElement("CheckPFR");
+			checkPfr.SetAttribute("enabled", "false");
+			engine.Settings.DocumentElement.AppendChild(checkPfr);
+		}
+
 		[Fact]
 		public void Job15_PersonifiedReportIsImportedCheckedSignedAndPacked()
 		{
 			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
 			recipient("УПФР в г. Москве", "087-001", "ПФР");
 			szvmFile("087-001-000001");
-			// no outside format checker (CheckPFR, ПОПД СФР) here: it is turned off in the settings
-			XmlElement checkPfr = engine.Settings.CreateElement("CheckPFR");
-			checkPfr.SetAttribute("enabled", "false");
-			engine.Settings.DocumentElement.AppendChild(checkPfr);
+			noOutsideFormatChecker(engine);
 			CourierDocument doc;
 			using (DialogAnswerer dialogs = new DialogAnswerer())
 			{
@@ -341,9 +348,7 @@ namespace CourierTests
 			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
 			recipient("СФР (ЭДО)", engine.getSetting("PFRParams", "EDPFRRegNum", "101-000"), "ПФР");
 			File.Move(szvmFile("087-001-000001"), Path.Combine(dir, "ПФР_087001_000000_СЗВ-М_20240205_" + Guid.NewGuid().ToString("N") + ".xml"));
-			XmlElement checkPfr = engine.Settings.CreateElement("CheckPFR");
-			checkPfr.SetAttribute("enabled", "false");
-			engine.Settings.DocumentElement.AppendChild(checkPfr);
+			noOutsideFormatChecker(engine);
 			using (DialogAnswerer dialogs = new DialogAnswerer())
 			{
 				Assert.True(run("IMPORT СведПФР_ЭДО сведения СЗВ-М " + dir + " ПФР_*.xml"), String.Join("\n", dialogs.Texts));
