@@ -13,6 +13,7 @@ using CourierPluginNalogPFR.standard_plugins.rosstat;
 using MelveLin;
 using MelveLin.DB;
 using MelveLin.transport;
+using MelveLin.util;
 using Xunit;
 
 namespace CourierTests
@@ -20,7 +21,7 @@ namespace CourierTests
 	/// <summary>
 	/// PFR and Rosstat: recipients of a Rosstat respondent (territorial offices and the regions'
 	/// single intake modules), Rosstat file names and the ION request file filter, on a new
-	/// single-user database
+	/// single-user database; the jobs of the PFR and Rosstat plug-ins from the program's start
 	/// </summary>
 	public class PFRTests : IDisposable
 	{
@@ -54,6 +55,16 @@ namespace CourierTests
 			throw new DirectoryNotFoundException("bin/");
 		}
 
+		private CourierNETMainForm mainForm;
+
+		/// <summary>
+		/// An action of the menus and toolbar, run by the main window as a click does
+		/// </summary>
+		private bool run(string action)
+		{
+			return mainForm.runAction(action);
+		}
+
 		/// <summary>
 		/// The program as Main starts it (engine, database, plug-ins and actions) on this test's new
 		/// database, logged in to a new organisation of the given type
@@ -77,8 +88,8 @@ namespace CourierTests
 			addCert(user, "Иванов Иван Иванович");
 			string login = "user";
 			Assert.True(engine.switchUserAccount(ref login, org.Id));
-			CourierNETMainForm form = new CourierNETMainForm(engine, engine.getGUI());
-			engine.getGUI().setMainForm(form);
+			mainForm = new CourierNETMainForm(engine, engine.getGUI());
+			engine.getGUI().setMainForm(mainForm);
 			engine.getGUI().initMainForm(Program.ConfigDir);
 			return engine;
 		}
@@ -88,7 +99,7 @@ namespace CourierTests
 		/// </summary>
 		private static CourierCert addCert(CourierUser user, string fio)
 		{
-			System.Security.Cryptography.X509Certificates.X509Certificate2 x = TransportTests.makeGostCert(fio);
+			System.Security.Cryptography.X509Certificates.X509Certificate2 x = TransportTests.makeGostCert(fio.Replace(",", ""));
 			CourierCert cert = new CourierCert { UserId = user.Id, Thumbprint = x.Thumbprint, OwnerFIO = fio, SignRights = 0xFFFF,
 				StartDate = x.NotBefore, EndDate = x.NotAfter, IsForEncryption = true, CertFile = x.RawData };
 			cert.insert();
@@ -131,13 +142,14 @@ namespace CourierTests
 			private readonly Timer timer = new Timer { Interval = 150 };
 			public readonly List<string> Texts = new List<string>();
 
-			public DialogAnswerer(DialogResult answer = DialogResult.OK)
+			public DialogAnswerer(DialogResult answer = DialogResult.OK, Action<Form> fill = null)
 			{
 				timer.Tick += delegate
 				{
 					foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
 					{
 						if (!f.Modal || !f.Visible) continue;
+						if (fill != null) fill(f);
 						Texts.Add(f.Text + ": " + allText(f));
 						if (answer == DialogResult.OK && f.AcceptButton != null)
 							f.AcceptButton.PerformClick();
@@ -154,6 +166,15 @@ namespace CourierTests
 			}
 
 			public void Dispose() { timer.Dispose(); }
+
+			/// <summary>
+			/// Types text into the window's text box of that name
+			/// </summary>
+			public static void type(Form f, string box, string text)
+			{
+				foreach (Control c in f.Controls.Find(box, true))
+					if (c is TextBox && c.Text.Length == 0) c.Text = text;
+			}
 		}
 
 		private static CourierDocument lastDocument()
@@ -278,32 +299,223 @@ namespace CourierTests
 			return f;
 		}
 
+		/// <summary>
+		/// No outside format checker of PFR reports (CheckPFR, ПОПД СФР) here: it is turned off in the settings
+		/// </summary>
+		private static void noOutsideFormatChecker(CourierEngine engine)
+		{
+			XmlElement checkPfr = engine.Settings.CreateElement("CheckPFR");
+			checkPfr.SetAttribute("enabled", "false");
+			engine.Settings.DocumentElement.AppendChild(checkPfr);
+		}
+
 		[Fact]
 		public void Job15_PersonifiedReportIsImportedCheckedSignedAndPacked()
 		{
 			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
 			recipient("УПФР в г. Москве", "087-001", "ПФР");
 			szvmFile("087-001-000001");
-			// no outside format checker (CheckPFR, ПОПД СФР) here: it is turned off in the settings
-			XmlElement checkPfr = engine.Settings.CreateElement("CheckPFR");
-			checkPfr.SetAttribute("enabled", "false");
-			engine.Settings.DocumentElement.AppendChild(checkPfr);
+			noOutsideFormatChecker(engine);
 			CourierDocument doc;
 			using (DialogAnswerer dialogs = new DialogAnswerer())
 			{
-				Assert.True(engine.performAction("IMPORT СведенияПФР сведения * " + dir + " PFR-*.XML"), String.Join("\n", dialogs.Texts));
+				Assert.True(run("IMPORT СведенияПФР сведения * " + dir + " PFR-*.XML"), String.Join("\n", dialogs.Texts));
 				doc = lastDocument();
 				Assert.Equal("СведенияПФР", doc.docType);
 				// the user confirms the import without the format check
 				Assert.Contains(dialogs.Texts, s => s.Contains("Форматно-логический контроль не производился"));
 				Assert.Equal("CHECKED", doc.state);
 				Assert.Equal("NOFLK", doc.extState);
+				signAndPack(doc, dialogs);
+			}
+		}
 
-				Assert.True(doc.getDocPlugin().performAction("SIGN"), String.Join("\n", dialogs.Texts));
-				doc = AGenericDBRecord.getById<CourierDocument>(doc.Id);
-				Assert.Equal("SIGNED", doc.state);
-				Assert.True(doc.getDocPlugin().performAction("CRYPT"), String.Join("\n", dialogs.Texts));
-				Assert.Equal("CRYPTED", AGenericDBRecord.getById<CourierDocument>(doc.Id).state);
+		/// <summary>
+		/// Signs the document and packs it for sending (CRYPT), as the document's menu does
+		/// </summary>
+		private static void signAndPack(CourierDocument doc, DialogAnswerer dialogs)
+		{
+			Assert.True(doc.getDocPlugin().performAction("SIGN"), String.Join("\n", dialogs.Texts));
+			doc = AGenericDBRecord.getById<CourierDocument>(doc.Id);
+			Assert.Equal("SIGNED", doc.state);
+			Assert.True(doc.getDocPlugin().performAction("CRYPT"), String.Join("\n", dialogs.Texts));
+			Assert.Equal("CRYPTED", AGenericDBRecord.getById<CourierDocument>(doc.Id).state);
+		}
+
+		[Fact]
+		public void Job16_PfrEdoDocumentsAreImportedMadeSignedAndPacked()
+		{
+			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
+			recipient("СФР (ЭДО)", engine.getSetting("PFRParams", "EDPFRRegNum", "101-000"), "ПФР");
+			File.Move(szvmFile("087-001-000001"), Path.Combine(dir, "ПФР_087001_000000_СЗВ-М_20240205_" + Guid.NewGuid().ToString("N") + ".xml"));
+			noOutsideFormatChecker(engine);
+			using (DialogAnswerer dialogs = new DialogAnswerer())
+			{
+				Assert.True(run("IMPORT СведПФР_ЭДО сведения СЗВ-М " + dir + " ПФР_*.xml"), String.Join("\n", dialogs.Texts));
+				CourierDocument doc = lastDocument();
+				Assert.Equal("СведПФР_ЭДО", doc.docType);
+				Assert.Equal("СЗВ-М", doc.version);
+				signAndPack(doc, dialogs);
+
+				// the application to join the fund's electronic document exchange, made in its form
+				Assert.True(run("CREATE СведПФР_ЭДО сведения ЗПЭД"), String.Join("\n", dialogs.Texts));
+				doc = lastDocument();
+				Assert.Equal("ЗПЭД", doc.version);
+				Assert.StartsWith("ПФР_087-001-000001_101000_ЗПЭД_", doc.filename);
+				signAndPack(doc, dialogs);
+			}
+		}
+
+		[Fact]
+		public void Job17_LetterToThePfrIsWrittenSignedAndPacked()
+		{
+			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
+			recipient("УПФР в г. Москве", "087-001", "ПФР");
+			using (DialogAnswerer dialogs = new DialogAnswerer(DialogResult.OK, f => { DialogAnswerer.type(f, "SubjectBox", "Сверка"); DialogAnswerer.type(f, "MsgTextBox", "Просим провести сверку."); }))
+			{
+				Assert.True(run("CREATE Письмо"), String.Join("\n", dialogs.Texts));
+				CourierDocument doc = lastDocument();
+				Assert.Equal("Письмо", doc.docType);
+				Assert.Equal("Сверка", doc.description);
+				signAndPack(doc, dialogs);
+			}
+		}
+
+		[Fact]
+		public void Job18_PaymentClarificationRequestIsMadeSignedAndPacked()
+		{
+			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
+			recipient("УПФР в г. Москве", "087-001", "ПФР");
+			using (DialogAnswerer dialogs = new DialogAnswerer())
+			{
+				Assert.True(run("CREATE УточнениеПлатежей 1"), String.Join("\n", dialogs.Texts));
+				CourierDocument doc = lastDocument();
+				Assert.Equal("УточнениеПлатежей", doc.docType);
+				Assert.Equal("1", doc.Code);
+				signAndPack(doc, dialogs);
+			}
+		}
+
+		private CourierEngine startRespondent()
+		{
+			CourierEngine engine = startProgram(CourierAbonentRespondent.ABN_TYPE, "12345678", CourierAbonentRespondent.PROP_TOGS_CODE, "45-12");
+			Assert.IsType<CourierAbonentRespondent>(engine.LocalOrganization);
+			// the respondent's identifier at the operator's transport server ([server prefix].[OKPO])
+			new CourierAbonent { Name = "Транспортный сервер", code = "2AE", type = "Сервер CSCP", subjectIdentifier = "2AE" }.insert();
+			engine.LocalOrganization.subjectIdentifier = "2AE.12345678";
+			engine.LocalOrganization.update();
+			recipient("Мосстат, отдел 12", "45-12", "Росстат");
+			return engine;
+		}
+
+		private string rosstatReport(string name, string okpo)
+		{
+			string f = Path.Combine(dir, name);
+			File.WriteAllText(f, "<?xml version=\"1.0\" encoding=\"windows-1251\"?><report code=\"0601013\" form=\"П-1\" year=\"2023\" period=\"2\">" +
+				"<title><item name=\"okpo\" value=\"" + okpo + "\"/><item name=\"name\" value=\"ООО Ромашка\"/></title>" +
+				"<sections><section code=\"1\"><row code=\"1\"><col code=\"1\">100</col></row></section></sections></report>", Encoding.GetEncoding(1251));
+			return f;
+		}
+
+		[Fact]
+		public void Job25_RosstatReportIsImportedSignedSentAndItsReceiptReceived()
+		{
+			CourierEngine engine = startRespondent();
+			rosstatReport("0601013_1_2_12345678_2023_1.xml", "12345678");
+			using (DialogAnswerer dialogs = new DialogAnswerer())
+			{
+				Assert.True(run("IMPORT РОССТАТотчетСтат * * " + dir + " 0601013_*.xml"), String.Join("\n", dialogs.Texts));
+				CourierDocument doc = lastDocument();
+				Assert.Equal("РОССТАТотчетСтат", doc.docType);
+				Assert.Equal("0601013", doc.Code);
+				Assert.Equal("CHECKED", doc.state);
+				signAndPack(doc, dialogs);
+
+				// sent with the Rosstat mail exchange through the operator's (stand-in) mail server
+				string mail = Path.Combine(dir, "mail");
+				Directory.CreateDirectory(mail);
+				File.WriteAllText(Path.Combine(mail, "users.txt"), "12345678@stat.local secret\n12345678 secret\n45-12@stat.local togs\n");
+				int smtp = ExchangeTests.freePort(), pop3 = ExchangeTests.freePort();
+				using (System.Diagnostics.Process server = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono",
+					"\"" + Path.Combine(ExchangeTests.repoDir(), "stubs", "bin", "MailServer.exe") + "\" --smtp-port " + smtp + " --pop3-port " + pop3 + " --data \"" + mail + "\"") { UseShellExecute = false }))
+				{
+					try
+					{
+						for (int i = 0; i < 100; i++)
+						{
+							try { using (new System.Net.Sockets.TcpClient("127.0.0.1", pop3)) break; }
+							catch (System.Net.Sockets.SocketException) { System.Threading.Thread.Sleep(100); }
+						}
+						CourierAbonent soed = new CourierAbonent { Name = "Сервер обмена", code = "2AE", type = "СОЭД", email = "server@stat.local" };
+						soed.insert();
+						soed.setExtInfoProperty("host", "127.0.0.1");
+						soed.setExtInfoProperty("smtpport", smtp.ToString());
+						soed.setExtInfoProperty("pop3port", pop3.ToString());
+						engine.LocalOrganization.setExtInfoProperty("РосстатEmail", "12345678@stat.local");
+						engine.LocalOrganization.setExtInfoProperty("ПарольРосстат", "secret");
+						CourierAbonent togs = AGenericDBRecord.get<CourierAbonent>("ABN_CODE=@param1", "45-12");
+						togs.email = "45-12@stat.local";
+						togs.update();
+						Assert.True(run("EXCHANGE_RS_MAIL"), String.Join("\n", dialogs.Texts));
+						Assert.Equal("SENT", AGenericDBRecord.getById<CourierDocument>(doc.Id).state);
+						Assert.Single(Directory.GetFiles(Path.Combine(mail, "45-12@stat.local"), "*.eml"));
+
+						// the office's notice of acceptance, signed by it and encrypted for the respondent
+						RSUniContainer reply = new RSUniContainer(new UniFormatAbonent("45-12", "ТОГС"), new UniFormatAbonent("2AE.12345678", "респондент"), doc.GUID, "отчетСтат", "протокол");
+						reply.FileName = "STAT_45-12_2AE.12345678_" + doc.GUID + "_4_3.zip";
+						RSUniDocument izv = new RSUniDocument { DocType = "уведомлениеОПриеме", DocFileName = Guid.NewGuid().ToString("N") + ".bin",
+							UseOriginalFileName = true, OriginalDocFileName = "уведомление.xml", DocContentType = "xml",
+							DocContent = Encoding.GetEncoding(1251).GetBytes("<?xml version=\"1.0\" encoding=\"windows-1251\"?><уведомление>Отчет принят</уведомление>") };
+						System.Security.Cryptography.Pkcs.SignedCms cms;
+						izv.appendSignature(CryptUtils.sign(izv.DocContent, togs.getCertificates()[0].getX509Certificate(), out cms, true), "ТОГС");
+						izv.compress();
+						izv.encrypt(new System.Security.Cryptography.X509Certificates.X509Certificate2Collection(engine.User.getCertificates()[0].getX509Certificate()));
+						reply.addDocument(izv);
+						string eml = new MelveLin.network.SimpleSMTPMessage("45-12@stat.local", "Мосстат").composeMessage("12345678@stat.local", "ООО Ромашка", "Росстат", reply.FileName, reply.createContainer(), new string[0]);
+						Directory.CreateDirectory(Path.Combine(mail, "12345678"));
+						File.WriteAllText(Path.Combine(mail, "12345678", "20240121000000000-000001.eml"), eml, Encoding.ASCII);
+						Assert.True(run("EXCHANGE_RS_MAIL"), String.Join("\n", dialogs.Texts));
+						CourierDocument notice = AGenericDBRecord.get<CourierDocument>("DOC_INCOMING=@param1 AND DOC_GUID=@param2", true, doc.GUID);
+						Assert.NotNull(notice);
+						// the notice's confirmation (протоколИзвещение), signed by the respondent, went back to the office
+						Assert.Equal(2, Directory.GetFiles(Path.Combine(mail, "45-12@stat.local"), "*.eml").Length);
+						Assert.Equal("CONFIRMED", notice.extState);
+						// the report is accepted
+						Assert.Equal("ACCEPTED", AGenericDBRecord.getById<CourierDocument>(doc.Id).extState);
+					}
+					finally
+					{
+						server.Kill();
+					}
+				}
+			}
+		}
+
+		[Fact]
+		public void Job25_ReportOfWrongFormatIsRefusedWithItsMessage()
+		{
+			CourierEngine engine = startRespondent();
+			// the OKPO inside is not the one of the file name
+			rosstatReport("0601013_1_2_12345678_2023_1.xml", "87654321");
+			using (DialogAnswerer dialogs = new DialogAnswerer())
+			{
+				Assert.False(run("IMPORT РОССТАТотчетСтат * * " + dir + " 0601013_*.xml"));
+				Assert.Contains(dialogs.Texts, s => s.Contains("Ошибка выполнения действия IMPORT"));
+				Assert.Contains(dialogs.Texts, s => s.Contains("ОКПО 12345678 в имени файла не соответствует ОКПО 87654321 внутри!"));
+				Assert.Null(lastDocument());
+			}
+		}
+
+		[Fact]
+		public void Job26_RosstatLetterIsWrittenSignedAndPacked()
+		{
+			CourierEngine engine = startRespondent();
+			using (DialogAnswerer dialogs = new DialogAnswerer(DialogResult.OK, f => { DialogAnswerer.type(f, "SubjectBox", "О сроках"); DialogAnswerer.type(f, "MsgTextBox", "Просим уточнить сроки."); }))
+			{
+				Assert.True(run("CREATE РОССТАТписьмоРеспондент письмо"), String.Join("\n", dialogs.Texts));
+				CourierDocument doc = lastDocument();
+				Assert.Equal("РОССТАТписьмоРеспондент", doc.docType);
+				signAndPack(doc, dialogs);
 			}
 		}
 
