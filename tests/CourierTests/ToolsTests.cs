@@ -320,25 +320,25 @@ namespace CourierTests
 		}
 
 		// Job 30: the reference books of a new database (sql/references.sql) opened from the menu
-		// (REFERENCE KBK) and searched in the window; КБК rows are coloured by the kind of payment.
+		// (REFERENCE_KBK KBK, the КБК plug-in) and searched in the window; rows are coloured by the
+		// kind of payment.
 		[Fact]
 		public void ReferenceBookIsSearchedAndKbkColoured()
 		{
-			List<string> found = null;
-			runAction("REFERENCE KBK", f =>
+			List<ListViewItem> found = null;
+			runAction("REFERENCE_KBK KBK", f =>
 			{
 				if (!(f is Courier.NET.ReferenceForm)) return false;
 				controls(f).OfType<TextBox>().First().Text = "НДФЛ";
-				found = controls(f).OfType<ListView>().First().Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToList();
+				found = controls(f).OfType<ListView>().First().Items.Cast<ListViewItem>().ToList();
 				f.DialogResult = DialogResult.Cancel;
 				return true;
 			});
 			Assert.Equal(3, found.Count);
-			Assert.All(found, v => Assert.Contains("НДФЛ", v));
-			CourierRefEntry ndfl = engine.Reference.getAllEntries("KBK").Find(e => e.Value.Contains("НДФЛ") && e.Key.Substring(13, 4) == "1000");
-			Assert.Equal(System.Drawing.Color.FromArgb(220, 255, 220), ReferenceKBKPlugin.getKBKItemColor(ndfl.Key));
-			Assert.Equal(System.Drawing.Color.FromArgb(255, 255, 220), ReferenceKBKPlugin.getKBKItemColor("18210301000012000110"));
-			Assert.Equal(System.Drawing.Color.White, ReferenceKBKPlugin.getKBKItemColor("1821"));
+			Assert.All(found, i => Assert.Contains("НДФЛ", i.SubItems[1].Text));
+			Assert.Equal(System.Drawing.Color.FromArgb(220, 255, 220), found.Single(i => i.Text == "18210102010011000110").BackColor);
+			Assert.Equal(System.Drawing.Color.White, found.Single(i => i.Text == "18210102010012100110").BackColor);
+			Assert.Equal(System.Drawing.Color.FromArgb(255, 220, 220), found.Single(i => i.Text == "18210102010013000110").BackColor);
 			Assert.Contains("OKTMO", engine.Reference.getCategories());
 		}
 

@@ -96,6 +96,7 @@ namespace Courier.NET
 				item.SubItems.Add((e.Value + " " + e.Val2 + " " + e.Val3).Trim());
 				item.Tag = e;
 				item.Checked = marked.Contains(e.Key);
+				if (Plugin != null) Plugin.highlightItem(item, e);
 				list.Items.Add(item);
 			}
 			list.EndUpdate();
@@ -156,8 +157,32 @@ namespace Courier.NET
 			ListViewItem item = new ListViewItem(e.Key);
 			item.SubItems.Add((e.Value + " " + e.Val2 + " " + e.Val3).Trim());
 			item.Tag = e;
+			if (Plugin != null) Plugin.highlightItem(item, e);
 			list.Items.Add(item);
 			return item;
+		}
+
+		/// <summary>
+		/// Плагин справочника категории (подсветка записей, свои кнопки панели)
+		/// </summary>
+		public MelveLin.engine.ReferencePluginBase Plugin { get; set; }
+
+		protected override void OnLoad(EventArgs e)
+		{
+			if (Plugin != null && Plugin.CustomButtons.Count > 0)
+			{
+				ToolStrip bar = new ToolStrip();
+				foreach (MelveLin.engine.ReferenceToolbarButton b in Plugin.CustomButtons)
+				{
+					ToolStripButton btn = new ToolStripButton(b.Title);
+					try { btn.Image = MelveLin.GUI.GenericArmGUI.iconsCache.getIcon(b.iconName, 16); } catch { }
+					Action act = b.ButtonAction;
+					btn.Click += (s, a) => act();
+					bar.Items.Add(btn);
+				}
+				Controls.Add(bar);
+			}
+			base.OnLoad(e);
 		}
 	}
 }
