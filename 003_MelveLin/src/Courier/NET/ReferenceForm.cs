@@ -50,6 +50,7 @@ namespace Courier.NET
 			Panel bottom = new Panel();
 			bottom.Dock = DockStyle.Bottom;
 			bottom.Height = 40;
+			bottom.Width = ClientSize.Width; // кнопки привязаны к правому краю панели
 			okButton = new Button();
 			okButton.Text = "OK";
 			okButton.DialogResult = DialogResult.OK;
