@@ -56,7 +56,9 @@ namespace System.Data.SqlServerCe
 				sb.Append(sql, q, end - q);
 				i = end;
 			}
-			return limits(sb.ToString());
+			string res = limits(sb.ToString());
+			// "(SELECT ...) ORDER BY ..." (SQL Server) is a sub-select for SQLite
+			return Regex.IsMatch(res, @"^\s*\(\s*SELECT\b", RegexOptions.IgnoreCase) ? "SELECT * FROM " + res : res;
 		}
 
 		private static string code(string s)
