@@ -1,34 +1,39 @@
 using System;
+using System.Collections.Generic;
 using Courier.NET.DB;
-using MelveLin.engine;
+using Courier.NET.engine;
 
 namespace Courier.NET.Utils
 {
     /// <summary>
-    /// Учетные записи, перенесенные на сервер ГП-3 ("новые участники ГП-3"): в карточке абонента
-    /// расширенное свойство IsGP3 = true
+    /// Переход учетных записей на ГП-3: новая учетная запись ГП-3 - та, у которой в карточке
+    /// установлено свойство IsGP3 (или включен режим ГП-3 сервера: MailServer/GP3Mode)
     /// </summary>
     public class GP3MigratorHelper
     {
-        private GenericArmEngine engine;
+        private MelveLin.engine.GenericArmEngine engine;
 
-        public GP3MigratorHelper(GenericArmEngine engine)
+        public GP3MigratorHelper(MelveLin.engine.GenericArmEngine engine)
         {
             this.engine = engine;
         }
 
         public static bool isNewGP3Account(CourierAbonent abn)
         {
-            return abn != null && abn.getExtProperty("IsGP3").Equals("true", StringComparison.OrdinalIgnoreCase);
+            if (abn == null) return false;
+            CourierEngine engine = CourierEngine.Instance;
+            if (engine != null && engine.getBoolSetting("MailServer", "GP3Mode", false)) return true;
+            return abn.getExtProperty("IsGP3").Equals("true", StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>
-        /// Учетная запись (своя организация) с этим адресом
+        /// Учетная запись (своя организация) с адресом email - новая учетная запись ГП-3
         /// </summary>
-        public bool isNewGP3Account(string email)
+        public static bool isNewGP3Account(string email)
         {
             if (String.IsNullOrEmpty(email)) return false;
-            return isNewGP3Account(AGenericDBRecord.get<CourierAbonent>("ABN_EMAIL=@param1 AND ABN_LOCAL=1 AND ABN_DELETED=0", email));
+            List<CourierAbonent> l = AGenericDBRecord.getAll<CourierAbonent>("ABN_EMAIL=@param1 AND ABN_LOCAL=@param2", "ABN_ID", email, true);
+            return l.Count > 0 && isNewGP3Account(l[0]);
         }
     }
 }
