@@ -18,7 +18,6 @@ using CourierPluginNalogPFR.standard_actions;
 using MelveLin.DB;
 using MelveLin.engine;
 using MelveLin.GUI;
-using MelveLin.transport;
 using MelveLin.util;
 using Xunit;
 
@@ -98,7 +97,6 @@ namespace CourierTests
 		/// </summary>
 		private Func<Form, bool> answer;
 		private readonly List<Form> answered = new List<Form>();
-		private readonly List<string> windows = new List<string>();
 
 		private void onIdle(object sender, EventArgs e)
 		{
@@ -106,7 +104,6 @@ namespace CourierTests
 			{
 				if (!f.Visible || answered.Contains(f)) continue;
 				answered.Add(f);
-				windows.Add(f.GetType().Name + ": " + f.Text);
 				if (answer == null || !answer(f))
 					f.DialogResult = DialogResult.Cancel;
 			}
