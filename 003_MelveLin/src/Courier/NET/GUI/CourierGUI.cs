@@ -370,7 +370,8 @@ namespace Courier.NET.GUI
 
         public void showOrgHistoryForm()
         {
-            selectFolder("DAILY_JOURNAL");
+            // история организации - журнал ее документов (страница действия DAILY_JOURNAL; такой папки в дереве нет)
+            engine.performAction("DAILY_JOURNAL");
         }
 
         /// <summary>
