@@ -34,6 +34,7 @@ using Xunit;
 
 namespace CourierTests
 {
+	[Collection("database")]
 	public class ExchangeTests
 	{
 		// A loopback SMTP/POP3 server with one mailbox (login "user", password "secret"), enough to
@@ -365,7 +366,9 @@ namespace CourierTests
 
 				Engine = Program.createEngine(Path.Combine(repo, "bin"));
 				Program.startEngine(Engine);
-				Program.openDatabase(Engine, CourierDBConnFactory.getDBAdapter("SQLCE", "Data Source=" + Path.Combine(Dir, "courier6.sdf"), "", ""));
+				CourierDBAdapter adapter = CourierDBConnFactory.getDBAdapter("SQLCE", "Data Source=" + Path.Combine(Dir, "courier6.sdf"), "", "");
+				Program.openDatabase(Engine, adapter);
+				AGenericDBRecord.Adapter = adapter;
 				Engine.Filestore = new CourierFilestore(Path.Combine(Dir, "filestore"));
 
 				CourierAbonent oper = new CourierAbonent { Name = "Оператор", code = "2AA", subjectIdentifier = "2AA", type = "Оператор", email = "operator@mail.local" };
