@@ -233,6 +233,7 @@ namespace CourierTests
 				card.TaxCodeBox.Text = "7701";
 				card.KPPEditBox.Text = "770101001";
 				card.emailTextBox.Text = "np7701000001@test.local";
+				card.identifierTextBox.Text = "2AE7701000001";
 				card.saveAbonent();
 			}
 			np = AGenericDBRecord.get<CourierAbonent>("ABN_TYPE='НП' AND ABN_CODE=@param1", "7701000001");
@@ -243,6 +244,7 @@ namespace CourierTests
 			mainForm = new CourierNETMainForm(engine, engine.getGUI());
 			engine.getGUI().setMainForm(mainForm);
 			engine.getGUI().initMainForm(Program.ConfigDir);
+			IntPtr mainWindow = mainForm.Handle;
 		}
 
 		public void Dispose()
@@ -324,6 +326,85 @@ namespace CourierTests
 			Assert.Equal("7701000001", x.SelectSingleNode("//ЮЛ/@ИННЮЛ").Value);
 			Assert.Equal("7701", x.SelectSingleNode("//Налогоплательщик/@ИФНС").Value);
 			Directory.Delete(Path.GetDirectoryName(npXml), true);
+		}
+
+		[Fact]
+		public void EgrulRequestIsMadeInItsFormAndSigned()
+		{
+			new CourierAbonent() { type = "ЕГРН", code = "EGRN01", Name = "Оператор ЕГРН", email = "egrn@test.local" }.insert();
+			np.setExtInfoProperty("EGRN_SOS", "EGRN01");
+			using (new Dialogs((f, text) => {
+				if (f is CourierPluginNalogPFR.standard_plugins.egrul.EGRULQueryForm)
+					f.Controls.Find("INN", true)[0].Text = "7702000002";
+				return DialogResult.OK;
+			}))
+				Assert.True(mainForm.runAction("CREATE EGRUL REQUEST"));
+			CourierDocument doc = AGenericDBRecord.get<CourierDocument>("DOC_FILENAME LIKE @param1", "EGRUL_7701000001_770101001_%");
+			Assert.Equal("CHECKED", doc.state);
+			Assert.Contains("ИНН:7702000002", doc.description);
+			string request = Encoding.UTF8.GetString(engine.getFileStore().readFile(doc.Id, doc.filename));
+			Assert.Contains("7702000002", request);
+
+			// signed with the certificate of the taxpayer's INN, as EGRULSignDocPlugin requires
+			System.Security.Cryptography.X509Certificates.X509Certificate2 cert = TransportTests.makeGostCert("Иванов Иван,1.2.643.3.131.1.1=7701000001");
+			new CourierCert() { UserId = engine.User.Id, Thumbprint = cert.Thumbprint, OwnerFIO = "Иванов Иван", SignRights = 1,
+				CertFile = cert.RawData, StartDate = cert.NotBefore, EndDate = cert.NotAfter }.insert();
+			using (new Dialogs((f, text) => DialogResult.OK))
+				Assert.True(doc.getDocPlugin().performAction("SIGN", null));
+			doc = AGenericDBRecord.get<CourierDocument>("DOC_ID=@param1", doc.Id);
+			Assert.Equal("SIGNED", doc.state);
+			Assert.Single(doc.getSignatures(false, false));
+		}
+
+		[Fact]
+		public void IonRequestIsMadeInItsForm()
+		{
+			using (new Dialogs((f, text) => {
+				Courier.NET.CreateInfoRequestForm form = f as Courier.NET.CreateInfoRequestForm;
+				if (form != null)
+					form.taxAgency.setValue("7701");
+				return DialogResult.OK;
+			}))
+				Assert.True(mainForm.runAction("CREATE ION-REQUEST"));
+			CourierDocument doc = AGenericDBRecord.get<CourierDocument>("DOC_FILENAME LIKE @param1", "NP_NO_7701_7701000001770101001_%");
+			Assert.Equal("ION-REQUEST", doc.docType);
+			Assert.Equal("7701", doc.getRecipient().code);
+			Assert.Contains("7701000001", Encoding.GetEncoding(1251).GetString(engine.getFileStore().readFile(doc.Id, doc.filename)));
+		}
+
+		/// <summary>A report of the old text format (3.x, code page 866), as its import reads it</summary>
+		const string OldReport = "ИдФайл:O7701234567_770101001_77017701_25_00000001\r\nВерФОтч:3.00\r\nКНД:1151001\r\n" +
+			"ИННЮЛ:7701234567\r\nКПП:770101001\r\nКодНО:7701\r\nНаимОрг:ООО Ромашка\r\nПериодОтч:24\r\nГодПериодОтч:2024\r\n###\r\n";
+
+		[Fact]
+		public void OldFormatReportAndPlainTextLetterAreImportedAndSentByOldFormatMail()
+		{
+			using (var p = new ExchangeTests.ProgramWithMailServer())
+			{
+				string folder = Path.Combine(p.Dir, "in");
+				Directory.CreateDirectory(folder);
+				File.WriteAllBytes(Path.Combine(folder, "O7701234567_770101001_77017701_25_00000001.txt"), Encoding.GetEncoding(866).GetBytes(OldReport));
+				File.WriteAllBytes(Path.Combine(folder, "letter.txt"), Encoding.GetEncoding(1251).GetBytes("Просим сообщить о состоянии расчетов."));
+				Assert.True(p.Engine.performAction("IMPORT NALOG * * " + folder + " O7701234567_770101001_77017701_25_00000001.txt"), String.Join("\n", p.Dialogs));
+				Assert.True(p.Engine.performAction("IMPORT TEXT * * " + folder + " letter.txt"), String.Join("\n", p.Dialogs));
+				List<CourierDocument> docs = AGenericDBRecord.getAll<CourierDocument>("DOC_INCOMING=@param1", "DOC_ID", false);
+				Assert.Equal(new[] { "NALOG", "TEXT" }, docs.Select(d => d.docType).ToArray());
+				foreach (CourierDocument doc in docs)
+				{
+					Assert.True(p.Engine.PluginsManager.getSignDocPlugin(doc).sign(p.Engine.User.getCryptCert()), String.Join("\n", p.Dialogs));
+					DefaultDocumentPlugin type = (DefaultDocumentPlugin)p.Engine.PluginsManager.getDocPlugin(doc.docType);
+					doc.getById(doc.Id);
+					type.setDocument(doc);
+					Assert.True(type.performAction("CRYPT"), String.Join("\n", p.Dialogs));
+				}
+				Assert.True(p.Engine.performAction("EXCHANGE_MAIL_OLD"), String.Join("\n", p.Dialogs));
+				Assert.Equal(2, p.Mailbox("7701@mail.local").Count);
+				foreach (CourierDocument doc in docs)
+				{
+					doc.getById(doc.Id);
+					Assert.Equal("SENT", doc.state);
+				}
+			}
 		}
 	}
 }
