@@ -486,6 +486,37 @@ namespace CourierTests
 			}
 		}
 
+		[Fact]
+		public void Job10_DemandOfTheTaxOfficeIsReceivedAndAnsweredWithAReceipt()
+		{
+			using (var p = new ExchangeTests.ProgramWithMailServer())
+			{
+				string guid = Guid.NewGuid().ToString();
+				string name = "ON_INFSOOB_7701234567770101001_7701234567770101001_7701_20250121_" + Guid.NewGuid().ToString("N").ToUpper();
+				string xml = file(name, "5.02", "<Документ КНД=\"1184001\" ДатаДок=\"21.01.2025\">" +
+					"<СвНП><НПЮЛ НаимОрг=\"ООО Ромашка\" ИННЮЛ=\"7701234567\" КПП=\"770101001\"/></СвНП>" +
+					"<СвОтпр><ОтпрНО КодНО=\"7701\" НаимНО=\"ИФНС России № 1\"/></СвОтпр>" +
+					"<ДокНО КНД=\"1160001\" НомДок=\"12\" ДатаДок=\"20.01.2025\"><ИмяФайл>TR_TRTREB_7701234567770101001_7701_20250120_1</ИмяФайл></ДокНО></Документ>");
+				// the operator's confirmation of the date of sending travels with the demand
+				string podtv = "PD_" + Guid.NewGuid().ToString("N");
+				deliver(p, guid, "Документ", "10", "ДокументНО", "01", "документ", "01", name + ".xml", xml,
+					new UniFormDocument { DocType = "подтверждениеДатыОтправки", DocTypeCode = "04", DocFileName = Guid.NewGuid().ToString("N") + ".bin", UseOriginalFileName = true,
+						OriginalDocFileName = podtv + ".xml", DocContentType = "xml", DocContent = Encoding.GetEncoding(1251).GetBytes(file(podtv, "5.01",
+						"<Документ КНД=\"1166013\"><СведПодтв ДатаОтпр=\"21.01.2025\" ВремяОтпр=\"10.00.00\"/></Документ>")) });
+				// the user lets the program make the receipt for the tax office
+				p.Answer = text => text.Contains("Сформировать квитанцию") ? DialogResult.Yes : DialogResult.OK;
+				Assert.True(p.Engine.performAction("MAIL RECEIVE"), String.Join("\n", p.Dialogs));
+				CourierDocument demand = AGenericDBRecord.get<CourierDocument>("DOC_INCOMING=@param1 AND DOC_GUID=@param2", true, guid);
+				Assert.NotNull(demand);
+				Assert.Equal("UNREAD CONFIRMED", demand.extState);
+				Assert.True(p.Engine.performAction("MAIL SEND"), String.Join("\n", p.Dialogs));
+				// the notice of receipt of the demand and the receipt (КвитПрием) go to the tax office
+				var sent = p.Mailbox("7701@mail.local").Select(m => new MelveLin.network.mime.SharpMessage(new MemoryStream(File.ReadAllBytes(m))).Attachments[0].Name).ToList();
+				Assert.Equal(2, sent.Count);
+				Assert.All(sent, n => Assert.Contains("_10_", n));
+			}
+		}
+
 		/// <summary>
 		/// An answer of the tax office to a sent declaration (exchange 01, the given transaction),
 		/// signed by it and encrypted for the taxpayer, put in the taxpayer's mailbox.
@@ -497,7 +528,7 @@ namespace CourierTests
 		}
 
 		static void deliver(ExchangeTests.ProgramWithMailServer p, string guid, string exchange, string exchangeCode, string transaction, string code,
-			string docType, string docTypeCode, string fileName, string xml)
+			string docType, string docTypeCode, string fileName, string xml, UniFormDocument extra = null)
 		{
 			var container = new UniFormatContainer(new UniFormatAbonent("7701", "налоговыйОрган"), new UniFormatAbonent("2AA7701234567770101001", "абонент"),
 				guid, exchange, transaction) { ExchangeTypeCode = exchangeCode, TransactionTypeCode = code, FormatVersion = "ФНС:1.0" };
@@ -509,6 +540,11 @@ namespace CourierTests
 			answer.compress();
 			answer.encrypt(new X509Certificate2Collection(p.OrgCert));
 			container.addDocument(answer);
+			if (extra != null)
+			{
+				extra.appendSignature(CryptUtils.sign(extra.DocContent, p.TaxOfficeCert, out cms, true), "спецоператор");
+				container.addDocument(extra);
+			}
 			string eml = new SimpleSMTPMessage("7701@mail.local", "ИФНС").composeMessage("7701234567@mail.local", "ООО Ромашка", "ФНС:1.0-" + docType,
 				container.FileName, container.createContainer(), new string[0]);
 			string box = Path.Combine(p.MailData, "7701234567@mail.local");
