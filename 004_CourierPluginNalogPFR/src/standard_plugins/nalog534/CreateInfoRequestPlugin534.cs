@@ -27,9 +27,8 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
         protected override void init()
         {
             base.init();
+            // только тип: CreateIONPlugin (IONALL) ищет create-плагин NALOGION534 без кода и версии
             docType = "NALOGION534";
-            code = "1166101";
-            version = "5.04";
             ion5version = true;
         }
 
@@ -45,13 +44,13 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
         {
             doverAbn = null;
             AvailableRecipientType = "НО";
-            string formVersion = engine.getSetting("ion", "useVersion", this.version);
-            CreateInfoRequest5Form f = engine.PluginsManager.getDocFormPlugin("ION-REQUEST5", this.code, formVersion) as CreateInfoRequest5Form
+            string formVersion = engine.getSetting("ion", "useVersion", "5.04");
+            CreateInfoRequest5Form f = engine.PluginsManager.getDocFormPlugin("ION-REQUEST5", "1166101", formVersion) as CreateInfoRequest5Form
                 ?? new CreateInfoRequest504Form();
             f.init(engine);
 
             document = new CourierDocument(engine.getDBConnection(), engine);
-            document.init(doctype, this.code, f.DocVersion, "tmp", "Запрос на информационное обслуживание", engine.LocalOrganization.Id, engine.LocalOrganization.Id, "DRAFT");
+            document.init(doctype, "1166101", f.DocVersion, "tmp", "Запрос на информационное обслуживание", engine.LocalOrganization.Id, engine.LocalOrganization.Id, "DRAFT");
             document.GUID = TextUtils.getGUIDNoDashes();
             XmlDocument docXml = document.generateXmlHeaders();
             XmlNode docNode = document.getDocumentXmlNode(docXml);
