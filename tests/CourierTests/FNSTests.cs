@@ -592,5 +592,77 @@ namespace CourierTests
 				Assert.Contains(p.Dialogs, d => d.Contains("не является корректным XML"));
 			}
 		}
+
+		[Fact]
+		public void Job8_LetterWithAnAttachmentIsMadeInItsFormSignedEncryptedAndSent()
+		{
+			using (var p = new ExchangeTests.ProgramWithMailServer())
+			{
+				string att = Path.Combine(p.Dir, "act.pdf");
+				File.WriteAllBytes(att, Encoding.ASCII.GetBytes("%PDF-1.4\n%%EOF\n"));
+				p.Answer = text =>
+				{
+					var f = Application.OpenForms.OfType<CourierPluginNalogPFR.standard_plugins.nalog534.NPLetter534Form>().FirstOrDefault();
+					if (f != null && f.attList.Items.Count == 0)
+					{
+						f.SubjectBox.Text = "Сверка расчетов";
+						f.MsgTextBox.Text = "Просим провести сверку расчетов.";
+						// as the "add attachment" button puts a chosen file in the list
+						Type item = typeof(Courier.NET.standard_plugins.pfr.EditPfrMsgForm).GetNestedType("AttItem", System.Reflection.BindingFlags.NonPublic);
+						object it = Activator.CreateInstance(item);
+						item.GetField("FilePath").SetValue(it, att);
+						f.attList.Items.Add(it);
+					}
+					return DialogResult.OK;
+				};
+				Assert.True(p.Engine.performAction("CREATE NALOGLetter"), String.Join("\n", p.Dialogs));
+				CourierDocument doc = AGenericDBRecord.get<CourierDocument>("DOC_FILENAME LIKE @param1", "IU_OBRNP_7701_7701234567770101001_%");
+				Assert.Equal("NALOG534NPLETTER", doc.docType);
+				Assert.Equal(p.TaxOffice.Id, doc.receiverAbnId);
+				Assert.Contains(doc.getAttachments(), a => a.FileName == "act.pdf");
+				Assert.Contains("act.pdf", Encoding.GetEncoding(1251).GetString(p.Engine.getFileStore().readFile(doc.Id, doc.filename)));
+
+				DefaultDocumentPlugin type = (DefaultDocumentPlugin)p.Engine.PluginsManager.getDocPlugin(doc.docType);
+				foreach (string action in new[] { "SIGN", "CRYPT" })
+				{
+					doc.getById(doc.Id);
+					type.setDocument(doc);
+					Assert.True(type.performAction(action, ""), action + ": " + String.Join("\n", p.Dialogs));
+				}
+				Assert.True(p.Engine.performAction("MAIL SEND"), String.Join("\n", p.Dialogs));
+				doc.getById(doc.Id);
+				Assert.Equal("SENT", doc.state);
+				Assert.Single(p.Mailbox("7701@mail.local"));
+			}
+		}
+
+		[Fact]
+		public void Job9_IonAndZivRequestsAreMadeInTheirForms()
+		{
+			using (var p = new ExchangeTests.ProgramWithMailServer())
+			{
+				p.Engine.LocalOrganization.setExtInfoProperty("КодНО", "7701");
+				p.Answer = text =>
+				{
+					var f = Application.OpenForms.OfType<CourierPluginNalogPFR.CreateInfoRequest5Form>().FirstOrDefault();
+					if (f != null)
+						f.taxAgency.setValue("7701");
+					return DialogResult.OK;
+				};
+				Assert.True(p.Engine.performAction("CREATE IONALL"), String.Join("\n", p.Dialogs));
+				CourierDocument ion = AGenericDBRecord.get<CourierDocument>("DOC_TYPE=@param1", "NALOGION534");
+				Assert.Equal(p.TaxOffice.Id, ion.receiverAbnId);
+				Assert.Contains("7701234567", Encoding.GetEncoding(1251).GetString(p.Engine.getFileStore().readFile(ion.Id, ion.filename)));
+
+				Assert.True(p.Engine.performAction("CREATE ZIVALL"), String.Join("\n", p.Dialogs));
+				CourierDocument ziv = AGenericDBRecord.get<CourierDocument>("DOC_TYPE=@param1", "NALOG534ZIV");
+				Assert.Equal(p.TaxOffice.Id, ziv.receiverAbnId);
+				Assert.Equal("CHECKED", ziv.state);
+				Assert.StartsWith("Z3456", ziv.filename);
+				string request = Encoding.GetEncoding(866).GetString(p.Engine.getFileStore().readFile(ziv.Id, ziv.filename));
+				Assert.Contains("ТипИнф:ЗАЯВИНФВЫПИС", request);
+				Assert.Contains("НаимОтпрЮл:ООО Ромашка", request);
+			}
+		}
 	}
 }
