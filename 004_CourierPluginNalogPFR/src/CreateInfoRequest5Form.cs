@@ -68,6 +68,7 @@ namespace CourierPluginNalogPFR  {
                 signerComboBox.Items[0] = currentOrgDirectorFIO + " (руководитель текущей организации)";
                 signerComboBox.SelectedIndex = 0;
 
+                requestType.SelectedIndex = 0;
                 responseType.SelectedIndex = 0;
                 year.Text = DateTime.Now.Year.ToString()??"";
                 startDate.Value = DateTime.Now.AddDays(-14);

@@ -650,15 +650,15 @@ namespace CourierTests
 					return DialogResult.OK;
 				};
 				Assert.True(p.Engine.performAction("CREATE IONALL"), String.Join("\n", p.Dialogs));
-				CourierDocument ion = AGenericDBRecord.get<CourierDocument>("DOC_TYPE=@param1", "NALOGION534");
+				CourierDocument ion = AGenericDBRecord.getAll<CourierDocument>("DOC_INCOMING=@param1", "DOC_ID", false).Single(d => d.docType == "NALOGION534");
 				Assert.Equal(p.TaxOffice.Id, ion.receiverAbnId);
 				Assert.Contains("7701234567", Encoding.GetEncoding(1251).GetString(p.Engine.getFileStore().readFile(ion.Id, ion.filename)));
 
 				Assert.True(p.Engine.performAction("CREATE ZIVALL"), String.Join("\n", p.Dialogs));
-				CourierDocument ziv = AGenericDBRecord.get<CourierDocument>("DOC_TYPE=@param1", "NALOG534ZIV");
+				CourierDocument ziv = AGenericDBRecord.getAll<CourierDocument>("DOC_INCOMING=@param1", "DOC_ID", false).Single(d => d.docType == "NALOG534ZIV");
 				Assert.Equal(p.TaxOffice.Id, ziv.receiverAbnId);
 				Assert.Equal("CHECKED", ziv.state);
-				Assert.StartsWith("Z3456", ziv.filename);
+				Assert.StartsWith("Z23456" + DateTime.Now.ToString("yy") + ".501", ziv.filename);
 				string request = Encoding.GetEncoding(866).GetString(p.Engine.getFileStore().readFile(ziv.Id, ziv.filename));
 				Assert.Contains("ТипИнф:ЗАЯВИНФВЫПИС", request);
 				Assert.Contains("НаимОтпрЮл:ООО Ромашка", request);
