@@ -486,6 +486,37 @@ namespace CourierTests
 			}
 		}
 
+		[Fact]
+		public void Job10_DemandOfTheTaxOfficeIsReceivedAndAnsweredWithAReceipt()
+		{
+			using (var p = new ExchangeTests.ProgramWithMailServer())
+			{
+				string guid = Guid.NewGuid().ToString();
+				string name = "ON_INFSOOB_7701234567770101001_7701234567770101001_7701_20250121_" + Guid.NewGuid().ToString("N").ToUpper();
+				string xml = file(name, "5.02", "<Документ КНД=\"1184001\" ДатаДок=\"21.01.2025\">" +
+					"<СвНП><НПЮЛ НаимОрг=\"ООО Ромашка\" ИННЮЛ=\"7701234567\" КПП=\"770101001\"/></СвНП>" +
+					"<СвОтпр><ОтпрНО КодНО=\"7701\" НаимНО=\"ИФНС России № 1\"/></СвОтпр>" +
+					"<ДокНО КНД=\"1160001\" НомДок=\"12\" ДатаДок=\"20.01.2025\"><ИмяФайл>TR_TRTREB_7701234567770101001_7701_20250120_1</ИмяФайл></ДокНО></Документ>");
+				// the operator's confirmation of the date of sending travels with the demand
+				string podtv = "PD_" + Guid.NewGuid().ToString("N");
+				deliver(p, guid, "Документ", "10", "ДокументНО", "01", "документ", "01", name + ".xml", xml,
+					new UniFormDocument { DocType = "подтверждениеДатыОтправки", DocTypeCode = "04", DocFileName = Guid.NewGuid().ToString("N") + ".bin", UseOriginalFileName = true,
+						OriginalDocFileName = podtv + ".xml", DocContentType = "xml", DocContent = Encoding.GetEncoding(1251).GetBytes(file(podtv, "5.01",
+						"<Документ КНД=\"1166013\"><СведПодтв ДатаОтпр=\"21.01.2025\" ВремяОтпр=\"10.00.00\"/></Документ>")) });
+				// the user lets the program make the receipt for the tax office
+				p.Answer = text => text.Contains("Сформировать квитанцию") ? DialogResult.Yes : DialogResult.OK;
+				Assert.True(p.Engine.performAction("MAIL RECEIVE"), String.Join("\n", p.Dialogs));
+				CourierDocument demand = AGenericDBRecord.get<CourierDocument>("DOC_INCOMING=@param1 AND DOC_GUID=@param2", true, guid);
+				Assert.NotNull(demand);
+				Assert.Equal("UNREAD CONFIRMED", demand.extState);
+				Assert.True(p.Engine.performAction("MAIL SEND"), String.Join("\n", p.Dialogs));
+				// the notice of receipt of the demand and the receipt (КвитПрием) go to the tax office
+				var sent = p.Mailbox("7701@mail.local").Select(m => new MelveLin.network.mime.SharpMessage(new MemoryStream(File.ReadAllBytes(m))).Attachments[0].Name).ToList();
+				Assert.Equal(2, sent.Count);
+				Assert.All(sent, n => Assert.Contains("_10_", n));
+			}
+		}
+
 		/// <summary>
 		/// An answer of the tax office to a sent declaration (exchange 01, the given transaction),
 		/// signed by it and encrypted for the taxpayer, put in the taxpayer's mailbox.
@@ -497,7 +528,7 @@ namespace CourierTests
 		}
 
 		static void deliver(ExchangeTests.ProgramWithMailServer p, string guid, string exchange, string exchangeCode, string transaction, string code,
-			string docType, string docTypeCode, string fileName, string xml)
+			string docType, string docTypeCode, string fileName, string xml, UniFormDocument extra = null)
 		{
 			var container = new UniFormatContainer(new UniFormatAbonent("7701", "налоговыйОрган"), new UniFormatAbonent("2AA7701234567770101001", "абонент"),
 				guid, exchange, transaction) { ExchangeTypeCode = exchangeCode, TransactionTypeCode = code, FormatVersion = "ФНС:1.0" };
@@ -509,6 +540,11 @@ namespace CourierTests
 			answer.compress();
 			answer.encrypt(new X509Certificate2Collection(p.OrgCert));
 			container.addDocument(answer);
+			if (extra != null)
+			{
+				extra.appendSignature(CryptUtils.sign(extra.DocContent, p.TaxOfficeCert, out cms, true), "спецоператор");
+				container.addDocument(extra);
+			}
 			string eml = new SimpleSMTPMessage("7701@mail.local", "ИФНС").composeMessage("7701234567@mail.local", "ООО Ромашка", "ФНС:1.0-" + docType,
 				container.FileName, container.createContainer(), new string[0]);
 			string box = Path.Combine(p.MailData, "7701234567@mail.local");
@@ -554,6 +590,78 @@ namespace CourierTests
 				Assert.False(p.Engine.performAction("IMPORT NALOGXML534 * * " + folder + " NO_*.xml"));
 				Assert.Null(imported(id));
 				Assert.Contains(p.Dialogs, d => d.Contains("не является корректным XML"));
+			}
+		}
+
+		[Fact]
+		public void Job8_LetterWithAnAttachmentIsMadeInItsFormSignedEncryptedAndSent()
+		{
+			using (var p = new ExchangeTests.ProgramWithMailServer())
+			{
+				string att = Path.Combine(p.Dir, "act.pdf");
+				File.WriteAllBytes(att, Encoding.ASCII.GetBytes("%PDF-1.4\n%%EOF\n"));
+				p.Answer = text =>
+				{
+					var f = Application.OpenForms.OfType<CourierPluginNalogPFR.standard_plugins.nalog534.NPLetter534Form>().FirstOrDefault();
+					if (f != null && f.attList.Items.Count == 0)
+					{
+						f.SubjectBox.Text = "Сверка расчетов";
+						f.MsgTextBox.Text = "Просим провести сверку расчетов.";
+						// as the "add attachment" button puts a chosen file in the list
+						Type item = typeof(Courier.NET.standard_plugins.pfr.EditPfrMsgForm).GetNestedType("AttItem", System.Reflection.BindingFlags.NonPublic);
+						object it = Activator.CreateInstance(item);
+						item.GetField("FilePath").SetValue(it, att);
+						f.attList.Items.Add(it);
+					}
+					return DialogResult.OK;
+				};
+				Assert.True(p.Engine.performAction("CREATE NALOGLetter"), String.Join("\n", p.Dialogs));
+				CourierDocument doc = AGenericDBRecord.get<CourierDocument>("DOC_FILENAME LIKE @param1", "IU_OBRNP_7701_7701234567770101001_%");
+				Assert.Equal("NALOG534NPLETTER", doc.docType);
+				Assert.Equal(p.TaxOffice.Id, doc.receiverAbnId);
+				Assert.Contains(doc.getAttachments(), a => a.FileName == "act.pdf");
+				Assert.Contains("act.pdf", Encoding.GetEncoding(1251).GetString(p.Engine.getFileStore().readFile(doc.Id, doc.filename)));
+
+				DefaultDocumentPlugin type = (DefaultDocumentPlugin)p.Engine.PluginsManager.getDocPlugin(doc.docType);
+				foreach (string action in new[] { "SIGN", "CRYPT" })
+				{
+					doc.getById(doc.Id);
+					type.setDocument(doc);
+					Assert.True(type.performAction(action, ""), action + ": " + String.Join("\n", p.Dialogs));
+				}
+				Assert.True(p.Engine.performAction("MAIL SEND"), String.Join("\n", p.Dialogs));
+				doc.getById(doc.Id);
+				Assert.Equal("SENT", doc.state);
+				Assert.Single(p.Mailbox("7701@mail.local"));
+			}
+		}
+
+		[Fact]
+		public void Job9_IonAndZivRequestsAreMadeInTheirForms()
+		{
+			using (var p = new ExchangeTests.ProgramWithMailServer())
+			{
+				p.Engine.LocalOrganization.setExtInfoProperty("КодНО", "7701");
+				p.Answer = text =>
+				{
+					var f = Application.OpenForms.OfType<CourierPluginNalogPFR.CreateInfoRequest5Form>().FirstOrDefault();
+					if (f != null)
+						f.taxAgency.setValue("7701");
+					return DialogResult.OK;
+				};
+				Assert.True(p.Engine.performAction("CREATE IONALL"), String.Join("\n", p.Dialogs));
+				CourierDocument ion = AGenericDBRecord.getAll<CourierDocument>("DOC_INCOMING=@param1", "DOC_ID", false).Single(d => d.docType == "NALOGION534");
+				Assert.Equal(p.TaxOffice.Id, ion.receiverAbnId);
+				Assert.Contains("7701234567", Encoding.GetEncoding(1251).GetString(p.Engine.getFileStore().readFile(ion.Id, ion.filename)));
+
+				Assert.True(p.Engine.performAction("CREATE ZIVALL"), String.Join("\n", p.Dialogs));
+				CourierDocument ziv = AGenericDBRecord.getAll<CourierDocument>("DOC_INCOMING=@param1", "DOC_ID", false).Single(d => d.docType == "NALOG534ZIV");
+				Assert.Equal(p.TaxOffice.Id, ziv.receiverAbnId);
+				Assert.Equal("CHECKED", ziv.state);
+				Assert.StartsWith("Z23456" + DateTime.Now.ToString("yy") + ".501", ziv.filename);
+				string request = Encoding.GetEncoding(866).GetString(p.Engine.getFileStore().readFile(ziv.Id, ziv.filename));
+				Assert.Contains("ТипИнф:ЗАЯВИНФВЫПИС", request);
+				Assert.Contains("НаимОтпрЮл:ООО Ромашка", request);
 			}
 		}
 	}
