@@ -39,6 +39,8 @@ namespace CourierTests
 
 		public void Dispose()
 		{
+			if (portal != null)
+				try { portal.Kill(); portal.WaitForExit(5000); } catch (InvalidOperationException) { }
 			AGenericDBRecord.Adapter = null;
 			CourierFilestore.Current = null;
 			try { Directory.Delete(dir, true); } catch (IOException) { }
@@ -175,6 +177,38 @@ namespace CourierTests
 				foreach (Control c in f.Controls.Find(box, true))
 					if (c is TextBox && c.Text.Length == 0) c.Text = text;
 			}
+		}
+
+		private System.Diagnostics.Process portal;
+		private string portalData;
+
+		/// <summary>
+		/// The SOED portal stand-in (stubs/PortalServer) on a free port; [PFRParams] of the program's
+		/// settings point at it. The organisation's mailbox is its code at the portal's domain, its
+		/// password ПарольCSCP; the fund's office has its own mailbox.
+		/// </summary>
+		private void startPortal(CourierEngine engine, string officeCode)
+		{
+			int port = ExchangeTests.freePort();
+			portalData = Path.Combine(dir, "portal");
+			Directory.CreateDirectory(portalData);
+			engine.LocalOrganization.setExtInfoProperty("ПарольCSCP", "secret", true);
+			File.WriteAllText(Path.Combine(portalData, "users.txt"), engine.LocalOrganization.code + "@localhost secret\n" + officeCode + "@localhost pfr\n");
+			portal = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "\"" + Path.Combine(ExchangeTests.repoDir(), "stubs", "bin", "PortalServer.exe") + "\" --port " + port + " --data \"" + portalData + "\"") { UseShellExecute = false });
+			for (int i = 0; i < 100; i++)
+				try { new System.Net.Sockets.TcpClient("127.0.0.1", port).Close(); break; } catch (System.Net.Sockets.SocketException) { System.Threading.Thread.Sleep(100); }
+			string settings = Path.Combine(dir, "settings.xml");
+			File.WriteAllText(settings, File.ReadAllText(Path.Combine(Program.ConfigDir, "settings.xml")).Replace("127.0.0.1:8090", "127.0.0.1:" + port));
+			engine.loadSettings(settings);
+		}
+
+		/// <summary>
+		/// The messages in a portal mailbox (*.dat, oldest first)
+		/// </summary>
+		private string[] portalBox(string address)
+		{
+			string d = Path.Combine(portalData, address);
+			return Directory.Exists(d) ? Directory.GetFiles(d, "*.dat").OrderBy(f => f).ToArray() : new string[0];
 		}
 
 		private static CourierDocument lastDocument()
@@ -327,6 +361,12 @@ namespace CourierTests
 				Assert.Equal("CHECKED", doc.state);
 				Assert.Equal("NOFLK", doc.extState);
 				signAndPack(doc, dialogs);
+
+				// sent to the fund's office through the SOED portal (the exchange button: PFRParams/HttpPortal)
+				startPortal(engine, "087-001");
+				Assert.True(run("MAIL"), String.Join("\n", dialogs.Texts));
+				Assert.Equal("SENT", AGenericDBRecord.getById<CourierDocument>(doc.Id).state);
+				Assert.Single(portalBox("087-001@localhost"));
 			}
 		}
 
