@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml;
+using System.Xml.Linq;
 using Courier.NET;
 using Courier.NET.DB;
 using Courier.NET.engine;
@@ -211,6 +212,27 @@ namespace CourierTests
 			return Directory.Exists(d) ? Directory.GetFiles(d, "*.dat").OrderBy(f => f).ToArray() : new string[0];
 		}
 
+		/// <summary>
+		/// Puts a message of the fund into the organisation's portal mailbox: a PFR container from the
+		/// office with one document, signed by the office and encrypted for the organisation's user
+		/// </summary>
+		private void fromFund(CourierEngine engine, CourierAbonent office, string fileName, string exchangeId, UniFormatContainer c, UniFormDocument d, string xml)
+		{
+			d.DocContent = Encoding.GetEncoding(1251).GetBytes("<?xml version=\"1.0\" encoding=\"windows-1251\"?>" + xml);
+			System.Security.Cryptography.Pkcs.SignedCms cms;
+			d.appendSignature(CryptUtils.sign(d.DocContent, office.getCertificates()[0].getX509Certificate(), out cms, true), "руководитель");
+			d.compress();
+			d.encrypt(new System.Security.Cryptography.X509Certificates.X509Certificate2Collection(engine.User.getCertificates()[0].getX509Certificate()));
+			c.addDocument(d);
+			string box = Path.Combine(portalData, engine.LocalOrganization.code + "@localhost");
+			Directory.CreateDirectory(box);
+			string id = DateTime.Now.ToString("yyyyMMddHHmmss") + Directory.GetFiles(box).Length.ToString("D3");
+			byte[] content = c.createContainer();
+			File.WriteAllBytes(Path.Combine(box, id + ".dat"), content);
+			new XElement("Message", new XAttribute("Id", id), new XAttribute("From", office.code + "@localhost"), new XAttribute("ExchangeId", exchangeId),
+				new XAttribute("Filename", fileName), new XAttribute("Size", content.Length), new XAttribute("Read", "0")).Save(Path.Combine(box, id + ".xml"));
+		}
+
 		private static CourierDocument lastDocument()
 		{
 			return AGenericDBRecord.get<CourierDocument>("DOC_ID=(SELECT MAX(DOC_ID) FROM DOCS)");
@@ -344,10 +366,10 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job15_PersonifiedReportIsImportedCheckedSignedAndPacked()
+		public void Job15_PersonifiedReportIsImportedSignedSentAndItsProtocolReceived()
 		{
 			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
-			recipient("УПФР в г. Москве", "087-001", "ПФР");
+			CourierAbonent office = recipient("УПФР в г. Москве", "087-001", "ПФР");
 			szvmFile("087-001-000001");
 			noOutsideFormatChecker(engine);
 			CourierDocument doc;
@@ -367,6 +389,25 @@ namespace CourierTests
 				Assert.True(run("MAIL"), String.Join("\n", dialogs.Texts));
 				Assert.Equal("SENT", AGenericDBRecord.getById<CourierDocument>(doc.Id).state);
 				Assert.Single(portalBox("087-001@localhost"));
+
+				// the transport server's receipt and the office's protocol of the report are received and handled
+				doc = AGenericDBRecord.getById<CourierDocument>(doc.Id);
+				foreach (string t in new[] { "транспортнаяКвитанция", "протокол" })
+					fromFund(engine, office, "087-001_087-001-000001_" + t + "_" + doc.GUID + ".zip", doc.GUID,
+						new PFRUniContainer(new UniFormatAbonent("087-001", "ПФР"), new UniFormatAbonent("087-001-000001", "АбонентСЭД"), doc.GUID, "СведенияПФР", t),
+						new Courier.NET.standard_plugins.PFRUniDocument { DocType = t, DocFileName = Guid.NewGuid().ToString("N") + ".bin", DocContentType = "xml", DocGUID = Guid.NewGuid().ToString() },
+						"<" + t + "><датаВремяПолучения>2024-02-05T12:00:00</датаВремяПолучения></" + t + ">");
+				Assert.True(run("MAIL"), String.Join("\n", dialogs.Texts));
+				CourierDocument protocol = AGenericDBRecord.get<CourierDocument>("DOC_INCOMING=@param1 AND DOC_GUID=@param2 AND DOC_TYPE_ID=@param3", true, doc.GUID,
+					doc.getDocType("СведенияПФР", "протокол", ""));
+				Assert.NotNull(protocol);
+				// the protocol is decrypted, its signature checked and stored as the report's protocol
+				Assert.Equal("протокол.xml", protocol.filename);
+				Assert.Equal("RECEIVED", protocol.state);
+				// the receipt confirms delivery of the report (its state NOFLK outranks CONFIRMED and stays)
+				CourierDocument sent = AGenericDBRecord.getById<CourierDocument>(doc.Id);
+				Assert.NotNull(sent.confirmDate);
+				Assert.Equal("NOFLK", sent.extState);
 			}
 		}
 
