@@ -224,10 +224,17 @@ namespace CourierTests
 			d.compress();
 			d.encrypt(new System.Security.Cryptography.X509Certificates.X509Certificate2Collection(engine.User.getCertificates()[0].getX509Certificate()));
 			c.addDocument(d);
+			toPortal(engine, office, fileName, exchangeId, c.createContainer());
+		}
+
+		/// <summary>
+		/// A message from the office in the organisation's portal mailbox
+		/// </summary>
+		private void toPortal(CourierEngine engine, CourierAbonent office, string fileName, string exchangeId, byte[] content)
+		{
 			string box = Path.Combine(portalData, engine.LocalOrganization.code + "@localhost");
 			Directory.CreateDirectory(box);
 			string id = DateTime.Now.ToString("yyyyMMddHHmmss") + Directory.GetFiles(box).Length.ToString("D3");
-			byte[] content = c.createContainer();
 			File.WriteAllBytes(Path.Combine(box, id + ".dat"), content);
 			new XElement("Message", new XAttribute("Id", id), new XAttribute("From", office.code + "@localhost"), new XAttribute("ExchangeId", exchangeId),
 				new XAttribute("Filename", fileName), new XAttribute("Size", content.Length), new XAttribute("Read", "0")).Save(Path.Combine(box, id + ".xml"));
@@ -424,10 +431,10 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job16_PfrEdoDocumentsAreImportedMadeSignedAndPacked()
+		public void Job16_PfrEdoDocumentsAreMadeSentAndTheFundsNoticeReceived()
 		{
 			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
-			recipient("СФР (ЭДО)", engine.getSetting("PFRParams", "EDPFRRegNum", "101-000"), "ПФР");
+			CourierAbonent fund = recipient("СФР (ЭДО)", engine.getSetting("PFRParams", "EDPFRRegNum", "101-000"), "ПФР");
 			File.Move(szvmFile("087-001-000001"), Path.Combine(dir, "ПФР_087001_000000_СЗВ-М_20240205_" + Guid.NewGuid().ToString("N") + ".xml"));
 			noOutsideFormatChecker(engine);
 			using (DialogAnswerer dialogs = new DialogAnswerer())
@@ -444,6 +451,26 @@ namespace CourierTests
 				Assert.Equal("ЗПЭД", doc.version);
 				Assert.StartsWith("ПФР_087-001-000001_101000_ЗПЭД_", doc.filename);
 				signAndPack(doc, dialogs);
+
+				// both sent through the SOED portal; the fund's notice of registration (АДИ-РЕГ) answers the application
+				startPortal(engine, fund.code);
+				Assert.True(run("MAIL"), String.Join("\n", dialogs.Texts));
+				Assert.Equal(2, portalBox(fund.code + "@localhost").Length);
+				doc = AGenericDBRecord.getById<CourierDocument>(doc.Id);
+				Assert.Equal("SENT", doc.state);
+				MelveLin.transport.pfredo.PFREDOContainer notice = new MelveLin.transport.pfredo.PFREDOContainer(Guid.NewGuid().ToString(),
+					new MelveLin.transport.pfredo.PFREDOAbnStrahovatel { RegNum = "087-001-000001", Name = "ООО Ромашка" }, new MelveLin.transport.pfredo.PFREDOAbonent { RegNum = fund.code, Name = fund.Name }, null);
+				notice.addDocument(new MelveLin.transport.pfredo.PFREDODocument("ПФР_101000_087001000001_АДИ-РЕГ_20240206_" + Guid.NewGuid() + ".xml", "АДИ-РЕГ",
+					Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"UTF-8\"?><ЭДПФР><АДИ-РЕГ><РегНомер>087-001-000001</РегНомер></АДИ-РЕГ></ЭДПФР>")));
+				toPortal(engine, fund, "EDPFR_" + fund.code + "_087-001-000001_АДИ-РЕГ_" + doc.GUID + "_" + Guid.NewGuid().ToString("N") + ".zip", doc.GUID,
+					notice.createContainer(new System.Security.Cryptography.X509Certificates.X509Certificate2Collection(engine.User.getCertificates()[0].getX509Certificate()), null));
+				Assert.True(run("MAIL"), String.Join("\n", dialogs.Texts));
+				CourierDocument received = lastDocument();
+				// the notice is decrypted and stored, the application is accepted
+				Assert.Equal("АДИ-РЕГ", received.Code);
+				Assert.Equal("PROCESSED", received.state);
+				Assert.Equal(doc.Id, received.relatedDocId);
+				Assert.Equal("ACCEPTED", AGenericDBRecord.getById<CourierDocument>(doc.Id).extState);
 			}
 		}
 

@@ -355,7 +355,7 @@ namespace CourierPluginNalogPFR.standard_plugins.pfr.edo
 							continue;
 						}
 						// A certificate without a private key cannot decrypt, so it is skipped.
-						if (!x509.HasPrivateKey) { continue; }
+						if (!CryptUtils.hasPrivateKey(x509)) { continue; }
 						certsCol.Add(x509);
 					}
 					if (certsCol.Count==0) throw new Exception("Не обнаружено ни одного валидного сертификата шифрования в хранилище \"Личные\" с привязкой к ключевому носителю!");
