@@ -214,17 +214,28 @@ namespace CourierTests
 
 		/// <summary>
 		/// Puts a message of the fund into the organisation's portal mailbox: a PFR container from the
-		/// office with one document, signed by the office and encrypted for the organisation's user
+		/// office with its documents, each signed by the office and encrypted for the organisation's user
 		/// </summary>
-		private void fromFund(CourierEngine engine, CourierAbonent office, string fileName, string exchangeId, UniFormatContainer c, UniFormDocument d, string xml)
+		private void fromFund(CourierEngine engine, CourierAbonent office, string fileName, string exchangeId, UniFormatContainer c, params UniFormDocument[] docs)
 		{
-			d.DocContent = Encoding.GetEncoding(1251).GetBytes("<?xml version=\"1.0\" encoding=\"windows-1251\"?>" + xml);
-			System.Security.Cryptography.Pkcs.SignedCms cms;
-			d.appendSignature(CryptUtils.sign(d.DocContent, office.getCertificates()[0].getX509Certificate(), out cms, true), "руководитель");
-			d.compress();
-			d.encrypt(new System.Security.Cryptography.X509Certificates.X509Certificate2Collection(engine.User.getCertificates()[0].getX509Certificate()));
-			c.addDocument(d);
+			foreach (UniFormDocument d in docs)
+			{
+				System.Security.Cryptography.Pkcs.SignedCms cms;
+				d.appendSignature(CryptUtils.sign(d.DocContent, office.getCertificates()[0].getX509Certificate(), out cms, true), "руководитель");
+				d.compress();
+				d.encrypt(new System.Security.Cryptography.X509Certificates.X509Certificate2Collection(engine.User.getCertificates()[0].getX509Certificate()));
+				c.addDocument(d);
+			}
 			toPortal(engine, office, fileName, exchangeId, c.createContainer());
+		}
+
+		/// <summary>
+		/// A document of a PFR container with its text (windows-1251)
+		/// </summary>
+		private static UniFormDocument pfrDoc(string type, string text)
+		{
+			return new Courier.NET.standard_plugins.PFRUniDocument { DocType = type, DocFileName = Guid.NewGuid().ToString("N") + ".bin", DocContentType = "xml",
+				DocGUID = Guid.NewGuid().ToString(), DocContent = Encoding.GetEncoding(1251).GetBytes(text) };
 		}
 
 		/// <summary>
@@ -402,8 +413,7 @@ namespace CourierTests
 				foreach (string t in new[] { "транспортнаяКвитанция", "протокол" })
 					fromFund(engine, office, "087-001_087-001-000001_" + t + "_" + doc.GUID + ".zip", doc.GUID,
 						new PFRUniContainer(new UniFormatAbonent("087-001", "ПФР"), new UniFormatAbonent("087-001-000001", "АбонентСЭД"), doc.GUID, "СведенияПФР", t),
-						new Courier.NET.standard_plugins.PFRUniDocument { DocType = t, DocFileName = Guid.NewGuid().ToString("N") + ".bin", DocContentType = "xml", DocGUID = Guid.NewGuid().ToString() },
-						"<" + t + "><датаВремяПолучения>2024-02-05T12:00:00</датаВремяПолучения></" + t + ">");
+						pfrDoc(t, "<?xml version=\"1.0\" encoding=\"windows-1251\"?><" + t + "><датаВремяПолучения>2024-02-05T12:00:00</датаВремяПолучения></" + t + ">"));
 				Assert.True(run("MAIL"), String.Join("\n", dialogs.Texts));
 				CourierDocument protocol = AGenericDBRecord.get<CourierDocument>("DOC_INCOMING=@param1 AND DOC_GUID=@param2 AND DOC_TYPE_ID=@param3", true, doc.GUID,
 					doc.getDocType("СведенияПФР", "протокол", ""));
@@ -475,10 +485,10 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job17_LetterToThePfrIsWrittenSignedAndPacked()
+		public void Job17_LetterToThePfrIsSentAndTheAnswerReceived()
 		{
 			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
-			recipient("УПФР в г. Москве", "087-001", "ПФР");
+			CourierAbonent office = recipient("УПФР в г. Москве", "087-001", "ПФР");
 			using (DialogAnswerer dialogs = new DialogAnswerer(DialogResult.OK, f => { DialogAnswerer.type(f, "SubjectBox", "Сверка"); DialogAnswerer.type(f, "MsgTextBox", "Просим провести сверку."); }))
 			{
 				Assert.True(run("CREATE Письмо"), String.Join("\n", dialogs.Texts));
@@ -486,6 +496,29 @@ namespace CourierTests
 				Assert.Equal("Письмо", doc.docType);
 				Assert.Equal("Сверка", doc.description);
 				signAndPack(doc, dialogs);
+
+				// sent through the SOED portal; the office's answering letter is received
+				startPortal(engine, office.code);
+				Assert.True(run("MAIL"), String.Join("\n", dialogs.Texts));
+				Assert.Single(portalBox(office.code + "@localhost"));
+				doc = AGenericDBRecord.getById<CourierDocument>(doc.Id);
+				Assert.Equal("SENT", doc.state);
+				string answerId = Guid.NewGuid().ToString();
+				fromFund(engine, office, "087-001_087-001-000001_" + answerId + ".zip", doc.GUID,
+					new PFRUniContainer(new UniFormatAbonent("087-001", "ПФР"), new UniFormatAbonent("087-001-000001", "АбонентСЭД"), doc.GUID, "Письмо", "письмо"),
+					pfrDoc("описаниеПисьма", "<?xml version=\"1.0\" encoding=\"windows-1251\"?><описаниеПисьма><тема>Ответ на запрос о сверке</тема><датаВремяОтправки>2024-02-06T10:00:00</датаВремяОтправки>" +
+						"<идентификаторПисьма>" + answerId + "</идентификаторПисьма><ответНаПисьмо>" + doc.GUID + "</ответНаПисьмо><категорияПисьма>Общая</категорияПисьма><телоПисьма><подписи/></телоПисьма><списокПриложений/></описаниеПисьма>"),
+					pfrDoc("письмо", "Сверка назначена на 10.02.2024."));
+				Assert.True(run("MAIL"), String.Join("\n", dialogs.Texts));
+				CourierDocument answer = AGenericDBRecord.get<CourierDocument>("DOC_INCOMING=@param1 AND DOC_GUID=@param2", true, doc.GUID);
+				Assert.NotNull(answer);
+				// the answer is stored in the letter's chain under its subject; its receipt (письмоКвитанция),
+				// signed by the organisation, went back to the office
+				Assert.Equal("Ответ на запрос о сверке", answer.description);
+				Assert.Equal(doc.Id, answer.relatedDocId);
+				Assert.Equal("ANSWERED", answer.state);
+				Assert.Equal(2, portalBox(office.code + "@localhost").Length);
+				Assert.Equal("SENT", AGenericDBRecord.get<CourierDocument>("DOC_REL_DOC_ID=@param1 AND DOC_ID<>@param1", answer.Id).state);
 			}
 		}
 

@@ -179,7 +179,9 @@ namespace Courier.NET.engine
         {
             // подписи проверяются по распакованному документу; полномочия подписавших - в SignRightFlags
             // (их проверяет checkSignFlags), подписи - в БД вместе с документом или вложением
+            // (документы, зашифрованные для нас, расшифровываются здесь, если плагин не сделал этого раньше)
             List<CourierSignature> signs = new List<CourierSignature>();
+            uniDoc.decrypt(certsToDecrypt);
             if (!uniDoc.Crypted)
             {
                 uniDoc.decompress();
