@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml;
+using System.Xml.Linq;
 using Courier.NET;
 using Courier.NET.DB;
 using Courier.NET.engine;
@@ -39,6 +40,8 @@ namespace CourierTests
 
 		public void Dispose()
 		{
+			if (portal != null)
+				try { portal.Kill(); portal.WaitForExit(5000); } catch (InvalidOperationException) { }
 			AGenericDBRecord.Adapter = null;
 			CourierFilestore.Current = null;
 			try { Directory.Delete(dir, true); } catch (IOException) { }
@@ -177,6 +180,77 @@ namespace CourierTests
 			}
 		}
 
+		private System.Diagnostics.Process portal;
+		private string portalData;
+
+		/// <summary>
+		/// The SOED portal stand-in (stubs/PortalServer) on a free port; [PFRParams] of the program's
+		/// settings point at it. The organisation's mailbox is its code at the portal's domain, its
+		/// password ПарольCSCP; the fund's office has its own mailbox.
+		/// </summary>
+		private void startPortal(CourierEngine engine, string officeCode)
+		{
+			int port = ExchangeTests.freePort();
+			portalData = Path.Combine(dir, "portal");
+			Directory.CreateDirectory(portalData);
+			engine.LocalOrganization.setExtInfoProperty("ПарольCSCP", "secret", true);
+			File.WriteAllText(Path.Combine(portalData, "users.txt"), engine.LocalOrganization.code + "@localhost secret\n" + officeCode + "@localhost pfr\n");
+			portal = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "\"" + Path.Combine(ExchangeTests.repoDir(), "stubs", "bin", "PortalServer.exe") + "\" --port " + port + " --data \"" + portalData + "\"") { UseShellExecute = false });
+			for (int i = 0; i < 100; i++)
+				try { new System.Net.Sockets.TcpClient("127.0.0.1", port).Close(); break; } catch (System.Net.Sockets.SocketException) { System.Threading.Thread.Sleep(100); }
+			string settings = Path.Combine(dir, "settings.xml");
+			File.WriteAllText(settings, File.ReadAllText(Path.Combine(Program.ConfigDir, "settings.xml")).Replace("127.0.0.1:8090", "127.0.0.1:" + port));
+			engine.loadSettings(settings);
+		}
+
+		/// <summary>
+		/// The messages in a portal mailbox (*.dat, oldest first)
+		/// </summary>
+		private string[] portalBox(string address)
+		{
+			string d = Path.Combine(portalData, address);
+			return Directory.Exists(d) ? Directory.GetFiles(d, "*.dat").OrderBy(f => f).ToArray() : new string[0];
+		}
+
+		/// <summary>
+		/// Puts a message of the fund into the organisation's portal mailbox: a PFR container from the
+		/// office with its documents, each signed by the office and encrypted for the organisation's user
+		/// </summary>
+		private void fromFund(CourierEngine engine, CourierAbonent office, string fileName, string exchangeId, UniFormatContainer c, params UniFormDocument[] docs)
+		{
+			foreach (UniFormDocument d in docs)
+			{
+				System.Security.Cryptography.Pkcs.SignedCms cms;
+				d.appendSignature(CryptUtils.sign(d.DocContent, office.getCertificates()[0].getX509Certificate(), out cms, true), "руководитель");
+				d.compress();
+				d.encrypt(new System.Security.Cryptography.X509Certificates.X509Certificate2Collection(engine.User.getCertificates()[0].getX509Certificate()));
+				c.addDocument(d);
+			}
+			toPortal(engine, office, fileName, exchangeId, c.createContainer());
+		}
+
+		/// <summary>
+		/// A document of a PFR container with its text (windows-1251)
+		/// </summary>
+		private static UniFormDocument pfrDoc(string type, string text)
+		{
+			return new Courier.NET.standard_plugins.PFRUniDocument { DocType = type, DocFileName = Guid.NewGuid().ToString("N") + ".bin", DocContentType = "xml",
+				DocGUID = Guid.NewGuid().ToString(), DocContent = Encoding.GetEncoding(1251).GetBytes(text) };
+		}
+
+		/// <summary>
+		/// A message from the office in the organisation's portal mailbox
+		/// </summary>
+		private void toPortal(CourierEngine engine, CourierAbonent office, string fileName, string exchangeId, byte[] content)
+		{
+			string box = Path.Combine(portalData, engine.LocalOrganization.code + "@localhost");
+			Directory.CreateDirectory(box);
+			string id = DateTime.Now.ToString("yyyyMMddHHmmss") + Directory.GetFiles(box).Length.ToString("D3");
+			File.WriteAllBytes(Path.Combine(box, id + ".dat"), content);
+			new XElement("Message", new XAttribute("Id", id), new XAttribute("From", office.code + "@localhost"), new XAttribute("ExchangeId", exchangeId),
+				new XAttribute("Filename", fileName), new XAttribute("Size", content.Length), new XAttribute("Read", "0")).Save(Path.Combine(box, id + ".xml"));
+		}
+
 		private static CourierDocument lastDocument()
 		{
 			return AGenericDBRecord.get<CourierDocument>("DOC_ID=(SELECT MAX(DOC_ID) FROM DOCS)");
@@ -310,10 +384,10 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job15_PersonifiedReportIsImportedCheckedSignedAndPacked()
+		public void Job15_PersonifiedReportIsImportedSignedSentAndItsProtocolReceived()
 		{
 			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
-			recipient("УПФР в г. Москве", "087-001", "ПФР");
+			CourierAbonent office = recipient("УПФР в г. Москве", "087-001", "ПФР");
 			szvmFile("087-001-000001");
 			noOutsideFormatChecker(engine);
 			CourierDocument doc;
@@ -327,6 +401,30 @@ namespace CourierTests
 				Assert.Equal("CHECKED", doc.state);
 				Assert.Equal("NOFLK", doc.extState);
 				signAndPack(doc, dialogs);
+
+				// sent to the fund's office through the SOED portal (the exchange button: PFRParams/HttpPortal)
+				startPortal(engine, "087-001");
+				Assert.True(run("MAIL"), String.Join("\n", dialogs.Texts));
+				Assert.Equal("SENT", AGenericDBRecord.getById<CourierDocument>(doc.Id).state);
+				Assert.Single(portalBox("087-001@localhost"));
+
+				// the transport server's receipt and the office's protocol of the report are received and handled
+				doc = AGenericDBRecord.getById<CourierDocument>(doc.Id);
+				foreach (string t in new[] { "транспортнаяКвитанция", "протокол" })
+					fromFund(engine, office, "087-001_087-001-000001_" + t + "_" + doc.GUID + ".zip", doc.GUID,
+						new PFRUniContainer(new UniFormatAbonent("087-001", "ПФР"), new UniFormatAbonent("087-001-000001", "АбонентСЭД"), doc.GUID, "СведенияПФР", t),
+						pfrDoc(t, "<?xml version=\"1.0\" encoding=\"windows-1251\"?><" + t + "><датаВремяПолучения>2024-02-05T12:00:00</датаВремяПолучения></" + t + ">"));
+				Assert.True(run("MAIL"), String.Join("\n", dialogs.Texts));
+				CourierDocument protocol = AGenericDBRecord.get<CourierDocument>("DOC_INCOMING=@param1 AND DOC_GUID=@param2 AND DOC_TYPE_ID=@param3", true, doc.GUID,
+					doc.getDocType("СведенияПФР", "протокол", ""));
+				Assert.NotNull(protocol);
+				// the protocol is decrypted, its signature checked and stored as the report's protocol
+				Assert.Equal("протокол.xml", protocol.filename);
+				Assert.Equal("RECEIVED", protocol.state);
+				// the receipt confirms delivery of the report (its state NOFLK outranks CONFIRMED and stays)
+				CourierDocument sent = AGenericDBRecord.getById<CourierDocument>(doc.Id);
+				Assert.NotNull(sent.confirmDate);
+				Assert.Equal("NOFLK", sent.extState);
 			}
 		}
 
@@ -343,10 +441,10 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job16_PfrEdoDocumentsAreImportedMadeSignedAndPacked()
+		public void Job16_PfrEdoDocumentsAreMadeSentAndTheFundsNoticeReceived()
 		{
 			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
-			recipient("СФР (ЭДО)", engine.getSetting("PFRParams", "EDPFRRegNum", "101-000"), "ПФР");
+			CourierAbonent fund = recipient("СФР (ЭДО)", engine.getSetting("PFRParams", "EDPFRRegNum", "101-000"), "ПФР");
 			File.Move(szvmFile("087-001-000001"), Path.Combine(dir, "ПФР_087001_000000_СЗВ-М_20240205_" + Guid.NewGuid().ToString("N") + ".xml"));
 			noOutsideFormatChecker(engine);
 			using (DialogAnswerer dialogs = new DialogAnswerer())
@@ -363,14 +461,34 @@ namespace CourierTests
 				Assert.Equal("ЗПЭД", doc.version);
 				Assert.StartsWith("ПФР_087-001-000001_101000_ЗПЭД_", doc.filename);
 				signAndPack(doc, dialogs);
+
+				// both sent through the SOED portal; the fund's notice of registration (АДИ-РЕГ) answers the application
+				startPortal(engine, fund.code);
+				Assert.True(run("MAIL"), String.Join("\n", dialogs.Texts));
+				Assert.Equal(2, portalBox(fund.code + "@localhost").Length);
+				doc = AGenericDBRecord.getById<CourierDocument>(doc.Id);
+				Assert.Equal("SENT", doc.state);
+				MelveLin.transport.pfredo.PFREDOContainer notice = new MelveLin.transport.pfredo.PFREDOContainer(Guid.NewGuid().ToString(),
+					new MelveLin.transport.pfredo.PFREDOAbnStrahovatel { RegNum = "087-001-000001", Name = "ООО Ромашка" }, new MelveLin.transport.pfredo.PFREDOAbonent { RegNum = fund.code, Name = fund.Name }, null);
+				notice.addDocument(new MelveLin.transport.pfredo.PFREDODocument("ПФР_101000_087001000001_АДИ-РЕГ_20240206_" + Guid.NewGuid() + ".xml", "АДИ-РЕГ",
+					Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"UTF-8\"?><ЭДПФР><АДИ-РЕГ><РегНомер>087-001-000001</РегНомер></АДИ-РЕГ></ЭДПФР>")));
+				toPortal(engine, fund, "EDPFR_" + fund.code + "_087-001-000001_АДИ-РЕГ_" + doc.GUID + "_" + Guid.NewGuid().ToString("N") + ".zip", doc.GUID,
+					notice.createContainer(new System.Security.Cryptography.X509Certificates.X509Certificate2Collection(engine.User.getCertificates()[0].getX509Certificate()), null));
+				Assert.True(run("MAIL"), String.Join("\n", dialogs.Texts));
+				CourierDocument received = lastDocument();
+				// the notice is decrypted and stored, the application is accepted
+				Assert.Equal("АДИ-РЕГ", received.Code);
+				Assert.Equal("PROCESSED", received.state);
+				Assert.Equal(doc.Id, received.relatedDocId);
+				Assert.Equal("ACCEPTED", AGenericDBRecord.getById<CourierDocument>(doc.Id).extState);
 			}
 		}
 
 		[Fact]
-		public void Job17_LetterToThePfrIsWrittenSignedAndPacked()
+		public void Job17_LetterToThePfrIsSentAndTheAnswerReceived()
 		{
 			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
-			recipient("УПФР в г. Москве", "087-001", "ПФР");
+			CourierAbonent office = recipient("УПФР в г. Москве", "087-001", "ПФР");
 			using (DialogAnswerer dialogs = new DialogAnswerer(DialogResult.OK, f => { DialogAnswerer.type(f, "SubjectBox", "Сверка"); DialogAnswerer.type(f, "MsgTextBox", "Просим провести сверку."); }))
 			{
 				Assert.True(run("CREATE Письмо"), String.Join("\n", dialogs.Texts));
@@ -378,6 +496,29 @@ namespace CourierTests
 				Assert.Equal("Письмо", doc.docType);
 				Assert.Equal("Сверка", doc.description);
 				signAndPack(doc, dialogs);
+
+				// sent through the SOED portal; the office's answering letter is received
+				startPortal(engine, office.code);
+				Assert.True(run("MAIL"), String.Join("\n", dialogs.Texts));
+				Assert.Single(portalBox(office.code + "@localhost"));
+				doc = AGenericDBRecord.getById<CourierDocument>(doc.Id);
+				Assert.Equal("SENT", doc.state);
+				string answerId = Guid.NewGuid().ToString();
+				fromFund(engine, office, "087-001_087-001-000001_" + answerId + ".zip", doc.GUID,
+					new PFRUniContainer(new UniFormatAbonent("087-001", "ПФР"), new UniFormatAbonent("087-001-000001", "АбонентСЭД"), doc.GUID, "Письмо", "письмо"),
+					pfrDoc("описаниеПисьма", "<?xml version=\"1.0\" encoding=\"windows-1251\"?><описаниеПисьма><тема>Ответ на запрос о сверке</тема><датаВремяОтправки>2024-02-06T10:00:00</датаВремяОтправки>" +
+						"<идентификаторПисьма>" + answerId + "</идентификаторПисьма><ответНаПисьмо>" + doc.GUID + "</ответНаПисьмо><категорияПисьма>Общая</категорияПисьма><телоПисьма><подписи/></телоПисьма><списокПриложений/></описаниеПисьма>"),
+					pfrDoc("письмо", "Сверка назначена на 10.02.2024."));
+				Assert.True(run("MAIL"), String.Join("\n", dialogs.Texts));
+				CourierDocument answer = AGenericDBRecord.get<CourierDocument>("DOC_INCOMING=@param1 AND DOC_GUID=@param2", true, doc.GUID);
+				Assert.NotNull(answer);
+				// the answer is stored in the letter's chain under its subject; its receipt (письмоКвитанция),
+				// signed by the organisation, went back to the office
+				Assert.Equal("Ответ на запрос о сверке", answer.description);
+				Assert.Equal(doc.Id, answer.relatedDocId);
+				Assert.Equal("ANSWERED", answer.state);
+				Assert.Equal(2, portalBox(office.code + "@localhost").Length);
+				Assert.Equal("SENT", AGenericDBRecord.get<CourierDocument>("DOC_REL_DOC_ID=@param1 AND DOC_ID<>@param1", answer.Id).state);
 			}
 		}
 
