@@ -49,7 +49,8 @@ namespace Courier.NET.GUI
 			MinimizeBox = false;
 			ShowInTaskbar = false;
 
-			Panel top = new Panel() { Dock = DockStyle.Top, Height = 34 };
+			// the panels get the form's width before their anchored controls are added (anchors keep the distances they are added with)
+			Panel top = new Panel() { Dock = DockStyle.Top, Width = ClientSize.Width, Height = 34 };
 			Label dirLabel = new Label() { Text = "Каталог:", Location = new Point(8, 10), AutoSize = true };
 			dirBox = new TextBox() { Location = new Point(70, 7), Width = 560, Anchor = AnchorStyles.Left | AnchorStyles.Top | AnchorStyles.Right };
 			dirBox.KeyDown += (s, e) => { if (e.KeyCode == Keys.Enter) { fillList(); e.SuppressKeyPress = true; } };
@@ -63,7 +64,7 @@ namespace Courier.NET.GUI
 
 			previewBox = new TextBox() { Dock = DockStyle.Bottom, Height = 120, Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both, WordWrap = false };
 
-			Panel bottom = new Panel() { Dock = DockStyle.Bottom, Height = 40 };
+			Panel bottom = new Panel() { Dock = DockStyle.Bottom, Width = ClientSize.Width, Height = 40 };
 			okBtn = new Button() { Text = "Выбрать", Width = 90, Location = new Point(548, 8), Anchor = AnchorStyles.Top | AnchorStyles.Right };
 			okBtn.Click += okBtn_Click;
 			cancelBtn = new Button() { Text = "Отмена", Width = 90, Location = new Point(646, 8), Anchor = AnchorStyles.Top | AnchorStyles.Right, DialogResult = DialogResult.Cancel };
