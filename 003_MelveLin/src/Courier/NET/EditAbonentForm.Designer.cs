@@ -217,6 +217,9 @@ namespace Courier.NET
 			this.tabControl1.Name = "tabControl1";
 			this.tabControl1.SelectedIndex = 0;
 			this.tabControl1.Size = new System.Drawing.Size(504, 532);
+			// the pages take the control's size before the cards add their anchored fields (anchors keep the distances they are added with)
+			foreach (System.Windows.Forms.TabPage page in this.tabControl1.TabPages)
+				page.Bounds = this.tabControl1.DisplayRectangle;
 			this.tabControl1.TabIndex = 0;
 			this.certListView.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.certListView.View = System.Windows.Forms.View.Details;
