@@ -442,7 +442,7 @@ namespace MelveLin.pfr {
 
             // определяем описание
             if (pfrDocTypes == null)
-                pfrDocTypes = SimplePropertiesReader.readProperties(Application.StartupPath + "/Ref/PfrDocTypes.txt");
+                pfrDocTypes = SimplePropertiesReader.readProperties(Application.StartupPath + "/ref/PfrDocTypes.txt");
 
                 // ad always contains "_", so it is never empty; a missing key throws
                 // KeyNotFoundException, which the empty catches turn into "try the next key".
