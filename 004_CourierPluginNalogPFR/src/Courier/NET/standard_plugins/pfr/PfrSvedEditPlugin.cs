@@ -101,7 +101,7 @@ namespace Courier.NET.standard_plugins.pfr
             // static field shared by all instances; edits to the file need a restart.
             if (pfrDocXsltTemplates == null)
             {
-                pfrDocXsltTemplates = MelveLin.util.SimplePropertiesReader.readProperties(Application.StartupPath + "/Ref/PfrDocXsltTemplates.txt");
+                pfrDocXsltTemplates = MelveLin.util.SimplePropertiesReader.readProperties(Application.StartupPath + "/ref/PfrDocXsltTemplates.txt");
             }
 
             if (!string.IsNullOrEmpty(parser.docType))

@@ -114,7 +114,7 @@ namespace Courier.NET.standard_plugins.pfr.sved
       // The lookup file is read once and shared by all instances through the static field.
       if (pfrDocXsltTemplates == null)//инициализация по требованию
       {
-        pfrDocXsltTemplates = SimplePropertiesReader.readProperties(Application.StartupPath + "/Ref/PfrDocXsltTemplates.txt");
+        pfrDocXsltTemplates = SimplePropertiesReader.readProperties(Application.StartupPath + "/ref/PfrDocXsltTemplates.txt");
       }
 
 
