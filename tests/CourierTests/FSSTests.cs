@@ -389,24 +389,30 @@ namespace CourierTests
 				CourierDocument incoming = AGenericDBRecord.getAll<CourierDocument>("DOC_INCOMING=@param1", "DOC_ID", true).Single();
 				Assert.Equal("ФССЭДО", incoming.docType);
 				Assert.Equal("UNREAD", incoming.extState);
+				// VIEW reads xml/ФССЭДО_<code>.xsl.saxon beside the program (under the test runner, the runner's folder):
+				// the stylesheet the build puts there, through the same transform
+				string html = MelveLin.GUI.GenericArmGUI.getInstance().createHtmlFile(incoming.filename, incoming.getFile(),
+					File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "xml", "ФССЭДО_" + incoming.Code + ".xsl.saxon")), true, true, "");
+				Assert.Contains("Сообщение принято", File.ReadAllText(html));
 			}
 		}
 
 		/// <summary>
 		/// A letter of SFR (SEDO message 1001) queued at the gateway is received by the SEDO exchange; the
-		/// letter to SFR answering it ("Ответить") is written, signed and sent.
+		/// letter to SFR answering it ("Ответить") is written, signed and sent; a letter of one's own is made from the menu.
 		/// </summary>
 		[Fact]
 		public void Job24_LetterToSfrSent()
 		{
-			using (FssProgram p = new FssProgram())
-			using (Answers answers = new Answers().On("FSSEDOEditSfrMsgForm", f =>
+			Action<Form> write = f =>
 				{
 					var form = (CourierPluginNalogPFR.standard_plugins.fss.SEDO.LetterSFR.FSSEDOEditSfrMsgForm)f;
 					form.SubjectBox.Text = "Уточнение реквизитов";
 					form.MsgTextBox.Text = "Реквизиты для перечисления пособия прилагаем.";
 					ok(f);
-				}))
+				};
+			using (FssProgram p = new FssProgram())
+			using (Answers answers = new Answers().On("FSSEDOEditSfrMsgForm", write).On("FSSEDOEditSfrMsgForm", write))
 			{
 				string inbox = Path.Combine(p.GatewayData, "sedo", FssProgram.RegNum);
 				Directory.CreateDirectory(inbox);
@@ -423,6 +429,11 @@ namespace CourierTests
 				Assert.True(p.Engine.performAction("EXCHANGE_FSSEDO"), string.Join("\n", answers.Unasked));
 				Assert.Equal("SENT", AGenericDBRecord.getById<CourierDocument>(letter.Id).state);
 				Assert.Single(Directory.GetFiles(Path.Combine(p.GatewayData, "sedo", "sent")));
+
+				// a letter of one's own, from the menu (no letter to answer): addressed to the organisation's operator
+				Assert.True(p.Engine.performAction("CREATE ФССЭДО Обращение"), string.Join("\n", answers.Unasked));
+				CourierDocument own = p.docs("Обращение").Single(d => d.Id != letter.Id);
+				Assert.Equal(p.Org.getMailServer().Id, own.receiverAbnId);
 			}
 		}
 

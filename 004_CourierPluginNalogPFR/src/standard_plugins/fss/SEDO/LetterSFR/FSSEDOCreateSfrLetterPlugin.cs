@@ -126,10 +126,10 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.LetterSFR
 
         public override List<CourierAbonent> getAvailableRecipients()
         {
-            // Dereferences the original document's sender, so this needs an original document to
-            // be set.
+            // The sender of the original document; a letter made from the menu goes to the
+            // organisation's operator, where the SEDO exchange sends.
             return CourierAbonent.getAll<CourierAbonent>("ABN_ID=@param1", "ABN_ID",
-                                                 new object[] { originalDocument.senderAbnId });
+                                                 new object[] { originalDocument?.senderAbnId ?? engine.LocalOrganization.getMailServer()?.Id ?? 0 });
         }
 
         protected virtual void addAttachments(FSSEDOEditSfrMsgForm cdf, List<MelveLin.util.MemoryFile> atts)
