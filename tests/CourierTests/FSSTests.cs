@@ -422,6 +422,7 @@ namespace CourierTests
 				Assert.True(p.docs("1001").Count == 1, string.Join(",", Directory.GetFileSystemEntries(Path.Combine(p.GatewayData, "sedo"), "*", SearchOption.AllDirectories)) + string.Join("\n", answers.Unasked));
 				CourierDocument sfrLetter = p.docs("1001")[0];
 				Assert.Equal("RECEIVED", sfrLetter.state);
+				Assert.Equal("Запрос реквизитов", sfrLetter.description);
 
 				Assert.True(sfrLetter.getDocPlugin().performAction("REPLY"), string.Join("\n", answers.Unasked));
 				CourierDocument letter = Assert.Single(p.docs("Обращение"));

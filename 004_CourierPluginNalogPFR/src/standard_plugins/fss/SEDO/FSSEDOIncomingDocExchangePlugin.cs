@@ -83,6 +83,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO
             }
 
             processMessageXml(xmlBody);
+            document.update();
             saveAttachments(xmlBody);
             createConfirmation();
             return true;
