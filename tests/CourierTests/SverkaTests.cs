@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Courier.NET;
 using Courier.NET.DB;
 using Courier.NET.engine;
+using Courier.NET.GUI;
 using MelveLin.DB;
 using MelveLin.GUI;
 using Xunit;
@@ -22,6 +23,7 @@ namespace CourierTests
 	{
 		static readonly string[] A = { "7701000001", "770101001" };
 		static readonly string[] B = { "7702000002", "770201001" };
+		static readonly string[] C = { "7703000003", "770301001" };
 		private readonly string dir;
 		private readonly CourierEngine engine;
 		private CourierNETMainForm mainForm;
@@ -40,6 +42,8 @@ namespace CourierTests
 
 		public void Dispose()
 		{
+			if (portal != null && !portal.HasExited)
+				portal.Kill();
 			if (mainForm != null)
 				mainForm.Dispose();
 			try { Directory.Delete(dir, true); } catch (IOException) { }
@@ -60,6 +64,8 @@ namespace CourierTests
 		sealed class Dialogs : IDisposable
 		{
 			public readonly List<string> Seen = new List<string>();
+			/// <summary>Texts of the error windows (ErrorBox) shown</summary>
+			public readonly List<string> Errors = new List<string>();
 			private readonly HashSet<Form> answered = new HashSet<Form>();
 			private readonly Timer timer = new Timer() { Interval = 50 };
 
@@ -70,8 +76,12 @@ namespace CourierTests
 					foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
 						if (f.Modal && f.Visible && answered.Add(f))
 						{
-							string text = texts(f);
+							// the texts of its controls and of its own string fields (a message box keeps its message in one)
+							string text = texts(f) + "\n" + String.Join("\n", f.GetType().GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+								.Where(fi => fi.FieldType == typeof(string)).Select(fi => fi.GetValue(f) as string));
 							Seen.Add(text);
+							if (f.GetType().Name == "ErrorBox")
+								Errors.Add(text);
 							DialogResult r = answer(f, text);
 							if (r != DialogResult.None)
 								f.DialogResult = r;
@@ -132,7 +142,9 @@ namespace CourierTests
 				card.edit(np);
 			}
 			CourierAbonent account = AGenericDBRecord.get<CourierAbonent>("ABN_TYPE='СверкаКлиент' AND ABN_CODE=@param1", innKpp[0]);
-			engine.setLocalOrganization(account);
+			// the account chosen at login, as the login window does
+			string login = user.login;
+			Assert.True(engine.switchUserAccount(ref login, account.Id));
 			mainForm = new CourierNETMainForm(engine, engine.getGUI());
 			engine.getGUI().setMainForm(mainForm);
 			engine.getGUI().initMainForm(Program.ConfigDir);
@@ -201,6 +213,60 @@ namespace CourierTests
 				line("101", "10.04.2024", B, 200m, 1200m), line("102", "15.05.2024", B, 100m, 650m));
 		}
 
+		private System.Diagnostics.Process portal;
+		private string portalData;
+
+		/// <summary>
+		/// The portal stand-in (stubs/PortalServer) on a free port with its own data folder; the program's
+		/// settings point [SverkaParams] at it. Parties: INN/KPP and name, registered as Сверка participants.
+		/// </summary>
+		private void startPortal(params string[][] parties)
+		{
+			var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			l.Start();
+			int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+			l.Stop();
+			portalData = Path.Combine(dir, "portal");
+			Directory.CreateDirectory(portalData);
+			File.WriteAllText(Path.Combine(portalData, "contragents.xml"), "<Абоненты>" + String.Concat(parties.Select(p =>
+				"<Абонент Тип=\"УчастникСверки\" ИНН=\"" + p[0] + "\" КПП=\"" + p[1] + "\" Наим=\"" + p[2] + "\" Идентификатор=\"SV" + p[0] + "000000000\"/>")) + "</Абоненты>", Encoding.UTF8);
+			File.WriteAllText(Path.Combine(portalData, "users.txt"), "");
+			string repo = Path.GetDirectoryName(programDir());
+			portal = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "\"" + Path.Combine(repo, "stubs", "bin", "PortalServer.exe") + "\" --port " + port + " --data \"" + portalData + "\"") { UseShellExecute = false });
+			for (int i = 0; i < 100; i++)
+				try { new System.Net.Sockets.TcpClient("127.0.0.1", port).Close(); break; } catch (System.Net.Sockets.SocketException) { System.Threading.Thread.Sleep(100); }
+			string settings = Path.Combine(dir, "settings.xml");
+			File.WriteAllText(settings, File.ReadAllText(Path.Combine(Program.ConfigDir, "settings.xml")).Replace("127.0.0.1:8090", "127.0.0.1:" + port));
+			engine.loadSettings(settings);
+		}
+
+		/// <summary>
+		/// The portal account of a Сверка account (its identifier at [SverkaParams] PostServerDomain, its password)
+		/// </summary>
+		private void portalUser(CourierAbonent account)
+		{
+			File.AppendAllText(Path.Combine(portalData, "users.txt"), account.subjectIdentifier + "@localhost " + account.getExtProperty("Пароль") + "\n");
+		}
+
+		/// <summary>
+		/// Invitations for the counterparties of a book made by the Create menu's action CREATE_INVITATIONS:
+		/// the book and its quarter are taken as offered, every counterparty of the book is ticked.
+		/// </summary>
+		private List<CourierDocument> makeInvitations()
+		{
+			Dialogs dialogs;
+			using (dialogs = new Dialogs((f, text) =>
+			{
+				if (f.GetType().Name == "GenerateSverkaInvitationForm")
+					foreach (ListViewItem it in ((SelectListItemForm)f).list.Items)
+						it.Checked = true;
+				return DialogResult.OK;
+			}))
+				mainForm.runAction("CREATE_INVITATIONS");
+			Assert.Empty(dialogs.Errors);
+			return AGenericDBRecord.getAll<CourierDocument>("DOC_SENDER_ABN_ID=@param1 AND DOC_TYPE_ID IN (SELECT DT_ID FROM DOC_TYPES WHERE DT_TYPE='Сверка' AND DT_CODE='Приглашение')", "DOC_ID", engine.LocalOrganization.Id);
+		}
+
 		// Job 27: the Сверка account is made from the taxpayer card; the taxpayer's user moves to it.
 		[Fact]
 		public void SverkaAccountIsCreatedFromTaxpayerCard()
@@ -210,6 +276,7 @@ namespace CourierTests
 			Assert.Equal("SV7702000002000000000", account.subjectIdentifier);
 			Assert.Equal("ООО Покупатель", account.Name);
 			Assert.Equal(8, account.getExtProperty("Пароль").Length);
+			Assert.Contains(CourierAbonent.getLocalAbonents(), a => a.Id == account.Id);
 			Assert.NotNull(AGenericDBRecord.get<CourierUser>("USER_ABN_ID=@param1 AND USER_LOGIN=@param2", account.Id, "admin" + B[0]));
 		}
 		// Job 27: a purchase book and a sales book are imported from files; each is stored with its totals.
@@ -221,6 +288,8 @@ namespace CourierTests
 			CourierDocument sales = importBook(salesBookOfA());
 			Assert.Equal("КнигаПокупок", purchases.Code);
 			Assert.Equal("КнигаПродаж", sales.Code);
+			// a book is addressed to the organisation itself (the import plug-in's recipient condition)
+			Assert.Equal(engine.LocalOrganization.Id, purchases.receiverAbnId);
 			Assert.Equal("2", purchases.getXmlDocHeader(purchases.getDocumentXmlNode(), "ВсегоСделок"));
 			Assert.Equal("1800.00", purchases.getXmlDocHeader(purchases.getDocumentXmlNode(), "ВсегоСумма"));
 			Assert.Equal("300.00", sales.getXmlDocHeader(sales.getDocumentXmlNode(), "ВсегоНДС"));
@@ -242,5 +311,189 @@ namespace CourierTests
 			Assert.Contains(dialogs.Seen, text => text.Contains("Ошибка выполнения действия IMPORT") && text.Contains("Line 6"));
 			Assert.Null(AGenericDBRecord.get<CourierDocument>("DOC_FILENAME=@param1", Path.GetFileName(broken)));
 		}
-	}
+			// Job 27: invitations are made for the counterparties of an imported book, each with its extract.
+		[Fact]
+		public void InvitationsAreMadeForCounterpartiesOfBook()
+		{
+			startPortal(new[] { A[0], A[1], "ООО Продавец" }, new[] { C[0], C[1], "ООО Поставщик" });
+			sverkaAccount("ООО Покупатель", B);
+			importBook(writeBook("NO_NDS.8_7702_7702_7702000002770201001_20240720_1.xml", true,
+				line("101", "10.04.2024", A, 200m, 1200m), line("102", "15.05.2024", A, 100m, 600m), line("7", "20.05.2024", C, 50m, 300m)));
+			List<CourierDocument> invs = makeInvitations();
+			Assert.Equal(2, invs.Count);
+			Assert.Equal(new[] { A[0], C[0] }, invs.Select(i => i.recipient.code).OrderBy(s => s).ToArray());
+			Assert.All(invs, i => Assert.Single(i.getAttachments("Выписка")));
+		}
+		// Job 27: a new import of the purchase book compared with the earlier one (SVERKA_COMPARE_BOOKS, thorough
+		// comparison) and the book's report (SVERKA_BOOK_REPORT): both shown, then kept as the book's protocols.
+		[Fact]
+		public void BooksAreComparedAndReportShown()
+		{
+			sverkaAccount("ООО Покупатель", B);
+			CourierDocument first = importBook(writeBook("NO_NDS.8_7702_7702_7702000002770201001_20240720_1.xml", true,
+				line("101", "10.04.2024", A, 200m, 1200m), line("7", "20.05.2024", C, 50m, 300m)));
+			CourierDocument second = importBook(writeBook("NO_NDS.8_7702_7702_7702000002770201001_20240725_2.xml", true,
+				line("101", "10.04.2024", A, 210m, 1200m)));
+			Dialogs dialogs;
+			using (dialogs = new Dialogs((f, text) => text.Contains("быстрое сравнение") ? DialogResult.No : DialogResult.OK))
+			{
+				Assert.True(second.getDocPlugin().performAction("SVERKA_COMPARE_BOOKS", ""));
+				Assert.True(second.getDocPlugin().performAction("SVERKA_BOOK_REPORT", ""));
+			}
+			// the view of both (xml/9000012_1.00.xsl, 9000013_1.00.xsl beside the program) is looked up from the test host's folder here
+			List<CourierDocument> protocols = AGenericDBRecord.getAll<CourierDocument>("DOC_REL_DOC_ID=@param1", "DOC_ID", second.Id);
+			Assert.Equal(2, protocols.Count);
+			string cmp = Encoding.GetEncoding(1251).GetString(protocols[0].getFile());
+			Assert.Contains("Контрагент 7701000001 770101001: расхождение НДС 210.00 против 200.00", cmp);
+			Assert.Contains("Контрагент 7703000003 770301001 отсутствует", cmp);
+			Assert.Contains("ОтчетПоКниге", Encoding.GetEncoding(1251).GetString(protocols[1].getFile()));
+		}
+		// Job 27: invitations to two counterparties signed, prepared (CRYPT) and sent by the Сверка exchange
+		// (EXCHANGE_SVERKA_HTTP) through the portal stand-in; each counterparty takes its one in (a notice of
+		// receipt goes back), one accepts it (SVERKA_ACCEPT_INVITATION), the other declines it
+		// (SVERKA_DECLINE_INVITATION); the inviting party takes in the agreement and the refusal.
+		[Fact]
+		public void InvitationsAreSentAcceptedAndDeclined()
+		{
+			startPortal(new[] { A[0], A[1], "ООО Продавец" }, new[] { B[0], B[1], "ООО Покупатель" }, new[] { C[0], C[1], "ООО Поставщик" });
+			var parties = new Dictionary<string, CourierAbonent>();
+			var certs = new Dictionary<string, System.Security.Cryptography.X509Certificates.X509Certificate2>();
+			foreach (string[] p in new[] { A, C, B })
+			{
+				parties[p[0]] = sverkaAccount("ООО " + p[0], p);
+				certs[p[0]] = myCert("ООО " + p[0]);
+				portalUser(parties[p[0]]);
+			}
+			new CourierAbonent { Name = "Сервер Сверки", code = "SVSERVER", subjectIdentifier = "SVSERVER", type = "СверкаСервер" }.insert();
+			importBook(writeBook("NO_NDS.8_7702_7702_7702000002770201001_20240720_1.xml", true,
+				line("101", "10.04.2024", A, 200m, 1200m), line("7", "20.05.2024", C, 50m, 300m)));
+			List<CourierDocument> invs = makeInvitations();
+			Assert.Equal(2, invs.Count);
+			Dialogs dialogs;
+			using (dialogs = new Dialogs((f, text) =>
+			{
+				if (f.Controls.OfType<TextBox>().Any(tb => tb.Multiline && tb.Text == ""))
+					f.Controls.OfType<TextBox>().First(tb => tb.Multiline).Text = "Сделок с Вами в этом квартале нет";
+				return DialogResult.OK;
+			}))
+			{
+				foreach (CourierDocument inv in invs)
+				{
+					cardCert(inv.recipient, certs[inv.recipient.code]);
+					Assert.True(inv.getDocPlugin().performAction("SIGN", ""));
+					Assert.True(inv.getDocPlugin().performAction("CRYPT", ""));
+				}
+				mainForm.runAction("EXCHANGE_SVERKA_HTTP");
+				foreach (CourierDocument inv in invs)
+				{
+					inv.getById(inv.Id);
+					Assert.Equal("SENT", inv.state);
+				}
+				// A accepts, C declines; their answers go back with the same exchange
+				foreach (string[] p in new[] { A, C })
+				{
+					string login = "admin" + p[0];
+					Assert.True(engine.switchUserAccount(ref login, parties[p[0]].Id));
+					mainForm.runAction("EXCHANGE_SVERKA_HTTP");
+					CourierDocument received = AGenericDBRecord.get<CourierDocument>("DOC_RECIPIENT_ABN_ID=@param1 AND DOC_INCOMING=1", parties[p[0]].Id);
+					Assert.Equal("PROCESSED", received.state);
+					// the inviting party's card with its encryption certificate, for the answer
+					cardCert(AGenericDBRecord.get<CourierAbonent>("ABN_ID=@param1", received.senderAbnId), certs[B[0]]);
+					Assert.True(received.getDocPlugin().performAction(p == A ? "SVERKA_ACCEPT_INVITATION" : "SVERKA_DECLINE_INVITATION", ""));
+					CourierDocument answer = AGenericDBRecord.get<CourierDocument>("DOC_SENDER_ABN_ID=@param1 AND DOC_STATE='CHECKED'", parties[p[0]].Id);
+					Assert.True(answer.getDocPlugin().performAction("SIGN", ""));
+					Assert.True(answer.getDocPlugin().performAction("CRYPT", ""));
+					mainForm.runAction("EXCHANGE_SVERKA_HTTP");
+				}
+				string loginB = "admin" + B[0];
+				Assert.True(engine.switchUserAccount(ref loginB, parties[B[0]].Id));
+				mainForm.runAction("EXCHANGE_SVERKA_HTTP");
+			}
+			Assert.Empty(dialogs.Errors);
+			List<CourierDocument> answers = AGenericDBRecord.getAll<CourierDocument>("DOC_RECIPIENT_ABN_ID=@param1 AND DOC_INCOMING=1", "DOC_ID", parties[B[0]].Id);
+			Assert.Contains(answers, d => d.Code == "Согласие" && d.state == "PROCESSED");
+			Assert.Contains(answers, d => d.Code == "Отказ" && d.state == "PROCESSED");
+			// the invitations show the answers
+			Assert.Equal(new[] { "ACCEPTED", "REJECTED" }, invs.Select(i => AGenericDBRecord.get<CourierDocument>("DOC_ID=@param1", i.Id).extState).ToArray());
+		}
+
+		/// <summary>
+		/// A counterparty's encryption certificate on its card (a user of the counterparty's abonent), as a user adds it
+		/// </summary>
+		private void cardCert(CourierAbonent counterparty, System.Security.Cryptography.X509Certificates.X509Certificate2 cert)
+		{
+			CourierUser u = new CourierUser { login = "ctr" + counterparty.Id, name = counterparty.Name, abnId = counterparty.Id };
+			u.insert();
+			new CourierCert { UserId = u.Id, Thumbprint = cert.Thumbprint, OwnerFIO = counterparty.Name, SignRights = 1, IsForEncryption = true,
+				StartDate = cert.NotBefore, EndDate = cert.NotAfter, CertFile = cert.RawData }.insert();
+		}
+
+		private System.Security.Cryptography.X509Certificates.X509Certificate2 myCert(string name)
+		{
+			System.Security.Cryptography.X509Certificates.X509Certificate2 mine = TransportTests.makeGostCert(name + " " + Guid.NewGuid().ToString("N"));
+			using (var store = new System.Security.Cryptography.X509Certificates.X509Store(System.Security.Cryptography.X509Certificates.StoreName.My, System.Security.Cryptography.X509Certificates.StoreLocation.CurrentUser))
+			{
+				store.Open(System.Security.Cryptography.X509Certificates.OpenFlags.ReadWrite);
+				store.Add(mine);
+			}
+			new CourierCert { UserId = engine.User.Id, Thumbprint = mine.Thumbprint, OwnerFIO = name, SignRights = 1, IsForEncryption = true,
+				StartDate = mine.NotBefore, EndDate = mine.NotAfter, CertFile = mine.RawData }.insert();
+			return mine;
+		}
+
+		// Job 27: the extracts exchanged and compared: the invitation carries the buyer's extract; the seller
+		// accepts it and processes it (SVERKA_PROCESS): its own extract from its sales book is compared with the
+		// buyer's, the result (with the differences) goes back and the inviting party takes it in.
+		[Fact]
+		public void ExtractsAreExchangedAndCompared()
+		{
+			startPortal(new[] { A[0], A[1], "ООО Продавец" }, new[] { B[0], B[1], "ООО Покупатель" });
+			CourierAbonent seller = sverkaAccount("ООО Продавец", A);
+			var certA = myCert("ООО Продавец");
+			portalUser(seller);
+			importBook(writeBook("NO_NDS.9_7701_7701_7701000001770101001_20240720_1.xml", false,
+				line("101", "10.04.2024", B, 200m, 1200m), line("102", "15.05.2024", B, 100m, 650m)));
+			CourierAbonent buyer = sverkaAccount("ООО Покупатель", B);
+			var certB = myCert("ООО Покупатель");
+			portalUser(buyer);
+			new CourierAbonent { Name = "Сервер Сверки", code = "SVSERVER", subjectIdentifier = "SVSERVER", type = "СверкаСервер" }.insert();
+			importBook(writeBook("NO_NDS.8_7702_7702_7702000002770201001_20240720_1.xml", true,
+				line("101", "10.04.2024", A, 200m, 1200m), line("102", "15.05.2024", A, 100m, 600m)));
+			CourierDocument inv = makeInvitations().Single();
+			Dialogs dialogs;
+			using (dialogs = new Dialogs((f, text) => DialogResult.OK))
+			{
+				cardCert(inv.recipient, certA);
+				Assert.True(inv.getDocPlugin().performAction("SIGN", ""));
+				Assert.True(inv.getDocPlugin().performAction("CRYPT", ""));
+				mainForm.runAction("EXCHANGE_SVERKA_HTTP");
+
+				string login = "admin" + A[0];
+				Assert.True(engine.switchUserAccount(ref login, seller.Id));
+				mainForm.runAction("EXCHANGE_SVERKA_HTTP");
+				CourierDocument received = AGenericDBRecord.get<CourierDocument>("DOC_RECIPIENT_ABN_ID=@param1 AND DOC_INCOMING=1", seller.Id);
+				cardCert(AGenericDBRecord.get<CourierAbonent>("ABN_ID=@param1", received.senderAbnId), certB);
+				Assert.True(received.getDocPlugin().performAction("SVERKA_ACCEPT_INVITATION", ""));
+				Assert.True(received.getDocPlugin().performAction("SVERKA_PROCESS", ""));
+				foreach (CourierDocument answer in AGenericDBRecord.getAll<CourierDocument>("DOC_SENDER_ABN_ID=@param1 AND DOC_STATE='CHECKED'", "DOC_ID", seller.Id))
+				{
+					Assert.True(answer.getDocPlugin().performAction("SIGN", ""));
+					Assert.True(answer.getDocPlugin().performAction("CRYPT", ""));
+				}
+				mainForm.runAction("EXCHANGE_SVERKA_HTTP");
+
+				login = "admin" + B[0];
+				Assert.True(engine.switchUserAccount(ref login, buyer.Id));
+				mainForm.runAction("EXCHANGE_SVERKA_HTTP");
+			}
+			// the only errors: the comparison's view, whose template (xml/9000006_1.00.xsl) the test host does not find
+			Assert.All(dialogs.Errors, e => Assert.True(e.Contains("шаблон просмотра") || e.Contains("Не удалось открыть"), e));
+			CourierDocument result = AGenericDBRecord.get<CourierDocument>("DOC_RECIPIENT_ABN_ID=@param1 AND DOC_INCOMING=1 AND DOC_TYPE_ID IN (SELECT DT_ID FROM DOC_TYPES WHERE DT_CODE='Результат')", buyer.Id);
+			Assert.Equal("PROCESSED", result.state);
+			string resultXml = Encoding.GetEncoding(1251).GetString(result.getFile());
+			Assert.Contains("Расхождение значения 'Сумма': 600.00 против 650.00 в СФ 102", resultXml);
+			// both sides see the chain ended with differences
+			Assert.Equal("EOD_UU", AGenericDBRecord.get<CourierDocument>("DOC_ID=@param1", inv.Id).extState);
+		}
+}
 }

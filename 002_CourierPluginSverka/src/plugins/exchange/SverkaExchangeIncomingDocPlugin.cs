@@ -82,6 +82,9 @@ namespace CourierPluginSverka.plugins.exchange
             try
             {
                 incomingContainer = container;
+                if (container.Docs.Exists(d => d.Crypted))
+                    container.decryptAllDocs(certsToDecrypt);
+                container.decompressAllDocs();
 
                 // Zero is treated the same as "not found". After this line, only HasValue decides
                 // whether the chain is linked.
@@ -120,7 +123,7 @@ namespace CourierPluginSverka.plugins.exchange
                     document.relatedDocId = originalDocId;
                     // The message joins the chain root of the original document, not the original
                     // itself, so every message in one exchange shares one root id.
-                    document.relatedOriginalDocId = originalDocument.relatedOriginalDocId;
+                    document.relatedOriginalDocId = originalDocument.relatedOriginalDocId ?? originalDocument.Id;
                 }
 
                 document.GUID = container.ExchangeId;

@@ -26,7 +26,7 @@ namespace Courier.NET.DB
 			}
 			List<XmlNode> result = new List<XmlNode>();
 			foreach (XmlNode node in xml.GetElementsByTagName("Абонент"))
-				if (node.getAttrValue("ИНН") == code && (kpp == null || node.getAttrValue("КПП") == kpp))
+				if ((node.getAttrValue("ИНН") == code || node.getAttrValue("Идентификатор") == code) && (kpp == null || node.getAttrValue("КПП") == kpp))
 					result.Add(node);
 			return result;
 		}
@@ -82,7 +82,7 @@ namespace Courier.NET.DB
 			if (abn == null)
 			{
 				abn = new CourierAbonent();
-				abn.code = inn;
+				abn.code = node.getAttrValue("ИНН", inn);
 				abn.type = abnType;
 				abn.applyPortalInfo(node);
 				abn.insert();

@@ -530,12 +530,12 @@ namespace Courier.NET.DB
 		}
 
 		/// <summary>
-		/// Значение заголовка из DOC_HEADERS (null, если нет)
+		/// Значение заголовка из DOC_HEADERS ("", если нет)
 		/// </summary>
 		public string getHeader(string name)
 		{
 			object o = executeScalar("SELECT MAX(HEADER_VALUE) FROM DOC_HEADERS WHERE HEADER_DOC_ID=@param1 AND HEADER_NAME=@param2", Id, name);
-			return o == null ? null : o.ToString();
+			return o == null ? "" : o.ToString();
 		}
 
 		public void setHeader(string name, string value)
@@ -577,7 +577,8 @@ namespace Courier.NET.DB
 
 		public List<CourierAttachment> getAttachments(string attDocType)
 		{
-			return getAll<CourierAttachment>("ATT_DOC_ID=@param1 AND ATT_DOC_TYPE=@param2", "ATT_ID", Id, attDocType);
+			// вид вложения - без учета регистра, как его сравнивает SQL Server ("выписка" и "Выписка")
+			return getAttachments().FindAll(a => String.Equals(a.attDocType, attDocType, StringComparison.InvariantCultureIgnoreCase));
 		}
 
 		public int attachFile(string filePath, string attDocType, string guid) { return attachFile(Path.GetFileName(filePath), File.ReadAllBytes(filePath), attDocType, guid, true); }
