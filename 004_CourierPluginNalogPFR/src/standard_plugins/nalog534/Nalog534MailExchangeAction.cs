@@ -5,6 +5,8 @@ using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.standard_actions;
 using CourierPluginNalogPFR.standard_plugins.rosstat;
+using MelveLin.network;
+using MelveLin.network.mime;
 using MelveLin.transport;
 
 namespace CourierPluginNalogPFR.standard_plugins.nalog534
@@ -80,6 +82,16 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
             return new Filename534Parser();
         }
 
+        /// <summary>
+        /// Формат письма определяется по имени вложения до внесения письма в БД (наследники читают oldFormat в initIncomingDocument)
+        /// </summary>
+        protected override bool processIncomingMessage(SharpMessage msg, SimpleSingleAttachmentMessage bigMessage = null)
+        {
+            string attachName = bigMessage != null ? bigMessage.AttName : (msg.Attachments.Count > 0 ? msg.Attachments[0].Name : "");
+            isOldFormatName(attachName);
+            return base.processIncomingMessage(msg, bigMessage);
+        }
+
         private bool isOldFormatName(string filename)
         {
             try
@@ -110,11 +122,11 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
         }
 
         /// <summary>
-        /// Тип сообщения 534, заданный по имени файла, сохраняется; прочие (старого формата, наследников) разбираются по описанию контейнера
+        /// Тип, заданный по имени файла, сохраняется; сообщения старого формата (UNKNOWN) разбираются по описанию контейнера
         /// </summary>
         protected override void processIncomingMessage(CourierDocument doc, byte[] containerBytes)
         {
-            if (doc.docType != ExchangeIncomingDocPlugin534.DOCTYPE534_IN_OUT)
+            if (doc.docType == "UNKNOWN")
             {
                 base.processIncomingMessage(doc, containerBytes);
                 return;
