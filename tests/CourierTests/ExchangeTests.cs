@@ -376,6 +376,8 @@ namespace CourierTests
 					}
 
 				Engine = Program.createEngine(Path.Combine(repo, "bin"));
+				// incoming documents skipped by an earlier exchange were of another database
+				Courier.NET.standard_actions.StandardExchangeAction.incomingDocsToSkip.Clear();
 				Program.startEngine(Engine);
 				CourierDBAdapter adapter = CourierDBConnFactory.getDBAdapter("SQLCE", "Data Source=" + Path.Combine(Dir, "courier6.sdf"), "", "");
 				Program.openDatabase(Engine, adapter);

@@ -220,6 +220,8 @@ namespace CourierTests
 			CourierDBAdapter adapter = CourierDBConnFactory.getDBAdapter("SQLCE", "Data Source=" + Path.Combine(dir, "courier6.sdf"), "", "");
 			string bin = programDir();
 			engine = Program.createEngine(bin);
+			// incoming documents skipped by an earlier exchange were of another database
+			Courier.NET.standard_actions.StandardExchangeAction.incomingDocsToSkip.Clear();
 			Program.openDatabase(engine, adapter);
 			AGenericDBRecord.Adapter = adapter;
 			engine.Filestore = new CourierFilestore(Path.Combine(dir, "filestore"));

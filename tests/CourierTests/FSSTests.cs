@@ -65,6 +65,8 @@ namespace CourierTests
 
 			string bin = Path.Combine(repo, "bin");
 			Engine = Program.createEngine(bin);
+			// incoming documents skipped by an earlier exchange were of another database
+			Courier.NET.standard_actions.StandardExchangeAction.incomingDocsToSkip.Clear();
 			string settings = Path.Combine(Dir, "settings.xml");
 			File.WriteAllText(settings, File.ReadAllText(Path.Combine(bin, "config", "settings.xml")).Replace("127.0.0.1:8091", "127.0.0.1:" + port));
 			Engine.loadSettings(settings);

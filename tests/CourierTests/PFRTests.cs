@@ -75,6 +75,8 @@ namespace CourierTests
 		private CourierEngine startProgram(string orgType, string code, params string[] extInfo)
 		{
 			CourierEngine engine = Program.createEngine(programDir());
+			// incoming documents skipped by an earlier exchange were of another database
+			Courier.NET.standard_actions.StandardExchangeAction.incomingDocsToSkip.Clear();
 			Program.openDatabase(engine, CourierDBConnFactory.getDBAdapter("SQLCE", "Data Source=" + Path.Combine(dir, "courier6.sdf"), "", ""));
 			engine.Filestore = CourierFilestore.Current = new CourierFilestore(Path.Combine(dir, "files"));
 			Program.startEngine(engine);
@@ -613,8 +615,8 @@ namespace CourierTests
 						izv.encrypt(new System.Security.Cryptography.X509Certificates.X509Certificate2Collection(engine.User.getCertificates()[0].getX509Certificate()));
 						reply.addDocument(izv);
 						string eml = new MelveLin.network.SimpleSMTPMessage("45-12@stat.local", "Мосстат").composeMessage("12345678@stat.local", "ООО Ромашка", "Росстат", reply.FileName, reply.createContainer(), new string[0]);
-						Directory.CreateDirectory(Path.Combine(mail, "12345678"));
-						File.WriteAllText(Path.Combine(mail, "12345678", "20240121000000000-000001.eml"), eml, Encoding.ASCII);
+						Directory.CreateDirectory(Path.Combine(mail, "12345678@stat.local"));
+						File.WriteAllText(Path.Combine(mail, "12345678@stat.local", "20240121000000000-000001.eml"), eml, Encoding.ASCII);
 						Assert.True(run("EXCHANGE_RS_MAIL"), String.Join("\n", dialogs.Texts));
 						CourierDocument notice = AGenericDBRecord.get<CourierDocument>("DOC_INCOMING=@param1 AND DOC_GUID=@param2", true, doc.GUID);
 						Assert.NotNull(notice);

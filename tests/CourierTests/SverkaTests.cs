@@ -34,6 +34,8 @@ namespace CourierTests
 			Directory.CreateDirectory(dir);
 			CourierDBAdapter adapter = CourierDBConnFactory.getDBAdapter("SQLCE", "Data Source=" + Path.Combine(dir, "courier6.sdf"), "", "");
 			engine = Program.createEngine(programDir());
+			// incoming documents skipped by an earlier exchange were of another database
+			Courier.NET.standard_actions.StandardExchangeAction.incomingDocsToSkip.Clear();
 			Program.openDatabase(engine, adapter);
 			AGenericDBRecord.Adapter = adapter;
 			engine.Filestore = new CourierFilestore(Path.Combine(dir, "filestore"));
