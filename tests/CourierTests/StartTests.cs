@@ -62,6 +62,32 @@ namespace CourierTests
             Assert.Equal("127.0.0.1:8090", new Uri(engine.getSetting("PFRParams", "SOEDHTTPPortalURL", "")).Authority);
         }
 
+        /// <summary>
+        /// Every action plug-in the manager registers has an action in config/actions.xml, and every
+        /// such action is reachable from the main menu, the toolbar or the context menu.
+        /// </summary>
+        [Fact]
+        public void EveryRegisteredActionPluginHasAMenuEntry()
+        {
+            CourierEngine engine = Program.createEngine(programDir());
+            Program.startEngine(engine);
+            string config = Path.Combine(programDir(), "config");
+            XmlDocument actions = new XmlDocument();
+            actions.Load(Path.Combine(config, "actions.xml"));
+            var byPlugin = actions.DocumentElement.ChildNodes.OfType<XmlElement>().ToLookup(e => e.GetAttribute("Plugin"), e => e.GetAttribute("Name"));
+            var menuTags = new[] { "mainmenu.xml", "toolbar.xml", "contextmenu.xml" }
+                .SelectMany(f => { XmlDocument d = new XmlDocument(); d.Load(Path.Combine(config, f)); return d.SelectNodes("//*[@Action]").OfType<XmlElement>(); })
+                .Select(e => e.GetAttribute("Action").Split(' ')[0]).ToList();
+            // утилиты config/utils.xml становятся пунктами RUN_UTIL кнопки "Утилиты"
+            XmlDocument utils = new XmlDocument();
+            utils.Load(Path.Combine(config, "utils.xml"));
+            if (utils.SelectNodes("/Utils/Util").Count > 0 && menuTags.Contains("UTILS"))
+                menuTags.Add("RUN_UTIL");
+            var missing = engine.PluginsManager.getRegisteredKeys("action")
+                .Where(p => engine.PluginsManager.getPluginByClassName(p) is MelveLin.engine.IActionPlugin && !byPlugin[p].Any(name => menuTags.Contains(name))).ToList();
+            Assert.True(missing.Count == 0, "no menu entry: " + String.Join(", ", missing));
+        }
+
         [Fact]
         public void ActionsXmlLoadsEveryAction()
         {

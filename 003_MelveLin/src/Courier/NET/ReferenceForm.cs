@@ -25,6 +25,8 @@ namespace Courier.NET
 		/// <summary>Отбор записей на стороне клиента</summary>
 		public Func<CourierRefEntry, bool> clientFilter { get; set; }
 		public string NoRecordsWarningMsg { get; set; }
+		/// <summary>Плагин справочника (действие его категории): подсветка записей и свои кнопки</summary>
+		public MelveLin.engine.ReferencePluginBase Plugin { get; set; }
 
 		public CourierEngine Engine {
 			get { return engine ?? CourierEngine.Instance; }
@@ -96,6 +98,7 @@ namespace Courier.NET
 				item.SubItems.Add((e.Value + " " + e.Val2 + " " + e.Val3).Trim());
 				item.Tag = e;
 				item.Checked = marked.Contains(e.Key);
+				if (Plugin != null) Plugin.highlightItem(item, e);
 				list.Items.Add(item);
 			}
 			list.EndUpdate();
@@ -144,6 +147,15 @@ namespace Courier.NET
 			cancelButton.Text = "Закрыть";
 			okButton.Visible = false;
 			fillList(null);
+			int x = 8;
+			if (Plugin != null)
+				foreach (MelveLin.engine.ReferenceToolbarButton b in Plugin.CustomButtons) {
+					Action click = b.ButtonAction;
+					Button btn = new Button { Text = b.Title, Location = new Point(x, 8) };
+					btn.Click += (s, e) => click();
+					okButton.Parent.Controls.Add(btn);
+					x += btn.Width + 8;
+				}
 			ShowDialog();
 		}
 
@@ -156,6 +168,7 @@ namespace Courier.NET
 			ListViewItem item = new ListViewItem(e.Key);
 			item.SubItems.Add((e.Value + " " + e.Val2 + " " + e.Val3).Trim());
 			item.Tag = e;
+			if (Plugin != null) Plugin.highlightItem(item, e);
 			list.Items.Add(item);
 			return item;
 		}

@@ -418,7 +418,7 @@ namespace MelveLin.engine
         {
             if (!action.isDocOriented())
             {
-                action.ActionEnabled = true;
+                action.ActionEnabled = action.ActionVisible;
                 return;
             }
             bool enabled = false;
@@ -470,5 +470,29 @@ namespace MelveLin.engine
             throw new Exception(msg);
         }
         #endregion
+
+        /// <summary>
+        /// Отмечает (после входа и смены организации) действия, недоступные в текущем режиме
+        /// (IActionPluginExt.isAvailableInCurrentMode) или для типа текущей организации (AbnType через запятую)
+        /// </summary>
+        public void updateActionsVisibility()
+        {
+            if (ActionList == null)
+                return;
+            string orgType = localOrganization == null ? "" : localOrganization.type;
+            foreach (GenericArmAction action in ActionList.Actions)
+            {
+                bool visible = String.IsNullOrEmpty(action.abnType) || Array.IndexOf(action.abnType.Split(','), orgType) >= 0;
+                try
+                {
+                    visible = visible && action.isAvailableInCurrentMode();
+                }
+                catch (Exception ex)
+                {
+                    RennefenLogger.warn("Доступность действия " + action.ActionTagName + ": " + ex.Message);
+                }
+                action.ActionVisible = visible;
+            }
+        }
     }
 }

@@ -28,6 +28,7 @@ namespace MelveLin.engine
             {
                 form.Engine = engine as Courier.NET.engine.CourierEngine;
                 form.CategoryName = parameter;
+                form.Plugin = this;
                 form.showViewDialog();
             }
             form = null;

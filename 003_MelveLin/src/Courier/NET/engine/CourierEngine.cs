@@ -127,6 +127,7 @@ namespace Courier.NET.engine
             logindata = login;
             setUserWithoutRelogin(newUser);
             setLocalOrganization(abn);
+            updateActionsVisibility();
             return true;
         }
 
