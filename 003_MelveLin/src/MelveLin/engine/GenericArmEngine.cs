@@ -418,7 +418,7 @@ namespace MelveLin.engine
         {
             if (!action.isDocOriented())
             {
-                action.ActionEnabled = action.ActionVisible;
+                action.ActionEnabled = isActionAvailable(action);
                 return;
             }
             bool enabled = false;
@@ -472,26 +472,22 @@ namespace MelveLin.engine
         #endregion
 
         /// <summary>
-        /// Отмечает (после входа и смены организации) действия, недоступные в текущем режиме
-        /// (IActionPluginExt.isAvailableInCurrentMode) или для типа текущей организации (AbnType через запятую)
+        /// Недокументное действие доступно для типа текущей организации (AbnType, типы через запятую)
+        /// и в текущем режиме своего плагина (IActionPluginExt.isAvailableInCurrentMode)
         /// </summary>
-        public void updateActionsVisibility()
+        protected bool isActionAvailable(GenericArmAction action)
         {
-            if (ActionList == null)
-                return;
-            string orgType = localOrganization == null ? "" : localOrganization.type;
-            foreach (GenericArmAction action in ActionList.Actions)
+            if (!String.IsNullOrEmpty(action.abnType) && localOrganization != null
+                && Array.IndexOf(action.abnType.Split(','), localOrganization.type) < 0)
+                return false;
+            try
             {
-                bool visible = String.IsNullOrEmpty(action.abnType) || Array.IndexOf(action.abnType.Split(','), orgType) >= 0;
-                try
-                {
-                    visible = visible && action.isAvailableInCurrentMode();
-                }
-                catch (Exception ex)
-                {
-                    RennefenLogger.warn("Доступность действия " + action.ActionTagName + ": " + ex.Message);
-                }
-                action.ActionVisible = visible;
+                return action.isAvailableInCurrentMode();
+            }
+            catch (Exception ex)
+            {
+                RennefenLogger.warn("Доступность действия " + action.ActionTagName + ": " + ex.Message);
+                return true;
             }
         }
     }

@@ -65,7 +65,6 @@ namespace Courier.NET.GUI
             GenericGUIControls.fillToolBar(f.getMainToolbar(), Path.Combine(configDir, "toolbar.xml"), ActionList);
             GenericGUIControls.fillContextMenu(f.getDocList().ContextMenuStrip.Items, Path.Combine(configDir, "contextmenu.xml"), ActionList);
             GUIControls.joinGUIControlsToActions(mainForm, f.actionDispatcher, f.getMainToolbar(), f.getMainMenu());
-            CourierEngine.Instance.updateActionsVisibility();
             // утилиты - в меню кнопки UTILS панели инструментов
             foreach (ToolStripItem item in f.getMainToolbar().Items)
                 if (item is ToolStripSplitButton && "UTILS".Equals(item.Tag))

@@ -127,7 +127,6 @@ namespace Courier.NET.engine
             logindata = login;
             setUserWithoutRelogin(newUser);
             setLocalOrganization(abn);
-            updateActionsVisibility();
             return true;
         }
 
