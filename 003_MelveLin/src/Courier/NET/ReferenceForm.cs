@@ -52,6 +52,7 @@ namespace Courier.NET
 			Panel bottom = new Panel();
 			bottom.Dock = DockStyle.Bottom;
 			bottom.Height = 40;
+			bottom.Width = ClientSize.Width;
 			okButton = new Button();
 			okButton.Text = "OK";
 			okButton.DialogResult = DialogResult.OK;
