@@ -14,6 +14,12 @@ using System.Windows.Forms;
 using Courier.NET;
 using Courier.NET.DB;
 using MelveLin.DB;
+using MelveLin.GUI;
+using MelveLin.network;
+using MelveLin.transport;
+using MelveLin.util;
+using System.Security.Cryptography.Pkcs;
+using System.Security.Cryptography.X509Certificates;
 using Xunit;
 
 namespace CourierTests
@@ -227,6 +233,7 @@ namespace CourierTests
 				card.TaxCodeBox.Text = "7701";
 				card.KPPEditBox.Text = "770101001";
 				card.emailTextBox.Text = "np7701000001@test.local";
+				card.identifierTextBox.Text = "2AE7701000001";
 				card.saveAbonent();
 			}
 			np = AGenericDBRecord.get<CourierAbonent>("ABN_TYPE='НП' AND ABN_CODE=@param1", "7701000001");
@@ -237,6 +244,7 @@ namespace CourierTests
 			mainForm = new CourierNETMainForm(engine, engine.getGUI());
 			engine.getGUI().setMainForm(mainForm);
 			engine.getGUI().initMainForm(Program.ConfigDir);
+			IntPtr mainWindow = mainForm.Handle;
 		}
 
 		public void Dispose()
@@ -318,6 +326,235 @@ namespace CourierTests
 			Assert.Equal("7701000001", x.SelectSingleNode("//ЮЛ/@ИННЮЛ").Value);
 			Assert.Equal("7701", x.SelectSingleNode("//Налогоплательщик/@ИФНС").Value);
 			Directory.Delete(Path.GetDirectoryName(npXml), true);
+		}
+
+		[Fact]
+		public void EgrulRequestIsMadeInItsFormAndSigned()
+		{
+			new CourierAbonent() { type = "ЕГРН", code = "EGRN01", Name = "Оператор ЕГРН", email = "egrn@test.local" }.insert();
+			np.setExtInfoProperty("EGRN_SOS", "EGRN01");
+			using (new Dialogs((f, text) => {
+				if (f is CourierPluginNalogPFR.standard_plugins.egrul.EGRULQueryForm)
+					f.Controls.Find("INN", true)[0].Text = "7702000002";
+				return DialogResult.OK;
+			}))
+				Assert.True(mainForm.runAction("CREATE EGRUL REQUEST"));
+			CourierDocument doc = AGenericDBRecord.get<CourierDocument>("DOC_FILENAME LIKE @param1", "EGRUL_7701000001_770101001_%");
+			Assert.Equal("CHECKED", doc.state);
+			Assert.Contains("ИНН:7702000002", doc.description);
+			string request = Encoding.UTF8.GetString(engine.getFileStore().readFile(doc.Id, doc.filename));
+			Assert.Contains("7702000002", request);
+
+			// signed with the certificate of the taxpayer's INN, as EGRULSignDocPlugin requires
+			System.Security.Cryptography.X509Certificates.X509Certificate2 cert = TransportTests.makeGostCert("Иванов Иван,1.2.643.3.131.1.1=7701000001");
+			new CourierCert() { UserId = engine.User.Id, Thumbprint = cert.Thumbprint, OwnerFIO = "Иванов Иван", SignRights = 1,
+				CertFile = cert.RawData, StartDate = cert.NotBefore, EndDate = cert.NotAfter }.insert();
+			using (new Dialogs((f, text) => DialogResult.OK))
+				Assert.True(doc.getDocPlugin().performAction("SIGN", null));
+			doc = AGenericDBRecord.get<CourierDocument>("DOC_ID=@param1", doc.Id);
+			Assert.Equal("SIGNED", doc.state);
+			Assert.Single(doc.getSignatures(false, false));
+		}
+
+		[Fact]
+		public void IonRequestIsMadeInItsForm()
+		{
+			using (new Dialogs((f, text) => {
+				Courier.NET.CreateInfoRequestForm form = f as Courier.NET.CreateInfoRequestForm;
+				if (form != null)
+					form.taxAgency.setValue("7701");
+				return DialogResult.OK;
+			}))
+				Assert.True(mainForm.runAction("CREATE ION-REQUEST"));
+			CourierDocument doc = AGenericDBRecord.get<CourierDocument>("DOC_FILENAME LIKE @param1", "NP_NO_7701_7701000001770101001_%");
+			Assert.Equal("ION-REQUEST", doc.docType);
+			Assert.Equal("7701", doc.getRecipient().code);
+			Assert.Contains("7701000001", Encoding.GetEncoding(1251).GetString(engine.getFileStore().readFile(doc.Id, doc.filename)));
+		}
+
+		/// <summary>A report of the old text format (3.x, code page 866), as its import reads it</summary>
+		const string OldReport = "ИдФайл:O7701234567_770101001_77017701_25_00000001\r\nВерФОтч:3.00\r\nКНД:1151001\r\n" +
+			"ИННЮЛ:7701234567\r\nКПП:770101001\r\nКодНО:7701\r\nНаимОрг:ООО Ромашка\r\nПериодОтч:24\r\nГодПериодОтч:2024\r\n###\r\n";
+
+		[Fact]
+		public void OldFormatReportAndPlainTextLetterAreImportedAndSentByOldFormatMail()
+		{
+			using (var p = new ExchangeTests.ProgramWithMailServer())
+			{
+				string folder = Path.Combine(p.Dir, "in");
+				Directory.CreateDirectory(folder);
+				File.WriteAllBytes(Path.Combine(folder, "O7701234567_770101001_77017701_25_00000001.txt"), Encoding.GetEncoding(866).GetBytes(OldReport));
+				File.WriteAllBytes(Path.Combine(folder, "letter.txt"), Encoding.GetEncoding(1251).GetBytes("Просим сообщить о состоянии расчетов."));
+				Assert.True(p.Engine.performAction("IMPORT NALOG * * " + folder + " O7701234567_770101001_77017701_25_00000001.txt"), String.Join("\n", p.Dialogs));
+				Assert.True(p.Engine.performAction("IMPORT TEXT * * " + folder + " letter.txt"), String.Join("\n", p.Dialogs));
+				List<CourierDocument> docs = AGenericDBRecord.getAll<CourierDocument>("DOC_INCOMING=@param1", "DOC_ID", false);
+				Assert.Equal(new[] { "NALOG", "TEXT" }, docs.Select(d => d.docType).ToArray());
+				foreach (CourierDocument doc in docs)
+				{
+					Assert.True(p.Engine.PluginsManager.getSignDocPlugin(doc).sign(p.Engine.User.getCryptCert()), String.Join("\n", p.Dialogs));
+					DefaultDocumentPlugin type = (DefaultDocumentPlugin)p.Engine.PluginsManager.getDocPlugin(doc.docType);
+					doc.getById(doc.Id);
+					type.setDocument(doc);
+					Assert.True(type.performAction("CRYPT"), String.Join("\n", p.Dialogs));
+				}
+				Assert.True(p.Engine.performAction("EXCHANGE_MAIL_OLD"), String.Join("\n", p.Dialogs));
+				Assert.Equal(2, p.Mailbox("7701@mail.local").Count);
+				foreach (CourierDocument doc in docs)
+				{
+					doc.getById(doc.Id);
+					Assert.Equal("SENT", doc.state);
+				}
+			}
+		}
+	}
+}
+
+namespace CourierTests
+{
+	/// <summary>
+	/// FNS 534 jobs from the program's start (ExchangeTests.ProgramWithMailServer: the engine as Main
+	/// starts it, a new database, the main window, the taxpayer on the stand-in mail server and its
+	/// tax office); files are imported with the IMPORT action tag as the menu runs it, documents go on
+	/// through their document plug-in's actions. Dialogs are answered OK and kept in p.Dialogs.
+	/// </summary>
+	[Collection("database")]
+	public class FNS534Tests
+	{
+		static string importFolder(ExchangeTests.ProgramWithMailServer p, string name, string xml)
+		{
+			string folder = Path.Combine(p.Dir, "import_" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			File.WriteAllBytes(Path.Combine(folder, name), Encoding.GetEncoding(1251).GetBytes(xml));
+			return folder;
+		}
+
+		static string fileId(string prefix)
+		{
+			return prefix + "_7701_7701_7701234567770101001_20250120_" + Guid.NewGuid().ToString().ToUpper();
+		}
+
+		static string file(string id, string format, string documentXml)
+		{
+			return "<?xml version=\"1.0\" encoding=\"windows-1251\"?><Файл ИдФайл=\"" + id + "\" ВерсПрог=\"1\" ВерсФорм=\"" + format + "\">" + documentXml + "</Файл>";
+		}
+
+		const string Payer = "<СвНП><НПЮЛ НаимОрг=\"ООО Ромашка\" ИННЮЛ=\"7701234567\" КПП=\"770101001\"/></СвНП><Подписант ПрПодп=\"1\"><ФИО Фамилия=\"Иванов\" Имя=\"Иван\"/></Подписант>";
+
+		static CourierDocument imported(string id)
+		{
+			return AGenericDBRecord.get<CourierDocument>("DOC_FILENAME LIKE @param1", id + "%");
+		}
+
+		[Fact]
+		public void Job7_ReportIsImportedCheckedSignedEncryptedAndSent()
+		{
+			using (var p = new ExchangeTests.ProgramWithMailServer())
+			{
+				string id = fileId("NO_NDS");
+				string folder = importFolder(p, id + ".xml", file(id, "5.08", "<Документ КНД=\"1151001\" ДатаДок=\"20.01.2025\" Период=\"24\" ОтчетГод=\"2024\" КодНО=\"7701\" НомКорр=\"0\" ПоМесту=\"214\">" + Payer + "<НДС/></Документ>"));
+				Assert.True(p.Engine.performAction("IMPORT NALOGXML534 * * " + folder + " NO_*.xml"), String.Join("\n", p.Dialogs));
+				CourierDocument doc = imported(id);
+				Assert.Equal("CHECKED", doc.state);
+				Assert.Equal(p.TaxOffice.Id, doc.receiverAbnId);
+				Assert.Contains("1151001", doc.Code);
+
+				DefaultDocumentPlugin type = (DefaultDocumentPlugin)p.Engine.PluginsManager.getDocPlugin(doc.docType);
+				foreach (string action in new[] { "CHECK", "SIGN", "CRYPT" })
+				{
+					doc.getById(doc.Id);
+					type.setDocument(doc);
+					Assert.True(type.performAction(action, ""), action + ": " + String.Join("\n", p.Dialogs));
+				}
+				Assert.True(p.Engine.performAction("MAIL SEND"), String.Join("\n", p.Dialogs));
+				doc.getById(doc.Id);
+				Assert.Equal("SENT", doc.state);
+				Assert.Single(p.Mailbox("7701@mail.local"));
+
+				// the tax office's receipt (КвитПрием, 01_04) and its processing protocol (01_07)
+				reply(p, doc, "ИзвещениеРезультатПриемаНО", "04", "квитанцияОПриеме", "KV_NONDS",
+					"<Документ КНД=\"1166007\"><СвКвит ИмяОбрабФайла=\"" + id + "\" РегНом=\"00000000123456789\" ДатаПрин=\"21.01.2025\"/></Документ>");
+				reply(p, doc, "ИзвещениеРезультатОбработкиНО", "07", "извещениеОВводе", "IV_NONDS",
+					"<Документ КНД=\"1166002\"><СвИзвещВ ИмяОбрабФайла=\"" + id + "\"/></Документ>");
+				Assert.True(p.Engine.performAction("MAIL RECEIVE"), String.Join("\n", p.Dialogs));
+				Assert.Empty(p.Mailbox("7701234567@mail.local"));
+				doc.getById(doc.Id);
+				Assert.Equal("EOD_OK", doc.extState);
+				List<CourierDocument> answers = AGenericDBRecord.getAll<CourierDocument>("DOC_INCOMING=@param1 AND DOC_GUID=@param2", "", true, doc.GUID);
+				Assert.Equal(2, answers.Count);
+				Assert.All(answers, a => Assert.Equal("PROCESSED", a.state));
+				Assert.Contains(answers, a => a.getFile() != null && Encoding.GetEncoding(1251).GetString(a.getFile()).Contains("00000000123456789"));
+			}
+		}
+
+		/// <summary>
+		/// An answer of the tax office to a sent declaration (exchange 01, the given transaction),
+		/// signed by it and encrypted for the taxpayer, put in the taxpayer's mailbox.
+		/// </summary>
+		static void reply(ExchangeTests.ProgramWithMailServer p, CourierDocument doc, string transaction, string code, string docType, string prefix, string documentXml)
+		{
+			string name = prefix + "_7701_7701_7701234567770101001_20250121_" + Guid.NewGuid().ToString("N");
+			deliver(p, doc.GUID, "Декларация", "01", transaction, code, docType, code == "04" ? "06" : "08", name + ".xml", file(name, "5.01", documentXml));
+		}
+
+		static void deliver(ExchangeTests.ProgramWithMailServer p, string guid, string exchange, string exchangeCode, string transaction, string code,
+			string docType, string docTypeCode, string fileName, string xml)
+		{
+			var container = new UniFormatContainer(new UniFormatAbonent("7701", "налоговыйОрган"), new UniFormatAbonent("2AA7701234567770101001", "абонент"),
+				guid, exchange, transaction) { ExchangeTypeCode = exchangeCode, TransactionTypeCode = code, FormatVersion = "ФНС:1.0" };
+			container.FileName = "FNS_7701_2AA7701234567770101001_" + guid + "_" + exchangeCode + "_" + code + "_00.zip";
+			UniFormDocument answer = new UniFormDocument { DocType = docType, DocTypeCode = docTypeCode, DocFileName = Guid.NewGuid().ToString("N") + ".bin",
+				UseOriginalFileName = true, OriginalDocFileName = fileName, DocContentType = "xml", DocContent = Encoding.GetEncoding(1251).GetBytes(xml) };
+			SignedCms cms;
+			answer.appendSignature(CryptUtils.sign(answer.DocContent, p.TaxOfficeCert, out cms, true), "налоговыйОрган");
+			answer.compress();
+			answer.encrypt(new X509Certificate2Collection(p.OrgCert));
+			container.addDocument(answer);
+			string eml = new SimpleSMTPMessage("7701@mail.local", "ИФНС").composeMessage("7701234567@mail.local", "ООО Ромашка", "ФНС:1.0-" + docType,
+				container.FileName, container.createContainer(), new string[0]);
+			string box = Path.Combine(p.MailData, "7701234567@mail.local");
+			Directory.CreateDirectory(box);
+			File.WriteAllText(Path.Combine(box, DateTime.Now.ToString("yyyyMMddHHmmssfff") + "-" + code + ".eml"), eml, Encoding.ASCII);
+		}
+			[Fact]
+		public void Job11_CustomsUnionStatementAndBankGuaranteeNoticeAreImported()
+		{
+			using (var p = new ExchangeTests.ProgramWithMailServer())
+			{
+				string tc = fileId("ON_ZVLRPOK");
+				string folder = importFolder(p, tc + ".xml", file(tc, "5.03", "<Документ КНД=\"1151088\" ДатаДок=\"20.01.2025\" КодНО=\"7701\">" + Payer +
+					"<ЗаявВвоз НомЗаяв=\"15\" ДатаЗаяв=\"19.01.2025\"/></Документ>"));
+				Assert.True(p.Engine.performAction("IMPORT TCZAYAV534 * * " + folder + " ON_*.xml"), String.Join("\n", p.Dialogs));
+				CourierDocument doc = imported(tc);
+				Assert.Equal("TCZAYAV534", doc.docType);
+				Assert.Equal("CHECKED", doc.state);
+				Assert.Equal("15", doc.getHeader("НомерНП"));
+
+				string bg = fileId("VO_FVBG");
+				folder = importFolder(p, bg + ".xml", file(bg, "5.01", "<Документ КНД=\"1114315\" ДатаДок=\"20.01.2025\" КодНО=\"7701\">" + Payer +
+					"<СвГар НомУвед=\"7\" НомГар=\"БГ-101\" НомДогГар=\"Д-5\"/></Документ>"));
+				Assert.True(p.Engine.performAction("IMPORT FVBG534 * * " + folder + " VO_*.xml"), String.Join("\n", p.Dialogs));
+				doc = imported(bg);
+				Assert.Equal("FVBG534", doc.docType);
+				Assert.Equal("CHECKED", doc.state);
+				Assert.Equal("БГ-101", doc.getHeader("НомГар"));
+			}
+		}
+
+		[Fact]
+		public void ImportOfAFileOfTheWrongFormatIsRefusedWithItsMessage()
+		{
+			using (var p = new ExchangeTests.ProgramWithMailServer())
+			{
+				string id = fileId("NO_NDS");
+				string folder = importFolder(p, id + ".xml", "Декларация НДС за 4 квартал");
+				// the checker warns from its own thread through the main window, which is on screen
+				Assert.NotEqual(IntPtr.Zero, GenericArmGUI.mainForm.Handle);
+				// the user does not import a file with errors
+				p.Answer = text => text.Contains("несмотря на ошибки") ? DialogResult.Cancel : DialogResult.OK;
+				Assert.False(p.Engine.performAction("IMPORT NALOGXML534 * * " + folder + " NO_*.xml"));
+				Assert.Null(imported(id));
+				Assert.Contains(p.Dialogs, d => d.Contains("не является корректным XML"));
+			}
 		}
 	}
 }

@@ -25,8 +25,6 @@ namespace Courier.NET
 		/// <summary>Отбор записей на стороне клиента</summary>
 		public Func<CourierRefEntry, bool> clientFilter { get; set; }
 		public string NoRecordsWarningMsg { get; set; }
-		/// <summary>Плагин справочника (действие его категории): подсветка записей и свои кнопки</summary>
-		public MelveLin.engine.ReferencePluginBase Plugin { get; set; }
 
 		public CourierEngine Engine {
 			get { return engine ?? CourierEngine.Instance; }
@@ -52,7 +50,7 @@ namespace Courier.NET
 			Panel bottom = new Panel();
 			bottom.Dock = DockStyle.Bottom;
 			bottom.Height = 40;
-			bottom.Width = ClientSize.Width;
+			bottom.Width = ClientSize.Width; // кнопки привязаны к правому краю панели
 			okButton = new Button();
 			okButton.Text = "OK";
 			okButton.DialogResult = DialogResult.OK;
@@ -148,15 +146,6 @@ namespace Courier.NET
 			cancelButton.Text = "Закрыть";
 			okButton.Visible = false;
 			fillList(null);
-			int x = 8;
-			if (Plugin != null)
-				foreach (MelveLin.engine.ReferenceToolbarButton b in Plugin.CustomButtons) {
-					Action click = b.ButtonAction;
-					Button btn = new Button { Text = b.Title, Location = new Point(x, 8) };
-					btn.Click += (s, e) => click();
-					okButton.Parent.Controls.Add(btn);
-					x += btn.Width + 8;
-				}
 			ShowDialog();
 		}
 
@@ -172,6 +161,29 @@ namespace Courier.NET
 			if (Plugin != null) Plugin.highlightItem(item, e);
 			list.Items.Add(item);
 			return item;
+		}
+
+		/// <summary>
+		/// Плагин справочника категории (подсветка записей, свои кнопки панели)
+		/// </summary>
+		public MelveLin.engine.ReferencePluginBase Plugin { get; set; }
+
+		protected override void OnLoad(EventArgs e)
+		{
+			if (Plugin != null && Plugin.CustomButtons.Count > 0)
+			{
+				ToolStrip bar = new ToolStrip();
+				foreach (MelveLin.engine.ReferenceToolbarButton b in Plugin.CustomButtons)
+				{
+					ToolStripButton btn = new ToolStripButton(b.Title);
+					try { btn.Image = MelveLin.GUI.GenericArmGUI.iconsCache.getIcon(b.iconName, 16); } catch { }
+					Action act = b.ButtonAction;
+					btn.Click += (s, a) => act();
+					bar.Items.Add(btn);
+				}
+				Controls.Add(bar);
+			}
+			base.OnLoad(e);
 		}
 	}
 }
