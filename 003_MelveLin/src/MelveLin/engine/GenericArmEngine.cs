@@ -418,7 +418,7 @@ namespace MelveLin.engine
         {
             if (!action.isDocOriented())
             {
-                action.ActionEnabled = true;
+                action.ActionEnabled = isActionAvailable(action);
                 return;
             }
             bool enabled = false;
@@ -470,5 +470,25 @@ namespace MelveLin.engine
             throw new Exception(msg);
         }
         #endregion
+
+        /// <summary>
+        /// Недокументное действие доступно для типа текущей организации (AbnType, типы через запятую)
+        /// и в текущем режиме своего плагина (IActionPluginExt.isAvailableInCurrentMode)
+        /// </summary>
+        protected bool isActionAvailable(GenericArmAction action)
+        {
+            if (!String.IsNullOrEmpty(action.abnType) && localOrganization != null
+                && Array.IndexOf(action.abnType.Split(','), localOrganization.type) < 0)
+                return false;
+            try
+            {
+                return action.isAvailableInCurrentMode();
+            }
+            catch (Exception ex)
+            {
+                RennefenLogger.warn("Доступность действия " + action.ActionTagName + ": " + ex.Message);
+                return true;
+            }
+        }
     }
 }
