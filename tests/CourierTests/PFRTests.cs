@@ -402,6 +402,14 @@ namespace CourierTests
 				Assert.Contains(dialogs.Texts, s => s.Contains("Форматно-логический контроль не производился"));
 				Assert.Equal("CHECKED", doc.state);
 				Assert.Equal("NOFLK", doc.extState);
+				// VIEW opens the report through the stylesheet ref/PfrDocXsltTemplates.txt names (key: the report's type) in forms/
+				// beside the program (under the test runner, the runner's folder): the same key and transform
+				CourierAttachment report = doc.getAttachments().Single();
+				string xslName = SimplePropertiesReader.readProperties(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ref", "PfrDocXsltTemplates.txt"))[
+					new MelveLin.pfr.PFRFileParser(report.FileName, report.getFile()).docType];
+				string html = MelveLin.GUI.GenericArmGUI.getInstance().createHtmlFile(report.FileName, MelveLin.pfr.PFRFileParser.removePFRNamespace(report.getFile()),
+					File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "forms", xslName)), true, true, "");
+				Assert.Contains("112-233-445 95", File.ReadAllText(html));
 				signAndPack(doc, dialogs);
 
 				// sent to the fund's office through the SOED portal (the exchange button: PFRParams/HttpPortal)
