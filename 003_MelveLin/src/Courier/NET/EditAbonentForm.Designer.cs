@@ -299,7 +299,10 @@ namespace Courier.NET
 			this.abonentsListView.View = System.Windows.Forms.View.Details;
 			this.abonentsListView.FullRowSelect = true;
 			this.abonentsListView.Name = "abonentsListView";
-			this.abonentsListView.Columns.Add("Наименование", 300);
+			this.abonentsListView.Columns.Add("Наименование", 260);
+			this.abonentsListView.Columns.Add("Тип", 100);
+			this.abonentsListView.Columns.Add("Код", 120);
+			this.abonentsListView.DoubleClick += new System.EventHandler(this.abonentsListView_DoubleClick);
 			this.panelSubAbn.Dock = System.Windows.Forms.DockStyle.Bottom;
 			this.panelSubAbn.Height = 32;
 			this.panelSubAbn.Name = "panelSubAbn";
@@ -308,6 +311,7 @@ namespace Courier.NET
 			this.addAbonentButton.Size = new System.Drawing.Size(80, 24);
 			this.addAbonentButton.Text = "Добавить";
 			this.addAbonentButton.TabIndex = 0;
+			this.addAbonentButton.Click += new System.EventHandler(this.addAbonentButton_Click);
 			this.panelSubAbn.Controls.Add(this.addAbonentButton);
 			this.deleteAbonentButton.Location = new System.Drawing.Point(88, 4);
 			this.deleteAbonentButton.Name = "deleteAbonentButton";

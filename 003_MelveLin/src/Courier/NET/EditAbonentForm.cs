@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml;
 using Courier.NET.DB;
 using Courier.NET.engine;
+using Courier.NET.GUI;
 using Courier.NET.VisualComponents;
 using MelveLin.util;
 
@@ -237,6 +239,66 @@ namespace Courier.NET
 			// вкладка ЕГРН показывается, только если ее заполнила карточка
 			if (tabPageEGRN.Controls.Count == 0) tabControl1.TabPages.Remove(tabPageEGRN);
 			if (AdditionalTabControl.TabPages.Count == 0) tabControl1.TabPages.Remove(tabPageExtra);
+			// вкладка "Абоненты" - у карточки своей организации
+			if (abonent != null && abonent.local) fillSubAbonents();
+			else tabControl1.TabPages.Remove(tabPageSubAbonents);
 		}
+
+		#region Абоненты базы
+		/// <summary>Типы своих организаций: новый абонент такого типа - своя организация (local) с пользователем</summary>
+		public static readonly string[] LocalAbnTypes = { "НП", "Страхователь", "КлиентФСС", "Респондент" };
+
+		/// <summary>
+		/// Карточка абонента abn: зарегистрированная для его типа или базовая. Новая своя организация получает
+		/// пользователя с логином текущего, чтобы на нее можно было сменить учетную запись.
+		/// </summary>
+		/// <returns>true, если карточка сохранена</returns>
+		public static bool editAbonent(CourierEngine engine, CourierAbonent abn)
+		{
+			bool isNew = abn.Id <= 0;
+			ICourierAbnBaseForm card = engine.PluginsManager.getAbonentEditFormPlugin(abn) ?? new EditAbonentForm { AbnType = abn.type };
+			card.init(engine);
+			if (!card.edit(abn) || abn.Id <= 0)
+				return false;
+			if (isNew && abn.local && engine.User != null)
+				new CourierUser { login = engine.User.login, name = engine.User.name, abnId = abn.Id }.insert();
+			return true;
+		}
+
+		/// <summary>
+		/// Список абонентов базы (кроме самой организации) на вкладке "Абоненты"
+		/// </summary>
+		protected void fillSubAbonents()
+		{
+			abonentsListView.Items.Clear();
+			foreach (CourierAbonent abn in AGenericDBRecord.getAll<CourierAbonent>("ABN_DELETED=@param1 AND ABN_ID<>@param2", "ABN_TYPE, ABN_NAME", false, abonent.Id))
+				abonentsListView.Items.Add(new ListViewItem(new[] { abn.Name, abn.type, abn.code }) { Tag = abn });
+		}
+
+		private void abonentsListView_DoubleClick(object sender, EventArgs e)
+		{
+			if (abonentsListView.SelectedItems.Count > 0 && editAbonent(Engine, (CourierAbonent)abonentsListView.SelectedItems[0].Tag))
+				fillSubAbonents();
+		}
+
+		/// <summary>
+		/// Новый абонент типа, выбранного из типов зарегистрированных карточек
+		/// </summary>
+		private void addAbonentButton_Click(object sender, EventArgs e)
+		{
+			List<string> types = new List<string>(Engine.PluginsManager.getRegisteredKeys("abnform"));
+			types.Remove("");
+			types.Sort();
+			string type;
+			using (SelectListItemForm form = new SelectListItemForm { Text = "Тип нового абонента" }) {
+				form.fillColumns("Тип абонента");
+				foreach (string t in types)
+					form.list.Items.Add(new ListViewItem(t) { Tag = t });
+				type = form.selectItem() as string;
+			}
+			if (type != null && editAbonent(Engine, new CourierAbonent { type = type, local = Array.IndexOf(LocalAbnTypes, type) >= 0 }))
+				fillSubAbonents();
+		}
+		#endregion
 	}
 }

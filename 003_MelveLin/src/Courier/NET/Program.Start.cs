@@ -72,14 +72,7 @@ namespace Courier.NET
 			CourierUser user = new CourierUser { login = String.IsNullOrEmpty(login) ? Environment.UserName : login };
 			user.name = user.login;
 			engine.setUserWithoutRelogin(user);
-			CourierAbonent org = new CourierAbonent { type = "НП", local = true };
-			ICourierAbnBaseForm card = engine.PluginsManager.getAbonentEditFormPlugin(org) ?? new EditAbonentForm { AbnType = org.type };
-			card.init(engine);
-			if (!card.edit(org) || org.Id <= 0)
-				return false;
-			user.abnId = org.Id;
-			user.insert();
-			return true;
+			return EditAbonentForm.editAbonent(engine, new CourierAbonent { type = "НП", local = true });
 		}
 
 		/// <summary>
