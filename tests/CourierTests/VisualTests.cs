@@ -184,5 +184,92 @@ namespace CourierTests
 				Assert.Equal(type, saved.type);
 			}
 		}
+
+		/// <summary>
+		/// Job 31 from the program's start: the first organisation (taxpayer) made at the first login, then Сервис → Карточка
+		/// организации (ORG_CARD): on the card's tab Абоненты a new insurant is added through the type chooser, typed and saved
+		/// with the card's OK; it is listed there and is an own organisation the login can switch to
+		/// </summary>
+		[Fact]
+		public void InsurantIsAddedFromTheOrganisationCardAndTheLoginSwitchesToIt()
+		{
+			tempDir = Path.Combine(Path.GetTempPath(), "courier_visual_" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(tempDir);
+			CourierEngine engine = Program.createEngine(programDir());
+			CourierDBAdapter adapter = CourierDBConnFactory.getDBAdapter("SQLCE", "Data Source=" + Path.Combine(tempDir, "courier6.sdf"), "", "");
+			Program.openDatabase(engine, adapter);
+			AGenericDBRecord.Adapter = adapter;
+			Program.startEngine(engine);
+			bool firstOrg = true, listed = false;
+			var offered = new System.Collections.Generic.List<string>();
+			var messages = new System.Collections.Generic.List<string>();
+			var acted = new System.Collections.Generic.Dictionary<Form, int>();
+			using (Timer timer = new Timer { Interval = 50 }) {
+				// the window on top is acted on each time it comes on top (twice at most: then it is cancelled)
+				Form last = null;
+				timer.Tick += (s, e) => {
+					Form f = System.Linq.Enumerable.LastOrDefault(System.Linq.Enumerable.Cast<Form>(Application.OpenForms), x => x.Modal && x.Visible);
+					if (f == null || f == last) return;
+					last = f;
+					acted[f] = acted.ContainsKey(f) ? acted[f] + 1 : 1;
+					EditAbonentForm card = f as EditAbonentForm;
+					if (acted[f] > 2)
+						f.DialogResult = DialogResult.Cancel;
+					else if (f is TaxpayerEditForm && firstOrg) {
+						TaxpayerEditForm np = (TaxpayerEditForm)f;
+						np.nameTextBox.Text = "ООО Ромашка";
+						np.codeTextBox.Text = "7701000001";
+						np.TaxCodeBox.Text = "7701";
+						np.KPPEditBox.Text = "770101001";
+						np.saveAbonent();
+						f.DialogResult = DialogResult.OK;
+					} else if (f is TaxpayerEditForm) {
+						listed = System.Linq.Enumerable.Any(System.Linq.Enumerable.Cast<ListViewItem>(card.abonentsListView.Items), i => i.SubItems[1].Text == "Страхователь");
+						if (listed)
+							f.DialogResult = DialogResult.Cancel;
+						else {
+							card.tabControl1.SelectedTab = card.tabPageSubAbonents;
+							f.BeginInvoke((MethodInvoker)card.addAbonentButton.PerformClick);
+						}
+					} else if (f is Courier.NET.GUI.SelectListItemForm) {
+						foreach (ListViewItem i in ((Courier.NET.GUI.SelectListItemForm)f).list.Items) {
+							offered.Add(i.Text);
+							i.Selected = (string)i.Tag == "Страхователь";
+						}
+						f.DialogResult = DialogResult.OK;
+					} else if (card != null) {
+						card.nameTextBox.Text = "ООО Ромашка";
+						card.codeTextBox.Text = "087-001-000001";
+						card.Controls.Find("TargetPFRCodeEdit", true)[0].Text = "087-001";
+						card.Controls.Find("cscspPwdBox", true)[0].Text = "secret";
+						card.Controls.Find("KPPTextBox", true)[0].Text = "770101001";
+						f.BeginInvoke((MethodInvoker)card.okButton.PerformClick);
+					} else {
+						messages.Add(f.Text + ": " + String.Join(" ", System.Linq.Enumerable.Select(f.GetType().GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance), fi => fi.GetValue(f) as string)));
+						f.DialogResult = DialogResult.OK;
+					}
+				};
+				timer.Start();
+				Assert.True(Program.createFirstOrganization(engine, "admin"));
+				firstOrg = false;
+				string login = "admin";
+				Assert.True(engine.switchUserAccount(ref login, engine.getLocalAbonents()[0].Id));
+				using (CourierNETMainForm main = new CourierNETMainForm(engine, engine.getGUI())) {
+					engine.getGUI().setMainForm(main);
+					engine.getGUI().initMainForm(Program.ConfigDir);
+					main.runAction("ORG_CARD");
+				}
+			}
+			foreach (string t in new[] { "НП", "Страхователь", "КлиентФСС", "Респондент", "ПФР", "ПредстЛицо", "Доверитель" })
+				Assert.Contains(t, offered);
+			CourierAbonent insurant = AGenericDBRecord.get<CourierAbonent>("ABN_TYPE=@param1", "Страхователь");
+			Assert.True(insurant != null, String.Join(" | ", messages));
+			Assert.Equal("087-001-000001", insurant.code);
+			Assert.Equal("087-001", insurant.getExtProperty("КодУчасткаПФР"));
+			Assert.True(listed, "the card's tab Абоненты does not list the new insurant");
+			string user = "admin";
+			Assert.True(engine.switchUserAccount(ref user, insurant.Id));
+			Assert.Equal("Страхователь", engine.LocalOrganization.type);
+		}
 	}
 }
