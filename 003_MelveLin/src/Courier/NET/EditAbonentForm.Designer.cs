@@ -71,6 +71,8 @@ namespace Courier.NET
 			this.panelUsers.SuspendLayout();
 			this.panelSubAbn.SuspendLayout();
 			this.SuspendLayout();
+			// the labels size themselves to their text, as a designer's labels do (under Mono a label lower than its font's line draws no text)
+			this.AbnNameLabel.AutoSize = true;
 			this.AbnNameLabel.Location = new System.Drawing.Point(8, 12);
 			this.AbnNameLabel.Name = "AbnNameLabel";
 			this.AbnNameLabel.Size = new System.Drawing.Size(120, 13);
@@ -82,12 +84,14 @@ namespace Courier.NET
 			this.nameTextBox.Size = new System.Drawing.Size(340, 20);
 			this.nameTextBox.TabIndex = 1;
 			this.tabPageMain.Controls.Add(this.nameTextBox);
+			this.nameErrorLabel.AutoSize = true;
 			this.nameErrorLabel.Location = new System.Drawing.Point(484, 12);
 			this.nameErrorLabel.Name = "nameErrorLabel";
 			this.nameErrorLabel.Size = new System.Drawing.Size(10, 13);
 			this.nameErrorLabel.Text = "*";
 			this.nameErrorLabel.TabIndex = 2;
 			this.tabPageMain.Controls.Add(this.nameErrorLabel);
+			this.CodeLabel.AutoSize = true;
 			this.CodeLabel.Location = new System.Drawing.Point(8, 38);
 			this.CodeLabel.Name = "CodeLabel";
 			this.CodeLabel.Size = new System.Drawing.Size(120, 13);
@@ -99,12 +103,14 @@ namespace Courier.NET
 			this.codeTextBox.Size = new System.Drawing.Size(160, 20);
 			this.codeTextBox.TabIndex = 4;
 			this.tabPageMain.Controls.Add(this.codeTextBox);
+			this.codeErrorLabel.AutoSize = true;
 			this.codeErrorLabel.Location = new System.Drawing.Point(304, 38);
 			this.codeErrorLabel.Name = "codeErrorLabel";
 			this.codeErrorLabel.Size = new System.Drawing.Size(10, 13);
 			this.codeErrorLabel.Text = "*";
 			this.codeErrorLabel.TabIndex = 5;
 			this.tabPageMain.Controls.Add(this.codeErrorLabel);
+			this.EmailLabel.AutoSize = true;
 			this.EmailLabel.Location = new System.Drawing.Point(8, 64);
 			this.EmailLabel.Name = "EmailLabel";
 			this.EmailLabel.Size = new System.Drawing.Size(120, 13);
@@ -116,12 +122,14 @@ namespace Courier.NET
 			this.emailTextBox.Size = new System.Drawing.Size(200, 20);
 			this.emailTextBox.TabIndex = 7;
 			this.tabPageMain.Controls.Add(this.emailTextBox);
+			this.emailErrorLabel.AutoSize = true;
 			this.emailErrorLabel.Location = new System.Drawing.Point(344, 64);
 			this.emailErrorLabel.Name = "emailErrorLabel";
 			this.emailErrorLabel.Size = new System.Drawing.Size(10, 13);
 			this.emailErrorLabel.Text = "*";
 			this.emailErrorLabel.TabIndex = 8;
 			this.tabPageMain.Controls.Add(this.emailErrorLabel);
+			this.subjIdLabel.AutoSize = true;
 			this.subjIdLabel.Location = new System.Drawing.Point(8, 90);
 			this.subjIdLabel.Name = "subjIdLabel";
 			this.subjIdLabel.Size = new System.Drawing.Size(120, 13);
@@ -133,6 +141,7 @@ namespace Courier.NET
 			this.identifierTextBox.Size = new System.Drawing.Size(200, 20);
 			this.identifierTextBox.TabIndex = 10;
 			this.tabPageMain.Controls.Add(this.identifierTextBox);
+			this.AbnCardLabel.AutoSize = true;
 			this.AbnCardLabel.Location = new System.Drawing.Point(8, 116);
 			this.AbnCardLabel.Name = "AbnCardLabel";
 			this.AbnCardLabel.Size = new System.Drawing.Size(120, 13);
@@ -144,6 +153,7 @@ namespace Courier.NET
 			this.AbnCardTextEdit.Size = new System.Drawing.Size(200, 20);
 			this.AbnCardTextEdit.TabIndex = 12;
 			this.tabPageMain.Controls.Add(this.AbnCardTextEdit);
+			this.typeLabel.AutoSize = true;
 			this.typeLabel.Location = new System.Drawing.Point(316, 126);
 			this.typeLabel.Name = "typeLabel";
 			this.typeLabel.Size = new System.Drawing.Size(40, 13);
