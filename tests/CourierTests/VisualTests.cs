@@ -186,6 +186,23 @@ namespace CourierTests
 		}
 
 		/// <summary>
+		/// The representative's card hides the own-reporting warrant choice it inherits from the taxpayer's card: that field
+		/// is not asked for, while the warrant number on the card's other tab is
+		/// </summary>
+		[Fact]
+		public void RepresentativeCardDoesNotAskForTheFieldItHides()
+		{
+			CourierEngine engine = engineOnNewDB();
+			using (EditAbonentForm card = (EditAbonentForm)engine.PluginsManager.getAbonentEditFormPlugin(new CourierAbonent { type = "ПредстЛицо" })) {
+				card.init(engine);
+				string errors;
+				Assert.False(VisualComponentUtils.checkControls(card, out errors));
+				Assert.DoesNotContain("ДоверНаСвоюНБО", errors);
+				Assert.Contains("Номер доверенности", errors);
+			}
+		}
+
+		/// <summary>
 		/// Job 31 from the program's start: the first organisation (taxpayer) made at the first login, then Сервис → Карточка
 		/// организации (ORG_CARD): on the card's tab Абоненты a new insurant is added through the type chooser, typed and saved
 		/// with the card's OK; it is listed there and is an own organisation the login can switch to

@@ -102,7 +102,7 @@ namespace Courier.NET.VisualComponents
 			bool res = true;
 			foreach (ICourierVisualComponent vc in getAllDatafieldControls(parent)) {
 				Control c = vc as Control;
-				if (c != null && !c.Enabled) continue;
+				if (c != null && (!c.Enabled || isHiddenByForm(c, parent))) continue;
 				string msg;
 				if (!vc.check(out msg)) {
 					res = false;
@@ -110,6 +110,24 @@ namespace Courier.NET.VisualComponents
 				}
 			}
 			return res;
+		}
+
+		private static readonly System.Reflection.FieldInfo monoOwnVisible = typeof(Control).GetField("is_visible", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		private static readonly System.Reflection.MethodInfo netGetState = typeof(Control).GetMethod("GetState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new[] { typeof(int) }, null);
+
+		/// <summary>
+		/// Поле скрыто формой (Visible = false у него или у его контейнера внутри form), а не тем, что не выбрана его вкладка
+		/// или форма еще не показана. Control.Visible этого не различает, поэтому читается собственный признак
+		/// видимости контрола (Mono: is_visible, .NET: GetState(STATE_VISIBLE))
+		/// </summary>
+		private static bool isHiddenByForm(Control c, Control form)
+		{
+			for (; c != null && c != form; c = c.Parent) {
+				if (c is TabPage) continue;
+				object own = monoOwnVisible != null ? monoOwnVisible.GetValue(c) : netGetState != null ? netGetState.Invoke(c, new object[] { 2 }) : true;
+				if (!(bool)own) return true;
+			}
+			return false;
 		}
 
 		/// <summary>
