@@ -58,7 +58,7 @@ namespace CourierPluginNalogPFR
         {
             string msg;
             // The extra-info block is checked before KPP, and its failure ends validation.
-            if (!AbnExtInfo.check(out msg)) return false;
+            if (!AbnExtInfo.check(out msg)) { showErrorMessage(msg); return false; }
             if (codeTextBox.Text.Trim().Length == 10)
             {
                 // Runs only for a 10-character trimmed code. The KPP must be exactly 9 digits, and
