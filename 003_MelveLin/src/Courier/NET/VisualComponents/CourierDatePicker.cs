@@ -98,8 +98,7 @@ namespace Courier.NET.VisualComponents
 
 		public void loadFromXML(XmlNode docNode)
 		{
-			string v = VisualComponentUtils.readField(docNode, XmlTagName);
-			if (v != null) setValue(v);
+			VisualComponentUtils.loadValue(this, docNode);
 		}
 
 		public void saveToXML(XmlNode docNode)

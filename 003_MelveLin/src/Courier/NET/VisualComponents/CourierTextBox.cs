@@ -65,14 +65,12 @@ namespace Courier.NET.VisualComponents
 
 		public virtual bool check(out string errorMessage)
 		{
-			if (!VisualComponentUtils.checkValue(this, getValue(), out errorMessage)) return false;
-			return VisualComponentUtils.runCustomCheck(CustomCheck, this, out errorMessage);
+			return VisualComponentUtils.check(this, CustomCheck, out errorMessage);
 		}
 
 		public virtual void loadFromXML(XmlNode docNode)
 		{
-			string v = VisualComponentUtils.readField(docNode, XmlTagName);
-			if (v != null) setValue(v);
+			VisualComponentUtils.loadValue(this, docNode);
 		}
 
 		public virtual void saveToXML(XmlNode docNode)

@@ -166,8 +166,7 @@ namespace Courier.NET.VisualComponents
 
 		public bool check(out string errorMessage)
 		{
-			if (!VisualComponentUtils.checkValue(this, getValue(), out errorMessage)) return false;
-			return VisualComponentUtils.runCustomCheck(CustomCheck, this, out errorMessage);
+			return VisualComponentUtils.check(this, CustomCheck, out errorMessage);
 		}
 
 		public void loadFromXML(XmlNode docNode)

@@ -261,5 +261,16 @@ namespace Courier.NET.VisualComponents
 				return new List<CourierRefEntry>();
 			return CourierEngine.Instance.Reference.getAllEntries(category, criteria ?? "", "REF_KEY") ?? new List<CourierRefEntry>();
 		}
+
+		public static bool check(ICourierVisualComponent vc, CheckFieldEventHandler customCheck, out string errorMessage)
+		{
+			return checkValue(vc, vc.getValue(), out errorMessage) && runCustomCheck(customCheck, vc, out errorMessage);
+		}
+
+		public static void loadValue(ICourierVisualComponent vc, XmlNode docNode)
+		{
+			string v = readField(docNode, vc.XmlTagName);
+			if (v != null) vc.setValue(v);
+		}
 	}
 }
