@@ -35,8 +35,6 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.OKVED.util
         public CourierTextBox OKVEDEdit;
         public CourierTextBox IncomeShareEdit;
 
-        private int row = 0;
-
         public OKVEDConfirmForm()
         {
             DocType = "ФСС";
@@ -47,37 +45,48 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.OKVED.util
             AutoScroll = true;
             ClientSize = new Size(560, 500);
 
-            RegNumLabel = field("Рег. номер страхователя", "regNumFund", 10, true);
-            INNLabel = field("ИНН", "INN", 12, true);
-            KPPLabel = field("КПП", "KPP", 90, true);
-            OGRNLabel = field("ОГРН", "OGRN", 90, true);
-            KodPodchLabel = field("Код подчиненности", "codeTerrOrg", 90, true);
-            FIORukLabel = field("Руководитель", "chief", 90, true);
-            FIOBuhLabel = field("Главный бухгалтер", "accountant", 90, true);
-            RegAddrLabel = field("Адрес регистрации", "addressReg", 90, true);
-            UrAddrLabel = field("Юридический адрес", "addressUr", 90, true);
-            YearEdit = field("Год", "year", 4, false);
-            YearEdit.CheckPattern = "^[0-9]{4}$";
-            YearEdit.setValue((DateTime.Today.Year - 1).ToString());
-            OKVEDEdit = field("Код ОКВЭД2 основного вида деятельности", "codeOKVED2", 8, false);
-            OKVEDEdit.CheckPattern = "^[0-9]{2}(\\.[0-9]{1,2}){0,2}$";
-            IncomeShareEdit = field("Доля доходов от этого вида, %", "incomeShare", 6, false);
-            YearEdit.Required = OKVEDEdit.Required = true;
+            addFields(this, "INN", "KPP", "OGRN", out RegNumLabel, out INNLabel, out KPPLabel, out OGRNLabel, out KodPodchLabel, out FIORukLabel,
+                out FIOBuhLabel, out RegAddrLabel, out UrAddrLabel, out YearEdit, out OKVEDEdit, out IncomeShareEdit);
             // the statement goes to the fund: the tax office, payer and signer of the document form's header are not asked
             if (headerGroupBox != null)
                 Controls.Remove(headerGroupBox);
 
         }
 
-        private CourierTextBox field(string title, string tag, int maxLength, bool readOnly)
+        /// <summary>
+        /// Поля заявления одно под другим: реквизиты страхователя (только для чтения), год, код ОКВЭД2 и доля
+        /// доходов. Их же строит заявление для СЭДО (FSSEDOOKVEDConfirmForm) со своими тегами ИНН, КПП и ОГРН.
+        /// </summary>
+        public static void addFields(Control form, string innTag, string kppTag, string ogrnTag, out CourierTextBox regNum, out CourierTextBox inn,
+            out CourierTextBox kpp, out CourierTextBox ogrn, out CourierTextBox kodPodch, out CourierTextBox fioRuk, out CourierTextBox fioBuh,
+            out CourierTextBox regAddr, out CourierTextBox urAddr, out CourierTextBox year, out CourierTextBox okved, out CourierTextBox incomeShare)
         {
-            int y = 36 + row * 30;
-            Controls.Add(new Label() { Text = title + ":", Location = new Point(12, y + 3), Size = new Size(230, 18) });
-            CourierTextBox box = new CourierTextBox() { Location = new Point(250, y), Width = 290, MaxLength = maxLength, XmlTagName = tag, Description = title, ReadOnly = readOnly };
-            box.DontCheckEmpty = true;
-            Controls.Add(box);
-            row++;
-            return box;
+            int row = 0;
+            Func<string, string, int, bool, CourierTextBox> field = (title, tag, maxLength, readOnly) =>
+            {
+                int y = 36 + row++ * 30;
+                form.Controls.Add(new Label() { Text = title + ":", Location = new Point(12, y + 3), Size = new Size(230, 18) });
+                CourierTextBox box = new CourierTextBox() { Location = new Point(250, y), Width = 290, MaxLength = maxLength, XmlTagName = tag, Description = title, ReadOnly = readOnly };
+                box.DontCheckEmpty = true;
+                form.Controls.Add(box);
+                return box;
+            };
+            regNum = field("Рег. номер страхователя", "regNumFund", 10, true);
+            inn = field("ИНН", innTag, 12, true);
+            kpp = field("КПП", kppTag, 90, true);
+            ogrn = field("ОГРН", ogrnTag, 90, true);
+            kodPodch = field("Код подчиненности", "codeTerrOrg", 90, true);
+            fioRuk = field("Руководитель", "chief", 90, true);
+            fioBuh = field("Главный бухгалтер", "accountant", 90, true);
+            regAddr = field("Адрес регистрации", "addressReg", 90, true);
+            urAddr = field("Юридический адрес", "addressUr", 90, true);
+            year = field("Год", "year", 4, false);
+            year.CheckPattern = "^[0-9]{4}$";
+            year.setValue((DateTime.Today.Year - 1).ToString());
+            okved = field("Код ОКВЭД2 основного вида деятельности", "codeOKVED2", 8, false);
+            okved.CheckPattern = "^[0-9]{2}(\\.[0-9]{1,2}){0,2}$";
+            incomeShare = field("Доля доходов от этого вида, %", "incomeShare", 6, false);
+            year.Required = okved.Required = true;
         }
 
 

@@ -7,6 +7,7 @@ using MelveLin.util;
 using Courier.NET.engine;
 using Courier.NET.VisualComponents;
 using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
+using CourierPluginNalogPFR.standard_plugins.fss.OKVED.util;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.OKVED
 {
@@ -31,7 +32,6 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.OKVED
         public CourierTextBox YearEdit;
         public CourierTextBox OKVEDEdit;
         public CourierTextBox IncomeShareEdit;
-        private int row = 0;
 
         public FSSEDOOKVEDConfirmForm()
         {
@@ -42,34 +42,9 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.OKVED
             AutoScroll = true;
             ClientSize = new Size(560, 500);
 
-            RegNumLabel = field("Рег. номер страхователя", "regNumFund", 10, true);
-            INNLabel = field("ИНН", "inn", 12, true);
-            KPPLabel = field("КПП", "kpp", 90, true);
-            OGRNLabel = field("ОГРН", "ogrn", 90, true);
-            KodPodchLabel = field("Код подчиненности", "codeTerrOrg", 90, true);
-            FIORukLabel = field("Руководитель", "chief", 90, true);
-            FIOBuhLabel = field("Главный бухгалтер", "accountant", 90, true);
-            RegAddrLabel = field("Адрес регистрации", "addressReg", 90, true);
-            UrAddrLabel = field("Юридический адрес", "addressUr", 90, true);
-            YearEdit = field("Год", "year", 4, false);
-            YearEdit.CheckPattern = "^[0-9]{4}$";
-            YearEdit.setValue((DateTime.Today.Year - 1).ToString());
-            OKVEDEdit = field("Код ОКВЭД2 основного вида деятельности", "codeOKVED2", 8, false);
-            OKVEDEdit.CheckPattern = "^[0-9]{2}(\\.[0-9]{1,2}){0,2}$";
-            IncomeShareEdit = field("Доля доходов от этого вида, %", "incomeShare", 6, false);
-            YearEdit.Required = OKVEDEdit.Required = true;
+            OKVEDConfirmForm.addFields(this, "inn", "kpp", "ogrn", out RegNumLabel, out INNLabel, out KPPLabel, out OGRNLabel, out KodPodchLabel, out FIORukLabel,
+                out FIOBuhLabel, out RegAddrLabel, out UrAddrLabel, out YearEdit, out OKVEDEdit, out IncomeShareEdit);
 
-        }
-
-        private CourierTextBox field(string title, string tag, int maxLength, bool readOnly)
-        {
-            int y = 36 + row * 30;
-            Controls.Add(new Label() { Text = title + ":", Location = new Point(12, y + 3), Size = new Size(230, 18) });
-            CourierTextBox box = new CourierTextBox() { Location = new Point(250, y), Width = 290, MaxLength = maxLength, XmlTagName = tag, Description = title, ReadOnly = readOnly };
-            box.DontCheckEmpty = true;
-            Controls.Add(box);
-            row++;
-            return box;
         }
 
         public override string generateDescription()
