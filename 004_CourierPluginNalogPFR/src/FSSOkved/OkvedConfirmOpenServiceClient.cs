@@ -73,27 +73,27 @@ namespace CourierPluginNalogPFR.FSSOkved
         }
         
         public okvedConfirmResponse confirmOkved(okvedConfirmRequest request) {
-            XmlElement reply = call(GTW_NS + "/OkvedConfirmOpenService/okvedConfirmRequest", body => write(body, "okvedConfirmRequest", request.okvedConfirmRequest1));
+            XmlElement reply = call(GTW_NS + "/OkvedConfirmOpenService/okvedConfirmRequest", body => write(body, "okvedConfirmRequest", request.body));
             baseResponse res = new baseResponse();
             readBaseResponse(reply, res);
             return new okvedConfirmResponse(res);
         }
         
         public baseResponse confirmOkved(OKVEDConfirmationRequestType okvedConfirmRequest1) {
-            return confirmOkved(new okvedConfirmRequest(okvedConfirmRequest1)).okvedConfirmResponse1;
+            return confirmOkved(new okvedConfirmRequest(okvedConfirmRequest1)).body;
         }
         
         public getResultByIdResponse getResultById(getResultByIdRequest1 request) {
-            XmlElement reply = call(GTW_NS + "/OkvedConfirmOpenService/getResultByIdRequest", body => write(body, "getResultByIdRequest", request.getResultByIdRequest));
+            XmlElement reply = call(GTW_NS + "/OkvedConfirmOpenService/getResultByIdRequest", body => write(body, "getResultByIdRequest", request.body));
             return new getResultByIdResponse(readHistoryResponse(reply));
         }
         
         public requestHistoryResponse getResultById(getResultByIdRequest getResultByIdRequest) {
-            return getResultById(new getResultByIdRequest1(getResultByIdRequest)).getResultByIdResponse1;
+            return getResultById(new getResultByIdRequest1(getResultByIdRequest)).body;
         }
         
         public getStateResponse getState(getStateRequest request) {
-            XmlElement reply = call(GTW_NS + "/OkvedConfirmOpenService/getStateRequest", body => write(body, "getStateRequest", request.getStateRequest1));
+            XmlElement reply = call(GTW_NS + "/OkvedConfirmOpenService/getStateRequest", body => write(body, "getStateRequest", request.body));
             baseResponse res = new baseResponse();
             readBaseResponse(reply, res);
             return new getStateResponse(res);
