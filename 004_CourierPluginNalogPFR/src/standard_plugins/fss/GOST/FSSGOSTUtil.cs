@@ -6,6 +6,7 @@ using System.Text;
 using System.Xml;
 using Courier.NET.DB;
 using MelveLin.util;
+using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.GOST
 {
@@ -54,6 +55,21 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.GOST
                 }
             }
             throw new Exception("Не найдено ни одного личного сертификата учетной записи " + account.code + " для подписи запросов к " + serviceName + "!");
+        }
+
+        /// <summary>
+        /// Подпись тела SOAP-запроса ЭП страхователя (wsu:Id тела - "OGRN_" + рег. номер) со ссылкой на МЧД
+        /// представителя (doverGUID); так подписываются запросы к сервисам ЭЛН и ОВЭД
+        /// </summary>
+        public static XmlDocument signInsurerRequest(XmlDocument soap, CourierAbonent account, X509Certificate2 cert, string doverGUID)
+        {
+            string regNum = account.code;
+            FSSSOAPBase.getBodyNode(soap).SetAttribute("Id", FSSSOAPBase.WSU_NAMESPACE, "OGRN_" + regNum);
+            soap = removeWhitespaces(soap);
+            SignedXmlCryptUtil.setGostProviderType(cert);
+            FSSCryptUtilGOST.GenerateSignedXml(soap, "http://eln.fss.ru/actor/insurer/" + regNum, cert, "OGRN", regNum,
+                FSSEDODoverUtil.generateDoverObjectXml(doverGUID));
+            return soap;
         }
     }
 }

@@ -9,7 +9,6 @@ using MelveLin.util;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using CourierPluginNalogPFR.standard_plugins.fss.GOST;
-using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.FSSELN.util
 {
@@ -70,26 +69,11 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.FSSELN.util
             return CourierEngine.Instance.getSetting("FSS", "FSSELNGateway", "");
         }
 
-        private X509Certificate2 getClientCert()
+        private XmlDocument sign(XmlDocument soap)
         {
             if (ClientCert == null)
                 ClientCert = FSSGOSTUtil.findClientCert(Account, 4096 /* SignFSSDocPlugin.FSS_ELN_FLAGS */, "сервису ЭЛН");
-            return ClientCert;
-        }
-
-        /// <summary>
-        /// Подпись тела запроса ЭП страхователя (wsu:Id тела - "OGRN_" + рег. номер)
-        /// </summary>
-        private XmlDocument sign(XmlDocument soap)
-        {
-            X509Certificate2 cert = getClientCert();
-            string regNum = Account.code;
-            FSSSOAPBase.getBodyNode(soap).SetAttribute("Id", FSSSOAPBase.WSU_NAMESPACE, "OGRN_" + regNum);
-            soap = FSSGOSTUtil.removeWhitespaces(soap);
-            SignedXmlCryptUtil.setGostProviderType(cert);
-            GOST.FSSCryptUtilGOST.GenerateSignedXml(soap, "http://eln.fss.ru/actor/insurer/" + regNum, cert, "OGRN", regNum,
-                FSSEDODoverUtil.generateDoverObjectXml(DoverGUID));
-            return soap;
+            return FSSGOSTUtil.signInsurerRequest(soap, Account, ClientCert, DoverGUID);
         }
 
         private string post(XmlDocument soap, string action)

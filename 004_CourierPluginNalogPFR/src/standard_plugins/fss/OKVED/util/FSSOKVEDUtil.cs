@@ -9,7 +9,6 @@ using MelveLin.util;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using CourierPluginNalogPFR.standard_plugins.fss.GOST;
-using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
 
 namespace CourierPluginNalogPFR.standard_plugins.fss.OKVED.util
 {
@@ -48,23 +47,11 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.OKVED.util
             return CourierEngine.Instance.getSetting("FSS", "FSSOKVEDGateway", "");
         }
 
-        private X509Certificate2 getClientCert()
+        private XmlDocument sign(XmlDocument soap)
         {
             if (ClientCert == null)
                 ClientCert = FSSGOSTUtil.findClientCert(Account, 8192 /* SignFSSDocPlugin.FSS_OKVED_FLAGS */, "сервису ОВЭД");
-            return ClientCert;
-        }
-
-        private XmlDocument sign(XmlDocument soap)
-        {
-            X509Certificate2 cert = getClientCert();
-            string regNum = Account.code;
-            FSSSOAPBase.getBodyNode(soap).SetAttribute("Id", FSSSOAPBase.WSU_NAMESPACE, "OGRN_" + regNum);
-            soap = FSSGOSTUtil.removeWhitespaces(soap);
-            SignedXmlCryptUtil.setGostProviderType(cert);
-            FSSCryptUtilGOST.GenerateSignedXml(soap, "http://eln.fss.ru/actor/insurer/" + regNum, cert, "OGRN", regNum,
-                FSSEDODoverUtil.generateDoverObjectXml(DoverGUID));
-            return soap;
+            return FSSGOSTUtil.signInsurerRequest(soap, Account, ClientCert, DoverGUID);
         }
 
         private string post(XmlDocument soap, string action)
