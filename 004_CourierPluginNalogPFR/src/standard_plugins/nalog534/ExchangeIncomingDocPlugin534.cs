@@ -389,9 +389,9 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
                 ReceiveNotificationDoc recvNotify = createReceiveNotification();
                 recvNotify.idFile = Path.GetFileNameWithoutExtension(confirmationDoc.filename);
                 recvNotify.recvDate = DateTime.Now;
-                recvNotify.docConfirmer = getAbonentInfo(engine.LocalOrganization);
-                recvNotify.docSender = getAbonentInfo(document.getSender());
-                recvNotify.docReceiver = getAbonentInfo(engine.LocalOrganization);
+                recvNotify.docConfirmer = engine.LocalOrganization.getAbonentInfo();
+                recvNotify.docSender = document.getSender().getAbonentInfo();
+                recvNotify.docReceiver = engine.LocalOrganization.getAbonentInfo();
                 foreach (UniFormDocument d in incomingContainer.Docs)
                 {
                     if (!isDocSuitableForConfirmation(d))
@@ -419,19 +419,6 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
                 catch { }
                 throw;
             }
-        }
-
-        /// <summary>
-        /// Сведения 534-го формата об абоненте: наименование, ИНН (код), КПП, адрес эл. почты
-        /// </summary>
-        protected static AbonentInfo getAbonentInfo(CourierAbonent abn)
-        {
-            AbonentInfo info = new AbonentInfo();
-            info.name = abn.Name;
-            info.inn = abn.code;
-            info.kpp = abn.getExtProperty("КПП");
-            info.email = abn.email;
-            return info;
         }
 
         /// <summary>
