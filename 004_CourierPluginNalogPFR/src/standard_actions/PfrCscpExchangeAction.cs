@@ -131,7 +131,7 @@ namespace CourierPluginNalogPFR.standard_actions
 		/// </summary>
 		protected virtual ICSCPProtocol createCSCPProtocol()
 		{
-			throw new NotSupportedException("Клиент протокола ЦСЦП не установлен. Для обмена с СФР включите портал (настройка PFRParams/HttpPortal).");
+			return new CSCPProtocol();
 		}
 
 		protected override bool openExchangeSession()
