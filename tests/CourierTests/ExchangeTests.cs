@@ -344,7 +344,12 @@ namespace CourierTests
 			/// <summary>The answer to a dialog by its texts (OK unless a test says otherwise)</summary>
 			public Func<string, DialogResult> Answer = text => DialogResult.OK;
 			public string PortalUrl;
-			Process server, portal;
+			/// <summary>The stand-in CSCP server: its data folder (users.txt: EGRUL_ORG egrn) and port</summary>
+			public readonly string CscpData;
+			public readonly int CscpPort = freePort();
+			/// <summary>Fills in a modal form before it is answered</summary>
+			public Action<Form> Fill = f => { };
+			Process server, portal, cscp;
 			System.Windows.Forms.Timer closer;
 
 			public ProgramWithMailServer()
@@ -368,7 +373,14 @@ namespace CourierTests
 					{ UseShellExecute = false, RedirectStandardOutput = true });
 				portal.OutputDataReceived += (s, e) => { };
 				portal.BeginOutputReadLine();
-				foreach (int port in new[] { pop3, http })
+				CscpData = Path.Combine(Dir, "cscp");
+				Directory.CreateDirectory(CscpData);
+				File.WriteAllText(Path.Combine(CscpData, "users.txt"), "EGRUL_ORG egrn\n");
+				cscp = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(repo, "stubs", "bin", "CscpServer.exe") + "\" --port " + CscpPort + " --data \"" + CscpData + "\"")
+					{ UseShellExecute = false, RedirectStandardOutput = true });
+				cscp.OutputDataReceived += (s, e) => { };
+				cscp.BeginOutputReadLine();
+				foreach (int port in new[] { pop3, http, CscpPort })
 					for (int i = 0; i < 100; i++)
 					{
 						try { using (new TcpClient("127.0.0.1", port)) break; }
@@ -419,6 +431,7 @@ namespace CourierTests
 					foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
 						if (f.Modal)
 						{
+							Fill(f);
 							string text = String.Join(" ", f.Controls.Cast<Control>().SelectMany(allControls).Select(c => c.Text).Where(x => !String.IsNullOrEmpty(x)));
 							Dialogs.Add(text);
 							f.DialogResult = Answer(text);
@@ -445,7 +458,7 @@ namespace CourierTests
 			public void Dispose()
 			{
 				closer.Stop();
-				foreach (Process s in new[] { server, portal })
+				foreach (Process s in new[] { server, portal, cscp })
 					try { s.Kill(); s.WaitForExit(5000); } catch (InvalidOperationException) { }
 				X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
 				store.Open(OpenFlags.ReadWrite);
@@ -635,6 +648,82 @@ namespace CourierTests
 				tray.BalloonTipText = "";
 				Assert.True(p.Engine.performAction("CHECKMAILBOXES"), String.Join("\n", p.Dialogs));
 				Assert.Contains("Неполученная почта: 1", tray.BalloonTipText);
+			}
+		}
+
+		/// <summary>
+		/// Job 12, ЕГРН over the CSCP server: an EGRUL request made in its form (CREATE EGRUL REQUEST),
+		/// signed and put in its container (CRYPT) goes by EXCHANGE_EGRN_CSCP into the store of the
+		/// [EGRNParams] login on the stand-in server, encrypted for the ЕГРН operator; the operator's
+		/// signed reply with the extract, put in that store, is received, decrypted and parsed, and
+		/// leaves the server; a wrong password is refused with the server's message.
+		/// </summary>
+		[Fact]
+		public void EgrnRequestGoesByCscpAndTheExtractComesBack()
+		{
+			using (var p = new ProgramWithMailServer())
+			{
+				System.Xml.XmlElement egrnParams = p.Engine.Settings.CreateElement("EGRNParams");
+				egrnParams.SetAttribute("Login", "EGRUL_ORG");
+				egrnParams.SetAttribute("Password", "egrn");
+				p.Engine.Settings.SelectSingleNode("Settings").AppendChild(egrnParams);
+				CourierAbonent egrn = new CourierAbonent { Name = "Оператор ЕГРН", code = "EGRN01", subjectIdentifier = "EGRN01", type = "ЕГРН", email = "egrn@mail.local" };
+				egrn.insert();
+				egrn.setExtInfoProperty("host", "127.0.0.1");
+				egrn.setExtInfoProperty("port", p.CscpPort.ToString());
+				X509Certificate2 egrnCert = gostCert("Оператор ЕГРН");
+				certOf(egrn, egrnCert);
+				p.Org.setExtInfoProperty("EGRN_SOS", "EGRN01");
+				p.Org.setExtInfoProperty("EGRNPWD", "1");
+				p.Engine.LocalOrganization.refresh();
+
+				p.Fill = f => { if (f is CourierPluginNalogPFR.standard_plugins.egrul.EGRULQueryForm) f.Controls.Find("INN", true)[0].Text = "7702000002"; };
+				Assert.True(p.Engine.performAction("CREATE EGRUL REQUEST"), String.Join("\n", p.Dialogs));
+				CourierDocument doc = AGenericDBRecord.get<CourierDocument>("DOC_TYPE_ID IN (SELECT DT_ID FROM DOC_TYPES WHERE DT_TYPE='EGRUL')");
+				X509Certificate2 innCert = gostCert("Иванов Иван,1.2.643.3.131.1.1=7701234567");
+				CourierCert signer = new CourierCert { UserId = p.Engine.User.Id, Thumbprint = innCert.Thumbprint, OwnerFIO = "Иванов Иван", SignRights = 1,
+					CertFile = innCert.RawData, StartDate = innCert.NotBefore, EndDate = innCert.NotAfter };
+				signer.insert();
+				Assert.True(p.Engine.PluginsManager.getSignDocPlugin(doc).sign(signer), String.Join("\n", p.Dialogs));
+				doc.getById(doc.Id);
+				Assert.True(doc.getDocPlugin().performAction("CRYPT", null), String.Join("\n", p.Dialogs));
+				Assert.True(p.Engine.performAction("EXCHANGE_EGRN_CSCP"), String.Join("\n", p.Dialogs));
+
+				doc.getById(doc.Id);
+				Assert.Equal("SENT", doc.state);
+				string name = Path.GetFileNameWithoutExtension(doc.filename);
+				System.Security.Cryptography.Pkcs.EnvelopedCms ecms;
+				byte[] zip = CryptUtils.decrypt(File.ReadAllBytes(Path.Combine(p.CscpData, "EGRUL_ORG", "EGRUL_ORG", "EGRUL_Abonent", name)), new X509Certificate2Collection(egrnCert), out ecms);
+				string request = Encoding.UTF8.GetString(ZipUtils.unzipToMemory(zip)[0].Content);
+				Assert.Contains("<field name=\"INN\">7702000002</field>", request);
+				Assert.Contains("<signdata", request);
+
+				// the operator's reply: the extract in an attachment, signed by the operator, encrypted for the taxpayer
+				byte[] extract = Encoding.UTF8.GetBytes("%PDF-1.4 выписка ЕГРЮЛ 7702000002");
+				System.Xml.XmlDocument je = new System.Xml.XmlDocument();
+				je.LoadXml("<document type=\"EGRUL\" id=\"1\" creator=\"EGRN\" created=\"2026/12/14 10:00:00\"><fieldlist><field name=\"INN\">7702000002</field>" +
+					"<field name=\"FULLNAME\">ООО Лютик</field></fieldlist><attach type=\"Выписка\"><field name=\"FileName\">vypiska.pdf</field><attdata>" +
+					BitConverter.ToString(extract).Replace("-", "") + "</attdata></attach></document>");
+				SignedCms cms;
+				byte[] sig = CryptUtils.sign(CourierPluginNalogPFR.standard_plugins.egrul.CourierJEUtil.generateJESignableData(je), egrnCert, out cms, true);
+				je.DocumentElement.AppendChild(je.CreateElement("sign")).AppendChild(je.CreateElement("signdata")).InnerText = BitConverter.ToString(sig).Replace("-", "");
+				string box = Path.Combine(p.CscpData, "EGRUL_ORG", "EGRUL_Abonent", "EGRUL_ORG");
+				Directory.CreateDirectory(box);
+				File.WriteAllBytes(Path.Combine(box, name), CryptUtils.encrypt(ZipUtils.zipToMemory(new List<MemoryFile> { new MemoryFile(name + ".xml", Encoding.UTF8.GetBytes(je.OuterXml)) }),
+					new X509Certificate2Collection(p.OrgCert)));
+				Assert.True(p.Engine.performAction("EXCHANGE_EGRN_CSCP"), String.Join("\n", p.Dialogs));
+
+				Assert.Empty(Directory.GetFiles(box));
+				CourierDocument answer = AGenericDBRecord.get<CourierDocument>("DOC_INCOMING=@param1", true);
+				Assert.Equal("RESPONSE", answer.Code);
+				Assert.Equal("PROCESSED", answer.state);
+				Assert.Equal(extract, answer.getAttachments().Single().getFile());
+				Assert.Single(answer.getSignatures(false, false));
+
+				egrnParams.SetAttribute("Password", "wrong");
+				p.Dialogs.Clear();
+				Assert.False(p.Engine.performAction("EXCHANGE_EGRN_CSCP"));
+				Assert.Contains(p.Dialogs, d => d.Contains("неверное имя пользователя или пароль"));
 			}
 		}
 		#endregion
