@@ -666,5 +666,53 @@ namespace CourierTests
 				Assert.Contains("НаимОтпрЮл:ООО Ромашка", request);
 			}
 		}
+	
+		[Fact]
+		public void Issue5_IonRequestIsEditedInItsFormCheckedAndViewed()
+		{
+			using (var p = new ExchangeTests.ProgramWithMailServer())
+			{
+				p.Engine.LocalOrganization.setExtInfoProperty("КодНО", "7701");
+				p.Engine.LocalOrganization.setExtInfoProperty("ExtInfo/Address/RegionCode", "77");
+				DateTime onDate = new DateTime(2026, 11, 20);
+				string shown = null;
+				// the request's form answered through its own OK button (the form's checks and description)
+				p.Answer = text =>
+				{
+					var f = Application.OpenForms.OfType<CourierPluginNalogPFR.CreateInfoRequest5Form>().FirstOrDefault();
+					if (f == null)
+						return DialogResult.OK;
+					shown = f.taxAgency.getValue() + " " + f.startDate.Value.ToString("dd.MM.yyyy");
+					f.taxAgency.setValue("7701");
+					f.startDate.Value = onDate;
+					f.Controls.Find("okButton", true).OfType<Button>().Single().PerformClick();
+					return f.DialogResult == DialogResult.OK ? DialogResult.OK : DialogResult.Cancel;
+				};
+				Assert.True(p.Engine.performAction("CREATE IONALL"), String.Join("\n", p.Dialogs));
+				CourierDocument ion = AGenericDBRecord.getAll<CourierDocument>("DOC_INCOMING=@param1", "DOC_ID", false).Single(d => d.docType == "NALOGION534");
+				Assert.Equal("CHECKED", ion.state);
+
+				DefaultDocumentPlugin type = (DefaultDocumentPlugin)p.Engine.PluginsManager.getDocPlugin(ion.docType);
+				Func<string, bool> run = action => { ion.getById(ion.Id); type.setDocument(ion); return type.performAction(action, ""); };
+				onDate = new DateTime(2026, 12, 1);
+				Assert.True(run("EDIT"), String.Join("\n", p.Dialogs));
+				Assert.Equal("7701 20.11.2026", shown);
+				ion.getById(ion.Id);
+				Assert.Equal("Запрос по справке о состоянии расчетов на 01.12.2026", ion.description);
+				Assert.Contains("НаДату=\"01.12.2026\"", Encoding.GetEncoding(1251).GetString(p.Engine.getFileStore().readFile(ion.Id, ion.filename)));
+				Assert.Contains(ion.getHistory(), h => (string)h.dbFields["DH_TYPE"] == "EDIT");
+
+				Assert.True(run("CHECK"), String.Join("\n", p.Dialogs));
+				Assert.Equal("CHECKED", ion.state);
+
+				// VIEW looks for the template xml/<КНД>_<version>.xsl beside the program (under the test runner, the runner's
+				// folder): the one shipped beside the program, with the same transform
+				Assert.True(run("VIEW"));
+				Assert.Contains(p.Dialogs, d => d.Contains("КНД 1166101 версия 5.04"));
+				string html = MelveLin.GUI.GenericArmGUI.getInstance().createHtmlFile(ion.filename, ion.getFile(),
+					File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "xml", "1166101_5.04.xsl")), false, true, "");
+				Assert.Contains("НаДату: 01.12.2026", File.ReadAllText(html, Encoding.GetEncoding(1251)));
+			}
+		}
 	}
 }

@@ -81,7 +81,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
             zapr.LoadXml(f.generateXml());
             engine.getFileStore().writeFile(document.Id, document.filename, XmlUtil.saveIn1251(zapr));
 
-            docXml = document.generateXmlHeaders();
+            docXml = document.generateXmlHeaders(docNode);
             docXml.SelectSingleNode("/Сообщение/Инфо").Attributes["ИмяФайла"].Value = document.filename;
             docNode = document.getDocumentXmlNode(docXml);
             XmlUtil.setAttrValue(docNode, "Источник", "CREATED");
