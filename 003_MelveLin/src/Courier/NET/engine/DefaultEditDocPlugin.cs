@@ -256,7 +256,7 @@ namespace Courier.NET.engine
                 document.update();
                 engine.getFileStore().writeFile(document.Id, document.filename, content);
                 document.updateDocContentXML(xml);
-                document.updateDocState("DRAFT");
+                document.updateDocStateWithDate(document.state, "DOC_LAST_EDITED_DATE");
                 document.addDocHistoryItem("INFO", "EDIT", "Документ отредактирован");
                 return true;
             }
