@@ -393,7 +393,6 @@ namespace Courier.NET.DB
 		public XmlDocument generateXmlHeaders(XmlNode docNode)
 		{
 			XmlDocument xml = new XmlDocument();
-			xml.AppendChild(xml.CreateXmlDeclaration("1.0", "utf-8", null));
 			XmlElement root = xml.CreateElement(XML_ROOT);
 			xml.AppendChild(root);
 			XmlElement info = xml.CreateElement(XML_INFO);
