@@ -27,7 +27,7 @@
   <xsl:template match="*">
     <ul>
       <li><b><xsl:value-of select="local-name()"/></b>
-        <xsl:for-each select="@*"> <xsl:value-of select="local-name()"/>: <xsl:value-of select="."/>;</xsl:for-each>
+        <xsl:for-each select="@*"><xsl:text> </xsl:text><xsl:value-of select="local-name()"/>: <xsl:value-of select="."/>;</xsl:for-each>
         <xsl:apply-templates select="*"/>
       </li>
     </ul>

@@ -270,7 +270,7 @@ namespace Courier.NET.engine
             byte[] content = engine.getFileStore().readFile(document.Id, document.filename);
             string text = encoding.GetString(content);
             string edited = GenericArmGUI.getSimpleMultilineTextInputFromUser("Правка " + document.filename, text);
-            if (edited == null || edited == text)
+            if (String.IsNullOrEmpty(edited) || edited == text)
                 return false;
             byte[] newContent = encoding.GetBytes(edited);
             if (!extraCheckAfterEdit(newContent))
