@@ -385,23 +385,39 @@ namespace CourierTests
 			engine.Settings.DocumentElement.AppendChild(checkPfr);
 		}
 
+		/// <summary>
+		/// The fund's format-logic checker (ПОПД СФР) is the stand-in stubs/CheckPOPD, named in the settings
+		/// </summary>
+		private static void fundsFormatChecker(CourierEngine engine)
+		{
+			XmlElement checkPfr = engine.Settings.CreateElement("CheckPFR");
+			checkPfr.SetAttribute("POPDPath", Path.Combine(ExchangeTests.repoDir(), "stubs", "bin", "CheckPOPD.exe"));
+			engine.Settings.DocumentElement.AppendChild(checkPfr);
+		}
+
 		[Fact]
-		public void Job15_PersonifiedReportIsImportedSignedSentAndItsProtocolReceived()
+		public void Job15_PersonifiedReportIsImportedCheckedSignedSentAndItsProtocolReceived()
 		{
 			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
 			CourierAbonent office = recipient("УПФР в г. Москве", "087-001", "ПФР");
 			szvmFile("087-001-000001");
-			noOutsideFormatChecker(engine);
+			fundsFormatChecker(engine);
 			CourierDocument doc;
 			using (DialogAnswerer dialogs = new DialogAnswerer())
 			{
+				// the import runs the fund's checker on the file: no errors, the report is checked
 				Assert.True(run("IMPORT СведенияПФР сведения * " + dir + " PFR-*.XML"), String.Join("\n", dialogs.Texts));
 				doc = lastDocument();
 				Assert.Equal("СведенияПФР", doc.docType);
-				// the user confirms the import without the format check
-				Assert.Contains(dialogs.Texts, s => s.Contains("Форматно-логический контроль не производился"));
 				Assert.Equal("CHECKED", doc.state);
-				Assert.Equal("NOFLK", doc.extState);
+				Assert.True(String.IsNullOrEmpty(doc.extState), doc.extState);
+				// CHECK (the document's menu) runs the checker again on the stored report
+				Assert.True(doc.getDocPlugin().performAction("CHECK"), String.Join("\n", dialogs.Texts));
+				Assert.Contains(dialogs.Texts, s => s.Contains("Проверка успешно завершена."));
+				doc = AGenericDBRecord.getById<CourierDocument>(doc.Id);
+				Assert.Equal("CHECKED", doc.state);
+				// EDIT is not offered for a report (only its import makes it)
+				Assert.False(doc.getDocPlugin().performAction("EDIT"));
 				// VIEW opens the report through the stylesheet ref/PfrDocXsltTemplates.txt names (key: the report's type) in forms/
 				// beside the program (under the test runner, the runner's folder): the same key and transform
 				CourierAttachment report = doc.getAttachments().Single();
@@ -431,10 +447,29 @@ namespace CourierTests
 				// the protocol is decrypted, its signature checked and stored as the report's protocol
 				Assert.Equal("протокол.xml", protocol.filename);
 				Assert.Equal("RECEIVED", protocol.state);
-				// the receipt confirms delivery of the report (its state NOFLK outranks CONFIRMED and stays)
+				// the receipt confirms delivery of the report
 				CourierDocument sent = AGenericDBRecord.getById<CourierDocument>(doc.Id);
 				Assert.NotNull(sent.confirmDate);
-				Assert.Equal("NOFLK", sent.extState);
+				Assert.Equal("CONFIRMED", sent.extState);
+			}
+		}
+
+		[Fact]
+		public void Job15_ReportFailingTheFundsCheckIsNotImported()
+		{
+			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
+			recipient("УПФР в г. Москве", "087-001", "ПФР");
+			string f = szvmFile("087-001-000001");
+			// the insured person's SNILS with a wrong check number
+			File.WriteAllText(f, File.ReadAllText(f).Replace("112-233-445 95", "112-233-445 96"), new UTF8Encoding(false));
+			fundsFormatChecker(engine);
+			using (DialogAnswerer dialogs = new DialogAnswerer(DialogResult.Cancel))
+			{
+				run("IMPORT СведенияПФР сведения * " + dir + " PFR-*.XML");
+				// the checker's message; the user does not import the report with its errors
+				Assert.Contains(dialogs.Texts, s => s.Contains("Неверное контрольное число СНИЛС 112-233-445 96"));
+				Assert.Contains(dialogs.Texts, s => s.Contains("Форматно-логический контроль выявил ошибки"));
+				Assert.Null(lastDocument());
 			}
 		}
 
