@@ -530,16 +530,37 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job17_LetterToThePfrIsSentAndTheAnswerReceived()
+		public void Job17_LetterToThePfrIsEditedSentAndTheAnswerReceived()
 		{
 			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
 			CourierAbonent office = recipient("УПФР в г. Москве", "087-001", "ПФР");
-			using (DialogAnswerer dialogs = new DialogAnswerer(DialogResult.OK, f => { DialogAnswerer.type(f, "SubjectBox", "Сверка"); DialogAnswerer.type(f, "MsgTextBox", "Просим провести сверку."); }))
+			string shown = null;
+			bool editing = false;
+			using (DialogAnswerer dialogs = new DialogAnswerer(DialogResult.OK, f =>
+			{
+				Courier.NET.standard_plugins.pfr.EditPfrMsgForm form = f as Courier.NET.standard_plugins.pfr.EditPfrMsgForm;
+				if (editing && form != null && shown == null)
+				{
+					// the letter's form shows what the letter holds; the user adds to its text and presses OK
+					shown = form.SubjectBox.Text + "|" + form.MsgTextBox.Text;
+					form.MsgTextBox.Text += " За 2023 год.";
+					form.okBtn.PerformClick();
+				}
+				DialogAnswerer.type(f, "SubjectBox", "Сверка");
+				DialogAnswerer.type(f, "MsgTextBox", "Просим провести сверку.");
+			}))
 			{
 				Assert.True(run("CREATE Письмо"), String.Join("\n", dialogs.Texts));
 				CourierDocument doc = lastDocument();
 				Assert.Equal("Письмо", doc.docType);
 				Assert.Equal("Сверка", doc.description);
+				// EDIT (the document's menu) opens the letter's form with its data and saves the change
+				editing = true;
+				Assert.True(doc.getDocPlugin().performAction("EDIT"), String.Join("\n", dialogs.Texts));
+				Assert.Equal("Сверка|Просим провести сверку.", shown);
+				doc = AGenericDBRecord.getById<CourierDocument>(doc.Id);
+				Assert.Equal("Просим провести сверку. За 2023 год.", doc.getHeader("Содержимое"));
+				Assert.Contains("За 2023 год.", Encoding.GetEncoding(1251).GetString(doc.getFile()));
 				signAndPack(doc, dialogs);
 
 				// sent through the SOED portal; the office's answering letter is received
