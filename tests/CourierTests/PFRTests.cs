@@ -10,6 +10,7 @@ using Courier.NET;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using CourierPluginNalogPFR.standard_plugins.nalog534.ION;
+using CourierPluginNalogPFR.standard_plugins.pfr;
 using CourierPluginNalogPFR.standard_plugins.rosstat;
 using MelveLin;
 using MelveLin.DB;
@@ -418,6 +419,8 @@ namespace CourierTests
 				Assert.Equal("CHECKED", doc.state);
 				// EDIT is not offered for a report (only its import makes it)
 				Assert.False(doc.getDocPlugin().performAction("EDIT"));
+				// the drafts folder lists it with the PFR columns under the PFR reports' filter panel
+				Assert.Equal(new[] { doc.filename, "сведения", doc.description, "Прошел ФЛК", "" }, listedRow("DRAFT", typeof(PFRDocFilterPlugin)).Take(5));
 				// VIEW opens the report through the stylesheet ref/PfrDocXsltTemplates.txt names (key: the report's type) in forms/
 				// beside the program (under the test runner, the runner's folder): the same key and transform
 				CourierAttachment report = doc.getAttachments().Single();
@@ -451,6 +454,8 @@ namespace CourierTests
 				CourierDocument sent = AGenericDBRecord.getById<CourierDocument>(doc.Id);
 				Assert.NotNull(sent.confirmDate);
 				Assert.Equal("CONFIRMED", sent.extState);
+				// the incoming folder lists the protocol under the filter panel of the fund's service documents
+				Assert.Equal(new[] { "протокол.xml", "Протокол" }, listedRow("INCOMING", typeof(PFRDocServiceFilterPlugin)).Take(2));
 			}
 		}
 
@@ -471,6 +476,17 @@ namespace CourierTests
 				Assert.Contains(dialogs.Texts, s => s.Contains("Форматно-логический контроль выявил ошибки"));
 				Assert.Null(lastDocument());
 			}
+		}
+
+		/// <summary>
+		/// The cells of the newest document in the main window's list of a folder opened in the tree; the
+		/// list's filter panel is of the given type
+		/// </summary>
+		private string[] listedRow(string folder, Type filter)
+		{
+			((Courier.NET.GUI.CourierGUI)CourierEngine.Instance.getGUI()).openFolderNode(new TreeNode(folder) { Tag = folder });
+			Assert.IsType(filter, mainForm.getDocFilterBox().Controls[0]);
+			return mainForm.getDocList().Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(c => c.Text).ToArray();
 		}
 
 		/// <summary>

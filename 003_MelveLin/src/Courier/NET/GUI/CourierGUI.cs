@@ -119,20 +119,31 @@ namespace Courier.NET.GUI
             ListView list = getMainForm().getDocList();
             IColumnPlugin date = engine.GenericPluginsManager.getColumnFormatterPlugin(typeof(DateColumnPlugin).FullName);
             docColumns.Clear();
-            docColumns.Add(new CourierDocListColumn("DOC_FILENAME", "Файл", 220, null));
-            docColumns.Add(new CourierDocListColumn("DOC_DESCRIPTION", "Описание", 320, null));
-            docColumns.Add(new CourierDocListColumn("DOC_STATE", "Состояние", 110, null));
-            docColumns.Add(new CourierDocListColumn("DOC_CREATE_DATE", "Создан", 90, date));
+            docListView = getDocListView(currentFolder == null ? "" : currentFolder.name);
+            if (docListView != null)
+                foreach (XmlNode c in docListView.SelectNodes("Column"))
+                    docColumns.Add(new CourierDocListColumn(XmlUtil.getAttrValue(c, "Field"), XmlUtil.getAttrValue(c, "Title"), Convert.ToInt32(XmlUtil.getAttrValue(c, "Width", "100")),
+                        engine.GenericPluginsManager.getColumnFormatterPlugin(XmlUtil.getAttrValue(c, "Plugin"))));
+            if (docColumns.Count == 0)
+            {
+                docColumns.Add(new CourierDocListColumn("DOC_FILENAME", "Файл", 220, null));
+                docColumns.Add(new CourierDocListColumn("DOC_DESCRIPTION", "Описание", 320, null));
+                docColumns.Add(new CourierDocListColumn("DOC_STATE", "Состояние", 110, null));
+                docColumns.Add(new CourierDocListColumn("DOC_CREATE_DATE", "Создан", 90, date));
+            }
             list.Columns.Clear();
             foreach (CourierDocListColumn c in docColumns)
                 list.Columns.Add(c.Title, c.Width);
-            docFilter = engine.GenericPluginsManager.getFolderFilterPlugin("Courier.NET.standard_plugins.DefaultFilterPlugin");
+            string filter = docListView == null ? "" : XmlUtil.getAttrValue(docListView, "Filter");
+            docFilter = engine.GenericPluginsManager.getFolderFilterPlugin(filter == "" ? "Courier.NET.standard_plugins.DefaultFilterPlugin" : filter);
             Control filterControl = docFilter as Control;
             if (filterControl != null)
             {
                 docFilter.init();
+                docFilter.ReloadBtn -= refreshDocList;
                 docFilter.ReloadBtn += refreshDocList;
                 GroupBox box = getMainForm().getDocFilterBox();
+                box.Controls.Clear();
                 box.Height = filterControl.Height + 20;
                 filterControl.Dock = DockStyle.Fill;
                 box.Controls.Add(filterControl);
@@ -160,7 +171,12 @@ namespace Courier.NET.GUI
                 Dictionary<string, object> prms = null;
                 if (docFilter != null)
                 {
-                    query += docFilter.getSQLFilterExpression();
+                    // условие фильтра - с "AND" в начале или без него
+                    string cond = docFilter.getSQLFilterExpression().Trim();
+                    if (cond.StartsWith("AND ", StringComparison.OrdinalIgnoreCase))
+                        cond = cond.Substring(4);
+                    if (cond.Length > 0)
+                        query += " AND (" + cond + ")";
                     prms = docFilter.getSQLFilterParams();
                 }
                 List<string> ids = new List<string>();
@@ -236,6 +252,8 @@ namespace Courier.NET.GUI
                 openUrl(Path.Combine(Application.StartupPath, page));
                 return;
             }
+            if (getDocListView(tag) != docListView)
+                initDocList();
             refreshDocList();
         }
 
@@ -381,5 +399,38 @@ namespace Courier.NET.GUI
         {
             previewDocument(document);
         }
+
+        #region Вид списка документов (config/doclist.xml)
+
+        protected XmlNode docListView;
+        protected XmlDocument docListViews;
+
+        /// <summary>
+        /// Колонки и фильтр списка для организации и папки: первый View файла config/doclist.xml, у которого
+        /// AbnType - тип текущей организации, а Folders (имена папок через запятую) содержит папку или не задан; иначе null
+        /// </summary>
+        protected XmlNode getDocListView(string folder)
+        {
+            CourierEngine ce = CourierEngine.Instance;
+            if (docListViews == null)
+            {
+                docListViews = new XmlDocument();
+                string file = Path.Combine(Program.ConfigDir, "doclist.xml");
+                if (File.Exists(file))
+                    docListViews.Load(file);
+            }
+            if (ce == null || ce.LocalOrganization == null || docListViews.DocumentElement == null)
+                return null;
+            foreach (XmlNode v in docListViews.DocumentElement.SelectNodes("View"))
+            {
+                string folders = XmlUtil.getAttrValue(v, "Folders");
+                if (XmlUtil.getAttrValue(v, "AbnType") == ce.LocalOrganization.type
+                    && (folders == "" || Array.IndexOf(folders.Split(','), folder) >= 0))
+                    return v;
+            }
+            return null;
+        }
+
+        #endregion
     }
 }
