@@ -141,8 +141,9 @@ namespace Courier.NET.GUI
 				listedDir = dir;
 				if (!Directory.Exists(dir)) return;
 				HashSet<string> files = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-				foreach (string mask in masks)
-					foreach (string f in Directory.GetFiles(dir, mask))
+				// маски - без учета регистра, как в Windows (Mono сравнивает имена с учетом регистра)
+				foreach (string f in Directory.GetFiles(dir))
+					if (masks.Any(m => System.Text.RegularExpressions.Regex.IsMatch(Path.GetFileName(f), MelveLin.GUI.RegExHelper.WildcardToRegex(m), System.Text.RegularExpressions.RegexOptions.IgnoreCase)))
 						files.Add(f);
 				foreach (string f in files.OrderBy(x => x)) {
 					try {
