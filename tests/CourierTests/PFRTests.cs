@@ -10,6 +10,7 @@ using Courier.NET;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using CourierPluginNalogPFR.standard_plugins.nalog534.ION;
+using CourierPluginNalogPFR.standard_plugins.pfr;
 using CourierPluginNalogPFR.standard_plugins.rosstat;
 using MelveLin;
 using MelveLin.DB;
@@ -385,23 +386,41 @@ namespace CourierTests
 			engine.Settings.DocumentElement.AppendChild(checkPfr);
 		}
 
+		/// <summary>
+		/// The fund's format-logic checker (ПОПД СФР) is the stand-in stubs/CheckPOPD, named in the settings
+		/// </summary>
+		private static void fundsFormatChecker(CourierEngine engine)
+		{
+			XmlElement checkPfr = engine.Settings.CreateElement("CheckPFR");
+			checkPfr.SetAttribute("POPDPath", Path.Combine(ExchangeTests.repoDir(), "stubs", "bin", "CheckPOPD.exe"));
+			engine.Settings.DocumentElement.AppendChild(checkPfr);
+		}
+
 		[Fact]
-		public void Job15_PersonifiedReportIsImportedSignedSentAndItsProtocolReceived()
+		public void Job15_PersonifiedReportIsImportedCheckedSignedSentAndItsProtocolReceived()
 		{
 			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
 			CourierAbonent office = recipient("УПФР в г. Москве", "087-001", "ПФР");
 			szvmFile("087-001-000001");
-			noOutsideFormatChecker(engine);
+			fundsFormatChecker(engine);
 			CourierDocument doc;
 			using (DialogAnswerer dialogs = new DialogAnswerer())
 			{
+				// the import runs the fund's checker on the file: no errors, the report is checked
 				Assert.True(run("IMPORT СведенияПФР сведения * " + dir + " PFR-*.XML"), String.Join("\n", dialogs.Texts));
 				doc = lastDocument();
 				Assert.Equal("СведенияПФР", doc.docType);
-				// the user confirms the import without the format check
-				Assert.Contains(dialogs.Texts, s => s.Contains("Форматно-логический контроль не производился"));
 				Assert.Equal("CHECKED", doc.state);
-				Assert.Equal("NOFLK", doc.extState);
+				Assert.True(String.IsNullOrEmpty(doc.extState), doc.extState);
+				// CHECK (the document's menu) runs the checker again on the stored report
+				Assert.True(doc.getDocPlugin().performAction("CHECK"), String.Join("\n", dialogs.Texts));
+				Assert.Contains(dialogs.Texts, s => s.Contains("Проверка успешно завершена."));
+				doc = AGenericDBRecord.getById<CourierDocument>(doc.Id);
+				Assert.Equal("CHECKED", doc.state);
+				// EDIT is not offered for a report (only its import makes it)
+				Assert.False(doc.getDocPlugin().performAction("EDIT"));
+				// the drafts folder lists it with the PFR columns under the PFR reports' filter panel
+				Assert.Equal(new[] { doc.filename, "сведения", doc.description, "Прошел ФЛК", "" }, listedRow("DRAFT", typeof(PFRDocFilterPlugin)).Take(5));
 				// VIEW opens the report through the stylesheet ref/PfrDocXsltTemplates.txt names (key: the report's type) in forms/
 				// beside the program (under the test runner, the runner's folder): the same key and transform
 				CourierAttachment report = doc.getAttachments().Single();
@@ -431,11 +450,43 @@ namespace CourierTests
 				// the protocol is decrypted, its signature checked and stored as the report's protocol
 				Assert.Equal("протокол.xml", protocol.filename);
 				Assert.Equal("RECEIVED", protocol.state);
-				// the receipt confirms delivery of the report (its state NOFLK outranks CONFIRMED and stays)
+				// the receipt confirms delivery of the report
 				CourierDocument sent = AGenericDBRecord.getById<CourierDocument>(doc.Id);
 				Assert.NotNull(sent.confirmDate);
-				Assert.Equal("NOFLK", sent.extState);
+				Assert.Equal("CONFIRMED", sent.extState);
+				// the incoming folder lists the protocol under the filter panel of the fund's service documents
+				Assert.Equal(new[] { "протокол.xml", "Протокол" }, listedRow("INCOMING", typeof(PFRDocServiceFilterPlugin)).Take(2));
 			}
+		}
+
+		[Fact]
+		public void Job15_ReportFailingTheFundsCheckIsNotImported()
+		{
+			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
+			recipient("УПФР в г. Москве", "087-001", "ПФР");
+			string f = szvmFile("087-001-000001");
+			// the insured person's SNILS with a wrong check number
+			File.WriteAllText(f, File.ReadAllText(f).Replace("112-233-445 95", "112-233-445 96"), new UTF8Encoding(false));
+			fundsFormatChecker(engine);
+			using (DialogAnswerer dialogs = new DialogAnswerer(DialogResult.Cancel))
+			{
+				run("IMPORT СведенияПФР сведения * " + dir + " PFR-*.XML");
+				// the checker's message; the user does not import the report with its errors
+				Assert.Contains(dialogs.Texts, s => s.Contains("Неверное контрольное число СНИЛС 112-233-445 96"));
+				Assert.Contains(dialogs.Texts, s => s.Contains("Форматно-логический контроль выявил ошибки"));
+				Assert.Null(lastDocument());
+			}
+		}
+
+		/// <summary>
+		/// The cells of the newest document in the main window's list of a folder opened in the tree; the
+		/// list's filter panel is of the given type
+		/// </summary>
+		private string[] listedRow(string folder, Type filter)
+		{
+			((Courier.NET.GUI.CourierGUI)CourierEngine.Instance.getGUI()).openFolderNode(new TreeNode(folder) { Tag = folder });
+			Assert.IsType(filter, mainForm.getDocFilterBox().Controls[0]);
+			return mainForm.getDocList().Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(c => c.Text).ToArray();
 		}
 
 		/// <summary>
@@ -495,16 +546,37 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job17_LetterToThePfrIsSentAndTheAnswerReceived()
+		public void Job17_LetterToThePfrIsEditedSentAndTheAnswerReceived()
 		{
 			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
 			CourierAbonent office = recipient("УПФР в г. Москве", "087-001", "ПФР");
-			using (DialogAnswerer dialogs = new DialogAnswerer(DialogResult.OK, f => { DialogAnswerer.type(f, "SubjectBox", "Сверка"); DialogAnswerer.type(f, "MsgTextBox", "Просим провести сверку."); }))
+			string shown = null;
+			bool editing = false;
+			using (DialogAnswerer dialogs = new DialogAnswerer(DialogResult.OK, f =>
+			{
+				Courier.NET.standard_plugins.pfr.EditPfrMsgForm form = f as Courier.NET.standard_plugins.pfr.EditPfrMsgForm;
+				if (editing && form != null && shown == null)
+				{
+					// the letter's form shows what the letter holds; the user adds to its text and presses OK
+					shown = form.SubjectBox.Text + "|" + form.MsgTextBox.Text;
+					form.MsgTextBox.Text += " За 2023 год.";
+					form.okBtn.PerformClick();
+				}
+				DialogAnswerer.type(f, "SubjectBox", "Сверка");
+				DialogAnswerer.type(f, "MsgTextBox", "Просим провести сверку.");
+			}))
 			{
 				Assert.True(run("CREATE Письмо"), String.Join("\n", dialogs.Texts));
 				CourierDocument doc = lastDocument();
 				Assert.Equal("Письмо", doc.docType);
 				Assert.Equal("Сверка", doc.description);
+				// EDIT (the document's menu) opens the letter's form with its data and saves the change
+				editing = true;
+				Assert.True(doc.getDocPlugin().performAction("EDIT"), String.Join("\n", dialogs.Texts));
+				Assert.Equal("Сверка|Просим провести сверку.", shown);
+				doc = AGenericDBRecord.getById<CourierDocument>(doc.Id);
+				Assert.Equal("Просим провести сверку. За 2023 год.", doc.getHeader("Содержимое"));
+				Assert.Contains("За 2023 год.", Encoding.GetEncoding(1251).GetString(doc.getFile()));
 				signAndPack(doc, dialogs);
 
 				// sent through the SOED portal; the office's answering letter is received
