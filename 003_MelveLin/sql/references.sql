@@ -1,6 +1,6 @@
--- Справочники программы (таблица REFERENCE): КБК, ОКТМО, налоговые органы, органы СФР.
+-- Справочники программы (таблица REFERENCE): КБК, ОКТМО, налоговые органы, органы СФР, коды полномочий представителя.
 -- Выполняется после courier.sql на новой базе; повторно - из утилиты SQL.
-DELETE FROM REFERENCE WHERE REF_CATEGORY IN ('KBK', 'OKTMO', 'AGENCIES', 'UPFR');
+DELETE FROM REFERENCE WHERE REF_CATEGORY IN ('KBK', 'OKTMO', 'AGENCIES', 'UPFR', 'PredstLicoRights');
 INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE) VALUES ('KBK', '18210102010011000110', 'НДФЛ с доходов, источником которых является налоговый агент (налог)');
 INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE) VALUES ('KBK', '18210102010012100110', 'НДФЛ с доходов, источником которых является налоговый агент (пени)');
 INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE) VALUES ('KBK', '18210102010013000110', 'НДФЛ с доходов, источником которых является налоговый агент (штрафы)');
@@ -26,3 +26,11 @@ INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE) VALUES ('AGENCIES', '54
 INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE) VALUES ('UPFR', '087001', 'ОСФР по г. Москве и Московской области');
 INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE) VALUES ('UPFR', '088001', 'ОСФР по Санкт-Петербургу и Ленинградской области');
 INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE) VALUES ('UPFR', '064001', 'ОСФР по Новосибирской области');
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE) VALUES ('PredstLicoRights', '01', 'Полномочие с кодом 01');
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE) VALUES ('PredstLicoRights', '02', 'Полномочие с кодом 02');
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE) VALUES ('PredstLicoRights', '03', 'Полномочие с кодом 03');
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE) VALUES ('PredstLicoRights', '04', 'Полномочие с кодом 04');
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE) VALUES ('PredstLicoRights', '05', 'Полномочие с кодом 05');
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE) VALUES ('PredstLicoRights', '06', 'Полномочие с кодом 06');
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE) VALUES ('PredstLicoRights', '07', 'Полномочие с кодом 07');
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE) VALUES ('PredstLicoRights', '99', 'Полномочие с кодом 99');
