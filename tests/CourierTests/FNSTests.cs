@@ -712,6 +712,14 @@ namespace CourierTests
 				string html = MelveLin.GUI.GenericArmGUI.getInstance().createHtmlFile(ion.filename, ion.getFile(),
 					File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "xml", "1166101_5.04.xsl")), false, true, "");
 				Assert.Contains("НаДату: 01.12.2026", File.ReadAllText(html, Encoding.GetEncoding(1251)));
+
+				// the taxpayer's document list (config/doclist.xml): the FNS state column; the demands' folder with its filter panel
+				var gui = (Courier.NET.GUI.CourierGUI)p.Engine.getGUI();
+				var main = Application.OpenForms.OfType<CourierNETMainForm>().Single();
+				gui.openFolderNode(new TreeNode("DRAFT") { Tag = "DRAFT" });
+				Assert.Equal(new[] { ion.filename, ion.description, "Прошел ФЛК" }, main.getDocList().Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(c => c.Text).Take(3));
+				gui.openFolderNode(new TreeNode("INCOMING_FZ229_UNREAD") { Tag = "INCOMING_FZ229_UNREAD" });
+				Assert.IsType<CourierPluginNalogPFR.standard_plugins.nalog534.ut229.FZ229TrebFilterPlugin>(main.getDocFilterBox().Controls[0]);
 			}
 		}
 	}
