@@ -715,7 +715,7 @@ namespace CourierTests
 
 				// the taxpayer's document list (config/doclist.xml): the FNS state column; the demands' folder with its filter panel
 				var gui = (Courier.NET.GUI.CourierGUI)p.Engine.getGUI();
-				var main = Application.OpenForms.OfType<CourierNETMainForm>().Single();
+				var main = (CourierNETMainForm)gui.getMainForm();
 				gui.openFolderNode(new TreeNode("DRAFT") { Tag = "DRAFT" });
 				Assert.Equal(new[] { ion.filename, ion.description, "Прошел ФЛК" }, main.getDocList().Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(c => c.Text).Take(3));
 				gui.openFolderNode(new TreeNode("INCOMING_FZ229_UNREAD") { Tag = "INCOMING_FZ229_UNREAD" });
