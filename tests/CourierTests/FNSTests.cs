@@ -511,6 +511,17 @@ namespace CourierTests
 				CourierDocument demand = AGenericDBRecord.get<CourierDocument>("DOC_INCOMING=@param1 AND DOC_GUID=@param2", true, guid);
 				Assert.NotNull(demand);
 				Assert.Equal("UNREAD CONFIRMED", demand.extState);
+				// found in "Требования 229-ФЗ" by the number of the tax office's document in the demands' filter panel
+				var gui = (Courier.NET.GUI.CourierGUI)p.Engine.getGUI();
+				var list = ((CourierNETMainForm)gui.getMainForm()).getDocList();
+				gui.openFolderNode(new TreeNode("INCOMING_FZ229_UNREAD") { Tag = "INCOMING_FZ229_UNREAD" });
+				TextBox number = (TextBox)((CourierNETMainForm)gui.getMainForm()).getDocFilterBox().Controls.Find("NumTrebEdit", true).Single();
+				foreach (string n in new[] { "12", "13" })
+				{
+					number.Text = n;
+					gui.refreshDocList();
+					Assert.Equal(n == "12" ? 1 : 0, list.Items.Count);
+				}
 				Assert.True(p.Engine.performAction("MAIL SEND"), String.Join("\n", p.Dialogs));
 				// the notice of receipt of the demand and the receipt (КвитПрием) go to the tax office
 				var sent = p.Mailbox("7701@mail.local").Select(m => new MelveLin.network.mime.SharpMessage(new MemoryStream(File.ReadAllBytes(m))).Attachments[0].Name).ToList();
