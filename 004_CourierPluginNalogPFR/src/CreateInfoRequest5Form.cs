@@ -27,6 +27,8 @@ namespace CourierPluginNalogPFR  {
   		    // no controls are built.
   		    if (MelveLin.engine.GenericPluginsManager.pluginsLoadingInProgress) return;
 			InitializeComponent();
+			// under Mono the label of the whole-organisation box is wider and covers OK
+			okButton.BringToFront();
             try {
                 init2();
             } catch {
