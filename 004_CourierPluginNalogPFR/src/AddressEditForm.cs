@@ -18,6 +18,7 @@ namespace CourierPluginNalogPFR
   /// <summary>
   /// Address editing form.
   /// </summary>
+  [CourierDocForm]
   public class AddressEditForm:CourierDocumentBaseForm
   {
     public System.Windows.Forms.GroupBox AddressGroupBox;

@@ -122,6 +122,9 @@ namespace CourierTests
 				Assert.Contains("КПП", errors);
 
 				card.KPPEditBox.Text = "770101001";
+				// the address in the organisation's details ("Изменить...") is edited in its own form
+				MelveLin.engine.OrganizationEditForm details = (MelveLin.engine.OrganizationEditForm)card.AbnExtInfo.subEditForm;
+				Assert.IsType<CourierPluginNalogPFR.AddressEditForm>(details.AddressEdit.subEditForm);
 				card.saveAbonent();
 			}
 			CourierAbonent saved = AGenericDBRecord.get<CourierAbonent>("ABN_CODE=@param1", "7701000001");
