@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Security.Cryptography.X509Certificates;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml;
@@ -242,6 +243,8 @@ namespace Courier.NET
 			// вкладка "Абоненты" - у карточки своей организации
 			if (abonent != null && abonent.local) fillSubAbonents();
 			else tabControl1.TabPages.Remove(tabPageSubAbonents);
+			fillCertificates();
+			fillUsers();
 		}
 
 		#region Абоненты базы
@@ -260,7 +263,7 @@ namespace Courier.NET
 			card.init(engine);
 			if (!card.edit(abn) || abn.Id <= 0)
 				return false;
-			if (isNew && abn.local && engine.User != null)
+			if (isNew && abn.local && engine.User != null && !new CourierUser().getByLogin(engine.User.login, abn.Id))
 				new CourierUser { login = engine.User.login, name = engine.User.name, abnId = abn.Id }.insert();
 			return true;
 		}
@@ -288,6 +291,8 @@ namespace Courier.NET
 		{
 			List<string> types = new List<string>(Engine.PluginsManager.getRegisteredKeys("abnform"));
 			types.Remove("");
+			// налоговый орган (получатель документов ФНС) своей карточки не имеет - базовая
+			if (!types.Contains("НО")) types.Add("НО");
 			types.Sort();
 			string type;
 			using (SelectListItemForm form = new SelectListItemForm { Text = "Тип нового абонента" }) {
@@ -298,6 +303,186 @@ namespace Courier.NET
 			}
 			if (type != null && editAbonent(Engine, new CourierAbonent { type = type, local = Array.IndexOf(LocalAbnTypes, type) >= 0 }))
 				fillSubAbonents();
+		}
+
+		private void deleteAbonentButton_Click(object sender, EventArgs e)
+		{
+			if (abonentsListView.SelectedItems.Count == 0) return;
+			CourierAbonent abn = (CourierAbonent)abonentsListView.SelectedItems[0].Tag;
+			if (MessageBox.Show(this, "Удалить абонента " + abn.Name + "?", "Удаление", MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes) return;
+			abn.isDeleted = true;
+			abn.update();
+			fillSubAbonents();
+		}
+		#endregion
+
+		#region Сертификаты и пользователи абонента
+		/// <summary>
+		/// Абонент, сохраненный в базе (новый сохраняется после проверки карточки); null - карточка не прошла проверку
+		/// </summary>
+		private CourierAbonent savedAbonent()
+		{
+			if (abonent == null || abonent.Id <= 0) {
+				if (!validateForm()) return null;
+				saveAbonent();
+			}
+			return abonent;
+		}
+
+		protected void fillCertificates()
+		{
+			certListView.Items.Clear();
+			if (abonent == null || abonent.Id <= 0) return;
+			foreach (CourierCert c in abonent.getCertificates())
+				certListView.Items.Add(new ListViewItem(new[] { c.OwnerFIO, c.EndDate.HasValue ? c.EndDate.Value.ToShortDateString() : "", c.Thumbprint }) { Tag = c });
+		}
+
+		/// <summary>
+		/// Сертификат cert - пользователю абонента по умолчанию (абоненту без пользователей он создается)
+		/// </summary>
+		protected void addCertificate(X509Certificate2 cert, bool forEncryption)
+		{
+			CourierAbonent abn = savedAbonent();
+			if (abn == null || cert == null) return;
+			if (abn.getCertificateByThumbprint(cert.Thumbprint) != null) {
+				showErrorMessage("Сертификат " + cert.Thumbprint + " уже добавлен");
+				return;
+			}
+			CourierUser user = abn.getDefaultUser();
+			if (user == null) {
+				user = abn.local && Engine.User != null ? new CourierUser { login = Engine.User.login, name = Engine.User.name, abnId = abn.Id }
+					: new CourierUser { login = abn.code, name = abn.Name, abnId = abn.Id };
+				user.insert();
+			}
+			Dictionary<string, string> dn = ASN1Parser.parse(cert.Subject);
+			new CourierCert { UserId = user.Id, Thumbprint = cert.Thumbprint, OwnerFIO = ASN1Parser.getName(dn), OwnerCompany = ASN1Parser.getCompany(dn),
+				OwnerEmail = ASN1Parser.getCustomOidValue(dn, "E") ?? "", OwnerPosition = ASN1Parser.getTitle(dn), StartDate = cert.NotBefore, EndDate = cert.NotAfter,
+				IsForEncryption = forEncryption, CertFile = cert.RawData }.insert();
+			fillCertificates();
+			fillUsers();
+		}
+
+		/// <summary>"Добавить": своей организации - свой сертификат, другому абоненту - из файла</summary>
+		private void addCertButton_Click(object sender, EventArgs e)
+		{
+			if (abonent != null && abonent.local) addCertMyBtn_Click(sender, e);
+			else addCertOtherBtn_Click(sender, e);
+		}
+
+		/// <summary>Свой сертификат (с закрытым ключом) из хранилища "Личные" - для подписи</summary>
+		private void addCertMyBtn_Click(object sender, EventArgs e)
+		{
+			X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+			X509Certificate2 cert;
+			using (SelectListItemForm form = new SelectListItemForm { Text = "Сертификат из хранилища \"Личные\"" }) {
+				form.fillColumns("Владелец", "Действителен до", "Отпечаток");
+				try {
+					store.Open(OpenFlags.ReadOnly);
+					foreach (X509Certificate2 c in store.Certificates)
+						if (CryptUtils.hasPrivateKey(c))
+							form.list.Items.Add(new ListViewItem(new[] { CryptUtils.getCommonName(c), c.NotAfter.ToShortDateString(), c.Thumbprint }) { Tag = c });
+				} finally {
+					store.Close();
+				}
+				if (form.list.Items.Count == 0) {
+					showErrorMessage("В хранилище \"Личные\" нет сертификатов с закрытым ключом");
+					return;
+				}
+				cert = form.selectItem() as X509Certificate2;
+			}
+			addCertificate(cert, false);
+		}
+
+		/// <summary>Сертификат абонента-получателя из файла - для шифрования</summary>
+		private void addCertOtherBtn_Click(object sender, EventArgs e)
+		{
+			using (OpenFileDialog dlg = new OpenFileDialog { Filter = "Сертификаты (*.cer;*.crt)|*.cer;*.crt|Все файлы|*.*", Title = "Сертификат абонента" }) {
+				if (dlg.ShowDialog(this) != DialogResult.OK) return;
+				X509Certificate2 cert;
+				try {
+					cert = new X509Certificate2(dlg.FileName);
+				} catch (Exception ex) {
+					showErrorMessage("Не удалось прочитать сертификат " + dlg.FileName + ": " + ex.Message);
+					return;
+				}
+				addCertificate(cert, true);
+			}
+		}
+
+		private void deleteCertButton_Click(object sender, EventArgs e)
+		{
+			if (certListView.SelectedItems.Count == 0) return;
+			CourierCert c = (CourierCert)certListView.SelectedItems[0].Tag;
+			if (MessageBox.Show(this, "Удалить сертификат " + c.OwnerFIO + "?", "Удаление", MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes) return;
+			c.delete();
+			fillCertificates();
+		}
+
+		protected void fillUsers()
+		{
+			usersListView.Items.Clear();
+			if (abonent == null || abonent.Id <= 0) return;
+			foreach (CourierUser u in AGenericDBRecord.getAll<CourierUser>("USER_ABN_ID=@param1 AND USER_DELETED=@param2", "USER_LOGIN", abonent.Id, false))
+				usersListView.Items.Add(new ListViewItem(new[] { u.login, u.name }) { Tag = u });
+		}
+
+		/// <summary>
+		/// Логин и имя пользователя u; true - введены
+		/// </summary>
+		private bool editUser(CourierUser u)
+		{
+			using (Form f = new Form { Text = "Пользователь", FormBorderStyle = FormBorderStyle.FixedDialog, StartPosition = FormStartPosition.CenterParent, ClientSize = new Size(320, 100), MinimizeBox = false, MaximizeBox = false }) {
+				TextBox login = new TextBox { Text = u.login ?? "", Location = new Point(100, 10), Width = 210 };
+				TextBox name = new TextBox { Text = u.name ?? "", Location = new Point(100, 38), Width = 210 };
+				Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(150, 68) };
+				Button cancel = new Button { Text = "Отмена", DialogResult = DialogResult.Cancel, Location = new Point(235, 68) };
+				f.Controls.AddRange(new Control[] { new Label { Text = "Логин:", Location = new Point(10, 13), AutoSize = true }, login,
+					new Label { Text = "Наименование:", Location = new Point(10, 41), AutoSize = true }, name, ok, cancel });
+				f.AcceptButton = ok;
+				f.CancelButton = cancel;
+				if (f.ShowDialog(this) != DialogResult.OK || login.Text.Trim() == "") return false;
+				u.login = login.Text.Trim();
+				u.name = name.Text.Trim();
+				return true;
+			}
+		}
+
+		private void addUserButton_Click(object sender, EventArgs e)
+		{
+			CourierAbonent abn = savedAbonent();
+			if (abn == null) return;
+			CourierUser u = new CourierUser { abnId = abn.Id };
+			if (!editUser(u)) return;
+			u.insert();
+			fillUsers();
+		}
+
+		private void editUserButton_Click(object sender, EventArgs e)
+		{
+			if (usersListView.SelectedItems.Count == 0) return;
+			CourierUser u = (CourierUser)usersListView.SelectedItems[0].Tag;
+			if (!editUser(u)) return;
+			u.update();
+			fillUsers();
+		}
+
+		private void deleteUserButton_Click(object sender, EventArgs e)
+		{
+			if (usersListView.SelectedItems.Count == 0) return;
+			CourierUser u = (CourierUser)usersListView.SelectedItems[0].Tag;
+			if (MessageBox.Show(this, "Удалить пользователя " + u.login + "?", "Удаление", MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes) return;
+			u.isDeleted = true;
+			u.update();
+			fillUsers();
+		}
+
+		/// <summary>Текущий пользователь программы</summary>
+		private void editCurrUserBtn_Click(object sender, EventArgs e)
+		{
+			CourierUser u = Engine.User;
+			if (u == null || !editUser(u)) return;
+			u.update();
+			fillUsers();
 		}
 		#endregion
 	}
