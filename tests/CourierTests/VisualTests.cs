@@ -291,5 +291,92 @@ namespace CourierTests
 			Assert.True(engine.switchUserAccount(ref user, insurant.Id));
 			Assert.Equal("Страхователь", engine.LocalOrganization.type);
 		}
+
+		/// <summary>
+		/// The tax office is added from the organisation card (Абоненты -> Добавить -> НО) with its certificate from a .cer file
+		/// (the card's "Другой"); the program's encryption path (getCertificatesForCrypting) finds it
+		/// </summary>
+		[Fact]
+		public void TaxOfficeCertificateIsAddedFromAFileOnItsCard()
+		{
+			tempDir = Path.Combine(Path.GetTempPath(), "courier_visual_" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(tempDir);
+			CourierEngine engine = Program.createEngine(programDir());
+			CourierDBAdapter adapter = CourierDBConnFactory.getDBAdapter("SQLCE", "Data Source=" + Path.Combine(tempDir, "courier6.sdf"), "", "");
+			Program.openDatabase(engine, adapter);
+			AGenericDBRecord.Adapter = adapter;
+			Program.startEngine(engine);
+			var cert = TransportTests.makeGostCert("ИФНС 7701");
+			string cerFile = Path.Combine(tempDir, "ifns7701.cer");
+			File.WriteAllBytes(cerFile, cert.RawData);
+			bool firstOrg = true;
+			var acted = new System.Collections.Generic.Dictionary<Form, int>();
+			using (Timer timer = new Timer { Interval = 50 }) {
+				Form last = null;
+				timer.Tick += (s, e) => {
+					Form f = System.Linq.Enumerable.LastOrDefault(System.Linq.Enumerable.Cast<Form>(Application.OpenForms), x => x.Modal && x.Visible);
+					if (f == null || f == last) return;
+					last = f;
+					acted[f] = acted.ContainsKey(f) ? acted[f] + 1 : 1;
+					EditAbonentForm card = f as EditAbonentForm;
+					if (acted[f] > 2)
+						f.DialogResult = DialogResult.Cancel;
+					else if (f is TaxpayerEditForm && firstOrg) {
+						card.nameTextBox.Text = "ООО Ромашка";
+						card.codeTextBox.Text = "7701000001";
+						((TaxpayerEditForm)f).TaxCodeBox.Text = "7701";
+						((TaxpayerEditForm)f).KPPEditBox.Text = "770101001";
+						card.saveAbonent();
+						f.DialogResult = DialogResult.OK;
+					} else if (f is TaxpayerEditForm && acted[f] == 1) {
+						card.tabControl1.SelectedTab = card.tabPageSubAbonents;
+						f.BeginInvoke((MethodInvoker)card.addAbonentButton.PerformClick);
+					} else if (f is Courier.NET.GUI.SelectListItemForm) {
+						foreach (ListViewItem i in ((Courier.NET.GUI.SelectListItemForm)f).list.Items)
+							i.Selected = (string)i.Tag == "НО";
+						f.DialogResult = DialogResult.OK;
+					} else if (card != null && acted[f] == 1) {
+						card.nameTextBox.Text = "ИФНС 7701";
+						card.codeTextBox.Text = "7701";
+						card.tabControl1.SelectedTab = card.certs;
+						f.BeginInvoke((MethodInvoker)card.addCertOtherBtn.PerformClick);
+					} else if (card != null)
+						f.BeginInvoke((MethodInvoker)(card.certListView.Items.Count == 1 ? card.okButton : card.cancelButton).PerformClick);
+					else if (f.AcceptButton != null) {
+						// the file dialog: the file's path in its name box, then its Open button
+						foreach (ComboBox box in System.Linq.Enumerable.OfType<ComboBox>(allControls(f)))
+							if (box.GetType() == typeof(ComboBox) && box.DropDownStyle == ComboBoxStyle.DropDown) box.Text = cerFile;
+						f.BeginInvoke((MethodInvoker)f.AcceptButton.PerformClick);
+					} else
+						f.DialogResult = DialogResult.Cancel;
+				};
+				timer.Start();
+				Assert.True(Program.createFirstOrganization(engine, "admin"));
+				firstOrg = false;
+				string login = "admin";
+				Assert.True(engine.switchUserAccount(ref login, engine.getLocalAbonents()[0].Id));
+				using (CourierNETMainForm main = new CourierNETMainForm(engine, engine.getGUI())) {
+					engine.getGUI().setMainForm(main);
+					engine.getGUI().initMainForm(Program.ConfigDir);
+					main.runAction("ORG_CARD");
+				}
+			}
+			CourierAbonent taxOffice = AGenericDBRecord.get<CourierAbonent>("ABN_TYPE=@param1 AND ABN_CODE=@param2", "НО", "7701");
+			Assert.NotNull(taxOffice);
+			CourierCert found = Assert.Single(taxOffice.getCertificatesForCrypting());
+			Assert.Equal(cert.Thumbprint, found.Thumbprint);
+			Assert.True(found.IsForEncryption);
+			Assert.Equal("ИФНС 7701", found.OwnerFIO);
+			Assert.Equal(cert.RawData, found.getX509Certificate().RawData);
+		}
+
+		private static System.Collections.Generic.IEnumerable<Control> allControls(Control c)
+		{
+			foreach (Control child in c.Controls) {
+				yield return child;
+				foreach (Control d in allControls(child))
+					yield return d;
+			}
+		}
 	}
 }
