@@ -186,7 +186,6 @@ namespace Courier.NET
 			this.addDoverToOwnNBO.Visible = false;
 			this.typeLabel.Visible = false;
 			this.typeComboBox.Visible = false;
-			this.identifierTextBox.ReadOnly = true;
 			this.tabPageMain.Name = "tabPageMain";
 			this.tabPageMain.Text = "Основные";
 			this.tabPageMain.Padding = new System.Windows.Forms.Padding(3);
