@@ -293,6 +293,8 @@ namespace Courier.NET
 			types.Remove("");
 			// налоговый орган (получатель документов ФНС) своей карточки не имеет - базовая
 			if (!types.Contains("НО")) types.Add("НО");
+			// как и почтовый сервер оператора (getMailServer: абонент типа "Оператор", свойства host, smtpport, pop3port)
+			if (!types.Contains("Оператор")) types.Add("Оператор");
 			types.Sort();
 			string type;
 			using (SelectListItemForm form = new SelectListItemForm { Text = "Тип нового абонента" }) {
