@@ -356,10 +356,20 @@ namespace Courier.NET
 					: new CourierUser { login = abn.code, name = abn.Name, abnId = abn.Id };
 				user.insert();
 			}
+			// свой сертификат подписывает с полномочием, выбранным из прав подписи (руководитель, главный бухгалтер, ...)
+			int rights = 0;
+			if (!forEncryption)
+				using (SelectListItemForm form = new SelectListItemForm { Text = "Полномочие владельца сертификата" }) {
+					form.fillColumns("Полномочие");
+					foreach (CourierSignRight r in Engine.SignRights.Rights)
+						form.list.Items.Add(new ListViewItem(r.Title) { Tag = r });
+					CourierSignRight right = form.selectItem() as CourierSignRight;
+					if (right != null) rights = right.Flag;
+				}
 			Dictionary<string, string> dn = ASN1Parser.parse(cert.Subject);
 			new CourierCert { UserId = user.Id, Thumbprint = cert.Thumbprint, OwnerFIO = ASN1Parser.getName(dn), OwnerCompany = ASN1Parser.getCompany(dn),
 				OwnerEmail = ASN1Parser.getCustomOidValue(dn, "E") ?? "", OwnerPosition = ASN1Parser.getTitle(dn), StartDate = cert.NotBefore, EndDate = cert.NotAfter,
-				IsForEncryption = forEncryption, CertFile = cert.RawData }.insert();
+				IsForEncryption = forEncryption, SignRights = rights, CertFile = cert.RawData }.insert();
 			fillCertificates();
 			fillUsers();
 		}
