@@ -136,6 +136,29 @@ namespace CourierTests
 		}
 
 		/// <summary>
+		/// The operator's mail server on the base card: its address and ports are the properties the mail exchange reads
+		/// </summary>
+		[Fact]
+		public void MailServerCardKeepsTheAddressTheExchangeReads()
+		{
+			engineOnNewDB();
+			CourierAbonent server = new CourierAbonent { type = "Оператор" };
+			using (EditAbonentForm card = new EditAbonentForm { AbnType = "Оператор" }) {
+				card.init(CourierEngine.Instance);
+				card.Abonent = server;
+				card.Show();
+				card.nameTextBox.Text = "Оператор";
+				card.codeTextBox.Text = "2AE";
+				foreach (ICourierVisualComponent f in VisualComponentUtils.getAllDatafieldControls(card))
+					if (f.XmlTagName == "host" || f.XmlTagName == "smtpport") f.setValue(f.XmlTagName == "host" ? "127.0.0.1" : "2525");
+				card.saveAbonent();
+			}
+			CourierAbonent saved = AGenericDBRecord.get<CourierAbonent>("ABN_ID=@param1", server.Id);
+			Assert.Equal("127.0.0.1", saved.getExtProperty("host"));
+			Assert.Equal("2525", saved.getExtProperty("smtpport"));
+		}
+
+		/// <summary>
 		/// The log monitor (opened by the autoscript actions) lists what the program logged since its start
 		/// </summary>
 		[Fact]

@@ -234,6 +234,7 @@ namespace Courier.NET
 		{
 			base.OnLoad(e);
 			formLoaded = true;
+			addServerFields();
 			if (abonent != null) loadAbonent(abonent);
 			// нижняя панель черная под стекло Aero; где его нет (Mono), она получает цвет формы
 			if (!MelveLin.w7.W7Utils.isAeroGlassEnabled() && panel1.BackColor == Color.Black) panel1.BackColor = SystemColors.Control;
@@ -497,5 +498,21 @@ namespace Courier.NET
 			fillUsers();
 		}
 		#endregion
+
+		/// <summary>
+		/// Адрес и порты почтового сервера (свойства host, smtpport, pop3port, SSLMode, которые читает обмен по почте) -
+		/// на базовой карточке почтового сервера (Оператор), вкладка "Дополнительно"
+		/// </summary>
+		private void addServerFields()
+		{
+			string[] tags = { "host", "smtpport", "pop3port", "SSLMode" };
+			if (AbnType != "Оператор" || GetType() != typeof(EditAbonentForm)) return;
+			TabPage page = new TabPage("Сервер");
+			for (int i = 0; i < tags.Length; i++) {
+				page.Controls.Add(new Label { Text = tags[i] + ":", Location = new Point(8, 12 + i * 28), AutoSize = true });
+				page.Controls.Add(new CourierTextBox { XmlTagName = tags[i], Description = tags[i], Location = new Point(100, 9 + i * 28), Width = 200 });
+			}
+			AdditionalTabControl.TabPages.Add(page);
+		}
 	}
 }
