@@ -229,12 +229,11 @@ namespace CourierTests
 		}
 
 		/// <summary>
-		/// Job 31 from the program's start: the first organisation (taxpayer) made at the first login, then Сервис → Карточка
-		/// организации (ORG_CARD): on the card's tab Абоненты a new insurant is added through the type chooser, typed and saved
-		/// with the card's OK; it is listed there and is an own organisation the login can switch to
+		/// The program started as Main does on a new database: the first organisation (taxpayer) made at the first login, then
+		/// Сервис → Карточка организации (ORG_CARD) run from the main window. Each modal window that comes on top is given to
+		/// answer with the number of times it came on top (a third time it is cancelled).
 		/// </summary>
-		[Fact]
-		public void InsurantIsAddedFromTheOrganisationCardAndTheLoginSwitchesToIt()
+		private CourierEngine runOrgCardFromStart(Action<Form, int> answer)
 		{
 			tempDir = Path.Combine(Path.GetTempPath(), "courier_visual_" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(tempDir);
@@ -243,19 +242,15 @@ namespace CourierTests
 			Program.openDatabase(engine, adapter);
 			AGenericDBRecord.Adapter = adapter;
 			Program.startEngine(engine);
-			bool firstOrg = true, listed = false;
-			var offered = new System.Collections.Generic.List<string>();
-			var messages = new System.Collections.Generic.List<string>();
+			bool firstOrg = true;
 			var acted = new System.Collections.Generic.Dictionary<Form, int>();
 			using (Timer timer = new Timer { Interval = 50 }) {
-				// the window on top is acted on each time it comes on top (twice at most: then it is cancelled)
 				Form last = null;
 				timer.Tick += (s, e) => {
 					Form f = System.Linq.Enumerable.LastOrDefault(System.Linq.Enumerable.Cast<Form>(Application.OpenForms), x => x.Modal && x.Visible);
 					if (f == null || f == last) return;
 					last = f;
 					acted[f] = acted.ContainsKey(f) ? acted[f] + 1 : 1;
-					EditAbonentForm card = f as EditAbonentForm;
 					if (acted[f] > 2)
 						f.DialogResult = DialogResult.Cancel;
 					else if (f is TaxpayerEditForm && firstOrg) {
@@ -266,31 +261,8 @@ namespace CourierTests
 						np.KPPEditBox.Text = "770101001";
 						np.saveAbonent();
 						f.DialogResult = DialogResult.OK;
-					} else if (f is TaxpayerEditForm) {
-						listed = System.Linq.Enumerable.Any(System.Linq.Enumerable.Cast<ListViewItem>(card.abonentsListView.Items), i => i.SubItems[1].Text == "Страхователь");
-						if (listed)
-							f.DialogResult = DialogResult.Cancel;
-						else {
-							card.tabControl1.SelectedTab = card.tabPageSubAbonents;
-							f.BeginInvoke((MethodInvoker)card.addAbonentButton.PerformClick);
-						}
-					} else if (f is Courier.NET.GUI.SelectListItemForm) {
-						foreach (ListViewItem i in ((Courier.NET.GUI.SelectListItemForm)f).list.Items) {
-							offered.Add(i.Text);
-							i.Selected = (string)i.Tag == "Страхователь";
-						}
-						f.DialogResult = DialogResult.OK;
-					} else if (card != null) {
-						card.nameTextBox.Text = "ООО Ромашка";
-						card.codeTextBox.Text = "087-001-000001";
-						card.Controls.Find("TargetPFRCodeEdit", true)[0].Text = "087-001";
-						card.Controls.Find("cscspPwdBox", true)[0].Text = "secret";
-						card.Controls.Find("KPPTextBox", true)[0].Text = "770101001";
-						f.BeginInvoke((MethodInvoker)card.okButton.PerformClick);
-					} else {
-						messages.Add(f.Text + ": " + String.Join(" ", System.Linq.Enumerable.Select(f.GetType().GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance), fi => fi.GetValue(f) as string)));
-						f.DialogResult = DialogResult.OK;
-					}
+					} else
+						answer(f, acted[f]);
 				};
 				timer.Start();
 				Assert.True(Program.createFirstOrganization(engine, "admin"));
@@ -303,6 +275,48 @@ namespace CourierTests
 					main.runAction("ORG_CARD");
 				}
 			}
+			return engine;
+		}
+
+		/// <summary>
+		/// Job 31 from the program's start: on the organisation card's tab Абоненты (ORG_CARD) a new insurant is added through
+		/// the type chooser, typed and saved with the card's OK; it is listed there and is an own organisation the login can
+		/// switch to
+		/// </summary>
+		[Fact]
+		public void InsurantIsAddedFromTheOrganisationCardAndTheLoginSwitchesToIt()
+		{
+			bool listed = false;
+			var offered = new System.Collections.Generic.List<string>();
+			var messages = new System.Collections.Generic.List<string>();
+			CourierEngine engine = runOrgCardFromStart((f, times) => {
+				EditAbonentForm card = f as EditAbonentForm;
+				if (f is TaxpayerEditForm) {
+					listed = System.Linq.Enumerable.Any(System.Linq.Enumerable.Cast<ListViewItem>(card.abonentsListView.Items), i => i.SubItems[1].Text == "Страхователь");
+					if (listed)
+						f.DialogResult = DialogResult.Cancel;
+					else {
+						card.tabControl1.SelectedTab = card.tabPageSubAbonents;
+						f.BeginInvoke((MethodInvoker)card.addAbonentButton.PerformClick);
+					}
+				} else if (f is Courier.NET.GUI.SelectListItemForm) {
+					foreach (ListViewItem i in ((Courier.NET.GUI.SelectListItemForm)f).list.Items) {
+						offered.Add(i.Text);
+						i.Selected = (string)i.Tag == "Страхователь";
+					}
+					f.DialogResult = DialogResult.OK;
+				} else if (card != null) {
+					card.nameTextBox.Text = "ООО Ромашка";
+					card.codeTextBox.Text = "087-001-000001";
+					card.Controls.Find("TargetPFRCodeEdit", true)[0].Text = "087-001";
+					card.Controls.Find("cscspPwdBox", true)[0].Text = "secret";
+					card.Controls.Find("KPPTextBox", true)[0].Text = "770101001";
+					f.BeginInvoke((MethodInvoker)card.okButton.PerformClick);
+				} else {
+					messages.Add(f.Text + ": " + String.Join(" ", System.Linq.Enumerable.Select(f.GetType().GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance), fi => fi.GetValue(f) as string)));
+					f.DialogResult = DialogResult.OK;
+				}
+			});
 			foreach (string t in new[] { "НП", "Страхователь", "КлиентФСС", "Респондент", "ПФР", "ПредстЛицо", "Доверитель" })
 				Assert.Contains(t, offered);
 			CourierAbonent insurant = AGenericDBRecord.get<CourierAbonent>("ABN_TYPE=@param1", "Страхователь");
@@ -322,68 +336,33 @@ namespace CourierTests
 		[Fact]
 		public void TaxOfficeCertificateIsAddedFromAFileOnItsCard()
 		{
-			tempDir = Path.Combine(Path.GetTempPath(), "courier_visual_" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(tempDir);
-			CourierEngine engine = Program.createEngine(programDir());
-			CourierDBAdapter adapter = CourierDBConnFactory.getDBAdapter("SQLCE", "Data Source=" + Path.Combine(tempDir, "courier6.sdf"), "", "");
-			Program.openDatabase(engine, adapter);
-			AGenericDBRecord.Adapter = adapter;
-			Program.startEngine(engine);
 			var cert = TransportTests.makeGostCert("ИФНС 7701");
-			string cerFile = Path.Combine(tempDir, "ifns7701.cer");
-			File.WriteAllBytes(cerFile, cert.RawData);
-			bool firstOrg = true;
-			var acted = new System.Collections.Generic.Dictionary<Form, int>();
-			using (Timer timer = new Timer { Interval = 50 }) {
-				Form last = null;
-				timer.Tick += (s, e) => {
-					Form f = System.Linq.Enumerable.LastOrDefault(System.Linq.Enumerable.Cast<Form>(Application.OpenForms), x => x.Modal && x.Visible);
-					if (f == null || f == last) return;
-					last = f;
-					acted[f] = acted.ContainsKey(f) ? acted[f] + 1 : 1;
-					EditAbonentForm card = f as EditAbonentForm;
-					if (acted[f] > 2)
-						f.DialogResult = DialogResult.Cancel;
-					else if (f is TaxpayerEditForm && firstOrg) {
-						card.nameTextBox.Text = "ООО Ромашка";
-						card.codeTextBox.Text = "7701000001";
-						((TaxpayerEditForm)f).TaxCodeBox.Text = "7701";
-						((TaxpayerEditForm)f).KPPEditBox.Text = "770101001";
-						card.saveAbonent();
-						f.DialogResult = DialogResult.OK;
-					} else if (f is TaxpayerEditForm && acted[f] == 1) {
-						card.tabControl1.SelectedTab = card.tabPageSubAbonents;
-						f.BeginInvoke((MethodInvoker)card.addAbonentButton.PerformClick);
-					} else if (f is Courier.NET.GUI.SelectListItemForm) {
-						foreach (ListViewItem i in ((Courier.NET.GUI.SelectListItemForm)f).list.Items)
-							i.Selected = (string)i.Tag == "НО";
-						f.DialogResult = DialogResult.OK;
-					} else if (card != null && acted[f] == 1) {
-						card.nameTextBox.Text = "ИФНС 7701";
-						card.codeTextBox.Text = "7701";
-						card.tabControl1.SelectedTab = card.certs;
-						f.BeginInvoke((MethodInvoker)card.addCertOtherBtn.PerformClick);
-					} else if (card != null)
-						f.BeginInvoke((MethodInvoker)(card.certListView.Items.Count == 1 ? card.okButton : card.cancelButton).PerformClick);
-					else if (f.AcceptButton != null) {
-						// the file dialog: the file's path in its name box, then its Open button
-						foreach (ComboBox box in System.Linq.Enumerable.OfType<ComboBox>(allControls(f)))
-							if (box.GetType() == typeof(ComboBox) && box.DropDownStyle == ComboBoxStyle.DropDown) box.Text = cerFile;
-						f.BeginInvoke((MethodInvoker)f.AcceptButton.PerformClick);
-					} else
-						f.DialogResult = DialogResult.Cancel;
-				};
-				timer.Start();
-				Assert.True(Program.createFirstOrganization(engine, "admin"));
-				firstOrg = false;
-				string login = "admin";
-				Assert.True(engine.switchUserAccount(ref login, engine.getLocalAbonents()[0].Id));
-				using (CourierNETMainForm main = new CourierNETMainForm(engine, engine.getGUI())) {
-					engine.getGUI().setMainForm(main);
-					engine.getGUI().initMainForm(Program.ConfigDir);
-					main.runAction("ORG_CARD");
-				}
-			}
+			runOrgCardFromStart((f, times) => {
+				EditAbonentForm card = f as EditAbonentForm;
+				if (f is TaxpayerEditForm && times == 1) {
+					card.tabControl1.SelectedTab = card.tabPageSubAbonents;
+					f.BeginInvoke((MethodInvoker)card.addAbonentButton.PerformClick);
+				} else if (f is Courier.NET.GUI.SelectListItemForm) {
+					foreach (ListViewItem i in ((Courier.NET.GUI.SelectListItemForm)f).list.Items)
+						i.Selected = (string)i.Tag == "НО";
+					f.DialogResult = DialogResult.OK;
+				} else if (card != null && times == 1) {
+					card.nameTextBox.Text = "ИФНС 7701";
+					card.codeTextBox.Text = "7701";
+					card.tabControl1.SelectedTab = card.certs;
+					f.BeginInvoke((MethodInvoker)card.addCertOtherBtn.PerformClick);
+				} else if (card != null)
+					f.BeginInvoke((MethodInvoker)(card.certListView.Items.Count == 1 ? card.okButton : card.cancelButton).PerformClick);
+				else if (f.AcceptButton != null) {
+					// the file dialog: the file's path in its name box, then its Open button
+					string cerFile = Path.Combine(tempDir, "ifns7701.cer");
+					File.WriteAllBytes(cerFile, cert.RawData);
+					foreach (ComboBox box in System.Linq.Enumerable.OfType<ComboBox>(allControls(f)))
+						if (box.GetType() == typeof(ComboBox) && box.DropDownStyle == ComboBoxStyle.DropDown) box.Text = cerFile;
+					f.BeginInvoke((MethodInvoker)f.AcceptButton.PerformClick);
+				} else
+					f.DialogResult = DialogResult.Cancel;
+			});
 			CourierAbonent taxOffice = AGenericDBRecord.get<CourierAbonent>("ABN_TYPE=@param1 AND ABN_CODE=@param2", "НО", "7701");
 			Assert.NotNull(taxOffice);
 			CourierCert found = Assert.Single(taxOffice.getCertificatesForCrypting());
