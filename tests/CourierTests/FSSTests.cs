@@ -272,11 +272,13 @@ namespace CourierTests
 			{
 				string dir = Path.Combine(p.Dir, "import");
 				Directory.CreateDirectory(dir);
-				File.WriteAllText(Path.Combine(dir, FssProgram.RegNum + "_2023_12.xml"), "<?xml version=\"1.0\" encoding=\"windows-1251\"?>"
+				File.WriteAllText(Path.Combine(dir, FssProgram.RegNum + "_2023_12.xml"), "<?xml version=\"1.0\" encoding=\"windows-1251\"?><?F4FORM version=\"0.93\"?>"
 					+ "<F4REPORT><TITLE REG_NUM=\"" + FssProgram.RegNum + "\" YEAR_NUM=\"2023\" QUART_NUM=\"12\" INN=\"7707083893\" NAME=\"ООО Ромашка\"/><R1/></F4REPORT>", Encoding.GetEncoding(1251));
 				Assert.True(p.Engine.performAction("IMPORT ФСС Форма4 * " + dir + " *.xml"), string.Join("\n", answers.Unasked));
 				CourierDocument f4 = Assert.Single(p.docs("Форма4"));
 				Assert.True(f4.state == "CHECKED", string.Join("\n", answers.Unasked));
+				// checked by the Form-4 schema of XDesc, not passed for want of one
+				Assert.DoesNotContain(answers.Unasked, s => s.Contains("схем"));
 				Assert.True(f4.getDocPlugin().performAction("SIGN"), string.Join("\n", answers.Unasked));
 				Assert.True(f4.getDocPlugin().performAction("CRYPT"), string.Join("\n", answers.Unasked));
 				Assert.Equal("CRYPTED", AGenericDBRecord.getById<CourierDocument>(f4.Id).state);
@@ -285,6 +287,24 @@ namespace CourierTests
 				Assert.Equal("SENT", f4.state);
 				Assert.NotEmpty(Directory.GetFiles(Path.Combine(p.GatewayData, "uploads")));
 				Assert.True(f4.getDocPlugin().performAction("FSS_GETPROTOCOL"), string.Join("\n", answers.Unasked));
+			}
+		}
+
+		/// <summary>
+		/// "Импорт документа ФСС Форма4а": the report is checked by its schema on import.
+		/// </summary>
+		[Fact]
+		public void Job19a_Form4aImportedAndCheckedByItsSchema()
+		{
+			using (FssProgram p = new FssProgram())
+			using (Answers answers = new Answers().On("DefaultImportDocForm", ok))
+			{
+				string dir = Path.Combine(p.Dir, "import");
+				Directory.CreateDirectory(dir);
+				File.WriteAllText(Path.Combine(dir, FssProgram.RegNum + "_2023.xml"), "<?xml version=\"1.0\" encoding=\"windows-1251\"?>"
+					+ "<F4AREPORT><TITLE REG_NUM=\"" + FssProgram.RegNum + "\" YEAR_NUM=\"2023\"/><R1/></F4AREPORT>", Encoding.GetEncoding(1251));
+				Assert.True(p.Engine.performAction("IMPORT ФСС Форма4а * " + dir + " *.xml"), string.Join("\n", answers.Unasked));
+				Assert.Equal("CHECKED", Assert.Single(p.docs("Форма4а")).state);
 			}
 		}
 
@@ -309,7 +329,8 @@ namespace CourierTests
 
 		/// <summary>
 		/// "Получить ЭЛН" by number and SNILS from the fund's gateway: the signed reply is checked and kept
-		/// as an unread incoming ЭЛН; its answer is made, signed and sent to the gateway, which keeps its row.
+		/// as an unread incoming ЭЛН with its treatment period; its answer is made, edited ("Редактировать"),
+		/// signed and sent to the gateway, which keeps its row.
 		/// </summary>
 		[Fact]
 		public void Job20_ElnFetchedAnsweredSignedAndSent()
@@ -317,7 +338,8 @@ namespace CourierTests
 			using (FssProgram p = new FssProgram())
 			{
 				File.WriteAllText(Path.Combine(p.GatewayData, "eln", "900000000001.xml"), "<ROW><LN_CODE>900000000001</LN_CODE><SNILS>12345678901</SNILS>"
-					+ "<SURNAME>Петров</SURNAME><NAME>Петр</NAME><PATRONIMIC>Петрович</PATRONIMIC><LN_DATE>2024-03-01</LN_DATE><LN_STATE>030</LN_STATE></ROW>");
+					+ "<SURNAME>Петров</SURNAME><NAME>Петр</NAME><PATRONIMIC>Петрович</PATRONIMIC><LN_DATE>2024-03-01</LN_DATE><LN_STATE>030</LN_STATE>"
+					+ "<TREAT_PERIODS><TREAT_FULL_PERIOD><TREAT_PERIOD><TREAT_DT1>2024-03-01</TREAT_DT1><TREAT_DT2>2024-03-10</TREAT_DT2></TREAT_PERIOD></TREAT_FULL_PERIOD></TREAT_PERIODS></ROW>");
 				using (Answers answers = new Answers().On("InputELNSNILSForm", ok))
 				{
 					Assert.True(p.Engine.performAction("GET_ELN 900000000001 12345678901"), string.Join("\n", answers.Unasked));
@@ -325,13 +347,23 @@ namespace CourierTests
 					Assert.True(eln.isIncoming);
 					Assert.Equal("UNREAD", eln.extState);
 					Assert.Equal("Петров Петр Петрович", eln.getHeader("FIO"));
+					Assert.Equal("10.03.2024", eln.getHeader("END_DATE"));
 				}
 				CourierDocument eln1 = p.docs("ЭЛН")[0];
-				using (Answers answers = new Answers().On("FSSELNEditForm20", ok))
+				using (Answers answers = new Answers().On("FSSELNEditForm20", ok).On("FSSELNEditForm20", f =>
+					{
+						((FSSELNEditForm)f).EmplPayEdit.setValue("1234.50");
+						ok(f);
+					}))
 				{
 					Assert.True(eln1.getDocPlugin().performAction("CREATE_ANSWER"), string.Join("\n", answers.Unasked));
 					CourierDocument answer = Assert.Single(p.docs("ЭЛН_Ответ"));
 					Assert.Equal("CHECKED", answer.state);
+					// edited, the stored file stays the SOAP request the sending reads
+					Assert.True(answer.getDocPlugin().performAction("EDIT"), string.Join("\n", answers.Unasked));
+					string edited = Encoding.UTF8.GetString(AGenericDBRecord.getById<CourierDocument>(answer.Id).getFile());
+					Assert.Contains("Body", edited);
+					Assert.Contains("1234.50", edited);
 					// the answer is signed as it is sent (the SOAP request carries the signature)
 					Assert.False(answer.getDocPlugin().isActionEnabled("SIGN"));
 					Assert.True(answer.getDocPlugin().performAction("SEND_TO_SERVER"), string.Join("\n", answers.Unasked));
@@ -367,6 +399,8 @@ namespace CourierTests
 				Assert.Equal("SENT", req.state);
 				string kept = File.ReadAllText(Directory.GetFiles(Path.Combine(p.GatewayData, "okved"))[0]);
 				Assert.Contains("62.01", kept);
+				// the service's answer to the sending (REGISTERED) is a state whose result can be asked
+				Assert.True(req.getDocPlugin().isActionEnabled("QUERY_PROCESS_RESULT"), req.extState);
 				Assert.True(req.getDocPlugin().performAction("QUERY_PROCESS_RESULT"), string.Join("\n", answers.Unasked));
 			}
 		}

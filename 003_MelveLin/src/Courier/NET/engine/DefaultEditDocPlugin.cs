@@ -247,15 +247,16 @@ namespace Courier.NET.engine
                 beforeEdit(form);
                 if (!form.edit(docNode))
                     return false;
-                afterEdit(form, docNode);
                 XmlDocument transport = generateXMLForTransport(form);
                 byte[] content = XmlUtil.getXmlByteArray(transport, Encoding.GetEncoding(1251), false, " ");
                 if (!extraCheckAfterEdit(content))
                     return false;
                 document.description = form.Description;
-                document.update();
                 engine.getFileStore().writeFile(document.Id, document.filename, content);
                 document.updateDocContentXML(xml);
+                // the plug-in's own file, content and description (a SOAP request, headers) have the last word
+                afterEdit(form, docNode);
+                document.update();
                 document.updateDocStateWithDate(document.state, "DOC_LAST_EDITED_DATE");
                 document.addDocHistoryItem("INFO", "EDIT", "Документ отредактирован");
                 return true;

@@ -29,12 +29,12 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.OKVED
         }
 
         /// <summary>
-        /// An empty state counts as pending, like CONFIRMED and DELIVERED. Any other state stops
-        /// status polling.
+        /// An empty state counts as pending, like REGISTERED (the service's answer to the sending),
+        /// CONFIRMED and DELIVERED, the states the exchange polls. Any other state stops status polling.
         /// </summary>
         public bool isExtStatePending()
         {
-            return document.extState == "" || document.extState == "CONFIRMED" || document.extState == "DELIVERED";
+            return document.extState == "" || document.extState == "REGISTERED" || document.extState == "CONFIRMED" || document.extState == "DELIVERED";
         }
 
         public override bool isActionEnabled(string actionName)

@@ -60,8 +60,8 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.FSSELN.util
             LNNumber = getValue(row, "LN_CODE");
             LNState = getValue(row, "LN_STATE");
             FIO = (getValue(row, "SURNAME") + " " + getValue(row, "NAME") + " " + getValue(row, "PATRONIMIC", "PATRONYMIC")).Trim();
-            XmlNodeList dt1 = row.SelectNodes("descendant::*[translate(local-name(),'_ABCDEFGHIJKLMNOPQRSTUVWXYZ','abcdefghijklmnopqrstuvwxyz')='treatdt1']");
-            XmlNodeList dt2 = row.SelectNodes("descendant::*[translate(local-name(),'_ABCDEFGHIJKLMNOPQRSTUVWXYZ','abcdefghijklmnopqrstuvwxyz')='treatdt2']");
+            XmlNodeList dt1 = row.SelectNodes("descendant::*[translate(local-name(),'ABCDEFGHIJKLMNOPQRSTUVWXYZ_','abcdefghijklmnopqrstuvwxyz')='treatdt1']");
+            XmlNodeList dt2 = row.SelectNodes("descendant::*[translate(local-name(),'ABCDEFGHIJKLMNOPQRSTUVWXYZ_','abcdefghijklmnopqrstuvwxyz')='treatdt2']");
             StartDate = (dt1.Count > 0 ? parseDate(dt1[0].InnerText.Trim()) : null) ?? parseDate(getValue(row, "LN_DATE")) ?? DateTime.Today;
             EndDate = dt2.Count > 0 ? parseDate(dt2[dt2.Count - 1].InnerText.Trim()) : null;
         }
