@@ -1,7 +1,10 @@
 // Stand-in SFR SEDO gateway (СЭДО): putMessageRequest / getCntMessageRequest / getMessageRequest.
 //   putMessageRequest    -> the request kept as sedo/sent/<uuid>.xml, answered with <uuid>; the fund's
 //                           answer is queued for the sender (7, 1 -> 12; 3, 4 -> 13; 1000 -> 1001 letter;
-//                           others -> 11), naming the request's uuid, status SUCCESS
+//                           202 -> 208 list of the powers of attorney kept in sedo/mchd/, answering with
+//                           responseOn; others -> 11), naming the request's uuid, status SUCCESS; a request
+//                           that names the insurer only by its org block (INN) is answered in that box,
+//                           interaction type 3
 //   getCntMessageRequest -> result: messageCount and a messageList entry per message queued in
 //                           sedo/<recipientId>/ for that interaction type
 //   getMessageRequest    -> result: the message (base64) for the uuid asked; it leaves the queue
@@ -17,6 +20,7 @@ namespace StubServers.Gateway
 	public class Sedo
 	{
 		private const string Ns = "http://www.fss.ru/integration/types/sedo/v01";
+		private const string MchdNs = "urn:ru:fss:integration:types:mchd:v01";
 
 		private readonly string root;
 
@@ -103,17 +107,35 @@ namespace StubServers.Gateway
 
 			string answerType = messageType == "1" || messageType == "7" ? "12"
 				: messageType == "3" || messageType == "4" ? "13"
-				: messageType == "1000" ? "1001" : "11";
+				: messageType == "1000" ? "1001" : messageType == "202" ? "208" : "11";
 			string answer = answerType == "1001"
 				? "<appealMessage xmlns=\"" + Ns + "\"><uuid>" + uuid + "</uuid><appealTitle>Ответ на обращение</appealTitle>"
 					+ "<appealText>Ваше обращение получено и зарегистрировано.</appealText></appealMessage>"
+				: answerType == "208" ? powersOfAttorney(uuid)
 				: "<answerMessage xmlns=\"" + Ns + "\"><uuid>" + uuid + "</uuid><status>SUCCESS</status><code>0</code>"
 					+ "<details>Сообщение принято</details></answerMessage>";
-			queue(regNum, answerType, "2", Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"UTF-8\"?>" + answer));
+			// the program asks for its box by registration number (type 2) and by its org block (type 3)
+			queue(regNum, answerType, Soap.text(op, "recipientId").Length == 0 ? "3" : "2", Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"UTF-8\"?>" + answer));
 
 			XmlElement r = reply(soap, "putMessageResponse");
 			soap.Element(r, "", "uuid", uuid);
 			return r;
+		}
+
+		/// <summary>the 208 answer to the request uuid: each powerOfAttorney element of sedo/mchd/*.xml</summary>
+		private string powersOfAttorney(string uuid)
+		{
+			StringBuilder list = new StringBuilder();
+			string dir = Path.Combine(root, "mchd");
+			if (Directory.Exists(dir))
+				foreach (string f in Directory.GetFiles(dir, "*.xml").OrderBy(f => f))
+				{
+					XmlDocument d = new XmlDocument();
+					d.Load(f);
+					foreach (XmlElement e in d.GetElementsByTagName("*").OfType<XmlElement>().Where(e => e.LocalName == "powerOfAttorney").ToList())
+						list.Append(e.OuterXml);
+				}
+			return "<powerOfAttorneyList xmlns=\"" + MchdNs + "\" responseOn=\"" + uuid + "\"><list>" + list + "</list></powerOfAttorneyList>";
 		}
 
 		private XmlElement list(Soap soap)

@@ -199,7 +199,7 @@ namespace CourierTests
 
             doc.isIncoming = true;
             doc.state = "PROCESSING_ERROR";
-            Assert.True(plugin.isActionEnabled("REPLY"));
+            Assert.False(plugin.isActionEnabled("REPLY"));
             Assert.True(plugin.isActionEnabled("PROCESS_AGAIN"));
             Assert.False(plugin.isActionEnabled("UNSIGN"));
             Assert.False(plugin.isActionEnabled("НЕИЗВЕСТНОЕ"));

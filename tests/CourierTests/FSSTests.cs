@@ -434,6 +434,96 @@ namespace CourierTests
 		}
 
 		/// <summary>
+		/// "Создать документ ФССЭДО ПодпЗастрМО", "ИнфОЗастрЛице", "ЗаявлСправРасч": each is filled in its form,
+		/// signed ("Зашифровать") and sent by the SEDO exchange under its message type.
+		/// </summary>
+		[Fact]
+		public void Job22_23_SedoStatementsMadeInTheirFormsAndSent()
+		{
+			using (FssProgram p = new FssProgram())
+			using (Answers answers = new Answers()
+				.On("FSSEDOSubEmplForm", f =>
+				{
+					((CourierPluginNalogPFR.standard_plugins.fss.SEDO.Subscription.employeeMO.FSSEDOSubEmplForm)f).SnilsListEdit.setValue("123-456-789 01\r\n98765432100");
+					ok(f);
+				})
+				.On("FSSEDOBenefitEmplInfoForm", f =>
+				{
+					var form = (CourierPluginNalogPFR.standard_plugins.fss.SEDO.Benefits.EmployeeInfo.FSSEDOBenefitEmplInfoForm)f;
+					form.SnilsEdit.setValue("12345678901");
+					form.LastNameEdit.setValue("Петров");
+					form.FirstNameEdit.setValue("Петр");
+					form.BirthDateEdit.setValue("01.02.1980");
+					// confirmed without its OK button: for want of a schema its check shows a message, which a
+					// window that is not shown (the tests' main window) leaves hanging under Mono
+					f.DialogResult = DialogResult.OK;
+				})
+				.On("FSSEDOApplicationForm", f => f.DialogResult = DialogResult.OK))
+			{
+				string[] codes = { "ПодпЗастрМО", "ИнфОЗастрЛице", "ЗаявлСправРасч" };
+				foreach (string code in codes)
+				{
+					Assert.True(p.Engine.performAction("CREATE ФССЭДО " + code), code + ": " + string.Join("\n", answers.Unasked));
+					Assert.True(Assert.Single(p.docs(code)).getDocPlugin().performAction("CRYPT"), string.Join("\n", answers.Unasked));
+				}
+				Assert.True(p.Engine.performAction("EXCHANGE_FSSEDO"), string.Join("\n", answers.Unasked));
+				Assert.Equal(new[] { "SENT 3", "SENT 86", "SENT 317" }, codes.Select(c => p.docs(c)[0]).Select(d => d.state + " " + d.getHeader("MessageType")));
+				Assert.Contains("<snils>12345678901</snils>", Encoding.UTF8.GetString(p.docs("ПодпЗастрМО")[0].getFile()));
+			}
+		}
+
+		/// <summary>
+		/// A benefit check request of SFR (SEDO message 100) is received by the SEDO exchange and shown by its
+		/// view; it is answered by importing the answer (ОтветНаПровВыплат), so "Ответить" is not offered on it.
+		/// </summary>
+		[Fact]
+		public void Job23_SedoBenefitCheckRequestReceivedAndShown()
+		{
+			using (FssProgram p = new FssProgram())
+			using (Answers answers = new Answers())
+			{
+				string inbox = Path.Combine(p.GatewayData, "sedo", FssProgram.RegNum);
+				Directory.CreateDirectory(inbox);
+				File.WriteAllText(Path.Combine(inbox, "100_check.xml"), "<approveSocialAssistRequest xmlns=\"http://www.fss.ru/integration/types/sedo/v01\">"
+					+ "<snils>12345678901</snils><lastName>Петров</lastName><firstName>Петр</firstName></approveSocialAssistRequest>");
+				Assert.True(p.Engine.performAction("EXCHANGE_FSSEDO"), string.Join("\n", answers.Unasked));
+				CourierDocument request = Assert.Single(p.docs("100"));
+				Assert.Equal("Петров Петр", request.getHeader("ФИО"));
+				Assert.False(request.getDocPlugin().isActionEnabled("REPLY"));
+				string html = MelveLin.GUI.GenericArmGUI.getInstance().createHtmlFile(request.filename, request.getFile(),
+					File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "xml", "ФССЭДО_100.xsl.saxon")), true, true, "");
+				Assert.Contains("12345678901", File.ReadAllText(html));
+			}
+		}
+
+		/// <summary>
+		/// "Создать документ ФССЭДО ЗапросМЧД": the request of the powers of attorney registered in SFR is sent by
+		/// the SEDO exchange; the fund's list (message 208) answering it is received, linked to the request
+		/// (accepted) and kept on the organisation, whose card shows it through its list view.
+		/// </summary>
+		[Fact]
+		public void Job24_PowersOfAttorneyListRequestedAndKept()
+		{
+			using (FssProgram p = new FssProgram())
+			using (Answers answers = new Answers())
+			{
+				Directory.CreateDirectory(Path.Combine(p.GatewayData, "sedo", "mchd"));
+				File.WriteAllText(Path.Combine(p.GatewayData, "sedo", "mchd", "1.xml"), "<powerOfAttorney><uuid>2f6c1e2a-0001</uuid><paStatus>REGISTERED</paStatus>"
+					+ "<startDate>2024-01-01</startDate><endDate>2030-12-31</endDate><principal>ООО Ромашка</principal><representative>Иванов Иван</representative></powerOfAttorney>");
+				Assert.True(p.Engine.performAction("CREATE ФССЭДО ЗапросМЧД"), string.Join("\n", answers.Unasked));
+				CourierDocument request = Assert.Single(p.docs("ЗапросМЧД"));
+				Assert.True(request.getDocPlugin().performAction("CRYPT"), string.Join("\n", answers.Unasked));
+				Assert.True(p.Engine.performAction("EXCHANGE_FSSEDO"), string.Join("\n", answers.Unasked));
+				request = AGenericDBRecord.getById<CourierDocument>(request.Id);
+				Assert.Equal("SENT ACCEPTED", request.state + " " + request.extState);
+				string list = p.Engine.LocalOrganization.getExtPropertyXml("powerOfAttorneyList", true);
+				string html = MelveLin.GUI.GenericArmGUI.getInstance().createHtmlFile("1.xml", Encoding.UTF8.GetBytes(list),
+					File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "xml", "powerOfAttorneyList.xsl.saxon")), true, true, "");
+				Assert.Contains("2f6c1e2a-0001", File.ReadAllText(html));
+			}
+		}
+
+		/// <summary>
 		/// A letter of SFR (SEDO message 1001) queued at the gateway is received by the SEDO exchange; the
 		/// letter to SFR answering it ("Ответить") is written, signed and sent; a letter of one's own is made from the menu.
 		/// </summary>

@@ -128,8 +128,6 @@ namespace Courier.NET.engine
                     return outgoing && draft && document.hasAttachments;
                 case "CREATE_CLONE":
                     return outgoing && engine.PluginsManager.getCreateDocPlugin(document.docType, document.Code, document.version) != null;
-                case "REPLY":
-                    return document.isIncoming;
                 case "PROCESS_AGAIN":
                     return document.isIncoming && isDocInState("PROCESSING_ERROR");
             }

@@ -104,11 +104,12 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO
         }
 
         /// <summary>
-        /// Идентификатор исходного документа, на который пришел ответ
+        /// Идентификатор исходного документа, на который пришел ответ: атрибут responseOn корня сообщения
+        /// (подклассы, у которых ссылка лежит в другом месте, ищут ее сами)
         /// </summary>
         protected virtual string getOrigDocUUID(XmlDocument xmlBody)
         {
-            return "";
+            return xmlBody.DocumentElement == null ? "" : xmlBody.DocumentElement.GetAttribute("responseOn");
         }
 
         /// <summary>

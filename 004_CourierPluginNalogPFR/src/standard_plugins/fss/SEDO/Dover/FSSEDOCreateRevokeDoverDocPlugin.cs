@@ -14,7 +14,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Dover
     /// </summary>
     public class FSSEDOCreateRevokeDoverDocPlugin : DefaultCreateDocPlugin
     {
-        public const string REVOKE_MESSAGE_TYPE = "204";
+        public const string REVOKE_MESSAGE_TYPE = FSSEDOConsts.MSG_TYPE_DOVER_REVOKE;
 
         /// <summary>
         /// Отзывать и доверенности, выданные в порядке передоверия
