@@ -115,7 +115,8 @@ namespace StubServers.Gateway
 				: "<answerMessage xmlns=\"" + Ns + "\"><uuid>" + uuid + "</uuid><status>SUCCESS</status><code>0</code>"
 					+ "<details>Сообщение принято</details></answerMessage>";
 			// the program asks for its box by registration number (type 2) and by its org block (type 3)
-			queue(regNum, answerType, Soap.text(op, "recipientId").Length == 0 ? "3" : "2", Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"UTF-8\"?>" + answer));
+			queue(regNum, answerType, Soap.text(op, "recipientId").Length == 0 && Soap.text(op, "inn").Length > 0 ? "3" : "2",
+				Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"UTF-8\"?>" + answer));
 
 			XmlElement r = reply(soap, "putMessageResponse");
 			soap.Element(r, "", "uuid", uuid);

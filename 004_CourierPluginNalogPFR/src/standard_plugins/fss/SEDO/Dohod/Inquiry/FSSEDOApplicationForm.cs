@@ -44,7 +44,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Dohod.Inquiry
             RegNumLabel = field("Рег. номер страхователя", "regNum", true);
             INNLabel = field("ИНН", "inn", true);
             NameLabel = field("Наименование", "name", true);
-            DateEdit = field("Дата, на которую нужна справка (ДД.ММ.ГГГГ)", "reportDate", false);
+            DateEdit = field("Справка на дату (ДД.ММ.ГГГГ)", "reportDate", false);
             DateEdit.CheckPattern = "^[0-9]{2}\\.[0-9]{2}\\.[0-9]{4}$";
             DateEdit.Required = true;
             DateEdit.setValue(DateTime.Today.ToString("dd.MM.yyyy"));

@@ -1,8 +1,10 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml;
+using MelveLin.GUI;
 using MelveLin.util;
 using Courier.NET.engine;
 using Courier.NET.VisualComponents;
@@ -41,6 +43,16 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Subscription.employeeM
         {
             Document.addXmlDocHeader(docXmlNode, "InteractionType", "2", true);
             Document.addXmlDocHeader(docXmlNode, "MessageType", MessageType, true);
+        }
+
+        /// <summary>
+        /// Просмотр по шаблону ФССЭДО_&lt;код&gt;, как его смотрит плагин правки подписки (FSSEDOEditSubEmplPlugin): тот
+        /// не из FSSEDOEditPlugin, через который показывает просмотр базовая форма
+        /// </summary>
+        protected override void showDocPreview()
+        {
+            byte[] xsl = File.ReadAllBytes(Application.StartupPath + "/xml/" + DocType + "_" + DocCode + ".xsl.saxon");
+            GenericArmGUI.getInstance().showWithSaxon(Document, generateTransportXml(), xsl, true);
         }
 
         public override byte[] generateTransportXml()
