@@ -62,6 +62,11 @@ namespace CourierTests
 
 			CourierDocument read = AGenericDBRecord.get<CourierDocument>("DOC_ID=@param1", id);
 			Assert.Equal(DocState.SENT, read.state);
+			// a document made on its own is the original of its chain; one made for another keeps that one
+			Assert.Equal(id, read.relatedOriginalDocId);
+			CourierDocument receipt = new CourierDocument { relatedOriginalDocId = id };
+			receipt.init("NALOG534IN", "", "", "KV.xml", "", ifns.Id, org.Id, DocState.PROCESSED);
+			Assert.Equal(id, AGenericDBRecord.getById<CourierDocument>(receipt.insert()).relatedOriginalDocId);
 			Assert.Equal("NALOGXML534", read.docType);
 			Assert.Equal("1151001", read.Code);
 			Assert.NotNull(read.transferDate);

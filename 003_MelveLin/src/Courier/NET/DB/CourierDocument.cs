@@ -196,6 +196,12 @@ namespace Courier.NET.DB
 				GUID, typeId, filename ?? "", description ?? "", senderAbnId, receiverAbnId,
 				state ?? "", extState ?? "", isIncoming, dbValue(createDate), dbValue(transferDate), dbValue(confirmDate), dbValue(signDate), dbValue(lastEditedDate),
 				dbValue(relatedDocId), dbValue(relatedOriginalDocId), dbValue(groupId), isServiceMessage, isArchived, isPurged, hasAttachments, PriorityGroup);
+			// документ, не связанный с другим, - исходный в своей цепочке документооборота: его исходный - он сам
+			if (relatedOriginalDocId == null)
+			{
+				relatedOriginalDocId = id;
+				executeNonQuery("UPDATE DOCS SET DOC_ORIG_REL_DOC_ID=@param1 WHERE DOC_ID=@param1", id);
+			}
 			saveHeaders();
 			return id;
 		}
