@@ -114,6 +114,25 @@ namespace CourierTests
         }
 
         /// <summary>
+        /// The warning line under the folders tree shows "{текст|#cc_action_X}" as the link "текст" to its action
+        /// </summary>
+        [Fact]
+        public void WarningMarkupShowsLinksToActions()
+        {
+            CourierEngine engine = Program.createEngine(programDir());
+            Program.startEngine(engine);
+            using (CourierNETMainForm main = new CourierNETMainForm(engine, engine.getGUI()))
+            {
+                engine.getGUI().setMainForm(main);
+                engine.getGUI().setFolderWarnings("Есть документы, ожидающие подписи. (Необходимо {сменить учетную запись|#cc_action_RELOGIN}).");
+                Assert.Equal("Есть документы, ожидающие подписи. (Необходимо сменить учетную запись).", main.WarningsLabel.Text);
+                System.Windows.Forms.LinkLabel.Link link = Assert.Single(main.WarningsLabel.Links.Cast<System.Windows.Forms.LinkLabel.Link>());
+                Assert.Equal("сменить учетную запись", main.WarningsLabel.Text.Substring(link.Start, link.Length));
+                Assert.Equal("RELOGIN", CourierNETMainForm.getActionFromUrl(link.LinkData as string));
+            }
+        }
+
+        /// <summary>
         /// Every folder query and hot-count query of config/folders.xml runs on a new database made
         /// as the login makes it, also with the current-organisation condition the tree adds.
         /// </summary>

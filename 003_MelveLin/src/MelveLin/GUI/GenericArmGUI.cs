@@ -642,7 +642,21 @@ namespace MelveLin.GUI
                 return;
             LinkLabel l = armMainForm.getWarningsLabel();
             l.Visible = !string.IsNullOrEmpty(warnings);
-            l.Text = warnings ?? "";
+            // части "{текст|#cc_action_X}" - ссылки с текстом "текст" (LinkData - адрес после '|'), остальное - как есть
+            List<LinkLabel.Link> links = new List<LinkLabel.Link>();
+            string w = warnings ?? "", text = "";
+            int last = 0;
+            foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(w, @"\{([^{}|]*)\|([^{}]*)\}"))
+            {
+                text += w.Substring(last, m.Index - last);
+                links.Add(new LinkLabel.Link(text.Length, m.Groups[1].Length, m.Groups[2].Value));
+                text += m.Groups[1].Value;
+                last = m.Index + m.Length;
+            }
+            l.Text = text + w.Substring(last);
+            l.Links.Clear();
+            foreach (LinkLabel.Link link in links)
+                l.Links.Add(link);
         }
 
         protected IGenericArmDocument docOfItem(ListViewItem item)
