@@ -151,21 +151,27 @@ namespace CourierTests
                 folders.load(xml);
                 Assert.NotNull(folders.getFolder("SIGNING"));
                 int queries = 0;
+                // a deleted document (the state in which PURGE is offered) is listed by a folder of the tree
+                var listing = new System.Collections.Generic.List<string>();
                 using (DbConnection conn = adapter.getDBConnection())
                 {
                     conn.Open();
+                    using (DbCommand ins = adapter.createCommand(conn, "INSERT INTO DOCS (DOC_FILENAME, DOC_STATE, DOC_SENDER_ABN_ID, DOC_RECIPIENT_ABN_ID) VALUES ('удален.txt', 'DELETED', 1, 2)"))
+                        ins.ExecuteNonQuery();
                     foreach (GenericArmFolder f in folders.Items)
                     {
                         foreach (string q in new[] { f.getResolvedQuery(), f.sqlQueryHotCount })
                         {
                             if (String.IsNullOrEmpty(q)) continue;
                             using (DbCommand cmd = adapter.createCommand(conn, q + " AND (DOC_SENDER_ABN_ID=1 OR DOC_RECIPIENT_ABN_ID=1)"))
-                                cmd.ExecuteScalar();
+                                if (cmd.ExecuteScalar() != null && q == f.getResolvedQuery()) listing.Add(f.name);
                             queries++;
                         }
                     }
                 }
                 Assert.True(queries > 10);
+                Assert.Equal(new[] { "DELETED" }, listing);
+                Assert.NotNull(xml.SelectSingleNode("/FoldersTree/Node//Node[@Tag='DELETED']"));
             }
             finally
             {
