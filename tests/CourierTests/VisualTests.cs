@@ -5,6 +5,7 @@ using System.Xml;
 using Courier.NET;
 using Courier.NET.DB;
 using Courier.NET.engine;
+using Courier.NET.GUI;
 using Courier.NET.VisualComponents;
 using MelveLin.DB;
 using Xunit;
@@ -235,6 +236,14 @@ namespace CourierTests
 		/// </summary>
 		private CourierEngine runOrgCardFromStart(Action<Form, int> answer)
 		{
+			return runFromStart(main => main.runAction("ORG_CARD"), answer);
+		}
+
+		/// <summary>
+		/// The same start, then work done in the program's main window
+		/// </summary>
+		private CourierEngine runFromStart(Action<CourierNETMainForm> work, Action<Form, int> answer)
+		{
 			tempDir = Path.Combine(Path.GetTempPath(), "courier_visual_" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(tempDir);
 			CourierEngine engine = Program.createEngine(programDir());
@@ -272,7 +281,7 @@ namespace CourierTests
 				using (CourierNETMainForm main = new CourierNETMainForm(engine, engine.getGUI())) {
 					engine.getGUI().setMainForm(main);
 					engine.getGUI().initMainForm(Program.ConfigDir);
-					main.runAction("ORG_CARD");
+					work(main);
 				}
 			}
 			return engine;
@@ -370,6 +379,61 @@ namespace CourierTests
 			Assert.True(found.IsForEncryption);
 			Assert.Equal("ИФНС 7701", found.OwnerFIO);
 			Assert.Equal(cert.RawData, found.getX509Certificate().RawData);
+		}
+
+		/// <summary>
+		/// A text document of the current organisation with its file in the file store
+		/// </summary>
+		private static CourierDocument newDocument(string filename, string state)
+		{
+			CourierEngine engine = CourierEngine.Instance;
+			CourierDocument doc = new CourierDocument();
+			doc.init("TEXT", "", "", filename, "Документ " + filename, engine.LocalOrganization.Id, engine.LocalOrganization.Id, state);
+			doc.insert();
+			engine.getFileStore().writeFile(doc.Id, filename, new byte[] { 1 });
+			return doc;
+		}
+
+		/// <summary>
+		/// The file names listed in the main window after the folder is chosen in its tree
+		/// </summary>
+		private static System.Collections.Generic.List<string> openFolder(CourierNETMainForm main, string folder)
+		{
+			if (!main.Visible)
+				main.Show();
+			if (folder != null)
+				CourierGUI.Instance.selectGUIFolder(folder);
+			Application.DoEvents();
+			return System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<ListViewItem>(main.DocList.Items), i => i.Text));
+		}
+
+		/// <summary>
+		/// Документ → Удалить вложение on a draft with two attachments deletes the one the user chooses in the list of its attachments
+		/// </summary>
+		[Fact]
+		public void DeleteAttachmentDeletesTheOneChosen()
+		{
+			CourierDocument doc = null;
+			var offered = new System.Collections.Generic.List<string>();
+			runFromStart(main => {
+				doc = newDocument("ПИСЬМО.txt", DocState.DRAFT);
+				doc.attachFile("опись.txt", new byte[] { 1 }, "вложение", true);
+				doc.attachFile("справка.txt", new byte[] { 2 }, "вложение", true);
+				openFolder(main, "DRAFT");
+				main.DocList.Items[0].Selected = true;
+				Application.DoEvents();
+				main.runAction("DELETE_ATTACHMENT");
+			}, (f, times) => {
+				Courier.NET.GUI.SelectListItemForm choose = f as Courier.NET.GUI.SelectListItemForm;
+				if (choose != null)
+					foreach (ListViewItem i in choose.list.Items) {
+						offered.Add(i.Text);
+						i.Selected = i.Text == "справка.txt";
+					}
+				f.DialogResult = choose != null ? DialogResult.OK : DialogResult.Cancel;
+			});
+			Assert.Equal(new[] { "опись.txt", "справка.txt" }, offered);
+			Assert.Equal(new[] { "опись.txt" }, System.Linq.Enumerable.Select(doc.getAttachments(), a => a.FileName));
 		}
 
 		private static System.Collections.Generic.IEnumerable<Control> allControls(Control c)

@@ -236,8 +236,9 @@ namespace Courier.NET.engine
                     return true;
                 case "DELETE_ATTACHMENT":
                     {
+                        // вложение - параметром действия или выбранное пользователем из вложений документа
                         int attId;
-                        if (!Int32.TryParse(parameter, out attId))
+                        if (!Int32.TryParse(parameter, out attId) && !chooseAttachment("Выберите удаляемое вложение", out attId))
                             return false;
                         performDeleteAttachmentAction(attId);
                         return true;
@@ -437,6 +438,32 @@ namespace Courier.NET.engine
                 afterDeleteAttachment(att);
                 document.addDocHistoryItem("INFO", "DELETE_ATTACHMENT", "Удалено вложение " + att.FileName);
                 return;
+            }
+        }
+
+        /// <summary>
+        /// Выбор одного из вложений документа в списке; false - вложений нет или выбор отменен
+        /// </summary>
+        protected bool chooseAttachment(string title, out int attId)
+        {
+            attId = 0;
+            using (SelectListItemForm form = new SelectListItemForm())
+            {
+                form.Text = title;
+                form.fillColumns("Файл", "Тип", "Размер");
+                foreach (CourierAttachment att in document.getAttachments())
+                {
+                    ListViewItem item = new ListViewItem(att.FileName);
+                    item.SubItems.Add(att.attDocType);
+                    item.SubItems.Add(att.Size.ToString());
+                    item.Tag = att.Id;
+                    form.list.Items.Add(item);
+                }
+                object chosen = form.list.Items.Count == 0 ? null : form.selectItem();
+                if (chosen == null)
+                    return false;
+                attId = (int)chosen;
+                return true;
             }
         }
 
