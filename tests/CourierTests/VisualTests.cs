@@ -408,6 +408,35 @@ namespace CourierTests
 		}
 
 		/// <summary>
+		/// Links of the program's pages (journal, diary) in the preview pane: a folder with the period of its filter, and a
+		/// document's attachment viewed
+		/// </summary>
+		[Fact]
+		public void PageLinksOpenTheFolderForThePeriodAndViewTheAttachment()
+		{
+			System.Collections.Generic.List<string> dayBefore = null, today = null;
+			string viewed = null;
+			runFromStart(main => {
+				CourierDocument doc = newDocument("ОТПРАВЛЕН.txt", DocState.SENT);
+				string att = "опись " + Guid.NewGuid().ToString("N") + ".txt";
+				int attId = doc.attachFile(att, new byte[] { 7 }, "вложение", true);
+				viewed = Path.Combine(MelveLin.engine.GenericArmEngine.TempPath, att);
+				openFolder(main, "DRAFT");
+				string day = DateTime.Today.ToString("dd.MM.yyyy"), before = DateTime.Today.AddDays(-1).ToString("dd.MM.yyyy");
+				Assert.True(main.followPageLink("file:///bin/tmp/page.htm#cc_select_folder_SENT%20PERIOD%20" + before + "%20" + before + "%20INIT"));
+				dayBefore = openFolder(main, null);
+				Assert.Equal("SENT", main.FoldersTree.SelectedNode.Tag);
+				main.followPageLink("file:///bin/tmp/page.htm#cc_select_folder_SENT PERIOD " + day + " " + day + " INIT");
+				today = openFolder(main, null);
+				Assert.True(main.followPageLink("file:///bin/tmp/page.htm#cc_view_attachment_" + attId + "_" + doc.Id));
+				openFolder(main, null);
+			}, (f, times) => f.DialogResult = DialogResult.OK);
+			Assert.Empty(dayBefore);
+			Assert.Equal(new[] { "ОТПРАВЛЕН.txt" }, today);
+			Assert.True(File.Exists(viewed), viewed);
+		}
+
+		/// <summary>
 		/// Документ → Удалить вложение on a draft with two attachments deletes the one the user chooses in the list of its attachments
 		/// </summary>
 		[Fact]

@@ -2,6 +2,8 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
+using Courier.NET.DB;
+using Courier.NET.engine;
 using Courier.NET.GUI;
 using MelveLin.engine;
 using MelveLin.GUI;
@@ -16,6 +18,8 @@ namespace Courier.NET
     public partial class CourierNETMainForm : Form, IGenericArmMainForm
     {
         public const string CC_ACTION = "#cc_action_";
+        public const string CC_VIEW_ATTACHMENT = "#cc_view_attachment_";
+        public const string CC_SELECT_FOLDER = "#cc_select_folder_";
 
         protected CourierGUI gui;
         protected GenericArmEngine engine;
@@ -123,13 +127,67 @@ namespace Courier.NET
             return Uri.UnescapeDataString(url.Substring(pos + CC_ACTION.Length)).Trim();
         }
 
-        private void PreviewArea_Navigating(object sender, WebBrowserNavigatingEventArgs e)
+        /// <summary>
+        /// Ссылки страниц окна предпросмотра: "#cc_action_ИМЯ параметры" - действие, "#cc_view_attachment_ВЛОЖЕНИЕ_ДОКУМЕНТ" -
+        /// просмотр вложения (0 - файла самого документа), "#cc_select_folder_ПАПКА [PERIOD с по] [INIT]" - папка с фильтром.
+        /// false - ссылка не из них.
+        /// </summary>
+        public bool followPageLink(string url)
         {
-            string action = getActionFromUrl(e.Url == null ? null : e.Url.OriginalString);
+            string action = getActionFromUrl(url);
             if (action != null)
             {
-                e.Cancel = true;
                 BeginInvoke(new MethodInvoker(() => runAction(action)));
+                return true;
+            }
+            string link = getLinkFromUrl(url, CC_VIEW_ATTACHMENT);
+            string[] ids = link == null ? null : link.Split('_');
+            int attId, docId;
+            if (ids != null && ids.Length == 2 && Int32.TryParse(ids[0], out attId) && Int32.TryParse(ids[1], out docId))
+            {
+                BeginInvoke(new MethodInvoker(() => viewDocFile(attId, docId)));
+                return true;
+            }
+            link = getLinkFromUrl(url, CC_SELECT_FOLDER);
+            if (link == null)
+                return false;
+            BeginInvoke(new MethodInvoker(() => gui.selectFolderByLink(link)));
+            return true;
+        }
+
+        private static string getLinkFromUrl(string url, string prefix)
+        {
+            int pos = url == null ? -1 : url.IndexOf(prefix, StringComparison.Ordinal);
+            return pos < 0 ? null : Uri.UnescapeDataString(url.Substring(pos + prefix.Length)).Trim();
+        }
+
+        /// <summary>
+        /// Просмотр файла документа (attId = 0) или его вложения плагином просмотра документа
+        /// </summary>
+        protected void viewDocFile(int attId, int docId)
+        {
+            try
+            {
+                CourierDocument doc = AGenericDBRecord.getById<CourierDocument>(docId);
+                IEditDocPlugin edit = doc == null ? null : CourierEngine.Instance.PluginsManager.getEditDocPlugin(doc);
+                if (edit == null)
+                    gui.showWarningMessage("Просмотр документа " + (doc == null ? docId.ToString() : doc.filename) + " не предусмотрен");
+                else if (attId == 0)
+                    edit.view();
+                else
+                    edit.viewAttachment(AGenericDBRecord.getById<CourierAttachment>(attId), "");
+            }
+            catch (Exception ex)
+            {
+                gui.showErrorMessage("Ошибка просмотра документа", ex);
+            }
+        }
+
+        private void PreviewArea_Navigating(object sender, WebBrowserNavigatingEventArgs e)
+        {
+            if (followPageLink(e.Url == null ? null : e.Url.OriginalString))
+            {
+                e.Cancel = true;
                 return;
             }
             if (engine == null || engine.GenericPluginsManager == null)

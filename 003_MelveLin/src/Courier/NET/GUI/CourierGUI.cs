@@ -220,6 +220,25 @@ namespace Courier.NET.GUI
             }
         }
 
+        /// <summary>
+        /// Переход по ссылке страницы "ПАПКА [PERIOD дд.мм.гггг дд.мм.гггг] [INIT]": папка в дереве и период ее фильтра
+        /// (с INIT остальные условия фильтра сбрасываются)
+        /// </summary>
+        public void selectFolderByLink(string link)
+        {
+            string[] p = link.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            if (p.Length == 0)
+                return;
+            selectGUIFolder(p[0]);
+            int i = Array.IndexOf(p, "PERIOD");
+            if (docFilter == null || i < 0 || i + 2 >= p.Length)
+                return;
+            if (Array.IndexOf(p, "INIT") > i)
+                docFilter.init();
+            docFilter.setCustomPeriod(DateTime.ParseExact(p[i + 1], "dd.MM.yyyy", null), DateTime.ParseExact(p[i + 2], "dd.MM.yyyy", null));
+            refreshDocList();
+        }
+
         #endregion
 
         /// <summary>
