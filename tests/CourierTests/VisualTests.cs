@@ -465,6 +465,37 @@ namespace CourierTests
 			Assert.Equal(new[] { "опись.txt" }, System.Linq.Enumerable.Select(doc.getAttachments(), a => a.FileName));
 		}
 
+		/// <summary>
+		/// Найти: the search panel opened from the toolbar, a part of a file name typed and Enter leave the documents whose file
+		/// name has it; closing the panel lists them all again
+		/// </summary>
+		[Fact]
+		public void SearchPanelFindsDocumentsByFileName()
+		{
+			System.Collections.Generic.List<string> found = null, all = null;
+			var messages = new System.Collections.Generic.List<string>();
+			runFromStart(main => {
+				newDocument("ОТЧЕТ.txt", DocState.DRAFT);
+				newDocument("ПИСЬМО.txt", DocState.DRAFT);
+				openFolder(main, "DRAFT");
+				main.FindBtn.PerformClick();
+				main.SearchBox.Text = "ПИСЬ";
+				typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+					.Invoke(main.SearchBox, new object[] { new KeyEventArgs(Keys.Enter) });
+				found = openFolder(main, null);
+				main.FindBtn.PerformClick();
+				all = openFolder(main, null);
+			}, (f, times) => {
+				// warnings (the refusal of an action) - not the start page's errors of the test host
+				if (f is MelveLin.GUI.CustomDialogBox)
+					messages.Add(f.Controls.Find("MessageLabel", true)[0].Text);
+				f.DialogResult = DialogResult.OK;
+			});
+			Assert.Empty(messages);
+			Assert.Equal(new[] { "ПИСЬМО.txt" }, found);
+			Assert.Equal(2, all.Count);
+		}
+
 		private static System.Collections.Generic.IEnumerable<Control> allControls(Control c)
 		{
 			foreach (Control child in c.Controls) {

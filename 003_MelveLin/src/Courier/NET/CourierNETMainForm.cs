@@ -267,6 +267,15 @@ namespace Courier.NET
             splitContainer2.Panel1Collapsed = !splitContainer2.Panel1Collapsed;
             if (!splitContainer2.Panel1Collapsed)
                 SearchBox.Focus();
+            else if (gui != null && gui.SearchText != "")
+            {
+                // закрытая панель поиска больше не отбирает документы
+                gui.SearchText = "";
+                gui.refreshDocList();
+            }
+            // действие FIND доступно, пока панель поиска открыта
+            if (gui != null && gui.GUIControls != null && gui.GUIControls.MainToolBar != null)
+                gui.GUIControls.updateActionState();
         }
 
         private void SearchBox_KeyDown(object sender, KeyEventArgs e)

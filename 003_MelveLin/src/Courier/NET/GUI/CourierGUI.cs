@@ -179,6 +179,13 @@ namespace Courier.NET.GUI
                         query += " AND (" + cond + ")";
                     prms = docFilter.getSQLFilterParams();
                 }
+                if (!String.IsNullOrEmpty(SearchText))
+                {
+                    query += " AND DOC_FILENAME LIKE @search";
+                    if (prms == null)
+                        prms = new Dictionary<string, object>();
+                    prms["search"] = "%" + SearchText + "%";
+                }
                 List<string> ids = new List<string>();
                 ICourierDBAdapter a = engine.dbAdapter;
                 using (System.Data.Common.DbConnection conn = a.getDBConnection())
