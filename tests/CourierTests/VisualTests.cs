@@ -496,6 +496,40 @@ namespace CourierTests
 			Assert.Equal(2, all.Count);
 		}
 
+		/// <summary>
+		/// Сервис → Сменить учетную запись to another own organisation: the window's title, the folder counts and the list are
+		/// that organisation's, and again after switching back
+		/// </summary>
+		[Fact]
+		public void SwitchingAccountShowsTheOtherOrganisationsTitleCountsAndList()
+		{
+			string title = null, draftNode = null;
+			System.Collections.Generic.List<string> other = null, back = null;
+			runFromStart(main => {
+				newDocument("ПИСЬМО.txt", DocState.DRAFT);
+				CourierAbonent vasilek = new CourierAbonent { Name = "ООО Василёк", code = "7702000004", type = "НП", local = true };
+				vasilek.insert();
+				new CourierUser { login = "admin", name = "admin", abnId = vasilek.Id }.insert();
+				openFolder(main, "DRAFT");
+				main.runAction("RELOGIN");
+				title = main.Text;
+				draftNode = Courier.NET.GUI.FoldersTreeView.findNodeByTag(main.FoldersTree.Nodes, "DRAFT", true).Text;
+				other = openFolder(main, null);
+				main.runAction("RELOGIN");
+				back = openFolder(main, null);
+			}, (f, times) => {
+				// the organisation that is not the current one
+				ListBox orgs = System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.OfType<ListBox>(allControls(f)));
+				if (f is ChooseOrgLoginForm)
+					orgs.SelectedIndex = orgs.Items.IndexOf(System.Linq.Enumerable.First(System.Linq.Enumerable.Cast<string>(orgs.Items), o => !o.EndsWith(CourierEngine.Instance.LocalOrganization.Name)));
+				f.DialogResult = DialogResult.OK;
+			});
+			Assert.Contains("ООО Василёк", title);
+			Assert.Contains("(мои:0,все:1)", draftNode);
+			Assert.Empty(other);
+			Assert.Equal(new[] { "ПИСЬМО.txt" }, back);
+		}
+
 		private static System.Collections.Generic.IEnumerable<Control> allControls(Control c)
 		{
 			foreach (Control child in c.Controls) {

@@ -383,6 +383,21 @@ namespace Courier.NET.GUI
         }
 
         /// <summary>
+        /// После смены учетной записи: заголовок окна, счетчики папок и список документов - новой текущей организации
+        /// </summary>
+        public void refreshAfterAccountSwitch()
+        {
+            if (mainForm == null || mainForm.IsDisposed || MainFoldersTree == null || GenericArmEngine.Folders == null)
+                return;
+            updateMainFormCaption();
+            MainFoldersTree.hotCounterCurrAbnFilter = currentOrgCondition();
+            MainFoldersTree.refreshHotCount("*");
+            if (getDocListView(currentFolder == null ? "" : currentFolder.name) != docListView)
+                initDocList();
+            refreshDocList();
+        }
+
+        /// <summary>
         /// Выбор записи справочника категории category; null при отмене.
         /// </summary>
         public CourierRefEntry getReferenceEntry(string category)

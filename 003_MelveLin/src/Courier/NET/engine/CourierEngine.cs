@@ -127,6 +127,8 @@ namespace Courier.NET.engine
             logindata = login;
             setUserWithoutRelogin(newUser);
             setLocalOrganization(abn);
+            if (getGUI() != null)
+                getGUI().refreshAfterAccountSwitch();
             return true;
         }
 
