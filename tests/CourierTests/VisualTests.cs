@@ -530,6 +530,28 @@ namespace CourierTests
 			Assert.Equal(new[] { "ПИСЬМО.txt" }, back);
 		}
 
+		/// <summary>
+		/// Import of an FNS report with format errors asks whether to import it anyway, naming the file
+		/// </summary>
+		[Fact]
+		public void ImportOfAFileWithErrorsNamesTheFile()
+		{
+			string asked = null, file = null;
+			runFromStart(main => {
+				CourierEngine.Instance.LocalOrganization.email = "7701000001@courier.local";
+				new CourierAbonent { Name = "ИФНС 7701", code = "7701", type = "НО", email = "7701@courier.local" }.insert();
+				file = Path.Combine(tempDir, "NO_NDS_7701_7701_7701000001770101001_20260102_2.xml");
+				File.WriteAllText(file, "<?xml version=\"1.0\" encoding=\"windows-1251\"?>\r\n<Файл ИдФайл=\"NO_NDS_7701_7701_7701000001770101001_20260102_2\" ВерсФорм=\"5.08\"><Документ КНД=\"1151001\"/></Файл>",
+					System.Text.Encoding.GetEncoding(1251));
+				Assert.False(CourierEngine.Instance.PluginsManager.getImportDocPlugin("NALOGXML534").import(file));
+			}, (f, times) => {
+				Control text = System.Linq.Enumerable.FirstOrDefault(allControls(f), c => c.Name == "MessageLabel");
+				asked = asked ?? (text == null ? f.Text : text.Text);
+				f.DialogResult = DialogResult.Cancel;
+			});
+			Assert.StartsWith("Файл NO_NDS_7701_7701_7701000001770101001_20260102_2.xml содержит ошибки", asked);
+		}
+
 		private static System.Collections.Generic.IEnumerable<Control> allControls(Control c)
 		{
 			foreach (Control child in c.Controls) {

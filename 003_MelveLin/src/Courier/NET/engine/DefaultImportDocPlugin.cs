@@ -258,6 +258,9 @@ namespace Courier.NET.engine
         {
             if (errors == null || errors.Count == 0)
                 return true;
+            // без имени - импортируемый файл
+            if (String.IsNullOrEmpty(fileName))
+                fileName = Path.GetFileName(FullFileName ?? "");
             StringBuilder sb = new StringBuilder("Файл " + fileName + " содержит ошибки:\r\n");
             int n = 0;
             foreach (IMNSFormatError e in errors)
