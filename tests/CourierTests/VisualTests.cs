@@ -552,6 +552,41 @@ namespace CourierTests
 			Assert.StartsWith("Файл NO_NDS_7701_7701_7701000001770101001_20260102_2.xml содержит ошибки", asked);
 		}
 
+		/// <summary>
+		/// Справочники → Участники сделок (счета-фактуры): an entry added in the reference window is refused by the reference
+		/// plug-in's check (customCheckEntry) until it is right, then saved with its columns, and a change to it is saved
+		/// </summary>
+		[Fact]
+		public void ReferenceEntryIsAddedAndChangedAfterThePluginsCheck()
+		{
+			var refused = new System.Collections.Generic.List<string>();
+			runFromStart(main => main.runAction("REFERENCE_UCHSDELSF UCHSDELSF"), (f, times) => {
+				Func<string, Control> field = name => System.Linq.Enumerable.First(allControls(f), c => c.Name == name || c.Text == name);
+				if (f is ReferenceForm && times == 1)
+					f.BeginInvoke((MethodInvoker)((Button)field("Добавить...")).PerformClick);
+				else if (f is ReferenceForm && times == 2) {
+					((ListView)System.Linq.Enumerable.First(allControls(f), c => c is ListView)).Items[0].Selected = true;
+					f.BeginInvoke((MethodInvoker)((Button)field("Изменить...")).PerformClick);
+				} else if (f.GetType() == typeof(Form) && f.Text.StartsWith("Новая запись")) {
+					field("ИНН").Text = "7701000001";
+					field("Наим. орг").Text = "ООО Ромашка";
+					field("КПП").Text = times == 1 ? "" : "770101001";
+					f.BeginInvoke((MethodInvoker)f.AcceptButton.PerformClick);
+				} else if (f.GetType() == typeof(Form)) {
+					field("КПП").Text = "770101002";
+					f.BeginInvoke((MethodInvoker)f.AcceptButton.PerformClick);
+				} else {
+					refused.Add(String.Join(" ", System.Linq.Enumerable.Select(f.GetType().GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance), fi => fi.GetValue(f) as string)));
+					f.DialogResult = DialogResult.OK;
+				}
+			});
+			Assert.Contains("КПП обязателен", Assert.Single(refused));
+			CourierRefEntry e = Assert.Single(CourierEngine.Instance.Reference.getAllEntries("UCHSDELSF"));
+			Assert.Equal("7701000001", e.Key);
+			Assert.Equal("770101002", e.getColumnValue("КПП"));
+			Assert.Equal("ООО Ромашка", e.getColumnValue("Наим. орг"));
+		}
+
 		private static System.Collections.Generic.IEnumerable<Control> allControls(Control c)
 		{
 			foreach (Control child in c.Controls) {

@@ -40,7 +40,8 @@ namespace Courier.NET.DB
 		}
 
 		/// <summary>
-		/// Значение колонки записи: поле выборки или элемент дополнительных данных; пустая строка, если нет
+		/// Значение колонки записи: поле выборки или элемент дополнительных данных (с именем колонки или
+		/// &lt;Column Name="колонка"&gt;, как пишет их окно справочника); пустая строка, если нет
 		/// </summary>
 		public string getColumnValue(string column)
 		{
@@ -50,10 +51,19 @@ namespace Courier.NET.DB
 			{
 				XmlDocument x = new XmlDocument();
 				x.LoadXml("<R>" + ExtData + "</R>");
-				XmlNode n = x.DocumentElement.SelectSingleNode(column);
-				if (n != null) return n.InnerText;
+				foreach (XmlNode n in x.DocumentElement.ChildNodes)
+					if (n is XmlElement && (n.Name == column || ((XmlElement)n).GetAttribute("Name") == column)) return n.InnerText;
 			}
 			return "";
+		}
+
+		/// <summary>
+		/// Записать ключ, значения и дополнительные данные записи
+		/// </summary>
+		public void update()
+		{
+			executeNonQuery("UPDATE REFERENCE SET REF_KEY=@param1, REF_VALUE=@param2, REF_VAL2=@param3, REF_VAL3=@param4, REF_VAL4=@param5, REF_EXT=@param6 WHERE REF_ID=@param7",
+				Key ?? "", Value ?? "", Val2 ?? "", Val3 ?? "", Val4 ?? "", ExtData ?? "", Id);
 		}
 
 		public int insert()
