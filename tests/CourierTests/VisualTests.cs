@@ -331,17 +331,26 @@ namespace CourierTests
 
 		/// <summary>
 		/// The tax office is added from the organisation card (Абоненты -> Добавить -> НО) with its certificate from a .cer file
-		/// (the card's "Другой"); the program's encryption path (getCertificatesForCrypting) finds it
+		/// (the card's "Другой"); the program's encryption path (getCertificatesForCrypting) finds it. The certificate's owner
+		/// gets the rights checked in the rights chooser, which offers those the exchanges check on a reply (PFR 8, Rosstat 512,
+		/// the fund's services 4096/8192/16384)
 		/// </summary>
 		[Fact]
 		public void TaxOfficeCertificateIsAddedFromAFileOnItsCard()
 		{
 			var cert = TransportTests.makeGostCert("ИФНС 7701");
+			var rights = new System.Collections.Generic.List<int>();
 			runOrgCardFromStart((f, times) => {
 				EditAbonentForm card = f as EditAbonentForm;
 				if (f is TaxpayerEditForm && times == 1) {
 					card.tabControl1.SelectedTab = card.tabPageSubAbonents;
 					f.BeginInvoke((MethodInvoker)card.addAbonentButton.PerformClick);
+				} else if (f is Courier.NET.GUI.SelectListItemForm && ((Courier.NET.GUI.SelectListItemForm)f).list.CheckBoxes) {
+					foreach (ListViewItem i in ((Courier.NET.GUI.SelectListItemForm)f).list.Items) {
+						rights.Add(((CourierSignRight)i.Tag).Flag);
+						i.Checked = ((CourierSignRight)i.Tag).Flag == 8 || ((CourierSignRight)i.Tag).Flag == 512;
+					}
+					f.DialogResult = DialogResult.OK;
 				} else if (f is Courier.NET.GUI.SelectListItemForm) {
 					foreach (ListViewItem i in ((Courier.NET.GUI.SelectListItemForm)f).list.Items)
 						i.Selected = (string)i.Tag == "НО";
@@ -370,6 +379,9 @@ namespace CourierTests
 			Assert.True(found.IsForEncryption);
 			Assert.Equal("ИФНС 7701", found.OwnerFIO);
 			Assert.Equal(cert.RawData, found.getX509Certificate().RawData);
+			Assert.Equal(8 | 512, found.SignRights);
+			foreach (int r in new[] { 8, 512, 4096, 8192, 16384 })
+				Assert.Contains(r, rights);
 		}
 
 		private static System.Collections.Generic.IEnumerable<Control> allControls(Control c)

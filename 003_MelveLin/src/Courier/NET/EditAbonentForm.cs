@@ -357,16 +357,18 @@ namespace Courier.NET
 					: new CourierUser { login = abn.code, name = abn.Name, abnId = abn.Id };
 				user.insert();
 			}
-			// свой сертификат подписывает с полномочием, выбранным из прав подписи (руководитель, главный бухгалтер, ...)
+			// полномочия владельца из прав подписи: свой сертификат подписывает с ними (руководитель, главный бухгалтер, ...),
+			// подписи получателя обмены проверяют по ним (представитель ПФР, ОСГС, СФР: ЭЛН, ...)
 			int rights = 0;
-			if (!forEncryption)
-				using (SelectListItemForm form = new SelectListItemForm { Text = "Полномочие владельца сертификата" }) {
-					form.fillColumns("Полномочие");
-					foreach (CourierSignRight r in Engine.SignRights.Rights)
-						form.list.Items.Add(new ListViewItem(r.Title) { Tag = r });
-					CourierSignRight right = form.selectItem() as CourierSignRight;
-					if (right != null) rights = right.Flag;
-				}
+			using (SelectListItemForm form = new SelectListItemForm { Text = "Полномочия владельца сертификата" }) {
+				form.fillColumns("Полномочие");
+				form.list.CheckBoxes = true;
+				foreach (CourierSignRight r in Engine.SignRights.Rights)
+					form.list.Items.Add(new ListViewItem(r.Title) { Tag = r });
+				form.list.Columns[0].Width = -1;
+				foreach (CourierSignRight right in form.selectItems<CourierSignRight>() ?? new List<CourierSignRight>())
+					rights |= right.Flag;
+			}
 			Dictionary<string, string> dn = ASN1Parser.parse(cert.Subject);
 			new CourierCert { UserId = user.Id, Thumbprint = cert.Thumbprint, OwnerFIO = ASN1Parser.getName(dn), OwnerCompany = ASN1Parser.getCompany(dn),
 				OwnerEmail = ASN1Parser.getCustomOidValue(dn, "E") ?? "", OwnerPosition = ASN1Parser.getTitle(dn), StartDate = cert.NotBefore, EndDate = cert.NotAfter,

@@ -13,7 +13,17 @@ namespace Courier.NET.engine
             new CourierSignRight(1, "Руководитель", "руководитель"),
             new CourierSignRight(2, "Главный бухгалтер", "главныйБухгалтер", "бухгалтер"),
             new CourierSignRight(4, "Уполномоченный представитель", "представитель", "предствительАбонента", "представительАбонента"),
+            // подписи получателей, которые проверяют обмены (checkSignFlags, отбор сертификатов шифрования)
+            new CourierSignRight(8, "Представитель ПФР", "представительПФР"),
+            new CourierSignRight(16, "УДЦ ПФР", "УДЦ"),
             new CourierSignRight(128, "Респондент (Росстат)", "респондент"),
+            new CourierSignRight(256, "Оператор (Росстат)", "оператор", "провайдер"),
+            new CourierSignRight(512, "ОСГС (Росстат)", "ОСГС"),
+            new CourierSignRight(2048, "ПФР (письма, макеты)"),
+            new CourierSignRight(4096, "СФР: ЭЛН"),
+            new CourierSignRight(8192, "СФР: ОКВЭД"),
+            new CourierSignRight(16384, "СФР: СЭДО"),
+            new CourierSignRight(4096 | 8192 | 16384, "СФР: ЭЛН, ОКВЭД и СЭДО"),
         };
 
         public List<CourierSignRight> Rights
