@@ -165,7 +165,7 @@ namespace CourierPluginNalogPFR {
             // 
             // codeErrorLabel
             // 
-            this.codeErrorLabel.Location = new System.Drawing.Point(145, 198);
+            this.codeErrorLabel.Location = new System.Drawing.Point(145, 71);
             // 
             // typeComboBox
             // 
@@ -195,10 +195,9 @@ namespace CourierPluginNalogPFR {
             // codeTextBox
             // 
             this.codeTextBox.ForeColor = System.Drawing.Color.Black;
-            this.codeTextBox.Location = new System.Drawing.Point(166, 199);
+            this.codeTextBox.Location = new System.Drawing.Point(167, 71);
             this.codeTextBox.MaxLength = 5;
             this.codeTextBox.Size = new System.Drawing.Size(229, 20);
-            this.codeTextBox.Visible = false;
             // 
             // nameTextBox
             // 
@@ -208,8 +207,7 @@ namespace CourierPluginNalogPFR {
             // CodeLabel
             // 
             this.CodeLabel.ForeColor = System.Drawing.Color.Black;
-            this.CodeLabel.Location = new System.Drawing.Point(80, 199);
-            this.CodeLabel.Visible = false;
+            this.CodeLabel.Location = new System.Drawing.Point(80, 74);
             // 
             // AbnNameLabel
             // 
@@ -373,7 +371,6 @@ namespace CourierPluginNalogPFR {
             this.fssRegNumBox.TabIndex = 51;
             this.fssRegNumBox.ToolTipText = "Адрес Internet-портала СФР для отправки Формы 4 (URL)";
             this.fssRegNumBox.TrimTextValue = false;
-            this.fssRegNumBox.Visible = false;
             this.fssRegNumBox.XmlTagName = "FSSSite";
             // 
             // label2
@@ -384,7 +381,6 @@ namespace CourierPluginNalogPFR {
             this.label2.Size = new System.Drawing.Size(75, 13);
             this.label2.TabIndex = 50;
             this.label2.Text = "Портал СФР:";
-            this.label2.Visible = false;
             // 
             // courierTextBox1
             // 

@@ -384,6 +384,54 @@ namespace CourierTests
 				Assert.Contains(r, rights);
 		}
 
+		/// <summary>
+		/// Exchange servers and the fund are added from the organisation card (Абоненты -> Добавить, as the exchanges find
+		/// them by type): the CSCP server with its address on the base card, which the Rosstat route finds by the prefix of
+		/// the respondent's identifier; the fund's card shows and saves its code and Form-4 portal (FSSSite)
+		/// </summary>
+		[Fact]
+		public void CscpServerAndFundAreAddedFromTheOrganisationCard()
+		{
+			string[] toAdd = { "Сервер CSCP", "ФСС" };
+			int added = 0;
+			bool fundFieldsShown = false;
+			var offered = new System.Collections.Generic.List<string>();
+			runOrgCardFromStart((f, times) => {
+				EditAbonentForm card = f as EditAbonentForm;
+				if (f is TaxpayerEditForm && added < toAdd.Length) {
+					card.tabControl1.SelectedTab = card.tabPageSubAbonents;
+					f.BeginInvoke((MethodInvoker)card.addAbonentButton.PerformClick);
+				} else if (f is Courier.NET.GUI.SelectListItemForm) {
+					foreach (ListViewItem i in ((Courier.NET.GUI.SelectListItemForm)f).list.Items) {
+						offered.Add(i.Text);
+						i.Selected = i.Text == toAdd[added];
+					}
+					f.DialogResult = DialogResult.OK;
+				} else if (card != null && !(f is TaxpayerEditForm)) {
+					card.nameTextBox.Text = toAdd[added];
+					card.codeTextBox.Text = added == 0 ? "NWUDC" : "fss";
+					foreach (ICourierVisualComponent c in VisualComponentUtils.getAllDatafieldControls(card))
+						if (c.XmlTagName == "host" || c.XmlTagName == "port") c.setValue(c.XmlTagName == "host" ? "127.0.0.1" : "8092");
+						else if (c.XmlTagName == "FSSSite") {
+							fundFieldsShown = ((Control)c).Visible && card.codeTextBox.Visible;
+							c.setValue("http://127.0.0.1:8091");
+						}
+					added++;
+					f.BeginInvoke((MethodInvoker)card.okButton.PerformClick);
+				} else
+					f.DialogResult = DialogResult.Cancel;
+			});
+			Assert.Contains("СверкаСервер", offered);
+			CourierAbonent server = AGenericDBRecord.get<CourierAbonent>("ABN_TYPE=@param1", "Сервер CSCP");
+			Assert.NotNull(server);
+			Assert.Equal("8092", server.getExtProperty("port"));
+			Assert.Equal(server.Id, CourierPluginNalogPFR.standard_plugins.rosstat.RSMailExchangeAction.getServerForRosstat(new CourierAbonent { subjectIdentifier = "NWUDC.12345678" }).Id);
+			CourierAbonent fund = AGenericDBRecord.get<CourierAbonent>("ABN_TYPE=@param1", "ФСС");
+			Assert.True(fund != null && fundFieldsShown, "the fund's card did not show or save its code and portal");
+			Assert.Equal("fss", fund.code);
+			Assert.Equal("http://127.0.0.1:8091", fund.getExtProperty("FSSSite"));
+		}
+
 		private static System.Collections.Generic.IEnumerable<Control> allControls(Control c)
 		{
 			foreach (Control child in c.Controls) {

@@ -292,10 +292,10 @@ namespace Courier.NET
 		{
 			List<string> types = new List<string>(Engine.PluginsManager.getRegisteredKeys("abnform"));
 			types.Remove("");
-			// налоговый орган (получатель документов ФНС) своей карточки не имеет - базовая
+			// налоговый орган (получатель документов ФНС) своей карточки не имеет - базовая, как и серверы обмена (ServerFields)
 			if (!types.Contains("НО")) types.Add("НО");
-			// как и почтовый сервер оператора (getMailServer: абонент типа "Оператор", свойства host, smtpport, pop3port)
-			if (!types.Contains("Оператор")) types.Add("Оператор");
+			foreach (string t in ServerFields.Keys)
+				if (!types.Contains(t)) types.Add(t);
 			types.Sort();
 			string type;
 			using (SelectListItemForm form = new SelectListItemForm { Text = "Тип нового абонента" }) {
@@ -502,13 +502,23 @@ namespace Courier.NET
 		#endregion
 
 		/// <summary>
-		/// Адрес и порты почтового сервера (свойства host, smtpport, pop3port, SSLMode, которые читает обмен по почте) -
-		/// на базовой карточке почтового сервера (Оператор), вкладка "Дополнительно"
+		/// Серверы обмена, которые обмены ищут по типу абонента, и их свойства на базовой карточке: почтовый сервер
+		/// оператора (getMailServer; host, smtpport, pop3port, SSLMode читает обмен по почте), сервер ЦСЦП ПФР и Росстата
+		/// (host, port; почтовый маршрут Росстата - его host и порты почты), почтовый сервер Сверки (host)
+		/// </summary>
+		public static readonly Dictionary<string, string[]> ServerFields = new Dictionary<string, string[]> {
+			{ "Оператор", new[] { "host", "smtpport", "pop3port", "SSLMode" } },
+			{ "Сервер CSCP", new[] { "host", "port", "smtpport", "pop3port", "SSLMode" } },
+			{ "СверкаСервер", new[] { "host", "smtpport", "pop3port", "SSLMode" } },
+		};
+
+		/// <summary>
+		/// Адрес и порты сервера обмена (ServerFields) - на его базовой карточке, вкладка "Дополнительно"
 		/// </summary>
 		private void addServerFields()
 		{
-			string[] tags = { "host", "smtpport", "pop3port", "SSLMode" };
-			if (AbnType != "Оператор" || GetType() != typeof(EditAbonentForm)) return;
+			string[] tags;
+			if (!ServerFields.TryGetValue(AbnType ?? "", out tags) || GetType() != typeof(EditAbonentForm)) return;
 			TabPage page = new TabPage("Сервер");
 			for (int i = 0; i < tags.Length; i++) {
 				page.Controls.Add(new Label { Text = tags[i] + ":", Location = new Point(8, 12 + i * 28), AutoSize = true });
