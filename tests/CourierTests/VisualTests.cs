@@ -203,11 +203,14 @@ namespace CourierTests
 					}
 					card.nameTextBox.Text = "Абонент " + type;
 					card.codeTextBox.Text = "77010000" + (10 + n++);
+					// the social-insurance client's SFR number, which SEDO messages carry
+					if (type == "КлиентФСС") card.Controls.Find("RegNumSFREdit", true)[0].Text = "7701000099";
 					card.saveAbonent();
 				}
 				CourierAbonent saved = AGenericDBRecord.get<CourierAbonent>("ABN_NAME=@param1", "Абонент " + type);
 				Assert.NotNull(saved);
 				Assert.Equal(type, saved.type);
+				if (type == "КлиентФСС") Assert.Equal("7701000099", CourierAbonentFSSClient.getRegNumSFRorOldRegNumFSS(saved));
 			}
 		}
 

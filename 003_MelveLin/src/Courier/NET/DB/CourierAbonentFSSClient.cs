@@ -7,7 +7,8 @@ namespace Courier.NET.DB
 	/// </summary>
 	public static class CourierAbonentFSSClient
 	{
-		public const string REG_NUM_SFR = "RegNumSFR";
+		/// <summary>Рег. номер СФР, как его сохраняет карточка клиента ФСС</summary>
+		public const string REG_NUM_SFR = "РегНомерСФР";
 		public const string REG_NUM_FSS = "FSSRegNum";
 
 		public static string getRegNumSFR(CourierAbonent abn)
