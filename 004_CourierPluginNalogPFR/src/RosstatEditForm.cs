@@ -77,14 +77,6 @@ namespace CourierPluginNalogPFR
             // 
             this.typeLabel.Visible = false;
             // 
-            // EmailLabel
-            // 
-            this.EmailLabel.Visible = false;
-            // 
-            // emailTextBox
-            // 
-            this.emailTextBox.Visible = false;
-            // 
             // codeTextBox
             // 
             this.codeTextBox.MaxLength = 5;

@@ -159,6 +159,35 @@ namespace CourierTests
 		}
 
 		/// <summary>
+		/// The Rosstat mail route finds the respondent's Rosstat e-mail (РосстатEmail, on its card's Дополнительно tab) and
+		/// by its domain the Rosstat mail server (СОЭД, base card); the office's card (Росстат) shows its e-mail, to which
+		/// the portal posts
+		/// </summary>
+		[Fact]
+		public void RosstatMailRouteFindsTheEmailAndServerTypedOnTheCards()
+		{
+			CourierEngine engine = engineOnNewDB();
+			CourierAbonent respondent = new CourierAbonent { type = "Респондент", local = true }, soed = new CourierAbonent { type = "СОЭД" };
+			bool officeEmailShown = false;
+			foreach (CourierAbonent abn in new[] { respondent, soed, new CourierAbonent { type = "Росстат" } })
+				using (EditAbonentForm card = (EditAbonentForm)engine.PluginsManager.getAbonentEditFormPlugin(abn) ?? new EditAbonentForm { AbnType = abn.type }) {
+					card.init(engine);
+					card.Abonent = abn;
+					card.Show();
+					officeEmailShown = card.emailTextBox.Visible;
+					card.nameTextBox.Text = abn.type;
+					card.codeTextBox.Text = abn == soed ? "SOED" : "12345678";
+					card.emailTextBox.Text = abn == soed ? "soed@rosstat.example" : "";
+					foreach (ICourierVisualComponent f in VisualComponentUtils.getAllDatafieldControls(card))
+						if (f.XmlTagName == "РосстатEmail") f.setValue("12345678@rosstat.example");
+					if (abn.type != "Росстат") card.saveAbonent();
+				}
+			Assert.True(officeEmailShown, "the office's card hides its e-mail");
+			CourierAbonent saved = AGenericDBRecord.get<CourierAbonent>("ABN_ID=@param1", respondent.Id);
+			Assert.Equal(soed.Id, CourierPluginNalogPFR.standard_plugins.rosstat.RSMailExchangeAction.getMailServerForRosstat(saved).Id);
+		}
+
+		/// <summary>
 		/// The log monitor (opened by the autoscript actions) lists what the program logged since its start
 		/// </summary>
 		[Fact]

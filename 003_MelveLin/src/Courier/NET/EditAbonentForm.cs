@@ -504,25 +504,29 @@ namespace Courier.NET
 		/// <summary>
 		/// Серверы обмена, которые обмены ищут по типу абонента, и их свойства на базовой карточке: почтовый сервер
 		/// оператора (getMailServer; host, smtpport, pop3port, SSLMode читает обмен по почте), сервер ЦСЦП ПФР и Росстата
-		/// (host, port; почтовый маршрут Росстата - его host и порты почты), почтовый сервер Сверки (host)
+		/// (host, port; портальный обмен Росстата берет его и как почтовый сервер), почтовый сервер Сверки и почтовый сервер
+		/// Росстата СОЭД (его находит по домену адреса эл. почты почтовый маршрут Росстата). Своим организациям -
+		/// то, что читает их обмен, а их карточки не показывают: адрес эл. почты респондента в почтовом маршруте Росстата
 		/// </summary>
 		public static readonly Dictionary<string, string[]> ServerFields = new Dictionary<string, string[]> {
 			{ "Оператор", new[] { "host", "smtpport", "pop3port", "SSLMode" } },
 			{ "Сервер CSCP", new[] { "host", "port", "smtpport", "pop3port", "SSLMode" } },
 			{ "СверкаСервер", new[] { "host", "smtpport", "pop3port", "SSLMode" } },
+			{ "СОЭД", new[] { "host", "smtpport", "pop3port", "SSLMode" } },
+			{ "Респондент", new[] { "РосстатEmail" } },
 		};
 
 		/// <summary>
-		/// Адрес и порты сервера обмена (ServerFields) - на его базовой карточке, вкладка "Дополнительно"
+		/// Свойства ServerFields абонента - на вкладке "Дополнительно" его карточки
 		/// </summary>
 		private void addServerFields()
 		{
 			string[] tags;
-			if (!ServerFields.TryGetValue(AbnType ?? "", out tags) || GetType() != typeof(EditAbonentForm)) return;
-			TabPage page = new TabPage("Сервер");
+			if (!ServerFields.TryGetValue(AbnType ?? "", out tags)) return;
+			TabPage page = new TabPage(Array.IndexOf(LocalAbnTypes, AbnType) >= 0 ? "Обмен" : "Сервер");
 			for (int i = 0; i < tags.Length; i++) {
 				page.Controls.Add(new Label { Text = tags[i] + ":", Location = new Point(8, 12 + i * 28), AutoSize = true });
-				page.Controls.Add(new CourierTextBox { XmlTagName = tags[i], Description = tags[i], Location = new Point(100, 9 + i * 28), Width = 200 });
+				page.Controls.Add(new CourierTextBox { XmlTagName = tags[i], Description = tags[i], Location = new Point(110, 9 + i * 28), Width = 250 });
 			}
 			AdditionalTabControl.TabPages.Add(page);
 		}
