@@ -506,7 +506,8 @@ namespace Courier.NET
 		/// оператора (getMailServer; host, smtpport, pop3port, SSLMode читает обмен по почте), сервер ЦСЦП ПФР и Росстата
 		/// (host, port; портальный обмен Росстата берет его и как почтовый сервер), почтовый сервер Сверки и почтовый сервер
 		/// Росстата СОЭД (его находит по домену адреса эл. почты почтовый маршрут Росстата). Своим организациям -
-		/// то, что читает их обмен, а их карточки не показывают: адрес эл. почты респондента в почтовом маршруте Росстата
+		/// то, что читает их обмен, а их карточки не показывают: адрес эл. почты респондента в почтовом маршруте Росстата,
+		/// адрес HTTP-портала налогоплательщика (его учетная запись обменивается через портал, CourierAbonentNP.getPortalUrl)
 		/// </summary>
 		public static readonly Dictionary<string, string[]> ServerFields = new Dictionary<string, string[]> {
 			{ "Оператор", new[] { "host", "smtpport", "pop3port", "SSLMode" } },
@@ -514,6 +515,7 @@ namespace Courier.NET
 			{ "СверкаСервер", new[] { "host", "smtpport", "pop3port", "SSLMode" } },
 			{ "СОЭД", new[] { "host", "smtpport", "pop3port", "SSLMode" } },
 			{ "Респондент", new[] { "РосстатEmail" } },
+			{ "НП", new[] { "host" } },
 		};
 
 		/// <summary>
