@@ -125,15 +125,19 @@ namespace CourierTests
 				// the address in the organisation's details ("Изменить...") is edited in its own form
 				MelveLin.engine.OrganizationEditForm details = (MelveLin.engine.OrganizationEditForm)card.AbnExtInfo.subEditForm;
 				Assert.IsType<CourierPluginNalogPFR.AddressEditForm>(details.AddressEdit.subEditForm);
-				// the account's portal (Дополнительно → Обмен), through which its exchange goes
+				// the account's portal (Дополнительно → Обмен), through which its exchange goes; the ЕГРН server's code and
+				// the password (tab ЕГРН), which the ЕГРН request and exchange read
 				card.Show();
 				foreach (ICourierVisualComponent f in VisualComponentUtils.getAllDatafieldControls(card))
 					if (f.XmlTagName == "host") f.setValue("http://127.0.0.1:8090/SOEDHttpPortal");
+					else if (f.XmlTagName == "EGRN_SOS" || f.XmlTagName == "EGRNPWD") f.setValue("EGRN");
 				card.saveAbonent();
 			}
 			CourierAbonent saved = AGenericDBRecord.get<CourierAbonent>("ABN_CODE=@param1", "7701000001");
 			Assert.NotNull(saved);
 			Assert.True(CourierPluginNalogPFR.standard_plugins.nalog534.Nalog534MailExchangeAction.isAccountForPortal(saved));
+			Assert.Equal("EGRN", saved.getExtProperty(CourierPluginNalogPFR.standard_plugins.egrul.EGRULIPConsts.EXT_PROPERTY_EGRN_SOS));
+			Assert.Equal("EGRN", saved.getExtProperty(CourierPluginNalogPFR.standard_plugins.egrul.EGRULIPConsts.EXT_PROPERTY_EGRN_PWD));
 			Assert.Equal("НП", saved.type);
 			Assert.Equal("ООО Ромашка", saved.Name);
 			Assert.Equal("770101001", saved.getExtProperty("КПП"));

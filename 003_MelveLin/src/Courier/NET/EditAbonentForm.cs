@@ -516,21 +516,35 @@ namespace Courier.NET
 			{ "СОЭД", new[] { "host", "smtpport", "pop3port", "SSLMode" } },
 			{ "Респондент", new[] { "РосстатEmail" } },
 			{ "НП", new[] { "host" } },
+			{ "ЕГРН", new[] { "host", "port" } },
 		};
 
 		/// <summary>
-		/// Свойства ServerFields абонента - на вкладке "Дополнительно" его карточки
+		/// Услуга ЕГРН налогоплательщика (вкладка "ЕГРН"): код абонента ЕГРН, через сервер которого идут запросы
+		/// (EGRN_SOS), и пароль, без которого учетная запись в обмене с ЕГРН не участвует (EGRNPWD)
+		/// </summary>
+		public static readonly string[] EgrnFields = { "EGRN_SOS", "EGRNPWD" };
+
+		/// <summary>
+		/// Свойства ServerFields абонента - на вкладке "Дополнительно" его карточки, EgrnFields налогоплательщика - на вкладке "ЕГРН"
 		/// </summary>
 		private void addServerFields()
 		{
 			string[] tags;
+			if (AbnType == "НП") addFields(tabPageEGRN, EgrnFields);
 			if (!ServerFields.TryGetValue(AbnType ?? "", out tags)) return;
 			TabPage page = new TabPage(Array.IndexOf(LocalAbnTypes, AbnType) >= 0 ? "Обмен" : "Сервер");
+			addFields(page, tags);
+			AdditionalTabControl.TabPages.Add(page);
+		}
+
+		private static void addFields(Control page, string[] tags)
+		{
 			for (int i = 0; i < tags.Length; i++) {
 				page.Controls.Add(new Label { Text = tags[i] + ":", Location = new Point(8, 12 + i * 28), AutoSize = true });
-				page.Controls.Add(new CourierTextBox { XmlTagName = tags[i], Description = tags[i], Location = new Point(110, 9 + i * 28), Width = 250 });
+				page.Controls.Add(new CourierTextBox { XmlTagName = tags[i], Description = tags[i], Location = new Point(110, 9 + i * 28), Width = 250,
+					PasswordChar = tags[i].EndsWith("PWD") ? '*' : '\0' });
 			}
-			AdditionalTabControl.TabPages.Add(page);
 		}
 	}
 }

@@ -66,6 +66,12 @@ namespace Courier.NET
 			// any pages this form or its base added.
 			tabControl1.TabPages.Remove(tabPageExtra);
 			tabControl1.TabPages.Add(tabPageExtra);
+			// сведения об услуге ЕГРН - на вкладке ЕГРН, поля которой (EGRN_SOS, EGRNPWD) добавляет базовая карточка
+			if (AbnType == "НП") {
+				LinkLabel egrnSiteLabel = new LinkLabel { Name = "egrnSiteLabel", Text = "Сведения об услуге ЕГРН", Location = new Point(8, 70), AutoSize = true };
+				egrnSiteLabel.LinkClicked += egrnSiteLabel_LinkClicked;
+				tabPageEGRN.Controls.Add(egrnSiteLabel);
+			}
 
 			try
 			{
