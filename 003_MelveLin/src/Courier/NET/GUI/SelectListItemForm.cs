@@ -46,11 +46,12 @@ namespace Courier.NET.GUI
 		}
 
 		/// <summary>
-		/// Показать список с выбором нескольких строк; null - отказ
+		/// Показать список с выбором нескольких строк (отметками или выделением); null - отказ
 		/// </summary>
 		public List<T> selectItems<T>()
 		{
 			list.MultiSelect = true;
+			list.CheckBoxes = true;
 			if (ShowDialog() != DialogResult.OK)
 				return null;
 			List<T> res = new List<T>();
