@@ -7,14 +7,15 @@ namespace Courier.NET.DB
 {
 	/// <summary>
 	/// Папки АРМа (по имени) и переменные их запросов: ${V_OUT_DOCS}, ${V_IN_DOCS}, ${V_DOCS} - выборки документов с их типами
+	/// (исходящие и входящие - еще и с абонентом другой стороны, получателем или отправителем: ABN_CODE, ABN_NAME ...)
 	/// </summary>
 	public class GenericArmFolders
 	{
 		public static readonly Dictionary<string, string> Variables = new Dictionary<string, string>
 		{
 			{ "V_DOCS", "(SELECT * FROM DOCS LEFT OUTER JOIN DOC_TYPES ON DOC_TYPE_ID=DT_ID) V_DOCS" },
-			{ "V_OUT_DOCS", "(SELECT * FROM DOCS LEFT OUTER JOIN DOC_TYPES ON DOC_TYPE_ID=DT_ID WHERE DOC_INCOMING=0) V_OUT_DOCS" },
-			{ "V_IN_DOCS", "(SELECT * FROM DOCS LEFT OUTER JOIN DOC_TYPES ON DOC_TYPE_ID=DT_ID WHERE DOC_INCOMING=1) V_IN_DOCS" },
+			{ "V_OUT_DOCS", "(SELECT * FROM DOCS LEFT OUTER JOIN DOC_TYPES ON DOC_TYPE_ID=DT_ID LEFT OUTER JOIN ABONENTS ON DOC_RECIPIENT_ABN_ID=ABN_ID WHERE DOC_INCOMING=0) V_OUT_DOCS" },
+			{ "V_IN_DOCS", "(SELECT * FROM DOCS LEFT OUTER JOIN DOC_TYPES ON DOC_TYPE_ID=DT_ID LEFT OUTER JOIN ABONENTS ON DOC_SENDER_ABN_ID=ABN_ID WHERE DOC_INCOMING=1) V_IN_DOCS" },
 		};
 
 		private readonly List<GenericArmFolder> folders = new List<GenericArmFolder>();
