@@ -122,7 +122,7 @@ namespace CourierPluginSverka.plugins
                 return false;
             }
             CourierGUI.Instance.lastSelectedDocId = book.Id;
-            CourierGUI.Instance.selectGUIFolder("STORED", book.Id);
+            CourierGUI.Instance.selectGUIFolder(book.Code == "КнигаПокупок" ? "STORED_POKUP" : "STORED_PRODAZH", book.Id);
             return true;
 
         }
