@@ -350,6 +350,50 @@ namespace CourierTests
 			Assert.Contains("Контрагент 7703000003 770301001 отсутствует", cmp);
 			Assert.Contains("ОтчетПоКниге", Encoding.GetEncoding(1251).GetString(protocols[1].getFile()));
 		}
+		// Job 27: the Документ menu on a book with two counterparties: compared with the invitations' extracts
+		// (SVERKA_COMPARE_BOOK_WITH_EXTRACTS, the invitations ticked in their list and OK pressed), its report for
+		// the invitations' period sorted by the counterparty's INN (SVERKA_BOOK_REPORT, the default sort), and the book found from an
+		// invitation (SVERKA_FIND_BOOK) in its own folder.
+		[Fact]
+		public void BookIsComparedWithExtractsReportedAndFound()
+		{
+			startPortal(new[] { A[0], A[1], "ООО Продавец" }, new[] { C[0], C[1], "ООО Поставщик" });
+			sverkaAccount("ООО Покупатель", B);
+			CourierDocument book = importBook(writeBook("NO_NDS.8_7702_7702_7702000002770201001_20240720_1.xml", true,
+				line("101", "10.04.2024", A, 200m, 1200m), line("7", "20.05.2024", C, 50m, 300m)));
+			List<CourierDocument> invs = makeInvitations();
+			Dialogs dialogs;
+			using (dialogs = new Dialogs((f, text) =>
+			{
+				if (f is CourierPluginSverka.KnigaReportParamsForm)
+					((CourierPluginSverka.KnigaReportParamsForm)f).periodComboBox.SelectedIndex = 1;
+				if (!(f is CourierPluginSverka.SelectInvitationForm))
+					return DialogResult.OK;
+				SelectListItemForm form = (SelectListItemForm)f;
+				form.BeginInvoke(new MethodInvoker(() =>
+				{
+					foreach (ListViewItem it in form.list.Items)
+						it.Checked = true;
+					form.okButton.PerformClick();
+					if (form.DialogResult != DialogResult.OK)
+						form.DialogResult = DialogResult.Cancel;
+				}));
+				return DialogResult.None;
+			}))
+			{
+				Assert.True(book.getDocPlugin().performAction("SVERKA_COMPARE_BOOK_WITH_EXTRACTS", ""));
+				Assert.True(book.getDocPlugin().performAction("SVERKA_BOOK_REPORT", ""));
+				Assert.True(invs[1].getDocPlugin().performAction("SVERKA_FIND_BOOK", ""));
+			}
+			List<CourierDocument> protocols = AGenericDBRecord.getAll<CourierDocument>("DOC_REL_DOC_ID=@param1", "DOC_ID", book.Id);
+			Assert.Equal(2, protocols.Count);
+			string cmp = Encoding.GetEncoding(1251).GetString(protocols[0].getFile());
+			Assert.All(invs, i => Assert.Contains(i.getAttachments("Выписка")[0].FileName, cmp));
+			string report = Encoding.GetEncoding(1251).GetString(protocols[1].getFile());
+			Assert.InRange(report.IndexOf("ИНН=\"" + A[0]), 0, report.IndexOf("ИНН=\"" + C[0]));
+			Assert.Equal("STORED_POKUP", engine.getGUI().MainFoldersTree.FoldersTree.SelectedNode.Tag);
+			Assert.Contains(book.Id, mainForm.getDocList().Items.Cast<ListViewItem>().Select(it => it.Tag));
+		}
 		// Job 27: invitations to two counterparties signed, prepared (CRYPT) and sent by the Сверка exchange
 		// (EXCHANGE_SVERKA_HTTP) through the portal stand-in; each counterparty takes its one in (a notice of
 		// receipt goes back), one accepts it (SVERKA_ACCEPT_INVITATION), the other declines it
