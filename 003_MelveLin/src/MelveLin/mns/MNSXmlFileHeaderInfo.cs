@@ -23,6 +23,9 @@ namespace MelveLin.mns
         /// Reads only the root and "Документ" attributes.
         /// </summary>
         public bool ForceShallowParsing { get; set; }
+        /// <summary>
+        /// 2-НДФЛ (NO_NDFL2_...): ИНН, КПП и наименование - налогового агента (СвНА/СвНАЮЛ, СвНАФЛ).
+        /// </summary>
         public bool NDFL2011Mode { get; set; }
 
         public string IdFile { get; set; }
@@ -91,20 +94,23 @@ namespace MelveLin.mns
             DateTime d;
             if (DateTime.TryParseExact(reader.getValue("Документ@ДатаДок"), "dd.MM.yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out d))
                 DocDate = d;
-            string innUl = reader.findValue("НПЮЛ@ИННЮЛ");
+            // 2-НДФЛ: отчитывается налоговый агент (СвНА), а не налогоплательщик
+            string ul = NDFL2011Mode ? "СвНАЮЛ" : "НПЮЛ";
+            string fl = NDFL2011Mode ? "СвНАФЛ" : "НПФЛ";
+            string innUl = reader.findValue(ul + "@ИННЮЛ");
             if (!string.IsNullOrEmpty(innUl))
             {
                 PayerType = "1";
                 INN = innUl;
-                KPP = reader.findValue("НПЮЛ@КПП");
-                PayerName = reader.findValue("НПЮЛ@НаимОрг");
+                KPP = reader.findValue(ul + "@КПП");
+                PayerName = reader.findValue(ul + "@НаимОрг");
             }
             else
             {
                 PayerType = "2";
-                INN = reader.findValue("НПФЛ@ИННФЛ");
+                INN = reader.findValue(fl + "@ИННФЛ");
                 KPP = "";
-                PayerName = (reader.findValue("НПФЛ/ФИО@Фамилия") + " " + reader.findValue("НПФЛ/ФИО@Имя") + " " + reader.findValue("НПФЛ/ФИО@Отчество")).Trim();
+                PayerName = (reader.findValue(fl + "/ФИО@Фамилия") + " " + reader.findValue(fl + "/ФИО@Имя") + " " + reader.findValue(fl + "/ФИО@Отчество")).Trim();
             }
             SignerType = reader.findValue("Подписант@ПрПодп");
             SignerFIO = (reader.findValue("Подписант/ФИО@Фамилия") + " " + reader.findValue("Подписант/ФИО@Имя") + " " + reader.findValue("Подписант/ФИО@Отчество")).Trim();
