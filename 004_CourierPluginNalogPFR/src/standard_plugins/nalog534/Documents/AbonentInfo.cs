@@ -51,10 +51,21 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.Documents{
 		public AbonentInfo(){
 		}
 
+		/// <summary>
+		/// Физическое лицо (ИНН из 12 знаков) получает ФИО из наименования "Фамилия Имя Отчество"
+		/// (без префикса ИП/ИЧП), как в generateXml.
+		/// </summary>
 		public AbonentInfo(string name, string inn, string kpp){
 			this.name = name;
 			this.inn = inn;
 			this.kpp = kpp;
+			if (inn != null && inn.Length == 12){
+				string n = name ?? "";
+				if (n.StartsWith("ИП ")) n = n.Substring(3);
+				else if (n.StartsWith("ИЧП ")) n = n.Substring(4);
+				string[] fioArr = n.Split(" ".ToCharArray(), 3);
+				fio = new FIO(){ lastName = fioArr[0], firstName = fioArr.Length > 1 ? fioArr[1] : " ", middleName = fioArr.Length > 2 ? fioArr[2] : "" };
+			}
 		}
 
 		/// <summary>
