@@ -94,7 +94,8 @@ namespace MelveLin.mns
             {
                 try
                 {
-                    IMNSFormatError[] errors_ = this.fileParser.checkMNSFile(file);
+                    // Отчетность старого текстового формата проверяется в виде псевдо-xml
+                    IMNSFormatError[] errors_ = this.fileParser.checkMNSFile(isXmlContent(file) ? file : LegacyMNSFormatUtil.generatePseudoXmlForFormat3(file));
                     // An empty result and a single NOERROR entry both mean success. Errors then
                     // becomes an empty list, never null.
                     if (errors_ == null || errors_.Length == 0)
@@ -126,6 +127,20 @@ namespace MelveLin.mns
                 }
             }).Start();
         }
+        /// <summary>
+        /// XML-документ (первый значащий символ - "&lt;"), а не файл старого текстового формата
+        /// </summary>
+        private static bool isXmlContent(byte[] content)
+        {
+            foreach (byte b in content)
+            {
+                if (b == 0xEF || b == 0xBB || b == 0xBF || b == ' ' || b == '\t' || b == '\r' || b == '\n')
+                    continue;
+                return b == '<';
+            }
+            return false;
+        }
+
         /// <summary>
         /// Вызывается не обработчиком событий! Невызывающий код должен сам отслеживать CheckCompleted.
         /// То же, что и checkMNSFile(byte[] file).
