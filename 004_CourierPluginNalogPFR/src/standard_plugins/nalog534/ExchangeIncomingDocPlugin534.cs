@@ -229,18 +229,11 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
                         document.filename + " принят с ошибкой: " + ex.Message, document.Id);
                 }
 
+                // Ответ на ошибку (отказ, сообщение о критической ошибке) дает плагин сообщения
+                // (ExchangeFZ229DocNOPlugin534), по ошибке, сведениям и содержимому, оставленным здесь
                 errorMsgForIncoming = ex.Message;
-                try
-                {
-                    createCriticalErrorAnswer(errorMsgForIncoming, ex.Message + "\r\nТрейс:\r\n" + ex.StackTrace, errorCodeForIncoming);
-                    if (originalDocument != null)
-                        originalDocument.addDocHistoryItem(DocHistory.TYPE_ERROR, DocHistory.SOURCE_MAIL, "Входящее сообщение '" + document.description + "' обработано с ошибкой!");
-                }
-                catch (Exception ex1)
-                {
-                    RennefenLogger.error("Не удалось сформировать сообщение о критической ошибке", ex1);
-                }
-                errorMsgForIncoming += "\r\nНе удалось обработать входящее сообщение: " + ex.Message;
+                if (originalDocument != null)
+                    originalDocument.addDocHistoryItem(DocHistory.TYPE_ERROR, DocHistory.SOURCE_MAIL, "Входящее сообщение '" + document.description + "' обработано с ошибкой!");
 
                 if (confirmationDoc != null)
                 {
