@@ -369,14 +369,15 @@ namespace CourierTests
 			}))
 				Assert.True(mainForm.runAction("CREATE ION-REQUEST"));
 			CourierDocument doc = AGenericDBRecord.get<CourierDocument>("DOC_FILENAME LIKE @param1", "NP_NO_7701_7701000001770101001_%");
-			Assert.Equal("ION-REQUEST", doc.docType);
+			Assert.Equal("ION-REQUEST 1.01 CHECKED", doc.docType + " " + doc.version + " " + doc.state);
 			Assert.Equal("7701", doc.getRecipient().code);
 			Assert.Contains("7701000001", Encoding.GetEncoding(1251).GetString(engine.getFileStore().readFile(doc.Id, doc.filename)));
 		}
 
-		/// <summary>A report of the old text format (3.x, code page 866), as its import reads it</summary>
-		const string OldReport = "ИдФайл:O7701234567_770101001_77017701_25_00000001\r\nВерФОтч:3.00\r\nКНД:1151001\r\n" +
-			"ИННЮЛ:7701234567\r\nКПП:770101001\r\nКодНО:7701\r\nНаимОрг:ООО Ромашка\r\nПериодОтч:24\r\nГодПериодОтч:2024\r\n###\r\n";
+		/// <summary>A report of the old text format (3.x, code page 866): the file's header, @@@, the document's header and
+		/// its blocks after ===, as its import and its check read it</summary>
+		const string OldReport = "ИдФайл:O7701234567_770101001_77017701_25_00000001\r\nТипИнф:ОТЧЕТНОСТЬ НП\r\n@@@\r\nИдДок:00000001\r\n===\r\n" +
+			"КНД:1151001\r\nВерФОтч:3.00\r\nИННЮЛ:7701234567\r\nКПП:770101001\r\nКодНО:7701\r\nНаимОрг:ООО Ромашка\r\nПериодОтч:24\r\nГодПериодОтч:2024\r\n###\r\n";
 
 		[Fact]
 		public void OldFormatReportAndPlainTextLetterAreImportedAndSentByOldFormatMail()
@@ -391,6 +392,7 @@ namespace CourierTests
 				Assert.True(p.Engine.performAction("IMPORT TEXT * * " + folder + " letter.txt"), String.Join("\n", p.Dialogs));
 				List<CourierDocument> docs = AGenericDBRecord.getAll<CourierDocument>("DOC_INCOMING=@param1", "DOC_ID", false);
 				Assert.Equal(new[] { "NALOG", "TEXT" }, docs.Select(d => d.docType).ToArray());
+				Assert.Equal("CHECKED", docs[0].state);
 				foreach (CourierDocument doc in docs)
 				{
 					Assert.True(p.Engine.PluginsManager.getSignDocPlugin(doc).sign(p.Engine.User.getCryptCert()), String.Join("\n", p.Dialogs));
@@ -485,6 +487,11 @@ namespace CourierTests
 				Assert.Equal(2, answers.Count);
 				Assert.All(answers, a => Assert.Equal("PROCESSED", a.state));
 				Assert.Contains(answers, a => a.getFile() != null && Encoding.GetEncoding(1251).GetString(a.getFile()).Contains("00000000123456789"));
+				// the list names the result in the tax office's words
+				Assert.Equal("Принят налоговым органом (введен)", CourierPluginNalogPFR.standard_plugins.VerboseExtDocStatePlugin.verboseExtState(doc));
+				// the notices of receipt of both answers (01_06, 01_09) go with the next sending
+				Assert.True(p.Engine.performAction("MAIL SEND"), String.Join("\n", p.Dialogs));
+				Assert.Equal(3, p.Mailbox("7701@mail.local").Count);
 			}
 		}
 
@@ -522,11 +529,105 @@ namespace CourierTests
 					gui.refreshDocList();
 					Assert.Equal(n == "12" ? 1 : 0, list.Items.Count);
 				}
+				// an unread message of the tax office is in "Непрочитанные" too
+				gui.openFolderNode(new TreeNode("UNREAD_MESSAGES") { Tag = "UNREAD_MESSAGES" });
+				Assert.Equal(1, list.Items.Count);
 				Assert.True(p.Engine.performAction("MAIL SEND"), String.Join("\n", p.Dialogs));
 				// the notice of receipt of the demand and the receipt (КвитПрием) go to the tax office
 				var sent = p.Mailbox("7701@mail.local").Select(m => new MelveLin.network.mime.SharpMessage(new MemoryStream(File.ReadAllBytes(m))).Attachments[0].Name).ToList();
 				Assert.Equal(2, sent.Count);
 				Assert.All(sent, n => Assert.Contains("_10_", n));
+			}
+		}
+
+		[Fact]
+		public void Job7_IncomeStatementsOfTheTaxAgentAreImportedChecked()
+		{
+			using (var p = new ExchangeTests.ProgramWithMailServer())
+			{
+				string id = fileId("NO_NDFL2");
+				string folder = importFolder(p, id + ".xml", file(id, "5.06", "<Документ КНД=\"1151078\" ДатаДок=\"20.01.2025\" НомСпр=\"1\" ОтчетГод=\"2024\" Признак=\"1\" НомКорр=\"00\" КодНО=\"7701\">" +
+					"<СвНА ОКТМО=\"45382000\"><СвНАЮЛ НаимОрг=\"ООО Ромашка\" ИННЮЛ=\"7701234567\" КПП=\"770101001\"/></СвНА>" +
+					"<ПолучДох ИННФЛ=\"770200000001\" Статус=\"1\"><ФИО Фамилия=\"Петров\" Имя=\"Петр\"/></ПолучДох></Документ>"));
+				Assert.True(p.Engine.performAction("IMPORT NALOG534NDFL * * " + folder + " NO_*.xml"), String.Join("\n", p.Dialogs));
+				CourierDocument doc = imported(id);
+				Assert.Equal("CHECKED", doc.state);
+				Assert.Equal("7701234567", doc.getHeader("ИНННП"));
+			}
+		}
+
+		[Fact]
+		public void Job9_IonRequestsOfFormats505To507AreMadeInTheirFormsAndChecked()
+		{
+			using (var p = new ExchangeTests.ProgramWithMailServer())
+			{
+				p.Engine.LocalOrganization.setExtInfoProperty("КодНО", "7701");
+				p.Fill = f =>
+				{
+					var agency = f.GetType().GetField("taxAgency");
+					if (agency == null)
+						return;
+					((Courier.NET.VisualComponents.ReferencePickerWithDropdown)agency.GetValue(f)).setValue("7701");
+					// the first service of the list
+					((ComboBox)f.GetType().GetField("requestType").GetValue(f)).SelectedIndex = 0;
+				};
+				foreach (string v in new[] { "5.05", "5.06", "5.07" })
+					Assert.True(p.Engine.performAction("CREATE NALOGION534 1166101 " + v), v + ": " + String.Join("\n", p.Dialogs));
+				var ions = AGenericDBRecord.getAll<CourierDocument>("DOC_INCOMING=@param1", "DOC_ID", false).Where(d => d.docType == "NALOGION534");
+				Assert.Equal(new[] { "5.05 CHECKED", "5.06 CHECKED", "5.07 CHECKED" }, ions.Select(d => d.version + " " + d.state).ToArray());
+			}
+		}
+
+		[Fact]
+		public void Job10_Job11_StatementNoticeAndDocumentForADemandAreMadeInTheirFormsAndChecked()
+		{
+			using (var p = new ExchangeTests.ProgramWithMailServer())
+			{
+				p.Engine.LocalOrganization.setExtInfoProperty("КодНО", "7701");
+				p.Fill = f =>
+				{
+					if (!(f is CourierPluginNalogPFR.standard_plugins.nalog534.Doc534Form) || f.DialogResult == DialogResult.OK)
+						return;
+					foreach (string field in new[] { "courierLabeledEditDocNumNp", "NomUved", "NomGar", "NomDogGar", "NomTreb" })
+						foreach (Control c in f.Controls.Find(field, true))
+							c.Text = "15";
+					f.Controls.Find("okButton", true).OfType<Button>().Single().PerformClick();
+				};
+				foreach (var made in new[] { new[] { "TCZAYAV534", "1151088", "ON_ZVLRPOK", "НомЗаяв" }, new[] { "FVBG534", "1114315", "VO_FVBG", "НомГар" },
+					new[] { "UT229", "1165034", "ON_OPDOCNO", "НомТреб" } })
+				{
+					Assert.True(p.Engine.performAction("CREATE " + made[0]), made[0] + ": " + String.Join("\n", p.Dialogs));
+					CourierDocument doc = AGenericDBRecord.getAll<CourierDocument>("DOC_INCOMING=@param1", "DOC_ID", false).Last(d => d.docType == made[0]);
+					Assert.Equal(made[1] + " CHECKED", doc.Code + " " + doc.state);
+					Assert.StartsWith(made[2] + "_7701_7701_7701234567770101001_", doc.filename);
+					Assert.Contains(made[3] + "=\"15\"", Encoding.GetEncoding(1251).GetString(p.Engine.getFileStore().readFile(doc.Id, doc.filename)));
+				}
+			}
+		}
+
+		[Fact]
+		public void Job10_DemandOfAnotherTaxpayerIsRefusedWithItsRejectionOnly()
+		{
+			using (var p = new ExchangeTests.ProgramWithMailServer())
+			{
+				string guid = Guid.NewGuid().ToString();
+				string name = "ON_INFSOOB_7702000002770201001_7702000002770201001_7701_20250121_" + Guid.NewGuid().ToString("N").ToUpper();
+				string xml = file(name, "5.02", "<Документ КНД=\"1184001\" ДатаДок=\"21.01.2025\">" +
+					"<СвНП><НПЮЛ НаимОрг=\"ООО Лютик\" ИННЮЛ=\"7702000002\" КПП=\"770201001\"/></СвНП>" +
+					"<СвОтпр><ОтпрНО КодНО=\"7701\" НаимНО=\"ИФНС России № 1\"/></СвОтпр>" +
+					"<ДокНО КНД=\"1160001\" НомДок=\"14\" ДатаДок=\"20.01.2025\"><ИмяФайл>TR_TRTREB_7702000002770201001_7701_20250120_1</ИмяФайл></ДокНО></Документ>");
+				string podtv = "PD_" + Guid.NewGuid().ToString("N");
+				deliver(p, guid, "Документ", "10", "ДокументНО", "01", "документ", "01", name + ".xml", xml,
+					new UniFormDocument { DocType = "подтверждениеДатыОтправки", DocTypeCode = "04", DocFileName = Guid.NewGuid().ToString("N") + ".bin", UseOriginalFileName = true,
+						OriginalDocFileName = podtv + ".xml", DocContentType = "xml", DocContent = Encoding.GetEncoding(1251).GetBytes(file(podtv, "5.01",
+						"<Документ КНД=\"1166013\"><СведПодтв ДатаОтпр=\"21.01.2025\" ВремяОтпр=\"10.00.00\"/></Документ>")) });
+				Assert.True(p.Engine.performAction("MAIL RECEIVE"), String.Join("\n", p.Dialogs));
+				CourierDocument demand = AGenericDBRecord.get<CourierDocument>("DOC_INCOMING=@param1 AND DOC_GUID=@param2", true, guid);
+				Assert.Equal("UNREAD REJECTED", demand.extState);
+				// the notice of receipt and the rejection (10_05), no message of a critical error (07_01)
+				var answers = AGenericDBRecord.getAll<CourierDocument>("DOC_INCOMING=@param1 AND DOC_STATE=@param2", "DOC_ID", false, "CRYPTED");
+				Assert.Equal(new[] { "10_04", "10_05" }, answers.Select(d => d.Code).ToArray());
+				Assert.StartsWith("UO_", answers[1].filename);
 			}
 		}
 

@@ -86,6 +86,9 @@ namespace CourierTests
             var missing = engine.PluginsManager.getRegisteredKeys("action")
                 .Where(p => engine.PluginsManager.getPluginByClassName(p) is MelveLin.engine.IActionPlugin && !byPlugin[p].Any(name => menuTags.Contains(name))).ToList();
             Assert.True(missing.Count == 0, "no menu entry: " + String.Join(", ", missing));
+            // and an action of config/actions.xml names a plug-in that is built
+            var unbuilt = byPlugin.Select(g => g.Key).Where(p => p != "" && engine.PluginsManager.getPluginByClassName(p) == null).ToList();
+            Assert.True(unbuilt.Count == 0, "no plug-in: " + String.Join(", ", unbuilt));
         }
 
         [Fact]
