@@ -423,15 +423,18 @@ namespace CourierTests
 				Assert.True(p.Engine.performAction("EXCHANGE_FSSEDO"), string.Join("\n", answers.Unasked));
 				Assert.True(p.docs("1001").Count == 1, string.Join(",", Directory.GetFileSystemEntries(Path.Combine(p.GatewayData, "sedo"), "*", SearchOption.AllDirectories)) + string.Join("\n", answers.Unasked));
 				CourierDocument sfrLetter = p.docs("1001")[0];
-				Assert.Equal("RECEIVED", sfrLetter.state);
+				Assert.Equal("PROCESSED", sfrLetter.state);
 				Assert.Equal("Запрос реквизитов", sfrLetter.description);
 
 				Assert.True(sfrLetter.getDocPlugin().performAction("REPLY"), string.Join("\n", answers.Unasked));
 				CourierDocument letter = Assert.Single(p.docs("Обращение"));
 				Assert.Equal("Уточнение реквизитов", letter.description);
 				Assert.True(letter.getDocPlugin().performAction("CRYPT"), string.Join("\n", answers.Unasked));
+				// the next session, after a restart (which forgets what the exchange held in memory), leaves the received letter as it is
+				Courier.NET.standard_actions.StandardExchangeAction.incomingDocsToSkip.Clear();
 				Assert.True(p.Engine.performAction("EXCHANGE_FSSEDO"), string.Join("\n", answers.Unasked));
 				Assert.Equal("SENT", AGenericDBRecord.getById<CourierDocument>(letter.Id).state);
+				Assert.Equal("PROCESSED", AGenericDBRecord.getById<CourierDocument>(sfrLetter.Id).state);
 				Assert.Single(Directory.GetFiles(Path.Combine(p.GatewayData, "sedo", "sent")));
 
 				// a letter of one's own, from the menu (no letter to answer): addressed to the organisation's operator

@@ -449,7 +449,7 @@ namespace CourierTests
 				Assert.NotNull(protocol);
 				// the protocol is decrypted, its signature checked and stored as the report's protocol
 				Assert.Equal("протокол.xml", protocol.filename);
-				Assert.Equal("RECEIVED", protocol.state);
+				Assert.Equal("PROCESSED", protocol.state);
 				// the receipt confirms delivery of the report
 				CourierDocument sent = AGenericDBRecord.getById<CourierDocument>(doc.Id);
 				Assert.NotNull(sent.confirmDate);

@@ -380,8 +380,6 @@ namespace CourierPluginNalogPFR.standard_actions
 			doc.updateDocContentXML(xmlDoc);
 			CourierEngine.Instance.Filestore.writeFile(doc.Id, doc.filename, mail.Content);
 			CourierEngine.Instance.Filestore.writeFile(doc.Id, doc.filename + ".soap", Encoding.UTF8.GetBytes(mail.SoapXmlString));
-			// processed here, not from a mail container: the general loop of incoming messages passes it by
-			incomingDocsToSkip.Add(doc.Id);
 
 			if (GenericArmEngine.devMode)
 				File.WriteAllBytes(getPendingMsgsListDir() + "/" + doc.filename, mail.Content);

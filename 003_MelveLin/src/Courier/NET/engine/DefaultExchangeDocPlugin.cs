@@ -149,6 +149,8 @@ namespace Courier.NET.engine
                 errorException = ex;
                 errorMsgForIncoming = ex.Message;
                 RennefenLogger.error("Ошибка обработки входящего " + (document == null ? "" : document.filename), ex);
+                if (document != null)
+                    document.updateDocState("PROCESSING_ERROR");
                 return false;
             }
         }
@@ -168,7 +170,12 @@ namespace Courier.NET.engine
             document.isServiceMessage = isServiceMessage(container);
             foreach (UniFormDocument uniDoc in container.Docs)
                 processIncomingUniDoc(uniDoc, isMainIncomingDocument(uniDoc));
+            // обработанное сообщение выходит из RECEIVED (его больше не берет обработка принятых)
+            document.state = "PROCESSED";
+            if (!document.isServiceMessage)
+                document.extState = "UNREAD";
             document.update();
+            document.addDocHistoryItem("INFO", "MAIL", "Сообщение принято");
             updateOriginalDocState();
             if (isConfirmNeeded(container))
                 createConfirmation(container);

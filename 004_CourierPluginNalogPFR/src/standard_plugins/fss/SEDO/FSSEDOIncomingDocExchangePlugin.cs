@@ -83,6 +83,8 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO
             }
 
             processMessageXml(xmlBody);
+            // обработанное сообщение выходит из RECEIVED (его больше не берет обработка принятых контейнеров)
+            document.state = "PROCESSED";
             document.update();
             saveAttachments(xmlBody);
             createConfirmation();
