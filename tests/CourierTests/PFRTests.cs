@@ -679,6 +679,8 @@ namespace CourierTests
 						CourierAbonent togs = AGenericDBRecord.get<CourierAbonent>("ABN_CODE=@param1", "45-12");
 						togs.email = "45-12@stat.local";
 						togs.update();
+						// the office's certificate on its card lacks the right the office's notices need (512)
+						AGenericDBRecord.executeNonQuery("UPDATE CERTIFICATES SET CERT_SIGN_RIGHTS=@param1 WHERE CERT_USER_ID=@param2", 0xFFFF & ~512, togs.getDefaultUser().Id);
 						Assert.True(run("EXCHANGE_RS_MAIL"), String.Join("\n", dialogs.Texts));
 						Assert.Equal("SENT", AGenericDBRecord.getById<CourierDocument>(doc.Id).state);
 						Assert.Single(Directory.GetFiles(Path.Combine(mail, "45-12@stat.local"), "*.eml"));
@@ -700,11 +702,20 @@ namespace CourierTests
 						Assert.True(run("EXCHANGE_RS_MAIL"), String.Join("\n", dialogs.Texts));
 						CourierDocument notice = AGenericDBRecord.get<CourierDocument>("DOC_INCOMING=@param1 AND DOC_GUID=@param2", true, doc.GUID);
 						Assert.NotNull(notice);
-						// the notice's confirmation (протоколИзвещение), signed by the respondent, went back to the office
-						Assert.Equal(2, Directory.GetFiles(Path.Combine(mail, "45-12@stat.local"), "*.eml").Length);
+						Assert.Equal("PROCESSING_ERROR", notice.state);
+						// the right given on the card, the notice is processed again (Документ -> Обработать повторно)
+						AGenericDBRecord.executeNonQuery("UPDATE CERTIFICATES SET CERT_SIGN_RIGHTS=@param1 WHERE CERT_USER_ID=@param2", 0xFFFF, togs.getDefaultUser().Id);
+						Assert.True(notice.getDocPlugin().performAction("PROCESS_AGAIN"), String.Join("\n", dialogs.Texts));
+						notice = AGenericDBRecord.getById<CourierDocument>(notice.Id);
+						Assert.Equal("PROCESSED", notice.state);
 						Assert.Equal("CONFIRMED", notice.extState);
 						// the report is accepted
 						Assert.Equal("ACCEPTED", AGenericDBRecord.getById<CourierDocument>(doc.Id).extState);
+						// the notice's confirmation (протоколИзвещение), signed by the respondent, goes back to the office;
+						// the next sessions do not process the notice again (no second confirmation)
+						for (int i = 0; i < 2; i++)
+							Assert.True(run("EXCHANGE_RS_MAIL"), String.Join("\n", dialogs.Texts));
+						Assert.Equal(2, Directory.GetFiles(Path.Combine(mail, "45-12@stat.local"), "*.eml").Length);
 					}
 					finally
 					{

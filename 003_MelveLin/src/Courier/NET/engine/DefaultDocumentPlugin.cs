@@ -341,7 +341,9 @@ namespace Courier.NET.engine
             IExchangeDocPlugin plugin = engine.PluginsManager.getExchangeDocPlugin(document);
             if (plugin == null)
                 return false;
-            byte[] content = engine.Filestore.readFile(document.Id, document.filename);
+            // принятый контейнер хранится как файл документа + ".zip" (сообщение без контейнера, как СЭДО, - файлом документа)
+            byte[] content = engine.Filestore.readFile(document.Id, document.filename + ".zip", false)
+                ?? engine.Filestore.readFile(document.Id, document.filename);
             return plugin.processIncoming(content);
         }
 
