@@ -159,6 +159,35 @@ namespace CourierTests
 		}
 
 		/// <summary>
+		/// The Rosstat mail route finds the respondent's Rosstat e-mail (РосстатEmail, on its card's Дополнительно tab) and
+		/// by its domain the Rosstat mail server (СОЭД, base card); the office's card (Росстат) shows its e-mail, to which
+		/// the portal posts
+		/// </summary>
+		[Fact]
+		public void RosstatMailRouteFindsTheEmailAndServerTypedOnTheCards()
+		{
+			CourierEngine engine = engineOnNewDB();
+			CourierAbonent respondent = new CourierAbonent { type = "Респондент", local = true }, soed = new CourierAbonent { type = "СОЭД" };
+			bool officeEmailShown = false;
+			foreach (CourierAbonent abn in new[] { respondent, soed, new CourierAbonent { type = "Росстат" } })
+				using (EditAbonentForm card = (EditAbonentForm)engine.PluginsManager.getAbonentEditFormPlugin(abn) ?? new EditAbonentForm { AbnType = abn.type }) {
+					card.init(engine);
+					card.Abonent = abn;
+					card.Show();
+					officeEmailShown = card.emailTextBox.Visible;
+					card.nameTextBox.Text = abn.type;
+					card.codeTextBox.Text = abn == soed ? "SOED" : "12345678";
+					card.emailTextBox.Text = abn == soed ? "soed@rosstat.example" : "";
+					foreach (ICourierVisualComponent f in VisualComponentUtils.getAllDatafieldControls(card))
+						if (f.XmlTagName == "РосстатEmail") f.setValue("12345678@rosstat.example");
+					if (abn.type != "Росстат") card.saveAbonent();
+				}
+			Assert.True(officeEmailShown, "the office's card hides its e-mail");
+			CourierAbonent saved = AGenericDBRecord.get<CourierAbonent>("ABN_ID=@param1", respondent.Id);
+			Assert.Equal(soed.Id, CourierPluginNalogPFR.standard_plugins.rosstat.RSMailExchangeAction.getMailServerForRosstat(saved).Id);
+		}
+
+		/// <summary>
 		/// The log monitor (opened by the autoscript actions) lists what the program logged since its start
 		/// </summary>
 		[Fact]
@@ -203,11 +232,14 @@ namespace CourierTests
 					}
 					card.nameTextBox.Text = "Абонент " + type;
 					card.codeTextBox.Text = "77010000" + (10 + n++);
+					// the social-insurance client's SFR number, which SEDO messages carry
+					if (type == "КлиентФСС") card.Controls.Find("RegNumSFREdit", true)[0].Text = "7701000099";
 					card.saveAbonent();
 				}
 				CourierAbonent saved = AGenericDBRecord.get<CourierAbonent>("ABN_NAME=@param1", "Абонент " + type);
 				Assert.NotNull(saved);
 				Assert.Equal(type, saved.type);
+				if (type == "КлиентФСС") Assert.Equal("7701000099", CourierAbonentFSSClient.getRegNumSFRorOldRegNumFSS(saved));
 			}
 		}
 
@@ -331,17 +363,26 @@ namespace CourierTests
 
 		/// <summary>
 		/// The tax office is added from the organisation card (Абоненты -> Добавить -> НО) with its certificate from a .cer file
-		/// (the card's "Другой"); the program's encryption path (getCertificatesForCrypting) finds it
+		/// (the card's "Другой"); the program's encryption path (getCertificatesForCrypting) finds it. The certificate's owner
+		/// gets the rights checked in the rights chooser, which offers those the exchanges check on a reply (PFR 8, Rosstat 512,
+		/// the fund's services 4096/8192/16384)
 		/// </summary>
 		[Fact]
 		public void TaxOfficeCertificateIsAddedFromAFileOnItsCard()
 		{
 			var cert = TransportTests.makeGostCert("ИФНС 7701");
+			var rights = new System.Collections.Generic.List<int>();
 			runOrgCardFromStart((f, times) => {
 				EditAbonentForm card = f as EditAbonentForm;
 				if (f is TaxpayerEditForm && times == 1) {
 					card.tabControl1.SelectedTab = card.tabPageSubAbonents;
 					f.BeginInvoke((MethodInvoker)card.addAbonentButton.PerformClick);
+				} else if (f is Courier.NET.GUI.SelectListItemForm && ((Courier.NET.GUI.SelectListItemForm)f).list.CheckBoxes) {
+					foreach (ListViewItem i in ((Courier.NET.GUI.SelectListItemForm)f).list.Items) {
+						rights.Add(((CourierSignRight)i.Tag).Flag);
+						i.Checked = ((CourierSignRight)i.Tag).Flag == 8 || ((CourierSignRight)i.Tag).Flag == 512;
+					}
+					f.DialogResult = DialogResult.OK;
 				} else if (f is Courier.NET.GUI.SelectListItemForm) {
 					foreach (ListViewItem i in ((Courier.NET.GUI.SelectListItemForm)f).list.Items)
 						i.Selected = (string)i.Tag == "НО";
@@ -370,6 +411,57 @@ namespace CourierTests
 			Assert.True(found.IsForEncryption);
 			Assert.Equal("ИФНС 7701", found.OwnerFIO);
 			Assert.Equal(cert.RawData, found.getX509Certificate().RawData);
+			Assert.Equal(8 | 512, found.SignRights);
+			foreach (int r in new[] { 8, 512, 4096, 8192, 16384 })
+				Assert.Contains(r, rights);
+		}
+
+		/// <summary>
+		/// Exchange servers and the fund are added from the organisation card (Абоненты -> Добавить, as the exchanges find
+		/// them by type): the CSCP server with its address on the base card, which the Rosstat route finds by the prefix of
+		/// the respondent's identifier; the fund's card shows and saves its code and Form-4 portal (FSSSite)
+		/// </summary>
+		[Fact]
+		public void CscpServerAndFundAreAddedFromTheOrganisationCard()
+		{
+			string[] toAdd = { "Сервер CSCP", "ФСС" };
+			int added = 0;
+			bool fundFieldsShown = false;
+			var offered = new System.Collections.Generic.List<string>();
+			runOrgCardFromStart((f, times) => {
+				EditAbonentForm card = f as EditAbonentForm;
+				if (f is TaxpayerEditForm && added < toAdd.Length) {
+					card.tabControl1.SelectedTab = card.tabPageSubAbonents;
+					f.BeginInvoke((MethodInvoker)card.addAbonentButton.PerformClick);
+				} else if (f is Courier.NET.GUI.SelectListItemForm) {
+					foreach (ListViewItem i in ((Courier.NET.GUI.SelectListItemForm)f).list.Items) {
+						offered.Add(i.Text);
+						i.Selected = i.Text == toAdd[added];
+					}
+					f.DialogResult = DialogResult.OK;
+				} else if (card != null && !(f is TaxpayerEditForm)) {
+					card.nameTextBox.Text = toAdd[added];
+					card.codeTextBox.Text = added == 0 ? "NWUDC" : "fss";
+					foreach (ICourierVisualComponent c in VisualComponentUtils.getAllDatafieldControls(card))
+						if (c.XmlTagName == "host" || c.XmlTagName == "port") c.setValue(c.XmlTagName == "host" ? "127.0.0.1" : "8092");
+						else if (c.XmlTagName == "FSSSite") {
+							fundFieldsShown = ((Control)c).Visible && card.codeTextBox.Visible;
+							c.setValue("http://127.0.0.1:8091");
+						}
+					added++;
+					f.BeginInvoke((MethodInvoker)card.okButton.PerformClick);
+				} else
+					f.DialogResult = DialogResult.Cancel;
+			});
+			Assert.Contains("СверкаСервер", offered);
+			CourierAbonent server = AGenericDBRecord.get<CourierAbonent>("ABN_TYPE=@param1", "Сервер CSCP");
+			Assert.NotNull(server);
+			Assert.Equal("8092", server.getExtProperty("port"));
+			Assert.Equal(server.Id, CourierPluginNalogPFR.standard_plugins.rosstat.RSMailExchangeAction.getServerForRosstat(new CourierAbonent { subjectIdentifier = "NWUDC.12345678" }).Id);
+			CourierAbonent fund = AGenericDBRecord.get<CourierAbonent>("ABN_TYPE=@param1", "ФСС");
+			Assert.True(fund != null && fundFieldsShown, "the fund's card did not show or save its code and portal");
+			Assert.Equal("fss", fund.code);
+			Assert.Equal("http://127.0.0.1:8091", fund.getExtProperty("FSSSite"));
 		}
 
 		private static System.Collections.Generic.IEnumerable<Control> allControls(Control c)
