@@ -86,6 +86,9 @@ namespace CourierTests
             var missing = engine.PluginsManager.getRegisteredKeys("action")
                 .Where(p => engine.PluginsManager.getPluginByClassName(p) is MelveLin.engine.IActionPlugin && !byPlugin[p].Any(name => menuTags.Contains(name))).ToList();
             Assert.True(missing.Count == 0, "no menu entry: " + String.Join(", ", missing));
+            // and an action of config/actions.xml names a plug-in that is built
+            var unbuilt = byPlugin.Select(g => g.Key).Where(p => p != "" && engine.PluginsManager.getPluginByClassName(p) == null).ToList();
+            Assert.True(unbuilt.Count == 0, "no plug-in: " + String.Join(", ", unbuilt));
         }
 
         [Fact]
@@ -114,6 +117,25 @@ namespace CourierTests
         }
 
         /// <summary>
+        /// The warning line under the folders tree shows "{текст|#cc_action_X}" as the link "текст" to its action
+        /// </summary>
+        [Fact]
+        public void WarningMarkupShowsLinksToActions()
+        {
+            CourierEngine engine = Program.createEngine(programDir());
+            Program.startEngine(engine);
+            using (CourierNETMainForm main = new CourierNETMainForm(engine, engine.getGUI()))
+            {
+                engine.getGUI().setMainForm(main);
+                engine.getGUI().setFolderWarnings("Есть документы, ожидающие подписи. (Необходимо {сменить учетную запись|#cc_action_RELOGIN}).");
+                Assert.Equal("Есть документы, ожидающие подписи. (Необходимо сменить учетную запись).", main.WarningsLabel.Text);
+                System.Windows.Forms.LinkLabel.Link link = Assert.Single(main.WarningsLabel.Links.Cast<System.Windows.Forms.LinkLabel.Link>());
+                Assert.Equal("сменить учетную запись", main.WarningsLabel.Text.Substring(link.Start, link.Length));
+                Assert.Equal("RELOGIN", CourierNETMainForm.getActionFromUrl(link.LinkData as string));
+            }
+        }
+
+        /// <summary>
         /// Every folder query and hot-count query of config/folders.xml runs on a new database made
         /// as the login makes it, also with the current-organisation condition the tree adds.
         /// </summary>
@@ -132,21 +154,27 @@ namespace CourierTests
                 folders.load(xml);
                 Assert.NotNull(folders.getFolder("SIGNING"));
                 int queries = 0;
+                // a deleted document (the state in which PURGE is offered) is listed by a folder of the tree
+                var listing = new System.Collections.Generic.List<string>();
                 using (DbConnection conn = adapter.getDBConnection())
                 {
                     conn.Open();
+                    using (DbCommand ins = adapter.createCommand(conn, "INSERT INTO DOCS (DOC_FILENAME, DOC_STATE, DOC_SENDER_ABN_ID, DOC_RECIPIENT_ABN_ID) VALUES ('удален.txt', 'DELETED', 1, 2)"))
+                        ins.ExecuteNonQuery();
                     foreach (GenericArmFolder f in folders.Items)
                     {
                         foreach (string q in new[] { f.getResolvedQuery(), f.sqlQueryHotCount })
                         {
                             if (String.IsNullOrEmpty(q)) continue;
                             using (DbCommand cmd = adapter.createCommand(conn, q + " AND (DOC_SENDER_ABN_ID=1 OR DOC_RECIPIENT_ABN_ID=1)"))
-                                cmd.ExecuteScalar();
+                                if (cmd.ExecuteScalar() != null && q == f.getResolvedQuery()) listing.Add(f.name);
                             queries++;
                         }
                     }
                 }
                 Assert.True(queries > 10);
+                Assert.Equal(new[] { "DELETED" }, listing);
+                Assert.NotNull(xml.SelectSingleNode("/FoldersTree/Node//Node[@Tag='DELETED']"));
             }
             finally
             {
