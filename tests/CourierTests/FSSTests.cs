@@ -434,7 +434,7 @@ namespace CourierTests
 		}
 
 		/// <summary>
-		/// "Создать документ ФССЭДО ПодпЗастрМО", "ИнфОЗастрЛице", "ЗаявлСправРасч": each is filled in its form,
+		/// "Создать документ ФССЭДО ПодпЗастрМО", "ОтписЗастрМО", "ИнфОЗастрЛице", "ЗаявлСправРасч": each is filled in its form,
 		/// signed ("Зашифровать") and sent by the SEDO exchange under its message type.
 		/// </summary>
 		[Fact]
@@ -445,6 +445,11 @@ namespace CourierTests
 				.On("FSSEDOSubEmplForm", f =>
 				{
 					((CourierPluginNalogPFR.standard_plugins.fss.SEDO.Subscription.employeeMO.FSSEDOSubEmplForm)f).SnilsListEdit.setValue("123-456-789 01\r\n98765432100");
+					ok(f);
+				})
+				.On("FSSEDOUnsubEmplForm", f =>
+				{
+					((CourierPluginNalogPFR.standard_plugins.fss.SEDO.Subscription.employeeMO.FSSEDOSubEmplForm)f).SnilsListEdit.setValue("98765432100");
 					ok(f);
 				})
 				.On("FSSEDOBenefitEmplInfoForm", f =>
@@ -460,14 +465,14 @@ namespace CourierTests
 				})
 				.On("FSSEDOApplicationForm", f => f.DialogResult = DialogResult.OK))
 			{
-				string[] codes = { "ПодпЗастрМО", "ИнфОЗастрЛице", "ЗаявлСправРасч" };
+				string[] codes = { "ПодпЗастрМО", "ОтписЗастрМО", "ИнфОЗастрЛице", "ЗаявлСправРасч" };
 				foreach (string code in codes)
 				{
 					Assert.True(p.Engine.performAction("CREATE ФССЭДО " + code), code + ": " + string.Join("\n", answers.Unasked));
 					Assert.True(Assert.Single(p.docs(code)).getDocPlugin().performAction("CRYPT"), string.Join("\n", answers.Unasked));
 				}
 				Assert.True(p.Engine.performAction("EXCHANGE_FSSEDO"), string.Join("\n", answers.Unasked));
-				Assert.Equal(new[] { "SENT 3", "SENT 86", "SENT 317" }, codes.Select(c => p.docs(c)[0]).Select(d => d.state + " " + d.getHeader("MessageType")));
+				Assert.Equal(new[] { "SENT 3", "SENT 4", "SENT 86", "SENT 317" }, codes.Select(c => p.docs(c)[0]).Select(d => d.state + " " + d.getHeader("MessageType")));
 				Assert.Contains("<snils>12345678901</snils>", Encoding.UTF8.GetString(p.docs("ПодпЗастрМО")[0].getFile()));
 			}
 		}

@@ -11,10 +11,11 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Subscription.employeeM
     public class FSSEDOCheckUnsubEmplMOPlugin : FSSEDOCheckSubEmplMOPlugin
     {
         /// <summary>
-        /// Like the parent, this sets only the type fields and does not call base.init.
+        /// The parent's type (ФССЭДО) under the unsubscription code.
         /// </summary>
         protected override void init()
         {
+            base.init();
             code = "ОтписЗастрМО";
         }
     }
