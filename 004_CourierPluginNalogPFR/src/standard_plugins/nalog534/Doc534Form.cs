@@ -30,7 +30,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
 		public Doc534Form()
 		{
 			if (GenericPluginsManager.pluginsLoadingInProgress) return;
-			Size = new Size(800, 440);
+			ClientSize = new Size(ClientSize.Width, 360);
 			fieldsPanel = new FlowLayoutPanel() { Dock = DockStyle.Fill, FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoScroll = true, Padding = new Padding(8) };
 			Controls.Add(fieldsPanel);
 			fieldsPanel.BringToFront();
@@ -75,6 +75,14 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
 			}
 		}
 
+		/// <summary>
+		/// Признак подписанта (ПрПодп) формата; null - 1 (руководитель) или 2 (представитель)
+		/// </summary>
+		protected virtual string getSignerType(bool representative)
+		{
+			return null;
+		}
+
 		public override FNSFormatXMLGenerator createGenerator()
 		{
 			return new Generator(this);
@@ -96,6 +104,15 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
 			{
 				XmlNode node = base.generateDocNode(xml);
 				XmlUtil.setAttrValue(node, "КодНО", form.taxAgency.getValue());
+				return node;
+			}
+
+			protected override XmlNode generateSignerNode(CourierExtDocForm f, XmlDocument xml, CourierAbonent senderAbn, CourierRefEntry podpisAbnEntry)
+			{
+				XmlNode node = base.generateSignerNode(f, xml, senderAbn, podpisAbnEntry);
+				string type = form.getSignerType(isUP(f, podpisAbnEntry));
+				if (type != null)
+					XmlUtil.setAttrValue(node, "ПрПодп", type);
 				return node;
 			}
 

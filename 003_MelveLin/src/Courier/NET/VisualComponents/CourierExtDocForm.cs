@@ -25,7 +25,9 @@ namespace Courier.NET.VisualComponents
 		public CourierExtDocForm()
 		{
 			if (GenericPluginsManager.pluginsLoadingInProgress) return;
-			headerGroupBox = new GroupBox() { Text = "Реквизиты документа", Dock = DockStyle.Top, Height = 78 };
+			// поля шапки привязаны к краям группы по ее ширине при добавлении (790): КПП справа не уходит за край
+			ClientSize = new Size(790, ClientSize.Height);
+			headerGroupBox = new GroupBox() { Text = "Реквизиты документа", Dock = DockStyle.Top, Height = 78, Width = 790 };
 			taxAgency = new ReferencePickerWithDropdown() {
 				Name = "taxAgency", ReferenceCategory = "AGENCIES", UseKeyAsValueText = true, CheckPattern = "\\d{4}",
 				Description = "Налоговый орган", Required = true, XmlTagName = "TaxAgency", Location = new Point(110, 18), Size = new Size(94, 26)

@@ -29,6 +29,15 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.TC
 			datePicker = addDate("DocDateNp", "ДатаЗаяв", "Дата заявления");
 		}
 
+		/// <summary>
+		/// ПрПодп заявления, как его проверяет импорт (ImportTCZayavPlugin534): 1 - предприниматель,
+		/// 2 - руководитель организации, 3 - представитель
+		/// </summary>
+		protected override string getSignerType(bool representative)
+		{
+			return representative ? "3" : payerAbn.code.Length == 12 ? "1" : "2";
+		}
+
 		protected override void onOKPressed()
 		{
 			base.onOKPressed();
