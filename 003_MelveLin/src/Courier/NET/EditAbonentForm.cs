@@ -292,10 +292,10 @@ namespace Courier.NET
 		{
 			List<string> types = new List<string>(Engine.PluginsManager.getRegisteredKeys("abnform"));
 			types.Remove("");
-			// налоговый орган (получатель документов ФНС) своей карточки не имеет - базовая
+			// налоговый орган (получатель документов ФНС) своей карточки не имеет - базовая, как и серверы обмена (ServerFields)
 			if (!types.Contains("НО")) types.Add("НО");
-			// как и почтовый сервер оператора (getMailServer: абонент типа "Оператор", свойства host, smtpport, pop3port)
-			if (!types.Contains("Оператор")) types.Add("Оператор");
+			foreach (string t in ServerFields.Keys)
+				if (!types.Contains(t)) types.Add(t);
 			types.Sort();
 			string type;
 			using (SelectListItemForm form = new SelectListItemForm { Text = "Тип нового абонента" }) {
@@ -357,16 +357,18 @@ namespace Courier.NET
 					: new CourierUser { login = abn.code, name = abn.Name, abnId = abn.Id };
 				user.insert();
 			}
-			// свой сертификат подписывает с полномочием, выбранным из прав подписи (руководитель, главный бухгалтер, ...)
+			// полномочия владельца из прав подписи: свой сертификат подписывает с ними (руководитель, главный бухгалтер, ...),
+			// подписи получателя обмены проверяют по ним (представитель ПФР, ОСГС, СФР: ЭЛН, ...)
 			int rights = 0;
-			if (!forEncryption)
-				using (SelectListItemForm form = new SelectListItemForm { Text = "Полномочие владельца сертификата" }) {
-					form.fillColumns("Полномочие");
-					foreach (CourierSignRight r in Engine.SignRights.Rights)
-						form.list.Items.Add(new ListViewItem(r.Title) { Tag = r });
-					CourierSignRight right = form.selectItem() as CourierSignRight;
-					if (right != null) rights = right.Flag;
-				}
+			using (SelectListItemForm form = new SelectListItemForm { Text = "Полномочия владельца сертификата" }) {
+				form.fillColumns("Полномочие");
+				form.list.CheckBoxes = true;
+				foreach (CourierSignRight r in Engine.SignRights.Rights)
+					form.list.Items.Add(new ListViewItem(r.Title) { Tag = r });
+				form.list.Columns[0].Width = -1;
+				foreach (CourierSignRight right in form.selectItems<CourierSignRight>() ?? new List<CourierSignRight>())
+					rights |= right.Flag;
+			}
 			Dictionary<string, string> dn = ASN1Parser.parse(cert.Subject);
 			new CourierCert { UserId = user.Id, Thumbprint = cert.Thumbprint, OwnerFIO = ASN1Parser.getName(dn), OwnerCompany = ASN1Parser.getCompany(dn),
 				OwnerEmail = ASN1Parser.getCustomOidValue(dn, "E") ?? "", OwnerPosition = ASN1Parser.getTitle(dn), StartDate = cert.NotBefore, EndDate = cert.NotAfter,
@@ -500,19 +502,49 @@ namespace Courier.NET
 		#endregion
 
 		/// <summary>
-		/// Адрес и порты почтового сервера (свойства host, smtpport, pop3port, SSLMode, которые читает обмен по почте) -
-		/// на базовой карточке почтового сервера (Оператор), вкладка "Дополнительно"
+		/// Серверы обмена, которые обмены ищут по типу абонента, и их свойства на базовой карточке: почтовый сервер
+		/// оператора (getMailServer; host, smtpport, pop3port, SSLMode читает обмен по почте), сервер ЦСЦП ПФР и Росстата
+		/// (host, port; портальный обмен Росстата берет его и как почтовый сервер), почтовый сервер Сверки и почтовый сервер
+		/// Росстата СОЭД (его находит по домену адреса эл. почты почтовый маршрут Росстата). Своим организациям -
+		/// то, что читает их обмен, а их карточки не показывают: адрес эл. почты респондента в почтовом маршруте Росстата,
+		/// адрес HTTP-портала налогоплательщика (его учетная запись обменивается через портал, CourierAbonentNP.getPortalUrl)
+		/// </summary>
+		public static readonly Dictionary<string, string[]> ServerFields = new Dictionary<string, string[]> {
+			{ "Оператор", new[] { "host", "smtpport", "pop3port", "SSLMode" } },
+			{ "Сервер CSCP", new[] { "host", "port", "smtpport", "pop3port", "SSLMode" } },
+			{ "СверкаСервер", new[] { "host", "smtpport", "pop3port", "SSLMode" } },
+			{ "СОЭД", new[] { "host", "smtpport", "pop3port", "SSLMode" } },
+			{ "Респондент", new[] { "РосстатEmail" } },
+			{ "НП", new[] { "host" } },
+			{ "ЕГРН", new[] { "host", "port" } },
+		};
+
+		/// <summary>
+		/// Услуга ЕГРН налогоплательщика (вкладка "ЕГРН"): код абонента ЕГРН, через сервер которого идут запросы
+		/// (EGRN_SOS), и пароль, без которого учетная запись в обмене с ЕГРН не участвует (EGRNPWD)
+		/// </summary>
+		public static readonly string[] EgrnFields = { "EGRN_SOS", "EGRNPWD" };
+
+		/// <summary>
+		/// Свойства ServerFields абонента - на вкладке "Дополнительно" его карточки, EgrnFields налогоплательщика - на вкладке "ЕГРН"
 		/// </summary>
 		private void addServerFields()
 		{
-			string[] tags = { "host", "smtpport", "pop3port", "SSLMode" };
-			if (AbnType != "Оператор" || GetType() != typeof(EditAbonentForm)) return;
-			TabPage page = new TabPage("Сервер");
+			string[] tags;
+			if (AbnType == "НП") addFields(tabPageEGRN, EgrnFields);
+			if (!ServerFields.TryGetValue(AbnType ?? "", out tags)) return;
+			TabPage page = new TabPage(Array.IndexOf(LocalAbnTypes, AbnType) >= 0 ? "Обмен" : "Сервер");
+			addFields(page, tags);
+			AdditionalTabControl.TabPages.Add(page);
+		}
+
+		private static void addFields(Control page, string[] tags)
+		{
 			for (int i = 0; i < tags.Length; i++) {
 				page.Controls.Add(new Label { Text = tags[i] + ":", Location = new Point(8, 12 + i * 28), AutoSize = true });
-				page.Controls.Add(new CourierTextBox { XmlTagName = tags[i], Description = tags[i], Location = new Point(100, 9 + i * 28), Width = 200 });
+				page.Controls.Add(new CourierTextBox { XmlTagName = tags[i], Description = tags[i], Location = new Point(110, 9 + i * 28), Width = 250,
+					PasswordChar = tags[i].EndsWith("PWD") ? '*' : '\0' });
 			}
-			AdditionalTabControl.TabPages.Add(page);
 		}
 	}
 }

@@ -179,6 +179,13 @@ namespace Courier.NET.GUI
                         query += " AND (" + cond + ")";
                     prms = docFilter.getSQLFilterParams();
                 }
+                if (!String.IsNullOrEmpty(SearchText))
+                {
+                    query += " AND DOC_FILENAME LIKE @search";
+                    if (prms == null)
+                        prms = new Dictionary<string, object>();
+                    prms["search"] = "%" + SearchText + "%";
+                }
                 List<string> ids = new List<string>();
                 ICourierDBAdapter a = engine.dbAdapter;
                 using (System.Data.Common.DbConnection conn = a.getDBConnection())
@@ -218,6 +225,25 @@ namespace Courier.NET.GUI
             {
                 list.EndUpdate();
             }
+        }
+
+        /// <summary>
+        /// Переход по ссылке страницы "ПАПКА [PERIOD дд.мм.гггг дд.мм.гггг] [INIT]": папка в дереве и период ее фильтра
+        /// (с INIT остальные условия фильтра сбрасываются)
+        /// </summary>
+        public void selectFolderByLink(string link)
+        {
+            string[] p = link.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            if (p.Length == 0)
+                return;
+            selectGUIFolder(p[0]);
+            int i = Array.IndexOf(p, "PERIOD");
+            if (docFilter == null || i < 0 || i + 2 >= p.Length)
+                return;
+            if (Array.IndexOf(p, "INIT") > i)
+                docFilter.init();
+            docFilter.setCustomPeriod(DateTime.ParseExact(p[i + 1], "dd.MM.yyyy", null), DateTime.ParseExact(p[i + 2], "dd.MM.yyyy", null));
+            refreshDocList();
         }
 
         #endregion
@@ -354,6 +380,21 @@ namespace Courier.NET.GUI
             if (ce != null && ce.User != null)
                 caption += " [" + ce.User.name + "]";
             mainForm.Text = caption;
+        }
+
+        /// <summary>
+        /// После смены учетной записи: заголовок окна, счетчики папок и список документов - новой текущей организации
+        /// </summary>
+        public void refreshAfterAccountSwitch()
+        {
+            if (mainForm == null || mainForm.IsDisposed || MainFoldersTree == null || GenericArmEngine.Folders == null)
+                return;
+            updateMainFormCaption();
+            MainFoldersTree.hotCounterCurrAbnFilter = currentOrgCondition();
+            MainFoldersTree.refreshHotCount("*");
+            if (getDocListView(currentFolder == null ? "" : currentFolder.name) != docListView)
+                initDocList();
+            refreshDocList();
         }
 
         /// <summary>
