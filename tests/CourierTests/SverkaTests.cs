@@ -362,6 +362,7 @@ namespace CourierTests
 			CourierDocument book = importBook(writeBook("NO_NDS.8_7702_7702_7702000002770201001_20240720_1.xml", true,
 				line("101", "10.04.2024", A, 200m, 1200m), line("7", "20.05.2024", C, 50m, 300m)));
 			List<CourierDocument> invs = makeInvitations();
+			string[] row = null;
 			Dialogs dialogs;
 			using (dialogs = new Dialogs((f, text) =>
 			{
@@ -372,6 +373,7 @@ namespace CourierTests
 				SelectListItemForm form = (SelectListItemForm)f;
 				form.BeginInvoke(new MethodInvoker(() =>
 				{
+					row = form.list.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(c => c.Text).ToArray();
 					foreach (ListViewItem it in form.list.Items)
 						it.Checked = true;
 					form.okButton.PerformClick();
@@ -385,6 +387,8 @@ namespace CourierTests
 				Assert.True(book.getDocPlugin().performAction("SVERKA_BOOK_REPORT", ""));
 				Assert.True(invs[1].getDocPlugin().performAction("SVERKA_FIND_BOOK", ""));
 			}
+			// an invitation from the period's start has no Начало: its end stays under Конец
+			Assert.Equal(new[] { "", "30.06.2024" }, row.Skip(5).Take(2));
 			List<CourierDocument> protocols = AGenericDBRecord.getAll<CourierDocument>("DOC_REL_DOC_ID=@param1", "DOC_ID", book.Id);
 			Assert.Equal(2, protocols.Count);
 			string cmp = Encoding.GetEncoding(1251).GetString(protocols[0].getFile());

@@ -126,12 +126,11 @@ namespace Courier.NET.DB
 		}
 
 		/// <summary>
-		/// Значение поля строки выборки (в том числе присоединенного заголовка) строкой
+		/// Значение поля строки выборки (в том числе присоединенного заголовка) строкой; пустое (NULL, нет поля) - ""
 		/// </summary>
 		public string getDBField(string name)
 		{
-			object v = field(name);
-			return v == null ? null : Convert.ToString(v);
+			return Convert.ToString(field(name));
 		}
 		#endregion
 
