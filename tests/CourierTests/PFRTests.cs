@@ -449,7 +449,7 @@ namespace CourierTests
 				Assert.NotNull(protocol);
 				// the protocol is decrypted, its signature checked and stored as the report's protocol
 				Assert.Equal("протокол.xml", protocol.filename);
-				Assert.Equal("RECEIVED", protocol.state);
+				Assert.Equal("PROCESSED", protocol.state);
 				// the receipt confirms delivery of the report
 				CourierDocument sent = AGenericDBRecord.getById<CourierDocument>(doc.Id);
 				Assert.NotNull(sent.confirmDate);
@@ -679,6 +679,8 @@ namespace CourierTests
 						CourierAbonent togs = AGenericDBRecord.get<CourierAbonent>("ABN_CODE=@param1", "45-12");
 						togs.email = "45-12@stat.local";
 						togs.update();
+						// the office's certificate on its card lacks the right the office's notices need (512)
+						AGenericDBRecord.executeNonQuery("UPDATE CERTIFICATES SET CERT_SIGN_RIGHTS=@param1 WHERE CERT_USER_ID=@param2", 0xFFFF & ~512, togs.getDefaultUser().Id);
 						Assert.True(run("EXCHANGE_RS_MAIL"), String.Join("\n", dialogs.Texts));
 						Assert.Equal("SENT", AGenericDBRecord.getById<CourierDocument>(doc.Id).state);
 						Assert.Single(Directory.GetFiles(Path.Combine(mail, "45-12@stat.local"), "*.eml"));
@@ -700,17 +702,44 @@ namespace CourierTests
 						Assert.True(run("EXCHANGE_RS_MAIL"), String.Join("\n", dialogs.Texts));
 						CourierDocument notice = AGenericDBRecord.get<CourierDocument>("DOC_INCOMING=@param1 AND DOC_GUID=@param2", true, doc.GUID);
 						Assert.NotNull(notice);
-						// the notice's confirmation (протоколИзвещение), signed by the respondent, went back to the office
-						Assert.Equal(2, Directory.GetFiles(Path.Combine(mail, "45-12@stat.local"), "*.eml").Length);
+						Assert.Equal("PROCESSING_ERROR", notice.state);
+						// the right given on the card, the notice is processed again (Документ -> Обработать повторно)
+						AGenericDBRecord.executeNonQuery("UPDATE CERTIFICATES SET CERT_SIGN_RIGHTS=@param1 WHERE CERT_USER_ID=@param2", 0xFFFF, togs.getDefaultUser().Id);
+						Assert.True(notice.getDocPlugin().performAction("PROCESS_AGAIN"), String.Join("\n", dialogs.Texts));
+						notice = AGenericDBRecord.getById<CourierDocument>(notice.Id);
+						Assert.Equal("PROCESSED", notice.state);
 						Assert.Equal("CONFIRMED", notice.extState);
 						// the report is accepted
 						Assert.Equal("ACCEPTED", AGenericDBRecord.getById<CourierDocument>(doc.Id).extState);
+						// the notice's confirmation (протоколИзвещение), signed by the respondent, goes back to the office;
+						// the next sessions do not process the notice again (no second confirmation)
+						for (int i = 0; i < 2; i++)
+							Assert.True(run("EXCHANGE_RS_MAIL"), String.Join("\n", dialogs.Texts));
+						Assert.Equal(2, Directory.GetFiles(Path.Combine(mail, "45-12@stat.local"), "*.eml").Length);
 					}
 					finally
 					{
 						server.Kill();
 					}
 				}
+			}
+		}
+
+		[Fact]
+		public void Job25_AccountingReportIsImportedAndPassesTheFormatCheck()
+		{
+			startRespondent();
+			File.WriteAllText(Path.Combine(dir, "NO_BUHOTCH_45-12_45-12_7701000001770101001_20240325_" + Guid.NewGuid().ToString("N").ToUpper() + ".xml"),
+				"<?xml version=\"1.0\" encoding=\"windows-1251\"?><Файл ИдФайл=\"NO_BUHOTCH_1\" ВерсПрог=\"1\" ВерсФорм=\"5.08\">" +
+				"<Документ КНД=\"0710099\" ДатаДок=\"25.03.2024\" Период=\"34\" ОтчетГод=\"2023\"><СвНП><НПЮЛ НаимОрг=\"ООО Ромашка\" ИННЮЛ=\"7701000001\" КПП=\"770101001\"/></СвНП>" +
+				"<Баланс ОКУД=\"0710001\"><Актив><ИтогАктив СумОтч=\"100\"/></Актив></Баланс></Документ></Файл>", Encoding.GetEncoding(1251));
+			using (DialogAnswerer dialogs = new DialogAnswerer())
+			{
+				// the format of the accounting report (КНД 0710099) is known to the checker: the report is checked, not a draft
+				Assert.True(run("IMPORT РОССТАТБухСтатОтч * * " + dir + " NO_*.xml"), String.Join("\n", dialogs.Texts));
+				CourierDocument doc = lastDocument();
+				Assert.Equal("БухСтатОтч", doc.Code);
+				Assert.Equal("CHECKED", doc.state);
 			}
 		}
 

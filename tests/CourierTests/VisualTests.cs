@@ -5,6 +5,7 @@ using System.Xml;
 using Courier.NET;
 using Courier.NET.DB;
 using Courier.NET.engine;
+using Courier.NET.GUI;
 using Courier.NET.VisualComponents;
 using MelveLin.DB;
 using Xunit;
@@ -125,10 +126,19 @@ namespace CourierTests
 				// the address in the organisation's details ("Изменить...") is edited in its own form
 				MelveLin.engine.OrganizationEditForm details = (MelveLin.engine.OrganizationEditForm)card.AbnExtInfo.subEditForm;
 				Assert.IsType<CourierPluginNalogPFR.AddressEditForm>(details.AddressEdit.subEditForm);
+				// the account's portal (Дополнительно → Обмен), through which its exchange goes; the ЕГРН server's code and
+				// the password (tab ЕГРН), which the ЕГРН request and exchange read
+				card.Show();
+				foreach (ICourierVisualComponent f in VisualComponentUtils.getAllDatafieldControls(card))
+					if (f.XmlTagName == "host") f.setValue("http://127.0.0.1:8090/SOEDHttpPortal");
+					else if (f.XmlTagName == "EGRN_SOS" || f.XmlTagName == "EGRNPWD") f.setValue("EGRN");
 				card.saveAbonent();
 			}
 			CourierAbonent saved = AGenericDBRecord.get<CourierAbonent>("ABN_CODE=@param1", "7701000001");
 			Assert.NotNull(saved);
+			Assert.True(CourierPluginNalogPFR.standard_plugins.nalog534.Nalog534MailExchangeAction.isAccountForPortal(saved));
+			Assert.Equal("EGRN", saved.getExtProperty(CourierPluginNalogPFR.standard_plugins.egrul.EGRULIPConsts.EXT_PROPERTY_EGRN_SOS));
+			Assert.Equal("EGRN", saved.getExtProperty(CourierPluginNalogPFR.standard_plugins.egrul.EGRULIPConsts.EXT_PROPERTY_EGRN_PWD));
 			Assert.Equal("НП", saved.type);
 			Assert.Equal("ООО Ромашка", saved.Name);
 			Assert.Equal("770101001", saved.getExtProperty("КПП"));
@@ -267,6 +277,14 @@ namespace CourierTests
 		/// </summary>
 		private CourierEngine runOrgCardFromStart(Action<Form, int> answer)
 		{
+			return runFromStart(main => main.runAction("ORG_CARD"), answer);
+		}
+
+		/// <summary>
+		/// The same start, then work done in the program's main window
+		/// </summary>
+		private CourierEngine runFromStart(Action<CourierNETMainForm> work, Action<Form, int> answer)
+		{
 			tempDir = Path.Combine(Path.GetTempPath(), "courier_visual_" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(tempDir);
 			CourierEngine engine = Program.createEngine(programDir());
@@ -304,7 +322,7 @@ namespace CourierTests
 				using (CourierNETMainForm main = new CourierNETMainForm(engine, engine.getGUI())) {
 					engine.getGUI().setMainForm(main);
 					engine.getGUI().initMainForm(Program.ConfigDir);
-					main.runAction("ORG_CARD");
+					work(main);
 				}
 			}
 			return engine;
@@ -462,6 +480,212 @@ namespace CourierTests
 			Assert.True(fund != null && fundFieldsShown, "the fund's card did not show or save its code and portal");
 			Assert.Equal("fss", fund.code);
 			Assert.Equal("http://127.0.0.1:8091", fund.getExtProperty("FSSSite"));
+		}
+
+		/// <summary>
+		/// A text document of the current organisation with its file in the file store
+		/// </summary>
+		private static CourierDocument newDocument(string filename, string state)
+		{
+			CourierEngine engine = CourierEngine.Instance;
+			CourierDocument doc = new CourierDocument();
+			doc.init("TEXT", "", "", filename, "Документ " + filename, engine.LocalOrganization.Id, engine.LocalOrganization.Id, state);
+			doc.insert();
+			engine.getFileStore().writeFile(doc.Id, filename, new byte[] { 1 });
+			return doc;
+		}
+
+		/// <summary>
+		/// The file names listed in the main window after the folder is chosen in its tree
+		/// </summary>
+		private static System.Collections.Generic.List<string> openFolder(CourierNETMainForm main, string folder)
+		{
+			if (!main.Visible)
+				main.Show();
+			if (folder != null)
+				CourierGUI.Instance.selectGUIFolder(folder);
+			Application.DoEvents();
+			return System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<ListViewItem>(main.DocList.Items), i => i.Text));
+		}
+
+		/// <summary>
+		/// Links of the program's pages (journal, diary) in the preview pane: a folder with the period of its filter, and a
+		/// document's attachment viewed
+		/// </summary>
+		[Fact]
+		public void PageLinksOpenTheFolderForThePeriodAndViewTheAttachment()
+		{
+			System.Collections.Generic.List<string> dayBefore = null, today = null;
+			string viewed = null;
+			runFromStart(main => {
+				CourierDocument doc = newDocument("ОТПРАВЛЕН.txt", DocState.SENT);
+				string att = "опись " + Guid.NewGuid().ToString("N") + ".txt";
+				int attId = doc.attachFile(att, new byte[] { 7 }, "вложение", true);
+				viewed = Path.Combine(MelveLin.engine.GenericArmEngine.TempPath, att);
+				openFolder(main, "DRAFT");
+				string day = DateTime.Today.ToString("dd.MM.yyyy"), before = DateTime.Today.AddDays(-1).ToString("dd.MM.yyyy");
+				Assert.True(main.followPageLink("file:///bin/tmp/page.htm#cc_select_folder_SENT%20PERIOD%20" + before + "%20" + before + "%20INIT"));
+				dayBefore = openFolder(main, null);
+				Assert.Equal("SENT", main.FoldersTree.SelectedNode.Tag);
+				main.followPageLink("file:///bin/tmp/page.htm#cc_select_folder_SENT PERIOD " + day + " " + day + " INIT");
+				today = openFolder(main, null);
+				Assert.True(main.followPageLink("file:///bin/tmp/page.htm#cc_view_attachment_" + attId + "_" + doc.Id));
+				openFolder(main, null);
+			}, (f, times) => f.DialogResult = DialogResult.OK);
+			Assert.Empty(dayBefore);
+			Assert.Equal(new[] { "ОТПРАВЛЕН.txt" }, today);
+			Assert.True(File.Exists(viewed), viewed);
+		}
+
+		/// <summary>
+		/// Документ → Удалить вложение on a draft with two attachments deletes the one the user chooses in the list of its attachments
+		/// </summary>
+		[Fact]
+		public void DeleteAttachmentDeletesTheOneChosen()
+		{
+			CourierDocument doc = null;
+			var offered = new System.Collections.Generic.List<string>();
+			runFromStart(main => {
+				doc = newDocument("ПИСЬМО.txt", DocState.DRAFT);
+				doc.attachFile("опись.txt", new byte[] { 1 }, "вложение", true);
+				doc.attachFile("справка.txt", new byte[] { 2 }, "вложение", true);
+				openFolder(main, "DRAFT");
+				main.DocList.Items[0].Selected = true;
+				Application.DoEvents();
+				main.runAction("DELETE_ATTACHMENT");
+			}, (f, times) => {
+				Courier.NET.GUI.SelectListItemForm choose = f as Courier.NET.GUI.SelectListItemForm;
+				if (choose != null)
+					foreach (ListViewItem i in choose.list.Items) {
+						offered.Add(i.Text);
+						i.Selected = i.Text == "справка.txt";
+					}
+				f.DialogResult = choose != null ? DialogResult.OK : DialogResult.Cancel;
+			});
+			Assert.Equal(new[] { "опись.txt", "справка.txt" }, offered);
+			Assert.Equal(new[] { "опись.txt" }, System.Linq.Enumerable.Select(doc.getAttachments(), a => a.FileName));
+		}
+
+		/// <summary>
+		/// Найти: the search panel opened from the toolbar, a part of a file name typed and Enter leave the documents whose file
+		/// name has it; closing the panel lists them all again
+		/// </summary>
+		[Fact]
+		public void SearchPanelFindsDocumentsByFileName()
+		{
+			System.Collections.Generic.List<string> found = null, all = null;
+			var messages = new System.Collections.Generic.List<string>();
+			runFromStart(main => {
+				newDocument("ОТЧЕТ.txt", DocState.DRAFT);
+				newDocument("ПИСЬМО.txt", DocState.DRAFT);
+				openFolder(main, "DRAFT");
+				main.FindBtn.PerformClick();
+				main.SearchBox.Text = "ПИСЬ";
+				typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+					.Invoke(main.SearchBox, new object[] { new KeyEventArgs(Keys.Enter) });
+				found = openFolder(main, null);
+				main.FindBtn.PerformClick();
+				all = openFolder(main, null);
+			}, (f, times) => {
+				// warnings (the refusal of an action) - not the start page's errors of the test host
+				if (f is MelveLin.GUI.CustomDialogBox)
+					messages.Add(f.Controls.Find("MessageLabel", true)[0].Text);
+				f.DialogResult = DialogResult.OK;
+			});
+			Assert.Empty(messages);
+			Assert.Equal(new[] { "ПИСЬМО.txt" }, found);
+			Assert.Equal(2, all.Count);
+		}
+
+		/// <summary>
+		/// Сервис → Сменить учетную запись to another own organisation: the window's title, the folder counts and the list are
+		/// that organisation's, and again after switching back
+		/// </summary>
+		[Fact]
+		public void SwitchingAccountShowsTheOtherOrganisationsTitleCountsAndList()
+		{
+			string title = null, draftNode = null;
+			System.Collections.Generic.List<string> other = null, back = null;
+			runFromStart(main => {
+				newDocument("ПИСЬМО.txt", DocState.DRAFT);
+				CourierAbonent vasilek = new CourierAbonent { Name = "ООО Василёк", code = "7702000004", type = "НП", local = true };
+				vasilek.insert();
+				new CourierUser { login = "admin", name = "admin", abnId = vasilek.Id }.insert();
+				openFolder(main, "DRAFT");
+				main.runAction("RELOGIN");
+				title = main.Text;
+				draftNode = Courier.NET.GUI.FoldersTreeView.findNodeByTag(main.FoldersTree.Nodes, "DRAFT", true).Text;
+				other = openFolder(main, null);
+				main.runAction("RELOGIN");
+				back = openFolder(main, null);
+			}, (f, times) => {
+				// the organisation that is not the current one
+				ListBox orgs = System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.OfType<ListBox>(allControls(f)));
+				if (f is ChooseOrgLoginForm)
+					orgs.SelectedIndex = orgs.Items.IndexOf(System.Linq.Enumerable.First(System.Linq.Enumerable.Cast<string>(orgs.Items), o => !o.EndsWith(CourierEngine.Instance.LocalOrganization.Name)));
+				f.DialogResult = DialogResult.OK;
+			});
+			Assert.Contains("ООО Василёк", title);
+			Assert.Contains("(мои:0,все:1)", draftNode);
+			Assert.Empty(other);
+			Assert.Equal(new[] { "ПИСЬМО.txt" }, back);
+		}
+
+		/// <summary>
+		/// Import of an FNS report with format errors asks whether to import it anyway, naming the file
+		/// </summary>
+		[Fact]
+		public void ImportOfAFileWithErrorsNamesTheFile()
+		{
+			string asked = null, file = null;
+			runFromStart(main => {
+				CourierEngine.Instance.LocalOrganization.email = "7701000001@courier.local";
+				new CourierAbonent { Name = "ИФНС 7701", code = "7701", type = "НО", email = "7701@courier.local" }.insert();
+				file = Path.Combine(tempDir, "NO_NDS_7701_7701_7701000001770101001_20260102_2.xml");
+				File.WriteAllText(file, "<?xml version=\"1.0\" encoding=\"windows-1251\"?>\r\n<Файл ИдФайл=\"NO_NDS_7701_7701_7701000001770101001_20260102_2\" ВерсФорм=\"5.08\"><Документ КНД=\"1151001\"/></Файл>",
+					System.Text.Encoding.GetEncoding(1251));
+				Assert.False(CourierEngine.Instance.PluginsManager.getImportDocPlugin("NALOGXML534").import(file));
+			}, (f, times) => {
+				Control text = System.Linq.Enumerable.FirstOrDefault(allControls(f), c => c.Name == "MessageLabel");
+				asked = asked ?? (text == null ? f.Text : text.Text);
+				f.DialogResult = DialogResult.Cancel;
+			});
+			Assert.StartsWith("Файл NO_NDS_7701_7701_7701000001770101001_20260102_2.xml содержит ошибки", asked);
+		}
+
+		/// <summary>
+		/// Справочники → Участники сделок (счета-фактуры): an entry added in the reference window is refused by the reference
+		/// plug-in's check (customCheckEntry) until it is right, then saved with its columns, and a change to it is saved
+		/// </summary>
+		[Fact]
+		public void ReferenceEntryIsAddedAndChangedAfterThePluginsCheck()
+		{
+			var refused = new System.Collections.Generic.List<string>();
+			runFromStart(main => main.runAction("REFERENCE_UCHSDELSF UCHSDELSF"), (f, times) => {
+				Func<string, Control> field = name => System.Linq.Enumerable.First(allControls(f), c => c.Name == name || c.Text == name);
+				if (f is ReferenceForm && times == 1)
+					f.BeginInvoke((MethodInvoker)((Button)field("Добавить...")).PerformClick);
+				else if (f is ReferenceForm && times == 2) {
+					((ListView)System.Linq.Enumerable.First(allControls(f), c => c is ListView)).Items[0].Selected = true;
+					f.BeginInvoke((MethodInvoker)((Button)field("Изменить...")).PerformClick);
+				} else if (f.GetType() == typeof(Form) && f.Text.StartsWith("Новая запись")) {
+					field("ИНН").Text = "7701000001";
+					field("Наим. орг").Text = "ООО Ромашка";
+					field("КПП").Text = times == 1 ? "" : "770101001";
+					f.BeginInvoke((MethodInvoker)f.AcceptButton.PerformClick);
+				} else if (f.GetType() == typeof(Form)) {
+					field("КПП").Text = "770101002";
+					f.BeginInvoke((MethodInvoker)f.AcceptButton.PerformClick);
+				} else {
+					refused.Add(String.Join(" ", System.Linq.Enumerable.Select(f.GetType().GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance), fi => fi.GetValue(f) as string)));
+					f.DialogResult = DialogResult.OK;
+				}
+			});
+			Assert.Contains("КПП обязателен", Assert.Single(refused));
+			CourierRefEntry e = Assert.Single(CourierEngine.Instance.Reference.getAllEntries("UCHSDELSF"));
+			Assert.Equal("7701000001", e.Key);
+			Assert.Equal("770101002", e.getColumnValue("КПП"));
+			Assert.Equal("ООО Ромашка", e.getColumnValue("Наим. орг"));
 		}
 
 		private static System.Collections.Generic.IEnumerable<Control> allControls(Control c)
