@@ -728,14 +728,17 @@ namespace CourierTests
 		[Fact]
 		public void Job25_AccountingReportIsImportedAndPassesTheFormatCheck()
 		{
-			startRespondent();
-			File.WriteAllText(Path.Combine(dir, "NO_BUHOTCH_45-12_45-12_7701000001770101001_20240325_" + Guid.NewGuid().ToString("N").ToUpper() + ".xml"),
+			CourierEngine engine = startRespondent();
+			string f = Path.Combine(dir, "NO_BUHOTCH_45-12_45-12_7701000001770101001_20240325_" + Guid.NewGuid().ToString("N").ToUpper() + ".xml");
+			File.WriteAllText(f,
 				"<?xml version=\"1.0\" encoding=\"windows-1251\"?><Файл ИдФайл=\"NO_BUHOTCH_1\" ВерсПрог=\"1\" ВерсФорм=\"5.08\">" +
 				"<Документ КНД=\"0710099\" ДатаДок=\"25.03.2024\" Период=\"34\" ОтчетГод=\"2023\"><СвНП><НПЮЛ НаимОрг=\"ООО Ромашка\" ИННЮЛ=\"7701000001\" КПП=\"770101001\"/></СвНП>" +
 				"<Баланс ОКУД=\"0710001\"><Актив><ИтогАктив СумОтч=\"100\"/></Актив></Баланс></Документ></Файл>", Encoding.GetEncoding(1251));
+			// the format of the accounting report (КНД 0710099, 5.08) is known to the checker the import runs
+			Assert.Empty(engine.getMNSFileParser().getInternalJavaParser().checkMNSFile(File.ReadAllBytes(f)).Select(e => e.getErrorDesc()));
 			using (DialogAnswerer dialogs = new DialogAnswerer())
 			{
-				// the format of the accounting report (КНД 0710099) is known to the checker: the report is checked, not a draft
+				// the report is checked, not a draft
 				Assert.True(run("IMPORT РОССТАТБухСтатОтч * * " + dir + " NO_*.xml"), String.Join("\n", dialogs.Texts));
 				CourierDocument doc = lastDocument();
 				Assert.Equal("БухСтатОтч", doc.Code);
