@@ -737,6 +737,13 @@ namespace CourierTests
 				Assert.Contains("act.pdf", Encoding.GetEncoding(1251).GetString(p.Engine.getFileStore().readFile(doc.Id, doc.filename)));
 
 				DefaultDocumentPlugin type = (DefaultDocumentPlugin)p.Engine.PluginsManager.getDocPlugin(doc.docType);
+				// a deleted attachment leaves the letter's list, written back as the XML it declares (windows-1251)
+				type.setDocument(doc);
+				Assert.True(type.performAction("DELETE_ATTACHMENT", doc.getAttachments().First(a => a.FileName == "act.pdf").Id.ToString()), String.Join("\n", p.Dialogs));
+				var letter = new System.Xml.XmlDocument();
+				letter.Load(new MemoryStream(p.Engine.getFileStore().readFile(doc.Id, doc.filename)));
+				Assert.DoesNotContain("act.pdf", letter.OuterXml);
+				Assert.Contains("Сверка расчетов", letter.OuterXml);
 				foreach (string action in new[] { "SIGN", "CRYPT" })
 				{
 					doc.getById(doc.Id);

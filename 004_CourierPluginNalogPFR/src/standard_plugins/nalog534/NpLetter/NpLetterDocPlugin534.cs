@@ -91,8 +91,8 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.NpLetter
 				prilNode.AppendChild(el);
 		    }
 		    ICourierFilestore filestore = CourierEngine.Instance.getFileStore();
-		    // Written back in the system default code page, not UTF-8.
-		    filestore.writeFile(document.Id, document.filename, System.Text.Encoding.Default.GetBytes(xmlAnsw.OuterXml));
+		    // Written back in windows-1251, the code page the letter's XML declares (the system default on Windows).
+		    filestore.writeFile(document.Id, document.filename, System.Text.Encoding.GetEncoding(1251).GetBytes(xmlAnsw.OuterXml));
 		    document.update();
 	    }
     }
