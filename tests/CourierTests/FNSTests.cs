@@ -270,17 +270,21 @@ namespace CourierTests
 		sealed class Dialogs : IDisposable
 		{
 			public readonly List<string> Seen = new List<string>();
-			private readonly HashSet<Form> answered = new HashSet<Form>();
+			private readonly Dictionary<Form, DialogResult> answered = new Dictionary<Form, DialogResult>();
 			private readonly Timer timer = new Timer() { Interval = 50 };
 
 			public Dialogs(Func<Form, string, DialogResult> answer)
 			{
 				timer.Tick += (s, e) => {
 					foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
-						if (f.Modal && f.Visible && answered.Add(f)) {
+						if (f.Modal && f.Visible && answered.ContainsKey(f)) {
+							if (answered[f] != DialogResult.None)
+								f.DialogResult = answered[f]; // one answered before its modal loop ran is still open: answered again
+						}
+						else if (f.Modal && f.Visible) {
 							string text = texts(f);
 							Seen.Add(text);
-							DialogResult r = answer(f, text);
+							DialogResult r = answered[f] = answer(f, text);
 							if (r != DialogResult.None)
 								f.DialogResult = r;
 						}

@@ -68,7 +68,7 @@ namespace CourierTests
 			public readonly List<string> Seen = new List<string>();
 			/// <summary>Texts of the error windows (ErrorBox) shown</summary>
 			public readonly List<string> Errors = new List<string>();
-			private readonly HashSet<Form> answered = new HashSet<Form>();
+			private readonly Dictionary<Form, DialogResult> answered = new Dictionary<Form, DialogResult>();
 			private readonly Timer timer = new Timer() { Interval = 50 };
 
 			public Dialogs(Func<Form, string, DialogResult> answer)
@@ -76,7 +76,11 @@ namespace CourierTests
 				timer.Tick += (s, e) =>
 				{
 					foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
-						if (f.Modal && f.Visible && answered.Add(f))
+						if (f.Modal && f.Visible && answered.ContainsKey(f)) {
+							if (answered[f] != DialogResult.None)
+								f.DialogResult = answered[f]; // one answered before its modal loop ran is still open: answered again
+						}
+						else if (f.Modal && f.Visible)
 						{
 							// the texts of its controls and of its own string fields (a message box keeps its message in one)
 							string text = texts(f) + "\n" + String.Join("\n", f.GetType().GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
@@ -84,7 +88,7 @@ namespace CourierTests
 							Seen.Add(text);
 							if (f.GetType().Name == "ErrorBox")
 								Errors.Add(text);
-							DialogResult r = answer(f, text);
+							DialogResult r = answered[f] = answer(f, text);
 							if (r != DialogResult.None)
 								f.DialogResult = r;
 						}
