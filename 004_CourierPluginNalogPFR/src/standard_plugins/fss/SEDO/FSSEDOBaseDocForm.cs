@@ -49,6 +49,30 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO
 
 		#endregion
 
+		private int fieldRow = 0;
+
+		/// <summary>
+		/// Поле ввода с подписью слева, в следующей строке формы (формы сообщений без своего макета)
+		/// </summary>
+		protected CourierTextBox field(string title, string tag, int maxLength = 32767, bool readOnly = false)
+		{
+			int y = 36 + fieldRow++ * 30;
+			Controls.Add(new Label() { Text = title + ":", Location = new Point(12, y + 3), Size = new Size(230, 18) });
+			CourierTextBox box = new CourierTextBox() { Location = new Point(250, y), Width = 290, MaxLength = maxLength, XmlTagName = tag, Description = title, ReadOnly = readOnly };
+			Controls.Add(box);
+			return box;
+		}
+
+		/// <summary>
+		/// Дата поля (ДД.ММ.ГГГГ) в виде xsd:date; не разобранная - как введена
+		/// </summary>
+		protected static string xsdDate(CourierTextBox box)
+		{
+			DateTime date;
+			return DateTime.TryParseExact(box.getValue(), "dd.MM.yyyy", System.Globalization.CultureInfo.InvariantCulture,
+				System.Globalization.DateTimeStyles.None, out date) ? date.ToString("yyyy-MM-dd") : box.getValue();
+		}
+
 		protected override void checkByXSD()
 		{
 			bool checked_ = checkByPlugin();

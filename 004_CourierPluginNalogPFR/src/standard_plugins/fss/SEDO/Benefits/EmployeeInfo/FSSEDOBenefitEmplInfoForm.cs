@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Globalization;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml;
@@ -27,8 +26,6 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Benefits.EmployeeInfo
         public CourierTextBox BirthDateEdit;
         public CourierTextBox LnCodeEdit;
 
-        private int row = 0;
-
         public FSSEDOBenefitEmplInfoForm()
         {
             DocType = "ФССЭДО";
@@ -47,15 +44,6 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Benefits.EmployeeInfo
             LnCodeEdit = field("Номер ЭЛН", "lnCode", 12);
             LnCodeEdit.CheckPattern = "^[0-9]{12}$";
             SnilsEdit.Required = LastNameEdit.Required = FirstNameEdit.Required = BirthDateEdit.Required = true;
-        }
-
-        private CourierTextBox field(string title, string tag, int maxLength)
-        {
-            int y = 36 + row++ * 30;
-            Controls.Add(new Label() { Text = title + ":", Location = new Point(12, y + 3), Size = new Size(230, 18) });
-            CourierTextBox box = new CourierTextBox() { Location = new Point(250, y), Width = 290, MaxLength = maxLength, XmlTagName = tag, Description = title };
-            Controls.Add(box);
-            return box;
         }
 
         private string fio()
@@ -87,9 +75,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Benefits.EmployeeInfo
             root.AppendChild(doc.CreateElement("firstName", ns)).InnerText = FirstNameEdit.getValue();
             if (!string.IsNullOrEmpty(MiddleNameEdit.getValue()))
                 root.AppendChild(doc.CreateElement("middleName", ns)).InnerText = MiddleNameEdit.getValue();
-            DateTime birth;
-            root.AppendChild(doc.CreateElement("birthDate", ns)).InnerText = DateTime.TryParseExact(BirthDateEdit.getValue(), "dd.MM.yyyy",
-                CultureInfo.InvariantCulture, DateTimeStyles.None, out birth) ? birth.ToString("yyyy-MM-dd") : BirthDateEdit.getValue();
+            root.AppendChild(doc.CreateElement("birthDate", ns)).InnerText = xsdDate(BirthDateEdit);
             if (!string.IsNullOrEmpty(LnCodeEdit.getValue()))
                 root.AppendChild(doc.CreateElement("lnCode", ns)).InnerText = LnCodeEdit.getValue();
             return XmlUtil.getXmlByteArray(doc, new UTF8Encoding(false), true, " ");

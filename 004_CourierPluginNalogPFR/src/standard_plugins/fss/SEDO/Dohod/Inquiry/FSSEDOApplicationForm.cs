@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Globalization;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml;
@@ -31,8 +30,6 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Dohod.Inquiry
         /// </summary>
         public readonly string IdMessage = TextUtils.getGUIDNoDashes();
 
-        private int row = 0;
-
         public FSSEDOApplicationForm()
         {
             DocType = "ФССЭДО";
@@ -41,22 +38,13 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Dohod.Inquiry
             Text = "Заявление о выдаче справки о состоянии расчетов";
             ClientSize = new Size(560, 220);
 
-            RegNumLabel = field("Рег. номер страхователя", "regNum", true);
-            INNLabel = field("ИНН", "inn", true);
-            NameLabel = field("Наименование", "name", true);
-            DateEdit = field("Справка на дату (ДД.ММ.ГГГГ)", "reportDate", false);
+            RegNumLabel = field("Рег. номер страхователя", "regNum", readOnly: true);
+            INNLabel = field("ИНН", "inn", readOnly: true);
+            NameLabel = field("Наименование", "name", readOnly: true);
+            DateEdit = field("Справка на дату (ДД.ММ.ГГГГ)", "reportDate");
             DateEdit.CheckPattern = "^[0-9]{2}\\.[0-9]{2}\\.[0-9]{4}$";
             DateEdit.Required = true;
             DateEdit.setValue(DateTime.Today.ToString("dd.MM.yyyy"));
-        }
-
-        private CourierTextBox field(string title, string tag, bool readOnly)
-        {
-            int y = 36 + row++ * 30;
-            Controls.Add(new Label() { Text = title + ":", Location = new Point(12, y + 3), Size = new Size(230, 18) });
-            CourierTextBox box = new CourierTextBox() { Location = new Point(250, y), Width = 290, XmlTagName = tag, Description = title, ReadOnly = readOnly };
-            Controls.Add(box);
-            return box;
         }
 
         public override void init(CourierEngine engine)
@@ -92,9 +80,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Dohod.Inquiry
             insurer.AppendChild(doc.CreateElement("regNum", ns)).InnerText = RegNumLabel.getValue();
             insurer.AppendChild(doc.CreateElement("inn", ns)).InnerText = INNLabel.getValue();
             insurer.AppendChild(doc.CreateElement("name", ns)).InnerText = NameLabel.getValue();
-            DateTime date;
-            root.AppendChild(doc.CreateElement("reportDate", ns)).InnerText = DateTime.TryParseExact(DateEdit.getValue(), "dd.MM.yyyy",
-                CultureInfo.InvariantCulture, DateTimeStyles.None, out date) ? date.ToString("yyyy-MM-dd") : DateEdit.getValue();
+            root.AppendChild(doc.CreateElement("reportDate", ns)).InnerText = xsdDate(DateEdit);
             return XmlUtil.getXmlByteArray(doc, new UTF8Encoding(false), true, " ");
         }
     }
