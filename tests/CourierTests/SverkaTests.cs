@@ -285,6 +285,29 @@ namespace CourierTests
 			Assert.Contains(CourierAbonent.getLocalAbonents(), a => a.Id == account.Id);
 			Assert.NotNull(AGenericDBRecord.get<CourierUser>("USER_ABN_ID=@param1 AND USER_LOGIN=@param2", account.Id, "admin" + B[0]));
 		}
+		// Job 27: the Сверка account's card (opened as from Абоненты) shows the generated password and saves the
+		// one typed to the property the exchange logs in with.
+		[Fact]
+		public void SverkaAccountCardSavesTypedPassword()
+		{
+			CourierAbonent account = sverkaAccount("ООО Покупатель", B);
+			string generated = account.getExtProperty("Пароль"), shown = null;
+			using (new Dialogs((f, text) =>
+			{
+				f.BeginInvoke(new MethodInvoker(() =>
+				{
+					TextBox pwd = Courier.NET.VisualComponents.VisualComponentUtils.getAllDatafieldControls(f).OfType<Courier.NET.VisualComponents.CourierTextBox>().FirstOrDefault(t => t.XmlTagName == "Пароль");
+					shown = pwd?.Text;
+					if (pwd != null) pwd.Text = "Portal-42";
+					((EditAbonentForm)f).okButton.PerformClick();
+				}));
+				return DialogResult.None;
+			}))
+				Assert.True(EditAbonentForm.editAbonent(engine, account));
+			Assert.Equal(generated, shown);
+			Assert.Equal("Portal-42", AGenericDBRecord.get<CourierAbonent>("ABN_ID=@param1", account.Id).getExtProperty("Пароль"));
+		}
+
 		// Job 27: a purchase book and a sales book are imported from files; each is stored with its totals.
 		[Fact]
 		public void PurchaseAndSalesBooksAreImported()

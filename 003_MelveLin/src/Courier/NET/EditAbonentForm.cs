@@ -292,10 +292,11 @@ namespace Courier.NET
 		{
 			List<string> types = new List<string>(Engine.PluginsManager.getRegisteredKeys("abnform"));
 			types.Remove("");
-			// налоговый орган (получатель документов ФНС) своей карточки не имеет - базовая, как и серверы обмена (ServerFields)
+			// налоговый орган (получатель документов ФНС) своей карточки не имеет - базовая, как и серверы обмена (ServerFields);
+			// учетную запись Сверки создает ее действие (SVERKA_CREATE_ACCOUNT)
 			if (!types.Contains("НО")) types.Add("НО");
 			foreach (string t in ServerFields.Keys)
-				if (!types.Contains(t)) types.Add(t);
+				if (!types.Contains(t) && t != "СверкаКлиент") types.Add(t);
 			types.Sort();
 			string type;
 			using (SelectListItemForm form = new SelectListItemForm { Text = "Тип нового абонента" }) {
@@ -507,7 +508,8 @@ namespace Courier.NET
 		/// (host, port; портальный обмен Росстата берет его и как почтовый сервер), почтовый сервер Сверки и почтовый сервер
 		/// Росстата СОЭД (его находит по домену адреса эл. почты почтовый маршрут Росстата). Своим организациям -
 		/// то, что читает их обмен, а их карточки не показывают: адрес эл. почты респондента в почтовом маршруте Росстата,
-		/// адрес HTTP-портала налогоплательщика (его учетная запись обменивается через портал, CourierAbonentNP.getPortalUrl)
+		/// адрес HTTP-портала налогоплательщика (его учетная запись обменивается через портал, CourierAbonentNP.getPortalUrl),
+		/// пароль учетной записи Сверки на портале (SverkaHttpExchangeAction; его создает CreateSverkaAccountAction)
 		/// </summary>
 		public static readonly Dictionary<string, string[]> ServerFields = new Dictionary<string, string[]> {
 			{ "Оператор", new[] { "host", "smtpport", "pop3port", "SSLMode" } },
@@ -517,6 +519,7 @@ namespace Courier.NET
 			{ "Респондент", new[] { "РосстатEmail" } },
 			{ "НП", new[] { "host" } },
 			{ "ЕГРН", new[] { "host", "port" } },
+			{ "СверкаКлиент", new[] { "Пароль" } },
 		};
 
 		/// <summary>
