@@ -290,7 +290,7 @@ namespace CourierTests
 
 		// A GOST R 34.10-2012 certificate with its key in the key container and in the user's store
 		// (where the program looks for the key to decrypt with).
-		static X509Certificate2 gostCert(string cn)
+		internal static X509Certificate2 gostCert(string cn)
 		{
 			Environment.SetEnvironmentVariable("GOST_KEYS_DIR", Path.Combine(Path.GetTempPath(), "courier-test-gost-keys"));
 			SecureRandom random = new SecureRandom();

@@ -694,6 +694,35 @@ namespace CourierTests
 			}
 		}
 
+		/// <summary>
+		/// A TC statement of format 5.03 is signed by the head (right 1), named its Подписант, and then by the
+		/// chief accountant (right 2): the checks of the first signature do not run on the second.
+		/// </summary>
+		[Fact]
+		public void Job11_CustomsUnionStatementIsSignedByTheHeadAndThenTheChiefAccountant()
+		{
+			using (var p = new ExchangeTests.ProgramWithMailServer())
+			{
+				string tc = fileId("ON_ZVLRPOK");
+				string folder = importFolder(p, tc + ".xml", file(tc, "5.03", "<Документ КНД=\"1151088\" ДатаДок=\"20.01.2025\" КодНО=\"7701\">" + Payer +
+					"<ЗаявВвоз НомЗаяв=\"15\" ДатаЗаяв=\"19.01.2025\"/></Документ>"));
+				Assert.True(p.Engine.performAction("IMPORT TCZAYAV534 * * " + folder + " ON_*.xml"), String.Join("\n", p.Dialogs));
+				CourierDocument doc = imported(tc);
+				foreach (var signer in new[] { new { FIO = "Иванов Иван", Rights = 1 }, new { FIO = "Петрова Анна", Rights = 2 } })
+				{
+					X509Certificate2 x = ExchangeTests.gostCert(signer.FIO);
+					CourierCert c = new CourierCert { UserId = p.Engine.User.Id, Thumbprint = x.Thumbprint, OwnerFIO = signer.FIO, SignRights = signer.Rights,
+						CertFile = x.RawData, StartDate = x.NotBefore, EndDate = x.NotAfter };
+					c.insert();
+					doc.getById(doc.Id);
+					Assert.True(p.Engine.PluginsManager.getSignDocPlugin(doc).sign(c), String.Join("\n", p.Dialogs));
+				}
+				doc.getById(doc.Id);
+				Assert.Equal("SIGNED", doc.state);
+				Assert.DoesNotContain(p.Dialogs, d => d.Contains("первой подписи"));
+			}
+		}
+
 		[Fact]
 		public void ImportOfAFileOfTheWrongFormatIsRefusedWithItsMessage()
 		{

@@ -50,8 +50,8 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
             if (!base.isCertSuitable(courierCert))
                 return false;
 
-            // The name checks run only while docSignFlags is 0, which presumably means the first
-            // signature. Later signatures skip them.
+            // The name checks run only for the first signature (docSignFlags is 0: the document has
+            // no signatures yet). Later signatures skip them.
             if (docSignFlags == 0)
             {
                 string signer = document.getHeader("Подписант").Trim();

@@ -17,7 +17,7 @@ namespace Courier.NET.engine
     public class DefaultSignDocPlugin : CourierDocPlugin, ISignDocPlugin
     {
         /// <summary>
-        /// Флаги полномочий подписей документа (после последней подписи)
+        /// Флаги полномочий подписей документа, сделанных до текущей подписи (0 - подписей нет)
         /// </summary>
         protected int docSignFlags;
         protected string mainFileName;
@@ -65,6 +65,7 @@ namespace Courier.NET.engine
         /// </summary>
         public virtual bool sign(CourierCert courierCert)
         {
+            docSignFlags = getSignatureFlags();
             if (!isCertSuitable(courierCert))
             {
                 engine.getGUI().showErrorMessage("Сертификат не имеет полномочий для подписи документов этого типа");
@@ -83,7 +84,6 @@ namespace Courier.NET.engine
             byte[] content = engine.getFileStore().readFile(document.Id, fname);
             signFile(courierCert, cert, content, null);
             signAdditionalFiles(courierCert, cert);
-            docSignFlags = getSignatureFlags();
             document.addDocHistoryItem("INFO", "SIGN", "Документ подписан: " + courierCert.OwnerFIO);
             if (checkSignaturesSet())
                 document.updateDocState("SIGNED");
