@@ -2,7 +2,7 @@
 // kept for the id asked is answered:
 //   SendFile / SendFilePa (FSS Gateway, FSS4 ExtService)   -> uploads/<ExtID>.bin and .xml; UploadResult {ExtID, RegNum}
 //   UploadGetByExtID(id), UploadsGet(regNum)               -> UPLOADS {ExtID, FileName, RegNum, Status, UploadDate}
-//   prParseReestrFile (ELN)                                -> each ROW kept as eln/<LN_CODE>.xml; WSResult {REQUEST_ID, STATUS, MESS}
+//   prParseReestrFile (ELN)                                -> each ROW kept as eln/<LN_CODE>.xml; WSResult {REQUEST_ID, STATUS, MESS, INFO/ROWSET/ROW/LN_CODE of the rows taken}
 //   getPrivateLNData(regNum, lnCode, snils) (ELN)          -> the ROW kept for lnCode (and snils); STATUS 0 and MESS when none or no SNILS
 //   OKVED confirm / getResultById / getState               -> okved/<transportId>.xml; baseResponse, requestHistoryResponse
 //   ELN, OKVED and SEDO replies are signed by the fund   -> see Signer.cs
@@ -246,19 +246,22 @@ namespace StubServers.Gateway
 		private XmlElement elnReestr(Soap soap)
 		{
 			string requestId = newId();
-			int rows = 0;
+			List<string> codes = new List<string>();
 			foreach (XmlElement row in soap.Operation.GetElementsByTagName("*").OfType<XmlElement>().Where(e => e.LocalName == "ROW").ToList())
 			{
 				string code = Soap.text(row, "LN_CODE");
 				if (code.Length == 0 || code.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
 					continue;
 				File.WriteAllText(Path.Combine(Root, "eln", code + ".xml"), row.OuterXml, Encoding.UTF8);
-				rows++;
+				codes.Add(code);
 			}
 			File.WriteAllText(Path.Combine(Root, "eln", "request-" + requestId + ".xml"), soap.Request.OuterXml, Encoding.UTF8);
-			XmlElement result = rows == 0
+			XmlElement result = codes.Count == 0
 				? elnResult(soap, "WSResult", requestId, "0", "В реестре нет строк ЭЛН (ROW с LN_CODE)")
-				: elnResult(soap, "WSResult", requestId, "1", "Принято строк реестра: " + rows);
+				: elnResult(soap, "WSResult", requestId, "1", "Принято строк реестра: " + codes.Count);
+			XmlElement rowset = soap.Element(soap.Element(result, ElnNs, "INFO"), ElnNs, "ROWSET");
+			foreach (string code in codes)
+				soap.Element(soap.Element(rowset, ElnNs, "ROW"), ElnNs, "LN_CODE", code);
 			return (XmlElement)result.ParentNode;
 		}
 

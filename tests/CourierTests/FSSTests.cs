@@ -371,6 +371,8 @@ namespace CourierTests
 					Assert.Equal("SENT", answer.state);
 				}
 				Assert.Contains(Directory.GetFiles(Path.Combine(p.GatewayData, "eln")), f => Path.GetFileName(f).StartsWith("request-"));
+				// the fund's receipt is named with the number of the ELN it took
+				Assert.Equal("Квитанция (OK) на данные работодателя для ЭЛН №900000000001", Assert.Single(p.docs("ЭЛН_Квит")).description);
 			}
 		}
 
