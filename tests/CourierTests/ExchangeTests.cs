@@ -630,13 +630,15 @@ namespace CourierTests
 				string box = Path.Combine(p.MailData, "7701234567@mail.local");
 				Directory.CreateDirectory(box);
 				File.WriteAllText(Path.Combine(box, "20250121000000000-000001.eml"), new SimpleSMTPMessage("7701@mail.local", "ИФНС")
-					.composeMessage("7701234567@mail.local", "ООО Ромашка", "Письмо", "letter.zip", new byte[3000], new string[0]), Encoding.ASCII);
+					.composeMessage("7701234567@mail.local", "ООО Ромашка", "Письмо", "letter.zip", new byte[1200], new string[0]), Encoding.ASCII);
 				Assert.True(p.Engine.performAction("MAIL CHECKMAIL"), String.Join("\n", p.Dialogs));
 				Assert.Single(p.Mailbox("7701234567@mail.local"));
 				NotifyIcon tray = p.Engine.getGUI().getTrayIcon();
 				Assert.Equal("Проверьте почтовый ящик!", tray.BalloonTipTitle);
 				Assert.Contains("ООО Ромашка", tray.BalloonTipText);
 				Assert.Contains("Неполученная почта: 1", tray.BalloonTipText);
+				// the notice of 2 КБ is 64 characters, cut for the tray's tip of at most 63
+				Assert.Equal(63, tray.Text.Length);
 
 				// CHECKMAILBOXES (Обмен > Проверка почтовых ящиков) checks the portal account too
 				((System.Xml.XmlElement)p.Engine.Settings.SelectSingleNode("Settings/MailServer")).SetAttribute("HttpPortal", "true");

@@ -683,7 +683,7 @@ namespace Courier.NET.standard_actions
                     string text = msg;
                     // The tray tooltip text is limited to 63 characters; longer messages are cut
                     // to 60 plus "..." for 63, while the balloon keeps the full text.
-                    if (text.Length > 64)
+                    if (text.Length > 63)
                         text = text.Substring(0, 60) + "...";
                     trayIcon.Text = text;
                     trayIcon.BalloonTipTitle = (isError ? "Ошибка проверки почты!" : "Проверьте почтовый ящик!");
