@@ -499,6 +499,26 @@ namespace CourierTests
 			}
 		}
 
+		/// <summary>
+		/// Job 8: a letter of the tax office comes unread; viewed (Документ -> Просмотр), it leaves Непрочитанные and the warning clears
+		/// </summary>
+		[Fact]
+		public void Job8_LetterOfTheTaxOfficeIsReadWhenViewed()
+		{
+			using (var p = new ExchangeTests.ProgramWithMailServer())
+			{
+				deliver(p, Guid.NewGuid().ToString(), "ПисьмоНО", "03", "ПисьмоНО", "01", "письмо", "01", "letter.txt", "Просим представить пояснения");
+				Assert.True(p.Engine.performAction("MAIL RECEIVE"), String.Join("\n", p.Dialogs));
+				var main = (CourierNETMainForm)p.Engine.getGUI().getMainForm();
+				p.Engine.getGUI().openFolderNode(new TreeNode("UNREAD_MESSAGES") { Tag = "UNREAD_MESSAGES" });
+				Assert.Contains("Есть непрочитанные входящие", main.getWarningsLabel().Text);
+				main.getDocList().Items[0].Selected = true;
+				Assert.True(main.runAction("VIEW"), String.Join("\n", p.Dialogs));
+				Assert.Empty(main.getDocList().Items);
+				Assert.DoesNotContain("Есть непрочитанные входящие", main.getWarningsLabel().Text);
+			}
+		}
+
 		[Fact]
 		public void Job10_DemandOfTheTaxOfficeIsReceivedAndAnsweredWithAReceipt()
 		{

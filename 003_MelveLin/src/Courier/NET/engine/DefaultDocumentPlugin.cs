@@ -188,6 +188,12 @@ namespace Courier.NET.engine
                             return false;
                         }
                         edit.view();
+                        // просмотренный непрочитанный входящий документ помечается прочитанным (уходит из Непрочитанных)
+                        if (document.isIncoming && document.isUnread())
+                        {
+                            document.setRead();
+                            GoToFolder = "*";
+                        }
                         return true;
                     }
                 case "EDIT":
