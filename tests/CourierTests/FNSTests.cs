@@ -507,10 +507,11 @@ namespace CourierTests
 		{
 			using (var p = new ExchangeTests.ProgramWithMailServer())
 			{
-				deliver(p, Guid.NewGuid().ToString(), "ПисьмоНО", "03", "ПисьмоНО", "01", "письмо", "01", "letter.txt", "Просим представить пояснения");
+				deliver(p, Guid.NewGuid().ToString(), "ПисьмоНО", "03", "ПисьмоНО", "01", "письмо", "01", "PIS_NOPIS_7701_7701_7701234567770101001_20250121_1.txt", "Просим представить пояснения");
 				Assert.True(p.Engine.performAction("MAIL RECEIVE"), String.Join("\n", p.Dialogs));
 				var main = (CourierNETMainForm)p.Engine.getGUI().getMainForm();
 				p.Engine.getGUI().openFolderNode(new TreeNode("UNREAD_MESSAGES") { Tag = "UNREAD_MESSAGES" });
+				Assert.Equal("Обработан", main.getDocList().Items[0].SubItems[2].Text);
 				Assert.Contains("Есть непрочитанные входящие", main.getWarningsLabel().Text);
 				main.getDocList().Items[0].Selected = true;
 				Assert.True(main.runAction("VIEW"), String.Join("\n", p.Dialogs));
