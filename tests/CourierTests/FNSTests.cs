@@ -499,6 +499,27 @@ namespace CourierTests
 			}
 		}
 
+		/// <summary>
+		/// Job 8: a letter of the tax office comes unread; viewed (Документ -> Просмотр), it leaves Непрочитанные and the warning clears
+		/// </summary>
+		[Fact]
+		public void Job8_LetterOfTheTaxOfficeIsReadWhenViewed()
+		{
+			using (var p = new ExchangeTests.ProgramWithMailServer())
+			{
+				deliver(p, Guid.NewGuid().ToString(), "ПисьмоНО", "03", "ПисьмоНО", "01", "письмо", "01", "PIS_NOPIS_7701_7701_7701234567770101001_20250121_1.txt", "Просим представить пояснения");
+				Assert.True(p.Engine.performAction("MAIL RECEIVE"), String.Join("\n", p.Dialogs));
+				var main = (CourierNETMainForm)p.Engine.getGUI().getMainForm();
+				p.Engine.getGUI().openFolderNode(new TreeNode("UNREAD_MESSAGES") { Tag = "UNREAD_MESSAGES" });
+				Assert.Equal("Обработан", main.getDocList().Items[0].SubItems[2].Text);
+				Assert.Contains("Есть непрочитанные входящие", main.getWarningsLabel().Text);
+				main.getDocList().Items[0].Selected = true;
+				Assert.True(main.runAction("VIEW"), String.Join("\n", p.Dialogs));
+				Assert.Empty(main.getDocList().Items);
+				Assert.DoesNotContain("Есть непрочитанные входящие", main.getWarningsLabel().Text);
+			}
+		}
+
 		[Fact]
 		public void Job10_DemandOfTheTaxOfficeIsReceivedAndAnsweredWithAReceipt()
 		{
@@ -691,6 +712,35 @@ namespace CourierTests
 				Assert.Equal("FVBG534", doc.docType);
 				Assert.Equal("CHECKED", doc.state);
 				Assert.Equal("БГ-101", doc.getHeader("НомГар"));
+			}
+		}
+
+		/// <summary>
+		/// A TC statement of format 5.03 is signed by the head (right 1), named its Подписант, and then by the
+		/// chief accountant (right 2): the checks of the first signature do not run on the second.
+		/// </summary>
+		[Fact]
+		public void Job11_CustomsUnionStatementIsSignedByTheHeadAndThenTheChiefAccountant()
+		{
+			using (var p = new ExchangeTests.ProgramWithMailServer())
+			{
+				string tc = fileId("ON_ZVLRPOK");
+				string folder = importFolder(p, tc + ".xml", file(tc, "5.03", "<Документ КНД=\"1151088\" ДатаДок=\"20.01.2025\" КодНО=\"7701\">" + Payer +
+					"<ЗаявВвоз НомЗаяв=\"15\" ДатаЗаяв=\"19.01.2025\"/></Документ>"));
+				Assert.True(p.Engine.performAction("IMPORT TCZAYAV534 * * " + folder + " ON_*.xml"), String.Join("\n", p.Dialogs));
+				CourierDocument doc = imported(tc);
+				foreach (var signer in new[] { new { FIO = "Иванов Иван", Rights = 1 }, new { FIO = "Петрова Анна", Rights = 2 } })
+				{
+					X509Certificate2 x = ExchangeTests.gostCert(signer.FIO);
+					CourierCert c = new CourierCert { UserId = p.Engine.User.Id, Thumbprint = x.Thumbprint, OwnerFIO = signer.FIO, SignRights = signer.Rights,
+						CertFile = x.RawData, StartDate = x.NotBefore, EndDate = x.NotAfter };
+					c.insert();
+					doc.getById(doc.Id);
+					Assert.True(p.Engine.PluginsManager.getSignDocPlugin(doc).sign(c), String.Join("\n", p.Dialogs));
+				}
+				doc.getById(doc.Id);
+				Assert.Equal("SIGNED", doc.state);
+				Assert.DoesNotContain(p.Dialogs, d => d.Contains("первой подписи"));
 			}
 		}
 
