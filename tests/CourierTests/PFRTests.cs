@@ -615,6 +615,8 @@ namespace CourierTests
 				CourierDocument doc = lastDocument();
 				Assert.Equal("УточнениеПлатежей", doc.docType);
 				Assert.Equal("1", doc.Code);
+				// the description names the date chosen in the form (the form is closed by then)
+				Assert.Equal("Запрос об уточнении платежей на " + DateTime.Now.ToShortDateString(), doc.description);
 				signAndPack(doc, dialogs);
 			}
 		}

@@ -58,7 +58,7 @@ namespace CourierPluginNalogPFR.standard_plugins.pfr
                 // Code "1" is the settlement request, whose description also carries the chosen
                 // date.
                 if (code == "1")
-                    document.description += " на " + cdf.DatePicker.Text;
+                    document.description += " на " + cdf.DatePicker.Value.ToShortDateString();
                 // The insert has to come before the headers and the file store, because both use
                 // document.Id.
                 document.insert();

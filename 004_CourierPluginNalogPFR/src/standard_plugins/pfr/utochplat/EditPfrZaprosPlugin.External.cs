@@ -559,7 +559,7 @@ public class EditPfrZaprosPlugin : PfrSvedEditPlugin {
 		XmlUtil.setAttrValue(docnode, "идентификаторДокументооборота", document.GUID);
 		// Only requests of code "1" have the date appended to their description.
 		if (document.Code == "1") {
-			document.description += " на " + rf.DatePicker.Text;
+			document.description += " на " + rf.DatePicker.Value.ToShortDateString();
 		}
 	}
 }
