@@ -566,9 +566,13 @@ namespace CourierTests
 				DialogAnswerer.type(f, "MsgTextBox", "Просим провести сверку.");
 			}))
 			{
-				Assert.True(run("CREATE Письмо"), String.Join("\n", dialogs.Texts));
+				// Создать -> СФР (ПФР) -> Письмо of the main menu
+				((ToolStripMenuItem)((ToolStripMenuItem)((MenuStrip)mainForm.Controls.Find("MainMenu", true)[0]).Items.Cast<ToolStripItem>().First(i => i.Text == "Создать"))
+					.DropDownItems.Cast<ToolStripItem>().First(i => i.Text == "СФР (ПФР)")).DropDownItems.Cast<ToolStripItem>().First(i => i.Text == "Письмо").PerformClick();
 				CourierDocument doc = lastDocument();
 				Assert.Equal("Письмо", doc.docType);
+				// a letter (its view and its attachments' deletion are a letter's)
+				Assert.Equal("письмо", doc.Code);
 				Assert.Equal("Сверка", doc.description);
 				// EDIT (the document's menu) opens the letter's form with its data and saves the change
 				editing = true;
