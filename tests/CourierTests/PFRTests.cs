@@ -621,6 +621,12 @@ namespace CourierTests
 				Assert.Equal("1", doc.Code);
 				// the description names the date chosen in the form (the form is closed by then)
 				Assert.Equal("Запрос об уточнении платежей на " + DateTime.Now.ToShortDateString(), doc.description);
+				// EDIT (the document's menu) opens the request's own form again, not the text editor
+				dialogs.Texts.Clear();
+				Assert.True(doc.getDocPlugin().performAction("EDIT"), String.Join("\n", dialogs.Texts));
+				Assert.StartsWith("Запрос об уточнении платежей:", dialogs.Texts.First());
+				doc = AGenericDBRecord.getById<CourierDocument>(doc.Id);
+				Assert.Equal("Запрос об уточнении платежей на " + DateTime.Now.ToShortDateString(), doc.description);
 				signAndPack(doc, dialogs);
 			}
 		}

@@ -4,6 +4,7 @@ using System.Xml;
 
 namespace CourierPluginNalogPFR.standard_plugins.pfr.utochplat
 {
+    [Courier.NET.engine.CourierDocForm]
     public class EditPfrZaprosRaschetForm : Courier.NET.VisualComponents.CourierDocumentBaseForm
     {
         public Courier.NET.VisualComponents.CourierGroupBox mainRequestPanel;
