@@ -587,6 +587,10 @@ namespace CourierTests
 				startPortal(engine, office.code);
 				Assert.True(run("MAIL"), String.Join("\n", dialogs.Texts));
 				Assert.Single(portalBox(office.code + "@localhost"));
+				// the letter's description (not encrypted) goes with it, with the letter's subject
+				IUniFormDocument description = new PFRUniContainer("letter.zip", File.ReadAllBytes(portalBox(office.code + "@localhost")[0])).getDocByType("описаниеПисьма");
+				description.decompress();
+				Assert.Contains("<тема>Сверка</тема>", Encoding.GetEncoding(1251).GetString(description.DocContent));
 				doc = AGenericDBRecord.getById<CourierDocument>(doc.Id);
 				Assert.Equal("SENT", doc.state);
 				string answerId = Guid.NewGuid().ToString();

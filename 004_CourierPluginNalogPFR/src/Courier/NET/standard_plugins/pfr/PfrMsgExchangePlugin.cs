@@ -196,15 +196,15 @@ namespace Courier.NET.standard_plugins.pfr
             xw.Flush();
 
             byte[] content = ms.ToArray();
-            // The file store entry and the attachment record share descFileName, and the record
-            // gets descDocType. Each call inserts a new attachment row.
-            this.engine.getFileStore().writeFile(document.Id, descFileName, content);
+            // The attachment record is named descFileName and gets descDocType. Each call inserts a
+            // new attachment row.
             CourierAttachment att = new CourierAttachment();            
             att.DocId = document.Id;
             att.FileName = descFileName;            
             att.Size = content.Length;
             att.attDocType = descDocType;
             att.insert();
+            this.engine.getFileStore().writeFile(document.Id, att.StoreFileName, content);
 
             // подписываем элемент
             List<CourierSignature> sigs = CourierSignature.getAll<CourierSignature>("DS_DOC_ID=@param1 and DS_ATT_ID is null", "", document.Id);
@@ -307,13 +307,13 @@ namespace Courier.NET.standard_plugins.pfr
             xw.Flush();
 
             byte[] content = ms.ToArray();
-            this.engine.getFileStore().writeFile(document.Id, "transportpismo.xml", content);
             CourierAttachment att = new CourierAttachment();
             att.DocId = document.Id;
             att.FileName = "transportpismo.xml";
             att.Size = content.Length;
             att.attDocType = "транспортнаяИнформация";
             att.insert();
+            this.engine.getFileStore().writeFile(document.Id, att.StoreFileName, content);
 
             // подписываем элемент
             List<CourierSignature> sigs = CourierSignature.getAll<CourierSignature>("DS_DOC_ID=@param1 and DS_ATT_ID is null", "", document.Id);
