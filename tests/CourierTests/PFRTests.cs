@@ -217,7 +217,8 @@ namespace CourierTests
 
 		/// <summary>
 		/// Puts a message of the fund into the organisation's portal mailbox: a PFR container from the
-		/// office with its documents, each signed by the office and encrypted for the organisation's user
+		/// office with its documents, each signed by the office and encrypted for the organisation's user (but a
+		/// letter's description)
 		/// </summary>
 		private void fromFund(CourierEngine engine, CourierAbonent office, string fileName, string exchangeId, UniFormatContainer c, params UniFormDocument[] docs)
 		{
@@ -226,7 +227,9 @@ namespace CourierTests
 				System.Security.Cryptography.Pkcs.SignedCms cms;
 				d.appendSignature(CryptUtils.sign(d.DocContent, office.getCertificates()[0].getX509Certificate(), out cms, true), "руководитель");
 				d.compress();
-				d.encrypt(new System.Security.Cryptography.X509Certificates.X509Certificate2Collection(engine.User.getCertificates()[0].getX509Certificate()));
+				// a letter's description goes open, as the program's own letters send it
+				if (d.DocType != "описаниеПисьма")
+					d.encrypt(new System.Security.Cryptography.X509Certificates.X509Certificate2Collection(engine.User.getCertificates()[0].getX509Certificate()));
 				c.addDocument(d);
 			}
 			toPortal(engine, office, fileName, exchangeId, c.createContainer());
@@ -594,11 +597,13 @@ namespace CourierTests
 				doc = AGenericDBRecord.getById<CourierDocument>(doc.Id);
 				Assert.Equal("SENT", doc.state);
 				string answerId = Guid.NewGuid().ToString();
+				UniFormDocument act = pfrDoc("письмоПриложение", "Акт сверки");
 				fromFund(engine, office, "087-001_087-001-000001_" + answerId + ".zip", doc.GUID,
 					new PFRUniContainer(new UniFormatAbonent("087-001", "ПФР"), new UniFormatAbonent("087-001-000001", "АбонентСЭД"), doc.GUID, "Письмо", "письмо"),
 					pfrDoc("описаниеПисьма", "<?xml version=\"1.0\" encoding=\"windows-1251\"?><описаниеПисьма><тема>Ответ на запрос о сверке</тема><датаВремяОтправки>2024-02-06T10:00:00</датаВремяОтправки>" +
-						"<идентификаторПисьма>" + answerId + "</идентификаторПисьма><ответНаПисьмо>" + doc.GUID + "</ответНаПисьмо><категорияПисьма>Общая</категорияПисьма><телоПисьма><подписи/></телоПисьма><списокПриложений/></описаниеПисьма>"),
-					pfrDoc("письмо", "Сверка назначена на 10.02.2024."));
+						"<идентификаторПисьма>" + answerId + "</идентификаторПисьма><ответНаПисьмо>" + doc.GUID + "</ответНаПисьмо><категорияПисьма>Общая</категорияПисьма><телоПисьма><подписи/></телоПисьма><списокПриложений><приложение><имяФайла>акт.txt</имяФайла>" +
+						"<идентификаторДокумента>" + act.DocGUID + "</идентификаторДокумента></приложение></списокПриложений></описаниеПисьма>"),
+					pfrDoc("письмо", "Сверка назначена на 10.02.2024."), act);
 				Assert.True(run("MAIL"), String.Join("\n", dialogs.Texts));
 				CourierDocument answer = AGenericDBRecord.get<CourierDocument>("DOC_INCOMING=@param1 AND DOC_GUID=@param2", true, doc.GUID);
 				Assert.NotNull(answer);
@@ -607,6 +612,8 @@ namespace CourierTests
 				Assert.Equal("Ответ на запрос о сверке", answer.description);
 				Assert.Equal(doc.Id, answer.relatedDocId);
 				Assert.Equal("ANSWERED", answer.state);
+				// its attachment is named as the letter's description names it
+				Assert.Contains(answer.getAttachments(), a => a.FileName == "акт.txt");
 				Assert.Equal(2, portalBox(office.code + "@localhost").Length);
 				Assert.Equal("SENT", AGenericDBRecord.get<CourierDocument>("DOC_REL_DOC_ID=@param1 AND DOC_ID<>@param1", answer.Id).state);
 			}

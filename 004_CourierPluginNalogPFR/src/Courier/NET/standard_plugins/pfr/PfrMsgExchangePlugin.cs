@@ -340,6 +340,14 @@ namespace Courier.NET.standard_plugins.pfr
             return uniDoc.DocType == "подтверждениеПолучения" || uniDoc.DocType == "описаниеПисьма";
         }
 
+        /// <summary>
+        /// A letter of the fund may start a chain of its own; an answer is linked by its ответНаПисьмо.
+        /// </summary>
+        protected override bool isOrigDocNeeded(UniFormatContainer container)
+        {
+            return !container.TransactionType.ToLower().Equals("письмо");
+        }
+
         public override bool processIncoming(UniFormatContainer container)
         {
             incomingContainer = container;
