@@ -409,7 +409,8 @@ namespace CourierTests
 
 		/// <summary>
 		/// "Создать документ ФССЭДО ПодпСтр": the insurer's SEDO subscription is made, signed ("Зашифровать")
-		/// and sent by the SEDO exchange, which also receives the fund's answer queued for it and shows it.
+		/// and sent by "Обмен с сервером" (MAIL, the SEDO exchange for a social-insurance client), which also receives the
+		/// fund's answer queued for it and shows it.
 		/// </summary>
 		[Fact]
 		public void Job22_SedoSubscriptionSentAndTheFundsAnswerReceived()
@@ -421,7 +422,7 @@ namespace CourierTests
 				CourierDocument sub = Assert.Single(p.docs("ПодпСтр"));
 				Assert.True(sub.getDocPlugin().performAction("CRYPT"), string.Join("\n", answers.Unasked));
 				Assert.Equal("CRYPTED", AGenericDBRecord.getById<CourierDocument>(sub.Id).state);
-				Assert.True(p.Engine.performAction("EXCHANGE_FSSEDO"), string.Join("\n", answers.Unasked));
+				Assert.True(p.Engine.performAction("MAIL"), string.Join("\n", answers.Unasked));
 				Assert.Equal("SENT", AGenericDBRecord.getById<CourierDocument>(sub.Id).state);
 				Assert.Single(Directory.GetFiles(Path.Combine(p.GatewayData, "sedo", "sent")));
 				CourierDocument incoming = AGenericDBRecord.getAll<CourierDocument>("DOC_INCOMING=@param1", "DOC_ID", true).Single();

@@ -89,7 +89,7 @@ namespace CourierPluginNalogPFR.standard_actions
             else if (engine.LocalOrganization.type == "КлиентФСС")
             {
                 RennefenLogger.info("Выбираем плагин обмена с ФСС...");
-                exchpl = new FSSExchangeAction();
+                exchpl = new FSSEDOExchangeAction();
             }
             else if (engine.LocalOrganization.type == "Нотариат")
             {
