@@ -478,7 +478,8 @@ namespace CourierTests
 				Assert.Equal("SENT", doc.state);
 				Assert.Single(p.Mailbox("7701@mail.local"));
 
-				// the tax office's receipt (КвитПрием, 01_04) and its processing protocol (01_07)
+				// the operator's confirmation of the date of sending (01_10), the tax office's receipt (КвитПрием, 01_04) and its processing protocol (01_07)
+				reply(p, doc, "ПодтверждениеДатыОтправки", "10", "подтверждениеДатыОтправки", "PD_NONDS", "<Документ КНД=\"1166002\"/>");
 				reply(p, doc, "ИзвещениеРезультатПриемаНО", "04", "квитанцияОПриеме", "KV_NONDS",
 					"<Документ КНД=\"1166007\"><СвКвит ИмяОбрабФайла=\"" + id + "\" РегНом=\"00000000123456789\" ДатаПрин=\"21.01.2025\"/></Документ>");
 				reply(p, doc, "ИзвещениеРезультатОбработкиНО", "07", "извещениеОВводе", "IV_NONDS",
@@ -488,14 +489,14 @@ namespace CourierTests
 				doc.getById(doc.Id);
 				Assert.Equal("EOD_OK", doc.extState);
 				List<CourierDocument> answers = AGenericDBRecord.getAll<CourierDocument>("DOC_INCOMING=@param1 AND DOC_GUID=@param2", "", true, doc.GUID);
-				Assert.Equal(2, answers.Count);
+				Assert.Equal(3, answers.Count);
 				Assert.All(answers, a => Assert.Equal("PROCESSED", a.state));
 				Assert.Contains(answers, a => a.getFile() != null && Encoding.GetEncoding(1251).GetString(a.getFile()).Contains("00000000123456789"));
 				// the list names the result in the tax office's words
 				Assert.Equal("Принят налоговым органом (введен)", CourierPluginNalogPFR.standard_plugins.VerboseExtDocStatePlugin.verboseExtState(doc));
-				// the notices of receipt of both answers (01_06, 01_09) go with the next sending
+				// the notices of receipt of the three answers (01_11, 01_06, 01_09) go with the next sending
 				Assert.True(p.Engine.performAction("MAIL SEND"), String.Join("\n", p.Dialogs));
-				Assert.Equal(3, p.Mailbox("7701@mail.local").Count);
+				Assert.Equal(4, p.Mailbox("7701@mail.local").Count);
 			}
 		}
 
