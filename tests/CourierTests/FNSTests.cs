@@ -894,6 +894,12 @@ namespace CourierTests
 				Assert.Equal(new[] { ion.filename, ion.description, "Прошел ФЛК" }, main.getDocList().Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(c => c.Text).Take(3));
 				gui.openFolderNode(new TreeNode("INCOMING_FZ229_UNREAD") { Tag = "INCOMING_FZ229_UNREAD" });
 				Assert.IsType<CourierPluginNalogPFR.standard_plugins.nalog534.ut229.FZ229TrebFilterPlugin>(main.getDocFilterBox().Controls[0]);
+
+				// signed, it is viewed by its template too: the signatures go into its XML
+				Assert.True(run("SIGN"), String.Join("\n", p.Dialogs));
+				p.Dialogs.Clear();
+				Assert.True(run("VIEW"));
+				Assert.Contains(p.Dialogs, d => d.Contains("КНД 1166101 версия 5.04"));
 			}
 		}
 	}

@@ -188,12 +188,22 @@ namespace Courier.NET.engine
         }
 
         /// <summary>
-        /// Добавляет к содержимому (текст) сведения о подписях
+        /// Добавляет к содержимому сведения о подписях: в XML - элементом "Подписи" (его смотрят по XML), к тексту - текстом
         /// </summary>
         public byte[] addSignaturesInfo(byte[] content, List<CourierSignature> signatures)
         {
             if (signatures == null || signatures.Count == 0)
                 return content;
+            try
+            {
+                XmlDocument xml = new XmlDocument();
+                xml.Load(new MemoryStream(content));
+                addSignaturesInfoToXml(xml, signatures);
+                MemoryStream ms = new MemoryStream();
+                xml.Save(ms);
+                return ms.ToArray();
+            }
+            catch (XmlException) { }
             StringBuilder sb = new StringBuilder("\r\n\r\nПодписи:\r\n");
             foreach (CourierSignature s in signatures)
                 sb.Append(s.FIO).Append(" (").Append(s.CertThumbprint).Append(")\r\n");
