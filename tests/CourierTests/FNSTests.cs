@@ -497,6 +497,8 @@ namespace CourierTests
 				// the notices of receipt of the three answers (01_11, 01_06, 01_09) go with the next sending
 				Assert.True(p.Engine.performAction("MAIL SEND"), String.Join("\n", p.Dialogs));
 				Assert.Equal(4, p.Mailbox("7701@mail.local").Count);
+				// each named with the declaration's document flow, as the container inside says
+				Assert.All(p.Mailbox("7701@mail.local"), f => Assert.Contains("_7701_" + doc.GUID + "_01_", File.ReadAllText(f)));
 			}
 		}
 

@@ -370,6 +370,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
             try
             {
                 confirmationDoc.init(DOCTYPE534_IN_OUT, "", "", "", "", document.receiverAbnId, document.senderAbnId, DocStates.CHECKED);
+                confirmationDoc.GUID = incomingContainer.ExchangeId; // имя контейнера при отправке несет идентификатор документооборота
                 initConfirmationDoc(confirmationDoc);
                 confirmationDoc.filename = generateConfirmationDocFileName();
                 confirmationDoc.description = "Извещение о получении";
