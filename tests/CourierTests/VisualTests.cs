@@ -568,12 +568,12 @@ namespace CourierTests
 
 		/// <summary>
 		/// Найти: the search panel opened from the toolbar, a part of a file name typed and Enter leave the documents whose file
-		/// name has it; closing the panel lists them all again
+		/// name has it; closing the panel lists them all again; Сервис → Найти finds the text typed without Enter
 		/// </summary>
 		[Fact]
 		public void SearchPanelFindsDocumentsByFileName()
 		{
-			System.Collections.Generic.List<string> found = null, all = null;
+			System.Collections.Generic.List<string> found = null, all = null, byMenu = null;
 			var messages = new System.Collections.Generic.List<string>();
 			runFromStart(main => {
 				newDocument("ОТЧЕТ.txt", DocState.DRAFT);
@@ -586,6 +586,11 @@ namespace CourierTests
 				found = openFolder(main, null);
 				main.FindBtn.PerformClick();
 				all = openFolder(main, null);
+				// Сервис → Найти with the text typed and no Enter
+				main.FindBtn.PerformClick();
+				main.SearchBox.Text = "ОТЧ";
+				main.runAction("FIND");
+				byMenu = openFolder(main, null);
 			}, (f, times) => {
 				// warnings (the refusal of an action) - not the start page's errors of the test host
 				if (f is MelveLin.GUI.CustomDialogBox)
@@ -595,6 +600,7 @@ namespace CourierTests
 			Assert.Empty(messages);
 			Assert.Equal(new[] { "ПИСЬМО.txt" }, found);
 			Assert.Equal(2, all.Count);
+			Assert.Equal(new[] { "ОТЧЕТ.txt" }, byMenu);
 		}
 
 		/// <summary>

@@ -11,7 +11,7 @@ using Courier.NET.GUI;
 namespace CourierPluginNalogPFR.standard_actions
 {
     /// <summary>
-    /// Runs the search again by reselecting the current folder.
+    /// Runs the search for the text typed in the search panel by reselecting the current folder.
     /// </summary>
     [Plugin]
     public class FindActionPlugin : IActionPluginExt
@@ -24,6 +24,7 @@ namespace CourierPluginNalogPFR.standard_actions
 
         public bool execute(CourierEngine engine, string parameter)
         {
+            CourierGUI.Instance.SearchText = (GenericArmGUI.mainForm as Courier.NET.CourierNETMainForm).SearchBox.Text.Trim();
             (CourierGUI.Instance as GenericArmGUI).selectFolder((CourierGUI.Instance as GenericArmGUI).currentFolder.name);
             return true;
         }
