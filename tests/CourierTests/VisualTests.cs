@@ -604,6 +604,27 @@ namespace CourierTests
 		}
 
 		/// <summary>
+		/// The list's heading (and so the current list's reports) tells the folder's count as counted after a document of the
+		/// open folder is deleted
+		/// </summary>
+		[Fact]
+		public void FolderHeadingFollowsTheCountAfterADocumentIsDeleted()
+		{
+			string after = null;
+			runFromStart(main => {
+				newDocument("ОТЧЕТ.txt", DocState.DRAFT);
+				newDocument("ПИСЬМО.txt", DocState.DRAFT);
+				openFolder(main, "DRAFT");
+				main.DocList.Items[0].Selected = true;
+				Application.DoEvents();
+				main.runAction("DELETE");
+				openFolder(main, null);
+				after = main.getCurrentDocListDescription();
+			}, (f, times) => f.DialogResult = DialogResult.OK);
+			Assert.Equal("ПАПКА Черновики(1)", after);
+		}
+
+		/// <summary>
 		/// Сервис → Сменить учетную запись to another own organisation: the window's title, the folder counts and the list are
 		/// that organisation's, and again after switching back
 		/// </summary>

@@ -313,6 +313,14 @@ namespace Courier.NET.GUI
         {
             folderWarnings = warnings ?? "";
             showWarnings();
+            // счетчики папок пересчитаны: заголовок списка - с новым числом документов открытой папки
+            Invoke(new MethodInvoker(() =>
+            {
+                CourierNETMainForm f = mainForm as CourierNETMainForm;
+                TreeNode node = MainFoldersTree.FoldersTree.SelectedNode;
+                if (f != null && node != null && node.Tag as string == (currentFolder == null ? null : currentFolder.name))
+                    f.setCurrentDocListDescription("ПАПКА " + node.Text.Trim());
+            }));
         }
 
         protected void showWarnings()
