@@ -568,18 +568,21 @@ namespace CourierTests
 
 		/// <summary>
 		/// Найти: the search panel opened from the toolbar, a part of a file name typed and Enter leave the documents whose file
-		/// name has it; closing the panel lists them all again; Сервис → Найти finds the text typed without Enter
+		/// name has it; closing the panel lists them all again; Сервис → Найти finds the text typed without Enter;
+		/// the panel takes one line above the list
 		/// </summary>
 		[Fact]
 		public void SearchPanelFindsDocumentsByFileName()
 		{
 			System.Collections.Generic.List<string> found = null, all = null, byMenu = null;
+			int searchHeight = 0;
 			var messages = new System.Collections.Generic.List<string>();
 			runFromStart(main => {
 				newDocument("ОТЧЕТ.txt", DocState.DRAFT);
 				newDocument("ПИСЬМО.txt", DocState.DRAFT);
 				openFolder(main, "DRAFT");
 				main.FindBtn.PerformClick();
+				searchHeight = main.splitContainer2.Panel1.Height;
 				main.SearchBox.Text = "ПИСЬ";
 				typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
 					.Invoke(main.SearchBox, new object[] { new KeyEventArgs(Keys.Enter) });
@@ -601,6 +604,7 @@ namespace CourierTests
 			Assert.Equal(new[] { "ПИСЬМО.txt" }, found);
 			Assert.Equal(2, all.Count);
 			Assert.Equal(new[] { "ОТЧЕТ.txt" }, byMenu);
+			Assert.True(searchHeight < 60, "the search panel took " + searchHeight + " px of the list's place");
 		}
 
 		/// <summary>

@@ -266,7 +266,11 @@ namespace Courier.NET
         {
             splitContainer2.Panel1Collapsed = !splitContainer2.Panel1Collapsed;
             if (!splitContainer2.Panel1Collapsed)
+            {
+                // панель поиска - в одну строку, список остается виден
+                splitContainer2.SplitterDistance = 30;
                 SearchBox.Focus();
+            }
             else if (gui != null && gui.SearchText != "")
             {
                 // закрытая панель поиска больше не отбирает документы
