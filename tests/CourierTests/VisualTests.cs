@@ -568,24 +568,32 @@ namespace CourierTests
 
 		/// <summary>
 		/// Найти: the search panel opened from the toolbar, a part of a file name typed and Enter leave the documents whose file
-		/// name has it; closing the panel lists them all again
+		/// name has it; closing the panel lists them all again; Сервис → Найти finds the text typed without Enter;
+		/// the panel takes one line above the list
 		/// </summary>
 		[Fact]
 		public void SearchPanelFindsDocumentsByFileName()
 		{
-			System.Collections.Generic.List<string> found = null, all = null;
+			System.Collections.Generic.List<string> found = null, all = null, byMenu = null;
+			int searchHeight = 0;
 			var messages = new System.Collections.Generic.List<string>();
 			runFromStart(main => {
 				newDocument("ОТЧЕТ.txt", DocState.DRAFT);
 				newDocument("ПИСЬМО.txt", DocState.DRAFT);
 				openFolder(main, "DRAFT");
 				main.FindBtn.PerformClick();
+				searchHeight = main.splitContainer2.Panel1.Height;
 				main.SearchBox.Text = "ПИСЬ";
 				typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
 					.Invoke(main.SearchBox, new object[] { new KeyEventArgs(Keys.Enter) });
 				found = openFolder(main, null);
 				main.FindBtn.PerformClick();
 				all = openFolder(main, null);
+				// Сервис → Найти with the text typed and no Enter
+				main.FindBtn.PerformClick();
+				main.SearchBox.Text = "ОТЧ";
+				main.runAction("FIND");
+				byMenu = openFolder(main, null);
 			}, (f, times) => {
 				// warnings (the refusal of an action) - not the start page's errors of the test host
 				if (f is MelveLin.GUI.CustomDialogBox)
@@ -595,6 +603,29 @@ namespace CourierTests
 			Assert.Empty(messages);
 			Assert.Equal(new[] { "ПИСЬМО.txt" }, found);
 			Assert.Equal(2, all.Count);
+			Assert.Equal(new[] { "ОТЧЕТ.txt" }, byMenu);
+			Assert.True(searchHeight < 60, "the search panel took " + searchHeight + " px of the list's place");
+		}
+
+		/// <summary>
+		/// The list's heading (and so the current list's reports) tells the folder's count as counted after a document of the
+		/// open folder is deleted
+		/// </summary>
+		[Fact]
+		public void FolderHeadingFollowsTheCountAfterADocumentIsDeleted()
+		{
+			string after = null;
+			runFromStart(main => {
+				newDocument("ОТЧЕТ.txt", DocState.DRAFT);
+				newDocument("ПИСЬМО.txt", DocState.DRAFT);
+				openFolder(main, "DRAFT");
+				main.DocList.Items[0].Selected = true;
+				Application.DoEvents();
+				main.runAction("DELETE");
+				openFolder(main, null);
+				after = main.getCurrentDocListDescription();
+			}, (f, times) => f.DialogResult = DialogResult.OK);
+			Assert.Equal("ПАПКА Черновики(1)", after);
 		}
 
 		/// <summary>
