@@ -709,6 +709,7 @@ namespace CourierTests
 						notice = AGenericDBRecord.getById<CourierDocument>(notice.Id);
 						Assert.Equal("PROCESSED", notice.state);
 						Assert.Equal("CONFIRMED", notice.extState);
+						Assert.Equal("Протокол ОГС - Уведомление о приеме", notice.description);
 						// the report is accepted
 						Assert.Equal("ACCEPTED", AGenericDBRecord.getById<CourierDocument>(doc.Id).extState);
 						// the notice's confirmation (протоколИзвещение), signed by the respondent, goes back to the office;

@@ -166,10 +166,10 @@ namespace Courier.NET.engine
             }
             if (container.Docs.Exists(d => d.Crypted))
                 container.decryptAllDocs(certsToDecrypt);
-            document.description = generateDescriptionForIncoming(container);
             document.isServiceMessage = isServiceMessage(container);
             foreach (UniFormDocument uniDoc in container.Docs)
                 processIncomingUniDoc(uniDoc, isMainIncomingDocument(uniDoc));
+            document.description = generateDescriptionForIncoming(container);
             // обработанное сообщение выходит из RECEIVED (его больше не берет обработка принятых)
             document.state = "PROCESSED";
             if (!document.isServiceMessage)
