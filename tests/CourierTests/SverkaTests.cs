@@ -565,6 +565,8 @@ namespace CourierTests
 			}
 			// the only errors: the comparison's view, whose template (xml/9000006_1.00.xsl) the test host does not find
 			Assert.All(dialogs.Errors, e => Assert.True(e.Contains("шаблон просмотра") || e.Contains("Не удалось открыть"), e));
+			// the result shown on comparison is addressed to the buyer, as the one sent
+			Assert.DoesNotContain(dialogs.Seen, t => t.Contains("SVERKA_RESULT_" + A[0] + A[1] + "_" + A[0] + A[1]));
 			CourierDocument result = AGenericDBRecord.get<CourierDocument>("DOC_RECIPIENT_ABN_ID=@param1 AND DOC_INCOMING=1 AND DOC_TYPE_ID IN (SELECT DT_ID FROM DOC_TYPES WHERE DT_CODE='Результат')", buyer.Id);
 			Assert.Equal("PROCESSED", result.state);
 			string resultXml = Encoding.GetEncoding(1251).GetString(result.getFile());

@@ -121,12 +121,10 @@ namespace CourierPluginSverka.plugins
         /// </summary>
         protected int? createSverkaResult(CourierDocument document, VypiskaXmlDocument vyp1, VypiskaXmlDocument vyp2, out List<string> errs)
         {
-            // No recipient is passed here, so the preview shown during comparison is addressed to
-            // the local organization, not the counterparty.
-            errs = compareExtracts(vyp1, vyp2);
-
             // The counterparty is whichever side of the original document is not us.
             CourierAbonent rcpt = document.isIncoming ? document.sender : document.recipient;
+            errs = compareExtracts(vyp1, vyp2, rcpt);
+
             string comments = errs.Count > 0 ? GenericArmGUI.getSimpleMultilineTextInputFromUser("Комментарии по расхождениям (опционально)") : "";
             SverkaResultXmlDocument xmldoc = generateSverkaResultXml(vyp1, vyp2, errs, rcpt, comments);
 
