@@ -492,6 +492,9 @@ namespace CourierTests
 			Assert.Contains(answers, d => d.Code == "Отказ" && d.state == "PROCESSED");
 			// the invitations show the answers
 			Assert.Equal(new[] { "ACCEPTED", "REJECTED" }, invs.Select(i => AGenericDBRecord.get<CourierDocument>("DOC_ID=@param1", i.Id).extState).ToArray());
+			// and so does the Сверка account's document list (config/doclist.xml: the extended state's words)
+			((CourierGUI)engine.getGUI()).openFolderNode(new TreeNode("SENT") { Tag = "SENT" });
+			Assert.Contains(mainForm.getDocList().Items.Cast<ListViewItem>(), it => it.SubItems[3].Text == "ПРИГЛАШЕНИЕ ОТВЕРГНУТО");
 		}
 
 		/// <summary>
