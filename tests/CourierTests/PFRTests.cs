@@ -786,7 +786,7 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job26_RosstatLetterIsWrittenSignedAndPacked()
+		public void Job26_RosstatLetterIsWrittenSignedPackedAndSent()
 		{
 			CourierEngine engine = startRespondent();
 			using (DialogAnswerer dialogs = new DialogAnswerer(DialogResult.OK, f => { DialogAnswerer.type(f, "SubjectBox", "О сроках"); DialogAnswerer.type(f, "MsgTextBox", "Просим уточнить сроки."); }))
@@ -795,6 +795,17 @@ namespace CourierTests
 				CourierDocument doc = lastDocument();
 				Assert.Equal("РОССТАТписьмоРеспондент", doc.docType);
 				signAndPack(doc, dialogs);
+
+				// sent through the portal (login [identifier]@localhost, ПарольРосстат); the session names it a message, not a report
+				startPortal(engine, "45-12");
+				File.AppendAllText(Path.Combine(portalData, "users.txt"), "2AE.12345678@localhost secret\n");
+				engine.LocalOrganization.setExtInfoProperty("ПарольРосстат", "secret", true);
+				CourierAbonent togs = doc.recipient;
+				togs.email = "45-12@localhost";
+				togs.update();
+				Assert.True(run("EXCHANGE_RS_HTTP"), String.Join("\n", dialogs.Texts));
+				Assert.Equal("SENT", AGenericDBRecord.getById<CourierDocument>(doc.Id).state);
+				Assert.Contains(dialogs.Texts, s => s.Contains("Сообщение в Росстат: STAT_2AE.12345678_") && s.Contains(doc.GUID + "_1_1.zip (О сроках)"));
 			}
 		}
 
