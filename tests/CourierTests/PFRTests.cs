@@ -584,6 +584,9 @@ namespace CourierTests
 				doc = AGenericDBRecord.getById<CourierDocument>(doc.Id);
 				Assert.Equal("Просим провести сверку. За 2023 год.", doc.getHeader("Содержимое"));
 				Assert.Contains("За 2023 год.", Encoding.GetEncoding(1251).GetString(doc.getFile()));
+				// VIEW (Документ -> Просмотр) writes the letter's page (tmp/view.htm) through the stylesheet the program ships
+				Assert.True(doc.getDocPlugin().performAction("VIEW"));
+				Assert.Contains("За 2023 год.", File.ReadAllText(Path.Combine(MelveLin.engine.GenericArmEngine.TempPath, "view.htm")));
 				signAndPack(doc, dialogs);
 
 				// sent through the SOED portal; the office's answering letter is received
