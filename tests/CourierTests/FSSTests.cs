@@ -403,7 +403,11 @@ namespace CourierTests
 				Assert.Contains("62.01", kept);
 				// the service's answer to the sending (REGISTERED) is a state whose result can be asked
 				Assert.True(req.getDocPlugin().isActionEnabled("QUERY_PROCESS_RESULT"), req.extState);
+				Assert.Equal("Подтверждение отправки", CourierPluginNalogPFR.standard_plugins.VerboseExtDocStatePlugin.verboseExtState(req));
 				Assert.True(req.getDocPlugin().performAction("QUERY_PROCESS_RESULT"), string.Join("\n", answers.Unasked));
+				// the list names the fund's result in the words of the fund's documents
+				req = AGenericDBRecord.getById<CourierDocument>(req.Id);
+				Assert.Equal("ПРИНЯТ", CourierPluginNalogPFR.standard_plugins.VerboseExtDocStatePlugin.verboseExtState(req));
 			}
 		}
 
