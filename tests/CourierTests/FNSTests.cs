@@ -694,7 +694,7 @@ namespace CourierTests
 			File.WriteAllText(Path.Combine(box, DateTime.Now.ToString("yyyyMMddHHmmssfff") + "-" + code + ".eml"), eml, Encoding.ASCII);
 		}
 			[Fact]
-		public void Job11_CustomsUnionStatementAndBankGuaranteeNoticeAreImported()
+		public void Job11_CustomsUnionStatementIsImportedAndSignedByTwoAndBankGuaranteeNoticeImported()
 		{
 			using (var p = new ExchangeTests.ProgramWithMailServer())
 			{
@@ -706,32 +706,8 @@ namespace CourierTests
 				Assert.Equal("TCZAYAV534", doc.docType);
 				Assert.Equal("CHECKED", doc.state);
 				Assert.Equal("15", doc.getHeader("НомерНП"));
-
-				string bg = fileId("VO_FVBG");
-				folder = importFolder(p, bg + ".xml", file(bg, "5.01", "<Документ КНД=\"1114315\" ДатаДок=\"20.01.2025\" КодНО=\"7701\">" + Payer +
-					"<СвГар НомУвед=\"7\" НомГар=\"БГ-101\" НомДогГар=\"Д-5\"/></Документ>"));
-				Assert.True(p.Engine.performAction("IMPORT FVBG534 * * " + folder + " VO_*.xml"), String.Join("\n", p.Dialogs));
-				doc = imported(bg);
-				Assert.Equal("FVBG534", doc.docType);
-				Assert.Equal("CHECKED", doc.state);
-				Assert.Equal("БГ-101", doc.getHeader("НомГар"));
-			}
-		}
-
-		/// <summary>
-		/// A TC statement of format 5.03 is signed by the head (right 1), named its Подписант, and then by the
-		/// chief accountant (right 2): the checks of the first signature do not run on the second.
-		/// </summary>
-		[Fact]
-		public void Job11_CustomsUnionStatementIsSignedByTheHeadAndThenTheChiefAccountant()
-		{
-			using (var p = new ExchangeTests.ProgramWithMailServer())
-			{
-				string tc = fileId("ON_ZVLRPOK");
-				string folder = importFolder(p, tc + ".xml", file(tc, "5.03", "<Документ КНД=\"1151088\" ДатаДок=\"20.01.2025\" КодНО=\"7701\">" + Payer +
-					"<ЗаявВвоз НомЗаяв=\"15\" ДатаЗаяв=\"19.01.2025\"/></Документ>"));
-				Assert.True(p.Engine.performAction("IMPORT TCZAYAV534 * * " + folder + " ON_*.xml"), String.Join("\n", p.Dialogs));
-				CourierDocument doc = imported(tc);
+				// signed by the head (right 1), named its Подписант, then by the chief accountant (right 2): the checks of the
+				// first signature do not run on the second
 				foreach (var signer in new[] { new { FIO = "Иванов Иван", Rights = 1 }, new { FIO = "Петрова Анна", Rights = 2 } })
 				{
 					X509Certificate2 x = ExchangeTests.gostCert(signer.FIO);
@@ -744,6 +720,15 @@ namespace CourierTests
 				doc.getById(doc.Id);
 				Assert.Equal("SIGNED", doc.state);
 				Assert.DoesNotContain(p.Dialogs, d => d.Contains("первой подписи"));
+
+				string bg = fileId("VO_FVBG");
+				folder = importFolder(p, bg + ".xml", file(bg, "5.01", "<Документ КНД=\"1114315\" ДатаДок=\"20.01.2025\" КодНО=\"7701\">" + Payer +
+					"<СвГар НомУвед=\"7\" НомГар=\"БГ-101\" НомДогГар=\"Д-5\"/></Документ>"));
+				Assert.True(p.Engine.performAction("IMPORT FVBG534 * * " + folder + " VO_*.xml"), String.Join("\n", p.Dialogs));
+				doc = imported(bg);
+				Assert.Equal("FVBG534", doc.docType);
+				Assert.Equal("CHECKED", doc.state);
+				Assert.Equal("БГ-101", doc.getHeader("НомГар"));
 			}
 		}
 
