@@ -1,7 +1,7 @@
 <?xml version="1.0" encoding="UTF-8"?>
 <!-- Просмотр документа в самом простом виде: каждый элемент документа с его атрибутами и текстом.
      Его берёт XsltDocTransformer (Courier.NET.GUI) для документа без своего шаблона (письмо СФР (ПФР) и др.);
-     сборка кладёт его в bin/forms и под именами, которые спрашивают просмотры СФР (ПФР) (список PfrView в MelveLin.csproj). -->
+     сборка кладёт его в bin/forms и под именами, которые спрашивают просмотры СФР (ПФР) и ФНС (списки PfrView и FnsView в MelveLin.csproj). -->
 <xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
 	<xsl:output method="html" encoding="UTF-8" indent="yes"/>
 	<xsl:template match="/">
