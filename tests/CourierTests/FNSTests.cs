@@ -603,6 +603,16 @@ namespace CourierTests
 					Assert.True(p.Engine.performAction("CREATE NALOGION534 1166101 " + v), v + ": " + String.Join("\n", p.Dialogs));
 				var ions = AGenericDBRecord.getAll<CourierDocument>("DOC_INCOMING=@param1", "DOC_ID", false).Where(d => d.docType == "NALOGION534");
 				Assert.Equal(new[] { "5.05 CHECKED", "5.06 CHECKED", "5.07 CHECKED" }, ions.Select(d => d.version + " " + d.state).ToArray());
+
+				// Документ -> Просмотр of the 5.07 request asks for xml/1166101_5.07.xsl beside the program (under the test runner,
+				// the runner's folder, where it finds none): the one the build puts beside the program shows the request's content
+				CourierDocument ion = ions.Last();
+				p.Dialogs.Clear();
+				Assert.True(ion.getDocPlugin().performAction("VIEW"));
+				Assert.Contains(p.Dialogs, d => d.Contains("КНД 1166101 версия 5.07"));
+				string html = MelveLin.GUI.GenericArmGUI.getInstance().createHtmlFile(ion.filename, ion.getFile(),
+					File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "xml", "1166101_5.07.xsl")), false, true, "");
+				Assert.Contains("ИННЮЛ=\"7701234567\"", File.ReadAllText(html));
 			}
 		}
 
