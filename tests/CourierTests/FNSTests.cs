@@ -376,6 +376,13 @@ namespace CourierTests
 			Assert.Equal("ION-REQUEST 1.01 CHECKED", doc.docType + " " + doc.version + " " + doc.state);
 			Assert.Equal("7701", doc.getRecipient().code);
 			Assert.Contains("7701000001", Encoding.GetEncoding(1251).GetString(engine.getFileStore().readFile(doc.Id, doc.filename)));
+
+			// viewed by the template of its ТипИнф and version (under the test runner none is beside it: the name is told)
+			using (Dialogs seen = new Dialogs((f, text) => DialogResult.OK))
+			{
+				Assert.True(doc.getDocPlugin().performAction("VIEW", null));
+				Assert.Contains(seen.Seen, t => t.Contains("/xml/ЗАПРОСИНФУСЛ_1.01.xsl"));
+			}
 		}
 
 		/// <summary>A report of the old text format (3.x, code page 866): the file's header, @@@, the document's header and

@@ -212,13 +212,13 @@ namespace MelveLin.mns
             {
                 string version = XmlUtil.getAttrValue(doc.DocumentElement, "ВерсФорм");
                 // A "Файл" root with a format version starting with 5 or higher goes through the
-                // header-based KND viewer. Older versions use ТипИнфо_version.xsl.
+                // header-based KND viewer. Older versions use ТипИнф_version.xsl.
                 if (version.Length>0 && version[0] >= '5')
                 {
                     viewXMLMNSFile(filename, content, modal, "");
                     return;
                 }
-                xslName = XmlUtil.getAttrValue(doc.DocumentElement, "ТипИнфо") + "_" + version + ".xsl";
+                xslName = XmlUtil.getAttrValue(doc.DocumentElement, "ТипИнф") + "_" + version + ".xsl";
             }
 			string xslPath = Application.StartupPath + "/xml/" + xslName;
 			string xslCompiledPath = Application.StartupPath + "/xml/" + xslName + ".saxon";
