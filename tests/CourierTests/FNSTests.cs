@@ -584,7 +584,23 @@ namespace CourierTests
 				string folder = importFolder(p, id + ".xml", file(id, "5.06", "<Документ КНД=\"1151078\" ДатаДок=\"20.01.2025\" НомСпр=\"1\" ОтчетГод=\"2024\" Признак=\"1\" НомКорр=\"00\" КодНО=\"7701\">" +
 					"<СвНА ОКТМО=\"45382000\"><СвНАЮЛ НаимОрг=\"ООО Ромашка\" ИННЮЛ=\"7701234567\" КПП=\"770101001\"/></СвНА>" +
 					"<ПолучДох ИННФЛ=\"770200000001\" Статус=\"1\"><ФИО Фамилия=\"Петров\" Имя=\"Петр\"/></ПолучДох></Документ>"));
+				// «Печатная форма» on the import form hands the viewer the file: it asks for the file's КНД and version
+				// (no template under the test runner)
+				bool clicked = false, viewed = false;
+				p.Fill = f =>
+				{
+					LinkLabel link = (f as DefaultImportDocForm)?.previewDocLabel;
+					if (link == null || clicked)
+						return;
+					clicked = true;
+					f.BeginInvoke((Action)(() => {
+						typeof(LinkLabel).GetMethod("OnLinkClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) });
+						viewed = true;
+					}));
+				};
+				p.Answer = text => text.Contains("Печатная форма") && !viewed ? DialogResult.None : DialogResult.OK;
 				Assert.True(p.Engine.performAction("IMPORT NALOG534NDFL * * " + folder + " NO_*.xml"), String.Join("\n", p.Dialogs));
+				Assert.Contains(p.Dialogs, d => d.Contains("КНД 1151078 версия 5.06"));
 				CourierDocument doc = imported(id);
 				Assert.Equal("CHECKED", doc.state);
 				Assert.Equal("7701234567", doc.getHeader("ИНННП"));

@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Text;
 using System.Windows.Forms;
 
 namespace Courier.NET.engine
@@ -77,7 +76,7 @@ namespace Courier.NET.engine
 		{
 			if (plugin == null) return;
 			try {
-				plugin.showPrintForm(FileNameBox.Text, Encoding.GetEncoding(1251).GetBytes(plugin.getXmlContent() ?? ""));
+				plugin.showPrintForm(FileNameBox.Text, plugin.getFileContent());
 			} catch (Exception ex) {
 				MessageBox.Show(this, ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}

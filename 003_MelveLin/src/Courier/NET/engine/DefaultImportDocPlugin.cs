@@ -202,6 +202,14 @@ namespace Courier.NET.engine
             return document.generateXmlHeaders();
         }
 
+        /// <summary>
+        /// Содержимое импортируемого файла (для печатной формы)
+        /// </summary>
+        public byte[] getFileContent()
+        {
+            return content;
+        }
+
         public virtual string getXmlContent()
         {
             XmlDocument x = generateXmlContent();
