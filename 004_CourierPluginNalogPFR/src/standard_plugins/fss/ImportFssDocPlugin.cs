@@ -87,6 +87,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss
         protected override bool parseFile(string filename, byte[] content)
         {
             this.content = readFileContent(filename);
+            cdf.Text = getFormTitle();
             string fname = Path.GetFileName(filename);
             CourierDocument existing = CourierDocument.get<CourierDocument>("DOC_SENDER_ABN_ID=@param1 AND DOC_FILENAME=@param2 AND DOC_PURGED=CAST(0 as bit)",
                 engine.LocalOrganization.Id, fname);
