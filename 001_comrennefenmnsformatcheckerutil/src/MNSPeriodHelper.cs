@@ -77,7 +77,7 @@ namespace com.rennefen.mns.formatchecker.util
 					{
 						month = periodNum;
 					}
-					if (periodNum <= 34)
+					if (periodNum > 12 && periodNum <= 34)
 					{
 						month = 12;
 					}
