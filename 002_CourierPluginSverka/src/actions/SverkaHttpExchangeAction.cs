@@ -60,9 +60,10 @@ namespace CourierPluginSverka.actions
             var node = checkMailConfigXml.CreateElement("Account");
             checkMailConfigXml.DocumentElement.AppendChild(node);
             XmlUtil.setAttrValue(node, "Name", currentAccount.Name + "(" + currentAccount.type + ")");
-            // This writes the raw setting, without the host-based fallback that initExchangeEngine
+            // This writes the setting with the same host-based fallback that initExchangeEngine
             // applies to portalUrl.
             string Host = engine.getSetting("SverkaParams", "SOEDHTTPPortalURL").Trim();
+            Host = (Host == "") ? "http://" + host + "/SOEDHttpPortal" : Host;
             XmlUtil.setAttrValue(node, "Host", Host);
 
             XmlUtil.setAttrValue(node, "Email", currentAccount.subjectIdentifier + "@" + getPostServerDomain());
@@ -173,9 +174,9 @@ namespace CourierPluginSverka.actions
         protected override CourierAbonent findSender(String attName, String from)
         {
             string[] parts = attName.Split("_".ToCharArray());
-            // The fallback keeps the text from the @ sign onward, domain included; it is replaced
+            // The fallback keeps the text before the @ sign, domain excluded; it is replaced
             // when the attachment name has more than three underscore-separated parts.
-            string senderId = from.Substring(from.IndexOf("@"));
+            string senderId = from.Split('@')[0];
 
             if (parts.Length > 3)
             {
