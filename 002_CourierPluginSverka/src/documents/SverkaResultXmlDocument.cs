@@ -29,6 +29,11 @@ namespace CourierPluginSverka.documents {
         #region implementation
         protected override void fillSverkaNode() {
             base.fillSverkaNode();
+            XmlElement sverkaElement = (XmlElement)sverkaNode;
+            sverkaElement.SetAttribute("ИмяКнигиПокупателя", BookFileNameBuyer ?? string.Empty);
+            sverkaElement.SetAttribute("ДатаКнигиПокупателя", BookFileDateBuyer.ToString("dd.MM.yyyy", provider));
+            sverkaElement.SetAttribute("ИмяКнигиПродавца", BookFileNameVendor ?? string.Empty);
+            sverkaElement.SetAttribute("ДатаКнигиПродавца", BookFileDateVendor.ToString("dd.MM.yyyy", provider));
             foreach (string error in errors) {
                 XmlUtil.AppendNode(sverkaNode, "Ошибка", error);
             }
