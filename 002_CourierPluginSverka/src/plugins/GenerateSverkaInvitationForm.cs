@@ -70,8 +70,6 @@ namespace CourierPluginSverka.plugins {
 		}
 
 		public List<string> selectINNs(string filename, Stream knigaStream) {
-			initPeriods();
-			
 			KnigaSaxParser parser;
 			// The file name prefix picks which ledger parser is used.
 			if (!filename.ToUpper().StartsWith("NO_NDS.8"))
@@ -101,7 +99,7 @@ namespace CourierPluginSverka.plugins {
 			// Maps a month to its quarter. For example, month 8 gives (8 - 1) / 3 + 1 = 3. The
 			// value indexes quaters[], so it must stay within 1..4.
 			QuaterNum = (periodStart0.Month - 1) / 3 + 1;
-			PeriodYear = periodEnd.Year;
+			PeriodYear = periodStart0.Year;
 
 			PeriodBox.Items.Clear();
 			PeriodBox.Items.Add("Все сделки (включая выходящие за рамки квартала)");
