@@ -298,11 +298,11 @@ namespace CourierPluginSverka.plugins
         }
         protected override bool performDelete(string parameter)
         {
-            // Without parentheses, AND binds tighter than OR: the related document matches by id
-            // alone, while the original document must also be an invitation file in state EOD_OK
-            // or EOD_UU. It is then reverted to ACCEPTED if incoming, or VYPISKA_RCVD if outgoing.
+            // Either the related or the original document matches, but only if it is an
+            // invitation file in state EOD_OK or EOD_UU. It is then reverted to ACCEPTED if
+            // incoming, or VYPISKA_RCVD if outgoing.
             return deleteImportantDocument("Удаляйте сформированный результат сверки только в крайнем случае, если хотите создать скорректированную версию.\r\nДля сохранения логики документооборота, исходному приглашению будет возвращен предыдущий статус, а данный документ будет удален БЕЗВОЗВРАТНО.\r\nПродолжить?",
-                () => CourierDocument.get<CourierDocument>("DOC_ID=@param1 OR DOC_ID=@param2 AND DOC_FILENAME LIKE 'SVERKA_INVITATION%' AND (DOC_EXT_STATE=@param3 OR DOC_EXT_STATE=@param4)", document.relatedDocId, document.relatedOriginalDocId, "EOD_OK", "EOD_UU"),
+                () => CourierDocument.get<CourierDocument>("(DOC_ID=@param1 OR DOC_ID=@param2) AND DOC_FILENAME LIKE 'SVERKA_INVITATION%' AND (DOC_EXT_STATE=@param3 OR DOC_EXT_STATE=@param4)", document.relatedDocId, document.relatedOriginalDocId, "EOD_OK", "EOD_UU"),
                 (p) => p.isIncoming ? "ACCEPTED" : "VYPISKA_RCVD");
         }
     }
