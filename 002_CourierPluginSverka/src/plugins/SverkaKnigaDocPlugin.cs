@@ -302,15 +302,14 @@ namespace CourierPluginSverka.plugins
 					{
 						// Контрагент, его документ и состояние
 						XmlElement svrOutgoingInvitationElm = XmlUtil.AppendNode(sverkaNode, SVERKA_INVITATION_DOC_CODE, null);
-						// These attributes go on the period element, not the invitation element.
-						// With several invitations in one period, each one overwrites the previous
-						// values.
-						XmlUtil.setAttrValue(periodElm, "ИмяФайла", inv.filename);
+						// These attributes go on the invitation element, so each invitation in a
+						// period keeps its own values.
+						XmlUtil.setAttrValue(svrOutgoingInvitationElm, "ИмяФайла", inv.filename);
                         // Дата приглашения
                         InvitationXmlDocument curInvitation = new InvitationXmlDocument();
                         curInvitation.parse(inv.getDocContent());
-                        XmlUtil.setAttrValue(periodElm, "ДатаПриглашения", curInvitation.DocDate.ToString("dd.MM.yyyy"));
-						XmlUtil.setAttrValue(periodElm,"Статус", dp.formatLine(inv.extState, inv));
+                        XmlUtil.setAttrValue(svrOutgoingInvitationElm, "ДатаПриглашения", curInvitation.DocDate.ToString("dd.MM.yyyy"));
+						XmlUtil.setAttrValue(svrOutgoingInvitationElm,"Статус", dp.formatLine(inv.extState, inv));
 
 						string contragentInn = inv.getDBField(innContragentHeader);
 						string contragentKpp = inv.getDBField(kppContragentHeader);
@@ -782,6 +781,8 @@ namespace CourierPluginSverka.plugins
 							continue;
 						}
 					}
+					if (ABN == null)
+						ABN = a;
 					// Records the blocked state of the matching-KPP record. This lets the
 					// multi-branch refresh below be skipped when that record is blocked.
 					isBlocked = ABN.isBlocked;
