@@ -178,13 +178,15 @@ namespace CourierPluginSverka.plugins.exchange {
                 }
                 if (attSmall) {
                     GenericArmGUI.showProgressForm("Шифрование вложения " + att.FileName, -1);
-                    Thread t = new Thread(delegate (object p) { attachmentDoc.encrypt(rcptCerts); });
+                    Exception encryptError = null;
+                    Thread t = new Thread(delegate (object p) { try { attachmentDoc.encrypt(rcptCerts); } catch (Exception encEx) { encryptError = encEx; } });
                     t.Start();
                     // Encryption of small attachments runs on a worker thread. This loop pumps
-                    // window messages every 200 ms until the document reports Crypted, so the
-                    // progress form stays responsive during the wait.
-                    while (!attachmentDoc.Crypted) { Application.DoEvents(); Thread.Sleep(200); }
+                    // window messages every 200 ms until the document reports Crypted or the worker
+                    // thread ends, so the progress form stays responsive during the wait.
+                    while (!attachmentDoc.Crypted && t.IsAlive) { Application.DoEvents(); Thread.Sleep(200); }
                     GenericArmGUI.hideProgressForm();
+                    if (encryptError != null) throw encryptError;
                 } else {
                     attachmentDoc.encrypt(rcptCerts);
                 }
