@@ -703,9 +703,8 @@ namespace CourierPluginSverka.plugins.exchange
                 container.TransactionTypeCode = "01";
 
                 container.ExchangeId = incomingContainer.ExchangeId;
-                // The logged GUID comes from originalDocument, so this line throws when no
-                // original was found, and the error answer is then abandoned.
-                RennefenLogger.info("Задали ответному контейнеру идентификатор документооборота " + originalDocument.GUID);
+                // The logged GUID is the exchange id just set on the answer container.
+                RennefenLogger.info("Задали ответному контейнеру идентификатор документооборота " + container.ExchangeId);
 
                 UniFormDocument uniDoc = new UniFormDocument()
                 {
