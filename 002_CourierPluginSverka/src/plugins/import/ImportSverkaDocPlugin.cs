@@ -90,7 +90,7 @@ namespace CourierPluginSverka.plugins.import
                 }
                 // The file is parsed in full only after the user confirms; the earlier pass only
                 // produced the digest, so totals and quarters are filled here.
-                using (FileStream reader = new FileStream(filename, FileMode.Open))
+                using (FileStream reader = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     parser.parse(reader, null);
                 }
@@ -316,7 +316,7 @@ namespace CourierPluginSverka.plugins.import
         protected virtual void parseInputFile(string filename)
         {
             parser = getParser();
-            using (FileStream reader = new FileStream(filename, FileMode.Open))
+            using (FileStream reader = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 digest = parser.getDigest(reader);
             }
