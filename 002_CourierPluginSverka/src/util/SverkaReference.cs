@@ -54,7 +54,7 @@ namespace CourierPluginSverka.util
 		/// <param name="docCode">Код вида документа.</param>
 		public static string getDescription(string exchangeCode, string transCode, string docCode)
 		{
-			// Both lookups check only subjects, which is assigned before descriptions is filled.
+			// Both lookups check only subjects, which is assigned after descriptions is filled.
 			if (subjects == null)
 			{
 				loadReference();
@@ -69,10 +69,10 @@ namespace CourierPluginSverka.util
 
 		private static void loadReference()
 		{
-			subjects = new Dictionary<string, string>();
-			lock (subjects)
+			Dictionary<string, string> subjs = new Dictionary<string, string>();
+			lock (subjs)
 			{
-				descriptions = new Dictionary<string, string>();
+				Dictionary<string, string> descrs = new Dictionary<string, string>();
 				// Path is relative to the current working directory.
 				string[] lines = File.ReadAllLines("ref/SverkaCodesAndTypes.txt", Encoding.GetEncoding(1251));
 				foreach (string line in lines)
@@ -87,14 +87,16 @@ namespace CourierPluginSverka.util
 					try
 					{
 	                    // On a duplicate key the first entry is kept and the error logged.
-	                    subjects.Add(key, subj);
-	                    descriptions.Add(key, descr);
+	                    subjs.Add(key, subj);
+	                    descrs.Add(key, descr);
 					}
 					catch (Exception e)
 					{
 						RennefenLogger.warn("Ошибка добавления ключа в справочник " + key + ": " + e.Message);
 					}
  				}
+				descriptions = descrs;
+				subjects = subjs;
 			}
 		}
 	}
