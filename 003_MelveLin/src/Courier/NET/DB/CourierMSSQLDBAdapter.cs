@@ -67,8 +67,8 @@ namespace Courier.NET.DB
             // ID/Password pairs.
             if (IsIntegratedSecurity) return;
 
-            // This uses the field user, not the login parameter; only the password changes here.
-            ConnectionString = this.connStringWithoutLogin + "User ID=" + user + ";Password=" + password + ";";
+            // This uses the login parameter as the user name, together with the new password.
+            ConnectionString = this.connStringWithoutLogin + "User ID=" + login + ";Password=" + password + ";";
         }
 
         public override DbConnection getDBConnection()
@@ -165,9 +165,9 @@ namespace Courier.NET.DB
                 conn.Open();
                 SqlCommand command = null;
 
-                // q strips quotes rather than escaping them, so a password containing ' or " is
-                // set without those characters.
-                command = new SqlCommand("ALTER LOGIN [" + q(login) + "] WITH PASSWORD = '" + q(pwd) + "'", conn);
+                // The password is escaped as a literal, so a password containing ' or " is
+                // set with those characters.
+                command = new SqlCommand("ALTER LOGIN [" + q(login) + "] WITH PASSWORD = '" + qLiteral(pwd) + "'", conn);
                 command.ExecuteScalar();
 
                 if (conn.State == ConnectionState.Open)
@@ -261,7 +261,7 @@ namespace Courier.NET.DB
                 }
 
                 // The local q hides the q method in the rest of this scope.
-                string q = "ALTER USER [" + login + "] WITH DEFAULT_SCHEMA=[" + qName(dbSchema) + "]";
+                string q = "ALTER USER [" + qName(login) + "] WITH DEFAULT_SCHEMA=[" + qName(dbSchema) + "]";
                 try
                 {
                     DBHelper.execute(q);
@@ -292,7 +292,7 @@ namespace Courier.NET.DB
             {
                 if (DialogResult.OK == MessageBox.Show(Form.ActiveForm, "Логин " + login + " уже присутсвует в СУБД.\r\nДальнейшие действия могут привести к измениям, которые затронут не только БД Курьера, но и другие.\r\nЖелаете ли Вы продолжить?", "Изменить логин", MessageBoxButtons.OKCancel))
                 {
-                    command = new SqlCommand("DROP LOGIN [" + q(login) + "]", conn);
+                    command = new SqlCommand("DROP LOGIN [" + qName(q(login)) + "]", conn);
                     command.ExecuteScalar();
                 }
                 else
@@ -304,12 +304,12 @@ namespace Courier.NET.DB
             if (login.IndexOf("\\") > 0)
             {
                 command = new SqlCommand(
-                    "CREATE LOGIN [" + q(login) + "] FROM WINDOWS ", conn);
+                    "CREATE LOGIN [" + qName(q(login)) + "] FROM WINDOWS ", conn);
             }
             else
             {
                 command = new SqlCommand(
-                    "CREATE LOGIN [" + q(login) + "] WITH PASSWORD='" + q(pwd) + "'", conn);
+                    "CREATE LOGIN [" + qName(q(login)) + "] WITH PASSWORD='" + qLiteral(pwd) + "'", conn);
             }
             try
             {
