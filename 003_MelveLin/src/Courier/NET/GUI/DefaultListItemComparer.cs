@@ -65,11 +65,11 @@ namespace Courier.NET.GUI {
                 if (li1.SubItems[SortColumnIndex].Tag != null && li2.SubItems[SortColumnIndex].Tag != null) {
                     object cpr1 = li1.SubItems[SortColumnIndex].Tag;
                     object cpr2 = li2.SubItems[SortColumnIndex].Tag;
-                    diff = ((IComparable)cpr2).CompareTo(cpr1);
+                    diff = ((IComparable)cpr1).CompareTo(cpr2);
                } else {
                     string c1 = li1.SubItems[SortColumnIndex].Text;
                     string c2 = li2.SubItems[SortColumnIndex].Text;
-                    diff = c2.CompareTo(c1);
+                    diff = c1.CompareTo(c2);
                 }
                 // The direction is applied by negating the result of the compare above it.
                 if (!SortAscending) {

@@ -57,7 +57,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.NpLetter
             RecipientsListView.ListViewItemSorter = new DefaultListItemComparer()
             {
                 SortColumnIndex = 0,
-                SortAscending = false
+                SortAscending = true
             };
         }
 
