@@ -262,9 +262,10 @@ namespace Courier.NET.GUI {
             DateTime start = DateTime.Now;
 
             FoldersTree.BeginUpdate();
-            // Only the first root node and its subtree are walked; other top-level roots are never
-            // counted.
-            refreshHotCount(FoldersTree.Nodes[0], folders);
+            // Every top-level root and its subtree are walked.
+            foreach (TreeNode root in FoldersTree.Nodes) {
+                refreshHotCount(root, folders);
+            }
             FoldersTree.EndUpdate();
 
             if ( !String.IsNullOrEmpty(folderWarnings) ) {
@@ -463,6 +464,9 @@ public class IconsCache
         [System.Runtime.InteropServices.DllImport("Shell32", EntryPoint = "ExtractIconEx")]
         public static extern int ExtractIconEx(string sFile, int iIndex, out IntPtr piLargeVersion, out IntPtr piSmallVersion, int amountIcons);
 
+        [System.Runtime.InteropServices.DllImport("User32", EntryPoint = "DestroyIcon")]
+        private static extern bool DestroyIcon(IntPtr hIcon);
+
         //кеш иконок, загруженных из сборки
         protected Dictionary<String, Bitmap> iconsCache = new Dictionary<string, Bitmap>();
         //кеш иконок, загруженных из операционной системы
@@ -574,9 +578,15 @@ public class IconsCache
             // Only the first icon, index 0, is extracted from the file.
             IconsCache.ExtractIconEx(filename, 0, out dummyLargeIcon, out dummySmallIcon, 1);
 
-            Icon smallIcon = Icon.FromHandle(smallSize ? dummySmallIcon : dummyLargeIcon);
-
-            image = smallIcon.ToBitmap();
+            IntPtr iconHandle = smallSize ? dummySmallIcon : dummyLargeIcon;
+            if (iconHandle != IntPtr.Zero) {
+                Icon smallIcon = Icon.FromHandle(iconHandle);
+                image = smallIcon.ToBitmap();
+            } else {
+                image = EMPTY_ICON;
+            }
+            if (dummyLargeIcon != IntPtr.Zero) DestroyIcon(dummyLargeIcon);
+            if (dummySmallIcon != IntPtr.Zero) DestroyIcon(dummySmallIcon);
             exeIconsCache.Add(lowerFilename, image);
             return image;
         }
