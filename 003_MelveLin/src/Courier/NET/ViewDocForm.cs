@@ -63,7 +63,7 @@ namespace Courier.NET {
            string url= WebBrowser.Url.OriginalString;
             WebBrowser.Stop();
             GenericArmEngine.viewInShell(url);
-            IsShownInExternalBrowser = false;
+            IsShownInExternalBrowser = true;
             if (IsFormToBeClosedIfViewInBrowser) {
                 Close();
             }
