@@ -93,9 +93,8 @@ namespace MelveLin.DB
                     {
                     }
                 }
-                // Every error is swallowed and yields 0, the same as a statement that changed no
-                // rows.
-                return 0;
+                // The error is passed on to the caller after the own connection is closed.
+                throw;
             }                       
         }
 
