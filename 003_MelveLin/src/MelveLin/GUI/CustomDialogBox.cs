@@ -463,28 +463,22 @@ namespace MelveLin.GUI
                     setDialogResultByKey(DialogResult.Cancel);
                     break;
                 case Keys.Enter:
-                    DialogResult = DialogResult.OK;
-                    Close();
+                    setDialogResultByKey(DialogResult.OK);
                     break;
                 case Keys.Y:
-                    DialogResult = DialogResult.Yes;
-                    Close();
+                    setDialogResultByKey(DialogResult.Yes);
                     break;
                 case Keys.N:
-                    DialogResult = DialogResult.No;
-                    Close();
+                    setDialogResultByKey(DialogResult.No);
                     break;
                 case Keys.R:
-                    DialogResult = DialogResult.Retry;
-                    Close();
+                    setDialogResultByKey(DialogResult.Retry);
                     break;
                 case Keys.A:
-                    DialogResult = DialogResult.Abort;
-                    Close();
+                    setDialogResultByKey(DialogResult.Abort);
                     break;
                 case Keys.I:
-                    DialogResult = DialogResult.Ignore;
-                    Close();
+                    setDialogResultByKey(DialogResult.Ignore);
                     break;
             }
         }
