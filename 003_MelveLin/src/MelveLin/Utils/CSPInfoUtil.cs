@@ -47,8 +47,11 @@ namespace MelveLin.Utils
                     ret = Registry.LocalMachine.OpenSubKey( sub_key + "cpcsp.dll", false );
                 }
 
-                sub_key = "Software\\Crypto Pro\\Cryptography\\CurrentVersion\\AppPath";
-                ret = Registry.LocalMachine.OpenSubKey( sub_key + "cpcspi.dll", false );
+                sub_key = "Software\\Crypto Pro\\Cryptography\\CurrentVersion\\AppPath\\";
+                if ( ret == null )
+                {
+                    ret = Registry.LocalMachine.OpenSubKey( sub_key + "cpcspi.dll", false );
+                }
                 if ( ret == null )
                 {
                     ret = Registry.LocalMachine.OpenSubKey( sub_key + "cpcrypt.dll", false );
@@ -59,7 +62,8 @@ namespace MelveLin.Utils
                 }
                 if ( ret != null )
                 {
-                    cspPath = Path.GetDirectoryName( (string)ret.GetValue( "" ) + "\\" );
+                    cspPath = Path.GetDirectoryName( (string)ret.GetValue( "" ) + "\\" ) + "\\";
+                    ret.Close();
                 }
 
                 // берем путь, выясняем путь к csp
