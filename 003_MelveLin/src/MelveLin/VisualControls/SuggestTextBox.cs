@@ -127,6 +127,7 @@ namespace MelveLin.VisualControls
                     return;
 
                 owners.Add(owner);
+                owner.Disposed += (sender, e) => owners.Remove(owner);
                 EnumThreadWindows(GetCurrentThreadId(), EnumThreadWindowCallback, IntPtr.Zero);
             }
 
