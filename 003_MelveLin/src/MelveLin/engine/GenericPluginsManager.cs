@@ -52,7 +52,10 @@ namespace MelveLin.engine
             // "Plugins" is resolved against the current working directory, not the executable's
             // folder.
             if (!Directory.Exists("Plugins"))
+            {
+                pluginsLoadingInProgress = false;
                 return;
+            }
             String fileNameSpec = "CourierPlugin*.dll";
             // Only files matching the CourierPlugin*.dll mask are considered.
             string[] allfiles = Directory.GetFiles("Plugins" + System.IO.Path.DirectorySeparatorChar, fileNameSpec);
