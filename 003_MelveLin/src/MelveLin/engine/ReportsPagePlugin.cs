@@ -98,7 +98,7 @@ namespace MelveLin.engine {
                             // For "RDLC T R a b", pars has 5 items and pars_to_rep gets the 2
                             // items from index 3 on, "a" and "b".
                             pars_to_rep = new String[pars.Length - 3];
-                            pars.CopyTo(pars_to_rep, 3);
+                            Array.Copy(pars, 3, pars_to_rep, 0, pars_to_rep.Length);
                         }
 
                         showRDLCReport(repplugin, par, pars_to_rep);
@@ -601,6 +601,7 @@ namespace MelveLin.engine {
 
                 // Written in windows-1251 with a ';' after every field, including the last.
                 System.IO.File.WriteAllText(fileName, sb.ToString(), Encoding.GetEncoding(1251));
+                GenericArmGUI.hideProgressForm();
                 appGUI.showMessage("Файл успешно сохранен!");
             }
       }
