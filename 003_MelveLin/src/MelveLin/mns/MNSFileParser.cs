@@ -374,7 +374,7 @@ namespace MelveLin.mns
                                 // VSAX reads from a path, so supplied content is written to a temp
                                 // file named after the source file. It is deleted only if the
                                 // check returns, and checkWithVSAX catches its own exceptions.
-                                fileToCheck = Path.GetTempPath() + Path.GetFileName(file);
+                                fileToCheck = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName, Path.GetFileName(file));
                                 File.WriteAllBytes(fileToCheck, barr);
                                 deleteAfter = true;
                             }
@@ -382,6 +382,7 @@ namespace MelveLin.mns
                             if (deleteAfter)
                             {
                                 File.Delete(fileToCheck);
+                                Directory.Delete(Path.GetDirectoryName(fileToCheck));
                             }
                         }
                         else
