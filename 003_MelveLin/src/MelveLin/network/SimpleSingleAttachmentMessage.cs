@@ -75,9 +75,9 @@ namespace MelveLin.network
         void writeAttachmentToDisk (String filename)
         {
             RennefenLogger.infoDevMode("Начинаем слив на диск большого аттачмента...");
-            // OpenOrCreate does not truncate, so an existing longer file keeps its old trailing
-            // bytes after the new data.
-            using (FileStream fs = new FileStream(filename, FileMode.OpenOrCreate, FileAccess.Write, FileShare.Read, 262144))
+            // Create truncates an existing file, so no old trailing bytes remain after the new
+            // data.
+            using (FileStream fs = new FileStream(filename, FileMode.Create, FileAccess.Write, FileShare.Read, 262144))
             {
                 //Из запаренной строки, которая не влезла в 4 байта кодирования base64 в предыдущий раз,
                 //осталось в конце множество лишних байт
