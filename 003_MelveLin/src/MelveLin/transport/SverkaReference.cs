@@ -14,6 +14,7 @@ namespace MelveLin.transport
     {
         protected static Dictionary<String, String> subjects;
         protected static Dictionary<String, String> descriptions;
+        private static readonly Object referenceLock = new Object();
 /// <summary>
 /// Получить сабжект
 /// </summary>
@@ -89,10 +90,14 @@ namespace MelveLin.transport
         /// </summary>
         private static void loadReference()
         {
-            subjects = new Dictionary<String, String>();
-            lock (subjects)
+            lock (referenceLock)
             {
-                descriptions = new Dictionary<String, String>();
+                if (subjects != null)
+                {
+                    return;
+                }
+                Dictionary<String, String> loadedSubjects = new Dictionary<String, String>();
+                Dictionary<String, String> loadedDescriptions = new Dictionary<String, String>();
                 // The path is relative, so it depends on the current working directory. The file
                 // is read as Windows-1251 so Cyrillic text decodes correctly.
                 String[] data = File.ReadAllLines("ref/SverkaCodesAndTypes.txt", Encoding.GetEncoding(1251));
@@ -113,8 +118,8 @@ namespace MelveLin.transport
                             // For a duplicate key, the first line wins and the later one is logged
                             // and skipped. Both dictionaries are added in this order, so a
                             // duplicate never lands in only one of them.
-                            subjects.Add(key, val);
-                            descriptions.Add(key, description);
+                            loadedSubjects.Add(key, val);
+                            loadedDescriptions.Add(key, description);
                         }
                         catch (Exception e)
                         {
@@ -123,6 +128,8 @@ namespace MelveLin.transport
 
                     }
                 }
+                descriptions = loadedDescriptions;
+                subjects = loadedSubjects;
             }
         }
 
