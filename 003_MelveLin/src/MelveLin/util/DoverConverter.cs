@@ -66,7 +66,7 @@ namespace MelveLin.util
 
       XmlNode documentNode = root.SelectSingleNode("Документ/СвУпПред");
       XmlNodeList prOblPolnList = root.SelectNodes("Документ/СвУпПред/ПолнДов/ПрОблПолн");
-      foreach (XmlNode prOblPolnNode in prOblPolnList)
+      foreach (XmlNode prOblPolnNode in prOblPolnList.Cast<XmlNode>().ToList())
       {
         // Each ПрОблПолн is moved up into СвУпПред before its ПолнДов parent is removed, so these
         // entries survive.
