@@ -32,7 +32,7 @@ namespace MelveLin.util
                 // 2. @@@
                 // 3. DnLic:1230_00000_000000
                 var docHeaderReqs = readBlock(reader, out _);
-                XmlElement docNode = appendHeaderNode(topNode, "Документ", fileReqs);
+                XmlElement docNode = appendHeaderNode(topNode, "Документ", docHeaderReqs);
                 
                 // Blocks up to and including the one starting with ПризФОтч are written as
                 // attribute nodes. Every later block becomes nested elements through appendNode.
@@ -156,6 +156,10 @@ namespace MelveLin.util
                 RennefenLogger.infoDevMode(line);
 
                 nameValuePair = line.Split(":".ToCharArray(), 2, StringSplitOptions.RemoveEmptyEntries);
+                if (nameValuePair.Length == 0)
+                {
+                    continue;
+                }
                 string requisiteName = nameValuePair[0];
                 result.Add(new Tuple<string, string>(requisiteName,
                     nameValuePair.Count() > 1 ? nameValuePair[1] : ""));
