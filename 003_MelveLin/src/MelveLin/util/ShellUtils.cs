@@ -37,6 +37,9 @@ namespace MelveLin.util
                                     ref SHFILEINFO psfi,
                                     uint cbSizeFileInfo,
                                     uint uFlags);
+
+        [DllImport("user32.dll")]
+        private static extern bool DestroyIcon(IntPtr hIcon);
         /// <summary>
         ///Закрытые расширения при помощи <see cref="isFileExtDangerous(string)"/>
         /// </summary>
@@ -102,11 +105,21 @@ namespace MelveLin.util
             // which is turned into a null return.
             try
             {
-                return Icon.FromHandle(shininfo.hIcon);
+                using (Icon tmp = Icon.FromHandle(shininfo.hIcon))
+                {
+                    return (Icon)tmp.Clone();
+                }
             }
             catch
             {
                 return null;
+            }
+            finally
+            {
+                if (shininfo.hIcon != IntPtr.Zero)
+                {
+                    DestroyIcon(shininfo.hIcon);
+                }
             }
         }
 
