@@ -198,11 +198,11 @@ namespace MelveLin.util
                 return "СНИЛС не может быть = " + val;
             }
             const int K = 11;
-            string ss_last = val.Split(' ').Last();
+            string ss_last = val.Substring(12);
             int ss_last_int = Int32.Parse(ss_last);
 
             //ВЫЧИСЛЯЕТСЯ КОНТРОЛЬНАЯ ЦИФРА
-            string s = val.Split(' ').First().Trim().Replace("-", string.Empty);
+            string s = val.Substring(0, 11).Replace("-", string.Empty);
             int t = 0;
             {
                 int i = K - 2;
