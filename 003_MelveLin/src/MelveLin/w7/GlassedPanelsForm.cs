@@ -49,6 +49,7 @@ namespace MelveLin.w7
         public GlassedPanelsForm()
             : base()
         {
+            IsGlassEnabled = true;
             if (!DesignMode)
                 ForeColor = CustomColorPalette.MainForeColor;
             InitializeComponent();
