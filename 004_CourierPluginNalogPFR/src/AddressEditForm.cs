@@ -677,7 +677,7 @@ namespace CourierPluginNalogPFR
       this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
       this.ClientSize = new System.Drawing.Size(763, 217);
       this.Controls.Add(this.AddressGroupBox);
-      this.DocType = "AddressForm";
+      this.DocType = "Address";
       this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
       this.Name = "AddressEditForm";
       this.Text = "Редактирование адреса";
