@@ -130,9 +130,10 @@ namespace Courier.NET.standard_actions
             XmlNode settings = null;
             try
             {
-                // Indexing an empty node list throws, so the catch turns a missing
-                // Settings/FileExchange section into a message and false.
+                // Indexing an empty node list gives null, so a missing
+                // Settings/FileExchange section is turned into a message and false.
                 settings = nodesettings[0];
+                if (settings == null) throw new Exception();
             }
             catch (Exception)
             {
