@@ -134,6 +134,11 @@ namespace Courier.NET.standard_actions
                 string commonFileNames = "";
                 foreach (string fn in fileNames)
                     commonFileNames += fn + "|";
+                if (plugin is DefaultImportDocPlugin)
+                {
+                    if (parentDoc != null) (plugin as DefaultImportDocPlugin).parentDocId = parentDoc.Id;
+                    (plugin as DefaultImportDocPlugin).ExtraParams = extra;
+                }
                 result = plugin.import(commonFileNames);
                 if (result)
                 {
