@@ -475,8 +475,8 @@ namespace Courier.NET.standard_actions
 
             bool mailReceived = false;            
 
-            // Another POP3 pass starts only when the last pass received at least one message and
-            // the mailbox reported at least MaxPOP3MsgCount messages (default 50).
+            // Another POP3 pass starts only when the last pass removed at least one message from
+            // the server and the mailbox reported at least MaxPOP3MsgCount messages (default 50).
             int max_pop3_msg = engine.getIntSetting("MailServer", "MaxPOP3MsgCount", 50);
 
             do
@@ -583,11 +583,10 @@ namespace Courier.NET.standard_actions
                             currentMsgSize = 10000000;
                         }
 
-                        // The counter goes up before retrieval, so messages that fail to download
-                        // or parse still count as received for the outer loop.
-                        rcvdMsgCount++;                        
-                        updateCurrentState("Получение сообщения " + rcvdMsgCount + " из " + totalCount + " (общий размер "
-                            + TextUtils.verboseFileSize(totalSize) + ")", 0, 100 * rcvdMsgCount / totalCount);
+                        // The counter goes up only when a message is removed from the server, so
+                        // messages that fail to download or parse do not count for the outer loop.
+                        updateCurrentState("Получение сообщения " + (i + 1) + " из " + totalCount + " (общий размер "
+                            + TextUtils.verboseFileSize(totalSize) + ")", 0, 100 * (i + 1) / totalCount);
 
                         //получение содержимого очередного сообщения
                         byte[] message = pop3.retrieveMessageBytes(i + 1);
@@ -606,6 +605,8 @@ namespace Courier.NET.standard_actions
                             writeToLog("Получено сообщение", "ok");
                             if (!pop3.deleteMessage(i + 1))
                                 writeToLog("Ошибка удаления сообщения с сервера: " + pop3.LastServerResponse, "messagebox_warning");
+                            else
+                                rcvdMsgCount++;
                         }
                     }
                 }
