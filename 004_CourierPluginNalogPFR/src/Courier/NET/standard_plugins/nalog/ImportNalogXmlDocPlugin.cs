@@ -124,7 +124,7 @@ namespace Courier.NET.standard_plugins.nalog
             // them, the file is rejected before its headers are parsed.
             if (!noFLKMode)
             {
-                runChecker(Path.GetFileName(filename), content);
+                runChecker(content == null ? filename : Path.GetFileName(filename), content);
                 if (errors != null && errors.Count > 0)
                     if (!askToIgnoreErrors(errors, content, "")) return false;
             }
@@ -168,11 +168,11 @@ namespace Courier.NET.standard_plugins.nalog
             if (String.IsNullOrEmpty(hr.PeriodYear))
             {
                 //заполним период для ответа на ФСС (иначе сломается сравнение периодов НО и ФСС)
-                if (filename.StartsWith("NO_SRCHIS"))
+                if (Path.GetFileName(filename).StartsWith("NO_SRCHIS"))
                 {
                     //NO_SRCHIS_33_7700_000233_20200521_00001
                     DateTime dt =
-                          DateTime.ParseExact(splittname[5], "yyyyMMdd",
+                          DateTime.ParseExact(Path.GetFileName(filename).Split('_')[5], "yyyyMMdd",
                         System.Globalization.CultureInfo.InvariantCulture);
                     hr.PeriodYear = (dt.Year - 1).ToString();
                     
