@@ -224,6 +224,7 @@ namespace Courier.NET.standard_plugins.pfr
                 // the main document. It is stored through the file store and not attached again.
                 if (isFirst && (isPFREDOMode || !isMainFileDescription))
                 {
+                    isFirst = false;
                     continue;
                 }
                 document.attachFile(att, attTypes[att], attGUIDs[att]);
