@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Security;
 using System.Windows.Forms;
 using System.Xml;
 using Courier.NET.DB;
@@ -187,9 +188,8 @@ namespace Courier.NET.standard_plugins.pfr
                 this.importedAttachments.Add(p.filename);
                 p.attId = atts[rowCounter].Id.ToString();
                 XmlDocument nd = new XmlDocument();
-                // Values are inserted into the XML text without escaping. A quote, & or < in a
-                // description or file name makes LoadXml throw.
-                nd.LoadXml(string.Format("<файл тип=\"{0}\" имя=\"{1}\" attId=\"{2}\" форма=\"{3}\" описание=\"{4}\" период=\"{5}\">{6}</файл>", p.type, p.filename, p.attId, p.docform, p.desc, p.otchPeriod, ""));
+                // Values are escaped before they are inserted into the XML text.
+                nd.LoadXml(string.Format("<файл тип=\"{0}\" имя=\"{1}\" attId=\"{2}\" форма=\"{3}\" описание=\"{4}\" период=\"{5}\">{6}</файл>", SecurityElement.Escape(p.type), SecurityElement.Escape(p.filename), p.attId, SecurityElement.Escape(p.docform), SecurityElement.Escape(p.desc), SecurityElement.Escape(p.otchPeriod), ""));
                 descr.AppendChild(doc.ImportNode(nd.DocumentElement, true));
                 rowCounter++;
 
@@ -277,8 +277,8 @@ namespace Courier.NET.standard_plugins.pfr
         }
 
         /// <summary>
-        /// Builds a subject line from firstDocType followed by the attTypes keys, which are file
-        /// paths. Every key is unique, so each count stays at 1 and each path is added once.
+        /// Builds a subject line from firstDocType followed by the attachment types in attTypes,
+        /// each added once and preceded by its count when it occurs more than once.
         /// </summary>
         protected override string generateDescription(string firstDocType)
         {
@@ -287,7 +287,7 @@ namespace Courier.NET.standard_plugins.pfr
             HashSet<string> strSet = new HashSet<string>(); 
             int sum =1;
 
-            foreach (string duffer in attTypes.Keys)
+            foreach (string duffer in attTypes.Values)
             {
                 strSet.Add(duffer.ToString());
                     if (strSet.Contains(duffer.ToString()))
@@ -295,7 +295,7 @@ namespace Courier.NET.standard_plugins.pfr
                         if (typeEntries.Keys.Contains(duffer.ToString()))
                         {
                             int tempvalue1 = typeEntries[(duffer.ToString())];
-                            typeEntries[(duffer.ToString())] = tempvalue1++;
+                            typeEntries[(duffer.ToString())] = tempvalue1 + 1;
                         }
                         else
                         {
