@@ -188,7 +188,7 @@ namespace Courier.NET.standard_plugins.pfr
             var attInfoXml = new XmlDocument();
             attInfoXml.LoadXml(
                 string.Format("<файл тип=\"{0}\" имя=\"{1}\" attId=\"{2}\">{3}</файл>",
-                    att.attDocType, att.FileName, att.Id, null));
+                    att.attDocType, System.Security.SecurityElement.Escape(att.FileName), att.Id, null));
 
             // Adds a "файл" node keyed by attId; afterDeleteAttachment finds and removes the node
             // by that same key.
