@@ -272,7 +272,7 @@ namespace Courier.NET.standard_plugins.pfr
             foreach (CourierAttachment att in atts)
             {
                 XmlDocument attmsgDoc = new XmlDocument();
-                attmsgDoc.LoadXml("<приложение>\r\n\t\t\t            <идентификаторДокумента>" + att.GUID + "</идентификаторДокумента>\r\n\t\t\t            <имяФайла>" + att.FileName + "</имяФайла>\r\n\t\t\t            <подписи>\r\n                        </подписи>\r\n\t\t            </приложение>");
+                attmsgDoc.LoadXml("<приложение>\r\n\t\t\t            <идентификаторДокумента>" + att.GUID + "</идентификаторДокумента>\r\n\t\t\t            <имяФайла>" + System.Security.SecurityElement.Escape(att.FileName) + "</имяФайла>\r\n\t\t\t            <подписи>\r\n                        </подписи>\r\n\t\t            </приложение>");
                 List<CourierSignature> attsigns = att.getSignatures();
                 foreach (CourierSignature sig in attsigns)
                 {
