@@ -125,13 +125,13 @@ namespace CourierPluginNalogPFR
             int currentRequestId = int.Parse(((requestType.SelectedItem as CreateInfoRequestForm.ListItem).value));
 
             irm.Документ.СвЗапр = new ФайлДокументСвЗапр();
-            if (currentRequestId == 1)
+            if (currentRequestId == 3)
             {
                 ФайлДокументСвЗапрПеречНалДекл item1 = new ФайлДокументСвЗапрПеречНалДекл();
                 // Dates are written as day.month.year, e.g. 5 March 2024 becomes "05.03.2024".
                 item1.ДатаНач = startDate.Value.ToString("dd.MM.yyyy");
                 item1.ДатаКон = endDate.Value.ToString("dd.MM.yyyy");
-                // requestParam3 supplies the report selection condition for request 1 and the
+                // requestParam3 supplies the report selection condition for request 3 and the
                 // extract condition for request 2, so its item values must parse as members of
                 // both enums.
                 item1.УслВыбОтч = (ФайлДокументСвЗапрПеречНалДеклУслВыбОтч)Enum.Parse(typeof(ФайлДокументСвЗапрПеречНалДеклУслВыбОтч), ((requestParam3.SelectedItem as CreateInfoRequestForm.ListItem).value));
@@ -159,7 +159,7 @@ namespace CourierPluginNalogPFR
                 item2.СвНалог = list.ToArray();
                 irm.Документ.СвЗапр.Item = item2;
             }
-            else if (currentRequestId == 3)
+            else if (currentRequestId == 1)
             {
                 ФайлДокументСвЗапрСпрРасБюд item3 = new ФайлДокументСвЗапрСпрРасБюд();
                 item3.НаДату = startDate.Value.ToString("dd.MM.yyyy");
