@@ -186,12 +186,13 @@ namespace CourierPluginNalogPFR
                         this.document.addDocHistoryItem("WARN", "REPLY", "Ретроконверсия отвергнута!");
                 }
                 else return null;
+                bool res = false;
                 if (id != null)
                 {
                     autoSignMsg(id);
+                    document.isArchived = true;
+                    res = document.update();
                 }
-                document.isArchived = true;
-                bool res = document.update();
 
                 gi.selectGUIFolder(gi.currentFolder.name, document.Id);
                 if (id != null)//в случае ошибок плагин перебросит в другую папку и подготовки ответа не состоится
