@@ -161,8 +161,8 @@ namespace CourierPluginNalogPFR
 
 			//теперь проверяем ОКПО
 			txt =  TaxHelper.checkOKPOLessStrict(IKperson);
-			// Set only when the enterprise code error is not overridden. In that case the error
-			// message is not shown, but the form still fails validation.
+			// Stays false, so an enterprise code error that is not overridden is shown together
+			// with the other errors and the form fails validation.
 			bool nonWindown = false;
 			if (!string.IsNullOrEmpty(txt))
 			{
@@ -176,7 +176,7 @@ namespace CourierPluginNalogPFR
 				else
 				{
 					msg += "Ошибка в ОКПО: " + txt + "\r\n";
-					nonWindown = true;
+					nonWindown = false;
 				}
 			}
 
