@@ -174,7 +174,7 @@ namespace CourierPluginNalogPFR.Utils
                 {
                     try
                     {
-                        HttpTransportBindingElement htpbe = (HttpTransportBindingElement)client.Endpoint.Binding.CreateBindingElements().Where(el => el is HttpTransportBindingElement).FirstOrDefault();
+                        HttpTransportBindingElement htpbe = (HttpTransportBindingElement)((CustomBinding)client.Endpoint.Binding).Elements.Where(el => el is HttpTransportBindingElement).FirstOrDefault();
                         if (htpbe != null)
                         {
                             htpbe.UseDefaultWebProxy = false;
@@ -187,7 +187,7 @@ namespace CourierPluginNalogPFR.Utils
                             htpbe = new HttpTransportBindingElement();
                             htpbe.UseDefaultWebProxy = false;
                             htpbe.ProxyAddress = new Uri(proxy);
-                            client.Endpoint.Binding.CreateBindingElements().Add(htpbe);
+                            ((CustomBinding)client.Endpoint.Binding).Elements.Add(htpbe);
                         }
                         htpbe.KeepAliveEnabled = true;
                         htpbe.AllowCookies = true;
@@ -324,7 +324,7 @@ namespace CourierPluginNalogPFR.Utils
                     {
                         // Proxy binding setup mirrors FSS4ClientUtil.setProxy, but is applied to
                         // this class's own static client.
-                        HttpTransportBindingElement htpbe = (HttpTransportBindingElement)client.Endpoint.Binding.CreateBindingElements().Where(el => el is HttpTransportBindingElement).FirstOrDefault();
+                        HttpTransportBindingElement htpbe = (HttpTransportBindingElement)((CustomBinding)client.Endpoint.Binding).Elements.Where(el => el is HttpTransportBindingElement).FirstOrDefault();
                         if (htpbe != null)
                         {
                             htpbe.UseDefaultWebProxy = false;
@@ -335,7 +335,7 @@ namespace CourierPluginNalogPFR.Utils
                             htpbe = new HttpTransportBindingElement();
                             htpbe.UseDefaultWebProxy = false;
                             htpbe.ProxyAddress = new Uri(proxy);
-                            client.Endpoint.Binding.CreateBindingElements().Add(htpbe);
+                            ((CustomBinding)client.Endpoint.Binding).Elements.Add(htpbe);
                         }
                         htpbe.KeepAliveEnabled = true;
                         htpbe.AllowCookies = true;
