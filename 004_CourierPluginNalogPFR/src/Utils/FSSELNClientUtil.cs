@@ -70,14 +70,14 @@ namespace CourierPluginNalogPFR.Utils
                 // A new client invalidates the old channel, so it is cleared and recreated from
                 // the new factory below.
                 channel = null;
-                // setProxy works on the static client, so it must run after the client has been
-                // assigned.
-                setProxy();
                 // The cast assumes the "FileOperationsLnPort" endpoint is configured with a
                 // WSHttpBinding; any other binding leaves this null.
                 WSHttpBinding binding = client.Endpoint.Binding as WSHttpBinding;
                 binding.Security.Mode = SecurityMode.TransportWithMessageCredential;
                 binding.Security.Message.ClientCredentialType = MessageCredentialType.Certificate;
+                // setProxy works on the static client, so it must run after the client has been
+                // assigned and its binding security set.
+                setProxy();
             }
             //connect to service
             if (client.State != CommunicationState.Opened) client.Open();
@@ -139,9 +139,10 @@ namespace CourierPluginNalogPFR.Utils
                 {
                     try
                     {
-                        // CreateBindingElements returns a new collection, so changes to the
-                        // elements found here do not reach the binding the client uses.
-                        HttpTransportBindingElement tb = (HttpTransportBindingElement)client.Endpoint.Binding.CreateBindingElements().Where(el => el is HttpTransportBindingElement).FirstOrDefault();
+                        // The binding is copied into a custom binding whose elements are changed
+                        // here and which then replaces the client's binding.
+                        CustomBinding customBinding = new CustomBinding(client.Endpoint.Binding);
+                        HttpTransportBindingElement tb = (HttpTransportBindingElement)customBinding.Elements.Where(el => el is HttpTransportBindingElement).FirstOrDefault();
                         if (tb != null)
                         {
                             tb.UseDefaultWebProxy = false;
@@ -150,12 +151,13 @@ namespace CourierPluginNalogPFR.Utils
                         else
                         {
                             tb = new HttpTransportBindingElement() { UseDefaultWebProxy = false, ProxyAddress = new Uri(proxyAdd) };
-                            client.Endpoint.Binding.CreateBindingElements().Add(tb);
+                            customBinding.Elements.Add(tb);
                         }
                         tb.KeepAliveEnabled = true;
                         tb.AllowCookies = true;
                         // About 100 MB, the largest receipt the response may carry.
                         tb.MaxReceivedMessageSize = 100000000; //Максимальный размер квитанции
+                        client.Endpoint.Binding = customBinding;
                     }
                     catch (Exception ex)
                     {
