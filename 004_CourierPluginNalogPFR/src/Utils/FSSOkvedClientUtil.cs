@@ -33,19 +33,20 @@ namespace CourierPluginNalogPFR.Utils
 
         /// <summary>
         /// Client and channel are static, so every instance shares one connection and reuses it
-        /// until it faults or closes.
+        /// until it faults, closes or a different client certificate is needed.
         /// </summary>
         private static OkvedConfirmOpenServiceClient client = null;
         private static OkvedConfirmOpenServiceChannel channel = null;
         private static string proxyLogin = "";
+        private static string clientThumbprint = null;
 
         public X509Certificate2 ClientCert;
 
         public X509Certificate2 FSSCert;
 
         /// <summary>
-        /// Rebuilds the client only when it is missing, faulted, closing or closed; otherwise the
-        /// open client is reused.
+        /// Rebuilds the client only when it is missing, faulted, closing, closed or set up with
+        /// another certificate; otherwise the open client is reused.
         /// </summary>
         private void initClient()
         {
@@ -54,7 +55,7 @@ namespace CourierPluginNalogPFR.Utils
                 throw new Exception("В настройках не введен URL портала СФР ОКВЭД!");
             RennefenLogger.info("URL сервиса ОКВЭД [OkvedConfirmOpenServiceClient]: " + filePath);
             //init client
-            if (client == null || (client.State == CommunicationState.Faulted) || client.State == CommunicationState.Closing || client.State == CommunicationState.Closed)
+            if (client == null || (client.State == CommunicationState.Faulted) || client.State == CommunicationState.Closing || client.State == CommunicationState.Closed || clientThumbprint != ClientCert.Thumbprint)
             {
                 // Global proxy settings are applied before the client is created so the new
                 // endpoint picks them up.
@@ -67,17 +68,18 @@ namespace CourierPluginNalogPFR.Utils
                   StoreName.My,
                   X509FindType.FindByThumbprint,
                      ClientCert.Thumbprint);
+                clientThumbprint = ClientCert.Thumbprint;
                 // A new client invalidates the old channel, so it is cleared and recreated from
                 // the new factory below.
                 channel = null;
-                // setProxy works on the static client, so it must run after the client has been
-                // assigned.
-                setProxy();
                 // The cast assumes a WSHttpBinding on "OkvedConfirmOpenServicePort"; any other
                 // binding leaves this null.
                 WSHttpBinding binding = client.Endpoint.Binding as WSHttpBinding;
                 binding.Security.Mode = SecurityMode.TransportWithMessageCredential;
                 binding.Security.Message.ClientCredentialType = MessageCredentialType.Certificate;
+                // setProxy works on the static client, so it must run after the client has been
+                // assigned and its security set.
+                setProxy();
             }
             //connect to service
             if (client.State != CommunicationState.Opened) client.Open();
@@ -136,9 +138,10 @@ namespace CourierPluginNalogPFR.Utils
                 {
                     try
                     {
-                        // CreateBindingElements returns a new collection, so changes to the
-                        // elements found here do not reach the binding the client uses.
-                        HttpTransportBindingElement tb = (HttpTransportBindingElement)client.Endpoint.Binding.CreateBindingElements().Where(el => el is HttpTransportBindingElement).FirstOrDefault();
+                        // The elements are edited on a custom copy of the binding, which is then
+                        // put back on the client below.
+                        CustomBinding custom = new CustomBinding(client.Endpoint.Binding);
+                        HttpTransportBindingElement tb = (HttpTransportBindingElement)custom.Elements.Where(el => el is HttpTransportBindingElement).FirstOrDefault();
                         if (tb != null)
                         {
                             tb.UseDefaultWebProxy = false;
@@ -147,12 +150,13 @@ namespace CourierPluginNalogPFR.Utils
                         else
                         {
                             tb = new HttpTransportBindingElement() { UseDefaultWebProxy = false, ProxyAddress = new Uri(proxyAdd) };
-                            client.Endpoint.Binding.CreateBindingElements().Add(tb);
+                            custom.Elements.Add(tb);
                         }
                         tb.KeepAliveEnabled = true;
                         tb.AllowCookies = true;
                         // About 100 MB, the largest receipt the response may carry.
                         tb.MaxReceivedMessageSize = 100000000; //Максимальный размер квитанции
+                        client.Endpoint.Binding = custom;
                     }
                     catch (Exception ex)
                     {
