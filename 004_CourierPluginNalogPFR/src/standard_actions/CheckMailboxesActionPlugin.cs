@@ -27,12 +27,13 @@ namespace CourierPluginNalogPFR.standard_actions {
 			// never polled twice at the same time.
 			if(StandardExchangeAction.IsExchangeActive) return true;
 			
-			// The flag is reset only after all transports finish; an exception below would leave
-			// it set and block later exchanges.
+			// The flag is reset after all transports finish, and also when one of them throws,
+			// so later exchanges are not blocked.
 			StandardExchangeAction.IsExchangeActive=true;
 
             string msg = "";
 			bool success=true;
+            try {
 
             exAction = new FNSHttpExchangeAction();
             exAction.dontHangUpModem = true;
@@ -63,7 +64,9 @@ namespace CourierPluginNalogPFR.standard_actions {
             exAction.dontHangUpModem = true;
 			success&=exAction.execute(engine, "CHECKMAIL");
 			if (!string.IsNullOrEmpty(exAction.checkMailBoxResultMsg)) msg += exAction.checkMailBoxResultMsg + "\r\n";
+            } finally {
             StandardExchangeAction.IsExchangeActive=false;
+            }
 
             // The tray balloon appears only if some transport reported a message, and it is shown
             // as an error when any counted transport failed.
