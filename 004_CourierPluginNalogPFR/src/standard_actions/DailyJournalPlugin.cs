@@ -86,6 +86,7 @@ namespace CourierPluginNalogPFR.standard_actions {
                 // With no period given, the list is limited to 100 history entries from the last
                 // 365 days.
                 string top = (!from.HasValue && !to.HasValue) ? "TOP(100)" : "";
+                string topOrder = (top != "") ? " ORDER BY DH_DATE DESC " : "";
                 string where = (!from.HasValue && !to.HasValue) ? " AND DH_DATE>(getDate()-365) " : "";
                 if (from.HasValue) where += " AND DH_DATE>=(CONVERT(DATETIME, '" + from.Value.ToString("yyyy-MM-dd")+" 00:00:00', 102)) ";
                 if (to.HasValue) where += " AND DH_DATE<(CONVERT(DATETIME, '" + to.Value.ToString("yyyy-MM-dd") + " 00:00:00', 102)) ";
@@ -100,7 +101,7 @@ namespace CourierPluginNalogPFR.standard_actions {
                     "                    LEFT OUTER JOIN DOCS AS DOC ON DOC_ID=DH_DOC_ID\r\n" +
                     "                    LEFT OUTER JOIN\r\n" +
                     "                    DOC_TYPES AS DT ON DOC.DOC_TYPE_ID = DT.DT_ID\r\n" +
-                    "                    WHERE DOC_PURGED=0 AND DOC_SERVICE_MSG=0 " + where + abns + ") \r\n" +
+                    "                    WHERE DOC_PURGED=0 AND DOC_SERVICE_MSG=0 " + where + abns + topOrder + ") \r\n" +
                     "                    ORDER BY DATEPART(year, DH_DATE) DESC, \r\n" +
                     "                    DATEPART(dayofyear, DH_DATE) DESC, \r\n" +
                     "                    DOC_FILENAME,\r\n" +
@@ -182,7 +183,8 @@ namespace CourierPluginNalogPFR.standard_actions {
                         // is kept.
                         iconImg = GenericArmEngine.ActionList.actionIcons[doc.dbFields["DH_TYPE"].ToString()];
                     }catch { /*NOP*/ }
-                    sb1.AppendLine("<p class=small " + hintMsg + " title=\"" + doc.dbFields["DH_COMMENT"] + "\">" + "<img src=\"../images/16x16/" + iconImg + "\"/>" + truncateInMiddle(doc.dbFields["DH_COMMENT"]+"", 100, 30) + "</p>");
+                    string comment = doc.dbFields["DH_COMMENT"] + "";
+                    sb1.AppendLine("<p class=small " + hintMsg + " title=\"" + HTMLHelper.filterHTML(comment) + "\">" + "<img src=\"../images/16x16/" + iconImg + "\"/>" + HTMLHelper.filterHTML(truncateInMiddle(comment, 100, 30)) + "</p>");
 
                 }
                 // Closes the last open box and places the final month's day links, mirroring what
