@@ -104,11 +104,15 @@ namespace CourierPluginNalogPFR.standard_actions
                 exchpl = engine.PluginsManager.getActionPlugin("CourierPluginSoedReport.SoedAdminMailAction");
             }
 
-            // The flag is cleared only after a normal return; if the action throws it stays set
-            // and later exchanges are refused.
-            bool result = exchpl.execute(engine, parameter);
-            Courier.NET.standard_actions.StandardExchangeAction.IsExchangeActive = false;
-            return result;
+            // The flag is cleared whether the action returns normally or throws.
+            try
+            {
+                return exchpl.execute(engine, parameter);
+            }
+            finally
+            {
+                Courier.NET.standard_actions.StandardExchangeAction.IsExchangeActive = false;
+            }
         }
 
         public bool isAvailableInCurrentMode()
