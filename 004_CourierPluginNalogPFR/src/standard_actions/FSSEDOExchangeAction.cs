@@ -264,6 +264,8 @@ namespace CourierPluginNalogPFR.standard_actions
 					if (skipList.Contains(fi.messageType))
 					{
 						RennefenLogger.info($"Пропускаем сообщение с типом {fi.messageType}");
+						infos.msgList.Remove(fi);
+						savePendingRcvMsgsList(infos);
 						continue;
 					}
 
