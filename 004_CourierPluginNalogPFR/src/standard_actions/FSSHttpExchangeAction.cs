@@ -138,6 +138,7 @@ namespace CourierPluginNalogPFR.standard_actions
         {
             try
             {
+                setHttpClientSettings();
 
                 IExchangeDocPlugin plugin = engine.PluginsManager.getExchangeDocPlugin(doc);
                 RennefenLogger.info("При генерации сообщения используем плагин " + plugin.GetType().FullName + ". Тип документа " + doc.docType + " Код " + doc.Code);
