@@ -198,7 +198,8 @@ namespace CourierPluginNalogPFR.standard_actions
                                         filename = Path.GetFileName(filename),
                                         docform = parser.docForm,
                                         otchPeriod = parser.ReadableReportPeriod,
-                                        corrNumber = parser.corrNumber
+                                        corrNumber = parser.corrNumber,
+                                        attId = AttId.ToString()
                                     };
                                     
                                     // Обновляем версию для пачек
