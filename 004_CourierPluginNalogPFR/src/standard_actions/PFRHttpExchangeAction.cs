@@ -103,6 +103,7 @@ namespace CourierPluginNalogPFR.standard_actions
       XmlUtil.setAttrValue(mboxNode, "Name", currentAccount.Name + "(" + currentAccount.type + ")");
 
       string postServerAddr = engine.getSetting("PFRParams", "SOEDHTTPPortalURL").Trim();
+      postServerAddr = postServerAddr == "" ? "http://" + host + "/SOEDHttpPortal" : postServerAddr;
       XmlUtil.setAttrValue(mboxNode, "Host", postServerAddr);
       XmlUtil.setAttrValue(mboxNode, "Email", currentAccount.code + "@" + getPostServerDomain());
       XmlUtil.setAttrValue(mboxNode, "Pwd", DBLoginForm.EncryptPasswd_v2(password));
