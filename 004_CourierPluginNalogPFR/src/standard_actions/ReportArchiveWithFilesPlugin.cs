@@ -160,7 +160,7 @@ namespace CourierPluginNalogPFR.standard_actions
           string currentDocSaveToDir = string.IsNullOrWhiteSpace(realSubDir) ? saveDir : saveDir + "\\" + realSubDir;
 
           //сохранения измененные файлы в специальный каталог-приемник с понятным названием:
-          string tmpBadExportDir = saveDir + (realSubDir.Length > 32 ? "\\tmp" : realSubDir);
+          string tmpBadExportDir = string.IsNullOrWhiteSpace(realSubDir) ? saveDir : saveDir + "\\" + (realSubDir.Length > 32 ? "tmp" : realSubDir);
 
           if (frm.SaveAllChainBox.Checked && genArmDoc.Id == genArmDoc.relatedOriginalDocId)
           {
@@ -186,13 +186,25 @@ namespace CourierPluginNalogPFR.standard_actions
                 realSubDir = TextUtils.truncateFileName(realSubDir, 32);
               currentDocSaveToDir = saveDir + "\\" + realSubDir;
             }
+            tmpBadExportDir = string.IsNullOrWhiteSpace(realSubDir) ? saveDir : saveDir + "\\" + (realSubDir.Length > 32 ? "tmp" : realSubDir);
 
             sb.AppendLine(saveDocument((CourierDocument) genArmDoc, tmpBadExportDir, realSubDir, frm));
           }
 
           if (!tmpBadExportDir.Equals(currentDocSaveToDir, StringComparison.OrdinalIgnoreCase))
           {
-            Directory.Move(tmpBadExportDir, currentDocSaveToDir);
+            if (Directory.Exists(currentDocSaveToDir))
+            {
+              foreach (string tmpFile in Directory.GetFiles(tmpBadExportDir))
+              {
+                string destFile = Path.Combine(currentDocSaveToDir, Path.GetFileName(tmpFile));
+                if (File.Exists(destFile)) File.Delete(destFile);
+                File.Move(tmpFile, destFile);
+              }
+              Directory.Delete(tmpBadExportDir, true);
+            }
+            else
+              Directory.Move(tmpBadExportDir, currentDocSaveToDir);
           }
 
           sb.AppendLine("</div>");
@@ -315,11 +327,11 @@ namespace CourierPluginNalogPFR.standard_actions
               if (plugin.generateHtmlForAttachmentIfPossible(att, attachFileName + ".html"))
               {
                 sb.AppendLine(string.Format("<h4><a href='{0}'>{1} (ПЕЧАТНАЯ ФОРМА)</a> ({2})</h4>",
-                  realSubDir + "/" + att.FileName + ".html", att.FileName, att.attDocType));
+                  realSubDir + "/" + Path.GetFileName(attachFileName) + ".html", att.FileName, att.attDocType));
               }
 
               File.WriteAllBytes(attachFileName, att.getFile());
-              sb.AppendLine(string.Format("<h4><a href='{0}'>{1}</a> ({2})</h4>", realSubDir + "/" + att.FileName,
+              sb.AppendLine(string.Format("<h4><a href='{0}'>{1}</a> ({2})</h4>", realSubDir + "/" + Path.GetFileName(attachFileName),
                 att.FileName, att.attDocType));
 
             if (frm.SaveSignaturesBox.Checked)
