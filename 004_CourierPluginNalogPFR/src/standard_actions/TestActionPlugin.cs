@@ -47,6 +47,8 @@ namespace CourierPluginNalogPFR.standard_actions
                 int parthSize = engine.getIntSetting("FNSNBOChecker", "parthSize", 1000);
                 long msec = 0;
                 string selNBOFile = GenericArmGUI.showOpenFileDlg("Выберите файл НБО для парсинга", "Все файлы|NO_*.xml");
+                if (string.IsNullOrEmpty(selNBOFile))
+                    return false;
                 // Inner attachments are resolved against the folder of the selected file.
                 string selECPFolder = Path.GetDirectoryName(selNBOFile);
                 List<string> innerParts = NBOAdditionsValidator.getInnerAttachements(selNBOFile);
