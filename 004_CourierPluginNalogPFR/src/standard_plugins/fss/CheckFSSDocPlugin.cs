@@ -18,6 +18,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss
     public class CheckFSSDocPlugin : DefaultCheckDocPlugin
     {       
         protected string xsdName = "";
+        private string lookedUpXsdName = null;
         protected List<string> additionalSchemas = new List<string>();
         protected string LifeSpanCode = "";
         protected List<string> errors = new List<string>();
@@ -42,9 +43,14 @@ namespace CourierPluginNalogPFR.standard_plugins.fss
             doc.Load(new MemoryStream(content));
             version = getFSSFormatVersion(doc);
             bool result = true;
-            // A schema name set by a subclass takes priority; only an empty one is looked up by
-            // version.
-            if (String.IsNullOrEmpty(xsdName)) xsdName = getXsdName(version);
+            // A schema name set by a subclass takes priority; an empty or previously looked-up one
+            // is looked up by version.
+            if (String.IsNullOrEmpty(xsdName) || xsdName == lookedUpXsdName)
+            {
+                string name = getXsdName(version);
+                if (lookedUpXsdName != null && name != lookedUpXsdName) additionalSchemas.Clear();
+                xsdName = lookedUpXsdName = name;
+            }
 
             if (!String.IsNullOrEmpty(xsdName))
             {
