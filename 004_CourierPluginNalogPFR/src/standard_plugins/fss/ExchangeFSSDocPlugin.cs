@@ -96,16 +96,18 @@ namespace CourierPluginNalogPFR.standard_plugins.fss
                     // When the receipt carries no signer certificates, the sender's registered
                     // encryption certificates are added so the signature check has something to
                     // verify against.
-                    if (sg.Certificates == null || sg.Certificates.Count == 0)
+                    X509Certificate2Collection signCerts = sg.Certificates;
+                    if (signCerts == null || signCerts.Count == 0)
                     {
                         RennefenLogger.warn("Отсутствуют сертификаты подписи - пытаемся добавить искусственно...");
+                        if (signCerts == null) signCerts = new X509Certificate2Collection();
                         try
                         {
                             var feds = document.sender.getX509CertificatesForCrypting();
                             foreach (X509Certificate2 certff in feds)
                             {
                                 RennefenLogger.info("Добавляем " + certff.Subject);
-                                sg.Certificates.Add(certff);
+                                signCerts.Add(certff);
                             }
                         }
                         catch (Exception exsfr)
@@ -141,11 +143,11 @@ namespace CourierPluginNalogPFR.standard_plugins.fss
                         // Passing true checks only the signature, not the certificate chain; the
                         // signer is then matched to a certificate registered for the sender by
                         // thumbprint.
-                        sg.CheckSignature(sg.Certificates, true);
+                        sg.CheckSignature(signCerts, true);
                         RennefenLogger.info("Количество подписантов: " + sg.SignerInfos.Count.ToString());
                         if (sg.SignerInfos.Count > 0)
                         {
-                            X509Certificate cfed = sg.SignerInfos[0].Certificate;
+                            X509Certificate cfed = sg.SignerInfos[0].Certificate ?? findSigner(sg.SignerInfos[0], signCerts);
                             RennefenLogger.info("Протокол подписан: " + cfed.Subject + " " + cfed.GetCertHashString());
                             cert = document.sender.getCertificateByThumbprint(cfed.GetCertHashString());
                             if (cert == null) throw new Exception("За абонентом СФР (ранее ФСС) не зарегистрирован сертификат " + cfed.Subject + " " + cfed.GetCertHashString());
@@ -153,10 +155,11 @@ namespace CourierPluginNalogPFR.standard_plugins.fss
                             if ((cert.SignRights & 1) == 0)
                                 throw new Exception("Сертификат ["+cert.OwnerFIO+"] отпечаток ["+cert.Thumbprint+"] не имеет необходимых полномочий!");
                         }
-                        else RennefenLogger.warn("Под документом отсутствуют ЭП (документ юридически ничтожен)");
+                        else { cert = null; RennefenLogger.warn("Под документом отсутствуют ЭП (документ юридически ничтожен)"); }
                     }
                     catch (Exception exc)
                     {
+                        cert = null;
                         // The user may accept a document whose signature failed; declining
                         // rethrows and marks the document as a processing error.
                         if (
@@ -216,6 +219,22 @@ namespace CourierPluginNalogPFR.standard_plugins.fss
 
                 return false;
             }
+        }
+
+        private static X509Certificate2 findSigner(SignerInfo si, X509Certificate2Collection pool)
+        {
+            if (pool == null) return null;
+            foreach (X509Certificate2 c in pool)
+            {
+                try
+                {
+                    si.CheckSignature(new X509Certificate2Collection(c), true);
+                    return c;
+                }
+                catch
+                { }
+            }
+            return null;
         }
     }
 }
