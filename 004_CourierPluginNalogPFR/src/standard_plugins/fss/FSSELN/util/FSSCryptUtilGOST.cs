@@ -108,11 +108,11 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.FSSELN.util {
 
 			keyInfo.AddClause(keyInfoNode);
 			signedXml.KeyInfo = keyInfo;
-			signedXml.SignedInfo.SignatureMethod = gost == GostCryptoConfig.GostType.GOST ? XML_DSIG_GOST3410_URL_OBSOLETE : XML_DSIG_GOST3410_2012_256_URL;
+			signedXml.SignedInfo.SignatureMethod = gost == GostCryptoConfig.GostType.GOST ? XML_DSIG_GOST3410_URL_OBSOLETE : gost == GostCryptoConfig.GostType.GOST2012_512 ? XML_DSIG_GOST3410_2012_512_URL : XML_DSIG_GOST3410_2012_256_URL;
 
 
 			Reference myReference = new Reference("#" + Prefix + "_" + Id);
-			myReference.DigestMethod = gost == GostCryptoConfig.GostType.GOST ? XML_DSIG_GOST3411_URL_OBSOLETE : XML_HASH_GOST3411_2012_256_URL;
+			myReference.DigestMethod = gost == GostCryptoConfig.GostType.GOST ? XML_DSIG_GOST3411_URL_OBSOLETE : gost == GostCryptoConfig.GostType.GOST2012_512 ? XML_HASH_GOST3411_2012_512_URL : XML_HASH_GOST3411_2012_256_URL;
 			myReference.AddTransform(new XmlDsigExcC14NWithCommentsTransform());
 
 
@@ -229,7 +229,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.FSSELN.util {
 				byte[] encryptedData = exml.EncryptData(xmlDataToEncrypt, alg, false);
 
 				EncryptedKey certificateEncryptedKey = new EncryptedKey();
-				byte[] encryptedKey = GostEncryptedXml.EncryptKey(alg, (Gost3410AsymmetricAlgorithm)X509CertificateHelper.GetPublicKeyAlgorithm(clientCert));
+				byte[] encryptedKey = GostEncryptedXml.EncryptKey(alg, (Gost3410AsymmetricAlgorithmBase)X509CertificateHelper.GetPublicKeyAlgorithm(fssCert));
 				certificateEncryptedKey.CipherData = new CipherData(encryptedKey);
 				certificateEncryptedKey.EncryptionMethod = new EncryptionMethod(XML_ENCRYPTION_GOSTKEYTRANSPORT_URL);
 
@@ -400,6 +400,9 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.FSSELN.util {
 				keyEx = privateKey as Gost3410_2012_256_AsymmetricAlgorithm;
 			}
 			if (keyEx == null) {
+				keyEx = privateKey as Gost3410_2012_512_AsymmetricAlgorithm;
+			}
+			if (keyEx == null) {
 				throw new Exception("Не смогли получить закрытый ключ сертификата " + clientCert.Thumbprint);
 			}
 			foreach (object clause in encryptedData.KeyInfo) {
@@ -427,7 +430,10 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.FSSELN.util {
 		public static void setGostProviderType(X509Certificate2 cert) {
 			RennefenLogger.infoDevMode("Oid открытого ключа: " + cert.PublicKey.Oid.Value);
 
-			if (cert.PublicKey.Oid.Value.StartsWith("1.2.643.7.1.1")) {
+			if (cert.PublicKey.Oid.Value.StartsWith("1.2.643.7.1.1.1.2")) {
+				gost = GostCryptoConfig.GostType.GOST2012_512;
+				GostCryptoConfig.ProviderType = 81;
+			} else if (cert.PublicKey.Oid.Value.StartsWith("1.2.643.7.1.1")) {
 				gost = GostCryptoConfig.GostType.GOST2012_256;
 				GostCryptoConfig.ProviderType = 80;
 			} else {
@@ -450,14 +456,14 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.FSSELN.util {
 				signedXml.LoadXml((XmlElement)sigNode);
 				signedXml.GetIdElementHandler = GetIdElementStatic;
 
-				XmlNodeList referenceElements = xd.GetElementsByTagName("Reference", XMLNS_WSSE);
+				XmlNodeList referenceElements = ((XmlElement)sigNode).GetElementsByTagName("Reference", XMLNS_WSSE);
 				if (referenceElements.Count == 0) {
 					throw new XmlException("Не удалось найти список тэгов Reference - скорее всего, файл XML не содержит подписей в ожидаемом формате.");
 				}
 
 				string cUri = ((XmlElement)referenceElements[0]).GetAttribute("URI");
 
-				string refUri = xd.GetElementsByTagName("Reference")[0].Attributes["URI"].Value;
+				string refUri = ((XmlElement)sigNode).GetElementsByTagName("Reference")[0].Attributes["URI"].Value;
 				if (refUri.StartsWith("#")) {
 					refUri = refUri.Substring(1);
 				}
