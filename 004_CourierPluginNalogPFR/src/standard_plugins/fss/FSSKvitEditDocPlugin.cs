@@ -73,9 +73,10 @@ namespace CourierPluginNalogPFR.standard_plugins.fss
                     // in the temp copy.
                     var txt = Encoding.GetEncoding(1251).GetString(attachment.getFile());
 
-                    // Needs a description with at least four space-separated words, the fourth one
-                    // non-empty; otherwise the exception goes to the error dialog.
-                    var findMotiv = document.description.Split(new char[] { ' ' })[3].ToCharArray()[0];
+                    // Takes the first character of the fourth space-separated word of the
+                    // description, or a space when that word is missing or empty.
+                    var motivWords = document.description.Split(new char[] { ' ' });
+                    var findMotiv = motivWords.Length > 3 && motivWords[3].Length > 0 ? motivWords[3][0] : ' ';
                     bool isMotivation = char.IsLetter(findMotiv);
 
                     // Link repair runs only for attachments under 64 MB (67108864 bytes); larger
