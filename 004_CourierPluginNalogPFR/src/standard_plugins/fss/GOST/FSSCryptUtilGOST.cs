@@ -91,7 +91,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.GOST
                 /* Шифруем ключ алгоритмом ГОСТ 28147-89 */
 
                 byte[] encryptedKey = GostCryptography.Xml.GostEncryptedXml.EncryptKey(cryptoAlgorithm,
-                    (Gost3410AsymmetricAlgorithm)clientCert.GetPublicKeyAlgorithm());
+                    (Gost3410AsymmetricAlgorithmBase)fssCert.GetPublicKeyAlgorithm());
                 ek.CipherData = new CipherData(encryptedKey);
 
                 // Указываем алгоритм шифрования ключей ГОСТ Р 34.10/11-2001
@@ -99,8 +99,8 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.GOST
 
                 // Указываем информацию о сертификате - в данном случае это КС1 шлюза ФСС
                 KeyInfoX509Data x = new KeyInfoX509Data(fssCert);
-                // The key-info clause names the fund certificate, but the session key above is
-                // wrapped with the client's public key. A change to either side must keep the
+                // The key-info clause names the fund certificate, and the session key above is
+                // wrapped with its public key. A change to either side must keep the
                 // receiver able to decrypt.
                 ek.KeyInfo.AddClause(x);
 
