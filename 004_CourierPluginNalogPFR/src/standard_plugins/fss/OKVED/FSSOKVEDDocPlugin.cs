@@ -212,6 +212,13 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.OKVED
             return true; 
         }
 
+        private static string getInitialExtState(string status)
+        {
+            if (status == "REGISTERED") return status;
+            if (status == "READY_TO_PROCESS" || status == "PROCESSING") return "DELIVERED";
+            return "";
+        }
+
         private bool performSendToServer()
         {
             // The SOAP prefixes are registered before the stored content is loaded, so the saved
@@ -239,7 +246,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.OKVED
             document.update();
             document.setHeader("transportId", resp.SoapResponse.transportId);
             // The initial external state is taken from the status in the server's reply.
-            document.updateDocState("SENT", resp.SoapResponse.requestStatus.ToString());
+            document.updateDocState("SENT", getInitialExtState(resp.SoapResponse.requestStatus.ToString()));
             CourierGUI.Instance.selectFolder("INCOMING");
             return true;
         }
