@@ -21,7 +21,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.OKVED
         {
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.Load(filename);
-            XmlNodeList listDeclRoot = xmlDoc.GetElementsByTagName("OKVEDConfirmationRequest");
+            XmlNodeList listDeclRoot = xmlDoc.GetElementsByTagName("OKVEDConfirmationRequest", "*");
             // The tag is matched by local name anywhere in the document, not only at the root.
             if (listDeclRoot.Count == 0) throw new Exception("Не обнаружен главный тэг OKVEDConfirmationRequest");
             // Each field is looked up by element name under any namespace. Missing elements are
