@@ -58,7 +58,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Dover
                         // When the original is linked to a different earlier document, the
                         // revocation is also marked by overwriting the state with REVOKED after
                         // ACCEPTED was applied by priority.
-                        if (originalDocument.Id != originalDocument.relatedOriginalDocId)
+                        if (originalDocument.relatedOriginalDocId.HasValue && originalDocument.Id != originalDocument.relatedOriginalDocId)
                         {
                             var origin = new CourierDocument();
                             origin.getById(originalDocument.relatedOriginalDocId.Value);
