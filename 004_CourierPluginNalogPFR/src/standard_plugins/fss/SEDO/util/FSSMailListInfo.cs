@@ -59,9 +59,8 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.util
 			{
 				Ogrn = XmlUtil.getFirstSubnodeByTagLocalName(orgNode, "ogrn")?.InnerText ?? "";
 				Inn = XmlUtil.getFirstSubnodeByTagLocalName(orgNode, "inn")?.InnerText ?? "";
-				// Kpp is read with a capital K but written back as kpp, so a file written here
-				// reloads with an empty Kpp.
-				Kpp = XmlUtil.getFirstSubnodeByTagLocalName(orgNode, "Kpp")?.InnerText ?? "";
+				// Kpp is read as kpp, the tag written back below, or with a capital K.
+				Kpp = (XmlUtil.getFirstSubnodeByTagLocalName(orgNode, "kpp") ?? XmlUtil.getFirstSubnodeByTagLocalName(orgNode, "Kpp"))?.InnerText ?? "";
 			}
 
 			public string Ogrn { get; set; }
