@@ -114,9 +114,9 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog
                 headers.Add("Наименование", MNSSimpleDocumentOld.getReadableNameForKND(xxinfo.KND));
                 headers.Add("Корректировка", xxinfo.CorrNum);
                 // 2-NDFL income files carry no tax office code, so the fourth '_' part of the name
-                // is used. A name with fewer than four parts throws.
+                // is used. A name with fewer than four parts leaves the code empty.
                 if (xxinfo.TaxCode == "") //Доход 2-НДФЛ не заполняет код НО
-                    xxinfo.TaxCode = upperFileName.Split("_".ToCharArray())[3];
+                    xxinfo.TaxCode = upperFileName.Split("_".ToCharArray()).Length > 3 ? upperFileName.Split("_".ToCharArray())[3] : "";
                 headers.Add("Код НО", xxinfo.TaxCode);
                 headers.Add("ИдФайл", xxinfo.IdFile);
                 headers.Add("Период", MNSSimpleDocumentOld.getReadablePeriodForCode(xxinfo.PeriodCode));
