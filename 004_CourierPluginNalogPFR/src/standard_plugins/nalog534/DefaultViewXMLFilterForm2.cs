@@ -61,7 +61,8 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
 
             // Strips path and wildcard characters so the description cannot leave the state
             // folder; an all-stripped name still yields a file named "_" plus the form name.
-            ss = ss.Replace(":", "").Replace("/", "").Replace("\\", "").Replace("*", "").Replace("?", "").Trim();
+            ss = ss.Replace(":", "").Replace("/", "").Replace("\\", "").Replace("*", "").Replace("?", "")
+                .Replace("\"", "").Replace("<", "").Replace(">", "").Replace("|", "").Trim();
             // The form name suffix ties a template to this form, e.g. "Март" on form "F1" becomes
             // "Март_F1.xml".
             var f = ss + "_" + Name + ".xml";
