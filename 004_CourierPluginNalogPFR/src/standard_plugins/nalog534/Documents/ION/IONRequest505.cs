@@ -100,12 +100,11 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.Documents.ION {
         }
 
         protected override void parseDocNode(XmlNode docNode) {
-            // This reads СписокКБК/КБК elements, which is not the ПеречКБК shape with a КБК
-            // attribute written above, so the documents this class writes give no codes back. It
-            // appends without clearing.
-            System.Xml.XmlNodeList kbkList = docNode.SelectNodes("ЗапрИнфУсл/ЗапрКБК/СписокКБК/КБК");
+            // This reads ПеречКБК elements with the code in the КБК attribute, the shape written
+            // above. It appends without clearing.
+            System.Xml.XmlNodeList kbkList = docNode.SelectNodes("ЗапрИнфУсл/ЗапрКБК/ПеречКБК");
             foreach (XmlNode kbkNode in kbkList) {
-                KBKList.Add(kbkNode.InnerText);
+                KBKList.Add(((XmlElement)kbkNode).GetAttribute("КБК"));
             }
         }
     }
