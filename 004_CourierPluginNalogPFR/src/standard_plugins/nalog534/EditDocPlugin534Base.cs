@@ -62,9 +62,10 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
                         content = addSignerFIOTagToXML(content);
                     if (!string.IsNullOrEmpty(hi.KND) && !string.IsNullOrEmpty(hi.Version))
                     {
-                        // Takes the first signature unguarded; with no signatures the exception is
-                        // swallowed and viewing falls through to the template path.
-                        document.setHeader("signerFIO", document.getSignatures(false, false)[0].FIO);
+                        // The signer header is set only when the document has a signature.
+                        List<CourierSignature> signs = document.getSignatures(false, false);
+                        if (signs != null && signs.Count > 0)
+                            document.setHeader("signerFIO", signs[0].FIO);
                         MNSFileViewerUtil.viewXMLMNSFile(document.filename, content, true, dsigText);
                         return;
                     }
