@@ -35,7 +35,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534 {
 				adding.Add(lvi.Text.ToUpper());
 			}
 
-            foreach (CourierAttachment ca in document.getAttachments()) {
+            foreach (CourierAttachment ca in document.getAttachments("приложение")) {
 				if (!adding.Contains(ca.FileName.ToUpper()))
 					ca.delete();
 
