@@ -275,18 +275,27 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
                 {
                     GenericArmGUI.showProgressForm("Шифрование вложения " + a.FileName, -1);
                     // Encryption runs on a worker thread while the loop keeps the UI responsive
-                    // with DoEvents, polling every 200 ms. The loop waits for Crypted, so if
-                    // encrypt throws or never sets it, the loop does not end.
+                    // with DoEvents, polling every 200 ms. The loop waits for the worker to finish,
+                    // and an error from encrypt is raised here on the calling thread.
+                    Exception encryptError = null;
                     Thread t = new Thread((p) => {
-                        attachmentDoc.encrypt(rcptCerts);
+                        try
+                        {
+                            attachmentDoc.encrypt(rcptCerts);
+                        }
+                        catch (Exception ex)
+                        {
+                            encryptError = ex;
+                        }
                     });
                     t.Start();
-                    while (!attachmentDoc.Crypted)
+                    while (t.IsAlive)
                     {
                         System.Windows.Forms.Application.DoEvents();
                         Thread.Sleep(200);
                     }
                     GenericArmGUI.hideProgressForm();
+                    if (encryptError != null) throw encryptError;
                 }
                 else
                 {
