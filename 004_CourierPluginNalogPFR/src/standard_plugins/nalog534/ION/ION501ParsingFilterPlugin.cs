@@ -15,8 +15,8 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ION
         protected string requiredVersion = "5.01";
         public override bool isContentSuitable()
         {
-            // header5 is set only by parse, so this must run after parse on an XML file.
-            if (header5.Version != requiredVersion) return false;
+            // header5 is set only by parse on an XML file; otherwise the content is not suitable.
+            if (header5 == null || header5.Version != requiredVersion) return false;
             return base.isContentSuitable();
         }
 
@@ -34,6 +34,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ION
         public override bool parse(string fullpath)
         {
             headers.Clear();
+            header5 = null;
             fullPath = fullpath;
 
             string extension = System.IO.Path.GetFileName(fullPath).ToUpper();
