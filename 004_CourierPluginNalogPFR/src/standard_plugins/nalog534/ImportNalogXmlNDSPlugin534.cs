@@ -25,6 +25,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
 			//Сравнение кода корректировки в сопроводительном документе и в приложенном файле
 			String deliveryId = hr.CorrNum;
 			MelveLin.mns.MNSXmlFileHeaderInfo atth = new MNSXmlFileHeaderInfo("XDesc");
+			atth.parse(attName);
 			String attachmentId = atth.CorrNum;
 			// This is a plain string comparison, so null and empty count as different.
 			if (deliveryId != attachmentId)
