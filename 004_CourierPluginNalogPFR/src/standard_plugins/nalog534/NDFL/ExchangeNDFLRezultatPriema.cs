@@ -45,7 +45,8 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.NDFL
 			// other code, extState is written back unchanged.
 			if (mainUniDocument.DocTypeCode =="07")			// извещение о получении
 			{
-				originalDocument.extState = "DELIVERED";
+				if (originalDocument.extState != "EOD_OK" && originalDocument.extState != "EOD_ERROR")
+					originalDocument.extState = "DELIVERED";
 				originalDocument.addDocHistoryItem("INFO", "MAIL", "Документ получен НО", document.Id);
 			}
 			else if (mainUniDocument.DocTypeCode == "05")		// протокол обработки
