@@ -34,7 +34,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.NpLetter
         }
         protected override bool isMainDoc(UniFormDocument uniDoc)
         {
-            return uniDoc.DocType.Equals("уведомлениеОбОтказе");
+            return uniDoc.DocType.Equals(mainDocType);
         }
         
         /// <summary>
