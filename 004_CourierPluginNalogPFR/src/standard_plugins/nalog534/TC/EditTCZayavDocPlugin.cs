@@ -76,12 +76,12 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.TC
                 return false;
 
             XmlDocument tmpXml = generateXMLForTransport(form);
-            // The order is the reverse of creation: TaxCode1 is the agency and TaxCode2 is the
+            // The order matches creation: TaxCode2 is the agency and TaxCode1 is the
             // organisation's КодНО in one-window mode.
-            string TaxCode1 = form.taxAgency.getValue();
-            string TaxCode2 = TaxCode1;
+            string TaxCode2 = form.taxAgency.getValue();
+            string TaxCode1 = TaxCode2;
             if (CourierEngine.isOneWindowMode())
-                TaxCode2 = CourierEngine.Instance.LocalOrganization.getExtProperty("КодНО");
+                TaxCode1 = CourierEngine.Instance.LocalOrganization.getExtProperty("КодНО");
               
             document.receiverAbnId = getRecipientId(form);
             document.description = form.generateDescription();
