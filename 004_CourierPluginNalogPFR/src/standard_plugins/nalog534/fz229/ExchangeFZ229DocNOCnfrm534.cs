@@ -28,7 +28,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.fz229
 			// Gives "10_04", the same code the document plugin assigns to the confirmations it
 			// creates.
 			code = exchangeTypeCode + "_" + transactionTypeCode;
-			mainDocType = "извещениеОПолученении";
+			mainDocType = "извещениеОПолучении";
 			mainDocTypeCode = "07";
 		}
 	}
