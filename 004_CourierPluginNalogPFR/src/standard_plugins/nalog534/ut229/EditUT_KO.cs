@@ -213,11 +213,6 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229
 						string attNameLower = attachment.FileName.ToUpper();
 						XmlDocument newDoc = filterUtil.filterXmlStream(fsDb, filterForm, null);
 						
-						//Debug
-						string dbgFname = Path.Combine(Application.StartupPath, "tmp", "12345.xml");
-						newDoc.Save(dbgFname);
-						//***************
-						
 						newDoc.Save(ms);
 						byte[] attFileCont = ms.ToArray();
 						
