@@ -174,10 +174,10 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229
         private string getCodeOper(XmlNode nodeReestr)
         {
             // The older process keeps the code in a КодПТ element, not in a КодОпер attribute. The
-            // XPath starts with "//", so it searches the whole document, not just this node.
+            // XPath starts with ".//", so it searches only inside this node.
             if (nodeReestr.Name.StartsWith("РрАк201"))
             {
-                XmlNode node = nodeReestr.SelectSingleNode("//*[local-name()='КодПТ']");
+                XmlNode node = nodeReestr.SelectSingleNode(".//*[local-name()='КодПТ']");
                 if (node == null) throw new Exception("Не найден элемент КодПТ в узле " + nodeReestr.Name);
                 return node.InnerText;
             }
@@ -252,8 +252,8 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229
                     int temp = min1; min1 = max1; max1 = temp;
                 }
 
-                // Counters are kept per operation code and are never reset, so a second filtering
-                // pass on the same form continues from the old counts. The first record of a code
+                // Counters are kept per operation code and are reset each time the filter form is
+                // shown, so every filtering pass starts from zero. The first record of a code
                 // gets 0, the next gets 1, and so on.
                 if (map.ContainsKey(codeOper))
                 {
@@ -322,6 +322,8 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229
 
         public override bool showFilterForm()
         {
+            map.Clear();
+            cnt = 0;
             return base.showFilterForm();
         }
 
@@ -348,10 +350,10 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229
         private void setTBstate(TextBox tb, bool en)
         {
             tb.ForeColor = (en ? Color.Black : CustomColorPalette.MainForeColor);
-            // OK is enabled only while both boxes show the error colour set by setTBstate, not
-            // while they show valid numbers.
-            this.okButton.Enabled = (tbMin.ForeColor == CustomColorPalette.MainForeColor &&
-                tbMax.ForeColor == CustomColorPalette.MainForeColor);
+            // OK is enabled only while both boxes show the valid colour set by setTBstate, not
+            // while they show the error colour.
+            this.okButton.Enabled = (tbMin.ForeColor == Color.Black &&
+                tbMax.ForeColor == Color.Black);
         }
 
         private void courierTextBox1_TextChanged(object sender, EventArgs e)
