@@ -27,12 +27,13 @@ namespace CourierPluginNalogPFR.standard_plugins.pfr
         }
 
         /// <summary>
-        /// Appends the readable report period to the headers. The result of base.parse is ignored
-        /// and true is always returned.
+        /// Appends the readable report period to the headers. Returns false if base.parse fails,
+        /// otherwise true.
         /// </summary>
         public override bool parse(string fullpath)
 		{
-            base.parse(fullpath);
+            if (!base.parse(fullpath))
+                return false;
             headers.Add("Отч. период", header.ReadableReportPeriod);
             return true;
 		}
