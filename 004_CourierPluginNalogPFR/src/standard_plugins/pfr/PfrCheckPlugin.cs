@@ -270,8 +270,8 @@ namespace CourierPluginNalogPFR.standard_plugins.pfr
                     var rep_path = Path.GetDirectoryName(fName);
                     RennefenLogger.info("Путь к логу: " + rep_path + "\\" + attname);
                     //если уже есть такой репорт - удалим, чтобы выявить момент, когда он сформируется
-                    if (File.Exists(rep_path + "\\" + attname))
-                        File.Delete(rep_path + "\\" + attname);
+                    foreach (var oldLog in new DirectoryInfo(rep_path).GetFiles(attname))
+                        oldLog.Delete();
 
                     if (!checkXML(fName, CourierEngine.Instance.CheckPFRExePath, true, rep_path))
                         return false;
@@ -410,7 +410,7 @@ namespace CourierPluginNalogPFR.standard_plugins.pfr
 
             RennefenLogger.infoDevMode("Самый высокий код ошибки: " + result + "считаем файл " + (ok ? "КОРРЕКТНЫМ" : "НЕКОРРЕКТНЫМ"));
             //если больше нуля, то ошибки ниже 20, т.е. предупреждения
-            warningsShown = result != "" && result.CompareTo("0") >= 0;
+            warningsShown = result != "" && result.CompareTo("0") > 0;
             if (warningsShown)
                 RennefenLogger.infoDevMode("Есть как минимум предупреждения");
             return ok;
@@ -673,6 +673,12 @@ namespace CourierPluginNalogPFR.standard_plugins.pfr
 
             //стартуем процесс
             var process = Process.Start(processInfo);
+            process.ErrorDataReceived += (s, e) =>
+            {
+                if (e.Data != null)
+                    lock (errBuilder) errBuilder.AppendLine(e.Data);
+            };
+            process.BeginErrorReadLine();
 
             // The loop keeps the UI responsive while the checker runs. ReadToEnd blocks until the
             // stream closes, so output is mostly collected at process end.
@@ -684,13 +690,13 @@ namespace CourierPluginNalogPFR.standard_plugins.pfr
                 try
                 {
                     outBuilder.Append(process.StandardOutput.ReadToEnd());
-                    errBuilder.Append(process.StandardError.ReadToEnd());
                 }
                 catch
                 {
                 }
             }
 
+            process.WaitForExit();
             var std = outBuilder.ToString();
 
             if (!string.IsNullOrEmpty(std))
