@@ -301,7 +301,7 @@ namespace CourierPluginNalogPFR.standard_plugins.pfr.edo
 
                 addExchangeIdAttribute(container);
                 document.update();
-                document.updateDocState("PROCESSED", "UNREAD");
+                document.updateDocState(document.state, "UNREAD");
 				document.addDocHistoryItem("INFO", "MAIL", "Сообщение принято");
 				
 				// Skipped when the original is the document itself, which prevents a chain from
