@@ -30,7 +30,8 @@ namespace CourierPluginNalogPFR.standard_plugins.plaintext
                 }
             }
             // Runs whether or not the user saved, so the temp copy never outlives the edit.
-            File.Delete(tmpname);
+            if (tmpname != null)
+                File.Delete(tmpname);
             return false;
         }
 
