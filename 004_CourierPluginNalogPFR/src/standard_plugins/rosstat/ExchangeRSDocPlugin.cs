@@ -247,7 +247,7 @@ namespace CourierPluginNalogPFR.standard_plugins.rosstat {
             // Sender and recipient are swapped from the incoming container, and the incoming
             // exchange id is kept so the notice links back to it.
             RSUniContainer confirmContainer = new RSUniContainer(container.Recipient, container.Sender, container.ExchangeId, container.ExchangeType, confTransType);
-            confirmContainer.isCEMPMode = CourierAbonentRespondent.isCEMPMode(container.Recipient.subjectIdentifier);
+            confirmContainer.isCEMPMode = CourierAbonentRespondent.isCEMPMode(container.Sender.subjectIdentifier);
             return confirmContainer;
         }
 
