@@ -86,8 +86,7 @@ namespace CourierPluginNalogPFR.standard_plugins.rosstat {
             xDoc.Load(new MemoryStream(bb));
             CourierDocument doc = CourierDocument.get<CourierDocument>("DOC_ID=@param1", document.relatedOriginalDocId);
             // Each "документ" element gets "файл" set to its GUID. The parent's stored attachment
-            // name is set only through setAttrValueIfNull, so it applies only where "файл" is
-            // still empty.
+            // name, when not empty, then replaces it where the attachment GUID matches.
             foreach (XmlElement xEl in xDoc.GetElementsByTagName("документ")) {
                 string docType = XmlUtil.getAttrValue(xEl, "типДокумента");
                 // The type "приложениеПисьма" is renamed to "приложение" for display.
