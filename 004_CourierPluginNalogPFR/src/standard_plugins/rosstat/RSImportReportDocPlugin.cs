@@ -137,7 +137,7 @@ namespace CourierPluginNalogPFR.standard_plugins.rosstat {
 		/// </summary>
 		private static string getOKPOFromOldReference(XmlDocument xml, string okpo) {
 			Dictionary<string, int> tags = new Dictionary<string, int>();
-			using (FileStream file = File.Open(Application.StartupPath + "/ref/okpoTags.txt", FileMode.Open)) {
+			using (FileStream file = File.Open(Application.StartupPath + "/ref/okpoTags.txt", FileMode.Open, FileAccess.Read, FileShare.ReadWrite)) {
 				using (StreamReader sr = new StreamReader(file, System.Text.Encoding.GetEncoding(1251))) {
 					String line = sr.ReadLine();
 					int i = 1;
