@@ -85,8 +85,8 @@ namespace CourierPluginNalogPFR.standard_plugins.rosstat {
 		}
 
 		/// <summary>
-		/// In the new format, type and code come from the file name. If parsing fails, only an
-		/// error is shown and the parser's values are still used.
+		/// In the new format, type and code come from the file name. If parsing fails, an
+		/// error is shown and the exception is passed on, so no document is created.
 		/// </summary>
 		protected override CourierDocument initIncomingDocument(CourierAbonent sender, string filename) {
 			if (oldFormat) {
@@ -98,6 +98,7 @@ namespace CourierPluginNalogPFR.standard_plugins.rosstat {
 					fnparser.parse(filename);
 				} catch (Exception e) {
 					GenericArmGUI.getInstance().showErrorMessage("Фатальная ошибка приема и внесения в БД сообщения ввиду невозможности разбора!\r\nПри необходимости, запросите копию в Центре поддержки клиентов!", e);
+					throw;
 				}
 
 				CourierDocument ndoc = new CourierDocument(engine.getDBConnection(), engine);
