@@ -52,9 +52,9 @@ namespace CourierNETLib.Utils
                 graphics.DrawRectangle(bluePen, 3, 3, singleWidth - 6, singleHeight - 10);
                 SignedCms signature = new SignedCms();
                 signature.Decode(sign.File);
-                // The first certificate in the CMS is taken as the signer's; a signature without
-                // certificates throws here.
-                System.Security.Cryptography.X509Certificates.X509Certificate2 cert = signature.Certificates[0];
+                // The certificate of the first signer is used, else the first certificate in the
+                // CMS; a signature without certificates throws here.
+                System.Security.Cryptography.X509Certificates.X509Certificate2 cert = signature.SignerInfos.Count > 0 && signature.SignerInfos[0].Certificate != null ? signature.SignerInfos[0].Certificate : signature.Certificates[0];
                 Dictionary<string, string> keyVals = ASN1Parser.parse(cert.Subject);
 
                 StringFormat centerFormat = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
