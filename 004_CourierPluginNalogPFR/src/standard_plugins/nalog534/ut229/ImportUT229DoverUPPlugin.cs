@@ -99,7 +99,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229
             byte[] sgnData = File.ReadAllBytes(signFileName);
             SignedCms verify;
             CryptUtils.checkDetachedSignature(docData, sgnData, out verify);
-            Dictionary<string, string> cert = ASN1Parser.parse(verify.Certificates[0].Subject);
+            Dictionary<string, string> cert = ASN1Parser.parse((verify.SignerInfos.Count > 0 && verify.SignerInfos[0].Certificate != null ? verify.SignerInfos[0].Certificate : verify.Certificates[0]).Subject);
             string fioFromCert = ASN1Parser.getName(cert);
             if (!fioFromCert.Equals(hr.SignerFIO, StringComparison.OrdinalIgnoreCase))
             {
