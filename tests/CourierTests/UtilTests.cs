@@ -4,6 +4,9 @@ using System.IO;
 using System.Text;
 using System.Xml;
 using CourierPluginNalogPFR.standard_plugins.fss.SEDO.OKVED;
+using MelveLin.engine;
+using MelveLin.mns;
+using MelveLin.network;
 using MelveLin.util;
 using Xunit;
 
@@ -51,6 +54,58 @@ namespace CourierTests
 			Assert.Null(docNode.SelectSingleNode("Блок_ПризФОтч").Attributes["Пустой"]);
 			Assert.Equal("20", doc.SelectSingleNode("//Блок_П000040003001/Группа_П000040003001/П000040003005").InnerText);
 			Assert.Equal("30", doc.SelectSingleNode("//Блок_П000040003001/X").InnerText);
+
+			// A blank line at the end of a block is skipped.
+			byte[] blank = LegacyMNSFormatUtil.generatePseudoXmlForFormat3(Encoding.GetEncoding(866).GetBytes(mns.Replace("X:30\r\n", "X:30\r\n\r\n")));
+			Assert.Equal("30", XmlUtil.loadFromBytes(blank).SelectSingleNode("//Блок_П000040003001/X").InnerText);
+		}
+
+		// A monthly period code (01-12) ends on the last day of that month.
+		[Fact]
+		public void PeriodEndOfAMonthlyCodeIsTheMonthsLastDay()
+		{
+			MNSXmlFileHeaderInfo hr = new MNSXmlFileHeaderInfo("XDesc") { PeriodCode = "03", PeriodYear = "2020" };
+			Assert.Equal(new DateTime(2020, 3, 31), hr.PeriodEnd);
+		}
+
+		// Checking a file that lies in the temp folder, its content given, leaves the file where it is.
+		[Fact]
+		public void FormatCheckOfAFileInTheTempFolderKeepsTheFile()
+		{
+			string file = Path.Combine(Path.GetTempPath(), "NO_NDS_7701_7701_7701234567770101001_" + Guid.NewGuid().ToString("N") + ".xml");
+			byte[] content = Encoding.GetEncoding(1251).GetBytes("<?xml version=\"1.0\" encoding=\"windows-1251\"?><Файл ВерсФорм=\"5.08\"><Документ КНД=\"1151001\"/></Файл>");
+			File.WriteAllBytes(file, content);
+			try
+			{
+				MNSFileParser parser = new MNSFileParser(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "XDesc"));
+				parser.checkXMLFile(file, content, "NO_NDS_1_151_001_05_08.xsd", true);
+				DateTime until = DateTime.Now.AddSeconds(60);
+				while (!parser.CheckCompleted && DateTime.Now < until)
+					System.Threading.Thread.Sleep(50);
+				Assert.True(parser.CheckCompleted);
+				Assert.Equal(content, File.ReadAllBytes(file));
+			}
+			finally { File.Delete(file); }
+		}
+
+		// A mail attachment written over a longer file of the same name in the temp folder keeps only its own bytes.
+		[Fact]
+		public void MailAttachmentReplacesALongerFileOfTheSameName()
+		{
+			string name = "att_" + Guid.NewGuid().ToString("N") + ".bin";
+			string path = Path.Combine(GenericArmEngine.TempPath, name);
+			File.WriteAllBytes(path, new byte[100]);
+			byte[] data = { 1, 2, 3, 4, 5, 6 };
+			string mail = "From: a@example.com\r\nTo: b@example.com\r\nSubject: report\r\nMIME-Version: 1.0\r\n" +
+				"Content-Type: application/octet-stream; name=\"" + name + "\"\r\nContent-Disposition: attachment; filename=\"" + name + "\"\r\n" +
+				"Content-Transfer-Encoding: base64\r\n\r\n" + Convert.ToBase64String(data) + "\r\n";
+			try
+			{
+				SimpleSingleAttachmentMessage msg = new SimpleSingleAttachmentMessage(Encoding.GetEncoding(1251).GetBytes(mail));
+				Assert.Equal(name, msg.AttName);
+				Assert.Equal(data, File.ReadAllBytes(path));
+			}
+			finally { File.Delete(path); }
 		}
 
 		[Fact]
