@@ -629,6 +629,28 @@ namespace CourierTests
 		}
 
 		/// <summary>
+		/// A click on a column's heading sorts the document list up by that column, a second click down
+		/// </summary>
+		[Fact]
+		public void ColumnHeadingClickSortsTheListUpThenDown()
+		{
+			System.Collections.Generic.List<string> up = null, down = null;
+			runFromStart(main => {
+				newDocument("b.txt", DocState.DRAFT);
+				newDocument("c.txt", DocState.DRAFT);
+				newDocument("a.txt", DocState.DRAFT);
+				openFolder(main, "DRAFT");
+				System.Reflection.MethodInfo click = typeof(ListView).GetMethod("OnColumnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+				click.Invoke(main.DocList, new object[] { new ColumnClickEventArgs(0) });
+				up = openFolder(main, null);
+				click.Invoke(main.DocList, new object[] { new ColumnClickEventArgs(0) });
+				down = openFolder(main, null);
+			}, (f, times) => f.DialogResult = DialogResult.OK);
+			Assert.Equal(new[] { "a.txt", "b.txt", "c.txt" }, up);
+			Assert.Equal(new[] { "c.txt", "b.txt", "a.txt" }, down);
+		}
+
+		/// <summary>
 		/// Сервис → Сменить учетную запись to another own organisation: the window's title, the folder counts and the list are
 		/// that organisation's, and again after switching back
 		/// </summary>
