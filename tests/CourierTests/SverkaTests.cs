@@ -340,6 +340,18 @@ namespace CourierTests
 			Assert.Contains(dialogs.Seen, text => text.Contains("Ошибка выполнения действия IMPORT") && text.Contains("Line 6"));
 			Assert.Null(AGenericDBRecord.get<CourierDocument>("DOC_FILENAME=@param1", Path.GetFileName(broken)));
 		}
+		// Job 27: a book another program holds open for reading is imported all the same; the import only reads it.
+		[Fact]
+		public void BookHeldOpenByAnotherProgramIsImported()
+		{
+			sverkaAccount("ООО Покупатель", B);
+			string path = purchaseBookOfB();
+			CourierDocument book;
+			using (new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+				book = importBook(path);
+			Assert.NotNull(book);
+			Assert.Equal("1800.00", book.getXmlDocHeader(book.getDocumentXmlNode(), "ВсегоСумма"));
+		}
 			// Job 27: invitations are made for the counterparties of an imported book, each with its extract.
 		[Fact]
 		public void InvitationsAreMadeForCounterpartiesOfBook()
