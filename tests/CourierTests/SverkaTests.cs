@@ -432,6 +432,8 @@ namespace CourierTests
 			Assert.Equal(2, protocols.Count);
 			string cmp = Encoding.GetEncoding(1251).GetString(protocols[0].getFile());
 			Assert.All(invs, i => Assert.Contains(i.getAttachments("Выписка")[0].FileName, cmp));
+			// each invitation of the period keeps its own file name in the protocol
+			Assert.All(invs, i => Assert.Contains("ИмяФайла=\"" + i.filename + "\"", cmp));
 			string report = Encoding.GetEncoding(1251).GetString(protocols[1].getFile());
 			Assert.InRange(report.IndexOf("ИНН=\"" + A[0]), 0, report.IndexOf("ИНН=\"" + C[0]));
 			Assert.Equal("STORED_POKUP", engine.getGUI().MainFoldersTree.FoldersTree.SelectedNode.Tag);
