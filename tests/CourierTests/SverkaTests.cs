@@ -511,6 +511,39 @@ namespace CourierTests
 			Assert.Contains(mainForm.getDocList().Items.Cast<ListViewItem>(), it => it.SubItems[3].Text == "ПРИГЛАШЕНИЕ ОТВЕРГНУТО");
 		}
 
+		// Job 27: an invitation the counterparty cannot decrypt (encrypted for a certificate it does not hold) is
+		// taken in with an error, and the error notice goes back to the inviting party.
+		[Fact]
+		public void UndecryptableInvitationIsAnsweredWithErrorNotice()
+		{
+			startPortal(new[] { A[0], A[1], "ООО Продавец" }, new[] { B[0], B[1], "ООО Покупатель" });
+			CourierAbonent seller = sverkaAccount("ООО Продавец", A);
+			myCert("ООО Продавец");
+			portalUser(seller);
+			CourierAbonent buyer = sverkaAccount("ООО Покупатель", B);
+			myCert("ООО Покупатель");
+			portalUser(buyer);
+			new CourierAbonent { Name = "Сервер Сверки", code = "SVSERVER", subjectIdentifier = "SVSERVER", type = "СверкаСервер" }.insert();
+			importBook(purchaseBookOfB());
+			CourierDocument inv = makeInvitations().Single();
+			using (new Dialogs((f, text) => DialogResult.OK))
+			{
+				cardCert(inv.recipient, TransportTests.makeGostCert("Чужой " + Guid.NewGuid().ToString("N")));
+				Assert.True(inv.getDocPlugin().performAction("SIGN", ""));
+				Assert.True(inv.getDocPlugin().performAction("CRYPT", ""));
+				mainForm.runAction("EXCHANGE_SVERKA_HTTP");
+				string login = "admin" + A[0];
+				Assert.True(engine.switchUserAccount(ref login, seller.Id));
+				mainForm.runAction("EXCHANGE_SVERKA_HTTP");
+			}
+			CourierDocument received = AGenericDBRecord.get<CourierDocument>("DOC_RECIPIENT_ABN_ID=@param1 AND DOC_INCOMING=1", seller.Id);
+			Assert.Equal("PROCESSING_ERROR", received.state);
+			CourierDocument notice = AGenericDBRecord.get<CourierDocument>("DOC_SENDER_ABN_ID=@param1 AND DOC_FILENAME='TR_SOSH.xml'", seller.Id);
+			Assert.NotNull(notice);
+			Assert.Equal("SENT", notice.state);
+			Assert.Equal(received.senderAbnId, notice.receiverAbnId);
+		}
+
 		/// <summary>
 		/// A counterparty's encryption certificate on its card (a user of the counterparty's abonent), as a user adds it
 		/// </summary>
