@@ -180,7 +180,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229
 				// file.
 				if(attachment.FileName.ToUpper().StartsWith("ON_DOV_")) {
 					byte[] extraInfoCont = this.getAttContentWithExtraInfo(attachment);
-					MNSFileViewerUtil.viewXMLMNSFile(attachment.FileName, attachment.getFile(), true, "");
+					MNSFileViewerUtil.viewXMLMNSFile(attachment.FileName, extraInfoCont, true, "");
 					return;
 				}
 				
