@@ -689,6 +689,10 @@ namespace CourierTests
 				var answers = AGenericDBRecord.getAll<CourierDocument>("DOC_INCOMING=@param1 AND DOC_STATE=@param2", "DOC_ID", false, "CRYPTED");
 				Assert.Equal(new[] { "10_04", "10_05" }, answers.Select(d => d.Code).ToArray());
 				Assert.StartsWith("UO_", answers[1].filename);
+				// the notice of receipt goes to the tax office under its main document type, as the other notices
+				Assert.True(p.Engine.performAction("MAIL SEND"), String.Join("\n", p.Dialogs));
+				Assert.Contains("ФНС:1.0-извещениеОПолучении-ИзвещениеДокументНП", p.Mailbox("7701@mail.local")
+					.Select(m => new MelveLin.network.mime.SharpMessage(new MemoryStream(File.ReadAllBytes(m))).Subject));
 			}
 		}
 
