@@ -211,11 +211,9 @@ namespace CourierPluginNalogPFR.standard_actions
                                     }
 
                                     XmlDocument n = new XmlDocument();
-                                    // The values are inserted into the XML without escaping, so a
-                                    // quote or an angle bracket in them makes LoadXml throw, which
-                                    // is caught above as a warning.
+                                    // The values are escaped before they are inserted into the XML text.
                                     string xml = string.Format("<файл тип=\"{0}\" имя=\"{1}\" attId=\"{2}\" форма=\"{3}\" описание=\"{4}\" период=\"{5}\">{6}</файл>",
-                                        fpi.type, fpi.filename, fpi.attId, fpi.docform, fpi.desc, fpi.otchPeriod, "");
+                                        System.Security.SecurityElement.Escape(fpi.type), System.Security.SecurityElement.Escape(fpi.filename), fpi.attId, System.Security.SecurityElement.Escape(fpi.docform), System.Security.SecurityElement.Escape(fpi.desc), System.Security.SecurityElement.Escape(fpi.otchPeriod), "");
                                     n.LoadXml(xml);
                                     docDescNode.AppendChild(docDescNode.OwnerDocument.ImportNode(n.DocumentElement, true));
                                 }
