@@ -481,6 +481,34 @@ namespace CourierTests
 			}
 		}
 
+		[Fact]
+		public void Job15_ReportWithManyErrorsIsCheckedAndNotImported()
+		{
+			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
+			recipient("УПФР в г. Москве", "087-001", "ПФР");
+			string f = szvmFile("087-001-000001");
+			// 600 insured persons, each SNILS with a wrong check number: the checker writes an error line for each
+			StringBuilder persons = new StringBuilder();
+			for (int i = 1; i <= 600; i++)
+			{
+				string n = (112233000 + i).ToString();
+				int sum = 0;
+				for (int k = 0; k < 9; k++)
+					sum += (n[k] - '0') * (9 - k);
+				persons.Append("<ЗЛ><НомерП_П>" + i + "</НомерП_П><ФИО><Фамилия>Петров</Фамилия><Имя>Петр</Имя></ФИО><СНИЛС>" + n.Substring(0, 3) + "-" + n.Substring(3, 3) + "-" + n.Substring(6, 3) + " " + ((sum % 101 % 100 + 1) % 100).ToString("00") + "</СНИЛС></ЗЛ>");
+			}
+			File.WriteAllText(f, File.ReadAllText(f).Replace("<ЗЛ><НомерП_П>1</НомерП_П><ФИО><Фамилия>Петров</Фамилия><Имя>Петр</Имя></ФИО><СНИЛС>112-233-445 95</СНИЛС></ЗЛ>", persons.ToString()), new UTF8Encoding(false));
+			fundsFormatChecker(engine);
+			using (DialogAnswerer dialogs = new DialogAnswerer(DialogResult.Cancel))
+			{
+				// the checker's output is read to its end; the user does not import the report with its errors
+				run("IMPORT СведенияПФР сведения * " + dir + " PFR-*.XML");
+				Assert.Contains(dialogs.Texts, s => s.Contains("Неверное контрольное число СНИЛС 112-233-001"));
+				Assert.Contains(dialogs.Texts, s => s.Contains("Форматно-логический контроль выявил ошибки"));
+				Assert.Null(lastDocument());
+			}
+		}
+
 		/// <summary>
 		/// The cells of the newest document in the main window's list of a folder opened in the tree; the
 		/// list's filter panel is of the given type
