@@ -441,6 +441,28 @@ namespace CourierTests
 		}
 
 		/// <summary>
+		/// "Обмен с сервером" with the fund's message type in the SEDO skip list: the message is passed over
+		/// and not left among the messages waiting to be received.
+		/// </summary>
+		[Fact]
+		public void SedoMessageOfASkippedTypeIsNotLeftWaiting()
+		{
+			using (FssProgram p = new FssProgram())
+			using (Answers answers = new Answers())
+			{
+				((XmlElement)p.Engine.Settings.SelectSingleNode("Settings/FSS")).SetAttribute("EDOSkipList", "303");
+				Directory.CreateDirectory(Path.Combine(p.GatewayData, "sedo", FssProgram.RegNum));
+				File.WriteAllText(Path.Combine(p.GatewayData, "sedo", FssProgram.RegNum, "303_note.xml"), "<?xml version=\"1.0\" encoding=\"UTF-8\"?><note/>");
+				string pending = Path.Combine(CourierPluginNalogPFR.standard_actions.FSSEDOExchangeAction.getPendingMsgsListDir(),
+					CourierPluginNalogPFR.standard_actions.FSSEDOExchangeAction.getPendingRcvMsgsListFileName(p.Org));
+				File.Delete(pending);
+				Assert.True(p.Engine.performAction("MAIL"), string.Join("\n", answers.Unasked));
+				Assert.Empty(AGenericDBRecord.getAll<CourierDocument>("DOC_INCOMING=@param1", "DOC_ID", true));
+				Assert.Empty(CourierPluginNalogPFR.standard_actions.FSSEDOExchangeAction.readPendingRcvMsgsList(pending).msgList);
+			}
+		}
+
+		/// <summary>
 		/// "Создать документ ФССЭДО ПодпЗастрМО", "ОтписЗастрМО", "ИнфОЗастрЛице", "ЗаявлСправРасч": each is filled in its form,
 		/// signed ("Зашифровать") and sent by the SEDO exchange under its message type.
 		/// </summary>
