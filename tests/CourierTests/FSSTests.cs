@@ -713,7 +713,7 @@ namespace CourierTests
 		public void PendingSedoMessagesSurviveTheirFileAndUndatedOnesNeverExpire()
 		{
 			FSSMailListInfo list = new FSSMailListInfo(xml("<result><messageCount>1</messageCount><messageList><uuid>u-9</uuid><messageType>303</messageType>"
-				+ "<interactionType>2</interactionType><recipientId>7701000001</recipientId></messageList></result>"));
+				+ "<interactionType>2</interactionType><recipientId>7701000001</recipientId><org><ogrn>1</ogrn><inn>7707083893</inn><kpp>770701001</kpp></org></messageList></result>"));
 			Assert.True(list.msgList[0].ExpireDate > DateTime.Now.AddYears(99));
 
 			XmlDocument pending = new XmlDocument();
@@ -728,6 +728,8 @@ namespace CourierTests
 			Assert.Equal("u-9", again.msgList[0].uuid);
 			Assert.Equal("303", again.msgList[0].messageType);
 			Assert.Equal("2", again.msgList[0].interactionType);
+			// the organisation's block comes back whole, its kpp too
+			Assert.Equal("770701001", again.msgList[0].Organization.Kpp);
 		}
 
 		[Fact]
