@@ -765,6 +765,12 @@ namespace CourierTests
 				Assert.Equal("7701000001", parser.RegNum);
 				Assert.Equal("62.01", parser.OKVED);
 				Assert.True(new FSSOKVEDParsingPluginProbe().accepts(file));
+
+				// the main tag with a namespace prefix is the same tag
+				File.WriteAllText(file, "<o:OKVEDConfirmationRequest xmlns:o=\"http://ws.fss.ru/services/okvedconfirm\"><o:regNumFund>7701000001</o:regNumFund><o:codeOKVED2>62.01</o:codeOKVED2></o:OKVEDConfirmationRequest>");
+				parser = new FSSOKVEDRequestParser();
+				parser.parse(file);
+				Assert.Equal("62.01", parser.OKVED);
 			}
 			finally
 			{
