@@ -33,19 +33,20 @@ namespace CourierPluginNalogPFR.Utils
 
         /// <summary>
         /// Client and channel are static, so every instance shares one connection and reuses it
-        /// until it faults or closes.
+        /// until it faults, closes or a different client certificate is needed.
         /// </summary>
         private static FileOperationsLnClient client = null;
         private static FileOperationsLnChannel channel = null;
         private static string proxyLogin = "";
+        private static string clientThumbprint = null;
 
         public X509Certificate2 ClientCert;
 
         public X509Certificate2 FSSCert;
 
         /// <summary>
-        /// Rebuilds the client only when it is missing, faulted, closing or closed; otherwise the
-        /// existing open client and channel are reused.
+        /// Rebuilds the client only when it is missing, faulted, closing, closed or set up with
+        /// another certificate; otherwise the existing open client and channel are reused.
         /// </summary>
         private void initClient()
         {
@@ -54,7 +55,7 @@ namespace CourierPluginNalogPFR.Utils
                 throw new Exception("В настройках не введен URL портала СФР ЭЛН!");
             RennefenLogger.info("URL сервиса ЭЛН [FileOperationsLnClient]: " + filePath);
             //init client
-            if (client == null || (client.State == CommunicationState.Faulted) || client.State == CommunicationState.Closing || client.State == CommunicationState.Closed)
+            if (client == null || (client.State == CommunicationState.Faulted) || client.State == CommunicationState.Closing || client.State == CommunicationState.Closed || clientThumbprint != ClientCert.Thumbprint)
             {
                 // Global proxy settings are applied before the client is created so the new
                 // endpoint picks them up.
@@ -67,6 +68,7 @@ namespace CourierPluginNalogPFR.Utils
                   StoreName.My,
                   X509FindType.FindByThumbprint,
                      ClientCert.Thumbprint);
+                clientThumbprint = ClientCert.Thumbprint;
                 // A new client invalidates the old channel, so it is cleared and recreated from
                 // the new factory below.
                 channel = null;
