@@ -654,6 +654,76 @@ namespace CourierTests
 		}
 
 		/// <summary>
+		/// A letter the program cannot take (from an unknown sender) stays on the server; with
+		/// MailServer/MaxPOP3MsgCount reached by it, the receiving ends after one pass instead of
+		/// fetching it again and again (here the letter is taken off the server after 15 s, which
+		/// ends a run that repeats).
+		/// </summary>
+		[Fact]
+		public void RejectedLetterStaysOnTheServerAndIsFetchedOnce()
+		{
+			using (var p = new ProgramWithMailServer())
+			{
+				((System.Xml.XmlElement)p.Engine.Settings.SelectSingleNode("Settings/MailServer")).SetAttribute("MaxPOP3MsgCount", "1");
+				string box = Path.Combine(p.MailData, "7701234567@mail.local");
+				Directory.CreateDirectory(box);
+				string eml = Path.Combine(box, "20250121000000000-000001.eml");
+				File.WriteAllText(eml, new SimpleSMTPMessage("stranger@mail.local", "Неизвестный")
+					.composeMessage("7701234567@mail.local", "ООО Ромашка", "Письмо", "FNS_9999_7701234567_x.zip", new byte[1200], new string[0]), Encoding.ASCII);
+				var done = new ManualResetEvent(false);
+				new Thread(() => { if (!done.WaitOne(15000)) File.Delete(eml); }) { IsBackground = true }.Start();
+				p.Engine.performAction("MAIL RECEIVE");
+				done.Set();
+				Assert.Single(p.Dialogs, d => d.Contains("Не удалось принять сообщение от stranger@mail.local"));
+				Assert.Single(p.Mailbox("7701234567@mail.local"));
+			}
+		}
+
+		/// <summary>
+		/// An exchange that fails (the account's type has its exchange in a plug-in that is not
+		/// installed) does not leave the next exchange refused as "already running".
+		/// </summary>
+		[Fact]
+		public void FailedExchangeDoesNotBlockTheNextOne()
+		{
+			using (var p = new ProgramWithMailServer())
+			{
+				p.Engine.LocalOrganization.type = "КлиентСФ";
+				Assert.NotNull(Record.Exception(() => p.Engine.performAction("MAIL RECEIVE")));
+				p.Engine.LocalOrganization.type = "НП";
+				p.Dialogs.Clear();
+				p.Engine.performAction("MAIL RECEIVE");
+				Assert.DoesNotContain(p.Dialogs, d => d.Contains("уже производится обмен"));
+			}
+		}
+
+		/// <summary>
+		/// The journal (DAILY_JOURNAL) shows history comments as text: quotes and angle brackets
+		/// are escaped, and a long comment is shortened in the middle with its line break kept whole.
+		/// </summary>
+		[Fact]
+		public void JournalShowsHistoryCommentsAsText()
+		{
+			using (var p = new ProgramWithMailServer())
+			{
+				CourierDocument doc = new CourierDocument(p.Engine.getDBConnection(), p.Engine);
+				doc.init("NALOGXML534", "", "", "NO_NDS_7701_7701_7701234567770101001_20250120_A1.xml", "Декларация НДС", p.Org.Id, p.TaxOffice.Id, "CHECKED");
+				doc.insert();
+				doc.addDocHistoryItem("ERROR", "MAIL", "Отвергнуто: налогоплательщик \"ООО Ромашка\" <7701234567> не найден");
+				doc.addDocHistoryItem("ERROR", "MAIL", new string('а', 64) + "\r\n" + new string('б', 60));
+				StringBuilder page = new StringBuilder("###doclist###");
+				new Journal().fill(page);
+				Assert.Contains("title=\"Отвергнуто: налогоплательщик &quot;ООО Ромашка&quot; &lt;7701234567&gt; не найден\">", page.ToString());
+				Assert.Contains(new string('а', 64) + "<br/>б..." + new string('б', 30) + "</p>", page.ToString());
+			}
+		}
+
+		class Journal : CourierPluginNalogPFR.standard_actions.DailyJournalPlugin
+		{
+			public void fill(StringBuilder page) { fillDailyBlog(page, null, null); }
+		}
+
+		/// <summary>
 		/// Job 12, ЕГРН over the CSCP server: an EGRUL request made in its form (CREATE EGRUL REQUEST),
 		/// signed and put in its container (CRYPT) goes by EXCHANGE_EGRN_CSCP into the store of the
 		/// [EGRNParams] login on the stand-in server, encrypted for the ЕГРН operator; the operator's
