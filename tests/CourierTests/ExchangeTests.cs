@@ -546,7 +546,7 @@ namespace CourierTests
 		}
 
 		/// <summary>
-		/// Job 1 over mail: MAIL sends the declaration to the tax office's mailbox on the stand-in server;
+		/// Over mail: MAIL sends the declaration to the tax office's mailbox on the stand-in server;
 		/// the tax office's notice of receipt, put in the taxpayer's mailbox, is received, decrypted and
 		/// handled by its exchange plug-in, which marks the declaration delivered; a wrong password is
 		/// refused with the server's message.
@@ -585,7 +585,7 @@ namespace CourierTests
 		}
 
 		/// <summary>
-		/// Job 1 over the HTTP portal (MailServer/HttpPortal on, the account's portal address on its card):
+		/// Over the HTTP portal (MailServer/HttpPortal on, the account's portal address on its card):
 		/// MAIL posts the declaration to the tax office on the stand-in portal and takes the notice of
 		/// receipt the tax office posted back; a wrong password is refused with the portal's message.
 		/// </summary>
@@ -619,7 +619,7 @@ namespace CourierTests
 			}
 		}
 		/// <summary>
-		/// Job 2: the main window's mailbox check (MAIL CHECKMAIL) counts the waiting mail, leaves it
+		/// The main window's mailbox check (MAIL CHECKMAIL) counts the waiting mail, leaves it
 		/// on the server and tells of it in the tray.
 		/// </summary>
 		[Fact]
@@ -724,7 +724,7 @@ namespace CourierTests
 		}
 
 		/// <summary>
-		/// Job 12, ЕГРН over the CSCP server: an EGRUL request made in its form (CREATE EGRUL REQUEST),
+		/// ЕГРН over the CSCP server: an EGRUL request made in its form (CREATE EGRUL REQUEST),
 		/// signed and put in its container (CRYPT) goes by EXCHANGE_EGRN_CSCP into the store of the
 		/// [EGRNParams] login on the stand-in server, encrypted for the ЕГРН operator; the operator's
 		/// signed reply with the extract, put in that store, is received, decrypted and parsed, and

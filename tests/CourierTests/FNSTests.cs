@@ -68,7 +68,7 @@ namespace CourierTests
 			Assert.Equal(" ", ((XmlElement)node.SelectSingleNode("ФИО")).GetAttribute("Имя"));
 		}
 
-		// --- job 7: receipt of a 534 report (КвитПрием) ---
+		// --- Receipt of a 534 report (КвитПрием) ---
 
 		[Fact]
 		public void ReportReceiptGivesRegistrationNumberAndDates()
@@ -461,7 +461,7 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job7_ReportIsImportedCheckedSignedEncryptedAndSent()
+		public void ReportIsImportedCheckedSignedEncryptedAndSent()
 		{
 			using (var p = new ExchangeTests.ProgramWithMailServer())
 			{
@@ -510,10 +510,10 @@ namespace CourierTests
 		}
 
 		/// <summary>
-		/// Job 8: a letter of the tax office comes unread; viewed (Документ -> Просмотр), it leaves Непрочитанные and the warning clears
+		/// A letter of the tax office comes unread; viewed (Документ -> Просмотр), it leaves Непрочитанные and the warning clears
 		/// </summary>
 		[Fact]
-		public void Job8_LetterOfTheTaxOfficeIsReadWhenViewed()
+		public void LetterOfTheTaxOfficeIsReadWhenViewed()
 		{
 			using (var p = new ExchangeTests.ProgramWithMailServer())
 			{
@@ -531,7 +531,7 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job10_DemandOfTheTaxOfficeIsReceivedAndAnsweredWithAReceipt()
+		public void DemandOfTheTaxOfficeIsReceivedAndAnsweredWithAReceipt()
 		{
 			using (var p = new ExchangeTests.ProgramWithMailServer())
 			{
@@ -576,7 +576,7 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job7_IncomeStatementsOfTheTaxAgentAreImportedChecked()
+		public void IncomeStatementsOfTheTaxAgentAreImportedChecked()
 		{
 			using (var p = new ExchangeTests.ProgramWithMailServer())
 			{
@@ -608,7 +608,7 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job9_IonRequestsOfFormats505To507AreMadeInTheirFormsAndChecked()
+		public void IonRequestsOfFormats505To507AreMadeInTheirFormsAndChecked()
 		{
 			using (var p = new ExchangeTests.ProgramWithMailServer())
 			{
@@ -640,7 +640,7 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job10_Job11_StatementNoticeAndDocumentForADemandAreMadeInTheirFormsAndChecked()
+		public void StatementNoticeAndDocumentForADemandAreMadeInTheirFormsAndChecked()
 		{
 			using (var p = new ExchangeTests.ProgramWithMailServer())
 			{
@@ -667,7 +667,7 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job10_DemandOfAnotherTaxpayerIsRefusedWithItsRejectionOnly()
+		public void DemandOfAnotherTaxpayerIsRefusedWithItsRejectionOnly()
 		{
 			using (var p = new ExchangeTests.ProgramWithMailServer())
 			{
@@ -731,7 +731,7 @@ namespace CourierTests
 			File.WriteAllText(Path.Combine(box, DateTime.Now.ToString("yyyyMMddHHmmssfff") + "-" + code + ".eml"), eml, Encoding.ASCII);
 		}
 			[Fact]
-		public void Job11_CustomsUnionStatementIsImportedAndSignedByTwoAndBankGuaranteeNoticeImported()
+		public void CustomsUnionStatementIsImportedAndSignedByTwoAndBankGuaranteeNoticeImported()
 		{
 			using (var p = new ExchangeTests.ProgramWithMailServer())
 			{
@@ -787,7 +787,7 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job8_LetterWithAnAttachmentIsMadeInItsFormSignedEncryptedAndSent()
+		public void LetterWithAnAttachmentIsMadeInItsFormSignedEncryptedAndSent()
 		{
 			using (var p = new ExchangeTests.ProgramWithMailServer())
 			{
@@ -837,7 +837,7 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job9_IonAndZivRequestsAreMadeInTheirForms()
+		public void IonAndZivRequestsAreMadeInTheirForms()
 		{
 			using (var p = new ExchangeTests.ProgramWithMailServer())
 			{
@@ -866,7 +866,7 @@ namespace CourierTests
 		}
 	
 		[Fact]
-		public void Issue5_IonRequestIsEditedInItsFormCheckedAndViewed()
+		public void IonRequestIsEditedInItsFormCheckedAndViewed()
 		{
 			using (var p = new ExchangeTests.ProgramWithMailServer())
 			{

@@ -265,7 +265,7 @@ namespace CourierTests
 		/// ("Зашифровать"), sent by "Обмен с СФР (ФСС)" to the fund's upload page and its protocol fetched.
 		/// </summary>
 		[Fact]
-		public void Job19_Form4ImportedCheckedSignedSentAndItsProtocolFetched()
+		public void Form4ImportedCheckedSignedSentAndItsProtocolFetched()
 		{
 			using (FssProgram p = new FssProgram())
 			using (Answers answers = new Answers().On("DefaultImportDocForm", ok))
@@ -294,7 +294,7 @@ namespace CourierTests
 		/// "Импорт документа ФСС Форма4а": the report is checked by its schema on import.
 		/// </summary>
 		[Fact]
-		public void Job19a_Form4aImportedAndCheckedByItsSchema()
+		public void Form4aImportedAndCheckedByItsSchema()
 		{
 			using (FssProgram p = new FssProgram())
 			using (Answers answers = new Answers().On("DefaultImportDocForm", ok))
@@ -312,7 +312,7 @@ namespace CourierTests
 		/// "Получить ЭЛН" with a number and no SNILS: the fund refuses and the program shows its message; nothing is stored.
 		/// </summary>
 		[Fact]
-		public void Job20a_ElnRequestWithEmptySnilsIsRefusedWithTheFundsMessage()
+		public void ElnRequestWithEmptySnilsIsRefusedWithTheFundsMessage()
 		{
 			using (FssProgram p = new FssProgram())
 			using (Answers answers = new Answers().On("InputELNSNILSForm", f =>
@@ -333,7 +333,7 @@ namespace CourierTests
 		/// signed and sent to the gateway, which keeps its row.
 		/// </summary>
 		[Fact]
-		public void Job20_ElnFetchedAnsweredSignedAndSent()
+		public void ElnFetchedAnsweredSignedAndSent()
 		{
 			using (FssProgram p = new FssProgram())
 			{
@@ -381,7 +381,7 @@ namespace CourierTests
 		/// organisation's card, sent to the OKVED gateway (signed as it is sent) and its result asked.
 		/// </summary>
 		[Fact]
-		public void Job21_OkvedConfirmationMadeAndSent()
+		public void OkvedConfirmationMadeAndSent()
 		{
 			using (FssProgram p = new FssProgram())
 			using (Answers answers = new Answers().On("OKVEDConfirmForm", f =>
@@ -417,7 +417,7 @@ namespace CourierTests
 		/// fund's answer queued for it and shows it.
 		/// </summary>
 		[Fact]
-		public void Job22_SedoSubscriptionSentAndTheFundsAnswerReceived()
+		public void SedoSubscriptionSentAndTheFundsAnswerReceived()
 		{
 			using (FssProgram p = new FssProgram())
 			using (Answers answers = new Answers().On("CustomDialogBox", ok))
@@ -467,7 +467,7 @@ namespace CourierTests
 		/// signed ("Зашифровать") and sent by the SEDO exchange under its message type.
 		/// </summary>
 		[Fact]
-		public void Job22_23_SedoStatementsMadeInTheirFormsAndSent()
+		public void SedoStatementsMadeInTheirFormsAndSent()
 		{
 			using (FssProgram p = new FssProgram())
 			using (Answers answers = new Answers()
@@ -511,7 +511,7 @@ namespace CourierTests
 		/// view; it is answered by importing the answer (ОтветНаПровВыплат), so "Ответить" is not offered on it.
 		/// </summary>
 		[Fact]
-		public void Job23_SedoBenefitCheckRequestReceivedAndShown()
+		public void SedoBenefitCheckRequestReceivedAndShown()
 		{
 			using (FssProgram p = new FssProgram())
 			using (Answers answers = new Answers())
@@ -536,7 +536,7 @@ namespace CourierTests
 		/// (accepted) and kept on the organisation, whose card shows it through its list view.
 		/// </summary>
 		[Fact]
-		public void Job24_PowersOfAttorneyListRequestedAndKept()
+		public void PowersOfAttorneyListRequestedAndKept()
 		{
 			using (FssProgram p = new FssProgram())
 			using (Answers answers = new Answers())
@@ -562,7 +562,7 @@ namespace CourierTests
 		/// letter to SFR answering it ("Ответить") is written, signed and sent; a letter of one's own is made from the menu.
 		/// </summary>
 		[Fact]
-		public void Job24_LetterToSfrSent()
+		public void LetterToSfrSent()
 		{
 			Action<Form> write = f =>
 				{

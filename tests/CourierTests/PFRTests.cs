@@ -400,7 +400,7 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job15_PersonifiedReportIsImportedCheckedSignedSentAndItsProtocolReceived()
+		public void PersonifiedReportIsImportedCheckedSignedSentAndItsProtocolReceived()
 		{
 			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
 			CourierAbonent office = recipient("УПФР в г. Москве", "087-001", "ПФР");
@@ -463,7 +463,7 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job15_ReportFailingTheFundsCheckIsNotImported()
+		public void ReportFailingTheFundsCheckIsNotImported()
 		{
 			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
 			recipient("УПФР в г. Москве", "087-001", "ПФР");
@@ -482,7 +482,7 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job15_ReportWithManyErrorsIsCheckedAndNotImported()
+		public void ReportWithManyErrorsIsCheckedAndNotImported()
 		{
 			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
 			recipient("УПФР в г. Москве", "087-001", "ПФР");
@@ -533,7 +533,7 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job16_PfrEdoDocumentsAreMadeSentAndTheFundsNoticeReceived()
+		public void PfrEdoDocumentsAreMadeSentAndTheFundsNoticeReceived()
 		{
 			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
 			CourierAbonent fund = recipient("СФР (ЭДО)", engine.getSetting("PFRParams", "EDPFRRegNum", "101-000"), "ПФР");
@@ -577,7 +577,7 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job17_LetterToThePfrIsEditedSentAndTheAnswerReceived()
+		public void LetterToThePfrIsEditedSentAndTheAnswerReceived()
 		{
 			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
 			CourierAbonent office = recipient("УПФР в г. Москве", "087-001", "ПФР");
@@ -651,7 +651,7 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job18_PaymentClarificationRequestIsMadeSignedAndPacked()
+		public void PaymentClarificationRequestIsMadeSignedAndPacked()
 		{
 			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
 			recipient("УПФР в г. Москве", "087-001", "ПФР");
@@ -695,7 +695,7 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job25_RosstatReportIsImportedSignedSentAndItsReceiptReceived()
+		public void RosstatReportIsImportedSignedSentAndItsReceiptReceived()
 		{
 			CourierEngine engine = startRespondent();
 			rosstatReport("0601013_1_2_12345678_2023_1.xml", "12345678");
@@ -781,7 +781,7 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job25_AccountingReportIsImportedAndPassesTheFormatCheck()
+		public void AccountingReportIsImportedAndPassesTheFormatCheck()
 		{
 			CourierEngine engine = startRespondent();
 			string f = Path.Combine(dir, "NO_BUHOTCH_45-12_45-12_7701000001770101001_20240325_" + Guid.NewGuid().ToString("N").ToUpper() + ".xml");
@@ -802,7 +802,7 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job25_ReportOfWrongFormatIsRefusedWithItsMessage()
+		public void ReportOfWrongFormatIsRefusedWithItsMessage()
 		{
 			CourierEngine engine = startRespondent();
 			// the OKPO inside is not the one of the file name
@@ -817,7 +817,7 @@ namespace CourierTests
 		}
 
 		[Fact]
-		public void Job26_RosstatLetterIsWrittenSignedPackedAndSent()
+		public void RosstatLetterIsWrittenSignedPackedAndSent()
 		{
 			CourierEngine engine = startRespondent();
 			using (DialogAnswerer dialogs = new DialogAnswerer(DialogResult.OK, f => { DialogAnswerer.type(f, "SubjectBox", "О сроках"); DialogAnswerer.type(f, "MsgTextBox", "Просим уточнить сроки."); }))

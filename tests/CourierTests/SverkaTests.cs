@@ -15,7 +15,7 @@ using Xunit;
 namespace CourierTests
 {
 	/// <summary>
-	/// Сверка (job 27) from the program's start: the engine and plug-ins as Main starts them, a new
+	/// Сверка from the program's start: the engine and plug-ins as Main starts them, a new
 	/// database, the taxpayer and its Сверка account; the jobs run through the action tags of
 	/// config/actions.xml and the document plug-ins' performAction. Modal windows are answered by Dialogs.
 	/// </summary>
@@ -273,7 +273,7 @@ namespace CourierTests
 			return AGenericDBRecord.getAll<CourierDocument>("DOC_SENDER_ABN_ID=@param1 AND DOC_TYPE_ID IN (SELECT DT_ID FROM DOC_TYPES WHERE DT_TYPE='Сверка' AND DT_CODE='Приглашение')", "DOC_ID", engine.LocalOrganization.Id);
 		}
 
-		// Job 27: the Сверка account is made from the taxpayer card; the taxpayer's user moves to it.
+		// The Сверка account is made from the taxpayer card; the taxpayer's user moves to it.
 		[Fact]
 		public void SverkaAccountIsCreatedFromTaxpayerCard()
 		{
@@ -285,7 +285,7 @@ namespace CourierTests
 			Assert.Contains(CourierAbonent.getLocalAbonents(), a => a.Id == account.Id);
 			Assert.NotNull(AGenericDBRecord.get<CourierUser>("USER_ABN_ID=@param1 AND USER_LOGIN=@param2", account.Id, "admin" + B[0]));
 		}
-		// Job 27: the Сверка account's card (opened as from Абоненты) shows the generated password and saves the
+		// The Сверка account's card (opened as from Абоненты) shows the generated password and saves the
 		// one typed to the property the exchange logs in with.
 		[Fact]
 		public void SverkaAccountCardSavesTypedPassword()
@@ -308,7 +308,7 @@ namespace CourierTests
 			Assert.Equal("Portal-42", AGenericDBRecord.get<CourierAbonent>("ABN_ID=@param1", account.Id).getExtProperty("Пароль"));
 		}
 
-		// Job 27: a purchase book and a sales book are imported from files; each is stored with its totals.
+		// A purchase book and a sales book are imported from files; each is stored with its totals.
 		[Fact]
 		public void PurchaseAndSalesBooksAreImported()
 		{
@@ -325,7 +325,7 @@ namespace CourierTests
 			Assert.Equal("2-2024", purchases.getXmlDocHeader(purchases.getDocumentXmlNode(), "Квартал"));
 		}
 
-		// Job 27: a book whose line is broken is refused with the parser's message (its line), nothing is stored.
+		// A book whose line is broken is refused with the parser's message (its line), nothing is stored.
 		[Fact]
 		public void BookWithBrokenLineIsRefusedWithItsMessage()
 		{
@@ -340,7 +340,7 @@ namespace CourierTests
 			Assert.Contains(dialogs.Seen, text => text.Contains("Ошибка выполнения действия IMPORT") && text.Contains("Line 6"));
 			Assert.Null(AGenericDBRecord.get<CourierDocument>("DOC_FILENAME=@param1", Path.GetFileName(broken)));
 		}
-		// Job 27: a book another program holds open for reading is imported all the same; the import only reads it.
+		// A book another program holds open for reading is imported all the same; the import only reads it.
 		[Fact]
 		public void BookHeldOpenByAnotherProgramIsImported()
 		{
@@ -352,7 +352,7 @@ namespace CourierTests
 			Assert.NotNull(book);
 			Assert.Equal("1800.00", book.getXmlDocHeader(book.getDocumentXmlNode(), "ВсегоСумма"));
 		}
-			// Job 27: invitations are made for the counterparties of an imported book, each with its extract.
+			// Invitations are made for the counterparties of an imported book, each with its extract.
 		[Fact]
 		public void InvitationsAreMadeForCounterpartiesOfBook()
 		{
@@ -365,7 +365,7 @@ namespace CourierTests
 			Assert.Equal(new[] { A[0], C[0] }, invs.Select(i => i.recipient.code).OrderBy(s => s).ToArray());
 			Assert.All(invs, i => Assert.Single(i.getAttachments("Выписка")));
 		}
-		// Job 27: a new import of the purchase book compared with the earlier one (SVERKA_COMPARE_BOOKS, thorough
+		// A new import of the purchase book compared with the earlier one (SVERKA_COMPARE_BOOKS, thorough
 		// comparison) and the book's report (SVERKA_BOOK_REPORT): both shown, then kept as the book's protocols.
 		[Fact]
 		public void BooksAreComparedAndReportShown()
@@ -389,7 +389,7 @@ namespace CourierTests
 			Assert.Contains("Контрагент 7703000003 770301001 отсутствует", cmp);
 			Assert.Contains("ОтчетПоКниге", Encoding.GetEncoding(1251).GetString(protocols[1].getFile()));
 		}
-		// Job 27: the Документ menu on a book with two counterparties: compared with the invitations' extracts
+		// The Документ menu on a book with two counterparties: compared with the invitations' extracts
 		// (SVERKA_COMPARE_BOOK_WITH_EXTRACTS, the invitations ticked in their list and OK pressed), its report for
 		// the invitations' period sorted by the counterparty's INN (SVERKA_BOOK_REPORT, the default sort), and the book found from an
 		// invitation (SVERKA_FIND_BOOK) in its own folder.
@@ -439,7 +439,7 @@ namespace CourierTests
 			Assert.Equal("STORED_POKUP", engine.getGUI().MainFoldersTree.FoldersTree.SelectedNode.Tag);
 			Assert.Contains(book.Id, mainForm.getDocList().Items.Cast<ListViewItem>().Select(it => it.Tag));
 		}
-		// Job 27: invitations to two counterparties signed, prepared (CRYPT) and sent by the Сверка exchange
+		// Invitations to two counterparties signed, prepared (CRYPT) and sent by the Сверка exchange
 		// (EXCHANGE_SVERKA_HTTP) through the portal stand-in; each counterparty takes its one in (a notice of
 		// receipt goes back), one accepts it (SVERKA_ACCEPT_INVITATION), the other declines it
 		// (SVERKA_DECLINE_INVITATION); the inviting party takes in the agreement and the refusal.
@@ -511,7 +511,7 @@ namespace CourierTests
 			Assert.Contains(mainForm.getDocList().Items.Cast<ListViewItem>(), it => it.SubItems[3].Text == "ПРИГЛАШЕНИЕ ОТВЕРГНУТО");
 		}
 
-		// Job 27: an invitation the counterparty cannot decrypt (encrypted for a certificate it does not hold) is
+		// An invitation the counterparty cannot decrypt (encrypted for a certificate it does not hold) is
 		// taken in with an error, and the error notice goes back to the inviting party.
 		[Fact]
 		public void UndecryptableInvitationIsAnsweredWithErrorNotice()
@@ -568,7 +568,7 @@ namespace CourierTests
 			return mine;
 		}
 
-		// Job 27: the extracts exchanged and compared: the invitation carries the buyer's extract; the seller
+		// The extracts exchanged and compared: the invitation carries the buyer's extract; the seller
 		// accepts it and processes it (SVERKA_PROCESS): its own extract from its sales book is compared with the
 		// buyer's, the result (with the differences) goes back and the inviting party takes it in.
 		[Fact]

@@ -26,7 +26,7 @@ using Xunit;
 namespace CourierTests
 {
 	/// <summary>
-	/// The program's tools (jobs 28-37): AutoScript, reports, reference books, powers of attorney,
+	/// The program's tools: AutoScript, reports, reference books, powers of attorney,
 	/// system information, utilities, settings, on a new single-user database with an engine and
 	/// a GUI without its main window.
 	/// </summary>
@@ -162,7 +162,7 @@ namespace CourierTests
 			return doc;
 		}
 
-		// Job 28: AutoScript stays behind the licence check: in corporate mode with no key it refuses.
+		// AutoScript stays behind the licence check: in corporate mode with no key it refuses.
 		[Fact]
 		public void AutoScriptRefusesWithoutLicenceInCorporateMode()
 		{
@@ -173,7 +173,7 @@ namespace CourierTests
 			Assert.False(plugin.isAvailableInCurrentMode());
 		}
 
-		// Job 28: AutoScript from its menu action: its settings form, then a run in the log monitor;
+		// AutoScript from its menu action: its settings form, then a run in the log monitor;
 		// the import stops at the licence check (no key here) and the log says so.
 		[Fact]
 		public void AutoScriptRunFromItsActionStopsAtTheLicenceCheck()
@@ -205,7 +205,7 @@ namespace CourierTests
 			LogMonitorForm.Instance.Close();
 		}
 
-		// Job 36: settings changed in a plug-in are kept for the next start (a new plug-in instance).
+		// Settings changed in a plug-in are kept for the next start (a new plug-in instance).
 		[Fact]
 		public void AutoScriptSettingsAreKeptForTheNextStart()
 		{
@@ -228,7 +228,7 @@ namespace CourierTests
 			Assert.Contains("Импорт из " + Path.Combine(dir, "import"), next.verboseSettings());
 		}
 
-		// Job 29: a report over the documents of a period, built from reports/docs_period.xml and .xslt.
+		// A report over the documents of a period, built from reports/docs_period.xml and .xslt.
 		[Fact]
 		public void ReportOverPeriodListsItsDocumentsAndSaysSoWhenEmpty()
 		{
@@ -264,7 +264,7 @@ namespace CourierTests
 			Assert.Contains("За указанный период документов нет", april);
 		}
 
-		// Job 29: the documents shown in the main window's list as HTML and Excel (menu: REPORTS
+		// The documents shown in the main window's list as HTML and Excel (menu: REPORTS
 		// CURRENTLIST HTML / EXCEL).
 		[Fact]
 		public void CurrentListIsSavedAsHtmlAndExcel()
@@ -316,7 +316,7 @@ namespace CourierTests
 			Assert.Empty(data.DocumentElement.ChildNodes);
 		}
 
-		// Job 30: the reference books of a new database (sql/references.sql) opened from the menu
+		// The reference books of a new database (sql/references.sql) opened from the menu
 		// (REFERENCE_KBK KBK, the КБК plug-in) and searched in the window; rows are coloured by the
 		// kind of payment.
 		[Fact]
@@ -339,7 +339,7 @@ namespace CourierTests
 			Assert.Contains("OKTMO", engine.Reference.getCategories());
 		}
 
-		// Job 31: a machine-readable power of attorney (format 003) is read into the representative's
+		// A machine-readable power of attorney (format 003) is read into the representative's
 		// card; one ending within the warning days raises the banner warning, one ending later does
 		// not, and the warning goes once none is left.
 		[Fact]
@@ -374,7 +374,7 @@ namespace CourierTests
 			Assert.False(gui.Warnings.ContainsKey("WARN_DOVER"));
 		}
 
-		// Job 31: a representative's card with a power of attorney ending in five days: saving the
+		// A representative's card with a power of attorney ending in five days: saving the
 		// card raises the banner warning that links to the terms page.
 		[Fact]
 		public void RepresentativeCardWithExpiringPowerOfAttorneyWarns()
@@ -394,7 +394,7 @@ namespace CourierTests
 			Assert.Contains("#cc_action_CHECK_DOVER_TERMS", gui.Warnings["WARN_DOVER"]);
 		}
 
-		// Job 32: the system information page: the system, crypto and program sections.
+		// The system information page: the system, crypto and program sections.
 		[Fact]
 		public void SystemInformationPageIsBuilt()
 		{
@@ -406,7 +406,7 @@ namespace CourierTests
 			Assert.Contains(Application.UserAppDataPath, SystemInfoPlugin.sbPlainText.ToString());
 		}
 
-		// Job 35: a utility from its configuration node is started with its parameters; a missing
+		// A utility from its configuration node is started with its parameters; a missing
 		// program is not started.
 		[Fact]
 		public void UtilityIsStartedFromItsConfigurationNode()

@@ -329,7 +329,7 @@ namespace CourierTests
 		}
 
 		/// <summary>
-		/// Job 31 from the program's start: on the organisation card's tab Абоненты (ORG_CARD) a new insurant is added through
+		/// From the program's start: on the organisation card's tab Абоненты (ORG_CARD) a new insurant is added through
 		/// the type chooser, typed and saved with the card's OK; it is listed there and is an own organisation the login can
 		/// switch to
 		/// </summary>
