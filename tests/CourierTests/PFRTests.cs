@@ -651,6 +651,35 @@ namespace CourierTests
 		}
 
 		[Fact]
+		public void RetroConversionLetterOfTheFundIsConfirmed()
+		{
+			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");
+			CourierAbonent office = recipient("УПФР в г. Москве", "087-001", "ПФР");
+			using (DialogAnswerer dialogs = new DialogAnswerer())
+			{
+				// the office's letter of category Ретроконверсия is received (the user is in a folder of the main window)
+				engine.getGUI().selectGUIFolder("DRAFT");
+				startPortal(engine, office.code);
+				string letterId = Guid.NewGuid().ToString();
+				fromFund(engine, office, "087-001_087-001-000001_" + letterId + ".zip", letterId,
+					new PFRUniContainer(new UniFormatAbonent("087-001", "ПФР"), new UniFormatAbonent("087-001-000001", "АбонентСЭД"), letterId, "Письмо", "письмо"),
+					pfrDoc("описаниеПисьма", "<?xml version=\"1.0\" encoding=\"windows-1251\"?><описаниеПисьма><тема>Ретроконверсия за 2002 год</тема><датаВремяОтправки>2024-02-06T10:00:00</датаВремяОтправки>" +
+						"<идентификаторПисьма>" + letterId + "</идентификаторПисьма><категорияПисьма>Ретроконверсия</категорияПисьма><телоПисьма><подписи/></телоПисьма></описаниеПисьма>"),
+					pfrDoc("письмо", "Просим подтвердить сведения."));
+				Assert.True(run("MAIL"), String.Join("\n", dialogs.Texts));
+				CourierDocument letter = AGenericDBRecord.get<CourierDocument>("DOC_INCOMING=@param1 AND DOC_GUID=@param2", true, letterId);
+				Assert.Equal("Ретроконверсия", letter.getHeader("категорияПисьма"));
+				// Документ -> Подтвердить: the reply letter is made and the fund's letter goes to the archive
+				Assert.True(letter.getDocPlugin().performAction("REPLY_RETRO_YES"), String.Join("\n", dialogs.Texts));
+				CourierDocument reply = lastDocument();
+				Assert.Equal(letter.Id, reply.relatedDocId);
+				Assert.Equal("Ретроконверсия", reply.getHeader("категорияПисьма"));
+				Assert.Equal("Ретроконверсия подтверждена", reply.getHeader("Содержимое"));
+				Assert.True(AGenericDBRecord.getById<CourierDocument>(letter.Id).isArchived);
+			}
+		}
+
+		[Fact]
 		public void PaymentClarificationRequestIsMadeSignedAndPacked()
 		{
 			CourierEngine engine = startProgram("Страхователь", "087-001-000001", "КодУчасткаПФР", "087-001");

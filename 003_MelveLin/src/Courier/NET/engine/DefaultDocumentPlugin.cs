@@ -253,7 +253,7 @@ namespace Courier.NET.engine
                     return performReplyAction() != null;
                 case "REPLY_RETRO_YES":
                 case "REPLY_RETRO_NO":
-                    return performReplyRetro(actionName) != null;
+                    return performReplyRetro(actionName == "REPLY_RETRO_YES" ? "принятьРетроконверсию" : "отвергнутьРетроконверсию") != null;
                 case "PROCESS_AGAIN":
                     return performProcessAgain();
             }
