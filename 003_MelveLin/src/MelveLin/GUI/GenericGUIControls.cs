@@ -313,7 +313,6 @@ namespace MelveLin.GUI
 
     protected void joinMenuItem(MenuItem ctrl)
     {
-      Form mainForm = GenericArmGUI.mainForm;
       if (ctrl.MenuItems != null)
         foreach (MenuItem item in ctrl.MenuItems)
         {

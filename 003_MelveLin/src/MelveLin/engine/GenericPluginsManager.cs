@@ -111,7 +111,6 @@ namespace MelveLin.engine
             Type[] types = assembly.GetTypes();
             foreach (Type type in types)
             {
-                bool verbose = Regex.IsMatch(type.Name, "Verbose");
                 try
                 {
                     if (type.IsAbstract)

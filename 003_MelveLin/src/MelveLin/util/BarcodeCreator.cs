@@ -213,8 +213,6 @@ namespace MelveLin.util
 
         private void PrintBarcode(System.Drawing.Graphics g, string encodedMessage, string message, int width, int height)
         {
-            int length = encodedMessage.Length;
-			
             SolidBrush white = new SolidBrush(Color.White);
             SolidBrush black = new SolidBrush(Color.Black);
             Font font = new Font(FontFamily.GenericMonospace, 10, FontStyle.Regular);

@@ -65,7 +65,6 @@ namespace MelveLin.util
             int ind = -1;
             for (int i = 0; i < ca1.Length; i++)
             {
-                char c = ca1[0];
                 if (ca1[i] == '\0')
                 {
                     ca1[i] = ch;
@@ -95,8 +94,6 @@ namespace MelveLin.util
             // tag is found case-insensitively even with text before it on the same line.
             StreamReader sr = new System.IO.StreamReader(fn, enc2write);
 
-            char[] tToFind = new char["</body>".Length];
-            char[] s2m = new char[tToFind.Length];
             string line = "";
             bool found = false;
             while (sr.Peek() > -1)
