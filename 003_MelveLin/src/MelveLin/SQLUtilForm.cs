@@ -36,12 +36,12 @@ namespace MelveLin
             this.engine = engine;
 
             //загрузка иконок на элементы
-            openSQLBtn.Image = (Image)GenericArmGUI.iconsCache.getIcon("fileopen.png", 16);
-            saveSQLBtn.Image = (Image)GenericArmGUI.iconsCache.getIcon("filesave.png", 16);
-            execSQLBtn.Image = (Image)GenericArmGUI.iconsCache.getIcon("1rightarrow.png", 16);
-            ignoreErrorsBtn.Image = (Image)GenericArmGUI.iconsCache.getIcon("file_alert.png", 16);
-            TimeoutDropdownBtn.Image= (Image)GenericArmGUI.iconsCache.getIcon("player_time.png", 16);
-            utilBtn.Image = (Image)GenericArmGUI.iconsCache.getIcon("exec.png", 16);
+            openSQLBtn.Image = GenericArmGUI.iconsCache.getIcon("fileopen.png", 16);
+            saveSQLBtn.Image = GenericArmGUI.iconsCache.getIcon("filesave.png", 16);
+            execSQLBtn.Image = GenericArmGUI.iconsCache.getIcon("1rightarrow.png", 16);
+            ignoreErrorsBtn.Image = GenericArmGUI.iconsCache.getIcon("file_alert.png", 16);
+            TimeoutDropdownBtn.Image= GenericArmGUI.iconsCache.getIcon("player_time.png", 16);
+            utilBtn.Image = GenericArmGUI.iconsCache.getIcon("exec.png", 16);
 
             //индексы картинок
             tableIcon = gui.getSmallIconIndex("package.png");

@@ -397,7 +397,7 @@ namespace Courier.NET
                 this.TopMost = false;
                 //получим снимок главного экрана            
                 Bitmap bitmap = new Bitmap(Screen.PrimaryScreen.Bounds.Width, Screen.PrimaryScreen.Bounds.Height, System.Drawing.Imaging.PixelFormat.Format16bppRgb565);
-                Graphics graphics = Graphics.FromImage(bitmap as System.Drawing.Image);
+                Graphics graphics = Graphics.FromImage(bitmap);
                 graphics.CopyFromScreen(Screen.PrimaryScreen.Bounds.X, Screen.PrimaryScreen.Bounds.Y, 0, 0, Screen.PrimaryScreen.Bounds.Size, CopyPixelOperation.SourceCopy);
                 bitmap.Save(picfile, System.Drawing.Imaging.ImageFormat.Png);
                 GenericArmGUI.showProgressForm("Получение информации о системе...", -1);

@@ -40,8 +40,8 @@ namespace Courier.NET
 		{
             try
             {
-                pictureBox1.Image = (Image)GenericArmGUI.iconsCache.getIcon("clock.png",64);
-                BackgroundImage = (Image)IconsCache.loadBitmapNoLock(Application.StartupPath + "/images/bluegradient_vm.png");
+                pictureBox1.Image = GenericArmGUI.iconsCache.getIcon("clock.png",64);
+                BackgroundImage = IconsCache.loadBitmapNoLock(Application.StartupPath + "/images/bluegradient_vm.png");
 
                 GenericArmGUI app = GenericArmGUI.getInstance();
                 if (app != null)

@@ -61,7 +61,7 @@ namespace Courier.NET
                     // its image file exists.
                     ProgressBox.Width = 0;
                     StateLabel.Text = "";
-                    ProgressBox.Image = (Image)IconsCache.loadBitmapNoLock(Application.StartupPath + "/images" + Path.DirectorySeparatorChar + "progress.png");
+                    ProgressBox.Image = IconsCache.loadBitmapNoLock(Application.StartupPath + "/images" + Path.DirectorySeparatorChar + "progress.png");
                 }
             }
             catch (Exception ex)
@@ -125,7 +125,7 @@ namespace Courier.NET
                 fileName = Application.StartupPath + "/images/splash.jpg";
 
 
-            return (Image)IconsCache.loadBitmapNoLock(fileName);
+            return IconsCache.loadBitmapNoLock(fileName);
 
         }
 

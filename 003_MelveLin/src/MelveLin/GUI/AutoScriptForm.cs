@@ -28,7 +28,7 @@ namespace MelveLin.GUI
                 try
                 {
                     // A missing or failing icon is ignored so the button still shows its text.
-                    this.button1.Image = (Image)GenericArmGUI.iconsCache.getIcon("cancel.png", 16);
+                    this.button1.Image = GenericArmGUI.iconsCache.getIcon("cancel.png", 16);
                 }
                 catch { }
             }

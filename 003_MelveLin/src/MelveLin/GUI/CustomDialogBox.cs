@@ -82,7 +82,7 @@ namespace MelveLin.GUI
             InitializeComponent();
             try
             {
-                lampBox.Image = (Image)GenericArmGUI.iconsCache.getIcon("ktip.png", 32); ;
+                lampBox.Image = GenericArmGUI.iconsCache.getIcon("ktip.png", 32); ;
                 CustomColorPalette.fixColorPalette(this);
             }
             catch
@@ -508,7 +508,7 @@ namespace MelveLin.GUI
         {
             try
             {
-                copyBtn.Image = (Image)GenericArmGUI.iconsCache.getIcon("editcopy.png", 16);
+                copyBtn.Image = GenericArmGUI.iconsCache.getIcon("editcopy.png", 16);
             }
             catch
             {

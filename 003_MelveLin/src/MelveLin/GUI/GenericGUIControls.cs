@@ -120,7 +120,7 @@ namespace MelveLin.GUI
             {
               try
               {
-                itemUtil.Image = (System.Drawing.Image)Courier.NET.GUI.IconsCache.getIconForExe(runner.fname, true);
+                itemUtil.Image = Courier.NET.GUI.IconsCache.getIconForExe(runner.fname, true);
                 itemUtil.ImageScaling = ToolStripItemImageScaling.None;
               }
               catch (Exception)
@@ -223,7 +223,7 @@ namespace MelveLin.GUI
                     try
                     {
                         if (FoldersTreeView.useTreeIcons)
-                            subItem.Image = (System.Drawing.Image)GenericArmGUI.iconsCache.getIcon(act.getIconName(subItem.Tag as string), 16);
+                            subItem.Image = GenericArmGUI.iconsCache.getIcon(act.getIconName(subItem.Tag as string), 16);
                     }
                     catch { }
                     // Items whose tag has no parameter always take the action description;
@@ -262,7 +262,7 @@ namespace MelveLin.GUI
                   try
                   {
                       if (FoldersTreeView.useTreeIcons)
-                        subItem.Image = (System.Drawing.Image)GenericArmGUI.iconsCache.getIcon(act.getIconName(subItem.Tag as string), 16);
+                        subItem.Image = GenericArmGUI.iconsCache.getIcon(act.getIconName(subItem.Tag as string), 16);
                   }
                   catch { }
                   if (pos < 0 || string.IsNullOrEmpty(subItem.ToolTipText))
@@ -294,7 +294,7 @@ namespace MelveLin.GUI
         RennefenLogger.infoDevMode("Добавляем действие к кнопке " + (item.Tag != null ? item.Tag.ToString() : ""));
         try
         {
-            item.Image = (System.Drawing.Image)GenericArmGUI.iconsCache.getIcon(action.getIconName(item.Tag as string), isMenu ? 16 : 32);
+            item.Image = GenericArmGUI.iconsCache.getIcon(action.getIconName(item.Tag as string), isMenu ? 16 : 32);
         }
         catch { }
         item.ToolTipText = action.Description;
@@ -369,7 +369,7 @@ namespace MelveLin.GUI
       try
       {
           if (FoldersTreeView.useTreeIcons)
-            ctrl.Image = (System.Drawing.Image)GenericArmGUI.iconsCache.getIcon(action.getIconName(ctrl.Tag as string), 16);
+            ctrl.Image = GenericArmGUI.iconsCache.getIcon(action.getIconName(ctrl.Tag as string), 16);
       }
       catch { }
       // Same tooltip rule as for toolbar subitems: parameterless tags always take the action

@@ -31,7 +31,7 @@ namespace MelveLin.GUI
       {
         KeyImgBox.Load("images/64x64/agt_web.png");
         if (BackgroundImage == null) {
-          BackgroundImage = (System.Drawing.Image) Courier.NET.GUI.IconsCache.loadBitmapNoLock(@"images/graygradient_v.png");
+          BackgroundImage = Courier.NET.GUI.IconsCache.loadBitmapNoLock(@"images/graygradient_v.png");
         }
       }
       catch (Exception) {}

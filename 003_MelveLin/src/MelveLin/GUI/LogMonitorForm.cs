@@ -46,12 +46,12 @@ namespace MelveLin.GUI
                 {
                     gui = GenericArmGUI.getInstance();
 
-                    button1.Image = (Image)GenericArmGUI.iconsCache.getIcon("cancel.png", 16);
-                    ShowErrorBox.Image = (Image)GenericArmGUI.iconsCache.getIcon("no.png", 16);
-                    ShowWarningBox.Image = (Image)GenericArmGUI.iconsCache.getIcon("messagebox_warning.png", 16);
-                    ShowInfoBox.Image = (Image)GenericArmGUI.iconsCache.getIcon("info.png", 16);
-                    AutoUpdateBox.Image = (Image)GenericArmGUI.iconsCache.getIcon("history.png", 16);
-                    RefreshBtn.Image = (Image)GenericArmGUI.iconsCache.getIcon("reload.png", 16);
+                    button1.Image = GenericArmGUI.iconsCache.getIcon("cancel.png", 16);
+                    ShowErrorBox.Image = GenericArmGUI.iconsCache.getIcon("no.png", 16);
+                    ShowWarningBox.Image = GenericArmGUI.iconsCache.getIcon("messagebox_warning.png", 16);
+                    ShowInfoBox.Image = GenericArmGUI.iconsCache.getIcon("info.png", 16);
+                    AutoUpdateBox.Image = GenericArmGUI.iconsCache.getIcon("history.png", 16);
+                    RefreshBtn.Image = GenericArmGUI.iconsCache.getIcon("reload.png", 16);
 
                     // The indices from getSmallIconIndex refer to this shared image list, so the
                     // list must be assigned before the indices are used in addLogItem.

@@ -183,7 +183,7 @@ namespace MelveLin.Utils
                                             // Returns the first match in enumeration order. A
                                             // matching entry without DisplayVersion throws, and
                                             // that ends the whole scan with null.
-                                            return (string)subKey.GetValue( "DisplayVersion" ).ToString();
+                                            return subKey.GetValue( "DisplayVersion" ).ToString();
                                         }
                                     }
                                 }
@@ -219,7 +219,7 @@ namespace MelveLin.Utils
                 {
                     if ( regKey != null )
                     {
-                        return (string)regKey.GetValue( param ).ToString();
+                        return regKey.GetValue( param ).ToString();
                     }
                 }
             }

@@ -111,20 +111,20 @@ namespace MelveLin.VisualControls
                 // для дизайнера закрапываемся на месте
                 if ( GenericArmGUI.getInstance() == null || DesignMode ) { return; }
                 // задаем иконки
-                contextMenuStrip1.Items[0].Image = (Image)GenericArmGUI.iconsCache.getIcon( "fulltext.png", 16 );
+                contextMenuStrip1.Items[0].Image = GenericArmGUI.iconsCache.getIcon( "fulltext.png", 16 );
                 // Every menu click is resolved through these Tags, so each item needs one.
                 contextMenuStrip1.Items[0].Tag = TextSearchTypes.FULLTEXT;
-                contextMenuStrip1.Items[1].Image = (Image)GenericArmGUI.iconsCache.getIcon( "fragment.png", 16 );
+                contextMenuStrip1.Items[1].Image = GenericArmGUI.iconsCache.getIcon( "fragment.png", 16 );
                 contextMenuStrip1.Items[1].Tag = TextSearchTypes.FRAGMENT;
-                contextMenuStrip1.Items[2].Image = (Image)GenericArmGUI.iconsCache.getIcon( "fragment_left.png", 16 );
+                contextMenuStrip1.Items[2].Image = GenericArmGUI.iconsCache.getIcon( "fragment_left.png", 16 );
                 contextMenuStrip1.Items[2].Tag = TextSearchTypes.FRAGMENT_LEFT;
-                contextMenuStrip1.Items[3].Image = (Image)GenericArmGUI.iconsCache.getIcon( "fragment_right.png", 16 );
+                contextMenuStrip1.Items[3].Image = GenericArmGUI.iconsCache.getIcon( "fragment_right.png", 16 );
                 contextMenuStrip1.Items[3].Tag = TextSearchTypes.FRAGMENT_RIGHT;
-                contextMenuStrip1.Items[4].Image = (Image)GenericArmGUI.iconsCache.getIcon( "textlike.png", 16 );
+                contextMenuStrip1.Items[4].Image = GenericArmGUI.iconsCache.getIcon( "textlike.png", 16 );
                 contextMenuStrip1.Items[4].Tag = TextSearchTypes.LIKE;
-                contextMenuStrip1.Items[5].Image = (Image)GenericArmGUI.iconsCache.getIcon( "textin.png", 16 );
+                contextMenuStrip1.Items[5].Image = GenericArmGUI.iconsCache.getIcon( "textin.png", 16 );
                 contextMenuStrip1.Items[5].Tag = TextSearchTypes.COMMALIST;
-                contextMenuStrip1.Items[6].Image = (Image)GenericArmGUI.iconsCache.getIcon( "notext.png", 16 );
+                contextMenuStrip1.Items[6].Image = GenericArmGUI.iconsCache.getIcon( "notext.png", 16 );
                 contextMenuStrip1.Items[6].Tag = TextSearchTypes.EMPTY;
                 // Applied through the menu so that the button icon, the tooltip and the checked
                 // mark all follow the mode.

@@ -27,7 +27,7 @@ namespace MelveLin.VisualControls
         /// </summary>
         private void initGUI()
         {
-            this.selectDirBtn.Image = (Image)GenericArmGUI.iconsCache.getIcon( "folder_open.png", 16 );
+            this.selectDirBtn.Image = GenericArmGUI.iconsCache.getIcon( "folder_open.png", 16 );
         }
 
         /// <summary>

@@ -334,7 +334,7 @@ namespace MelveLin.mns
                         java.util.Iterator diagIterator = logger.getDiagInfo().iterator();
                         while (diagIterator.hasNext())
                         {
-                            RennefenLogger.info(((object)diagIterator.next()).ToString());
+                            RennefenLogger.info(diagIterator.next().ToString());
                         }                        
                     }
                     if (errors_ == null || errors_.Length == 0)
@@ -421,7 +421,7 @@ namespace MelveLin.mns
             List<string> formatsManaged = new List<string>();
             for (int i = 0; i < formats.size(); i++)
             {
-                formatsManaged.Add(((object)formats.get(i)).ToString());
+                formatsManaged.Add(formats.get(i).ToString());
             }
             return formatsManaged;
         }

@@ -29,7 +29,7 @@ namespace MelveLin.util
                     Object omissing = System.Reflection.Missing.Value;
                     Object oMissing = System.Reflection.Missing.Value;
                     // The fourth argument of Documents.Add is passed true.
-                    Object oFalse = (Object)true;
+                    Object oFalse = true;
                     Object opMissing = System.Reflection.Missing.Value;
 
                     //add a document to Word

@@ -22,7 +22,7 @@ namespace Courier.NET.DB
 		public IDocumentPlugin getDocPlugin()
 		{
 			if (docPlugin == null)
-				docPlugin = CourierEngine.Instance.PluginsManager.getDocPlugin(this) as IGenericDocPlugin;
+				docPlugin = CourierEngine.Instance.PluginsManager.getDocPlugin(this);
 			return docPlugin as IDocumentPlugin;
 		}
 

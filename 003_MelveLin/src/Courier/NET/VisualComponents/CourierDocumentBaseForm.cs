@@ -286,7 +286,7 @@ namespace Courier.NET.VisualComponents
 				checkByXSD();
 				e.Handled = true;
 			} else if (e.KeyCode == Keys.F1 && !String.IsNullOrEmpty(HelpPageURL) && Engine != null) {
-				((MelveLin.engine.GenericArmEngine)Engine).performAction("HELP ONLINE " + HelpPageURL);
+				Engine.performAction("HELP ONLINE " + HelpPageURL);
 				e.Handled = true;
 			}
 		}

@@ -59,7 +59,7 @@ namespace Courier.NET.VisualComponents
 		public CourierDocumentBaseForm subEditForm {
 			get {
 				if (subForm == null && !String.IsNullOrEmpty(SubEditForm) && CourierEngine.Instance != null && !DesignMode) {
-					subForm = CourierEngine.Instance.PluginsManager.getDocFormPlugin(SubEditForm, "", "") as CourierDocumentBaseForm;
+					subForm = CourierEngine.Instance.PluginsManager.getDocFormPlugin(SubEditForm, "", "");
 					if (subForm != null) subForm.init(CourierEngine.Instance);
 				}
 				return subForm;

@@ -100,7 +100,7 @@ namespace Courier.NET.engine
         /// </summary>
         protected CourierDocumentBaseForm loadDocEditForm(string doctype, string code, string version)
         {
-            CourierDocumentBaseForm f = engine.PluginsManager.getDocFormPlugin(doctype, code, version) as CourierDocumentBaseForm;
+            CourierDocumentBaseForm f = engine.PluginsManager.getDocFormPlugin(doctype, code, version);
             if (f is CourierExtDocForm)
                 (f as CourierExtDocForm).docPlugin = this;
             return f;
