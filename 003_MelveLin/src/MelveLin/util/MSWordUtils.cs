@@ -29,11 +29,11 @@ namespace MelveLin.util
                     Object omissing = System.Reflection.Missing.Value;
                     Object oMissing = System.Reflection.Missing.Value;
                     // The fourth argument of Documents.Add is passed true.
-                    Object oFalse = true;
+                    Object oVisible = true;
                     Object opMissing = System.Reflection.Missing.Value;
 
                     //add a document to Word
-                    Microsoft.Office.Interop.Word._Document oDoc = oWordApp.Documents.Add(ref missing, ref omissing, ref oMissing, ref oFalse);
+                    Microsoft.Office.Interop.Word._Document oDoc = oWordApp.Documents.Add(ref missing, ref omissing, ref oMissing, ref oVisible);
                     //inset the text to check - into thefirst (only) word of the document
                     oDoc.Words.First.InsertBefore(text);
 
