@@ -200,19 +200,19 @@ namespace MelveLin.GUI
                   subItem.ForeColor = mainForm.ForeColor;
                 if (subItem.Tag != null)
                 {
-                  string as1 = subItem.Tag.ToString();
-                  if (!string.IsNullOrEmpty(as1))
+                  string actionName = subItem.Tag.ToString();
+                  if (!string.IsNullOrEmpty(actionName))
                   {
                     // A tag is the action name optionally followed by a space and a parameter,
                     // e.g. "RUN_UTIL calc" resolves action "RUN_UTIL". A leading space (pos 0)
                     // leaves the tag whole.
-                    int pos = as1.IndexOf(' ');
+                    int pos = actionName.IndexOf(' ');
                     if (pos > 0)
-                      as1 = as1.Substring(0, pos);
-                    GenericArmAction act = GenericArmGUI.ActionList.getAction(as1);
+                      actionName = actionName.Substring(0, pos);
+                    GenericArmAction act = GenericArmGUI.ActionList.getAction(actionName);
                     if (act == null)
                     {
-                      RennefenLogger.warn("Для действия [" + as1 + "] не найдено описание!");
+                      RennefenLogger.warn("Для действия [" + actionName + "] не найдено описание!");
                       // Unknown actions get a placeholder so the item is still wired to the
                       // dispatcher and tracked for state.
                       act = new DefaultAbsentAction();
@@ -244,16 +244,16 @@ namespace MelveLin.GUI
                 subItem.ForeColor = mainForm.ForeColor;
               if (subItem.Tag != null)
               {
-                string as1 = subItem.Tag.ToString();
-                if (!string.IsNullOrEmpty(as1))
+                string actionName = subItem.Tag.ToString();
+                if (!string.IsNullOrEmpty(actionName))
                 {
-                  int pos = as1.IndexOf(' ');
+                  int pos = actionName.IndexOf(' ');
                   if (pos > 0)
-                    as1 = as1.Substring(0, pos);
-                  GenericArmAction act = GenericArmGUI.ActionList.getAction(as1);
+                    actionName = actionName.Substring(0, pos);
+                  GenericArmAction act = GenericArmGUI.ActionList.getAction(actionName);
                   if (act == null)
                   {
-                    RennefenLogger.warn("Для действия [" + as1 + "] не найдено описание!");
+                    RennefenLogger.warn("Для действия [" + actionName + "] не найдено описание!");
                     act = new DefaultAbsentAction();
                   }
                   act.Controls.Add(subItem);
