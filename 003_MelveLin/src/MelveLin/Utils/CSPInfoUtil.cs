@@ -236,58 +236,58 @@ namespace MelveLin.Utils
         public static String getVipNetVersion()
         {
 
-            RegistryKey ret = null;
-            String ret1 = "";
+            RegistryKey productKey = null;
+            String version = "";
             // попытка 1, получить данные из реестра
             try
             {
                 string sub_key = "Software\\Infotecs\\Setup\\Products\\InfoTeCS-CSP";
                 try
                 {
-                    ret = Registry.LocalMachine.OpenSubKey( sub_key, false );
-                    if ( ret != null )
+                    productKey = Registry.LocalMachine.OpenSubKey( sub_key, false );
+                    if ( productKey != null )
                     {
                         try
                         {
-                            // If any of the three values is missing, ret1 stays "" and the next
+                            // If any of the three values is missing, version stays "" and the next
                             // attempt runs. Values 4, 4 and 2 give "4.4.2".
-                            string majorVersion = ret.GetValue( "VersionMajor" ).ToString();
-                            string minorVersion = ret.GetValue( "VersionMinor" ).ToString();
-                            string buildVersion = ret.GetValue( "VersionBuild" ).ToString();
-                            ret1 = majorVersion + "." + minorVersion + "." + buildVersion;
+                            string majorVersion = productKey.GetValue( "VersionMajor" ).ToString();
+                            string minorVersion = productKey.GetValue( "VersionMinor" ).ToString();
+                            string buildVersion = productKey.GetValue( "VersionBuild" ).ToString();
+                            version = majorVersion + "." + minorVersion + "." + buildVersion;
                         }
                         catch ( Exception )
                         {
                         }
                         finally
                         {
-                            if ( ret != null )
-                                ret.Close();
+                            if ( productKey != null )
+                                productKey.Close();
                         }
                         // сработала попытка
                     }
                     // попытка 2. Получить данные из списка установленных программ
-                    if ( String.IsNullOrWhiteSpace( ret1 ) )
+                    if ( String.IsNullOrWhiteSpace( version ) )
                     {
                         string cryptoProRegPath64 = "Software\\Microsoft\\Windows\\CurrentVersion\\Uninstall";
                         string cryptoProRegPath32 = "Software\\Wow6432Node\\Microsoft\\Windows\\CurrentVersion\\Uninstall";
 
                         // ищем по всем вложенным папкам содержимое ключа 
                         List<string> targets = new List<string>( 1 ) { "VIPNet CSP" };
-                        ret1 = findVersionInPath( cryptoProRegPath64, "DisplayName", targets );
-                        if ( String.IsNullOrWhiteSpace( ret1 ) )
+                        version = findVersionInPath( cryptoProRegPath64, "DisplayName", targets );
+                        if ( String.IsNullOrWhiteSpace( version ) )
                         {
-                            ret1 = findVersionInPath( cryptoProRegPath32, "DisplayName", targets );
+                            version = findVersionInPath( cryptoProRegPath32, "DisplayName", targets );
                         }
                         else
                         {
                             // A match in the native uninstall list is returned at once and skips
                             // the file check.
-                            return ret1;
+                            return version;
                         }
                     }
 
-                    if ( !String.IsNullOrWhiteSpace( ret1 ) )
+                    if ( !String.IsNullOrWhiteSpace( version ) )
                     {
                         // попытка 3. Получить информацию из свойства файла
                         // файл обязательно должен заполнять соотвествующие поля
@@ -299,7 +299,7 @@ namespace MelveLin.Utils
 
                         if ( path == null )
                         {
-                            ret1 = null;
+                            version = null;
                         }
                         else
                         {
@@ -307,7 +307,7 @@ namespace MelveLin.Utils
                             if ( fi.Extension == ".dll" || fi.Extension == ".exe" || fi.Extension == ".sys" )
                             {
                                 System.Diagnostics.FileVersionInfo ver = System.Diagnostics.FileVersionInfo.GetVersionInfo( path );
-                                ret1 = ver.FileVersion;
+                                version = ver.FileVersion;
 
                             }
                         }
@@ -318,7 +318,7 @@ namespace MelveLin.Utils
                 {
                     // Errors are logged and give null instead of a partial result.
                     RennefenLogger.info( e.Message );
-                    ret1 = null;
+                    version = null;
                 }
             }
             catch ( Exception e1 )
@@ -327,7 +327,7 @@ namespace MelveLin.Utils
                 return null;
             }
 
-            return ret1;
+            return version;
         }
 
 
