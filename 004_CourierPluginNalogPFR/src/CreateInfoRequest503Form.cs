@@ -206,7 +206,7 @@ namespace CourierPluginNalogPFR
             // digits only if the user agrees.
             if (OKTMO.Key.Length != 8)
             {
-                if (!(CourierGUI.Instance as GenericArmGUI).showWarningDlgYesNo("В ИОН Вы можете вводить только 8-значные коды ОКТМО (требование формата).\r\n" + 
+                if (!CourierGUI.Instance.showWarningDlgYesNo("В ИОН Вы можете вводить только 8-значные коды ОКТМО (требование формата).\r\n" + 
                     "Усечь до первых 8 цифр (код муниципального образования)?"))
                 {
                     return;

@@ -77,8 +77,8 @@ namespace CourierPluginNalogPFR
                 // Item 0 is relabeled only after it is selected; index 0 means "current
                 // organization" and "current director" throughout, not a database row.
                 npComboBox.SelectedIndex = 0;
-                ((ComboBox)npComboBox).Items[0] = Engine.LocalOrganization.code + " " + Engine.LocalOrganization.Name + " (текущая организация)";
-                ((ComboBox)signerComboBox).Items[0] = currentOrgDirectorFIO + " (руководитель текущей организации)";
+                npComboBox.Items[0] = Engine.LocalOrganization.code + " " + Engine.LocalOrganization.Name + " (текущая организация)";
+                signerComboBox.Items[0] = currentOrgDirectorFIO + " (руководитель текущей организации)";
                 signerComboBox.SelectedIndex = 0;
                 responseType.SelectedIndex = 0;
 
@@ -542,7 +542,7 @@ namespace CourierPluginNalogPFR
 
         private void linkLabel1_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            ((GenericArmEngine)CourierEngine.Instance).performAction(@"HELP ONLINE help_no5.htm");
+            CourierEngine.Instance.performAction(@"HELP ONLINE help_no5.htm");
         }
     }
 }

@@ -84,7 +84,7 @@ namespace CourierPluginNalogPFR  {
                 FIASBtn.TextImageRelation = TextImageRelation.ImageAboveText;
                 toolBar.Items.Add(FIASBtn);
                 // The FIAS button is shown only when the GUI setting FIASUrl is not empty.
-                FIASBtn.Visible = !String.IsNullOrEmpty(((MelveLin.engine.GenericArmEngine)Courier.NET.engine.CourierEngine.Instance).getSetting("GUI", "FIASUrl"));
+                FIASBtn.Visible = !String.IsNullOrEmpty(Courier.NET.engine.CourierEngine.Instance.getSetting("GUI", "FIASUrl"));
             }
         }
 
@@ -435,7 +435,7 @@ namespace CourierPluginNalogPFR  {
         }
 
         private void linkLabel1_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e) {
-            ((MelveLin.engine.GenericArmEngine)Courier.NET.engine.CourierEngine.Instance).performAction("HELP ONLINE help_no5.htm");
+            Courier.NET.engine.CourierEngine.Instance.performAction("HELP ONLINE help_no5.htm");
         }
     }
 }

@@ -45,7 +45,7 @@ namespace CourierPluginNalogPFR.standard_plugins.egrul {
                 return false;
             // The organisation code is compared verbatim with the certificate value, so it must be
             // stored as a bare 10- or 12-digit taxpayer number.
-            string corrInn = ((CourierEngine)engine).LocalOrganization.code;  // код абонента должен обязательно являться ИНН!
+            string corrInn = engine.LocalOrganization.code;  // код абонента должен обязательно являться ИНН!
             System.Security.Cryptography.X509Certificates.X509Certificate2 certObj = CryptUtils.getCertFromBytes(courierCert.CertFile);
             Dictionary<string, string> certDN = ASN1Parser.parse(certObj.Subject); // разбираем LDAP-строку Subject сертификата
             // A 12-digit value with a leading "00" is cut to its last 10 digits, e.g.

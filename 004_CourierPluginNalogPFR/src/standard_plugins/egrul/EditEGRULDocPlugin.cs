@@ -41,7 +41,7 @@ namespace CourierPluginNalogPFR.standard_plugins.egrul {
 			// Генерим xml
 			XmlDocument doc = new XmlDocument();
 			var abon = document.recipient;
-			doc.LoadXml(CourierJEUtil.generateJEXml(form, (CourierAbonent)abon));
+			doc.LoadXml(CourierJEUtil.generateJEXml(form, abon));
 
 			// Генерим подписываемые данные
 			byte[] signableData = CourierJEUtil.generateJESignableData(doc);
@@ -62,7 +62,7 @@ namespace CourierPluginNalogPFR.standard_plugins.egrul {
 			} else if (document.Code == "RESPONSE" && document.hasAttachments) {
 				List<CourierAttachment> docs = document.getAttachments();
 				if (docs.Count > 1)
-					((GenericArmGUI) CourierGUI.Instance).showMessage("Прислано более одного ответа (выписки).\r\nСейчас будет открыт первый ответ из списка, остальные Вы можете открыть на просмотр двойным щелчком в списке вложений (в нижней части формы предпросмотра)");
+					CourierGUI.Instance.showMessage("Прислано более одного ответа (выписки).\r\nСейчас будет открыт первый ответ из списка, остальные Вы можете открыть на просмотр двойным щелчком в списке вложений (в нижней части формы предпросмотра)");
 
 				// When a response has more than one attachment, only the first is opened; with
 				// none, the default view is used.

@@ -92,7 +92,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog
                 // confirms it again.
                 if (targetCodes.Where(p => p == this.document.recipient.code).Any())
                 {
-                    if (!((GenericArmGUI)CourierGUI.Instance).showWarningDlgYesNo("Данное сообщение уже было направлено в НО " + this.document.recipient.code +
+                    if (!CourierGUI.Instance.showWarningDlgYesNo("Данное сообщение уже было направлено в НО " + this.document.recipient.code +
                         " ранее, все равно создать клон для этого НО?"))
                     {
                         targetCodes = targetCodes.Where(p => p != this.document.recipient.code).ToList();

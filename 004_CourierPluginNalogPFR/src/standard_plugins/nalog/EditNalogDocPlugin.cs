@@ -43,7 +43,7 @@ public class EditNalogDocPlugin : DefaultEditDocPlugin
 		if (document.getSignatures().Count > 0 && document.filename.ToLower().EndsWith(".xml"))
 		{
             // спросим, нужно ли выводить Данные об ЭП из связанного оригинального документа
-            if (((GenericArmGUI)CourierGUI.Instance).showConfirmDlgYesNo("Добавить штампы с ЭП под документом?"))
+            if (CourierGUI.Instance.showConfirmDlgYesNo("Добавить штампы с ЭП под документом?"))
             {
                 // пробуем по связи найти оригинальный документ (с отправленным квитом)
                 var originalDoc = AGenericDBRecord.get<CourierDocument>("DOC_ORIG_REL_DOC_ID=@param1 AND DOC_FILENAME LIKE @param2 AND DOC_STATE='PROCESSED'", document.relatedOriginalDocId, CourierEngine.Instance.dbAdapter.getDBType() == "MSSQL" ? "KV[_]%" : "KV%");

@@ -45,7 +45,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog
             // A binary file gets a warning and is opened with view() instead of the text viewer.
             if (!document.filename.StartsWith("T"))
             {
-                ((GenericArmGUI)engine.getGUI()).showWarningMessage("Данный файл имеет двоичный формат (файл MS Office) и не может быть открыт в виде текста!");
+                engine.getGUI().showWarningMessage("Данный файл имеет двоичный формат (файл MS Office) и не может быть открыт в виде текста!");
                 view();
                 return;
             }
@@ -75,7 +75,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog
             }
             catch (Exception ex)
             {
-                ((GenericArmGUI)engine.getGUI()).showErrorMessage("Ошибка открытия файла", ex);
+                engine.getGUI().showErrorMessage("Ошибка открытия файла", ex);
                 return;
             }
 

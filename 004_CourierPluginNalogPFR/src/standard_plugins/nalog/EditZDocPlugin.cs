@@ -59,7 +59,7 @@ public class EditZDocPlugin : CourierPluginNalogPFR.standard_plugins.nalog.EditN
         }
         catch (Exception ex)
         {
-            ((GenericArmGUI)engine.getGUI()).showErrorMessage("Ошибка открытия файла", ex);
+            engine.getGUI().showErrorMessage("Ошибка открытия файла", ex);
             return;
         }
 

@@ -36,7 +36,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
             CreateInfoRequest505Form f = createEditForm();
             f.init(engine);
 
-            this.document = new CourierDocument(((MelveLin.engine.GenericArmEngine)this.engine).getDBConnection(), engine);
+            this.document = new CourierDocument(this.engine.getDBConnection(), engine);
             this.document.init(doctype, code, version, "tmp", "Запрос на информационное обслуживание",
                 engine.LocalOrganization.Id, engine.LocalOrganization.Id, "DRAFT");
 

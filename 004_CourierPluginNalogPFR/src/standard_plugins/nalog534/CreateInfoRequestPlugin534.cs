@@ -37,7 +37,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
         /// </summary>
         public static DateTime getFormat503Date()
         {
-            return ((GenericArmEngine)CourierEngine.Instance).getDateSetting("ion", "Date503", new DateTime(2015, 1, 1));
+            return CourierEngine.Instance.getDateSetting("ion", "Date503", new DateTime(2015, 1, 1));
         }
 
         public override int? createDoc(string doctype, string code, string version, CourierDocument docToClone)

@@ -92,7 +92,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
             string[] ssfiles = Directory.GetFiles(engine.XslTemplatesPath, header.headerValue + "*", SearchOption.TopDirectoryOnly);
             if (ssfiles.Length == 0)
             {
-                (engine.getGUI() as GenericArmGUI).showErrorMessage("Не найден шаблон просмотра для документа " + document.filename + ", КНД - " + header.headerValue);
+                engine.getGUI().showErrorMessage("Не найден шаблон просмотра для документа " + document.filename + ", КНД - " + header.headerValue);
                 return;
             }
             // The template is used only when the generic viewer declines the file.
@@ -100,7 +100,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
                 return;
 
             byte[] ss = File.ReadAllBytes(ssfiles[0]);
-            (engine.getGUI() as GenericArmGUI).showWithSaxon(document, content1, ss, ssfiles[0].EndsWith(".saxon"));
+            engine.getGUI().showWithSaxon(document, content1, ss, ssfiles[0].EndsWith(".saxon"));
         }
 
         public override void viewAttachment(CourierAttachment attachment, string parameter)

@@ -176,7 +176,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
 
             if (!string.IsNullOrEmpty(PFiO) && !string.IsNullOrEmpty(UPFiO) && getWarnings) { 
                 if (!PFiO.Equals(UPFiO, StringComparison.OrdinalIgnoreCase)) {
-                if (!((GenericArmGUI)engine.getGUI()).showWarningDlg("По приказу №534, значение тэга Подписант [" + PFiO + "] "
+                if (!engine.getGUI().showWarningDlg("По приказу №534, значение тэга Подписант [" + PFiO + "] "
                      + "в файле НБО/ИОН обязано совпадать с ФИО УП [" + UPFiO + "] в приложенном файле доверенности."
                      + "\r\nДокумент с расхождением в этих полях с большой вероятностью будет отвергнут сервером НО."
                      + "\r\nРекомендуется приложить корректную доверенность к файлу НБО/ИОН."
@@ -216,7 +216,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
                 if (string.IsNullOrEmpty(signerName)) signerName = PFiO;
                 if (getWarnings)
                 {
-                    if (!((GenericArmGUI)engine.getGUI()).showWarningDlg("Документ не подписан подписью УП или Подписанта [" + signerName + "].\r\nДокумент с большой вероятностью будет отвергнут сервером НО.\r\nРекомендуется отозвать все подписи и подписать документ заново.\r\nВсе равно продолжить?"))
+                    if (!engine.getGUI().showWarningDlg("Документ не подписан подписью УП или Подписанта [" + signerName + "].\r\nДокумент с большой вероятностью будет отвергнут сервером НО.\r\nРекомендуется отозвать все подписи и подписать документ заново.\r\nВсе равно продолжить?"))
                         throw new Exception("Отсутствует ЭП подписанта, упомянутого в Доверенности либо в отправляемом документе!");
                 }
             }
@@ -253,7 +253,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
                 checkAttSize(a.FileName, a.Size);
 
                 //сжатие стрима
-                bool fileSizeLessOrEqMemoryLimit = a.Size <= ((GenericArmEngine)engine).getIntSetting("Debug", "StreamMemoryLimit", 64 * 1048576);
+                bool fileSizeLessOrEqMemoryLimit = a.Size <= engine.getIntSetting("Debug", "StreamMemoryLimit", 64 * 1048576);
                 if (fileSizeLessOrEqMemoryLimit)
                 {
                     attachmentDoc.DocContent = a.getFile();

@@ -482,7 +482,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
         /// </summary>
         protected virtual string generateConfirmationIdFile()
         {
-            UniFormDocument uniDoc = mainUniDocument ?? (UniFormDocument)incomingContainer.Docs[0];
+            UniFormDocument uniDoc = mainUniDocument ?? incomingContainer.Docs[0];
             string origFile = uniDoc.OriginalDocFileName;
             string[] parts = origFile.Split('_');
             if (parts.Length < 3)

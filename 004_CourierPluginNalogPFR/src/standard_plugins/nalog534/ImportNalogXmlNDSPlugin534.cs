@@ -32,7 +32,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
 			{
 				// Declining throws and aborts the import. Accepting records the mismatch in
 				// FLKWarnings and continues.
-				if (!((MelveLin.GUI.GenericArmGUI)CourierGUI.Instance).showWarningDlg("Номер корректировки в исходном документе \"" + deliveryId + "\" не совпадает с номером корректировки во вложении \"" + attachmentId + "\"\n Продолжить импорт?"))
+				if (!CourierGUI.Instance.showWarningDlg("Номер корректировки в исходном документе \"" + deliveryId + "\" не совпадает с номером корректировки во вложении \"" + attachmentId + "\"\n Продолжить импорт?"))
 					throw new Exception("Импорт прекращен из-за обнаруженной ошибки в приложенном файле " + attName + "!");
 				FLKWarnings += "Расхождение НомКорр в " + attName + "\r\n";
 			}

@@ -44,10 +44,10 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
                 catch (Exception ex)
                 {
                     RennefenLogger.error("Ошибка добавления доверенности", ex);
-                    ((GenericArmGUI)CourierGUI.Instance).showWarningMessage("Импорт прерван пользователем по причине найденных неточностей в сведениях о доверенности:\r\n" + ex.Message + "\r\nВнесите необходимые исправления и повторите операцию!");
+                    CourierGUI.Instance.showWarningMessage("Импорт прерван пользователем по причине найденных неточностей в сведениях о доверенности:\r\n" + ex.Message + "\r\nВнесите необходимые исправления и повторите операцию!");
                     ((DefaultDocumentPlugin)document.getDocPlugin()).performAction("DELETE", "");
                     ((DefaultDocumentPlugin)document.getDocPlugin()).performAction("PURGE", "");
-                    ((GenericArmGUI)engine.getGUI()).MainFoldersTree.refreshHotCount("DRAFT", "DRAFT_ALL");
+                    engine.getGUI().MainFoldersTree.refreshHotCount("DRAFT", "DRAFT_ALL");
                     return false;
                 }
             }
@@ -163,7 +163,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
             // value such as "," would also pass.
             string neededTypes = isWarrantNeeded || isWarrantToMyOwnDocsNeeded(engine, hr.SignerFIO, hr?.SignerType ?? "1") ? "2,4,6" : "1,3,5";
             if (!neededTypes.Contains(hr.SignerType))
-                ((GenericArmGUI)CourierGUI.Instance).showWarningMessage("Значение ПрПодп (признак подписанта) " + hr.SignerType +
+                CourierGUI.Instance.showWarningMessage("Значение ПрПодп (признак подписанта) " + hr.SignerType +
                     " в тэге Подписант не соответствует форматным требованиям, это может привести к отказу в приеме файла!");
         }
 
@@ -191,7 +191,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
                 // FLKWarnings. A format-version mismatch below is always fatal.
                 if (corrnum != corrnum1)
                 {
-                    if (!((GenericArmGUI)CourierGUI.Instance).showWarningDlg("Номер корректировки в исходном документе \"" + corrnum + "\" не совпадает с номером корректировки " + corrnum1 + " во вложении \"" + attName + "\"\n Продолжить импорт?"))
+                    if (!CourierGUI.Instance.showWarningDlg("Номер корректировки в исходном документе \"" + corrnum + "\" не совпадает с номером корректировки " + corrnum1 + " во вложении \"" + attName + "\"\n Продолжить импорт?"))
                     {
                         throw new RegularExceptionWithMessage("Импорт прекращен из-за обнаруженной ошибки в приложенном файле " + TextUtils.truncateFileName(attName, 32) + " (расхождение НомКорр)!", "WARN");
                     }
@@ -327,7 +327,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
             // differs, the user may still proceed, and the warning is logged in FLKWarnings.
             if (hr.SignerType == "1" && innNP != ((GenericArmEngine)engine).LocalOrganization.code)
             {
-                if (!((GenericArmGUI)engine.getGUI()).showWarningDlg("В выбранном файле отчетности атрибут ПрПодп (признак подписанта) в тэге Подписант равен 1, что допустимо только для отправки своей отчетности.\r\nВсе равно импортировать (документ может быть отвергнут в ЭОД)?"))
+                if (!engine.getGUI().showWarningDlg("В выбранном файле отчетности атрибут ПрПодп (признак подписанта) в тэге Подписант равен 1, что допустимо только для отправки своей отчетности.\r\nВсе равно импортировать (документ может быть отвергнут в ЭОД)?"))
                 {
                     throw new RegularExceptionWithMessage("Ошибка в атрибуте ПрПодп!", "WARN");
                 }
@@ -366,7 +366,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
         public static string getCurrentDoverVersion()
         {
             // The default version applies when the Dover/FormatVersion setting is absent.
-            return ((GenericArmEngine)CourierEngine.Instance).getSetting("Dover", "FormatVersion", "5.02");
+            return CourierEngine.Instance.getSetting("Dover", "FormatVersion", "5.02");
         }
     }
 }

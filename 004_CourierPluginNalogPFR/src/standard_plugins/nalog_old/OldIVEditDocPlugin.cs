@@ -29,7 +29,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog_old
             }
             catch (System.Exception e)
             {
-                GenericArmGUI gui = (GenericArmGUI)engine.getGUI();
+                GenericArmGUI gui = engine.getGUI();
                 gui.showErrorMessage("Ошибка открытия файла", e);
                 return;
             }

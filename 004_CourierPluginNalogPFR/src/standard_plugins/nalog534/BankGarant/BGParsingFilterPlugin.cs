@@ -32,11 +32,11 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.BankGarant
                 return true;
 
             header = new MNSBankGarantParser("XDesc");
-            (header as MNSXmlFileHeaderInfo).parse(fullpath);
+            header.parse(fullpath);
 
             // Keys must match getExtraColumnNames, or the columns stay empty.
-            headers.Add("ИНН", (header as MNSXmlFileHeaderInfo).INN);
-            headers.Add("КПП", (header as MNSXmlFileHeaderInfo).KPP);
+            headers.Add("ИНН", header.INN);
+            headers.Add("КПП", header.KPP);
             headers.Add("№Увед", header.UvedNumber);
             headers.Add("№Гарант", header.GarantNumber);
             headers.Add("№Дог.Гарант", header.GarantDogNumber);

@@ -71,7 +71,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.Declaration
         {
              GenericArmAction action = GenericArmEngine.ActionList.getAction(actionName);
              
-				 	(document as AGenericDBRecord).getById((document as AGenericDBRecord).Id);
+				 	document.getById(document.Id);
 
             // A disabled action is refused with false and nothing is done.
             if (!isActionEnabled(actionName))
@@ -95,7 +95,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.Declaration
            // Plain string comparison, so "5.03" sorts below "5.04" and is refused with a warning.
            if (document.version.CompareTo("5.04") < 0)
             {
-                ((GenericArmGUI)CourierGUI.Instance).
+                CourierGUI.Instance.
                     showWarningMessage("Файлы НДС версий ниже 5.04 не содержат приложений " +
                                        "с информацией о контрагентах, и проверять их нет смысла!");
                 return;
@@ -137,7 +137,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.Declaration
                     // checking the remaining files.
                     if (!allChecksOK && errorIsCritical)
                     {
-                        if (!((GenericArmGUI)CourierGUI.Instance).
+                        if (!CourierGUI.Instance.
                             showWarningDlg("Продолжить проверки следующих файлов, несмотря на ошибку (не рекомендуется)?"))
                             break;
                     }
@@ -146,10 +146,10 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.Declaration
             GenericArmGUI.hideProgressForm();
             // The count covers only files checked before any early stop.
             if (allChecksOK)
-                ((GenericArmGUI)CourierGUI.Instance).
+                CourierGUI.Instance.
                     showMessage("Все контрагенты (" + contragentsCount.ToString() + ") успешно прошли проверку!");
             else
-                ((GenericArmGUI)CourierGUI.Instance).
+                CourierGUI.Instance.
                      showErrorMessage("Часть контрагентов (из " + contragentsCount.ToString()
                           + ") не прошла проверку!");
 

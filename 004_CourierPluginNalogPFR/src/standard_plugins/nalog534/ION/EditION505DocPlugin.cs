@@ -37,7 +37,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ION
             xdoc.LoadXml(xml);
 
             XmlNodeList documents = xdoc.DocumentElement.GetElementsByTagName("Документ");
-            XmlNode docNode = (XmlNode)documents[0];
+            XmlNode docNode = documents[0];
 
             // A document with fewer than 10 child nodes that was not created in this program is
             // edited as raw text in Windows-1251. Only the other documents open the full form.
@@ -116,9 +116,9 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ION
 
 	            XmlUtil.setAttrValue(docNode, "ИдПол", TaxCode2);
 	            XmlUtil.setAttrValue(docNode, "КодНОРег", TaxCode1);	//коды НО
-	            XmlUtil.setAttrValue(docNode, "ИдФайл", Path.GetFileNameWithoutExtension((form.Document as CourierDocument).filename));
+	            XmlUtil.setAttrValue(docNode, "ИдФайл", Path.GetFileNameWithoutExtension(form.Document.filename));
 	            
-	            (document as CourierDocument).update();
+	            document.update();
 	
 	            //генерируем содержимое - печатную форму
 	            form.Document = document;

@@ -36,7 +36,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.NpLetter
         /// </summary>
         public static DateTime getDate503()
         {
-            return ((GenericArmEngine)CourierEngine.Instance).getDateSetting("NPLetter", "Date503", new DateTime(2015, 1, 1));
+            return CourierEngine.Instance.getDateSetting("NPLetter", "Date503", new DateTime(2015, 1, 1));
         }
 
         /// <summary>

@@ -40,11 +40,11 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.NpLetter
             try
             {
                 // Добавляем кнопки
-                AddBtn.Image = (Image)GenericArmGUI.iconsCache.getIcon("edit_add.png", 16);
-                DeleteBtn.Image = (Image)GenericArmGUI.iconsCache.getIcon("edit_remove.png", 16);
+                AddBtn.Image = GenericArmGUI.iconsCache.getIcon("edit_add.png", 16);
+                DeleteBtn.Image = GenericArmGUI.iconsCache.getIcon("edit_remove.png", 16);
 
-                SaveRcptBtn.Image = (Image)GenericArmGUI.iconsCache.getIcon("filesave.png", 16);
-                LoadRcptBtn.Image = (Image)GenericArmGUI.iconsCache.getIcon("fileopen.png", 16);
+                SaveRcptBtn.Image = GenericArmGUI.iconsCache.getIcon("filesave.png", 16);
+                LoadRcptBtn.Image = GenericArmGUI.iconsCache.getIcon("fileopen.png", 16);
 
                 toolStrip1.BackgroundImage = GenericArmGUI.ToolbarGradientImage;
 

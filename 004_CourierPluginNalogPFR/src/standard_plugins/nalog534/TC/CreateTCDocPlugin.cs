@@ -100,7 +100,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.TC
                 }
             }
 
-            ((GenericArmGUI)engine.getGUI()).MainFoldersTree.refreshHotCount(new string[] { "DRAFT", "DRAFT_ALL" });
+            engine.getGUI().MainFoldersTree.refreshHotCount(new string[] { "DRAFT", "DRAFT_ALL" });
         }
 
     }

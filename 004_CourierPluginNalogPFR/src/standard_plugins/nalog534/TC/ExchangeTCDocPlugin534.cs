@@ -51,7 +51,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.TC
         /// </summary>
         public static bool isNewTCFormat()
         {
-            DateTime d = ((GenericArmEngine)CourierEngine.Instance).getDateSetting("TC", "NewFormatDate", new DateTime(2014, 11, 6));
+            DateTime d = CourierEngine.Instance.getDateSetting("TC", "NewFormatDate", new DateTime(2014, 11, 6));
             return d.CompareTo(DateTime.Now) < 0;
         }
     }

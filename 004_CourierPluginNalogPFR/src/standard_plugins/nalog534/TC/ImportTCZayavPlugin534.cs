@@ -48,7 +48,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.TC
             // question is skipped. Refusing the dialog aborts the import.
             if (((this.hr.SenderType != "2") && (this.innNP != base.engine.LocalOrganization.code)) && (this.hr.Version.CompareTo("5.07") < 0))
             {
-                if (!((GenericArmGUI) base.engine.getGUI()).showWarningDlg("В выбранном заявлении атрибут ПрОтпр (признак отправителя) в тэге СвОтпр не равен 2, что допустимо только для отправки от своего имени.\r\nВсе равно импортировать (документ может быть отвергнут в ЭОД)?", null))
+                if (!base.engine.getGUI().showWarningDlg("В выбранном заявлении атрибут ПрОтпр (признак отправителя) в тэге СвОтпр не равен 2, что допустимо только для отправки от своего имени.\r\nВсе равно импортировать (документ может быть отвергнут в ЭОД)?", null))
                 {
                     throw new Exception("Ошибка в атрибуте ПрПодп!");
                 }
@@ -81,7 +81,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.TC
                 string str = (!base.isWarrantNeeded && !this.isWarrantToMyOwnDocsNeeded(base.engine, this.hr.SignerFIO, this.hr.SignerType)) ? ((this.hr.INN.Length == 12) ? "1" : "2") : "3";
                 if (!str.Contains(this.hr.SignerType))
                 {
-                    ((GenericArmGUI) CourierGUI.Instance).showWarningMessage("Значение ПрПодп (признак подписанта) " + this.hr.SignerType + " в теге Подписант не соответствует форматным требованиям, это может привести к отказу в приеме файла!", null);
+                    CourierGUI.Instance.showWarningMessage("Значение ПрПодп (признак подписанта) " + this.hr.SignerType + " в теге Подписант не соответствует форматным требованиям, это может привести к отказу в приеме файла!", null);
                 }
             }
         }
@@ -136,7 +136,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.TC
         {
             // 0x7de is the year 2014, so the default date is 6 November 2014 unless the
             // TC/NewDoverDate setting overrides it.
-            return ((GenericArmEngine) CourierEngine.Instance).getDateSetting("TC", "NewDoverDate", new DateTime(0x7de, 11, 6));
+            return CourierEngine.Instance.getDateSetting("TC", "NewDoverDate", new DateTime(0x7de, 11, 6));
         }
 
         protected override string getWarrantXsdName()

@@ -20,11 +20,11 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.TC
                 return true;
             }
             this.header = new MNSTCFileParser("XDesc");
-            ((MNSXmlFileHeaderInfo) this.header).parse(fullpath);
+            this.header.parse(fullpath);
             // The keys must match getExtraColumnNames exactly so that the values land in their
             // columns.
-            this.headers.Add("ИНН Прод.", ((MNSXmlFileHeaderInfo) this.header).INN);
-            this.headers.Add("КПП Прод.", ((MNSXmlFileHeaderInfo) this.header).KPP);
+            this.headers.Add("ИНН Прод.", this.header.INN);
+            this.headers.Add("КПП Прод.", this.header.KPP);
             this.headers.Add("Дата док.", this.header.DocDate.ToString("dd.MM.yyyy"));
             this.headers.Add("Дата НП", this.header.DocDateNP.ToString("dd.MM.yyyy"));
             this.headers.Add("Ном. заявления", this.header.NumDocNP);

@@ -248,7 +248,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.fz229
 						"", "", "", "",
 						document.receiverAbnId, document.senderAbnId, "CHECKED");
 
-				Document534Base answerDoc = (isPositive ? (Document534Base)generateKvitDoc() : (Document534Base)generateUODoc());
+				Document534Base answerDoc = (isPositive ? generateKvitDoc() : generateUODoc());
 				// Both receipts and rejections use code 10_05; the kind is told by the file prefix
 				// and the inner document type.
 				newDoc.setDocType(DOCTYPE534_IN_OUT, isPositive ? "10_05" : "10_05");
@@ -274,7 +274,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.fz229
 				newDoc.insert();
 
 				// сам документ квитанция/отказ
-				var docContent = XmlUtil.saveIn1251(((Document534Base)answerDoc).generateXml());
+				var docContent = XmlUtil.saveIn1251(answerDoc.generateXml());
 				engine.getFileStore().writeFile(newDoc.Id, newDoc.filename, docContent);
 
 
@@ -352,7 +352,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.fz229
 			var xdd = new XmlDocument();
 			// The content is decoded as Windows-1251.
 			xdd.LoadXml(Encoding.GetEncoding(1251).GetString(mainDocContent));
-			infSoob = isDOCNPNOMode ? (FZ229InfSoobDoc)new FZ229DOCNPNO_501Document() : new FZ229InfSoobDoc();
+			infSoob = isDOCNPNOMode ? new FZ229DOCNPNO_501Document() : new FZ229InfSoobDoc();
 			infSoob.parse(xdd);
 
 			bool isUPMode = engine.LocalOrganization.getExtProperty("РежимУП").ToLower() == "true";

@@ -31,7 +31,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229 {
 		{
 			InitializeComponent();
 			IconsCache ic = new IconsCache();
-			RefAgencyBtn.Image = (Image)ic.getIcon("kaddressbook.png", 16);
+			RefAgencyBtn.Image = ic.getIcon("kaddressbook.png", 16);
 			FileNameEdit.CurrentSearchType = FragmentTextBox.TextSearchTypes.FRAGMENT;
 		}
 	

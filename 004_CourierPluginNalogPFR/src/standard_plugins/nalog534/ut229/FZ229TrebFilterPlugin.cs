@@ -157,7 +157,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229
         protected override void setFilterFromDoc()
         {
             // Returns quietly when nothing is selected, leaving the current filter unchanged.
-            CourierDocument d = (CourierDocument)(object)GenericArmGUI.getInstance().getSelectedDocument();
+            CourierDocument d = (CourierDocument)GenericArmGUI.getInstance().getSelectedDocument();
             if (d == null)
                 return;
 

@@ -128,7 +128,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229
            {
                // Returning false from the warning dialog cancels the whole import with an
                // exception.
-               if (!((GenericArmGUI)CourierEngine.Instance.getGUI()).showWarningDlg("Некоторые файлы отсканированных документов не прошли проверку на соответствие требованиям ФНС:\r\n" +
+               if (!CourierEngine.Instance.getGUI().showWarningDlg("Некоторые файлы отсканированных документов не прошли проверку на соответствие требованиям ФНС:\r\n" +
                        ImageChecker.dictionaryToString(badFiles) + " Все равно выполнить импорт файлов?", "Найдены некорректные сканы документов!"))
                        throw new RegularExceptionWithMessage("Импорт файла был отменен!", "WARN");
            }

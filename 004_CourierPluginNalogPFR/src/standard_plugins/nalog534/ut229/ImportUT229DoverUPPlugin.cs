@@ -57,7 +57,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229
             {
                 if (fis.Length > 1)
                 {
-                    (Courier.NET.GUI.CourierGUI.Instance as MelveLin.GUI.GenericArmGUI).showWarningMessage("Найдено более одного файла ЭП для доверенности. Будет взят первый из найденных.\r\nЕсли Вы хотите выбрать конкретную ЭП - оставьте в каталоге только её.");
+                    Courier.NET.GUI.CourierGUI.Instance.showWarningMessage("Найдено более одного файла ЭП для доверенности. Будет взят первый из найденных.\r\nЕсли Вы хотите выбрать конкретную ЭП - оставьте в каталоге только её.");
                 }
                 return fis[0].FullName;
             }
@@ -69,7 +69,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229
             signFileName = getSignFileName();
             if (string.IsNullOrEmpty(signFileName) || (!File.Exists(signFileName)))
             {
-                if ((Courier.NET.GUI.CourierGUI.Instance as MelveLin.GUI.GenericArmGUI).showWarningDlgYesNo("Не обнаружен файл ЭП доверителя (плательщика).\r\nСформировать сейчас?"))
+                if (Courier.NET.GUI.CourierGUI.Instance.showWarningDlgYesNo("Не обнаружен файл ЭП доверителя (плательщика).\r\nСформировать сейчас?"))
                 {
                     signFileName = Path.Combine(Path.GetDirectoryName(originalFileName), generateSignFileName());
                     File.WriteAllBytes(signFileName, generateSgn(originalFileName));
@@ -85,7 +85,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229
             }
             catch (Exception e)
             {
-                if (!(Courier.NET.GUI.CourierGUI.Instance as MelveLin.GUI.GenericArmGUI).showWarningDlg("Приложенная подпись недействительна либо не соответствует документу:\r\n" + e.Message + "\r\nЕсли Вы уверены в ее корректности, то можете отправить этот документ. Но, скорее всего, он будет отвергнут.\r\nВсе равно импортировать?"))
+                if (!Courier.NET.GUI.CourierGUI.Instance.showWarningDlg("Приложенная подпись недействительна либо не соответствует документу:\r\n" + e.Message + "\r\nЕсли Вы уверены в ее корректности, то можете отправить этот документ. Но, скорее всего, он будет отвергнут.\r\nВсе равно импортировать?"))
                 {
                     throw new Exception("Операция отменена.");
                 }
@@ -150,7 +150,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229
             if (!hr.SignerFIO.Equals(fioRuk))
             {
                 string warn = "Несовпадение ФИО подписанта в МЧД и ФИО руководителя представляемого лица в ИСоП: " + hr.SignerFIO + " против " + fioRuk;
-                if (!(CourierGUI.Instance as MelveLin.GUI.GenericArmGUI).showWarningDlgYesNo(warn + "\r\nПродолжить?"))
+                if (!CourierGUI.Instance.showWarningDlgYesNo(warn + "\r\nПродолжить?"))
                 {
                     throw new Exception(warn);
                 }
@@ -198,7 +198,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229
             }
             if (!string.IsNullOrEmpty(fioNotFoundError))
             {
-                if (!(CourierGUI.Instance as MelveLin.GUI.GenericArmGUI).showWarningDlgYesNo(fioNotFoundError + "Продолжить?"))
+                if (!CourierGUI.Instance.showWarningDlgYesNo(fioNotFoundError + "Продолжить?"))
                 {
                     throw new Exception(fioNotFoundError);
                 }

@@ -108,7 +108,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229
             var findUnattributes = ImageChecker.checkImagesPack(grays);
             if (findUnattributes.Count > 0)
             {
-                if (!(CourierEngine.Instance.getGUI() as GenericArmGUI).showWarningDlg("Некоторые файлы отсканированных документов не прошли проверку на соответствие требованиям ФНС:\r\n" + ImageChecker.dictionaryToString(findUnattributes) + " Все равно выполнить импорт файлов?", "Найдены некорректные сканы документов!"))
+                if (!CourierEngine.Instance.getGUI().showWarningDlg("Некоторые файлы отсканированных документов не прошли проверку на соответствие требованиям ФНС:\r\n" + ImageChecker.dictionaryToString(findUnattributes) + " Все равно выполнить импорт файлов?", "Найдены некорректные сканы документов!"))
                     throw new MelveLin.util.RegularExceptionWithMessage("Импорт файла был отменен!");
             }
             foreach (string file in sfo.attScanNames)
@@ -162,7 +162,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229
                     suitable = !KNDS.Contains(mainKND);
                     if (!suitable)
                     {//подходит для генерации в АРМ
-                        if (!(CourierEngine.Instance.getGUI() as GenericArmGUI).showConfirmDlg("Для документа\r\n" + origXml + "\r\nв каталоге импорта не найдена ЭП:\r\nСформировать для этих документов подпись средствами АРМ?"))
+                        if (!CourierEngine.Instance.getGUI().showConfirmDlg("Для документа\r\n" + origXml + "\r\nв каталоге импорта не найдена ЭП:\r\nСформировать для этих документов подпись средствами АРМ?"))
                             throw new RegularExceptionWithMessage("Не обнаружен перечисленный в описи XML-файл вложения (ЭП) " + sig);
                     }
                     if (cert_1 == null) cert_1 = chooseCertificate("Выберите сертификат для подписи", (l, c, c2) => chooseCertHandlerCondition(new List<CourierSignature>(), l, c), out hasError);
@@ -194,7 +194,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229
                     if (string.IsNullOrEmpty(nasig)) continue;
                     string fn = findFileByName(path, nasig, "sgn");
                     if (fn != null) attFilesToImport.Add(fn);
-                    else (Courier.NET.GUI.CourierGUI.Instance as GenericArmGUI).showWarningMessage("Упомянутая в описи ЭП нотариуса " + TextUtils.truncateFileName(nasig) + " не обнаружена в файловой системе!\r\nРекомендуется или приложить данную ЭП и повторить импорт, или удалить упоминание о ней из описи.");
+                    else Courier.NET.GUI.CourierGUI.Instance.showWarningMessage("Упомянутая в описи ЭП нотариуса " + TextUtils.truncateFileName(nasig) + " не обнаружена в файловой системе!\r\nРекомендуется или приложить данную ЭП и повторить импорт, или удалить упоминание о ней из описи.");
                 }
             }
             var str = verboseAndCheckAttachmentsList();

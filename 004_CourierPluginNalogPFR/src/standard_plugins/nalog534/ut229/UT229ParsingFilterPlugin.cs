@@ -30,7 +30,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229
             // The ExtraNBOPrefixes setting is upper-cased and split on commas and semicolons, with
             // empty entries dropped, so "a;;b" gives ["A","B"]. Each entry is later matched as a
             // prefix followed by "_".
-            var prefixesBannedString = ((GenericArmEngine)CourierEngine.Instance).getSetting("NOFormat", "ExtraNBOPrefixes").ToUpper();
+            var prefixesBannedString = CourierEngine.Instance.getSetting("NOFormat", "ExtraNBOPrefixes").ToUpper();
             extraPrefixesBanned = prefixesBannedString.Split(",;".ToCharArray(), StringSplitOptions.RemoveEmptyEntries).ToList();
         }
 
@@ -112,7 +112,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229
             {
                 // The prefix list also splits on spaces, unlike the ExtraNBOPrefixes setting. The
                 // result is always non-null, so the null check above loads it only once.
-                NO229Prefixes = ((GenericArmEngine)CourierEngine.Instance).getSetting("NOFormat", "NO229Prefixes", "NO_ZVIZMIGB,NO_ZVREGIGB,ON_OPDOCNO,ON_UVCENTAB,ON_INSCHET").ToUpper().Split(",; ".ToCharArray(), StringSplitOptions.RemoveEmptyEntries).ToList();
+                NO229Prefixes = CourierEngine.Instance.getSetting("NOFormat", "NO229Prefixes", "NO_ZVIZMIGB,NO_ZVREGIGB,ON_OPDOCNO,ON_UVCENTAB,ON_INSCHET").ToUpper().Split(",; ".ToCharArray(), StringSplitOptions.RemoveEmptyEntries).ToList();
             }
             foreach (string s in NO229Prefixes)
             {

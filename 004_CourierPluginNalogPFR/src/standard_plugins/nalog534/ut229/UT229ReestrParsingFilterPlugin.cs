@@ -34,7 +34,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229
             {
                 // Loaded on the first call and cached for the process lifetime. The list splits on
                 // commas, semicolons and spaces.
-                ReestrPrefixes = ((GenericArmEngine)CourierEngine.Instance).getSetting("NOFormat", "NORRPrefixes", "KO_RRTDNDS,KO_RRTRDNDS,KO_RRZDNNDS,KO_RRTRINNDS,KO_RRAVNNDS,KO_RRMORNDS,KO_RRGDTRNDS,KO_RRDPRNDS,KO_RRPRVZNDS,KO_RRNFTSNDS,KO_RRNEFTNDS,KO_RRGAZNDS,KO_RRGDPRVZNDS,KO_RRAVPRVZNDS").ToUpper().Split(",; ".ToCharArray(), StringSplitOptions.RemoveEmptyEntries).ToList();
+                ReestrPrefixes = CourierEngine.Instance.getSetting("NOFormat", "NORRPrefixes", "KO_RRTDNDS,KO_RRTRDNDS,KO_RRZDNNDS,KO_RRTRINNDS,KO_RRAVNNDS,KO_RRMORNDS,KO_RRGDTRNDS,KO_RRDPRNDS,KO_RRPRVZNDS,KO_RRNFTSNDS,KO_RRNEFTNDS,KO_RRGAZNDS,KO_RRGDPRVZNDS,KO_RRAVPRVZNDS").ToUpper().Split(",; ".ToCharArray(), StringSplitOptions.RemoveEmptyEntries).ToList();
             }
             foreach (string s in ReestrPrefixes)
             {

@@ -142,7 +142,7 @@ namespace Courier.NET.standard_plugins.nalog
             // 5.01 give templates/1151001.5.01.mnx; without it no viewer is started.
             string templateName = Application.StartupPath + "/templates/" + knd + "." + formatVersion + ".mnx";
             if (!File.Exists(templateName)) {
-                GenericArmGUI gui = (GenericArmGUI)engine.getGUI();
+                GenericArmGUI gui = engine.getGUI();
                 gui.showErrorMessage("Не обнаружен шаблон просмотра файла " + filename + " КНД "+ knd+" версия "+ formatVersion);
                 return;
             }
@@ -161,7 +161,7 @@ namespace Courier.NET.standard_plugins.nalog
             procView.StartInfo.Arguments = "\"" + GenericArmEngine.TempPath + "/" + filename + "\" \"" + templateName + "\" 1 1";
 
             if (!procView.Start()) {
-                GenericArmGUI gui = (GenericArmGUI)engine.getGUI();
+                GenericArmGUI gui = engine.getGUI();
                 gui.showErrorMessage("Не удалось запустить утилиту просмотра!");
             }
         }

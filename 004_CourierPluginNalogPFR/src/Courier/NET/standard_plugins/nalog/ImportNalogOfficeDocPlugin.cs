@@ -120,7 +120,7 @@ namespace Courier.NET.standard_plugins.nalog
             // regenerated from a null list.
             if (rcpts==null)
                 return;
-            recipient = (CourierAbonent)rcpts[index];
+            recipient = rcpts[index];
             cdf.FileNameBox.Text = generateInternalFileName(originalFileName);
         }
 

@@ -99,7 +99,7 @@ namespace Courier.NET.standard_plugins.nalog_old
       byte[] cCont=MelveLin.util.CryptUtilsLegacy.getInstance().cryptFile(content, senderCert.Thumbprint, rcptThumbprint);
 
       fileStore.writeFile(document.Id, document.filename + ".zip", cCont);
-      ((CourierDocument)document).addDocHistoryItem("INFO", "CRYPT", "Документ подготовлен к отправке");
+      document.addDocHistoryItem("INFO", "CRYPT", "Документ подготовлен к отправке");
       return true;
     }
 
@@ -173,8 +173,8 @@ namespace Courier.NET.standard_plugins.nalog_old
       {
         res.Add("X-Tax-Type: " + SimpleSMTPMessage.encodeHeaderValue(getTaxType()));
       }
-      res.Add("X-Tax-Sender: " + ((CourierDocument)document).getSender().code);
-      CourierAbonent recipient = ((CourierDocument)document).getRecipient();
+      res.Add("X-Tax-Sender: " + document.getSender().code);
+      CourierAbonent recipient = document.getRecipient();
       // The exchange-server recipient type gets an encoded fixed name instead of its code.
       string receiver = recipient.type.Equals("СОЭД") ? SimpleSMTPMessage.encodeHeaderValue("СЕРВЕРОБМЕНА") : recipient.code;
       res.Add("X-Tax-Receiver: " + receiver);

@@ -29,7 +29,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229.specialKND
                 // The cutoff comes from settings and falls back to 12.08.2019 when the setting is
                 // absent. Before the cutoff only 5.01 is allowed; from that day on only 5.02 is
                 // allowed.
-                DateTime cutoffDate502 = ((GenericArmEngine)CourierEngine.Instance).getDateSetting("FZ229", "Date_1120411_502", new DateTime(2019, 8, 12));
+                DateTime cutoffDate502 = CourierEngine.Instance.getDateSetting("FZ229", "Date_1120411_502", new DateTime(2019, 8, 12));
                 if (hr.VersionAttr == "5.02" && cutoffDate502.CompareTo(DateTime.Now.Date) > 0)
                     throw new Exception("Первичные документы КНД 1120411 до " + cutoffDate502.ToString("dd.MM.yyyy") + " отправляются в версии 5.01");
 
@@ -49,7 +49,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229.specialKND
                 string hdrs = "ИдПол";
                 // The recipient id is stored as a document header, so it has to be joined in
                 // before the outer query can filter on the [ИдПол] column.
-                sql = ((GenericArmEngine)CourierEngine.Instance).dbAdapter.joinDocHeadersToQuery(sql, hdrs.Split(','));
+                sql = CourierEngine.Instance.dbAdapter.joinDocHeadersToQuery(sql, hdrs.Split(','));
                 // Newest first, so docs[0] below is the most recent accepted filing.
                 sql = "SELECT * FROM (" + sql + ") TT WHERE [ИдПол]=@param2 ORDER BY DOC_CREATE_DATE DESC";
                 RennefenLogger.infoDevMode(sql);
