@@ -203,12 +203,12 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
 
         public static void addWarrantIfNeed(CourierDocument doc, bool showInfoMsg, string TaxCode1, string TaxCode2)
         {
-            CourierDocHeaders tmp = AGenericDBRecord.get<CourierDocHeaders>("HEADER_DOC_ID=@param1 and HEADER_NAME='ИНННП'", new object[] { doc.Id });
-            CourierDocHeaders tmp2 = AGenericDBRecord.get<CourierDocHeaders>("HEADER_DOC_ID=@param1 and HEADER_NAME='КПП'", new object[] { doc.Id });
+            CourierDocHeaders innHeader = AGenericDBRecord.get<CourierDocHeaders>("HEADER_DOC_ID=@param1 and HEADER_NAME='ИНННП'", new object[] { doc.Id });
+            CourierDocHeaders kppHeader = AGenericDBRecord.get<CourierDocHeaders>("HEADER_DOC_ID=@param1 and HEADER_NAME='КПП'", new object[] { doc.Id });
             // The INN header is expected to exist, since setXmlHeaders always writes it; a missing
             // KPP header is treated as an empty KPP.
-            string ipecode = tmp.headerValue;
-            string ipkpp = tmp2 == null ? "" : tmp2.headerValue;
+            string ipecode = innHeader.headerValue;
+            string ipkpp = kppHeader == null ? "" : kppHeader.headerValue;
             ImportNalogDocPlugin ip = new ImportNalogXmlPlugin534();
             ip.setDocument(doc);
             CourierAbonent newDoverAbn = null;
