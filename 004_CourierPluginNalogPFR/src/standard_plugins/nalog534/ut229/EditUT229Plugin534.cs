@@ -102,8 +102,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ut229
             {
                 // Only .XML attachments are shown in the tax-office XML viewer. Other files go to
                 // the base viewer.
-                byte[] tmp=getAttContentWithExtraInfo(attachment);
-                MNSFileViewerUtil.viewXMLMNSFile(attachment.FileName, tmp, true, "");
+                MNSFileViewerUtil.viewXMLMNSFile(attachment.FileName, getAttContentWithExtraInfo(attachment), true, "");
             }
             else base.viewAttachment(attachment, parameter);
         }
