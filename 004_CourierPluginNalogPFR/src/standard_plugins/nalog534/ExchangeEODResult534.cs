@@ -27,7 +27,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
             return uniDoc.DocType.Equals("извещениеОВводе") ||
                 uniDoc.DocType.Equals("уведомлениеОбУточнении") ||
                 uniDoc.DocType.Equals("уведомлениеОбОтказе") ||
-                uniDoc.DocType.Equals("квитанцияОПриеме");   // BUGS-8403: квитанция о приеме может прийти и здесь
+                uniDoc.DocType.Equals("квитанцияОПриеме");   // квитанция о приеме может прийти и здесь
         }
 
         protected override void initConfirmationDoc(CourierDocument confirmationDoc)
@@ -61,7 +61,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
                     // REJECTED is also kept here, unlike in ExchangeNOCheckResult, so a receipt
                     // arriving after a rejection does not mark the document accepted.
                     if(origState != "REJECTED" && origState != "EOD_UU" && origState != "EOD_OK")
-                    { // EOD_UU ставится раньше, чем приходит извещение о приеме  BUGS-8513 // EOD_OK ставится раньше BUGS-18342
+                    { // EOD_UU ставится раньше, чем приходит извещение о приеме // EOD_OK ставится раньше
                         originalDocument.updateDocExtState("ACCEPTED");
                     }
                     originalDocument.addDocHistoryItem("INFO", "MAIL", "Документ загружен в ЭОД , Рег. номер: " + regNumber + " (получена квитанция о приеме)", document.Id);

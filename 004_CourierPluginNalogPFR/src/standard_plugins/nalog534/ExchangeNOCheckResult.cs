@@ -37,7 +37,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
                 // EOD_UU and EOD_OK can be set before the receipt arrives; overwriting them with
                 // ACCEPTED would move the document backwards.
                 if (origState != "EOD_UU" && origState != "EOD_OK")
-                { // EOD_UU ставится раньше, чем приходит извещение о приеме  BUGS-8513 // EOD_OK ставится раньше BUGS-18342
+                { // EOD_UU ставится раньше, чем приходит извещение о приеме // EOD_OK ставится раньше
                     originalDocument.updateDocExtState("ACCEPTED");
                 }
                 originalDocument.addDocHistoryItem("INFO", "MAIL", "Документ загружен в ЭОД , Рег. номер: " + regNumber + " (получена квитанция о приеме)", document.Id);

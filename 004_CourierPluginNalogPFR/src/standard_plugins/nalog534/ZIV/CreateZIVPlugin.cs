@@ -51,7 +51,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ZIV
 
                 this.document.updateDocContentXML(document);
 
-                // сохранение файла в формате 2.3. см. MO-2576
+                // сохранение файла в формате 2.3.
                 saveDocumentIn23Format(this.document);
 
                 CreateZIVPlugin.addWarrantIfNeed(this.document, docnode, true);
