@@ -34,7 +34,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss
       var mailServer = organization.getMailServer();
       // Keeps only active mail-server certificates with at least one bit of this rights mask set;
       // the filter is re-run on each enumeration.
-      var allowedCerts = mailServer.getActiveCertificates().Where(c => (c.SignRights & 28672) > 0);
+      var allowedCerts = mailServer.getActiveCertificates().Where(c => (c.SignRights & SignFSSDocPlugin.FSSNEW_SERVICES_ALL_FLAGS) > 0);
 
       // Every signature is logged, so the loop goes on after a match.
       foreach (var sign in signatures)

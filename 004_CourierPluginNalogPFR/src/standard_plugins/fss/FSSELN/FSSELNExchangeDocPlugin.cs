@@ -30,7 +30,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.FSSELN
 		/// </summary>
 		protected override bool isCertSuitableForCrypting(CourierCert cert)
         {
-            return (( cert.SignRights & 0x1000 ) != 0);
+            return (( cert.SignRights & SignFSSDocPlugin.FSS_ELN_FLAGS ) != 0);
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.OKVED
         /// </summary>
         protected override bool isCertSuitableForCrypting(CourierCert cert)
         {
-            return (cert.SignRights & 8192) != 0; 
+            return (cert.SignRights & SignFSSDocPlugin.FSS_OKVED_FLAGS) != 0; 
         }
 
         /// <summary>

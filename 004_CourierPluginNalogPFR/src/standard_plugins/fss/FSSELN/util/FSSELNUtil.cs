@@ -72,7 +72,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.FSSELN.util
         private XmlDocument sign(XmlDocument soap)
         {
             if (ClientCert == null)
-                ClientCert = FSSGOSTUtil.findClientCert(Account, 4096 /* SignFSSDocPlugin.FSS_ELN_FLAGS */, "сервису ЭЛН");
+                ClientCert = FSSGOSTUtil.findClientCert(Account, SignFSSDocPlugin.FSS_ELN_FLAGS, "сервису ЭЛН");
             return FSSGOSTUtil.signInsurerRequest(soap, Account, ClientCert, DoverGUID);
         }
 

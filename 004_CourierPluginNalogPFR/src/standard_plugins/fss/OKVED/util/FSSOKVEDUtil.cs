@@ -50,7 +50,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.OKVED.util
         private XmlDocument sign(XmlDocument soap)
         {
             if (ClientCert == null)
-                ClientCert = FSSGOSTUtil.findClientCert(Account, 8192 /* SignFSSDocPlugin.FSS_OKVED_FLAGS */, "сервису ОВЭД");
+                ClientCert = FSSGOSTUtil.findClientCert(Account, SignFSSDocPlugin.FSS_OKVED_FLAGS, "сервису ОВЭД");
             return FSSGOSTUtil.signInsurerRequest(soap, Account, ClientCert, DoverGUID);
         }
 

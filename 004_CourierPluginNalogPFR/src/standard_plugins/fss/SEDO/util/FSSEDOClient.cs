@@ -56,7 +56,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.util
 		private X509Certificate2 getClientCert()
 		{
 			if (clientCert == null)
-				clientCert = FSSGOSTUtil.findClientCert(Account, 16384 /* SignFSSDocPlugin.FSS_SEDO_FLAGS */, "СЭДО");
+				clientCert = FSSGOSTUtil.findClientCert(Account, SignFSSDocPlugin.FSS_SEDO_FLAGS, "СЭДО");
 			return clientCert;
 		}
 
