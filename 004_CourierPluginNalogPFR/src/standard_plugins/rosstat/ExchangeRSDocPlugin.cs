@@ -40,7 +40,7 @@ namespace CourierPluginNalogPFR.standard_plugins.rosstat {
         /// Bit mask that every signature-rights value on an incoming document must fully contain;
         /// checkSignFlags uses 256 instead when the sender type is "Сервер CSCP".
         /// </summary>
-        protected int requiredSignFlags = 512;
+        protected int requiredSignFlags = RSSignDocPlugin.REQUIRED_OSGS_SIGN_FLAGS;
         protected string mainDocType = "отчет";
         protected string mainDocContentType = "xml";
         protected string exchangeType = "отчетСтат";
@@ -359,7 +359,7 @@ namespace CourierPluginNalogPFR.standard_plugins.rosstat {
                 return;
             // Every bit of the required mask must be present; one missing bit rejects the
             // document. Description documents are not checked.
-            int requiredFlags = document.sender.type == "Сервер CSCP" ? 256 : requiredSignFlags;
+            int requiredFlags = document.sender.type == "Сервер CSCP" ? RSSignDocPlugin.REQUIRED_OPERATOR_SIGN_FLAGS : requiredSignFlags;
             if ((uniDoc.SignRightFlags & requiredFlags) != requiredFlags) {
                 throw new Exception("Полномочий ЭП (флаги " + uniDoc.SignRightFlags + ") под документом " +
                     uniDoc.guessOriginalFileName() + " GUID=" + uniDoc.DocGUID + " недостаточно!");

@@ -19,7 +19,7 @@ namespace CourierPluginNalogPFR.standard_plugins.rosstat {
         protected override void init() {
             docType = RS_TYPE_PREFIX + "отчетСтат"; 
             // These are the flags passed on as permittedSignFlags.
-            permittedSignFlags = 128;
+            permittedSignFlags = RSSignDocPlugin.DEFAULT_REQUIRED_RS_SIGN_FLAGS;
             isFormatCheckApplicable = false;
         }
 

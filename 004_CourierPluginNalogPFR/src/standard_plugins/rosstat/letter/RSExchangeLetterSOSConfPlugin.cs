@@ -23,7 +23,7 @@ namespace CourierPluginNalogPFR.standard_plugins.rosstat.letter
             docType = RS_TYPE_PREFIX;
             code = "1_1";
             isServiceMsg = true;
-            requiredSignFlags = 0x100;
+            requiredSignFlags = RSSignDocPlugin.REQUIRED_OPERATOR_SIGN_FLAGS;
 
             transactionType = "подтверждениеДатыОтправки";
             transactionTypeCode = "1";

@@ -20,7 +20,7 @@ namespace CourierPluginNalogPFR.standard_plugins.rosstat.letterOGS
             base.init();
             code = "0_1";
             isConfirmationNeeded = true;
-            requiredSignFlags = 0x100;
+            requiredSignFlags = RSSignDocPlugin.REQUIRED_OPERATOR_SIGN_FLAGS;
         }
 
         protected override string generateDescriptionForIncoming(UniFormatContainer container)

@@ -20,8 +20,8 @@ namespace CourierPluginNalogPFR.standard_plugins.rosstat.statreport
 
             docType = RS_TYPE_PREFIX;
 			code = "4_1";
-            // 0x100 is also used by the other Rosstat confirmation plugins.
-            requiredSignFlags = 0x100; // по ОГС только на желание, на приеме не важно
+            // The operator flag is also used by the other Rosstat confirmation plugins.
+            requiredSignFlags = RSSignDocPlugin.REQUIRED_OPERATOR_SIGN_FLAGS; // по ОГС только на желание, на приеме не важно
 		}
     }
 }
