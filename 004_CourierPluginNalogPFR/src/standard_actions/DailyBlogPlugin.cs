@@ -161,8 +161,8 @@ namespace CourierPluginNalogPFR.standard_actions {
                         string fromTo = doc.isIncoming ? "Получено из " : "Отправлено в ";
                         // Uses the aliased abonent name columns from the query: the sender for
                         // incoming documents and the recipient for sent ones.
-                        string oppositeAbnName = doc.isIncoming ? ((Dictionary<string, object>)doc.dbFields)["ABN_NAME_S"].ToString() : ((Dictionary<string, object>)doc.dbFields)["ABN_NAME_R"].ToString();
-                        sb1.AppendLine("<div class=boldlink12>" + fromTo + truncateInMiddle(MelveLin.util.HTMLHelper.filterHTML((object)oppositeAbnName), 80, 30) + "</div>");
+                        string oppositeAbnName = doc.isIncoming ? doc.dbFields["ABN_NAME_S"].ToString() : doc.dbFields["ABN_NAME_R"].ToString();
+                        sb1.AppendLine("<div class=boldlink12>" + fromTo + truncateInMiddle(MelveLin.util.HTMLHelper.filterHTML(oppositeAbnName), 80, 30) + "</div>");
                         prevDocId = oppositeAbnId;
                     }
 

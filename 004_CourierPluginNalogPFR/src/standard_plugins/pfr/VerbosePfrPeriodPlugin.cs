@@ -16,8 +16,8 @@ namespace CourierPluginNalogPFR.standard_plugins.pfr
         {
             object god = null;
             object per = null;
-            ((Dictionary<string, object>)doc.dbFields).TryGetValue("ГОДОТЧ", out god);
-            ((Dictionary<string, object>)doc.dbFields).TryGetValue("ПЕРИОДОТЧ", out per);
+            doc.dbFields.TryGetValue("ГОДОТЧ", out god);
+            doc.dbFields.TryGetValue("ПЕРИОДОТЧ", out per);
             // A missing field leaves the value null rather than DBNull, so the cast gives null and
             // the concatenation still runs; with year 2023 and period 1 the result is "2023-1".
             if (god == DBNull.Value)

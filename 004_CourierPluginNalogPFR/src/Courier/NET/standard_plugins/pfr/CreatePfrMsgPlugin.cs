@@ -82,7 +82,7 @@ namespace Courier.NET.standard_plugins.pfr
 
 				// An accepted retro-conversion copies the original's attachments, so the flag is
 				// set even when the user attached nothing.
-				if (cdf.getAttachments().Count > 0 || (isRetroConversion && (bool)(this.IsRetroConvAccepted ?? false)))
+				if (cdf.getAttachments().Count > 0 || (isRetroConversion && (this.IsRetroConvAccepted ?? false)))
 					document.hasAttachments = true;
 
 				// Insert before writing content and files, because they are keyed by document.Id.
@@ -95,7 +95,7 @@ namespace Courier.NET.standard_plugins.pfr
 			    byte[] buffer = Encoding.GetEncoding(1251).GetBytes(generateMessageBody(cdf.SubjectBox.Text,cdf.categoryComboBox.Text, cdf.MsgTextBox.Text));
                 engine.getFileStore().writeFile(document.Id, document.filename, buffer);
 
-			    if (isRetroConversion && (bool)(this.IsRetroConvAccepted ?? false))
+			    if (isRetroConversion && (this.IsRetroConvAccepted ?? false))
 			        this.addRetroAttachments();
 
 			    addAttachments(cdf);
