@@ -109,7 +109,7 @@ namespace CourierPluginNalogPFR.standard_actions {
                 VerboseExtDocStatePlugin vextPlg=new VerboseExtDocStatePlugin();
                 vextPlg.init();
 
-                int? prevDocId = null;
+                int? prevOppositeAbnId = null;
                 addPeriodLinks(sb1, from);
                 string dayCollector="";
                 int dayOffset=0;
@@ -136,7 +136,7 @@ namespace CourierPluginNalogPFR.standard_actions {
                         dayCollector = "<a class=small href=\"#" + date.ToString("dd_MM") + "\">" + date.ToString("dd") + "</a>&nbsp;" + dayCollector;
                         monthFlag = date;
                         dayDir = null;
-                        prevDocId = null;
+                        prevOppositeAbnId = null;
                         begining = false;
                     }
 
@@ -151,19 +151,19 @@ namespace CourierPluginNalogPFR.standard_actions {
                         string kind = doc.isIncoming ? "INCOMING" : "SENT";
                         sb1.AppendLine("<div class=small><a style=\"vertical-align:middle;\" href=\"#cc_select_folder_" + kind + " PERIOD " + range + " INIT\" title=\"Щелкните по иконке для перехода в папку [" + kindName + "] с фильтром за "+dt+"\"><img src='../images/24x24/" + kindIcon + "' border=0/></a></div>");
                         dayDir = doc.isIncoming;
-                        prevDocId = null;
+                        prevOppositeAbnId = null;
                     }
 
-                    // prevDocId holds the correspondent's abonent id here, not a document id, so
+                    // prevOppositeAbnId holds the correspondent's abonent id, so
                     // the heading is repeated only when the counterpart changes.
                     int oppositeAbnId = doc.isIncoming?doc.senderAbnId:doc.receiverAbnId;
-                    if (!prevDocId.HasValue || prevDocId.Value != oppositeAbnId) {
+                    if (!prevOppositeAbnId.HasValue || prevOppositeAbnId.Value != oppositeAbnId) {
                         string fromTo = doc.isIncoming ? "Получено из " : "Отправлено в ";
                         // Uses the aliased abonent name columns from the query: the sender for
                         // incoming documents and the recipient for sent ones.
                         string oppositeAbnName = doc.isIncoming ? doc.dbFields["ABN_NAME_S"].ToString() : doc.dbFields["ABN_NAME_R"].ToString();
                         sb1.AppendLine("<div class=boldlink12>" + fromTo + truncateInMiddle(MelveLin.util.HTMLHelper.filterHTML(oppositeAbnName), 80, 30) + "</div>");
-                        prevDocId = oppositeAbnId;
+                        prevOppositeAbnId = oppositeAbnId;
                     }
 
                     sb1.AppendLine("<table cellpadding=\"0\" cellspacing=\"0\">");
