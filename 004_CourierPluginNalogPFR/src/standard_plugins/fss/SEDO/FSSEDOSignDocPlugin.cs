@@ -36,13 +36,13 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO
                 doc1.Load(stream);
                 // Takes the first Signature element in any namespace. If there is none, the
                 // indexer yields null and that null goes on to the check.
-                XmlNode res11 = doc1.GetElementsByTagName("Signature", "*")[0];
-                SignedXmlCryptUtil.XmlSignatureData xsd = SignedXmlCryptUtil.checkSignatureWS(doc1, res11);
+                XmlNode signatureNode = doc1.GetElementsByTagName("Signature", "*")[0];
+                SignedXmlCryptUtil.XmlSignatureData xsd = SignedXmlCryptUtil.checkSignatureWS(doc1, signatureNode);
                 if (!xsd.IsCorrect)
                 {
                     using (Stream stream1 = getSignedContentStream(sign))
                     {
-                        xsd = SignedXmlCryptUtil.checkSignatureWS(doc1, res11);
+                        xsd = SignedXmlCryptUtil.checkSignatureWS(doc1, signatureNode);
                     }
                 }
                 // The certificate is read before the result is checked, but it is returned only
