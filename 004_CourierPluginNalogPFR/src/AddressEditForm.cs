@@ -62,7 +62,7 @@ namespace CourierPluginNalogPFR
     {
       base.init(engine);
       // The register lookup is offered only when a "FIASUrl" setting exists under "GUI".
-      FIASLinkLabel.Enabled = !string.IsNullOrEmpty(((GenericArmEngine)CourierEngine.Instance).getSetting("GUI", "FIASUrl"));
+      FIASLinkLabel.Enabled = !string.IsNullOrEmpty(CourierEngine.Instance.getSetting("GUI", "FIASUrl"));
     }
 
     public static void GenerateExternalXML( string xmlstring, XmlNode node )

@@ -187,7 +187,7 @@ namespace CourierPluginNalogPFR
 		{
 			// The mail domain comes from the FSS setting PostServerDomain, with the built-in
 			// default used when the setting is missing.
-			emailTextBox.Text = codeTextBox.Text + "@" + ((GenericArmEngine)CourierEngine.Instance).getSetting("FSS","PostServerDomain", "postserver.example");
+			emailTextBox.Text = codeTextBox.Text + "@" + CourierEngine.Instance.getSetting("FSS","PostServerDomain", "postserver.example");
 		}
 		/// <summary>
 		/// Identifier is the trimmed code, followed by "." and the subordination code when one is
@@ -208,7 +208,7 @@ namespace CourierPluginNalogPFR
 
         protected override string getRegPortalUrl()
         {
-			return ((GenericArmEngine)CourierEngine.Instance).
+			return CourierEngine.Instance.
 				getSetting("FSS", "SOEDHTTPPortalURL").Trim();
         }
 
@@ -226,7 +226,7 @@ namespace CourierPluginNalogPFR
 
         private void FSSClientEditForm_Load(object sender, EventArgs e)
         {
-            isHttpPortal = ((GenericArmEngine)CourierEngine.Instance).getBoolSetting("FSS", "HttpPortal", false);
+            isHttpPortal = CourierEngine.Instance.getBoolSetting("FSS", "HttpPortal", false);
             // The password can be edited and generated only in HTTP portal mode.
             GeneratePwdBtn.Visible = PwdEdit.Enabled = isHttpPortal;
             

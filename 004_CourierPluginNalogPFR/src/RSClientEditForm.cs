@@ -60,11 +60,11 @@ namespace CourierPluginNalogPFR
 
 			// Portal mode shows the URL as plain text and disables the server list. That disabled
 			// list is what lets validateForm skip the selection check.
-			var http = ((GenericArmEngine)CourierEngine.Instance).getBoolSetting("RSParams","HttpPortal",false);
+			var http = CourierEngine.Instance.getBoolSetting("RSParams","HttpPortal",false);
 
 			if(http){
 				PortalURLLabel.Visible = true;
-				PortalURLLabel.Text = ((GenericArmEngine)CourierEngine.Instance).getSetting("RSParams","SOEDHTTPPortalURL").Trim();
+				PortalURLLabel.Text = CourierEngine.Instance.getSetting("RSParams","SOEDHTTPPortalURL").Trim();
 				udcBox.Visible = udcBox.Enabled = false;
 			}
 			else { fillUDCBox(); }                  
@@ -92,7 +92,7 @@ namespace CourierPluginNalogPFR
         {
             try
             {
-                var http = ((GenericArmEngine)CourierEngine.Instance).getBoolSetting("RSParams","HttpPortal",false);
+                var http = CourierEngine.Instance.getBoolSetting("RSParams","HttpPortal",false);
 
 				if(http)
 				{

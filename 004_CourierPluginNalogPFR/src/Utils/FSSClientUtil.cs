@@ -55,7 +55,7 @@ namespace CourierPluginNalogPFR.Utils
 
             // The setting defaults to true, so Expect: 100-continue is left on unless it is turned
             // off explicitly.
-            bool wsExpect100 = ((GenericArmEngine)CourierEngine.Instance).getBoolSetting("FSS", "WSExpect100", true);
+            bool wsExpect100 = CourierEngine.Instance.getBoolSetting("FSS", "WSExpect100", true);
             if (!wsExpect100)
             {
                 //Отключает Expect 100-continue,
@@ -71,7 +71,7 @@ namespace CourierPluginNalogPFR.Utils
 
         public static string getServiceUrl()
         {
-            string res = ((GenericArmEngine)CourierEngine.Instance).getSetting("FSS", "FSS4Gateway", DEFAULT_URL);
+            string res = CourierEngine.Instance.getSetting("FSS", "FSS4Gateway", DEFAULT_URL);
             return res;
         }
 
@@ -255,7 +255,7 @@ namespace CourierPluginNalogPFR.Utils
             if (channel == null)
                 channel = client.ChannelFactory.CreateChannel();
 
-            bool wsExpect100 = ((GenericArmEngine)CourierEngine.Instance).getBoolSetting("FSS", "WSExpect100", true);
+            bool wsExpect100 = CourierEngine.Instance.getBoolSetting("FSS", "WSExpect100", true);
             if (!wsExpect100)
             {
                 //Отключает Expect 100-continue,
@@ -269,7 +269,7 @@ namespace CourierPluginNalogPFR.Utils
 
         public static string getServiceUrl()
         {
-            string res = ((GenericArmEngine)CourierEngine.Instance).getSetting("FSS", "FSSGateway", DEFAULT_URL);
+            string res = CourierEngine.Instance.getSetting("FSS", "FSSGateway", DEFAULT_URL);
             return res;
         }
 

@@ -154,7 +154,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss
             // endpoint host; all others use the FSS/FSSSite setting.
             string temp = isFss ?
                 "http://" + new FSS.GatewayServiceClient().Endpoint.ListenUri.Host :
-                ((GenericArmEngine)CourierEngine.Instance).getSetting("FSS", "FSSSite");
+                CourierEngine.Instance.getSetting("FSS", "FSSSite");
             // Only links rooted at "/" or starting with ".." in quoted attributes are rewritten;
             // other relative forms stay as they are.
             s = s.Replace("src=\"/", "src=\"" + temp + "/");

@@ -48,7 +48,7 @@ namespace Courier.NET.standard_plugins.pfr
         {
             // The setting defaults to "TRUE", so compatibility mode is on unless it is explicitly
             // turned off.
-            string s = ((GenericArmEngine)CourierEngine.Instance).getSetting("Debug", "PFRJECompatMode", "TRUE");
+            string s = CourierEngine.Instance.getSetting("Debug", "PFRJECompatMode", "TRUE");
             if (s.Equals("TRUE", StringComparison.OrdinalIgnoreCase))
             {
                 // В старых реализациях принятой пачке сведений вкладывались в пояснительную записку файлы пачек сведений и описаний со своими kind
