@@ -71,8 +71,7 @@ namespace CourierPluginNalogPFR.Utils
 
         public static string getServiceUrl()
         {
-            string res = CourierEngine.Instance.getSetting("FSS", "FSS4Gateway", DEFAULT_URL);
-            return res;
+            return CourierEngine.Instance.getSetting("FSS", "FSS4Gateway", DEFAULT_URL);
         }
 
         public string sendFile(string filename, byte[] content, string paUUID)
@@ -269,8 +268,7 @@ namespace CourierPluginNalogPFR.Utils
 
         public static string getServiceUrl()
         {
-            string res = CourierEngine.Instance.getSetting("FSS", "FSSGateway", DEFAULT_URL);
-            return res;
+            return CourierEngine.Instance.getSetting("FSS", "FSSGateway", DEFAULT_URL);
         }
 
         public string sendFile(string filename, byte[] content, string paUUID)

@@ -118,8 +118,7 @@ namespace CourierPluginNalogPFR.Utils
 
         public static string getServiceUrl()
         {
-            string url = CourierEngine.Instance.getSetting("FSS", "FSSELNGateway", DEFAULT_URL);
-            return url;
+            return CourierEngine.Instance.getSetting("FSS", "FSSELNGateway", DEFAULT_URL);
         }
 
         /// <summary>

@@ -115,8 +115,7 @@ namespace CourierPluginNalogPFR.Utils
 
         public static string getServiceUrl()
         {
-            string url = CourierEngine.Instance.getSetting("FSS", "FSSOKVEDGateway", DEFAULT_URL);
-            return url;
+            return CourierEngine.Instance.getSetting("FSS", "FSSOKVEDGateway", DEFAULT_URL);
         }
 
         /// <summary>

@@ -42,8 +42,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.FSSELN
         /// </summary>
         protected virtual byte[] fixDocContent()
         {
-            byte[] contents = document.getFile();
-            return contents;
+            return document.getFile();
         }
     }
 }

@@ -33,8 +33,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.OKVED
         /// </summary>
         protected virtual byte[] fixDocContent()
         {
-            var data = document.getFile();
-            return data;
+            return document.getFile();
         }
     }
 }

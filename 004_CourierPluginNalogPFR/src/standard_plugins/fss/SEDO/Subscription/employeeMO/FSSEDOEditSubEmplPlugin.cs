@@ -54,8 +54,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Subscription.employeeM
         protected virtual byte[] fixDocContent()
         {
 
-            byte[] content = document.getFile();
-            return content;
+            return document.getFile();
         }
 
         public override bool edit()
