@@ -239,8 +239,7 @@ namespace CourierPluginNalogPFR
 			IONRequest507 generator = fillGeneratorData(this);
 			XmlDocument retValue = generator.generateXml();
 
-			string ret = XmlUtil.serializeToXmlString(retValue);
-			return ret;
+			return XmlUtil.serializeToXmlString(retValue);
 		}
 
 		public static IONRequest507 fillGeneratorData(CreateInfoRequest507Form frm)

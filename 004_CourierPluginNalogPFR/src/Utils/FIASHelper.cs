@@ -63,8 +63,7 @@ namespace CourierPluginNalogPFR.Utils
       // The service response is decoded as Windows-1251, not UTF-8.
       TextReader reader = new StreamReader(rq.GetResponseStream(), Encoding.GetEncoding(1251));
       var result = reader.ReadToEnd();
-      var addr = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(result);
-      return addr;
+      return Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(result);
     }
 
     public static String getReadableAddress(Dictionary<String, String> addrMap) {

@@ -130,8 +130,7 @@ public class FNSFileExchangeAction : Nalog534MailExchangeAction {
             int totalNumOfMessages = 0;
             RennefenLogger.infoDevMode("Проверка ящика " + currentAccount.email + "...");
             // In check-only mode, no folder is read and the totals are passed as zero.
-            bool anyMsgs = base.fillAutocheckResInfo(totalMessagesLength, totalNumOfMessages, true);
-            return anyMsgs;
+            return base.fillAutocheckResInfo(totalMessagesLength, totalNumOfMessages, true);
         }
 
         base.setCurrentState("Получение списка входящих сообщений...");

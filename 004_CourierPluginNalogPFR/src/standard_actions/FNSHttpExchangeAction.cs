@@ -179,8 +179,7 @@ namespace CourierPluginNalogPFR.standard_actions
 				int totalMsgs = 0;
 				RennefenLogger.infoDevMode("Проверка ящика " + client.Email + " на " + client.Url + "...");
 				client.GetMessageStat(out totalMsgs, out totalSize);
-				bool res = fillAutocheckResInfo(totalSize, totalMsgs);
-				return res;
+				return fillAutocheckResInfo(totalSize, totalMsgs);
 			}
 			
 			client.OnTransferProgress = UpdateTransferProgress;

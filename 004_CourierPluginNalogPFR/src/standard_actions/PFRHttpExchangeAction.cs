@@ -167,8 +167,7 @@ namespace CourierPluginNalogPFR.standard_actions
         int msgCount = 0;
         long totalSize = 0;
         client.GetMessageStat(out msgCount, out totalSize);
-        bool result = fillAutocheckResInfo(totalSize, msgCount, true);
-        return result;
+        return fillAutocheckResInfo(totalSize, msgCount, true);
       }
 
       setCurrentState("Получение списка входящих сообщений...");

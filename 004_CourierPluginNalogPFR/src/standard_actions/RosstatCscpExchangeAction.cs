@@ -94,8 +94,7 @@ namespace CourierPluginNalogPFR.standard_actions
                 ("ABN_CODE=@param1 AND ABN_TYPE IN ('Росстат', 'Сервер CSCP') AND ABN_DELETED=CAST(0 as bit) ", "ABN_ID DESC", code);
             if (abonents.Count == 0)
                 return null;
-            var abonent = abonents[0];
-            return abonent;
+            return abonents[0];
         }
 
         protected override CourierDocument initIncomingDocument(CourierAbonent sender, string filename)

@@ -198,8 +198,7 @@ namespace CourierPluginNalogPFR.standard_actions
                 long msgSize = 0;
                 int msgCount = 0;
                 client.GetMessageStat(out msgCount, out msgSize);
-                bool res = fillAutocheckResInfo(msgSize, msgCount, true);
-                return res;
+                return fillAutocheckResInfo(msgSize, msgCount, true);
             }
 
             setCurrentState("Получение списка входящих сообщений...");

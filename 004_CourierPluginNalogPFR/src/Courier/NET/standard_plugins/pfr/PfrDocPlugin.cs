@@ -74,8 +74,7 @@ namespace Courier.NET.standard_plugins.pfr
             // needs at least three dashes after "PFR" and an .xml extension.
             string pattern = RegExHelper.WildcardToRegex("PFR-*-*-*.xml");
             var regex = new System.Text.RegularExpressions.Regex(pattern, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-            bool result = regex.IsMatch(file);
-            return result;
+            return regex.IsMatch(file);
 
         }
 

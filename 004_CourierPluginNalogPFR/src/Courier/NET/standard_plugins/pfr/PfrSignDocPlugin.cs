@@ -68,8 +68,7 @@ namespace Courier.NET.standard_plugins.pfr
 
     public override bool sign(CourierCert courierCert)
     {
-      var res = base.sign(courierCert);
-      return res;
+      return base.sign(courierCert);
     }
   }
 }
