@@ -169,9 +169,9 @@ namespace CourierPluginSverka.plugins
 
 			GenericArmGUI.hideProgressForm();
 			if(isOK)
-				((CourierGUI)CourierGUI.Instance).showMessage("Все контрагенты (" + countTotal.ToString() + ") успешно прошли проверку!");
+				CourierGUI.Instance.showMessage("Все контрагенты (" + countTotal.ToString() + ") успешно прошли проверку!");
 			else
-				((CourierGUI)CourierGUI.Instance).showErrorMessage("Часть контрагентов (из " + countTotal.ToString() + ") не прошла проверку!");
+				CourierGUI.Instance.showErrorMessage("Часть контрагентов (из " + countTotal.ToString() + ") не прошла проверку!");
 		}
 
 		private bool performReport(string parameter)
@@ -190,7 +190,7 @@ namespace CourierPluginSverka.plugins
 
 			GenericArmGUI.hideProgressForm();
 			MNSFileViewerUtil.viewXMLMNSFile(report.idFile+".xml", xml, true, "");
-			if (((CourierGUI)CourierGUI.Instance).showConfirmDlg("Сохранить сгенерированный отчет (будет доступен в связанных сообщениях)?"))
+			if (CourierGUI.Instance.showConfirmDlg("Сохранить сгенерированный отчет (будет доступен в связанных сообщениях)?"))
 			{
 				saveGeneratedFile(report, xml, SVERKA_KNIGA_DIFF_PROTOCOL_CODE, "Отчет по книге");
 			}
@@ -345,7 +345,7 @@ namespace CourierPluginSverka.plugins
                         // and skipped, so the other counterparties are still compared.
                         if (sourceFile == null)
 						{
-							((CourierGUI)CourierGUI.Instance).showWarningMessage("Для приглашения " + inv.filename + " не обнаружена выписка, пропускаем!");
+							CourierGUI.Instance.showWarningMessage("Для приглашения " + inv.filename + " не обнаружена выписка, пропускаем!");
 							XmlUtil.setAttrValue(svrOutgoingInvitationElm, SVERKA_RESULT_DOC_CODE, "Для приглашения " + inv.filename + " не обнаружена выписка, пропускаем!");
 						}
 						else
@@ -395,7 +395,7 @@ namespace CourierPluginSverka.plugins
 
 					GenericArmGUI.hideProgressForm();
 					MNSFileViewerUtil.viewXMLMNSFile(xmlDocument.idFile + ".xml", xmlResult, true, "");
-					if (((CourierGUI)CourierGUI.Instance).showConfirmDlg("Сохранить результаты как протокол сравнения (будет доступен в связанных сообщениях)?"))
+					if (CourierGUI.Instance.showConfirmDlg("Сохранить результаты как протокол сравнения (будет доступен в связанных сообщениях)?"))
 					{
 						saveGeneratedFile(xmlDocument, xmlResult, SVERKA_KNIGA_DIFF_PROTOCOL_CODE, "Протокол сравнения книги с выписками");
 					}
@@ -423,7 +423,7 @@ namespace CourierPluginSverka.plugins
 			}
             // Answering "Yes" gives the fast mode, which compares headers only. fullMode is true
             // only when the user declines.
-            bool fullMode = !((CourierGUI)CourierGUI.Instance).showConfirmDlgYesNo("Провести быстрое сравнение (только по итоговым цифрам)?\r\nПри нажатии 'Нет' будет проведено более тщательное (медленное) сравнение.", null);
+            bool fullMode = !CourierGUI.Instance.showConfirmDlgYesNo("Провести быстрое сравнение (только по итоговым цифрам)?\r\nПри нажатии 'Нет' будет проведено более тщательное (медленное) сравнение.", null);
 
 			SverkaBooksCmpXmlDocument xmlDocument = new SverkaBooksCmpXmlDocument();
 			Nalog534.Documents.AbonentInfo localInfo = CourierEngine.Instance.LocalOrganization.getAbonentInfo();
@@ -467,7 +467,7 @@ namespace CourierPluginSverka.plugins
 			byte[] xmlResult = XmlUtil.getXmlByteArray(xml, Encoding.GetEncoding(1251), false, " ");
 
             MNSFileViewerUtil.viewXMLMNSFile(xmlDocument.idFile + ".xml", xmlResult, true, "");
-			if (((CourierGUI)CourierGUI.Instance).showConfirmDlg("Сохранить результаты как протокол сравнения (будет доступен в связанных сообщениях)?"))
+			if (CourierGUI.Instance.showConfirmDlg("Сохранить результаты как протокол сравнения (будет доступен в связанных сообщениях)?"))
 			{
 				saveGeneratedFile(xmlDocument, xmlResult, SVERKA_KNIGA_DIFF_PROTOCOL_CODE, "Протокол сравнения книг");
 			}
@@ -570,7 +570,7 @@ namespace CourierPluginSverka.plugins
                             RennefenLogger.infoDevMode("Пропускаем контрагента " + code + " " + extraKpp + ", так как уже взяли многофилиального!");
                             continue;
                         }
-                        ((CourierGUI)CourierGUI.Instance).showMessage("Абонент " + recipient.Name + " ИНН: "+recipient.code +" является многофилиальной организацией, выписка будет сформирована по всем КПП!");
+                        CourierGUI.Instance.showMessage("Абонент " + recipient.Name + " ИНН: "+recipient.code +" является многофилиальной организацией, выписка будет сформирована по всем КПП!");
                         //получаем КПП из объекта Абонента, а не из тэга КонтрагентНН книги
                         extraKpp = recipient.getExtProperty("КПП");
                         kpp = code + "_" + extraKpp;
@@ -679,7 +679,7 @@ namespace CourierPluginSverka.plugins
 				}
 				string errorString = errors.ToString();
 				if (!string.IsNullOrEmpty(errorString)) {
-					((CourierGUI)CourierGUI.Instance).showWarningMessage("Следующие приглашения не созданы:\r\n" + errorString);
+					CourierGUI.Instance.showWarningMessage("Следующие приглашения не созданы:\r\n" + errorString);
 				}
 				GenericArmGUI.hideProgressForm();
 				// The wizard opens only when exactly one invitation was created.
@@ -753,7 +753,7 @@ namespace CourierPluginSverka.plugins
             //2. НП с заданным ИНН и КПП многофилиальной организации
             CourierAbonent result_without_kpp = null; 
 
-            string SOEDHTTPPortalURL = ((GenericArmEngine)engine).getSetting("SverkaParams", "SOEDHTTPPortalURL").Trim();
+            string SOEDHTTPPortalURL = engine.getSetting("SverkaParams", "SOEDHTTPPortalURL").Trim();
 			client.Url = SOEDHTTPPortalURL;
 			bool isStored;
 			bool isBlocked = false;
@@ -775,7 +775,7 @@ namespace CourierPluginSverka.plugins
 							RennefenLogger.infoDevMode(message + " " + message_details);
 						if (ABN == null && message_details.Contains("ABN_NOT_FOUND"))
 						{
-							((CourierGUI)CourierGUI.Instance).showWarningMessage("Абонент " + a.Name + " " + a.code + " " + kppLoc + " не обнаружен на сервере - скорее всего, он удален из базы портала. В локальной базе он будет отмечен как блокированный!");
+							CourierGUI.Instance.showWarningMessage("Абонент " + a.Name + " " + a.code + " " + kppLoc + " не обнаружен на сервере - скорее всего, он удален из базы портала. В локальной базе он будет отмечен как блокированный!");
 							a.isBlocked = true;
 							a.update();
 							continue;
@@ -804,7 +804,7 @@ namespace CourierPluginSverka.plugins
 							RennefenLogger.infoDevMode(message + " " + message_details);
 						if (ABN == null && message_details.Contains("ABN_NOT_FOUND"))
 						{
-							((CourierGUI)CourierGUI.Instance).showWarningMessage("Абонент " + a.Name + " " + a.code + " " + kppLoc + " не обнаружен на сервере - скорее всего, он удален из базы портала. В локальной базе он будет отмечен как блокированный!");
+							CourierGUI.Instance.showWarningMessage("Абонент " + a.Name + " " + a.code + " " + kppLoc + " не обнаружен на сервере - скорее всего, он удален из базы портала. В локальной базе он будет отмечен как блокированный!");
 							a.isBlocked = true;
 							a.update();
 							continue;

@@ -95,7 +95,7 @@ namespace CourierPluginSverka.plugins
                             // the user may change the filter or cancel.
                             if (recordsCount == 0 && contragentsExists == false)
                             {
-                                ((GenericArmGUI)CourierGUI.Instance).showWarningMessage("Не найдено данных для таких параметров фильтрации!", null);
+                                CourierGUI.Instance.showWarningMessage("Не найдено данных для таких параметров фильтрации!", null);
 
                                 if (!filterDialog.showFilterForm())
                                     break;
@@ -138,7 +138,7 @@ namespace CourierPluginSverka.plugins
                             File.Delete(fileName);
 
                             if (
-                            !((GenericArmGUI) CourierGUI.Instance).showConfirmDlgYesNo(
+                            !CourierGUI.Instance.showConfirmDlgYesNo(
                                 "Попробовать с другими параметрами фильтрации?", null))
                                 break;
                             else
@@ -147,7 +147,7 @@ namespace CourierPluginSverka.plugins
                         }
                         catch (Exception ex)
                         {
-                            ((GenericArmGUI)CourierGUI.Instance).showErrorMessage("Ошибка просмотра документа", ex);
+                            CourierGUI.Instance.showErrorMessage("Ошибка просмотра документа", ex);
                             // Any error ends the retry loop, so one failure does not keep
                             // reopening the dialog.
                             break;
@@ -155,7 +155,7 @@ namespace CourierPluginSverka.plugins
                     }
                 }
             }
-            catch (Exception ex) { ((GenericArmGUI)CourierGUI.Instance).showErrorMessage("Ошибка просмотра документа", ex); }
+            catch (Exception ex) { CourierGUI.Instance.showErrorMessage("Ошибка просмотра документа", ex); }
         }
 
     }

@@ -381,7 +381,7 @@ public abstract class KnigaSaxParser
     /// </summary>
     public virtual Dictionary<string, string> getDigest(Stream stream)
     {
-        int maxDeals = ((GenericArmEngine)CourierEngine.Instance).getIntSetting("SverkaParams", "MaxDealLookup", 1000);
+        int maxDeals = CourierEngine.Instance.getIntSetting("SverkaParams", "MaxDealLookup", 1000);
         Dictionary<string, string> res = new Dictionary<string, string>();
 
         DateTime Mxdt = new DateTime(1900, 1, 1);

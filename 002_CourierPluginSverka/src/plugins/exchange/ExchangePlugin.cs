@@ -136,7 +136,7 @@ namespace CourierPluginSverka.plugins.exchange
             // izv is set in processMainDoc, so this depends on the main document having been
             // processed first.
             originalDocument.addDocHistoryItem("WARN", "MAIL", "Получен отказ от сверки. " + this.izv.Comment);
-            originalDocument.updateExtStateByPriority("REJECTED", new Func<string, int>(SverkaDocPlugin.getStatePriority), true);
+            originalDocument.updateExtStateByPriority("REJECTED", SverkaDocPlugin.getStatePriority, true);
 
             //добавляем информацию в headers
             XmlNode docnode = document.getDocumentXmlNode();
@@ -191,7 +191,7 @@ namespace CourierPluginSverka.plugins.exchange
 		    // The state is applied by priority, so the final state depends on
 		    // SverkaDocPlugin.getStatePriority.
 		    originalDocument.updateExtStateByPriority(success ? "EOD_OK" : "EOD_UU", 
-                new Func<string, int>(SverkaDocPlugin.getStatePriority), true);
+                SverkaDocPlugin.getStatePriority, true);
 		}
 
 
@@ -232,7 +232,7 @@ namespace CourierPluginSverka.plugins.exchange
 		protected override void updateOriginalDocState() {
             originalDocument.addDocHistoryItem("INFO", "MAIL", "Получена выписка");
 			originalDocument.updateExtStateByPriority("VYPISKA_RCVD", 
-                new Func<string, int>(SverkaDocPlugin.getStatePriority), true);
+                SverkaDocPlugin.getStatePriority, true);
 		}
 	}
 

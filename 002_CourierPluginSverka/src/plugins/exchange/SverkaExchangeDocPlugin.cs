@@ -165,7 +165,7 @@ namespace CourierPluginSverka.plugins.exchange {
                 // The default limit is 64 * 1048576 = 67,108,864 bytes (64 MiB), read from the
                 // Debug/StreamMemoryLimit setting. Files at or below it are loaded whole into
                 // memory. Larger ones are compressed from a stream instead.
-                bool attSmall = att.Size <= ((GenericArmEngine)engine).getIntSetting("Debug", "StreamMemoryLimit", 64 * 1048576);
+                bool attSmall = att.Size <= engine.getIntSetting("Debug", "StreamMemoryLimit", 64 * 1048576);
                 if (attSmall) {
                     attachmentDoc.DocContent = att.getFile();
                     attachmentDoc.compress();

@@ -268,7 +268,7 @@ namespace CourierPluginSverka.plugins.exchange
                 {
                     // A failure to build the error answer is only logged, so the method still
                     // returns false instead of throwing.
-                    createCriticalErrorAnswer(errorMsgForIncoming, ex.Message + "\r\nТрейс:\r\n" + ex.StackTrace.ToString(), code);
+                    createCriticalErrorAnswer(errorMsgForIncoming, ex.Message + "\r\nТрейс:\r\n" + ex.StackTrace, code);
                     if (originalDocument != null)
                     {
                         originalDocument.addDocHistoryItem(DocHistory.TYPE_ERROR, DocHistory.SOURCE_MAIL, "Входящее сообщение '" + document.description + "' обработано с ошибкой!");
