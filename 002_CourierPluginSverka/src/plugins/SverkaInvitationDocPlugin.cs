@@ -272,7 +272,7 @@ namespace CourierPluginSverka.plugins
 
             if (string.IsNullOrEmpty(denial.Comment)) return false;
             
-                int? id = createDoc(denial, SVERKA_DOC_TYPE, SVERKA_DENIAL_DOC_CODE, CURRENT_INVITATION_VERSION, SverkaReference.getDescription("51", "04", "06"));
+                int? id = createDoc(denial, SVERKA_DOC_TYPE, SVERKA_DENIAL_DOC_CODE, CURRENT_INVITATION_VERSION, SverkaReference.getDescription(SverkaConsts.EXCH_SVERKA_CODE, SverkaConsts.TRANS_SVERKA_INVITE_RESPONSE_CODE, SverkaConsts.DOCTYPE_SVERKA_UVED_NEGATIVE_CODE));
                 if (id != null)
                 {
                     document.updateDocExtState("REJECTED");
@@ -327,7 +327,7 @@ namespace CourierPluginSverka.plugins
 
             aggr.Comment = comments;
 
-            int? id = createDoc(aggr, SVERKA_DOC_TYPE, SVERKA_AGREEMENT_DOC_CODE, CURRENT_INVITATION_VERSION, SverkaReference.getDescription("51", "04", "05"));
+            int? id = createDoc(aggr, SVERKA_DOC_TYPE, SVERKA_AGREEMENT_DOC_CODE, CURRENT_INVITATION_VERSION, SverkaReference.getDescription(SverkaConsts.EXCH_SVERKA_CODE, SverkaConsts.TRANS_SVERKA_INVITE_RESPONSE_CODE, SverkaConsts.DOCTYPE_SVERKA_UVED_POSITIVE_CODE));
 
             document.updateDocExtState("ACCEPTED");
             engine.getGUI().selectFolder("DRAFT");

@@ -35,7 +35,7 @@ namespace CourierPluginSverka.plugins.exchange
 
         protected override string generateConfirmationDescription()
         {
-            return SverkaReference.getDescription("51", "03", "07");
+            return SverkaReference.getDescription(SverkaConsts.EXCH_SVERKA_CODE, SverkaConsts.TRANS_SVERKA_IZV_INVITE_US_CODE, SverkaConsts.DOCTYPE_SVERKA_IZV_CODE);
         }
 
         /// <summary>
