@@ -250,16 +250,16 @@ namespace CourierPluginSverka.plugins
 
             GenericArmGUI.hideProgressForm();
 
-            VypiskaXmlDocument kal = parser.vypiski[abonentID];
-            kal.Buyer = inv.Buyer;
-            kal.Vendor = inv.Vendor;
-            kal.Sender = document.recipient.getAbonentInfo();
-            kal.Recipient = document.sender.getAbonentInfo();
-            kal.BookFileName = kniga.filename;
-            kal.BookFileDate = (DateTime)kniga.createDate;
-            kal.generateXml();
+            VypiskaXmlDocument vypiska = parser.vypiski[abonentID];
+            vypiska.Buyer = inv.Buyer;
+            vypiska.Vendor = inv.Vendor;
+            vypiska.Sender = document.recipient.getAbonentInfo();
+            vypiska.Recipient = document.sender.getAbonentInfo();
+            vypiska.BookFileName = kniga.filename;
+            vypiska.BookFileDate = (DateTime)kniga.createDate;
+            vypiska.generateXml();
 
-            return kal;
+            return vypiska;
         }
 
         private bool performDeclineInvitation(String parameter)
@@ -299,9 +299,9 @@ namespace CourierPluginSverka.plugins
 
         private bool performAcceptInvitation(String parameter)
         {
-            SverkaAgreementXmlDocument aggr = new SverkaAgreementXmlDocument();
+            SverkaAgreementXmlDocument agreement = new SverkaAgreementXmlDocument();
 
-            this.fillHeaders(aggr);
+            this.fillHeaders(agreement);
 
             string comments;
             using (var commentsForm = new SimpleEnterTextForm()) {
@@ -325,9 +325,9 @@ namespace CourierPluginSverka.plugins
             } 
 
 
-            aggr.Comment = comments;
+            agreement.Comment = comments;
 
-            int? id = createDoc(aggr, SVERKA_DOC_TYPE, SVERKA_AGREEMENT_DOC_CODE, CURRENT_INVITATION_VERSION, SverkaReference.getDescription(SverkaConsts.EXCH_SVERKA_CODE, SverkaConsts.TRANS_SVERKA_INVITE_RESPONSE_CODE, SverkaConsts.DOCTYPE_SVERKA_UVED_POSITIVE_CODE));
+            int? id = createDoc(agreement, SVERKA_DOC_TYPE, SVERKA_AGREEMENT_DOC_CODE, CURRENT_INVITATION_VERSION, SverkaReference.getDescription(SverkaConsts.EXCH_SVERKA_CODE, SverkaConsts.TRANS_SVERKA_INVITE_RESPONSE_CODE, SverkaConsts.DOCTYPE_SVERKA_UVED_POSITIVE_CODE));
 
             document.updateDocExtState("ACCEPTED");
             engine.getGUI().selectFolder("DRAFT");

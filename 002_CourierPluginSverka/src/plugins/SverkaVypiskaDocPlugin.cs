@@ -73,10 +73,10 @@ namespace CourierPluginSverka.plugins
             if (!gui.showConfirmDlg("Обработать пришедшую выписку?", null))
                 return false;
                 //получим данные исходного документа
-            VypiskaXmlDocument origDoc = new VypiskaXmlDocument();
+            VypiskaXmlDocument receivedVypiska = new VypiskaXmlDocument();
             // The received statement is compared with the first statement attachment of the
             // original invitation that was sent.
-            origDoc.parse(document.getDocContent());
+            receivedVypiska.parse(document.getDocContent());
                 //найдем исходное приглашение
             CourierDocument root = AGenericDBRecord.get<CourierDocument>("DOC_ID=@param1", document.relatedOriginalDocId);
             List<CourierAttachment> invitationAttachments = root.getAttachments(SVERKA_VYPISKA_DOC_CODE);
@@ -87,18 +87,18 @@ namespace CourierPluginSverka.plugins
                 gui.showWarningMessage("В исходном документе-приглашении не обнаружено выписки для сличения!", null);
                 return false;
             }
-            VypiskaXmlDocument invAnswer = new VypiskaXmlDocument();
-            invAnswer.parse(invitationAttachments[0].getFile());
+            VypiskaXmlDocument sentVypiska = new VypiskaXmlDocument();
+            sentVypiska.parse(invitationAttachments[0].getFile());
 
-            List<string> unresolvedIds;
-            int? docId = createSverkaResult(document, origDoc, invAnswer, out unresolvedIds);
+            List<string> diffs;
+            int? docId = createSverkaResult(document, receivedVypiska, sentVypiska, out diffs);
             if (docId.HasValue)
             {
-                // The invitation's outcome is EOD_OK only when every record was resolved; any
-                // unresolved id gives EOD_UU.
-                root.updateDocExtState(unresolvedIds.Count == 0 ? "EOD_OK" : "EOD_UU");
+                // The invitation's outcome is EOD_OK only when the extracts show no differences;
+                // any difference gives EOD_UU.
+                root.updateDocExtState(diffs.Count == 0 ? "EOD_OK" : "EOD_UU");
                 CourierDocument rs = AGenericDBRecord.get<CourierDocument>("DOC_ID=@param1", docId);
-                RunWizardForSverkaResult(rs, unresolvedIds.Count > 0);
+                RunWizardForSverkaResult(rs, diffs.Count > 0);
             }
             return docId.HasValue;            
         }

@@ -43,30 +43,30 @@ public class VypiskaComparer
         ICollection<string> secondSdelki = vyp2.sdelki.Keys;
 
         // разница, когда мы не нашли сделку
-        foreach (string inn in firstSdelki)
+        foreach (string key in firstSdelki)
         {
-            if (!vyp2.sdelki.ContainsKey(inn))
+            if (!vyp2.sdelki.ContainsKey(key))
             {
                 errs.Add("В выписке " + (isPok ? "Продавца" : "Покупателя") +
-                                    " не обнаружен " + verboseKnigaEntry(vyp1.sdelki[inn]));
+                                    " не обнаружен " + verboseKnigaEntry(vyp1.sdelki[key]));
             }
         }
-        foreach (string inn in secondSdelki)
+        foreach (string key in secondSdelki)
         {
-            if (!vyp1.sdelki.ContainsKey(inn))
+            if (!vyp1.sdelki.ContainsKey(key))
             {
                 errs.Add("В выписке " + (isPok ? "Покупателя" : "Продавца") +
-                                    " не обнаружен " + verboseKnigaEntry(vyp2.sdelki[inn]));
+                                    " не обнаружен " + verboseKnigaEntry(vyp2.sdelki[key]));
             }
         }
 
         // сравнение
-        foreach (string inn in firstSdelki)
+        foreach (string key in firstSdelki)
         {
-            if (vyp2.sdelki.ContainsKey(inn))
+            if (vyp2.sdelki.ContainsKey(key))
             {
-                KnigaDigestEntry e1 = vyp1.sdelki[inn];
-                KnigaDigestEntry e2 = vyp2.sdelki[inn];
+                KnigaDigestEntry e1 = vyp1.sdelki[key];
+                KnigaDigestEntry e2 = vyp2.sdelki[key];
                 cmp(e1.Sum, e2.Sum, "Сумма", e1);
                 cmp(e1.NDS, e2.NDS, "НДС", e1);
                 cmp(e1.Count, e2.Count, "Количество", e1);

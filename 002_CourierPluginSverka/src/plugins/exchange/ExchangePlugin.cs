@@ -114,7 +114,7 @@ namespace CourierPluginSverka.plugins.exchange
 	/// </summary>
 	[CourierDocPlugin]
 	public class SverkaDenialExchangePlugin : SverkaExchangeIncomingDocPlugin {
-		protected SverkaDenialXmlDocument izv;
+		protected SverkaDenialXmlDocument denial;
 		
 		protected override void init() {
 			base.init ();
@@ -128,19 +128,19 @@ namespace CourierPluginSverka.plugins.exchange
 		protected override void processMainDoc(UniFormDocument uniDoc) {
 		    base.processMainDoc(uniDoc);
 			RennefenLogger.info("Обрабатываем отказ от сверки...");
-			izv = new SverkaDenialXmlDocument();
-			izv.parse(uniDoc.DocContent);
+			denial = new SverkaDenialXmlDocument();
+			denial.parse(uniDoc.DocContent);
 		}
 
 		protected override void updateOriginalDocState() {
-            // izv is set in processMainDoc, so this depends on the main document having been
+            // denial is set in processMainDoc, so this depends on the main document having been
             // processed first.
-            originalDocument.addDocHistoryItem("WARN", "MAIL", "Получен отказ от сверки. " + this.izv.Comment);
+            originalDocument.addDocHistoryItem("WARN", "MAIL", "Получен отказ от сверки. " + this.denial.Comment);
             originalDocument.updateExtStateByPriority("REJECTED", SverkaDocPlugin.getStatePriority, true);
 
             //добавляем информацию в headers
             XmlNode docnode = document.getDocumentXmlNode();
-            izv.addXmlHeaders(document, docnode);
+            denial.addXmlHeaders(document, docnode);
             document.updateDocContentXML(docnode.OwnerDocument);
         }
 	}
@@ -150,7 +150,7 @@ namespace CourierPluginSverka.plugins.exchange
 	/// </summary>
 	[CourierDocPlugin]
 	public class SverkaProcessResExchangeDocPlugin : SverkaExchangeIncomingDocPlugin {
-		private SverkaResultXmlDocument vyp;
+		private SverkaResultXmlDocument sverkaResult;
 		
 		protected override void init() {
 			base.init ();
@@ -169,17 +169,17 @@ namespace CourierPluginSverka.plugins.exchange
         protected override void processMainDoc(UniFormDocument uniDoc) {
 		    base.processMainDoc(uniDoc);
 			RennefenLogger.info("Обрабатываем полученную сверку...");
-			vyp = new SverkaResultXmlDocument();
-			vyp.parse(uniDoc.DocContent);
+			sverkaResult = new SverkaResultXmlDocument();
+			sverkaResult.parse(uniDoc.DocContent);
 
             XmlNode docnode = document.getDocumentXmlNode();
-            vyp.addXmlHeaders(document, docnode);
+            sverkaResult.addXmlHeaders(document, docnode);
             document.updateDocContentXML(docnode.OwnerDocument);
 		}
 
 		protected override void updateOriginalDocState() {
             // An empty error list means no discrepancies (EOD_OK); any entry gives EOD_UU.
-            bool success = vyp.errors.Count == 0;
+            bool success = sverkaResult.errors.Count == 0;
             if (success)
             {
                 originalDocument.addDocHistoryItem("INFO", "MAIL", "Получена сверка (нет расхождений)");
@@ -267,11 +267,11 @@ namespace CourierPluginSverka.plugins.exchange
 		    base.processMainDoc(uniDoc);
             
 			RennefenLogger.info("Обрабатываем полученное приглашение...");
-			var izv = new InvitationXmlDocument();
-			izv.parse(uniDoc.DocContent);
+			var invitation = new InvitationXmlDocument();
+			invitation.parse(uniDoc.DocContent);
 
             XmlNode docnode = document.getDocumentXmlNode();
-            izv.addXmlHeaders(document, docnode);
+            invitation.addXmlHeaders(document, docnode);
             // The header is "true" only when the container actually holds a выписка.
             document.addXmlDocHeader(docnode, "ПриложитьВыписку", (incomingContainer.getDocByType("выписка") != null).ToString().ToLower(), true);
             document.updateDocContentXML(docnode.OwnerDocument);

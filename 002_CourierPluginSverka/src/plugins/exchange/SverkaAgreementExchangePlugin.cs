@@ -10,7 +10,7 @@ namespace CourierPluginSverka.plugins.exchange {
     /// </summary>
     [CourierDocPluginAttribute]
     public class SverkaAgreementExchangePlugin : SverkaExchangeIncomingDocPlugin {
-        protected SverkaAgreementXmlDocument izv = null;
+        protected SverkaAgreementXmlDocument agreement = null;
 
         #region implementation
         protected override void init() {
@@ -26,21 +26,21 @@ namespace CourierPluginSverka.plugins.exchange {
             base.processMainDoc(uniDoc);
             // A fresh instance per message, so fields from an earlier consent never leak into this
             // one.
-            izv = new SverkaAgreementXmlDocument();
+            agreement = new SverkaAgreementXmlDocument();
 
             RennefenLogger.info("Обрабатываем согласие на сверку...");
-            izv.parse(uniDoc.DocContent);
+            agreement.parse(uniDoc.DocContent);
         }
 
         /// <summary>
-        /// Relies on processMainDoc having run first, since izv is still null until then.
+        /// Relies on processMainDoc having run first, since agreement is still null until then.
         /// </summary>
         protected override void updateOriginalDocState() {
-            originalDocument.addDocHistoryItem("INFO", "MAIL", "Получено согласие на сверку. " + izv.Comment);
+            originalDocument.addDocHistoryItem("INFO", "MAIL", "Получено согласие на сверку. " + agreement.Comment);
             originalDocument.updateExtStateByPriority("ACCEPTED", SverkaDocPlugin.getStatePriority, true);
 
             System.Xml.XmlNode docNode = document.getDocumentXmlNode();
-            izv.addXmlHeaders(document, docNode);
+            agreement.addXmlHeaders(document, docNode);
             // The headers are added to the live XML node, so the content must be written back for
             // them to persist.
             document.updateDocContentXML(docNode.OwnerDocument);
