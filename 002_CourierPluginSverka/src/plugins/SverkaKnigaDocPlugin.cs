@@ -227,8 +227,8 @@ namespace CourierPluginSverka.plugins
 			CultureInfo en = CultureInfo.GetCultureInfo("en-US");
 
 			// Выбираем приглашения по тем контрагентам, которые фигурируют в книге
-			Dictionary<string, HashSet<string>> books = new Dictionary<string, HashSet<string>>();
-			Dictionary<string, List<CourierDocument>> books2 = new Dictionary<string, List<CourierDocument>>();
+			Dictionary<string, HashSet<string>> contragentsByPeriod = new Dictionary<string, HashSet<string>>();
+			Dictionary<string, List<CourierDocument>> invitationsByPeriod = new Dictionary<string, List<CourierDocument>>();
 			SverkaBookExtrCmpXmlDocument xmlDocument = new SverkaBookExtrCmpXmlDocument();
 			Nalog534.Documents.AbonentInfo localInfo = CourierEngine.Instance.LocalOrganization.getAbonentInfo();
 			xmlDocument.Sender = xmlDocument.Recipient = localInfo;
@@ -258,47 +258,47 @@ namespace CourierPluginSverka.plugins
 					string contragentName = inv.getDBField(nameContragentHeader);
 					// Invitations are grouped by period, for example "01.01.2015-31.03.2015". The
 					// ledger is parsed once per period for all counterparties in that group.
-					string bookKey = fromDate + "-" + toDate;
+					string periodKey = fromDate + "-" + toDate;
 					string contragentKey = contragentInn;
 					if (!string.IsNullOrEmpty(contragentKpp))
 						contragentKey += "_" + contragentKpp;
-					if (!books.ContainsKey(bookKey))
+					if (!contragentsByPeriod.ContainsKey(periodKey))
 					{
-						books.Add(bookKey, new HashSet<string>());
-						books2.Add(bookKey, new List<CourierDocument>());
+						contragentsByPeriod.Add(periodKey, new HashSet<string>());
+						invitationsByPeriod.Add(periodKey, new List<CourierDocument>());
 					}
-					if (!books[bookKey].Contains(contragentKey))
-						books[bookKey].Add(contragentKey);
-					books2[bookKey].Add(inv);
+					if (!contragentsByPeriod[periodKey].Contains(contragentKey))
+						contragentsByPeriod[periodKey].Add(contragentKey);
+					invitationsByPeriod[periodKey].Add(inv);
 				}
 
-				foreach (string bookKey in books.Keys)
+				foreach (string periodKey in contragentsByPeriod.Keys)
 				{
 					KnigaSaxParser parser = getParser();
 					// Splitting on '-' relies on dd.MM.yyyy dates containing no dash. An empty
 					// start gives an empty first part, and the period is then open at the start.
-					string[] bookKeyF = bookKey.Split('-');
+					string[] periodBounds = periodKey.Split('-');
 					DateTime? periodStart;
-					if (!string.IsNullOrEmpty(bookKeyF[0]))
-						periodStart = DateTime.ParseExact(bookKeyF[0], "dd.MM.yyyy", en);
+					if (!string.IsNullOrEmpty(periodBounds[0]))
+						periodStart = DateTime.ParseExact(periodBounds[0], "dd.MM.yyyy", en);
 					else
 						periodStart = null;
-					DateTime periodEnd = DateTime.ParseExact(bookKeyF[1], "dd.MM.yyyy", en);
+					DateTime periodEnd = DateTime.ParseExact(periodBounds[1], "dd.MM.yyyy", en);
 
-					GenericArmGUI.showProgressForm("Сбор сведений из книги за период " + bookKey + "...", -1);
+					GenericArmGUI.showProgressForm("Сбор сведений из книги за период " + periodKey + "...", -1);
 					XmlElement periodElm = XmlUtil.AppendNode(sverkaNode, "Период", null);
-					XmlUtil.setAttrValue(periodElm, "Начало", bookKeyF[0]);
-					XmlUtil.setAttrValue(periodElm, "Конец", bookKeyF[1]);
+					XmlUtil.setAttrValue(periodElm, "Начало", periodBounds[0]);
+					XmlUtil.setAttrValue(periodElm, "Конец", periodBounds[1]);
 					VerboseExtDocStatePlugin dp = new VerboseExtDocStatePlugin();
 
 					using (Stream stream = document.getStream())
 					{
 						// Parsing is limited to this period's counterparties, so parser.vypiski
 						// holds extracts only for them.
-						parser.parse(stream, books[bookKey], null, periodStart, periodEnd);
+						parser.parse(stream, contragentsByPeriod[periodKey], null, periodStart, periodEnd);
 					}
 
-					foreach (CourierDocument inv in books2[bookKey])
+					foreach (CourierDocument inv in invitationsByPeriod[periodKey])
 					{
 						// Контрагент, его документ и состояние
 						XmlElement svrOutgoingInvitationElm = XmlUtil.AppendNode(sverkaNode, SVERKA_INVITATION_DOC_CODE, null);
@@ -546,7 +546,7 @@ namespace CourierPluginSverka.plugins
 				foreach(string tag in hInns)
 				{
                     string code = tag;
-                    string kpp = tag;
+                    string multibranchTag = tag;
                     string extraKpp = "";
                     // Tags are INN or INN_KPP. The position must be greater than 0, so a tag
                     // starting with "_" is treated as an INN with no KPP.
@@ -573,8 +573,8 @@ namespace CourierPluginSverka.plugins
                         CourierGUI.Instance.showMessage("Абонент " + recipient.Name + " ИНН: "+recipient.code +" является многофилиальной организацией, выписка будет сформирована по всем КПП!");
                         //получаем КПП из объекта Абонента, а не из тэга КонтрагентНН книги
                         extraKpp = recipient.getExtProperty("КПП");
-                        kpp = code + "_" + extraKpp;
-						newInns.Add(kpp);
+                        multibranchTag = code + "_" + extraKpp;
+						newInns.Add(multibranchTag);
                         multibranchInns.Add(code);
                         continue;
 					}
@@ -625,9 +625,9 @@ namespace CourierPluginSverka.plugins
 					Nalog534.Documents.AbonentInfo vendor = findVendor(inn, kpp);
 					ICreateDocPlugin cp = engine.PluginsManager.getCreateDocPlugin(SVERKA_DOC_TYPE, SVERKA_INVITATION_DOC_CODE, CURRENT_INVITATION_VERSION);
 					// This assumes the registered create plugin is a CreateInvitationDocPlugin.
-					// Otherwise qcp is null and the next line throws.
-					CreateInvitationDocPlugin qcp = cp as CreateInvitationDocPlugin;
-					qcp.Contragent = recipient;
+					// Otherwise invitationCreator is null and the next line throws.
+					CreateInvitationDocPlugin invitationCreator = cp as CreateInvitationDocPlugin;
+					invitationCreator.Contragent = recipient;
 					InvitationXmlDocument invitation = new InvitationXmlDocument();
 					invitation.Recipient = recipient.getAbonentInfo();
 					invitation.Sender = engine.LocalOrganization.getAbonentInfo();
@@ -640,9 +640,9 @@ namespace CourierPluginSverka.plugins
 					invitation.softwareVersion = GenericArmEngine.ProductName + " " + GenericArmEngine.ProductVersion;
 					invitation.OperationCodes = vypiska.OperationCodes;
 					invitation.generateXml();
-					qcp.invitation = invitation;
-					qcp.Recipient = recipient;
-					qcp.Taxpayer = engine.LocalOrganization;
+					invitationCreator.invitation = invitation;
+					invitationCreator.Recipient = recipient;
+					invitationCreator.Taxpayer = engine.LocalOrganization;
 					////////////Создание тела приглашения
 
                     if (vypiska.sdelkiList.Count == 0)
@@ -659,7 +659,7 @@ namespace CourierPluginSverka.plugins
 					vypiska.BookFileName = document.filename;
 					vypiska.BookFileDate = document.createDate.Value;
 					vypiska.generateXml();
-					qcp.vypiska = vypiska;
+					invitationCreator.vypiska = vypiska;
 					////////////Создание выписки
 
 					////////////Создание приглашения

@@ -30,7 +30,7 @@ namespace CourierPluginSverka.plugins.exchange
         protected bool originalDocNeeded = true;
         protected UniFormatContainer incomingContainer;
         protected CourierDocument confirmationDoc = null;
-        protected bool strickXsdCheck = false;
+        protected bool strictXsdCheck = false;
         protected SverkaXmlDocBase mainDocXml = null;
         protected string mainIncomingDocXsdFileName;
 
@@ -353,7 +353,7 @@ namespace CourierPluginSverka.plugins.exchange
         
         /// <summary>
         /// Runs only when a subclass sets mainIncomingDocXsdFileName. Schema errors and validator
-        /// failures are fatal only with strickXsdCheck; otherwise errors are logged and validator
+        /// failures are fatal only with strictXsdCheck; otherwise errors are logged and validator
         /// failures are dropped.
         /// </summary>
         protected virtual void checkMainFileXml(UniFormDocument uniDoc)
@@ -368,14 +368,14 @@ namespace CourierPluginSverka.plugins.exchange
                     string er = "Файл \"" + uniDoc.OriginalDocFileName + "\" содержит ошибки:\r\n";
                     foreach (string err in errors)
                         er += "- " + err + "\r\n";
-                    if (strickXsdCheck)
+                    if (strictXsdCheck)
                         throw new Exception534(er, "0300100005");
                     else
                         RennefenLogger.warn("Ошибки при проверке документа по схеме " + xsdFilename + "\r\n" + er);
                 }
             }
             catch (Exception ex) {
-                if (strickXsdCheck)
+                if (strictXsdCheck)
                     throw new Exception534("Фатальная ошибка проверки по схеме: " + ex.Message, "0300100005");
             }
         }
