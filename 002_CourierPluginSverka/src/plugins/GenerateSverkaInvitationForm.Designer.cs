@@ -52,7 +52,7 @@ namespace CourierPluginSverka.plugins {
 			this.columnHeader12 = new System.Windows.Forms.ColumnHeader();
 			this.AddVypBox = new System.Windows.Forms.GroupBox();
 			this.UpdateCAInfoCheckbox = new System.Windows.Forms.CheckBox();
-			this.button1 = new System.Windows.Forms.Button();
+			this.ReadNamesButton = new System.Windows.Forms.Button();
 			this.panel1.SuspendLayout();
 			this.searchPanel.SuspendLayout();
 			this.sbpanel.SuspendLayout();
@@ -191,7 +191,7 @@ namespace CourierPluginSverka.plugins {
 			// 
 			// FilterPanel
 			// 
-			this.FilterPanel.Controls.Add(this.button1);
+			this.FilterPanel.Controls.Add(this.ReadNamesButton);
 			this.FilterPanel.Controls.Add(this.NDSEdit);
 			this.FilterPanel.Controls.Add(this.label6);
 			this.FilterPanel.Controls.Add(this.SumEdit);
@@ -283,7 +283,7 @@ namespace CourierPluginSverka.plugins {
 			this.RefreshButton.Text = "Обновить список";
 			this.RefreshButton.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageBeforeText;
 			this.RefreshButton.UseVisualStyleBackColor = true;
-			this.RefreshButton.Click += new System.EventHandler(this.button1_Click);
+			this.RefreshButton.Click += new System.EventHandler(this.RefreshButton_Click);
 			// 
 			// label2
 			// 
@@ -303,7 +303,7 @@ namespace CourierPluginSverka.plugins {
 			this.PeriodBox.Name = "PeriodBox";
 			this.PeriodBox.Size = new System.Drawing.Size(300, 21);
 			this.PeriodBox.TabIndex = 0;
-			this.PeriodBox.SelectedIndexChanged += new System.EventHandler(this.comboBox1_SelectedIndexChanged);
+			this.PeriodBox.SelectedIndexChanged += new System.EventHandler(this.PeriodBox_SelectedIndexChanged);
 			// 
 			// AddVypiskaCheckbox
 			// 
@@ -512,16 +512,16 @@ namespace CourierPluginSverka.plugins {
 			this.UpdateCAInfoCheckbox.Text = "Обновить информацию о контрагентах с сервера";
 			this.UpdateCAInfoCheckbox.UseVisualStyleBackColor = true;
 			// 
-			// button1
+			// ReadNamesButton
 			// 
-			this.button1.Location = new System.Drawing.Point(865, 19);
-			this.button1.Name = "button1";
-			this.button1.Size = new System.Drawing.Size(252, 23);
-			this.button1.TabIndex = 12;
-			this.button1.Text = "Запросить имена контрагентов с сервера";
-			this.button1.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageBeforeText;
-			this.button1.UseVisualStyleBackColor = true;
-			this.button1.Click += new System.EventHandler(this.button1_Click_1);
+			this.ReadNamesButton.Location = new System.Drawing.Point(865, 19);
+			this.ReadNamesButton.Name = "ReadNamesButton";
+			this.ReadNamesButton.Size = new System.Drawing.Size(252, 23);
+			this.ReadNamesButton.TabIndex = 12;
+			this.ReadNamesButton.Text = "Запросить имена контрагентов с сервера";
+			this.ReadNamesButton.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageBeforeText;
+			this.ReadNamesButton.UseVisualStyleBackColor = true;
+			this.ReadNamesButton.Click += new System.EventHandler(this.ReadNamesButton_Click);
 			// 
 			// GenerateSverkaInvitationForm
 			// 
@@ -602,6 +602,6 @@ namespace CourierPluginSverka.plugins {
 		private System.Windows.Forms.Panel panel2;
 		private System.Windows.Forms.Label TotalLabel;
 		private System.Windows.Forms.Label label3;
-		private System.Windows.Forms.Button button1;
+		private System.Windows.Forms.Button ReadNamesButton;
 	}
 }

@@ -361,7 +361,7 @@ namespace CourierPluginSverka.plugins {
 			list.SelectedIndices.Clear();
 		}
 
-		private void comboBox1_SelectedIndexChanged(object sender, EventArgs e) {
+		private void PeriodBox_SelectedIndexChanged(object sender, EventArgs e) {
 			SetLimits();
 			updateInvListHighlights();
 		}
@@ -413,7 +413,7 @@ namespace CourierPluginSverka.plugins {
 			return sl;
 		}
 
-		private void button1_Click(object sender, EventArgs e) {
+		private void RefreshButton_Click(object sender, EventArgs e) {
 			try {
 				RefreshButton.Enabled = false;
 				using (Stream sbInput = document.getStream()) {
@@ -612,7 +612,7 @@ namespace CourierPluginSverka.plugins {
 			updateTotalLabel();
 		}
 
-		private void button1_Click_1(object sender, EventArgs e) {
+		private void ReadNamesButton_Click(object sender, EventArgs e) {
 			//-- запрос имен контрагентов с сервера
 			try {
 				Enabled = false;
