@@ -320,8 +320,7 @@ namespace CourierPluginSverka.plugins {
 				return ret;
 
 			//-- поиск контрагента с сервера
-			CourierEngine ar = CourierEngine.Instance;
-			string url = ar.getSetting("SverkaParams", "SOEDHTTPPortalURL").Trim();
+			string url = CourierEngine.Instance.getSetting("SverkaParams", "SOEDHTTPPortalURL").Trim();
 			client.Url = url;
 			if (ret == null) {
 				//-- если адреса нет - попытаемся найти

@@ -128,11 +128,10 @@ namespace CourierPluginSverka.plugins
             string comments = errs.Count > 0 ? GenericArmGUI.getSimpleMultilineTextInputFromUser("Комментарии по расхождениям (опционально)") : "";
             SverkaResultXmlDocument xmldoc = generateSverkaResultXml(vyp1, vyp2, errs, rcpt, comments);
 
-            ICreateDocPlugin x = engine.PluginsManager.getCreateDocPlugin(SVERKA_DOC_TYPE, SVERKA_RESULT_DOC_CODE, CURRENT_INVITATION_VERSION);
             // Assumes the registered plugin for this type, code and version is a
             // CreateSverkaResultDocPlugin; any other type makes creator null, and the next line
             // throws.
-            CreateSverkaResultDocPlugin creator = x as CreateSverkaResultDocPlugin;
+            CreateSverkaResultDocPlugin creator = engine.PluginsManager.getCreateDocPlugin(SVERKA_DOC_TYPE, SVERKA_RESULT_DOC_CODE, CURRENT_INVITATION_VERSION) as CreateSverkaResultDocPlugin;
             creator.Recipient = rcpt;
             creator.originalDocument = document;
             creator.sverkaResult = xmldoc;
@@ -212,9 +211,7 @@ namespace CourierPluginSverka.plugins
         /// </summary>
         protected void saveGeneratedFile(Document534Base prot, byte[] content, string docCode, string description)
         {
-            CourierDocument doc = null;
-
-            doc = new CourierDocument(engine.getDBConnection(), engine);
+            CourierDocument doc = new CourierDocument(engine.getDBConnection(), engine);
             doc.init(docType, docCode, "", prot.idFile + ".xml", description, engine.LocalOrganization.Id, engine.LocalOrganization.Id, "STORED");
             doc.GUID = TextUtils.getGUIDNoDashes();
             doc.isServiceMessage = true;

@@ -174,8 +174,7 @@ namespace CourierPluginSverka.plugins
                     return null;
             }
 
-            ICreateDocPlugin plugin = engine.PluginsManager.getCreateDocPlugin(SverkaInvitationDocPlugin.SVERKA_DOC_TYPE, SverkaInvitationDocPlugin.SVERKA_VYPISKA_DOC_CODE, SverkaInvitationDocPlugin.CURRENT_INVITATION_VERSION);
-            CreateVypiskaDocPlugin p = plugin as CreateVypiskaDocPlugin;
+            CreateVypiskaDocPlugin p = engine.PluginsManager.getCreateDocPlugin(SverkaInvitationDocPlugin.SVERKA_DOC_TYPE, SverkaInvitationDocPlugin.SVERKA_VYPISKA_DOC_CODE, SverkaInvitationDocPlugin.CURRENT_INVITATION_VERSION) as CreateVypiskaDocPlugin;
             p.Recipient = document.sender;
             p.invitationDoc = document;
             p.vypiska = vyp;

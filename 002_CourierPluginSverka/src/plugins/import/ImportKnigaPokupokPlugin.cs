@@ -30,11 +30,9 @@ namespace CourierPluginSverka.plugins.import
 
         public override string getFileDialogFilter()
         {
-            CourierAbonent ca = CourierEngine.Instance.LocalOrganization;
-            string mycode = ca.code;
             // The file dialog only lists ledger files whose names contain the local organization's
             // code after the fixed prefix.
-            return "Книги Покупок|NO_NDS.8_*_*_" + mycode + "*.xml";
+            return "Книги Покупок|NO_NDS.8_*_*_" + CourierEngine.Instance.LocalOrganization.code + "*.xml";
         }
 
         /// <summary>

@@ -29,11 +29,9 @@ namespace CourierPluginSverka.plugins.import
 
         public override string getFileDialogFilter()
         {
-            CourierAbonent ca = CourierEngine.Instance.LocalOrganization;
-            string mycode = ca.code;
             // The file dialog only lists ledger files whose names contain the local organization's
             // code after the fixed prefix.
-            return "Книги Продаж|NO_NDS.9_*_*_" + mycode + "*.xml";
+            return "Книги Продаж|NO_NDS.9_*_*_" + CourierEngine.Instance.LocalOrganization.code + "*.xml";
         }
 
         /// <summary>

@@ -213,8 +213,7 @@ namespace CourierPluginSverka.plugins.import
         /// </summary>
         CourierDocument generateProtocol()
         {
-            CourierDocument protocol = null;
-            protocol = new CourierDocument(engine.getDBConnection(), engine);
+            CourierDocument protocol = new CourierDocument(engine.getDBConnection(), engine);
             protocol.init(this.docType, "КнигаПротоколИмпорта", "",
                 "SVERKA_IMPORTLOG_" + TextUtils.getGUIDNoDashes() + ".xml",
                 "Протокол импорта книги",
@@ -265,13 +264,13 @@ namespace CourierPluginSverka.plugins.import
             {
                 // The ОтличияОтПредыдущей element stays empty; the differences are written under
                 // the sibling Книга element.
-                XmlElement extraHeader = XmlUtil.AppendNode(xroot, "ОтличияОтПредыдущей", null);
+                XmlUtil.AppendNode(xroot, "ОтличияОтПредыдущей", null);
                 XmlElement book = XmlUtil.AppendNode(xroot, "Книга", null);
                 XmlUtil.setAttrValue(book, "ИмяКниги", previousBook.filename);
                 XmlUtil.setAttrValue(book, "ДатаИмпорта", previousBook.createDate.Value.ToString("dd.MM.yyyy"));
                 foreach (string err in this.bookDiffs)
                 {
-                    XmlElement dif = XmlUtil.AppendNode(book, "Различие", err);
+                    XmlUtil.AppendNode(book, "Различие", err);
                 }
             }
 
