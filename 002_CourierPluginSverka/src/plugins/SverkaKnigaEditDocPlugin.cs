@@ -54,9 +54,8 @@ namespace CourierPluginSverka.plugins
 
                     string doc_header = document.getXmlDocHeader(document.getDocumentXmlNode(), "Квартал");
 
-                    // A six-character header is read as one quarter character, one more character,
-                    // then a four-digit year; for example "304202" gives year "4202"? No:
-                    // Substring(2) of "3_2024" gives "2024" and quarter "23".
+                    // A six-character header such as "3-2024" is read as the quarter digit, a
+                    // separator and a four-digit year: it gives year "2024" and quarter "23".
                     if (doc_header.Length == 6)
                     {
                         defaultYear = doc_header.Substring(2);
