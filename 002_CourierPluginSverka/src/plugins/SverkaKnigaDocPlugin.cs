@@ -210,7 +210,7 @@ namespace CourierPluginSverka.plugins
 			// Joined headers become columns of the inner query, so the ledger name can be filtered
 			// as an ordinary column. Only invitations whose ИмяКниги equals this ledger's file
 			// name are cancelled.
-			sql = "SELECT * FROM(" + sql + ") TT WHERE ["+"ИмяКниги"+"]=@param1";
+			sql = "SELECT * FROM(" + sql + ") TT WHERE [ИмяКниги]=@param1";
 			List<CourierDocument> invs = CourierDocument.select<CourierDocument>(sql, new object[] { document.filename });
 			foreach(var i in invs)
 			{
@@ -699,7 +699,7 @@ namespace CourierPluginSverka.plugins
 			sql = GenericArmFolders.resolveVariables(sql);
 			string hdrs = "ИмяКниги,Начало,Конец,"+innContragentHeader+","+kppContragentHeader;
 			sql = CourierEngine.Instance.dbAdapter.joinDocHeadersToQuery(sql, hdrs.Split(','));
-			sql = "SELECT DOC_ID, ["+"ИмяКниги"+"], ["+innContragentHeader+"], [" + kppContragentHeader + "], ["+"Начало"+"], ["+"Конец"+"] FROM(" + sql + ") TT WHERE ["+"ИмяКниги"+"]=@param1";
+			sql = "SELECT DOC_ID, [ИмяКниги], ["+innContragentHeader+"], [" + kppContragentHeader + "], [Начало], [Конец] FROM(" + sql + ") TT WHERE [ИмяКниги]=@param1";
 			HashSet<string> result = new HashSet<string>();
 			var data = DBHelper.executeQuery(sql, new object[] { bookName });			
 			foreach(var row in data)
