@@ -220,7 +220,7 @@ namespace CourierPluginNalogPFR.standard_plugins.rosstat.statreport
 
             // отправить на утверждение
             string fileContent = Encoding.GetEncoding(1251).GetString(mf.Content);
-            using (Courier.NET.CheckResultForm1 resultForm = new Courier.NET.CheckResultForm1(fileContent, errors))
+            using (Courier.NET.CheckResultForm resultForm = new Courier.NET.CheckResultForm(fileContent, errors))
             {
                 if (resultForm.ShowDialog() != DialogResult.OK)
                     return false;

@@ -10,12 +10,12 @@ namespace Courier.NET
 	/// Результат проверки файла: текст файла и список ошибок (двойной щелчок по ошибке - к ее строке);
 	/// ОК - продолжить, несмотря на ошибки, Отмена - отказаться
 	/// </summary>
-	public class CheckResultForm1 : Form
+	public class CheckResultForm : Form
 	{
 		protected TextBox fileTextBox;
 		protected ListView errorsListView;
 
-		public CheckResultForm1(string fileContent, List<IMNSFormatError> errors)
+		public CheckResultForm(string fileContent, List<IMNSFormatError> errors)
 		{
 			Text = "Результат проверки";
 			Size = new Size(700, 560);
