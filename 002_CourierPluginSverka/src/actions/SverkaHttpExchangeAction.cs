@@ -67,7 +67,7 @@ namespace CourierPluginSverka.actions
             XmlUtil.setAttrValue(node, "Host", Host);
 
             XmlUtil.setAttrValue(node, "Email", currentAccount.subjectIdentifier + "@" + getPostServerDomain());
-            XmlUtil.setAttrValue(node, "Pwd", DBLoginForm.func1(currentAccount.getExtProperty("Пароль")));
+            XmlUtil.setAttrValue(node, "Pwd", DBLoginForm.encodePassword(currentAccount.getExtProperty("Пароль")));
         }
 
         private string getPostServerDomain()

@@ -130,7 +130,7 @@ namespace CourierPluginSverka.plugins
 
                             EditNalogNDS_504_Plugin.barcodesAndLastInfo(htmlFilePath, fileName, 0L);
 
-                            ParReader.view1(htmlFilePath, document.description);
+                            ParReader.viewFile(htmlFilePath, document.description);
 
                             // The filtered temporary XML is deleted only after a successful
                             // display; on an exception it stays on disk.

@@ -169,7 +169,7 @@ namespace CourierPluginNalogPFR.Utils
                         // the user is asked again.
                         if (string.IsNullOrEmpty(FnsNboChecker.proxyPwd))
                         {
-                            FnsNboChecker.proxyPwd = DBLoginForm.func2(Settings.Default.WebProxyPwd);
+                            FnsNboChecker.proxyPwd = DBLoginForm.decodeStoredPassword(Settings.Default.WebProxyPwd);
                         }
                         else
                         {

@@ -102,8 +102,8 @@ namespace CourierPluginNalogPFR.standard_actions
 			XmlUtil.setAttrValue(account, "Host", portalUrl = CourierAbonentNP.getPortalUrl (currentAccount));
 
 			XmlUtil.setAttrValue(account, "Email", currentAccount.email);
-			// The password is passed through func1 before it is written to the XML config.
-			XmlUtil.setAttrValue(account, "Pwd", DBLoginForm.func1(password));
+			// The password is passed through encodePassword before it is written to the XML config.
+			XmlUtil.setAttrValue(account, "Pwd", DBLoginForm.encodePassword(password));
 			XmlUtil.setAttrValue (account, "IsGP3", GP3MigratorHelper.isNewGP3Account (currentAccount.email).ToString ());
 			XmlUtil.setAttrValue(account, "Type", "PORTAL");
 		}

@@ -53,7 +53,7 @@ namespace CourierPluginNalogPFR.standard_actions
                 // The mail-server timeout falls back to "15000" when the setting is absent.
                 string timeout = engine.getSetting("MailServer", "Timeout", "15000");	
                 XmlUtil.setAttrValue(mainNode, "Timeout", timeout);
-                XmlUtil.setAttrValue(mainNode, "ProxyPwd", DBLoginForm.func1(engine.getSetting("Connection", "ProxyPwd")));
+                XmlUtil.setAttrValue(mainNode, "ProxyPwd", DBLoginForm.encodePassword(engine.getSetting("Connection", "ProxyPwd")));
             }
             bool result = true;
             try {

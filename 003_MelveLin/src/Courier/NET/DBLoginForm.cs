@@ -69,7 +69,7 @@ namespace Courier.NET
         {
             MelveLin.Settings.Default.DBLoginForm_Login = Login;
             MelveLin.Settings.Default.DBLoginForm_RememberPassword = RememberBox.Checked;
-            MelveLin.Settings.Default.DBLoginForm_Password = RememberBox.Checked ? func1(Password) : "";
+            MelveLin.Settings.Default.DBLoginForm_Password = RememberBox.Checked ? encodePassword(Password) : "";
             MelveLin.Settings.Default.Save();
         }
 
@@ -113,7 +113,7 @@ namespace Courier.NET
         /// <summary>
         /// Пароль для записи в настройки.
         /// </summary>
-        public static string func1(string password)
+        public static string encodePassword(string password)
         {
             if (string.IsNullOrEmpty(password))
                 return "";
@@ -121,9 +121,9 @@ namespace Courier.NET
         }
 
         /// <summary>
-        /// Пароль из настроек (записанный func1); значение не в этом виде возвращается как есть.
+        /// Пароль из настроек (записанный encodePassword); значение не в этом виде возвращается как есть.
         /// </summary>
-        public static string func2(string stored)
+        public static string decodeStoredPassword(string stored)
         {
             if (string.IsNullOrEmpty(stored))
                 return "";
@@ -139,22 +139,22 @@ namespace Courier.NET
 
         public static string decodePassword(string stored)
         {
-            return func2(stored);
+            return decodeStoredPassword(stored);
         }
 
         public static string mailPasswordGet(string password)
         {
-            return func1(password);
+            return encodePassword(password);
         }
 
         public static string EncryptPasswd_v2(string password)
         {
-            return func1(password);
+            return encodePassword(password);
         }
 
         public static string Obfuscate(string password)
         {
-            return func1(password);
+            return encodePassword(password);
         }
 
         #endregion

@@ -22,10 +22,10 @@ namespace MelveLin.util
 
         public void view(string ss = null)
         {
-            view1(resFilename, ss);
+            viewFile(resFilename, ss);
         }
 
-        public static void view1(string resFilename, string ss = null)
+        public static void viewFile(string resFilename, string ss = null)
         {
             using (Courier.NET.ViewDocForm view = new Courier.NET.ViewDocForm())
             {

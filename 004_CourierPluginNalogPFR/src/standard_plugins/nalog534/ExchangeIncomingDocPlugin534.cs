@@ -49,7 +49,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
         protected bool isServiceMsg = false;
         protected bool isConfirmationNeeded = false;
         protected bool originalDocNeeded = true;
-        protected bool strickXsdCheck = false;
+        protected bool strictXsdCheck = false;
         protected UniFormatContainer incomingContainer;
         protected CourierDocument confirmationDoc = null;
         protected string mainIncomingDocXsdFileName;
@@ -293,7 +293,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
 
         /// <summary>
         /// Проверка основного файла по схеме mainIncomingDocXsdFileName (если задана). Ошибки фатальны
-        /// только при strickXsdCheck, иначе пишутся в журнал.
+        /// только при strictXsdCheck, иначе пишутся в журнал.
         /// </summary>
         protected virtual void checkMainFileXml(UniFormDocument uniDoc)
         {
@@ -305,7 +305,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
                 if (errors.Count > 0)
                 {
                     string er = "Файл \"" + uniDoc.OriginalDocFileName + "\" содержит ошибки:\r\n- " + String.Join("\r\n- ", errors.ToArray());
-                    if (strickXsdCheck)
+                    if (strictXsdCheck)
                         throw new Exception534(er, "0300100005");
                     RennefenLogger.warn("Ошибки при проверке документа по схеме " + xsdFilename + "\r\n" + er);
                 }
@@ -316,7 +316,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
             }
             catch (Exception ex)
             {
-                if (strickXsdCheck)
+                if (strictXsdCheck)
                     throw new Exception534("Фатальная ошибка проверки по схеме: " + ex.Message, "0300100005");
             }
         }

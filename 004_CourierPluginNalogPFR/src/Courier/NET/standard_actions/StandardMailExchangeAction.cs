@@ -93,7 +93,7 @@ namespace Courier.NET.standard_actions
                 if (proxyType.StartsWith("Socks")) proxyPortDefault = 1080;
                 proxyPort = XmlUtil.getIntAttrValue(connSetNode, "ProxyPort", proxyPortDefault);
                 proxyLogin = engine.getSetting("Connection", "ProxyLogin");
-                proxyPwd = DBLoginForm.func2( engine.getSetting("Connection", "ProxyPwd") );
+                proxyPwd = DBLoginForm.decodeStoredPassword( engine.getSetting("Connection", "ProxyPwd") );
 
                 // SMTP authentication is on only for the exact string "true", and the LOGIN
                 // mechanism is then used.
@@ -171,8 +171,8 @@ namespace Courier.NET.standard_actions
             XmlUtil.setAttrValue(curAccNode, "useSSL", useSSL.ToString());
             XmlUtil.setAttrValue(curAccNode, "useSTARTTLS", useSTARTTLS.ToString());
             XmlUtil.setAttrValue(curAccNode, "Login", login);
-            // The password is stored through DBLoginForm.func1, not as read from the account.
-            XmlUtil.setAttrValue(curAccNode, "Pwd", DBLoginForm.func1(password));
+            // The password is stored through DBLoginForm.encodePassword, not as read from the account.
+            XmlUtil.setAttrValue(curAccNode, "Pwd", DBLoginForm.encodePassword(password));
             XmlUtil.setAttrValue(curAccNode, "IsGP3", GP3MigratorHelper.isNewGP3Account(currentAccount.email).ToString());
         }
 

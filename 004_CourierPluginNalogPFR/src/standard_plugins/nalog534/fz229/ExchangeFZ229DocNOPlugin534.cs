@@ -38,7 +38,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.fz229
 			mainIncomingDocXsdFileName = INFSOOB_XSD;
 			// The file is checked strictly against the schema, and only the data in the
 			// information message is needed, not the original document.
-			strickXsdCheck = true;			// Более строгая проверка XSD
+			strictXsdCheck = true;			// Более строгая проверка XSD
 			originalDocNeeded = false;		// Оригинал документа не нужен (только сведения из ON_INFSOOB)
 		}
 
