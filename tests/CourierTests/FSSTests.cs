@@ -21,6 +21,7 @@ using CourierPluginNalogPFR.standard_plugins.fss.OKVED;
 using CourierPluginNalogPFR.standard_plugins.fss.SEDO.OKVED;
 using CourierPluginNalogPFR.standard_plugins.fss.SEDO.util;
 using CourierPluginNalogPFR.standard_plugins.fss.FSSELN.util;
+using MelveLin.util;
 using Xunit;
 
 namespace CourierTests
@@ -437,6 +438,28 @@ namespace CourierTests
 				string html = MelveLin.GUI.GenericArmGUI.getInstance().createHtmlFile(incoming.filename, incoming.getFile(),
 					File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "xml", "ФССЭДО_" + incoming.Code + ".xsl.saxon")), true, true, "");
 				Assert.Contains("Сообщение принято", File.ReadAllText(html));
+			}
+		}
+
+		/// <summary>
+		/// Messages signed, checked, encrypted and decrypted as the SEDO and ELN exchanges do it: a request signed with a
+		/// 512-bit GOST 2012 key names the 512-bit algorithms and a message for that key opens with it.
+		/// </summary>
+		[Fact]
+		public void FundMessagesSignedCheckedAndDecryptedWhateverTheKeyPrefixOrRecipients()
+		{
+			const string ds = SignedXmlCryptUtil.XMLNS_DS;
+			using (FssProgram p = new FssProgram())
+			{
+				X509Certificate2 longKey = TransportTests.makeGostCert("Подписант 512", true), mine = TransportTests.makeGostCert("Получатель");
+				XmlDocument soap = new XmlDocument();
+				soap.LoadXml("<s:Envelope xmlns:s=\"" + Soap11 + "\"><s:Header/><s:Body xmlns:wsu=\"" + SignedXmlCryptUtil.XMLNS_WSU + "\" wsu:Id=\"OGRN_1\"><a>1</a></s:Body></s:Envelope>");
+				CourierPluginNalogPFR.standard_plugins.fss.GOST.FSSCryptUtilGOST.GenerateSignedXml(soap, "insurer/1", longKey, "OGRN", "1");
+				Assert.Equal(SignedXmlCryptUtil.XML_DSIG_GOST3410_2012_512_URL, ((XmlElement)soap.GetElementsByTagName("SignatureMethod", ds)[0]).GetAttribute("Algorithm"));
+				XmlDocument secret = new XmlDocument();
+				secret.LoadXml("<doc><a>секрет</a></doc>");
+				SignedXmlCryptUtil.EncryptXmlDocument((XmlElement)secret.DocumentElement.FirstChild, mine, longKey, new SignedXmlCryptUtil.XmlEncryptionSettings());
+				Assert.Contains("секрет", SignedXmlCryptUtil.DecryptXml(secret.OuterXml, longKey));
 			}
 		}
 

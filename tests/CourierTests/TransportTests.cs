@@ -68,14 +68,14 @@ namespace CourierTests
 		}
 
 		/// <summary>
-		/// A self-signed GOST R 34.10-2012 (256) certificate whose key is put in the key container.
+		/// A self-signed GOST R 34.10-2012 certificate (256, or 512 with longKey) whose key is put in the key container.
 		/// </summary>
-		internal static X509Certificate2 makeGostCert(string cn)
+		internal static X509Certificate2 makeGostCert(string cn, bool longKey = false)
 		{
 			Environment.SetEnvironmentVariable("GOST_KEYS_DIR", Path.Combine(Path.GetTempPath(), "courier-test-gost-keys"));
 			SecureRandom random = new SecureRandom();
-			var oid = RosstandartObjectIdentifiers.id_tc26_gost_3410_12_256_paramSetA;
-			var domain = new ECGost3410Parameters(new ECNamedDomainParameters(oid, ECGost3410NamedCurves.GetByOid(oid)), oid, RosstandartObjectIdentifiers.id_tc26_gost_3411_12_256, null);
+			var oid = longKey ? RosstandartObjectIdentifiers.id_tc26_gost_3410_12_512_paramSetA : RosstandartObjectIdentifiers.id_tc26_gost_3410_12_256_paramSetA;
+			var domain = new ECGost3410Parameters(new ECNamedDomainParameters(oid, ECGost3410NamedCurves.GetByOid(oid)), oid, longKey ? RosstandartObjectIdentifiers.id_tc26_gost_3411_12_512 : RosstandartObjectIdentifiers.id_tc26_gost_3411_12_256, null);
 			ECKeyPairGenerator gen = new ECKeyPairGenerator("ECGOST3410");
 			gen.Init(new ECKeyGenerationParameters(domain, random));
 			AsymmetricCipherKeyPair pair = gen.GenerateKeyPair();
@@ -89,7 +89,7 @@ namespace CourierTests
 			cg.SetPublicKey(pair.Public);
 			// Mono's certificate store names a certificate's file by its key identifier (it cannot hash a GOST certificate)
 			cg.AddExtension(X509Extensions.SubjectKeyIdentifier, false, new Org.BouncyCastle.X509.Extension.SubjectKeyIdentifierStructure(pair.Public));
-			var bcCert = cg.Generate(new Asn1SignatureFactory("GOST3411-2012-256WITHECGOST3410-2012-256", pair.Private));
+			var bcCert = cg.Generate(new Asn1SignatureFactory(longKey ? "GOST3411-2012-512WITHECGOST3410-2012-512" : "GOST3411-2012-256WITHECGOST3410-2012-256", pair.Private));
 			X509Certificate2 cert = new X509Certificate2(bcCert.GetEncoded());
 			GostKeyContainer.Save(cert, pair.Private);
 			return cert;

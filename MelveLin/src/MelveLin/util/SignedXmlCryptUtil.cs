@@ -144,7 +144,12 @@ namespace MelveLin.util
         public static void setGostProviderType(X509Certificate2 cert)
         {
             RennefenLogger.infoDevMode("Oid открытого ключа: " + cert.PublicKey.Oid.Value);
-            if (cert.PublicKey.Oid.Value.StartsWith("1.2.643.7.1.1"))
+            if (cert.PublicKey.Oid.Value.StartsWith("1.2.643.7.1.1.1.2"))
+            {
+                CurrentGOST = GostCryptoConfig.GostType.Gost2012_512; //2012 (512)
+                setProviderType();
+            }
+            else if (cert.PublicKey.Oid.Value.StartsWith("1.2.643.7.1.1"))
             {
                 CurrentGOST = GostCryptoConfig.GostType.Gost2012_256; //2012 (256)
                 setProviderType();
@@ -269,12 +274,12 @@ namespace MelveLin.util
             KeyInfo.AddClause(new KeyInfoX509Data(cert));
             signedXml.KeyInfo = KeyInfo;
             
-            signedXml.SignedInfo.SignatureMethod = CurrentGOST == GostCryptoConfig.GostType.Gost2001 ? XML_DSIG_GOST3410_URL_OBSOLETE : XML_DSIG_GOST3410_2012_256_URL;
+            signedXml.SignedInfo.SignatureMethod = CurrentGOST == GostCryptoConfig.GostType.Gost2001 ? XML_DSIG_GOST3410_URL_OBSOLETE : CurrentGOST == GostCryptoConfig.GostType.Gost2012_512 ? XML_DSIG_GOST3410_2012_512_URL : XML_DSIG_GOST3410_2012_256_URL;
             signedXml.SignedInfo.CanonicalizationMethod = canonicalization;
 
             var reference = new Reference(string.IsNullOrEmpty(Prefix + Id) ? "" : ("#" + Prefix + "_" + Id));
 
-            reference.DigestMethod = CurrentGOST == GostCryptoConfig.GostType.Gost2001 ? XML_DSIG_GOST3411_URL_OBSOLETE : XML_HASH_GOST3411_2012_256_URL;
+            reference.DigestMethod = CurrentGOST == GostCryptoConfig.GostType.Gost2001 ? XML_DSIG_GOST3411_URL_OBSOLETE : CurrentGOST == GostCryptoConfig.GostType.Gost2012_512 ? XML_HASH_GOST3411_2012_512_URL : XML_HASH_GOST3411_2012_256_URL;
             if (transforms == null)
             {
                 var trE14n = new XmlDsigExcC14NTransform();
@@ -387,6 +392,10 @@ namespace MelveLin.util
             if (gostAsymmetricAlgorithm == null)
             {
                 gostAsymmetricAlgorithm = asymmetricAlgorithmKey as Gost3410_2012_256_AsymmetricAlgorithm;
+            }
+            if (gostAsymmetricAlgorithm == null)
+            {
+                gostAsymmetricAlgorithm = asymmetricAlgorithmKey as Gost3410_2012_512_AsymmetricAlgorithm;
             }
 
             if (gostAsymmetricAlgorithm == null)
@@ -568,11 +577,11 @@ namespace MelveLin.util
             string provType = GenericArmEngine.getGenericEngineInstance().getSetting("Cryptography", "ProviderType", "CryptoPro");
             if(provType.Equals("VipNet", StringComparison.OrdinalIgnoreCase))
             {
-                GostCryptoConfig.ProviderType = 77;
+                GostCryptoConfig.ProviderType = CurrentGOST == GostCryptoConfig.GostType.Gost2012_512 ? 78 : 77;
             }
             else
             {
-                GostCryptoConfig.ProviderType = 80;
+                GostCryptoConfig.ProviderType = CurrentGOST == GostCryptoConfig.GostType.Gost2012_512 ? 81 : 80;
             }
 
         }
