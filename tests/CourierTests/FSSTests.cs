@@ -443,7 +443,8 @@ namespace CourierTests
 
 		/// <summary>
 		/// Messages signed, checked, encrypted and decrypted as the SEDO and ELN exchanges do it: a request signed with a
-		/// 512-bit GOST 2012 key names the 512-bit algorithms and a message for that key opens with it.
+		/// 512-bit GOST 2012 key names the 512-bit algorithms and a message for that key opens with it; a message for
+		/// several recipients opens with one's own key wherever it stands.
 		/// </summary>
 		[Fact]
 		public void FundMessagesSignedCheckedAndDecryptedWhateverTheKeyPrefixOrRecipients()
@@ -460,6 +461,11 @@ namespace CourierTests
 				secret.LoadXml("<doc><a>секрет</a></doc>");
 				SignedXmlCryptUtil.EncryptXmlDocument((XmlElement)secret.DocumentElement.FirstChild, mine, longKey, new SignedXmlCryptUtil.XmlEncryptionSettings());
 				Assert.Contains("секрет", SignedXmlCryptUtil.DecryptXml(secret.OuterXml, longKey));
+
+				// encrypted for the fund and for oneself, the fund's key first
+				secret.LoadXml("<doc><a>секрет</a></doc>");
+				SignedXmlCryptUtil.EncryptXmlDocument((XmlElement)secret.DocumentElement.FirstChild, mine, new List<X509Certificate2> { TransportTests.makeGostCert("Фонд"), mine }, new SignedXmlCryptUtil.XmlEncryptionSettings());
+				Assert.Contains("секрет", SignedXmlCryptUtil.DecryptXml(secret.OuterXml, mine));
 			}
 		}
 

@@ -422,8 +422,15 @@ namespace MelveLin.util
                                 {
                                     RennefenLogger.info("Серт получателя: " + thumb.ToString());
                                 }
-                                // Decrypt the symmetric key.
-                                return GostEncryptedXml.DecryptKey(encryptedKey.CipherData.CipherValue, gostAsymmetricAlgorithm);
+                                // Decrypt the symmetric key; a key made for another recipient does not open with ours.
+                                try
+                                {
+                                    return GostEncryptedXml.DecryptKey(encryptedKey.CipherData.CipherValue, gostAsymmetricAlgorithm);
+                                }
+                                catch (CryptographicException)
+                                {
+                                    break;
+                                }
                             }
                         }
                     }
