@@ -444,7 +444,8 @@ namespace CourierTests
 		/// <summary>
 		/// Messages signed, checked, encrypted and decrypted as the SEDO and ELN exchanges do it: a request signed with a
 		/// 512-bit GOST 2012 key names the 512-bit algorithms and a message for that key opens with it; a message for
-		/// several recipients opens with one's own key wherever it stands.
+		/// several recipients opens with one's own key wherever it stands; a signature written with the ds:
+		/// prefix is checked.
 		/// </summary>
 		[Fact]
 		public void FundMessagesSignedCheckedAndDecryptedWhateverTheKeyPrefixOrRecipients()
@@ -466,6 +467,20 @@ namespace CourierTests
 				secret.LoadXml("<doc><a>секрет</a></doc>");
 				SignedXmlCryptUtil.EncryptXmlDocument((XmlElement)secret.DocumentElement.FirstChild, mine, new List<X509Certificate2> { TransportTests.makeGostCert("Фонд"), mine }, new SignedXmlCryptUtil.XmlEncryptionSettings());
 				Assert.Contains("секрет", SignedXmlCryptUtil.DecryptXml(secret.OuterXml, mine));
+
+				// the signature written with the ds: prefix, its SignedInfo signed again
+				foreach (XmlElement e in soap.GetElementsByTagName("*").Cast<XmlElement>().Where(e => e.NamespaceURI == ds).ToList())
+					e.Prefix = "ds";
+				soap.LoadXml(soap.OuterXml);
+				XmlDocument signedInfo = new XmlDocument();
+				signedInfo.LoadXml(soap.GetElementsByTagName("SignedInfo", ds)[0].OuterXml);
+				var c14n = new System.Security.Cryptography.Xml.XmlDsigExcC14NTransform();
+				c14n.LoadInput(signedInfo);
+				var key = (GostCryptography.Cryptography.Gost3410AsymmetricAlgorithmBase)GostCryptography.Cryptography.X509CertificateHelper.GetPrivateKeyAlgorithm(longKey);
+				soap.GetElementsByTagName("SignatureValue", ds)[0].InnerText = Convert.ToBase64String(key.SignHash(key.CreateHash(((MemoryStream)c14n.GetOutput()).ToArray())));
+				List<SignedXmlCryptUtil.XmlSignatureData> sigs;
+				CourierPluginNalogPFR.standard_plugins.fss.GOST.FSSCryptUtilGOST.checkSignature(soap.OuterXml, out sigs);
+				Assert.True(Assert.Single(sigs).IsCorrect, sigs[0].errMsg);
 			}
 		}
 

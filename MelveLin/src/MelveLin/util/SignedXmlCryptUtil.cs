@@ -457,7 +457,7 @@ namespace MelveLin.util
             {
                 throw new XmlException("Не удалось найти список тэгов Reference - скорее всего, файл XML не содержит подписей в ожидаемом формате.");
             }
-            string customId = doc.GetElementsByTagName("Reference")[0].Attributes["URI"].Value; //UUID, указывает на элемент, которого мы подписываем
+            string customId = doc.GetElementsByTagName("Reference", XMLNS_DS)[0].Attributes["URI"].Value; //UUID, указывает на элемент, которого мы подписываем
             if(customId.StartsWith("#"))
             {
                 customId = customId.Substring(1);
@@ -469,7 +469,7 @@ namespace MelveLin.util
             X509Certificate2 cert;
             if (string.IsNullOrEmpty(x509IdUri) || x509IdUri[0] != '#')
             {
-                XmlNodeList certNodeList = doc.GetElementsByTagName("X509Certificate");
+                XmlNodeList certNodeList = doc.GetElementsByTagName("X509Certificate", XMLNS_DS);
                 if (certNodeList.Count == 0)
                 {
                     sigData.errMsg = "Не удалось найти сертификат (тэг X509Certificate)";

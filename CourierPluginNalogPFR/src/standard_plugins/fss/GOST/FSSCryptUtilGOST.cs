@@ -202,9 +202,9 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.GOST
             // break digest checks.
             XmlDocument doc = new XmlDocument() { PreserveWhitespace = true };
             doc.LoadXml(decrypted);
-            // Matches Signature elements by local name in any namespace, and checks every one of
-            // them.
-            XmlNodeList nodeList = doc.GetElementsByTagName("Signature");
+            // Matches the XML-DSig Signature elements, with a namespace prefix or without, and checks
+            // every one of them.
+            XmlNodeList nodeList = doc.GetElementsByTagName("Signature", XmlDocumentSignature.XML_DSIG_NAMESPACE);
             foreach (XmlNode node in nodeList)
             {
                 SignedXmlCryptUtil.XmlSignatureData data = SignedXmlCryptUtil.checkSignatureWS(doc, node);
