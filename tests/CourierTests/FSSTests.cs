@@ -445,7 +445,7 @@ namespace CourierTests
 		/// Messages signed, checked, encrypted and decrypted as the SEDO and ELN exchanges do it: a request signed with a
 		/// 512-bit GOST 2012 key names the 512-bit algorithms and a message for that key opens with it; a message for
 		/// several recipients opens with one's own key wherever it stands; a signature written with the ds:
-		/// prefix is checked.
+		/// prefix is checked; a document without a signature is reported.
 		/// </summary>
 		[Fact]
 		public void FundMessagesSignedCheckedAndDecryptedWhateverTheKeyPrefixOrRecipients()
@@ -481,6 +481,9 @@ namespace CourierTests
 				List<SignedXmlCryptUtil.XmlSignatureData> sigs;
 				CourierPluginNalogPFR.standard_plugins.fss.GOST.FSSCryptUtilGOST.checkSignature(soap.OuterXml, out sigs);
 				Assert.True(Assert.Single(sigs).IsCorrect, sigs[0].errMsg);
+
+				secret.LoadXml("<doc/>");
+				Assert.Contains("Signature", SignedXmlCryptUtil.checkSignature(secret).errMsg);
 			}
 		}
 

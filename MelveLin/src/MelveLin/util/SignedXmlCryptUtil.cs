@@ -528,6 +528,10 @@ namespace MelveLin.util
             {
                 signNode = XmlUtil.getFirstSubnodeByTagLocalName(signedXml.DocumentElement, "Signature");
             }
+            if (signNode == null)
+            {
+                return new XmlSignatureData() { IsCorrect = false, errMsg = "Не удалось найти подпись (тэг Signature)" };
+            }
             XmlDocument doc = signNode.OwnerDocument;
             
 
