@@ -287,7 +287,7 @@ namespace MelveLin.Utils
                         }
                     }
 
-                    if ( !String.IsNullOrWhiteSpace( version ) )
+                    if ( String.IsNullOrWhiteSpace( version ) )
                     {
                         // попытка 3. Получить информацию из свойства файла
                         // файл обязательно должен заполнять соотвествующие поля
