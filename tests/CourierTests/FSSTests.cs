@@ -305,7 +305,13 @@ namespace CourierTests
 				File.WriteAllText(Path.Combine(dir, FssProgram.RegNum + "_2023.xml"), "<?xml version=\"1.0\" encoding=\"windows-1251\"?>"
 					+ "<F4AREPORT><TITLE REG_NUM=\"" + FssProgram.RegNum + "\" YEAR_NUM=\"2023\"/><R1/></F4AREPORT>", Encoding.GetEncoding(1251));
 				Assert.True(p.Engine.performAction("IMPORT ФСС Форма4а * " + dir + " *.xml"), string.Join("\n", answers.Unasked));
-				Assert.Equal("CHECKED", Assert.Single(p.docs("Форма4а")).state);
+				CourierDocument f4a = Assert.Single(p.docs("Форма4а"));
+				Assert.Equal("CHECKED", f4a.state);
+				// sent under a power of attorney: the gateway gets its UUID with the file
+				f4a.setHeader("DoverGUID", "2f6c1e2a-0001");
+				Assert.True(f4a.getDocPlugin().performAction("SIGN") && f4a.getDocPlugin().performAction("CRYPT"), string.Join("\n", answers.Unasked));
+				Assert.True(p.Engine.performAction("EXCHANGE_FSS"), string.Join("\n", answers.Unasked));
+				Assert.Contains("PaUuid=\"2f6c1e2a-0001\"", File.ReadAllText(Directory.GetFiles(Path.Combine(p.GatewayData, "uploads"), "*.xml").Single()));
 			}
 		}
 

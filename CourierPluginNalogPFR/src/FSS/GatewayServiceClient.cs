@@ -26,6 +26,10 @@ namespace CourierPluginNalogPFR.FSS
             return base.Channel.SendFile(data, fileName);
         }
         
+        public CourierPluginNalogPFR.FSS.UploadResult SendFilePa(byte[] data, string fileName, string paUuid) {
+            return base.Channel.SendFilePa(data, fileName, paUuid);
+        }
+        
         public CourierPluginNalogPFR.FSS.UPLOADS UploadGetByExtID(string id) {
             return base.Channel.UploadGetByExtID(id);
         }

@@ -278,7 +278,7 @@ namespace CourierPluginNalogPFR.Utils
             {
                 RennefenLogger.infoDevMode("UUID доверенности: " + paUUID);
             }
-            UploadResult res = string.IsNullOrEmpty(paUUID) ? client.SendFile(content, filename) : client.SendFile(content, filename);
+            UploadResult res = string.IsNullOrEmpty(paUUID) ? client.SendFile(content, filename) : client.SendFilePa(content, filename, paUUID);
             // close runs only after a successful call. On an exception the client stays open, and
             // it is reused or replaced on the next initClient.
             close();
