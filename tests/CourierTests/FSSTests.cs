@@ -379,7 +379,10 @@ namespace CourierTests
 				}
 				Assert.Contains(Directory.GetFiles(Path.Combine(p.GatewayData, "eln")), f => Path.GetFileName(f).StartsWith("request-"));
 				// the fund's receipt is named with the number of the ELN it took
-				Assert.Equal("Квитанция (OK) на данные работодателя для ЭЛН №900000000001", Assert.Single(p.docs("ЭЛН_Квит")).description);
+				CourierDocument receipt = Assert.Single(p.docs("ЭЛН_Квит"));
+				Assert.Equal("Квитанция (OK) на данные работодателя для ЭЛН №900000000001", receipt.description);
+				// and records the certificate's state
+				Assert.Equal("030", receipt.getHeader("LN_STATE"));
 			}
 		}
 

@@ -183,7 +183,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.FSSELN
             XmlDocument archiveDocXmlNode = archiveDoc.generateXmlHeaders();
             XmlNode insNode = archiveDoc.getDocumentXmlNode(archiveDocXmlNode);
             archiveDoc.addXmlDocHeader(insNode, "LN_CODE", reestrResponse.LNNumber, true);
-            archiveDoc.addXmlDocHeader(insNode, "LN_STATE", reestrResponse.LNNumber, true);
+            archiveDoc.addXmlDocHeader(insNode, "LN_STATE", FSSELNResponseBase.getValue(doc, "LN_STATE"), true);
 
             // Links the receipt to this reply and to the certificate it answers.
             archiveDoc.relatedDocId = document.Id;
