@@ -434,6 +434,8 @@ namespace CourierTests
 			{
 				Assert.True(p.Engine.performAction("CREATE ФССЭДО ПодпСтр"), string.Join("\n", answers.Unasked));
 				CourierDocument sub = Assert.Single(p.docs("ПодпСтр"));
+				// the organisation subscribes itself
+				Assert.Contains("<regNum>" + FssProgram.RegNum + "</regNum>", Encoding.UTF8.GetString(sub.getFile()));
 				Assert.True(sub.getDocPlugin().performAction("CRYPT"), string.Join("\n", answers.Unasked));
 				Assert.Equal("CRYPTED", AGenericDBRecord.getById<CourierDocument>(sub.Id).state);
 				Assert.True(p.Engine.performAction("MAIL"), string.Join("\n", answers.Unasked));

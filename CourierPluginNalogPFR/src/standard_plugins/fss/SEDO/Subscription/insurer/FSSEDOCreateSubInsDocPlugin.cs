@@ -101,7 +101,7 @@ namespace CourierPluginNalogPFR.standard_plugins.fss.SEDO.Subscription.insurer
             var root = XmlUtil.AppendNodeWithNamespace(xmlDocument, "subscribeRequest",
                 "http://www.fss.ru/integration/types/sedo/arm/v01");
             var recipientList = XmlUtil.AppendNode(root, "recipientList");
-            XmlUtil.AppendNode(recipientList, "regNum", "1000830081");
+            XmlUtil.AppendNode(recipientList, "regNum", CourierEngine.Instance.LocalOrganization.code);
 
             // The declaration is prepended by hand because OuterXml omits it; the bytes are UTF-8
             // to match it.
