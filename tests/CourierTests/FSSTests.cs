@@ -660,6 +660,32 @@ namespace CourierTests
 			}
 		}
 
+		/// <summary>
+		/// "Обмен с СФР через портал" with no portal address in the settings: the portal is on the host of the
+		/// organisation's exchange server card.
+		/// </summary>
+		[Fact]
+		public void PortalExchangeWithoutPortalSettingGoesToTheServerCardsHost()
+		{
+			using (FssProgram p = new FssProgram())
+			{
+				((XmlElement)p.Engine.Settings.SelectSingleNode("Settings/FSS")).SetAttribute("SOEDHTTPPortalURL", "");
+				p.Org.getMailServer().setExtInfoProperty("host", "127.0.0.1:8090");
+				Assert.Equal("Портал на http://127.0.0.1:8090/SOEDHttpPortal", new FSSHttpExchangeProbe().init(p.Engine));
+			}
+		}
+
+		class FSSHttpExchangeProbe : CourierPluginNalogPFR.standard_actions.FSSHttpExchangeAction
+		{
+			public string init(CourierEngine e)
+			{
+				engine = e;
+				currentAccount = e.LocalOrganization;
+				initExchangeEngine();
+				return ExchangeServerName;
+			}
+		}
+
 		[Fact]
 		public void Form4FileGoesThroughExtServiceContractAndGetsItsId()
 		{

@@ -73,6 +73,10 @@ namespace CourierPluginNalogPFR.standard_actions
 
         protected override bool initExchangeEngine()
         {
+            // The portal host is the account's exchange server card's "host" (empty: localhost).
+            host = currentAccount.getMailServer()?.getExtProperty("host");
+            if (string.IsNullOrEmpty(host)) host = "localhost";
+
             base.initExchangeEngine();
 
             portalUrl = engine.getSetting("FSS", "SOEDHTTPPortalURL").Trim();
