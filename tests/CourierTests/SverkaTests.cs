@@ -284,6 +284,20 @@ namespace CourierTests
 			Assert.Equal(8, account.getExtProperty("Пароль").Length);
 			Assert.Contains(CourierAbonent.getLocalAbonents(), a => a.Id == account.Id);
 			Assert.NotNull(AGenericDBRecord.get<CourierUser>("USER_ABN_ID=@param1 AND USER_LOGIN=@param2", account.Id, "admin" + B[0]));
+			// without a parameter the action makes the account of the chosen document's sender
+			CourierAbonent seller = new CourierAbonent { Name = "ООО Поставщик", code = C[0], type = "НП" };
+			seller.insert();
+			CourierDocument doc = new CourierDocument() { isIncoming = true };
+			doc.init("Сверка", "Приглашение", "1.00", "inv.xml", "", seller.Id, account.Id, "PROCESSED");
+			doc.insert();
+			((CourierGUI)engine.getGUI()).openFolderNode(new TreeNode("INCOMING") { Tag = "INCOMING" });
+			Assert.NotEqual(IntPtr.Zero, mainForm.getDocList().Handle); // the list's window, which keeps a selection (as when shown)
+			mainForm.getDocList().Items.Cast<ListViewItem>().Single(it => doc.Id.Equals(it.Tag)).Selected = true;
+			Dialogs dialogs;
+			using (dialogs = new Dialogs((f, text) => DialogResult.Cancel))
+				mainForm.runAction("SVERKA_CREATE_ACCOUNT");
+			Assert.Empty(dialogs.Errors);
+			Assert.NotNull(AGenericDBRecord.get<CourierAbonent>("ABN_TYPE='СверкаКлиент' AND ABN_CODE=@param1", C[0]));
 		}
 		// The Сверка account's card (opened as from Абоненты) shows the generated password and saves the
 		// one typed to the property the exchange logs in with.

@@ -44,8 +44,11 @@ namespace CourierPluginSverka.actions
             string realOrgKpp = ""; //"подставная" учетная запись для представительств с текущей учетной записью
 
 
-            // With a null or non-numeric parameter neither branch runs, refAbn stays null and the
+            // A null parameter stands for the id of the sender of the document chosen in the list.
+            // With a non-numeric parameter neither branch runs, refAbn stays null and the
             // dereference at the code assignment throws.
+            if (String.IsNullOrEmpty(parameter))
+                parameter = ((CourierDocument)engine.getGUI().getSelectedDocument()).senderAbnId.ToString();
             if (parameter == "CURRENT")
             {
                 refAbn = authorAbn = engine.LocalOrganization;
