@@ -348,6 +348,17 @@ namespace CourierTests
 			Assert.Equal("2", p.perNum);
 		}
 
+		// An RV-3 (2015) report that also names its type in ТипДокумента: its correction number is its НомерУточнения
+		[Fact]
+		public void Rv3ReportWithTypeTagTakesItsClarificationNumber()
+		{
+			PfrDocTypes.load(programDir());
+			MelveLin.pfr.PFRFileParser p = new MelveLin.pfr.PFRFileParser("rv3.xml", Encoding.UTF8.GetBytes("<ЭДПФР><РВ-3><ТипДокумента>РВ-3</ТипДокумента>" +
+				"<НомерУточнения>001</НомерУточнения><КодОтчетногоПериода>3</КодОтчетногоПериода><КалендарныйГод>2015</КалендарныйГод><ТипСведений>ИСХОДНАЯ</ТипСведений></РВ-3></ЭДПФР>"));
+			Assert.Equal("001", p.corrNumber);
+			Assert.Equal("3-2015", p.ReadableReportPeriod);
+		}
+
 		[Fact]
 		public void WrongFormatRosstatFileIsRefusedWithItsMessage()
 		{

@@ -213,14 +213,14 @@ namespace MelveLin.pfr {
                 }
             }
 
-            if (string.IsNullOrEmpty(docType)) {
-                // The RV-3 root name is set here even if docType is already known from a tag,
-                // because the period and correction number steps further down key on docRootNode
-                // alone.
-                if (XmlUtil.isNodeExist(xml, ROOT_RV3_2015)) {
-                    docRootNode = ROOT_RV3_2015;
-                }
+            // The RV-3 root name is set here even if docType is already known from a tag,
+            // because the period and correction number steps further down key on docRootNode
+            // alone.
+            if (XmlUtil.isNodeExist(xml, ROOT_RV3_2015)) {
+                docRootNode = ROOT_RV3_2015;
+            }
 
+            if (string.IsNullOrEmpty(docType)) {
                 if (isRV3Root(xml)) {
                     docType = DOCTYPE_PACHKA_RV3;
                 }
