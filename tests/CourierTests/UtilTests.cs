@@ -141,6 +141,21 @@ namespace CourierTests
 			Assert.Equal(new byte[] { 5, 6 }, one[0].Content);
 		}
 
+		// Gluing pages (the PFR report's view) reports each paragraph's progress as (total, done)
+		[Fact]
+		public void GluedPagesReportProgressAgainstTheTotal()
+		{
+			string main = Path.GetTempFileName(), part = Path.GetTempFileName(), res = Path.GetTempFileName();
+			File.WriteAllText(main, "<html><body><p>1</p></body></html>");
+			File.WriteAllText(part, "<html><body><p>" + new string('x', 200) + "</p><p>2</p></body></html>");
+			var seen = new List<int[]>();
+			ParReader pr = new ParReader(main, res);
+			pr.ParHandler += (s, max, val) => seen.Add(new[] { max, val });
+			pr.Glue(part);
+			Assert.Equal(2, seen.Count);
+			Assert.All(seen, mv => Assert.InRange(mv[1], 0, mv[0]));
+		}
+
 		[Fact]
 		public void WorkingDaysSkipWeekendsAndNewYearHolidays()
 		{

@@ -203,7 +203,7 @@ namespace MelveLin.util
                             cur = len;
 
                         if (ParHandler != null)
-                            ParHandler(sb.ToString(), cur, len);
+                            ParHandler(sb.ToString(), len, cur);
 
                         string ss = sb.ToString();
                         sw.WriteLine(ss);
