@@ -118,6 +118,10 @@ namespace CourierTests
 			d.insert();
 			Assert.Equal(1, Convert.ToInt32(AGenericDBRecord.executeScalar("SELECT COUNT(*) FROM DOCS WHERE DOC_CREATE_DATE>(getDate()-1)")));
 			Assert.Equal(0, Convert.ToInt32(AGenericDBRecord.executeScalar("SELECT COUNT(*) FROM DOCS WHERE DOC_CREATE_DATE<(getDate()-1)")));
+			// the database wrapper's scalar: no value is null, a failing query is an error and not a zero
+			GenericArmDatabase db = new GenericArmDatabase("SQLCE", AGenericDBRecord.Adapter.ConnectionString, "", "");
+			Assert.Null(db.executeScalar<int?>("SELECT MAX(ABN_ID) FROM ABONENTS WHERE ABN_TYPE='ПФР'"));
+			Assert.ThrowsAny<Exception>(() => db.executeScalar<int>("SELECT COUNT(*) FROM NO_SUCH_TABLE"));
 		}
 
 		[Fact]

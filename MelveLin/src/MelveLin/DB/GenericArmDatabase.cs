@@ -123,8 +123,9 @@ namespace MelveLin.DB
                 }
 
                 // The cast is an unboxing, so T must match the returned database type exactly;
-                // DBNull or a mismatch lands in the catch.
-                T rc = (T)(cmd.ExecuteScalar());
+                // no row or DBNull gives default(T), a mismatch lands in the catch.
+                object res = cmd.ExecuteScalar();
+                T rc = res == null || res is DBNull ? default(T) : (T)res;
 
                 if (isOwnConn)
                 {
@@ -151,9 +152,8 @@ namespace MelveLin.DB
                     {
                     }
                 }
-                // Every error returns default(T), which cannot be told apart from a real null or
-                // zero result.
-                return default(T);
+                // The error is passed on to the caller after the own connection is closed.
+                throw;
             }
         }
     }
