@@ -403,6 +403,8 @@ namespace CourierTests
 			string html = plugin.GetSystemInfo().ToString() + plugin.crypto() + plugin.courier();
 			Assert.Contains(Application.UserAppDataPath, html);
 			Assert.Contains(GenericArmEngine.ProductVersion, html);
+			// no Crypto Pro here: its section says so instead of failing on the missing folder
+			Assert.Contains("Crypto Pro не установлен...", html);
 			Assert.Contains(Application.UserAppDataPath, SystemInfoPlugin.sbPlainText.ToString());
 		}
 

@@ -437,7 +437,7 @@ namespace CourierPluginMaintaince {
         /// Looks up the registry key for cpcspi.dll, cpcrypt.dll, then cpcsp.dll under App Paths,
         /// then the same three under Cryptography\CurrentVersion\AppPath. Without any of them it
         /// falls back to ProgramFiles\Crypto Pro\CSP. The returned directory ends with a backslash;
-        /// null means the lookup threw.
+        /// it is empty when none of the three files is there, and null means the lookup threw.
         /// </summary>
         protected String GetCSPDir() {
             RegistryKey hkLocalMachine = null;
@@ -481,9 +481,11 @@ namespace CourierPluginMaintaince {
                 String fileToVerify = strCSPPath + "cpcspi.dll";
                 if (!File.Exists(fileToVerify)) {
                     fileToVerify = strCSPPath + "cpcrypt.dll";
-                } else if (!File.Exists(fileToVerify)) {
+                }
+                if (!File.Exists(fileToVerify)) {
                     fileToVerify = strCSPPath + "cpcsp.dll";
-                } else if (!File.Exists(fileToVerify)) {
+                }
+                if (!File.Exists(fileToVerify)) {
                     strCSPPath = "";
                 }
                 return strCSPPath;
