@@ -388,11 +388,12 @@ namespace CourierPluginMaintaince {
                 }
                 
                 // WaitForStatus throws after 5 seconds if Running is not reached. That lands in
-                // the catch below, which shows an error and returns false.
+                // the catch below, which hides the progress, shows an error and returns false.
                 serviceCtl.WaitForStatus(ServiceControllerStatus.Running, new TimeSpan(0, 0, 5));
                 GenericArmGUI.hideProgressForm();
                 return serviceCtl.Status == ServiceControllerStatus.Running;
             } catch (Exception e1) {
+                GenericArmGUI.hideProgressForm();
                 if (e1.Message.Contains("was not found")) {
                     GenericArmGUI.getInstance().showErrorMessage("Не удалось запустить сервис " + serviceName + ": сервис не найден (не установлен).");
                 } else {
