@@ -853,6 +853,11 @@ namespace CourierTests
 				CourierDocument ion = AGenericDBRecord.getAll<CourierDocument>("DOC_INCOMING=@param1", "DOC_ID", false).Single(d => d.docType == "NALOGION534");
 				Assert.Equal(p.TaxOffice.Id, ion.receiverAbnId);
 				Assert.Contains("7701234567", Encoding.GetEncoding(1251).GetString(p.Engine.getFileStore().readFile(ion.Id, ion.filename)));
+				// the tax office's receipt of the request (06_04, квитанцияОПриеме) marks it accepted in the database
+				string kv = "KV_ZAPR_7701_7701_7701234567770101001_20250121_" + Guid.NewGuid().ToString("N");
+				deliver(p, ion.GUID, "ИОН", "06", "ИзвещениеРезультатПриемаНО", "04", "квитанцияОПриеме", "05", kv + ".xml", file(kv, "5.01", "<Документ КНД=\"1166007\"/>"));
+				Assert.True(p.Engine.performAction("MAIL RECEIVE"), String.Join("\n", p.Dialogs));
+				Assert.Equal("ACCEPTED", AGenericDBRecord.getById<CourierDocument>(ion.Id).extState);
 
 				Assert.True(p.Engine.performAction("CREATE ZIVALL"), String.Join("\n", p.Dialogs));
 				CourierDocument ziv = AGenericDBRecord.getAll<CourierDocument>("DOC_INCOMING=@param1", "DOC_ID", false).Single(d => d.docType == "NALOG534ZIV");

@@ -46,8 +46,8 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
         }
 
 		/// <summary>
-		/// Code 05 sets ACCEPTED and logs an info item. Code 06 sets REJECTED, logs a warning and
-		/// stores the state through updateDocExtState. Other codes leave the original request
+		/// Code 05 sets ACCEPTED and logs an info item, code 06 sets REJECTED and logs a warning;
+		/// both store the state through updateDocExtState. Other codes leave the original request
 		/// untouched.
 		/// </summary>
 		protected override void updateOriginalDocState()
@@ -56,6 +56,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534
             {
                 originalDocument.extState = "ACCEPTED";
                 originalDocument.addDocHistoryItem("INFO", "MAIL", "Документ загружен в ЭОД (квитанция о приеме)", document.Id);
+                originalDocument.updateDocExtState(originalDocument.extState);
 			}
 			else 
 			if( mainUniDocument.DocTypeCode=="06" )
