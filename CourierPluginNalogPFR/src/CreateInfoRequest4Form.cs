@@ -131,10 +131,10 @@ namespace CourierPluginNalogPFR
                 // Dates are written as day.month.year, e.g. 5 March 2024 becomes "05.03.2024".
                 item1.ДатаНач = startDate.Value.ToString("dd.MM.yyyy");
                 item1.ДатаКон = endDate.Value.ToString("dd.MM.yyyy");
-                // requestParam3 supplies the report selection condition for request 3 and the
-                // extract condition for request 2, so its item values must parse as members of
-                // both enums.
-                item1.УслВыбОтч = (ФайлДокументСвЗапрПеречНалДеклУслВыбОтч)Enum.Parse(typeof(ФайлДокументСвЗапрПеречНалДеклУслВыбОтч), ((requestParam3.SelectedItem as CreateInfoRequestForm.ListItem).value));
+                // requestParam3 supplies the report selection condition for request 3 and
+                // requestParam2 the grouping condition for request 2; an item value "1".."3" names
+                // the enum member Item1..Item3 (the members' numbers start at 0).
+                item1.УслВыбОтч = (ФайлДокументСвЗапрПеречНалДеклУслВыбОтч)Enum.Parse(typeof(ФайлДокументСвЗапрПеречНалДеклУслВыбОтч), "Item" + ((requestParam3.SelectedItem as CreateInfoRequestForm.ListItem).value));
                 // The response format is parsed from the combo text itself, so the strings added
                 // in OnShown must match the enum member names exactly or Enum.Parse throws
                 // ArgumentException.
@@ -145,7 +145,7 @@ namespace CourierPluginNalogPFR
             {
                 ФайлДокументСвЗапрВыпОперРас item2 = new ФайлДокументСвЗапрВыпОперРас();
                 item2.Год = year.getValue();
-                item2.УслФорВып = (ФайлДокументСвЗапрВыпОперРасУслФорВып)Enum.Parse(typeof(ФайлДокументСвЗапрВыпОперРасУслФорВып), ((requestParam3.SelectedItem as CreateInfoRequestForm.ListItem).value));
+                item2.УслФорВып = (ФайлДокументСвЗапрВыпОперРасУслФорВып)Enum.Parse(typeof(ФайлДокументСвЗапрВыпОперРасУслФорВып), "Item" + ((requestParam2.SelectedItem as CreateInfoRequestForm.ListItem).value));
                 item2.ФормОтв = (ФайлДокументСвЗапрВыпОперРасФормОтв)Enum.Parse(typeof(ФайлДокументСвЗапрВыпОперРасФормОтв), responseType.SelectedItem.ToString());
                 var list = new List<СвНалог>();
                 foreach (DataGridViewRow row in grid.Rows) {

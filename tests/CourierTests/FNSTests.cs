@@ -383,6 +383,16 @@ namespace CourierTests
 				Assert.True(doc.getDocPlugin().performAction("VIEW", null));
 				Assert.Contains(seen.Seen, t => t.Contains("/xml/ЗАПРОСИНФУСЛ_1.01.xsl"));
 			}
+
+			// the 4.0x form writes the chosen conditions by their codes: the kind of reports listed, the extract's grouping
+			var f4 = new CourierPluginNalogPFR.CreateInfoRequest4Form("4.03") { Document = doc };
+			f4.init(engine);
+			typeof(Form).GetMethod("OnShown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(f4, new object[] { EventArgs.Empty });
+			f4.requestType.SelectedIndex = 2;
+			f4.requestParam3.SelectedIndex = 2;
+			Assert.Contains("УслВыбОтч=\"3\"", f4.generateXml());
+			f4.requestType.SelectedIndex = 1;
+			Assert.Contains("УслФорВып=\"1\"", f4.generateXml());
 		}
 
 		/// <summary>A report of the old text format (3.x, code page 866): the file's header, @@@, the document's header and
