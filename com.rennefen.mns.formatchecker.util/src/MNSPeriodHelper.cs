@@ -378,9 +378,17 @@ namespace com.rennefen.mns.formatchecker.util
 			case 3:
 			{
 				string text = "Неизвестный ";
-				// A non-numeric percode makes this parse throw NumberFormatException, and nothing
-				// here catches it. The same holds for the half-year and type 99 branches.
-				switch (new Integer(percode).intValue())
+				// A non-numeric percode, as the alphanumeric codes are, is labelled as unknown here
+				// and in the half-year and type 99 branches.
+				int quarter = 0;
+				try
+				{
+					quarter = new Integer(percode).intValue();
+				}
+				catch (NumberFormatException)
+				{
+				}
+				switch (quarter)
 				{
 				case 1:
 					text = "I";
@@ -406,7 +414,14 @@ namespace com.rennefen.mns.formatchecker.util
 				{
 					percode = "1";
 				}
-				int half = new Integer(percode).intValue();
+				int half = 0;
+				try
+				{
+					half = new Integer(percode).intValue();
+				}
+				catch (NumberFormatException)
+				{
+				}
 				if (half == 1 || half == 2)
 				{
 					result = new StringBuilder().append(percode).append("-е п/г ").append(peryear).append("г.").toString();
@@ -422,7 +437,15 @@ namespace com.rennefen.mns.formatchecker.util
 				break;
 			// Codes not listed here keep the initial "not recognised" text.
 			case 99:
-				switch (new Integer(percode).intValue())
+				int otherCode = 0;
+				try
+				{
+					otherCode = new Integer(percode).intValue();
+				}
+				catch (NumberFormatException)
+				{
+				}
+				switch (otherCode)
 				{
 				case 35:
 					result = new StringBuilder().append("1 месяц ").append(peryear).append("г.").toString();

@@ -66,6 +66,8 @@ namespace CourierTests
 		{
 			MNSXmlFileHeaderInfo hr = new MNSXmlFileHeaderInfo("XDesc") { PeriodCode = "03", PeriodYear = "2020" };
 			Assert.Equal(new DateTime(2020, 3, 31), hr.PeriodEnd);
+			// an alphanumeric code of another period type is named as not recognised
+			Assert.Equal("Период не распознан (код A3)", com.rennefen.mns.formatchecker.util.MNSPeriodHelper.getReadablePeriod("A3", "99", "2020"));
 		}
 
 		// Checking a file that lies in the temp folder, its content given, leaves the file where it is.
