@@ -96,7 +96,7 @@ namespace CourierPluginNalogPFR.standard_plugins.egrul
 
             ICheckDocPlugin checkPlugin = engine.PluginsManager.getCheckDocPlugin(document);
             document.addDocHistoryItem("INFO", "CREATEDOC", "Документ создан");
-            document.updateDocState("CHECKED");
+            if (checkPlugin == null || checkPlugin.check()) document.updateDocState("CHECKED");
             return document.Id;
         }
 
