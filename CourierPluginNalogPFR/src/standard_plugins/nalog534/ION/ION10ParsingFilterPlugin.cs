@@ -25,9 +25,7 @@ namespace CourierPluginNalogPFR.standard_plugins.nalog534.ION
 
         public override bool parse(string fullpath)
         {
-            // The base result is ignored; parsing always reports success.
-            base.parse(fullpath);
-            return true;
+            return base.parse(fullpath);
         }
 
         public override string[] getExtraColumnNames()
